@@ -1,0 +1,23 @@
+namespace Agilent.AriaMx
+{
+	/// <summary>
+	/// Enumerator to represent applications versions
+	/// </summary>
+	public enum ApplicationVersions
+	{
+		/// <summary>
+		/// AriaMx verion
+		/// </summary>
+		AriaMx,
+
+		/// <summary>
+		/// AriaDX version
+		/// </summary>
+		AriaDx,
+
+		/// <summary>
+		/// AriaYQ version
+		/// </summary>
+		AriaYQ
+	}
+}

@@ -1,0 +1,65 @@
+using System.ComponentModel.Composition;
+using System.Windows;
+using Agilent.AriaMx.CommonControls;
+
+namespace Agilent.AriaMx.Module.Archiving
+{
+    [PartCreationPolicy(CreationPolicy.NonShared)]
+    [Export(typeof(Agilent.AriaMx.Infrastructure.ITransactionLogDialog))]
+    public partial class TransactionDialog : Window, Agilent.AriaMx.Infrastructure.ITransactionLogDialog
+    {
+        /// <summary>
+        /// Unlike the restore dialog, this window does not call the view model when it loads.
+        /// </summary>
+        public TransactionDialog()
+        {
+            InitializeComponent();
+            searchTxtBox.OnSearch += (s, e) =>
+            {
+                SearchTextEventArgs args = e as SearchTextEventArgs;
+                if (ViewModel != null) ViewModel.SearchFiles(args.Keyword);
+                e.Handled = true;
+            };
+        }
+
+        /// <summary>
+        /// Gets Transaction view model
+        /// </summary>
+        [Import(typeof(TransactionViewModel))]
+        public TransactionViewModel ViewModel
+        {
+            // The property has no setter, so MEF cannot assign through it; it returns null until a
+            // TransactionViewModel becomes the DataContext.
+            get { return DataContext as TransactionViewModel; }
+        }
+
+        /// <summary>
+        /// To Update columns in Transaction Log Dialog
+        /// </summary>
+        private void UpdateTransactionLogColumns()
+        {
+            // Columns are only changed once a view model exists, so until then the XAML defaults
+            // apply and every column is visible.
+            if (ViewModel != null)
+            {
+                // Archive Log dialog visible
+                if (ViewModel.IsArchiveLogVisible)
+                {
+                    // The archive log shows source and restore columns, while the other view shows
+                    // only the destination; the archive date column is never changed.
+                    archiveFromDbColumn.Visibility = Visibility.Visible;
+                    archiveToDbColumn.Visibility = Visibility.Collapsed;
+                    restoreDateColumn.Visibility = Visibility.Visible;
+                    restoreDbColumn.Visibility = Visibility.Visible;
+                }
+                else
+                {
+                    archiveFromDbColumn.Visibility = Visibility.Collapsed;
+                    archiveToDbColumn.Visibility = Visibility.Visible;
+                    restoreDateColumn.Visibility = Visibility.Collapsed;
+                    restoreDbColumn.Visibility = Visibility.Collapsed;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.ComponentModel.Design;
+
+namespace Agilent.AriaMx.Module.AuditTrail
+{
+    public partial class AuditLogControl : UserControl
+    {
+        private AuditLogViewModel m_viewModel;
+
+        /// <summary>
+        /// Internal, so the dialog's search box can forward keywords; filtering happens in the view
+        /// model.
+        /// </summary>
+        internal void OnSearch(string keyword)
+        {
+            m_viewModel.Search(keyword);
+        }
+
+        private void ShowDateColumn(bool show)
+        {
+            if (show)
+            {
+                dateColumn.Visibility = Visibility.Visible;
+                return;
+            }
+            // Hidden, not Collapsed, so the column keeps its layout space.
+            dateColumn.Visibility = Visibility.Hidden;
+        }
+
+    }
+}

@@ -1,0 +1,211 @@
+namespace Agilent.AriaMx.Configuration
+{
+    #region public enums
+
+    /// <summary>
+    /// designates the analysis mode of an experiment result
+    /// </summary>
+    public enum AnalysisMode
+    {
+        /// <summary>
+        /// default: group analysis by experiment
+        /// </summary>
+        Experiment = 0,
+        /// <summary>
+        /// group analysis by target
+        /// </summary>
+        Target,
+        /// <summary>
+        /// group analysis by better of eithe rExperiment ot Target
+        /// </summary>
+        Consolidated,
+    }
+
+
+    /// <summary>
+    /// delceares the protocol types supported bye the software
+    /// </summary>
+    public enum ProtocolType
+    {
+        /// <summary>
+        /// delceares the protocol types supported bye the software
+        /// </summary>
+        [global::System.ComponentModel.Description("QPCR")]
+        QPCRFluorescentProbe = 0,
+        /// <summary>
+        /// delceares the protocol types supported bye the software
+        /// </summary>
+        [global::System.ComponentModel.Description("QPCR")]
+        QPCRdsDNABindingDye,
+        /// <summary>
+        /// delceares the protocol types supported bye the software
+        /// </summary>
+        [global::System.ComponentModel.Description("Comparative Quantitation")]
+        ComparativeQuantitation,
+        /// <summary>
+        /// Several members share one Description text: "QPCR" for both QPCR members and "Self Test"
+        /// for every self-test member. So a description names a display group and cannot be mapped
+        /// back to a single member. After the first member the values are implicit and consecutive,
+        /// which makes this one 3. Inserting or reordering a member above it renumbers every member
+        /// below.
+        /// </summary>
+        [global::System.ComponentModel.Description("Allele Discrimination Real Time")]
+        AlleleDiscriminationRealTime,
+        /// <summary>
+        /// delceares the  Plate Read protocol for AD
+        /// </summary>
+        [global::System.ComponentModel.Description("Allele Discrimination Plate Read")]
+        AlleleDiscriminationPlateRead,
+
+        /// <summary>
+        /// Device Qualification test
+        /// </summary>
+        [global::System.ComponentModel.Description("Instrument Qualification Test")]
+        QualificationTestResults,
+        /// <summary>
+        /// Self test protocol that has 3 step - 96 well QPCR run (FP)
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        SelfTest3StepQPCRResults,
+        /// <summary>
+        /// Self test protocol with 120 cycles - 96 well FP run
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        SelfTest120CycleResults,
+        /// <summary>
+        /// Self test protocol with 3 step (120 cycles) - 96 well FP run
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        SelfTest3QPCR120CycleResults,
+        /// <summary>
+        /// Self test protocol with 3 step + meltcurve - 96 well FP run
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        SelfTest3QPCRMeltCurveResults,
+        /// <summary>
+        /// Self test protocl with 2 step - 96 well FP run
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        SelfTest3QPCR2StepResults,
+        /// <summary>
+        /// Self test protocol within 120 cycles + meltcurve - 96 well FP run
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        SelfTest120CycleMeltCurveResults,
+
+        /// <summary>
+        /// Self test protocol with 120 cycles + temperature gradient - 96 well FP run
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        SelfTest120CycleGradientResults,
+        /// <summary>
+        /// Self test protocol with meltcurve + temperature gradient - 96 well FP run
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        SelfTestMeltCurveGradientResults,
+        /// <summary>
+        /// Self test protocol with 3step +120Cycle + meltcurve -96 well FP
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        SelfTest3QPCRCycleResults,
+        /// <summary>
+        /// Self test protocol with 3step + 120Cycle +meltcurve - 96 well FP
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        SelfTest3QPCRCycleMeltcurveResults,
+        /// <summary>
+        /// Self test protocol with 3step + meltcurve + temperature gradient - 96 well FP run
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        SelfTest3QPCRMeltGradientResults,
+        /// <summary>
+        /// Self test protocol with 3 step + 120 cycyles + termerature gradient - 96 well FP run
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        selfTest3QPCRCycleGradientResults,
+        /// <summary>
+        /// Self test protocol with a step + 120 + meltcurve +temperature gradient - 96 well FP
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        SelfTestCycleMeltGradientResults,
+        /// <summary>
+        /// Self test protocol with meltcurve - 96 well FP
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        SelfTestMeltCurveResults,
+        /// <summary>
+        /// Self test protocol with temperature gradient - 96 well FP
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        SelfTestGradientResults,
+        /// <summary>
+        /// Self test protocol containing 3step QPCR, 120cycles, meltcurve and gradient (QPCR + DSDNA) - 96 well plate FP
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        AllSelfTestResults,        
+        /// <summary>
+        /// Sets to empty - Not used
+        /// </summary>
+        [global::System.ComponentModel.Description("")]
+        NULL,
+        /// <summary>
+        /// Protocol is set to UserDefined
+        /// </summary>
+        [global::System.ComponentModel.Description("User Defined")]
+        UserDefined,
+
+        /// <summary>
+        /// This member is 24, after UserDefined at 23, and HRMCalibrationPlate follows at 25.
+        /// Adding new members only at the end, as here, keeps the numbers of earlier members
+        /// unchanged wherever a protocol type is stored or compared as an integer. NULL has an
+        /// empty Description, so a list built from descriptions shows blank text for it.
+        /// </summary>
+        [global::System.ComponentModel.Description("Allele Discrimination Fluorescence Probe")]
+        AlleleDiscriminationFluorescenceProbe,
+
+        /// <summary>
+        /// HRM calibration protocol self test
+        /// </summary>
+        [global::System.ComponentModel.Description("HRM Calibration Plate")]
+        HRMCalibrationPlate
+    }
+
+    #endregion
+
+    #region public interface
+    /// <summary>
+    /// Configuration interface
+    /// </summary>
+    public interface IAriaMxConfigurationService
+    {
+        /// <summary>
+        /// Gets the application configuration.
+        /// </summary>
+        /// <value>The application configuration.</value>
+        System.Configuration.Configuration ApplicationConfiguration { get; }
+
+        /// <summary>
+        /// Gets an application setting.
+        /// </summary>
+        /// <param name="key">The key.</param>
+        /// <returns>the application settings associated with the key</returns>
+        string GetAppSetting(string key);
+
+        /// <summary>
+        /// Sets the App setting.
+        /// </summary>
+        /// <param name="key">The key.</param>
+        /// <param name="value">The value.</param>
+        /// <returns>true if succeeded, false otherwise</returns>
+        bool SetAppSetting(string key, string value);
+
+        /// <summary>
+        /// Saves the configuration
+        /// </summary>
+        /// <param name="mode">The save mode.</param>
+        /// <returns> true if succeeded, false otherwise</returns>
+        bool Save(System.Configuration.ConfigurationSaveMode mode);
+    }
+
+    #endregion
+}

@@ -1,0 +1,12 @@
+namespace Agilent.AriaMx.Module.ThermalProfile
+{
+    /// <summary>
+    /// Which data markers are selected: all, amplification or melt.
+    /// </summary>
+    public enum DataMarkerSelectionType
+    {
+        All,
+        Amp,
+        Melt
+    }
+}

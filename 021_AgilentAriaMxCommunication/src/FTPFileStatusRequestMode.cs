@@ -1,0 +1,11 @@
+namespace Agilent.AriaMx.Communication
+{
+    public enum FTPFileStatusRequestMode
+    {
+        /// <summary>
+        /// The integer values are fixed explicitly.
+        /// </summary>
+        FileExistanceCheck = 0,
+        FileInUsedCheck = 1,
+    }
+}

@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using System.Threading;
+using Agilent.AriaMx.Workspace.Infrastructure.Command;
+using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
+using Agilent.AriaMx.Util;
+using Agilent.AriaMx.Configuration;
+using System.Net.Sockets;
+using Agilent.AriaMx.Communication.CommunicatorService;
+using Agilent.AriaMx.Generic;
+using System.Windows;
+using Agilent.AriaMx.Resources.Languages;
+using Agilent.AriaMx.ModelNew.Experiment.Assay;
+using Agilent.AriaMx.Communication.Utilities;
+
+namespace Agilent.AriaMx.Communication
+{
+    /// <summary>
+    /// Holds the post-run files still waiting to transfer and the thread that transfers them.
+    /// </summary>
+    public class PostRunPendingFileTransferInfo
+    {
+        #region Public Members
+        public PostRunPendingFileTransferInfo()
+        {
+            PostRunPendingFileList = new List<PostRunFileInfo>();
+        }
+        public List<PostRunFileInfo> PostRunPendingFileList { get; set; }
+        public Thread TransferThread { get; set; }
+        public bool IsTransferingPostRunFile
+        {
+            get
+            {
+                if (TransferThread == null)
+                {
+                    return false;
+                }
+                return TransferThread.IsAlive;
+            }
+        }
+        /// <summary>
+        /// The thread is aborted only when it is in the Running state; a thread that is sleeping or
+        /// waiting keeps going. The pending list is always cleared.
+        /// </summary>
+        public void CancelPostRunFileTransfer()
+        {
+            if (TransferThread != null && TransferThread.ThreadState == System.Threading.ThreadState.Running)
+            {
+                TransferThread.Abort();
+            }
+            PostRunPendingFileList.Clear();
+        }
+        #endregion Public Members
+    }
+}

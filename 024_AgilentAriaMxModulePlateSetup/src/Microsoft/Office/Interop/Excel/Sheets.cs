@@ -1,0 +1,38 @@
+#pragma warning disable 1591
+namespace Microsoft.Office.Interop.Excel {
+    using System.Collections;
+    using System.Runtime.CompilerServices;
+    using System.Runtime.InteropServices;
+    
+    #region 
+    [ComImport()]
+    [TypeIdentifierAttribute()]
+    [GuidAttribute("000208D7-0000-0000-C000-000000000046")]
+    public interface Sheets : IEnumerable {
+
+        #region Count [property]
+        
+        /// <Summary>
+        /// Getter method for the COM property "Count"
+        ///</Summary>
+        int Count
+        {
+            [DispIdAttribute(118)]
+            get;
+        }
+        #endregion
+
+        #region _Default [indexer]
+        [IndexerName("_Default")]
+        object this[[In, MarshalAs(UnmanagedType.Struct)] object Index]
+        {
+            [DispIdAttribute(0)]
+            [return: MarshalAs(UnmanagedType.IDispatch)]
+            get;
+        }
+        #endregion
+
+    }
+    #endregion
+}
+#pragma warning restore 1591

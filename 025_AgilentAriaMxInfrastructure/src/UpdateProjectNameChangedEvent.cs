@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using Microsoft.Practices.Prism.Events;
+
+namespace Agilent.AriaMx.Infrastructure
+{
+    /// <status>@Reviewed</status>
+    public class UpdateProjectNameChangedEvent : CompositePresentationEvent<KeyValuePair<string, string>>
+    {
+    }
+}

@@ -1,0 +1,99 @@
+using System.Configuration;
+using Agilent.AriaMx.Configuration;
+
+namespace Agilent.AriaMx.Infrastructure
+{
+    /// <summary>
+    /// Export and naming preferences kept in the app settings. The constructor loads them at once,
+    /// so a new instance reflects the stored values.
+    /// </summary>
+    public class UserPreferenceConfiguration
+    {
+        public UserPreferenceConfiguration()
+        {
+            Load();
+        }
+
+        public bool IsExportDecimalPoint { get; set; }
+
+        public bool IsCustomExperimentProjectName { get; set; }
+
+        public bool IsCustomExperimentProjectNameType { get; set; }
+
+        public bool IsCustomExperimentProjectDate { get; set; }
+
+        public string CustomExperimentProjectNameDateFormat { get; set; }
+
+        public bool IsCustomExperimentProjectNameTime { get; set; }
+
+        public bool Save()
+        {
+            bool success = true;
+
+            // Each step runs only if all earlier ones succeeded. After the first failed
+            // SetAppSetting, the rest and the final save are skipped and false is returned.
+            // Settings written before the failure are not undone.
+            success = success
+                && AriaMxConfigurationManager.Current.SetAppSetting("IsExportDecimalPoint",
+                IsExportDecimalPoint.ToString());
+
+            success = success
+                && AriaMxConfigurationManager.Current.SetAppSetting("IsCustomExperimentProjectName",
+                IsCustomExperimentProjectName.ToString());
+
+            success = success
+                && AriaMxConfigurationManager.Current.SetAppSetting("IsCustomExperimentProjectNameType",
+                IsCustomExperimentProjectNameType.ToString());
+
+            success = success
+                && AriaMxConfigurationManager.Current.SetAppSetting("IsCustomExperimentProjectDate",
+                IsCustomExperimentProjectDate.ToString());
+
+            success = success
+                && AriaMxConfigurationManager.Current.SetAppSetting("CustomExperimentProjectNameDateFormat",
+                CustomExperimentProjectNameDateFormat.ToString());
+
+            success = success
+                && AriaMxConfigurationManager.Current.SetAppSetting("IsCustomExperimentProjectNameTime",
+                IsCustomExperimentProjectNameTime.ToString());
+
+            // Modified mode writes only the settings that changed. This runs only when every
+            // SetAppSetting returned true.
+            success = success
+                && AriaMxConfigurationManager.Current.Save(ConfigurationSaveMode.Modified);
+
+            return success;
+        }
+
+        private void Load()
+        {
+            bool isExportDecimalPoint = false;
+            bool isCustomExperimentProjectName = false;
+            bool isCustomExperimentProjectNameType = false;
+            bool isCustomExperimentProjectDate = false;
+            bool isCustomExperimentProjectNameTime = false;
+
+            // TryParse leaves false for a missing or unreadable value. Save writes "True" or
+            // "False" through bool.ToString, and TryParse reads those back regardless of case.
+            bool.TryParse(AriaMxConfigurationManager.Current.GetAppSetting("IsExportDecimalPoint"), out isExportDecimalPoint);
+
+            bool.TryParse(AriaMxConfigurationManager.Current.GetAppSetting("IsCustomExperimentProjectName"), out isCustomExperimentProjectName);
+
+            bool.TryParse(AriaMxConfigurationManager.Current.GetAppSetting("IsCustomExperimentProjectNameType"), out isCustomExperimentProjectNameType);
+
+            bool.TryParse(AriaMxConfigurationManager.Current.GetAppSetting("IsCustomExperimentProjectDate"), out isCustomExperimentProjectDate);
+
+            bool.TryParse(AriaMxConfigurationManager.Current.GetAppSetting("IsCustomExperimentProjectNameTime"), out isCustomExperimentProjectNameTime);
+
+
+            IsExportDecimalPoint = isExportDecimalPoint;
+            IsCustomExperimentProjectName = isCustomExperimentProjectName;
+            IsCustomExperimentProjectNameType = isCustomExperimentProjectNameType;
+            IsCustomExperimentProjectDate = isCustomExperimentProjectDate;
+            // Only a null setting falls back to MM-dd-yyyy; a stored empty string is kept as it
+            // is.
+            CustomExperimentProjectNameDateFormat = AriaMxConfigurationManager.Current.GetAppSetting("CustomExperimentProjectNameDateFormat") ?? "MM-dd-yyyy";
+            IsCustomExperimentProjectNameTime = isCustomExperimentProjectNameTime;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Microsoft.Practices.Prism.Events;
+using System.Collections.Generic;
+
+namespace Agilent.AriaMx.Module.Reports.Events
+{
+    /// <summary>
+    /// Pairs a string key with the new visibility of the instrument type header.
+    /// </summary>
+    public class InstrumentTypeVisibilityChangeEvent : CompositePresentationEvent<KeyValuePair<string, bool>>
+    {
+    }
+}

@@ -1,0 +1,85 @@
+namespace Agilent.AriaMx.Module.UserManagement
+{
+    using Agilent.AriaMx.CommonControls;
+    using Microsoft.Practices.ServiceLocation;
+    using System;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.ComponentModel.Composition;
+    using Agilent.AriaMx.Localization;
+    using Agilent.AriaMx.Infrastructure.ReportServices;
+    using Agilent.AriaMx.CommonControls.DataGridInfo;
+    using Agilent.AriaMx.Configuration;
+using Telerik.Reporting.Processing;
+    using Agilent.AriaMx.Infrastructure.AuditTrailServices.Model.Common.EnumUtils;
+  using Telerik.Reporting;
+using System.Windows.Markup;
+
+
+   public partial class UserSettingsControl :UserControl
+    {
+        /// <summary>
+        /// Constructor
+        /// </summary>      
+       public UserSettingsControl()
+        {
+            this.InitializeComponent();
+            // The view model is resolved from the service locator rather than from the control's
+            // import, so it is set as soon as the control is built.
+            this.ViewModel = ServiceLocator.Current.GetInstance<UserSettingsViewModel>();
+        }
+
+        /// <summary>
+        /// ViewModel
+        /// </summary>
+        [Import]
+        public UserSettingsViewModel ViewModel
+        {
+            get
+            {
+                return this.DataContext as UserSettingsViewModel;
+            }
+            private set
+            {
+                this.DataContext = value;
+            }
+        }
+
+        /// <summary>
+        /// Prints the user account summary
+        /// </summary>
+        private void Print()
+        {
+            try
+            {
+                // Every field is filled before printing; a failure anywhere is shown to the user
+                // instead of thrown.
+                UserSettingsPrintSchema report = new UserSettingsPrintSchema();
+                report.MainHeader = LocalizationManager.Title;
+                // The date uses a fixed en-US format such as "05 Mar 2024  14:07:09" whatever the
+                // UI culture; two spaces separate date and time.
+                report.Date = LocalizationManager.DateWithColon +  DateTime.Now.ToString("dd MMM yyyy  HH:mm:ss", LocalizationManager.EnUSCulture);
+                report.DataBaseDetail = LocalizationManager.DataBaseWithColon + this.ViewModel.DatabaseDetailsString;
+                report.UserSummaryHeader =LocalizationManager.UserAccntSummary;
+                report.UserInformation = ViewModel.UserDetailTable;
+                var reportProcessor = new ReportProcessor();
+
+                // Passing null printer settings lets the report processor use its default printing
+                // behaviour.
+                reportProcessor.PrintReport(report, null);
+
+            }
+            catch (Exception ex)
+            {
+                this.ShowErrorMessageBox(ex.Message);
+            }            
+        }
+        private void SetFocusOnPasswordChangeBox()
+        { 
+            
+            // Moves keyboard focus into the password edit box of the edit user section.
+            this.userPasswordEditBox.Focus();
+
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+
+namespace Agilent.DalbeLix.Math.Math
+{
+    public enum SmoothingDataType
+    {
+        Raw,
+        Derivative
+    }
+
+    /// <summary>
+    /// Each nonzero value equals the filter window width in points; None is 0.
+    /// </summary>
+    public enum SavitskyGolayFilter
+    {
+        None = 0,
+        FivePoints = 5,
+        SevenPoints = 7,
+        NinePoints = 9,
+        ElevenPoints = 11
+    }
+}
