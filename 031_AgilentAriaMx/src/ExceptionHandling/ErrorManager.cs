@@ -1,5 +1,4 @@
 using System;
-using Agilent.AriaMx.Constants;
 using Agilent.AriaMx.Util;
 
 namespace Agilent.AriaMx.ExceptionHandling
