@@ -19,6 +19,55 @@ namespace Agilent.AriaMx.Localization
         /// </summary>
         public static CultureInfo EnUSCulture = new CultureInfo("en-US");
 
+        /// <summary>
+        /// The default table (StringResources). The Cn and Dx tables hold only the entries that
+        /// differ from it, so a key they lack is looked up here.
+        /// </summary>
+        private static FrameworkElement s_defaultFrameworkElement = null;
+
+        /// <summary>
+        /// Loads the string table that goes with the culture: "en-PH" marks the Dx edition
+        /// (StringResourcesDx), a Chinese culture takes StringResourcesCn, and any other culture
+        /// the default StringResources. The tables are controls, so this runs on an STA thread.
+        /// </summary>
+        /// <param name="culture">The culture whose table is loaded.</param>
+        public static void UpdateNewCulture(CultureInfo culture)
+        {
+            s_defaultFrameworkElement = new StringResources();
+            if (culture.Name == "en-PH")
+            {
+                s_frameworkElement = new StringResourcesDx();
+            }
+            else if (culture.TwoLetterISOLanguageName == "zh")
+            {
+                s_frameworkElement = new StringResourcesCn();
+            }
+            else
+            {
+                s_frameworkElement = s_defaultFrameworkElement;
+            }
+        }
+
+        /// <summary>
+        /// Returns the text stored under the key in the current table, else in the default table.
+        /// A key found in neither, or any key before UpdateNewCulture has run, gives the key itself.
+        /// </summary>
+        /// <param name="key">The resource key.</param>
+        /// <returns>The text for the key.</returns>
+        public static string GetLocalizedString(string key)
+        {
+            string text = null;
+            if (s_frameworkElement != null)
+            {
+                text = s_frameworkElement.Resources[key] as string;
+                if (text == null)
+                {
+                    text = s_defaultFrameworkElement.Resources[key] as string;
+                }
+            }
+            return text ?? key;
+        }
+
         #region Lims Export Pane
 
         /// <summary>

@@ -10,6 +10,7 @@ namespace Agilent.AriaMx.UndoRedo
         Insert,
         RemoveAt,
         Clear,
-        AddRange
+        AddRange,
+        CopyToList
     }
 }

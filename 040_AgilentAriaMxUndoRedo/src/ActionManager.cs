@@ -5,7 +5,6 @@ using System.Windows.Input;
 
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Util;
-using Agilent.AriaMx.Util.UndoRedoServices;
 
 namespace Agilent.AriaMx.UndoRedo
 {
@@ -479,10 +478,8 @@ namespace Agilent.AriaMx.UndoRedo
                     {
                         if (action.Acts.Count > 0)
                         {
-                            var removedAct = new List<Act>();
-                            // The foreach casts each act to Act, so a list that holds a
-                            // CollectionAct throws here.
-                            foreach (Act act in action.Acts)
+                            var removedAct = new List<IAct>();
+                            foreach (IAct act in action.Acts)
                             {
                                 if (act.Target == target)
                                 {
@@ -526,8 +523,8 @@ namespace Agilent.AriaMx.UndoRedo
                     {
                         if (action.Acts.Count > 0)
                         {
-                            var removedAct = new List<Act>();
-                            foreach (Act act in action.Acts)
+                            var removedAct = new List<IAct>();
+                            foreach (IAct act in action.Acts)
                             {
                                 if (act.Target == target)
                                 {

@@ -440,7 +440,7 @@ namespace Agilent.AriaMx.ModelNew.Generic.ChartSetting
             LegendPosition = AnchorStyles.Top;
             // Only the relative quantity chart shows both grid lines by default; every other chart
             // shows none.
-            ShowGridLinesType = ChartKey == ChartSettingKey.RelativeChart ? ShowGridLines.Both : ShowGridLines.None;
+            ShowGridLinesType = ChartKey == ChartSettingKey.RelativeChart ? ShowGridLines.ShowBothAxis : ShowGridLines.Hide;
             // Setting m_isChartUpdate here has no effect on its own, because line 421 clears it
             // before any axis value changes. It is turned back on at line 438 so the axis flag
             // changes below reach bound views.

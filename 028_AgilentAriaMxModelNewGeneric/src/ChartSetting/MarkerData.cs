@@ -3,7 +3,6 @@ using System.Xml;
 using Agilent.AriaMx.Util;
 using System.ComponentModel;
 using System;
-using Agilent.AriaMx.ModelNew.PlateSetup;
 using System.Globalization;
 
 namespace Agilent.AriaMx.ModelNew.Generic.ChartSetting

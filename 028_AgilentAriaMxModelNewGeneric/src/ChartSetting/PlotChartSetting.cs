@@ -27,7 +27,8 @@ namespace Agilent.AriaMx.ModelNew.Generic.ChartSetting
         PopulationDitributionChart = 7,
         TextReport = 8,
         DifferencePlot = 9,
-        RawDataPlot = 10
+        RawDataPlot = 10,
+        Amplification_Baseline_Corrected = 11
     }
 
     /// <summary>
@@ -77,7 +78,8 @@ namespace Agilent.AriaMx.ModelNew.Generic.ChartSetting
         AlleleDetermination = 5,
         None = 6,
         RDP = 7,
-        PopulationDistribution = 8
+        PopulationDistribution = 8,
+        Amplification_Baseline_Corrected = 9
     }
 
     /// <summary>

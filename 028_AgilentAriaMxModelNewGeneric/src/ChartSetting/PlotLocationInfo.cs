@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Xml;
-using Agilent.AriaMx.Model.Generic;
 using Agilent.AriaMx.Util;
 using Microsoft.Practices.Prism.ViewModel;
 

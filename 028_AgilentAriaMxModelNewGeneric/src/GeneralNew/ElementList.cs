@@ -118,8 +118,8 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
         {
             // The range grows to cover every recorded index plus any untouched indices between
             // them. For example, changes at 5, then 2, then 9 give a range of 2..9.
-            this.minIndexChanged = Math.Min(this.minIndexChanged, index);
-            this.maxIndexChanged = Math.Max(this.maxIndexChanged, index);
+            this.minIndexChanged = System.Math.Min(this.minIndexChanged, index);
+            this.maxIndexChanged = System.Math.Max(this.maxIndexChanged, index);
         }
 
         // Only used by the Unreference method.
@@ -153,7 +153,7 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
             // ValueIsAdjusting stays true for the whole resize. Every item event built below
             // carries true, and the flag is cleared only after the size-changed event.
             this.ValueIsAdjusting = true;
-            int sizeDiffAbs = Math.Abs(sizeDiff);
+            int sizeDiffAbs = System.Math.Abs(sizeDiff);
             List<ItemEventArgs<TElement>> collectionEvents = new List<ItemEventArgs<TElement>>(sizeDiffAbs);
             if (sizeDiff > 0)
             {

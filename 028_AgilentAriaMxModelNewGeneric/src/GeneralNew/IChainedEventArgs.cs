@@ -1,5 +1,3 @@
-using Agilent.AriaMx.Util.UndoRedoServices;
-
 namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
 {
     #region InterfaceTypes

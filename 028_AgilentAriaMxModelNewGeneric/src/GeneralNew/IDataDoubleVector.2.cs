@@ -5,7 +5,7 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
     /// <summary>
     /// Redeclares the indexer so that reading and writing are both available as double.
     /// </summary>
-    public interface IDataDoubleVector : IElementList<double>, IDoubleVector, IReadableDoubleVector
+    public partial interface IDataDoubleVector : IElementList<double>, IDoubleVector, IReadableDoubleVector
     {
         new double this[int index] { get; set; }
     }

@@ -16,7 +16,7 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
     /// contiguous buffer of doubles.
     /// </para>
     /// </summary>
-    public interface IDataDoubleVector
+    public partial interface IDataDoubleVector
         : IDoubleVector
     {
         /// <summary>

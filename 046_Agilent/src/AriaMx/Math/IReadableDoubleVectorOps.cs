@@ -5,11 +5,11 @@ using Agilent.AriaMx.Util;
 using Agilent.AriaMx.Math.Math;
 namespace Agilent.AriaMx.Math
 {
-	public class IReadableDoubleVectorOps
+	public static class IReadableDoubleVectorOps
 	{
 		public delegate double ComputeScalar(IReadableDoubleVector vector);
 
-		public static double GetMin(IReadableDoubleVector vector)
+		public static double GetMin(this IReadableDoubleVector vector)
 		{
 
 			if (vector == null)
@@ -81,7 +81,7 @@ namespace Agilent.AriaMx.Math
 			double sum = GetSum(vector, out count);
 			return sum;
 		}
-		public static double GetMean(IReadableDoubleVector vector)
+		public static double GetMean(this IReadableDoubleVector vector)
 		{
 			int count;
 			double sum = GetSum(vector, out count);
@@ -90,7 +90,7 @@ namespace Agilent.AriaMx.Math
 			return mean;
 		}
 
-		public static double GetVariance(IReadableDoubleVector vector)
+		public static double GetVariance(this IReadableDoubleVector vector)
 		{
 			double variance = 0;
 			double mean = GetMean(vector);
@@ -140,7 +140,7 @@ namespace Agilent.AriaMx.Math
 			// Sample form with n - 1; count 1 gives 0/0 = NaN.
 			return System.Math.Sqrt(sumOfSquaredDeviations / (count - 1));
 		}
-		public static double GetSampleStandardDeviation(IReadableDoubleVector doubleVector)
+		public static double GetSampleStandardDeviation(this IReadableDoubleVector doubleVector)
 		{
 			if (IsEmpty(doubleVector))
 			{

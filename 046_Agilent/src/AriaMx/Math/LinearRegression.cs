@@ -136,7 +136,7 @@ namespace Agilent.AriaMx.Math
         /// Produces 50 points along each band, mapping the fitted Y back to linear X by raising 10
         /// to the bounded log value; the plotted Y is shifted up by one.
         /// </summary>
-        public void ComputeConfidenceIntervalPlotValues(double confidenceLevel, out List<PointF> lowerConfidence, out List<PointF> upperConfidence)
+        public void ComputeConfidenceIntervalPlotValues(double confidenceLevel, ref List<PointF> lowerConfidence, ref List<PointF> upperConfidence)
         {
             lowerConfidence = null;
             upperConfidence = null;

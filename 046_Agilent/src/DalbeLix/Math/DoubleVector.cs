@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Agilent.DalbeLix.Math
+namespace Agilent.AriaMx.Math
 {
     ///<summary>
     /// Gets the double value at the specified index

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-namespace Agilent.DalbeLix.Math
+namespace Agilent.AriaMx.Math
 {
     /// <summary>
     /// Readable double vector

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 
-namespace Agilent.DalbeLix.Math
+namespace Agilent.AriaMx.Math
 {
     /// <summary>
     /// IReadableIntegerVector

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 
-namespace Agilent.DalbeLix.Math
+namespace Agilent.AriaMx.Math
 {
     /// <summary>
     /// This class calculate relevant statistics for data that must be fit to a line.

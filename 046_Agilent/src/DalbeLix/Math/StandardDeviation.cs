@@ -1,6 +1,6 @@
 using System;
 
-namespace Agilent.DalbeLix.Math
+namespace Agilent.AriaMx.Math
 {
     /// <summary>
     /// This class calculate standard deviation

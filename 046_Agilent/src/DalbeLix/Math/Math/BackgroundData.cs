@@ -1,11 +1,13 @@
 using System;
 
-namespace Agilent.DalbeLix.Math.Math
+namespace Agilent.AriaMx.Math.Math
 {
     public enum SmoothingDataType
     {
         Raw,
-        Derivative
+        Derivative,
+        Fluorescence,
+        SecondDerivative
     }
 
     /// <summary>

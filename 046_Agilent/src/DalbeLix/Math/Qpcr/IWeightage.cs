@@ -1,6 +1,4 @@
-using Agilent.DalbeLix.Math;
-
-namespace Agilent.DalbeLix.Math.Qpcr
+namespace Agilent.AriaMx.Math.Qpcr
 {
     /// <summary>
     /// Derivative Weightage types 
