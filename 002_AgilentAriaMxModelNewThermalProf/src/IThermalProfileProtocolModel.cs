@@ -20,7 +20,7 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup
     /// IThermalProfileModel for the ThermalProfile class. Represents the data for
     /// the ThermalProfile screen in the UI.
     /// </summary>
-    public interface IThermalProfileProtocolModel : ISegmentList<IThermalProfileProtocolSegment>
+    public interface IThermalProfileProtocolModel : ISegmentList<IThermalProfileProtocolSegment>, System.IDisposable
     {
         #region -- Properties --
         /// <summary>

@@ -23,7 +23,7 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup
     /// The interface for a segment in the thermal profile. User-defined
     /// segments and the HRM segment both implement this interface.
     /// </summary>
-    public interface IThermalProfileProtocolSegment : IElementCollection<IThermalProfileProtocolInterval>
+    public interface IThermalProfileProtocolSegment : IElementCollection<IThermalProfileProtocolInterval>, System.IDisposable
     {
         #region -- Properties --
         string Name { get; set; }

@@ -1,15 +1,9 @@
 using System;
 using System.Xml.Schema;
 using System.Xml.Serialization;
-using Agilent.AriaMx.EquipmentModel.DxReaderEquipment;
-using Agilent.AriaMx.ExpTreeEvents;
-using Agilent.AriaMx.ExpTreeEvents.ExpTreeEvents;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.ModelNew.Generic.GeneralNew;
 using Agilent.AriaMx.ModelNew.Generic.ThermalProfile;
-using Agilent.AriaMx.ModelNew.OpticalUnitSetup;
-using Agilent.AriaMx.ModelNew.ProtocolSetup;
-using Agilent.AriaMx.ModelNew.StudySetup;
 using Agilent.AriaMx.Util;
 using Agilent.AriaMx.UndoRedo;
 using Microsoft.Practices.ServiceLocation;

@@ -1,6 +1,5 @@
 using System.Xml.Schema;
 using System.Xml.Serialization;
-using Agilent.AriaMx.Data;
 using ModelNew = Agilent.AriaMx.ModelNew;
 
 using Agilent.AriaMx.ModelNew.Generic.GeneralNew;

@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.ModelNew.Generic.GeneralNew;
 using Agilent.AriaMx.ModelNew.Generic.ThermalProfile;
-using Agilent.AriaMx.ModelNew.StudySetup;
 using Agilent.AriaMx.Util;
 using Agilent.AriaMx.UndoRedo;
 using Microsoft.Practices.ServiceLocation;

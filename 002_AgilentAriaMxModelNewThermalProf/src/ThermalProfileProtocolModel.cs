@@ -8,7 +8,6 @@ using System.Xml.Serialization;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Math;
 using Agilent.AriaMx.ModelNew.Generic.GeneralNew;
-using Agilent.AriaMx.ModelNew.Generic.ReadRun;
 using Agilent.AriaMx.ModelNew.Generic.ThermalProfile;
 using Agilent.AriaMx.Util;
 using Microsoft.Practices.ServiceLocation;

@@ -639,7 +639,7 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup
                     // The handler is removed first so that disposing the intervals does not feed
                     // change events back into the undo manager.
                     intervalList.ElementChanged -= IntervalList_Changed;
-                    foreach (var intervalElement in this.intervalList)
+                    foreach (IThermalProfileProtocolInterval intervalElement in this.intervalList)
                     {
                         intervalElement.Dispose();
                     }

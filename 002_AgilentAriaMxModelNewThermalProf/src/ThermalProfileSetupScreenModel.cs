@@ -4,7 +4,6 @@ using System.Collections.Specialized;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
-using Agilent.AriaMx.ExperimentServices.ExperimentService;
 using Agilent.AriaMx.ModelNew.Generic.ThermalProfile;
 using Agilent.AriaMx.UndoRedo;
 using Agilent.AriaMx.Util;
@@ -202,7 +201,7 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup
                     {
                         startTemp = ((ThermalProfileProtocolPlateau)currentSegment.IntervalList[j - 1]).LeftTemperature;
                         endTemp = ((ThermalProfileProtocolPlateau)currentSegment.IntervalList[j + 1]).LeftTemperature;
-                        segmentTempDiff = Math.Abs(startTemp - endTemp);
+                        segmentTempDiff = System.Math.Abs(startTemp - endTemp);
                         // The time for a ramp is its temperature span divided by 2.5, times the
                         // cycle count, truncated to an int; for example, 60 to 95 degrees over 40
                         // cycles gives 35 / 2.5 * 40 = 560 seconds.
@@ -238,8 +237,8 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup
                         // The first ramp is run once from the start temperature; in each later
                         // cycle the ramp instead runs from this segment's last plateau, so it is
                         // counted cycles - 1 times.
-                        rampTempDiff = Math.Abs(startTemp - nextSegmentLeftTemp);
-                        segmentTempDiff = Math.Abs(endTemp - nextSegmentLeftTemp);
+                        rampTempDiff = System.Math.Abs(startTemp - nextSegmentLeftTemp);
+                        segmentTempDiff = System.Math.Abs(endTemp - nextSegmentLeftTemp);
                         estimatedRunTime = estimatedRunTime + (int)(rampTempDiff / tempDiffUnit);
                         estimatedRunTime = estimatedRunTime + (int)(segmentTempDiff / tempDiffUnit * (currentSegment.NumberOfCyclesRequested - 1));  // cycle
 

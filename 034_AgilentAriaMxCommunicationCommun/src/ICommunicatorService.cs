@@ -16,7 +16,8 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
         InstrumentCancel,
         StopByError,
         StopByForceCancel,
-        AbortFail
+        AbortFail,
+        NoRun
     }
 
     /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using Agilent.AriaMx.Communication.ClientProcess;
 
 namespace Agilent.AriaMx.Communication.CommunicatorService
 {

@@ -1,6 +1,5 @@
 using System;
 using Agilent.AriaMx.Communication;
-using Agilent.AriaMx.Communication.ClientProcess;
 
 namespace Agilent.AriaMx.Communication.CommunicatorService
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
-using System.Reflection.Emit;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.UndoRedo;
 using Xunit;
@@ -75,27 +73,6 @@ namespace Program.Tests
 
     public class UndoRedoTests
     {
-        /// <summary>
-        /// Mono has no WPF: the manager's call to CommandManager.InvalidateRequerySuggested is
-        /// served by an empty method of an assembly made here when PresentationCore cannot load.
-        /// </summary>
-        static UndoRedoTests()
-        {
-            AppDomain.CurrentDomain.AssemblyResolve += (sender, args) =>
-            {
-                if (!args.Name.StartsWith("PresentationCore,"))
-                {
-                    return null;
-                }
-
-                var assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("PresentationCore"), AssemblyBuilderAccess.Run);
-                var type = assembly.DefineDynamicModule("PresentationCore").DefineType("System.Windows.Input.CommandManager", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
-                type.DefineMethod("InvalidateRequerySuggested", MethodAttributes.Public | MethodAttributes.Static, typeof(void), Type.EmptyTypes).GetILGenerator().Emit(OpCodes.Ret);
-                type.CreateType();
-                return assembly;
-            };
-        }
-
         private static void Change(IActionManager manager, UndoTestModel model, string name)
         {
             manager.StartAction();
