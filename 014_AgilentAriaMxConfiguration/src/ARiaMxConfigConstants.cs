@@ -167,7 +167,31 @@ namespace Agilent.AriaMx.Configuration
         /// HRM calibration protocol self test
         /// </summary>
         [global::System.ComponentModel.Description("HRM Calibration Plate")]
-        HRMCalibrationPlate
+        HRMCalibrationPlate,
+
+        /// <summary>
+        /// Quantitative PCR, whatever the chemistry
+        /// </summary>
+        [global::System.ComponentModel.Description("Quantitative PCR")]
+        QuantitativePCR,
+
+        /// <summary>
+        /// Allele discrimination, real time or plate read
+        /// </summary>
+        [global::System.ComponentModel.Description("Allele Discrimination")]
+        AlleleDiscrimination,
+
+        /// <summary>
+        /// Calibration plate of an allele discrimination experiment
+        /// </summary>
+        [global::System.ComponentModel.Description("Allele Discrimination Calibration")]
+        AlleleDiscriminationCalibration,
+
+        /// <summary>
+        /// Plate read (end point) protocol
+        /// </summary>
+        [global::System.ComponentModel.Description("Plate Read")]
+        PlateRead
     }
 
     #endregion

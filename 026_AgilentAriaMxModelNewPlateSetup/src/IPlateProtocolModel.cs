@@ -10,7 +10,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
     /// <summary>
     /// Protocol view of a plate. Wells are addressed by integer index throughout.
     /// </summary>
-    public interface IPlateProtocolModel : IPlate<IPlateProtocolWell>
+    public interface IPlateProtocolModel : IPlate<IPlateProtocolWell>, IDisposable
     {
         void InitializeDefault();
 

@@ -21,7 +21,7 @@ using Agilent.AriaMx.Infrastructure;
 
 namespace Agilent.AriaMx.ModelNew.PlateSetup
 {
-    public class PlateProtocolModel : Generic.Plate.Plate<IPlateProtocolWell>, IPlateProtocolModel
+    public class PlateProtocolModel : Generic.Plate.Plate<IPlateProtocolWell>, IPlateProtocolModel, INotifyAction
     {
         private const double MoleFactor = 1.66E-24;
         private int opticalPathCount;

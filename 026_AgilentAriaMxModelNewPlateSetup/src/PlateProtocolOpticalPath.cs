@@ -20,7 +20,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
     /// manager of the selected experiment when constructed.
     /// </summary>
     [Serializable]
-    public class PlateProtocolOpticalPath : Element, IPlateProtocolOpticalPath
+    public class PlateProtocolOpticalPath : Element, IPlateProtocolOpticalPath, INotifyAction, IXmlSerializable
     {
         #region Fields
 

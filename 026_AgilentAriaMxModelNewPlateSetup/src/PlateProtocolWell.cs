@@ -388,7 +388,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
 
                 if (this.OpticalPathList != null)
                 {
-                    foreach (var path in this.OpticalPathList)
+                    foreach (IPlateProtocolOpticalPath path in this.OpticalPathList)
                     {
                         path.AssignedDyeName = null;
                         // NaN marks a quantity as unset; IsReplicateCompatible treats NaN as
@@ -664,7 +664,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
             var opticalPathListData   = opticalPathList.GetColumnarElementData( indexes, allPropertyKeys, allCollectionKeys, depthIndex );
             
             // Well values come first, followed by the values of the optical paths.
-            var concatData            = data.Concatenate( opticalPathListData );
+            var concatData            = ArrayOps.Concatenate( data, opticalPathListData );
 
             return ( concatData );
         }

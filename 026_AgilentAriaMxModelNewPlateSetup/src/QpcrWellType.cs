@@ -196,8 +196,8 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
         {
             switch (experimentType)
             {
-                // None gets the same list as QuantitativePCR.
-                case ProtocolType.None:
+                // NULL (no protocol) gets the same list as QuantitativePCR.
+                case ProtocolType.NULL:
                     return QuantitativePCR;
                 case ProtocolType.QuantitativePCR:
                     return QuantitativePCR;
@@ -206,13 +206,13 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
                 // experiment.
                 case ProtocolType.AlleleDiscriminationCalibration:
                     return AlleleDiscrimination;
-                case ProtocolType.ComparativeQuantification:
+                case ProtocolType.ComparativeQuantitation:
                     return ComparativeQuantification;
                 case ProtocolType.PlateRead:
                     return PlateRead;
                 case ProtocolType.UserDefined:
                     return UserDefined;
-                case ProtocolType.HRMCalibration:
+                case ProtocolType.HRMCalibrationPlate:
                     return HRMCalibrationPlate;
                 default:
                     // Any protocol type not listed falls back to every well type.

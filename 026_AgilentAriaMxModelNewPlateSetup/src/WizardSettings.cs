@@ -147,7 +147,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
             // With no experiment service, changes are simply not recorded.
             if (expService != null)
             {
-                MultipleActionUndoRedoManager urManager = expService.GetUndoRedoManager(expService.SelectedExperimentKey, "PlateSetup");
+                IActionManager urManager = expService.GetUndoRedoManager(expService.SelectedExperimentKey, "PlateSetup");
                 urManager.Register(this);
             }
         }
@@ -161,7 +161,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
 
             if (expService != null)
             {
-                MultipleActionUndoRedoManager urManager = expService.GetUndoRedoManager(expService.SelectedExperimentKey, "PlateSetup");
+                IActionManager urManager = expService.GetUndoRedoManager(expService.SelectedExperimentKey, "PlateSetup");
                 urManager.Unregister(this);
             }
         }
