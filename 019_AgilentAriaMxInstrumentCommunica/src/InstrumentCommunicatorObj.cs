@@ -3,6 +3,7 @@ using Agilent.AriaMx.Communication.CommunicatorService;
 using Agilent.AriaMx.Configuration;
 using System.Threading;
 using Agilent.AriaMx.Util;
+using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
 
 namespace Agilent.AriaMx.InstrumentCommunicator
 
@@ -879,6 +880,106 @@ namespace Agilent.AriaMx.InstrumentCommunicator
             // discovery stopped should use StopListenBroadcast.
             m_discoveryCommunicator.StopListenBroadcastNotification();
         }
+        #endregion
+
+        #region Requests the instrument link has no message for
+
+        /// <summary>
+        /// The encoder has no message for the requests of this region, so, as in the simulator, they
+        /// only report 1 and the instrument is not asked.
+        /// </summary>
+        public int ConfigureInstrument(String macAddress, String serverIPAddress, String subnetMask, String gatewayMask, ushort connectionPort, ushort discoveryport, Boolean resetDefaults)
+        {
+            return 1;
+        }
+
+        public int StartAssayRecovery(String assayID, Boolean DataOnly)
+        {
+            return 1;
+        }
+
+        public int RequestNextAssayRecoveryMessage(Boolean RequestPrevious)
+        {
+            return 1;
+        }
+
+        public int WaitForAssayRecoverMessageOrComplete(ushort uTimeout)
+        {
+            return 1;
+        }
+
+        public int WaitForAssayRecoveryStart(ushort uTimeOut)
+        {
+            return 1;
+        }
+
+        public int AbortAssayRecovery(Boolean UserInitiated)
+        {
+            return 1;
+        }
+
+        /// <summary>
+        /// The instrument gets its run from the configuration file (SendConfiguration), not from the
+        /// profile model.
+        /// </summary>
+        public int PostThermalProfileDefinition(IThermalProfileProtocolModel thermalProfileModel, double rampRate, double meltInc)
+        {
+            return 1;
+        }
+
+        public int RequestInstrumentAvailability(String serverIPAddress, ushort connectionPort, String serverMACAddress)
+        {
+            return 1;
+        }
+
+        public int RequestAssayOwner(String AssayID, ushort ProcessID)
+        {
+            return 1;
+        }
+
+        public int RequestDataPacket(ushort PacketNumber)
+        {
+            return 1;
+        }
+
+        public int RequestInstrumentConectionStatus(String serverIPAddress, ushort connectionPort, String serverMACAddress)
+        {
+            return 1;
+        }
+
+        public int Load(Boolean isLoad)
+        {
+            return 1;
+        }
+
+        public int DiscoverLastUsed(String serverIPAddress, ushort connectionPort, String serverMACAddress, ushort processID)
+        {
+            return 1;
+        }
+
+        public int EnableThermalVerfication(Boolean Enable)
+        {
+            return 1;
+        }
+
+        #endregion
+
+        #region Release
+
+        public void AppRelease()
+        {
+            Dispose();
+        }
+
+        /// <summary>
+        /// Closes the instrument connections and the discovery sockets.
+        /// </summary>
+        public void Dispose()
+        {
+            m_tcpCommunicator.Dispose();
+            m_discoveryCommunicator.StopListenBroadcastNotification();
+        }
+
         #endregion
     }
 }

@@ -42,6 +42,7 @@ namespace Agilent.AriaMx.QPCRSimulator
         private int m_currentWellsPerPlate = 96;
 
         private ushort m_timeOut;
+        private bool m_autoReconnect;
 
         private bool m_messageLogMode;
         private string m_messageLogFilePath = "";
@@ -254,6 +255,21 @@ namespace Agilent.AriaMx.QPCRSimulator
             set
             {
                 m_timeOut = value;
+            }
+        }
+
+        /// <summary>
+        /// Only stored; the simulator has no link to re-establish.
+        /// </summary>
+        public bool AutoReconnect
+        {
+            get
+            {
+                return m_autoReconnect;
+            }
+            set
+            {
+                m_autoReconnect = value;
             }
         }
 
@@ -752,6 +768,90 @@ namespace Agilent.AriaMx.QPCRSimulator
         }
 
         /// <summary>
+        /// The simulated instrument has no network settings to change.
+        /// </summary>
+        /// <returns>1 indicates success</returns>
+        public int ConfigureInstrument(string macAddress, string serverIPAddress, string subnetMask, string gatewayMask,
+                                       ushort connectionPort, ushort discoveryport, bool resetDefaults)
+        {
+            return 1;
+        }
+
+        /// <summary>
+        /// Assay recovery is not simulated.
+        /// </summary>
+        /// <returns>1 indicates success</returns>
+        public int StartAssayRecovery(string assayID, bool DataOnly)
+        {
+            return 1;
+        }
+
+        public int RequestNextAssayRecoveryMessage(bool RequestPrevious)
+        {
+            return 1;
+        }
+
+        public int WaitForAssayRecoverMessageOrComplete(ushort uTimeout)
+        {
+            return 1;
+        }
+
+        public int WaitForAssayRecoveryStart(ushort uTimeOut)
+        {
+            return 1;
+        }
+
+        public int AbortAssayRecovery(bool UserInitiated)
+        {
+            return 1;
+        }
+
+        /// <summary>
+        /// Request instrument availability
+        /// </summary>
+        /// <returns>1 indicates success</returns>
+        public int RequestInstrumentAvailability(string serverIPAddress, ushort connectionPort, string serverMACAddress)
+        {
+            return 1;
+        }
+
+        /// <summary>
+        /// Request the owner of an assay
+        /// </summary>
+        /// <returns>1 indicates success</returns>
+        public int RequestAssayOwner(string AssayID, ushort ProcessID)
+        {
+            return 1;
+        }
+
+        /// <summary>
+        /// Request one data packet; the simulator sends its data during the run.
+        /// </summary>
+        /// <returns>1 indicates success</returns>
+        public int RequestDataPacket(ushort PacketNumber)
+        {
+            return 1;
+        }
+
+        /// <summary>
+        /// Load or eject the tray
+        /// </summary>
+        /// <returns>1 indicates success</returns>
+        public int Load(bool isLoad)
+        {
+            return 1;
+        }
+
+        /// <summary>
+        /// Enable thermal verification
+        /// </summary>
+        /// <returns>1 indicates success</returns>
+        public int EnableThermalVerfication(bool Enable)
+        {
+            return 1;
+        }
+
+        /// <summary>
         /// Performs a discovery on the previously used server.
         /// </summary>
         /// <param name="serverIPAddress"></param>
@@ -1203,10 +1303,10 @@ namespace Agilent.AriaMx.QPCRSimulator
         /// </summary>
         private void FireExperimentAbortCompleteNotification(bool isExperimentCompleted, string instrumentIPAddress)
         {
-            // A true flag maps to RunComplete, and false maps to AbortedFromPC. No other abort
+            // A true flag maps to Completed, and false maps to PCAborted. No other abort
             // type is produced here.
             CommunicatorService.AbortType abortType
-                = (isExperimentCompleted ? CommunicatorService.AbortType.RunComplete : CommunicatorService.AbortType.AbortedFromPC);
+                = (isExperimentCompleted ? CommunicatorService.AbortType.Completed : CommunicatorService.AbortType.PCAborted);
 
             CommunicatorService.SocketExperimentAbortCompleteNotificationEventArgs args 
                 = new CommunicatorService.SocketExperimentAbortCompleteNotificationEventArgs(
@@ -1405,7 +1505,7 @@ namespace Agilent.AriaMx.QPCRSimulator
         /// No real broadcast listening happens. One fixed broadcast event is raised at once, with
         /// the values "simulator" and "no boardcast".
         /// </summary>
-        public int StartListenBoardcast(string boardcastIP, ushort boardcastPort)
+        public int StartListenBroadcast(string boardcastIP, ushort boardcastPort)
         {
             if (this.SocketInstrumentBroadcast != null)
             {
@@ -1413,7 +1513,7 @@ namespace Agilent.AriaMx.QPCRSimulator
             }
             return 1;
         }
-        public int StopListenBoardcast(string boardcastIP, ushort boardcastPort)
+        public int StopListenBroadcast(string boardcastIP, ushort boardcastPort)
         {
             //do nothing
             return 1;

@@ -418,7 +418,7 @@ namespace Agilent.AriaMx.QPCRSimulator.Communication
                                 // Ramp data collection comes from the interval just before the
                                 // plateau, and only for ramping segments.
                                 defMessage.SegmentDefinitions[segCount].PlateauDefinitions[tempVal].RampDAQ =
-                                    (segmentTemp.SegmentType == SegmentType.Thermal_Ramping && segmentTemp.IntervalList[plaCount - 1].IsCollectDataEnabled);
+                                    (segmentTemp.SegmentType == SegmentType.Melt && segmentTemp.IntervalList[plaCount - 1].IsCollectDataEnabled);
                                 if (defMessage.SegmentDefinitions[segCount].PlateauDefinitions[tempVal].PlateauDAQ || defMessage.SegmentDefinitions[segCount].PlateauDefinitions[tempVal].RampDAQ)
                                 {
                                     // Set when any plateau or its ramp collects data; it is never

@@ -126,7 +126,7 @@ namespace Agilent.AriaMx.QPCRSimulator.QPCR
                     //add in the fluid compensation
                     lPlateauLeftTemp += FluidOffset(lPlateauLeftTemp);
                     lPlateauRightTemp += FluidOffset(lPlateauRightTemp);
-                    plateauTime += plateau.HoldTime;
+                    plateauTime += (long)plateau.HoldTime;
                     rampRate = rampRateRatio * MAX_RAMP_RATE;
                     if (rampRate > stdRampRateFactor) //if the set ramp rate is greater that the
                     {
@@ -237,8 +237,8 @@ namespace Agilent.AriaMx.QPCRSimulator.QPCR
         /// </summary>
         private void GetRampBoundry(double lStartTemp, double rStartTemp, double lEndTemp, double rEndTemp,ref RampBoundryType rampBounds)
         {
-            double lDeltaT = Math.Abs(lStartTemp - lEndTemp);
-            double rDeltaT = Math.Abs(rStartTemp - rEndTemp);
+            double lDeltaT = System.Math.Abs(lStartTemp - lEndTemp);
+            double rDeltaT = System.Math.Abs(rStartTemp - rEndTemp);
             if (lDeltaT >= rDeltaT)
             {
                 rampBounds.StartTemp = lStartTemp;

@@ -56,7 +56,7 @@ namespace Agilent.AriaMx.QPCRSimulator.QPCR
         private int m_runAccumulatedTimeBeforePaused = 0;        
         private int m_plateauAccumulatedTimeBeforePaused = 0;        
         private int m_currentPlateauAccumulatedTime = 0;
-        private RunStatus m_currentRunStatus = RunStatus.RunNotStarted;
+        private RunStatus m_currentRunStatus = RunStatus.Idle;
         private string m_primedUserName = String.Empty;
         private InstrumentUserLevel m_primedUserLevel = InstrumentUserLevel.None;
         #endregion
