@@ -19,6 +19,10 @@ namespace Agilent.AriaMx.Configuration
         /// group analysis by better of eithe rExperiment ot Target
         /// </summary>
         Consolidated,
+        /// <summary>
+        /// group analysis by plate: one chart view per plate of the run data
+        /// </summary>
+        Data,
     }
 
 

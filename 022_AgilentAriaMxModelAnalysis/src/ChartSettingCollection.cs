@@ -149,9 +149,9 @@ namespace Agilent.AriaMx.Model.Analysis
             // 1. set based parameters
 
             List<Tuple<ChartSettingKey, Plots>> plotColorsByChartSettingKeyPlot = new List<Tuple<ChartSettingKey, Plots>>{
-                new Tuple<ChartSettingKey, Plots>(ChartSettingKey.Amplification, Plots.Amplification),
+                new Tuple<ChartSettingKey, Plots>(ChartSettingKey.AmplificationPlot, Plots.AmpPlots),
                 new Tuple<ChartSettingKey, Plots>(ChartSettingKey.Amplification_Baseline_Corrected, Plots.Amplification_Baseline_Corrected),
-                new Tuple<ChartSettingKey, Plots>(ChartSettingKey.Melting, Plots.Melting)
+                new Tuple<ChartSettingKey, Plots>(ChartSettingKey.MeltCurve, Plots.Melt_DerivativeCurve)
             };
 
             // 1.1 get subkey
@@ -398,7 +398,7 @@ namespace Agilent.AriaMx.Model.Analysis
                                     switch (settingsReader.LocalName)
                                     {
                                         case CHART_SETTING:
-                                            ChartSetting chartSetting = new ChartSetting(ChartSettingKey.NotSet);
+                                            ChartSetting chartSetting = new ChartSetting(ChartSettingKey.None);
                                             chartSetting.ReadXml(settingsReader);
                                             break;
                                     }
@@ -567,12 +567,12 @@ namespace Agilent.AriaMx.Model.Analysis
         /// </summary>
         public void CopyLegendList(AnalysisMode analysisMode, string subKey, ChartSettingKey chartSettingKey)
         {
-            if (chartSettingKey == ChartSettingKey.Amplification)
+            if (chartSettingKey == ChartSettingKey.AmplificationPlot)
             {
                 // Assumes the mode and sub-key already exist, which holds when called right after
                 // GetChartSetting.
                 if ((m_chartSettingCollection[analysisMode][subKey].ContainsKey(ChartSettingKey.Amplification_Baseline_Corrected)) &&
-                    (m_chartSettingCollection[analysisMode][subKey][ChartSettingKey.Amplification].LegendList != null))
+                    (m_chartSettingCollection[analysisMode][subKey][ChartSettingKey.AmplificationPlot].LegendList != null))
                 {
                     // Evaluates Count before the null test, so a null target list throws here.
                     if ((m_chartSettingCollection[analysisMode][subKey][ChartSettingKey.Amplification_Baseline_Corrected].LegendList.Count > 0)
@@ -580,23 +580,23 @@ namespace Agilent.AriaMx.Model.Analysis
                     {
                         m_chartSettingCollection[analysisMode][subKey][ChartSettingKey.Amplification_Baseline_Corrected].LegendList.Clear();
                     }
-                    foreach (LegendListInfo legendListInfo in m_chartSettingCollection[analysisMode][subKey][ChartSettingKey.Amplification].LegendList)
+                    foreach (LegendListInfo legendListInfo in m_chartSettingCollection[analysisMode][subKey][ChartSettingKey.AmplificationPlot].LegendList)
                     {
                         m_chartSettingCollection[analysisMode][subKey][ChartSettingKey.Amplification_Baseline_Corrected].LegendList.Add(legendListInfo);
                     }
                 }
-                if ((m_chartSettingCollection[analysisMode][subKey].ContainsKey(ChartSettingKey.Melting)) &&
-                    (m_chartSettingCollection[analysisMode][subKey].ContainsKey(ChartSettingKey.Amplification)) &&
-                    (m_chartSettingCollection[analysisMode][subKey][ChartSettingKey.Amplification].LegendList != null))
+                if ((m_chartSettingCollection[analysisMode][subKey].ContainsKey(ChartSettingKey.MeltCurve)) &&
+                    (m_chartSettingCollection[analysisMode][subKey].ContainsKey(ChartSettingKey.AmplificationPlot)) &&
+                    (m_chartSettingCollection[analysisMode][subKey][ChartSettingKey.AmplificationPlot].LegendList != null))
                 {
-                    if ((m_chartSettingCollection[analysisMode][subKey][ChartSettingKey.Melting].LegendList.Count> 0)
-                        || (m_chartSettingCollection[analysisMode][subKey][ChartSettingKey.Melting].LegendList != null))
+                    if ((m_chartSettingCollection[analysisMode][subKey][ChartSettingKey.MeltCurve].LegendList.Count> 0)
+                        || (m_chartSettingCollection[analysisMode][subKey][ChartSettingKey.MeltCurve].LegendList != null))
                     {
-                        m_chartSettingCollection[analysisMode][subKey][ChartSettingKey.Melting].LegendList.Clear();
+                        m_chartSettingCollection[analysisMode][subKey][ChartSettingKey.MeltCurve].LegendList.Clear();
                     }
-                    foreach (LegendListInfo legendListInfo in m_chartSettingCollection[analysisMode][subKey][ChartSettingKey.Amplification].LegendList)
+                    foreach (LegendListInfo legendListInfo in m_chartSettingCollection[analysisMode][subKey][ChartSettingKey.AmplificationPlot].LegendList)
                     {
-                        m_chartSettingCollection[analysisMode][subKey][ChartSettingKey.Melting].LegendList.Add(legendListInfo);
+                        m_chartSettingCollection[analysisMode][subKey][ChartSettingKey.MeltCurve].LegendList.Add(legendListInfo);
                     }
                 }
             }

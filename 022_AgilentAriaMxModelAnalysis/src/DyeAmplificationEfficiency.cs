@@ -32,7 +32,7 @@ namespace Agilent.AriaMx.Model.Analysis
             {
                 // Only the getter rounds; the stored slope keeps full precision unless it came
                 // from Efficiency.
-                return Math.Round(m_slope, 3);
+                return System.Math.Round(m_slope, 3);
             }
             set
             {
@@ -59,7 +59,7 @@ namespace Agilent.AriaMx.Model.Analysis
                     m_efficiency = value;
                     // Rounded to 3 places when stored, so converting back to efficiency can differ
                     // slightly from the value that was set.
-                    m_slope = Math.Round(GetSlope(), 3);
+                    m_slope = System.Math.Round(GetSlope(), 3);
                     RaisePropertyChanged(EFFICIENCY, SLOPE);
                 }
             }
@@ -102,14 +102,14 @@ namespace Agilent.AriaMx.Model.Analysis
         {
             // slope = 1 / log10(1 / (E + 1)). With E = 1 this is 1 / log10(0.5), about -3.322.
             // When E is 0 the log is 0 and the result is infinity.
-            return 1.0 / Math.Log10(1 / (m_efficiency + 1));
+            return 1.0 / System.Math.Log10(1 / (m_efficiency + 1));
         }
 
         private double GetEfficiency()
         {
             // E = 10^(-1/slope) - 1. With slope -3.322, 10^0.301 - 1 gives about 1.0. A zero slope
             // gives an infinite exponent.
-            return Math.Pow(10, -1 / m_slope) - 1;
+            return System.Math.Pow(10, -1 / m_slope) - 1;
         }
         #endregion
 

@@ -6,7 +6,6 @@ using System.Xml.Schema;
 using System.Xml;
 using System.Globalization;
 
-using Agilent.AriaMx.Generic;
 using Agilent.AriaMx.Util;
 
 namespace Agilent.AriaMx.Model.Analysis

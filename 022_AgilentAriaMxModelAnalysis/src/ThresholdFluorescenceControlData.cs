@@ -222,7 +222,7 @@ namespace Agilent.AriaMx.Model.Analysis
                 return true;
             }
 
-            return Math.Abs(oldValue - newValue) >= PRECISION_CHECK;
+            return System.Math.Abs(oldValue - newValue) >= PRECISION_CHECK;
         }
 
         public void CopyFrom(ThresholdFluorescenceControlData sourceThresholdFluorescenceData)

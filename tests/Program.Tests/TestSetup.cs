@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
@@ -28,6 +29,12 @@ namespace Program.Tests
         [ModuleInitializer]
         internal static void Initialize()
         {
+            // Under Mono the program's event-log writes (Logger of part 031) go to a folder of files.
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + Path.Combine(Path.GetTempPath(), "AriaMxEventLog"));
+            }
+
             AppDomain.CurrentDomain.AssemblyResolve += (sender, args) =>
             {
                 if (!args.Name.StartsWith("PresentationCore,"))
