@@ -14,6 +14,7 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup
         Ramp,
         Plateau,
         Segment,
+        Unknown,
     }
 
     /// <summary>

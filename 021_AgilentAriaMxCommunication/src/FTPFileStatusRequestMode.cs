@@ -7,5 +7,6 @@ namespace Agilent.AriaMx.Communication
         /// </summary>
         FileExistanceCheck = 0,
         FileInUsedCheck = 1,
+        ValidationCheck = 2,
     }
 }

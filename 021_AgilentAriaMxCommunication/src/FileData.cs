@@ -1,5 +1,3 @@
-using Agilent.AriaMx.Util.ExtensionMethods;
-using Agilent.AriaMx.Util.Files;
 using System;
 using System.Collections.Generic;
 using System.Linq;

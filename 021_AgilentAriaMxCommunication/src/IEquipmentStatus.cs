@@ -1,4 +1,3 @@
-using Agilent.AriaMx.ModelNew.Experiment.Assay;
 using Agilent.AriaMx.Util;
 using System.Net.Sockets;
 

@@ -1,7 +1,6 @@
 using System.Net.Sockets;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
 using Agilent.AriaMx.Util;
-using Agilent.AriaMx.Workspace.Life;
 
 namespace Agilent.AriaMx.Communication
 {

@@ -1,4 +1,3 @@
-using Agilent.AriaMx.ModelNew.Experiment.Assay;
 
 namespace Agilent.AriaMx.Communication
 {

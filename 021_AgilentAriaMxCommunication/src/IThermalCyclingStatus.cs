@@ -1,6 +1,5 @@
 using System.Linq;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
-using Agilent.AriaMx.Workspace.Life;
 
 namespace Agilent.AriaMx.Communication
 {

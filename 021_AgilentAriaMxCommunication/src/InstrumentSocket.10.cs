@@ -5,24 +5,14 @@ using System.IO;
 using System.Text;
 using System.Data;
 using System.Reflection;
-using NamedPipe;
 using System.Net.Sockets;
 using System.Net;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
-using Agilent.AriaMx.Workspace.Infrastructure.Command;
-using Agilent.AriaMx.Utilities.CommPipe;
 using Agilent.AriaMx.Communication.CommunicatorService;
 using Agilent.AriaMx.Configuration;
-using Agilent.AriaMx.Resources.Languages;
 using Agilent.AriaMx.Util;
-using Agilent.AriaMx.Generic;
 using System.Windows;
-using Agilent.AriaMx.Workspace.CFRUtility;
-using Agilent.AriaMx.Workspace.HCPSetupDesign.ToolBarCommands;
 using Microsoft.Win32;
-using Agilent.AriaMx.Settings;
-using Agilent.AriaMx.Workspace.ViewModels.Authentication;
-using Agilent.AriaMx.Util.Settings;
 using System.Windows.Controls;
 
 namespace Agilent.AriaMx.Communication

@@ -18,10 +18,10 @@ namespace Agilent.AriaMx.Communication
         /// </summary>
         public event EventHandler<RunExperimentEventArgs> StartRunExperimentNotification
         {
-            // The add and remove accessors forward to backing delegates, so handlers are kept on
-            // the field rather than on the event itself.
-            add { ag += value; }
-            remove { ag -= value; }
+            // The add and remove accessors forward to the events declared in InstrumentSocket.cs,
+            // so handlers are kept on those events, which the On... methods raise.
+            add { SendRunExperimentResponse += value; }
+            remove { SendRunExperimentResponse -= value; }
         }
 
         /// <summary>
@@ -29,8 +29,8 @@ namespace Agilent.AriaMx.Communication
         /// </summary>
         public event EventHandler<FTPFileResponseEventArgs> FTPFileStatusResponse
         {
-            add { ah += value; }
-            remove { ah -= value; }
+            add { FTPFileResponse += value; }
+            remove { FTPFileResponse -= value; }
         }
 
         /// <summary>
@@ -38,8 +38,8 @@ namespace Agilent.AriaMx.Communication
         /// </summary>
         public event EventHandler<InstrumentBroadcastEventArgs> InstrumentBroadcastNotification
         {
-            add { ai += value; }
-            remove { ai -= value; }
+            add { InstrumentBroadcast += value; }
+            remove { InstrumentBroadcast -= value; }
         }
 
         /// <summary>
@@ -47,8 +47,8 @@ namespace Agilent.AriaMx.Communication
         /// </summary>
         public event EventHandler<InstrumentSettingsChangedEventArgs> InstrumentSettingsChangedNotification
         {
-            add { aj += value; }
-            remove { aj -= value; }
+            add { InstrumentSettigsChanged += value; }
+            remove { InstrumentSettigsChanged -= value; }
         }
 
         /// <summary>
@@ -56,8 +56,8 @@ namespace Agilent.AriaMx.Communication
         /// </summary>
         public event EventHandler<InstrumentSaveCompletedEventArgs> InstrumentSaveCompletedNotification
         {
-            add { ak += value; }
-            remove { ak -= value; }
+            add { InstrumentSaveCompleted += value; }
+            remove { InstrumentSaveCompleted -= value; }
         }
 
         #endregion

@@ -12,7 +12,6 @@ using Agilent.AriaMx.Configuration;
 using System.Xml.Serialization;
 using BK.Util;
 using Agilent.AriaMx.Communication.CommunicatorService;
-using Agilent.AriaMx.Generic.Classes;
 namespace Agilent.AriaMx.Communication
 {
     public partial class InstrumentSocket: ISocketService, IInstrumentConnector, IDisposable
@@ -247,9 +246,9 @@ namespace Agilent.AriaMx.Communication
         /// </summary>
         void instCommunicatorService_InstrumentSaveCompletedMessage(object sender, SocketInstrumentSaveCompletedEventArgs e)
         {
-            if (InstrumentSaveCompletedMessage != null)
+            if (InstrumentSaveCompleted != null)
             {
-                InstrumentSaveCompletedMessage(this, new InstrumentSaveCompletedEventArgs(e.IPAddress, e.SaveCompleted));
+                InstrumentSaveCompleted(this, new InstrumentSaveCompletedEventArgs(e.IPAddress, e.SaveCompleted));
             }
         }
         /// <summary>
@@ -258,9 +257,9 @@ namespace Agilent.AriaMx.Communication
         /// </summary>
         void instCommunicatorService_InstrumentSettingsChangedMessage(object sender, SocketInstrumentSettingsChangedEventArgs e)
         {
-            if (InstrumentSettingsChangedMessage != null)
+            if (InstrumentSettigsChanged != null)
             {
-                InstrumentSettingsChangedMessage(this, new InstrumentSettingsChangedEventArgs(e.NotificationType, e.IPAddress, e.Port));
+                InstrumentSettigsChanged(this, new InstrumentSettingsChangedEventArgs(e.NotificationType, e.IPAddress, e.Port));
             }
         }
         

@@ -6,10 +6,7 @@ using System.Net;
 using System.Net.NetworkInformation;
 using Agilent.AriaMx.Communication.CommunicatorService;
 using Agilent.AriaMx.Configuration;
-using Agilent.AriaMx.Generic;
 using Agilent.AriaMx.Util;
-using NamedPipe;
-using Agilent.AriaMx.Generic.ThermalProfileSetup;
 
 namespace Agilent.AriaMx.Communication
 {
@@ -145,23 +142,23 @@ namespace Agilent.AriaMx.Communication
                InstrumentState.ExperimentAbortedFromPC : InstrumentState.ExperimentAbortedFromInstrument);
             switch (e2.AbortType)
             {
-                case AbortType.RunCompleted:
+                case AbortType.Completed:
                     abortType = InstrumentState.ExperimentCompleted;
                     break;
 
-                case AbortType.AbortFromInstrument:
+                case AbortType.InstrumentAborted:
                     abortType = InstrumentState.ExperimentAbortedFromInstrument;
                     break;
 
-                case AbortType.AbortFromPC:
+                case AbortType.PCAborted:
                     abortType = InstrumentState.ExperimentAbortedFromPC;
                     break;
 
-                case AbortType.CancelPrimeFromInstrument:
+                case AbortType.InstrumentCancel:
                     abortType = InstrumentState.ExperimentCancelPrimeFromInstrument;
                     break;
 
-                case AbortType.CancelPrimeFromPC:
+                case AbortType.PCCancel:
                     abortType = InstrumentState.ExperimentCancelPrimeFromPC;
                     break;
 
@@ -169,7 +166,7 @@ namespace Agilent.AriaMx.Communication
                     abortType = InstrumentState.ExperimentStopByError;
                     break;
 
-                case AbortType.StopByCover:
+                case AbortType.StopByForceCancel:
                     abortType = InstrumentState.StopByForceCancel;
                     break;
 
@@ -336,9 +333,9 @@ namespace Agilent.AriaMx.Communication
 
         void instCommunicatorService_SocketPendingFilesStatusChanged(object sender, SocketPendingFilesEventArgs e)
         {
-            if (PendingFilesStatusChanged != null)
+            if (InstrumentPendingFilesNotification != null)
             {
-                PendingFilesStatusChanged(this, new InstrumentPendingFilesArgs(e.InstrumentName, e.InstrumentIPAddress, e.PendingCFRFileCount, e.PendingNonCFRFileCount, 
+                InstrumentPendingFilesNotification(this, new InstrumentPendingFilesArgs(e.InstrumentName, e.InstrumentIPAddress, e.PendingCFRFileCount, e.PendingNonCFRFileCount, 
                                                                                     e.RecenlytAddedFilename, e.RecenlytAddedFiletype, e.UserType, e.UserLevel, e.UserName, e.DatabaseName));
             }
         }
@@ -371,7 +368,7 @@ namespace Agilent.AriaMx.Communication
             
             // An instrument already connected as a QPCR instrument counts as compatible even when
             // the PC version is below the instrument's minimum.
-            if (connection != null && connection.CommunicatorType == CommunicatorType.QPCRInstrument )
+            if (connection != null && connection.CommunicatorType == CommunicatorServiceType.QPCRInstrument )
             {
                 isCompatVersion = true;
             }
@@ -394,7 +391,7 @@ namespace Agilent.AriaMx.Communication
                                                                                    e.InstrumentSubnetMask,
                                                                                    e.InstrumentGatewayIPAddress,
                                                                                    e.InstrumentMACAddress,
-                                                                                   CommunicatorType.QPCRInstrument,
+                                                                                   connection != null ? connection.ServerPort : (ushort)0,
                                                                                    isCompatVersion);
 
             InstrumentIdentificationResponseEventArgs args = new InstrumentIdentificationResponseEventArgs(instrumentAdd);
@@ -1056,9 +1053,9 @@ namespace Agilent.AriaMx.Communication
 
         void instCommunicatorService_SocketInstrumentBroadcast(object sender, SocketInstrumentBroadcastEventArgs e)
         {
-            if (OnBroadcastMessageReceived != null)
+            if (InstrumentBroadcast != null)
             {
-                OnBroadcastMessageReceived(this, new InstrumentBroadcastEventArgs(e.InstrumentIPAddress, e.Message));
+                InstrumentBroadcast(this, new InstrumentBroadcastEventArgs(e.InstrumentIPAddress, e.Message));
             }
         }
 

@@ -10,14 +10,10 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using Agilent.AriaMx.Common;
 using Agilent.AriaMx.Communication.CommunicatorService;
 using Agilent.AriaMx.Configuration;
-using Agilent.AriaMx.DataProcessing;
-using Agilent.AriaMx.Generic;
 using Agilent.AriaMx.QPCRSimulator;
 using Agilent.AriaMx.Util;
-using Agilent.AriaMx.ModelNew.Instrument;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
 using Agilent.AriaMx.ModelNew.Generic.Plate;
 namespace Agilent.AriaMx.Communication

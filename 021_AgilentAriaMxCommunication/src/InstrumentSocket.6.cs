@@ -3,12 +3,8 @@ using System.Collections.Generic;
 
 using System.Threading;
 using Agilent.AriaMx.Util;
-using Agilent.AriaMx.ThermalProfileSetup.Processing;       
 using Agilent.AriaMx.ModelNew.Generic.Plate;
 
-using Agilent.AriaMx.Config.Config;
-using Agilent.AriaMx.Generic.Flags;
-using Agilent.AriaMx.Config.Config.UserLevel;
 using Agilent.AriaMx.Communication.CommunicatorService;
 
 
@@ -1068,7 +1064,7 @@ namespace Agilent.AriaMx.Communication
                         FTPRequestStatus ftpStatus = FTPHelper.DownloadFile(instrumentIPAddress,FilePathAtInstrument, userName, "<instrument-ftp-password>", ref fileName, downLoadTempPath, true);
                         if (ftpStatus != FTPRequestStatus.Success)
                         {
-                            return (ftpStatus == FTPRequestStatus.FileNotExists) ? InstrumentState.NotFoundFile : InstrumentState.FailedToDownloadFile;
+                            return (ftpStatus == FTPRequestStatus.FileNotExists) ? InstrumentState.DownloadFileNotExists : InstrumentState.FailedToDownloadFile;
                         }
                     }
                     downloadFullPath = string.Format("{0}{1}", downLoadTempPath, fileName);
@@ -1159,7 +1155,7 @@ namespace Agilent.AriaMx.Communication
                         userName, "<instrument-ftp-password>", fileExtension, downLoadTempPath, overwriteFile, out experimentFileName);
                     if (ftpStatus != FTPRequestStatus.Success)
                     {
-                        return (ftpStatus == FTPRequestStatus.FileNotExists) ? InstrumentState.NotFoundFile : InstrumentState.FailedToDownloadFile;
+                        return (ftpStatus == FTPRequestStatus.FileNotExists) ? InstrumentState.DownloadFileNotExists : InstrumentState.FailedToDownloadFile;
                     }
                 }
                 // For this PC's own address nothing is downloaded and experimentFileName stays

@@ -1,14 +1,9 @@
 namespace Agilent.AriaMx.Communication
 {
     using Agilent.AriaMx.Communication.CommunicatorService;
-    using Agilent.AriaMx.Communication.Infrastructure;
     using Agilent.AriaMx.Configuration;
-    using Agilent.AriaMx.EntityModel;
-    using Agilent.AriaMx.GenericUI;
     using Agilent.AriaMx.InstrumentCommunicator;
-    using Agilent.AriaMx.PCREngine;
     using Agilent.AriaMx.QPCRSimulator;
-    using Agilent.AriaMx.SystemUtilityManager;
     using Agilent.AriaMx.Util;
     using System;
     using System.Collections.Generic;

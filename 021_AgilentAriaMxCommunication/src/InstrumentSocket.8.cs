@@ -11,15 +11,10 @@ using System.Net;
 using Agilent.AriaMx.Communication.CommunicatorService;
 using System.Net.NetworkInformation;
 using Agilent.AriaMx.Configuration;
-using Agilent.AriaMx.ThermalProfileSetup;
 using Agilent.AriaMx.Util;
-using Agilent.AriaMx.Utilities;
-using Agilent.AriaMx.Generic;
-using Agilent.AriaMx.Authentication;
 using BK.Util;
 using Agilent.AriaMx.ModelNew;
 using Agilent.AriaMx.ModelNew.Generic.Plate;
-using NamedPipeWrapper;
 
 namespace Agilent.AriaMx.Communication
 {

@@ -551,9 +551,9 @@ namespace Agilent.AriaMx.Communication
 
         protected virtual void OnDataPacketChanged(FluorescentDataPacketEventArgs e)
         {
-            if (this.DataPacketChanged != null)
+            if (this.ExperimentDataChanged != null)
             {
-                this.DataPacketChanged(this, e);
+                this.ExperimentDataChanged(this, e);
             }
         }
 
@@ -575,9 +575,9 @@ namespace Agilent.AriaMx.Communication
 
         protected virtual void OnStartRunExperimentNotification(RunExperimentEventArgs e)
         {
-            if (this.StartRunExperimentNotification != null)
+            if (this.SendRunExperimentResponse != null)
             {
-                this.StartRunExperimentNotification(this, e);
+                this.SendRunExperimentResponse(this, e);
             }
         }
 
@@ -591,17 +591,17 @@ namespace Agilent.AriaMx.Communication
 
         protected virtual void OnDyeConfigurationStatusResponse(DyeConfigurationEventArgs e)
         {
-            if (this.DyeConfigurationStatusResponse != null)
+            if (this.DyeConfigurationStatusChanged != null)
             {
-                this.DyeConfigurationStatusResponse(this, e);
+                this.DyeConfigurationStatusChanged(this, e);
             }
         }
 
         protected virtual void OnInstrumentAvailabilityStatusResponse(InstrumentAvailabilityEventArgs e)
         {
-            if (this.InstrumentAvailabilityStatusResponse != null)
+            if (this.InstrumentAvailabilityStatusChanged != null)
             {
-                this.InstrumentAvailabilityStatusResponse(this, e);
+                this.InstrumentAvailabilityStatusChanged(this, e);
             }
         }
 
@@ -713,15 +713,15 @@ namespace Agilent.AriaMx.Communication
         {
             int WellsPerPlate;
             int.TryParse(AriaMxConfigurationManager.Current.GetAppSetting("WellsPerPlate") ?? "96", out WellsPerPlate);
-            if (WellsPerPlate == (int)PlateBlockType.Block384)
-                this.CurrentExperimentPlateBlockType = PlateBlockType.Block384;
+            if (WellsPerPlate == (int)PlateBlockType.Block_384Wells)
+                this.CurrentExperimentPlateBlockType = PlateBlockType.Block_384Wells;
             else
-                this.CurrentExperimentPlateBlockType = PlateBlockType.Block96;
+                this.CurrentExperimentPlateBlockType = PlateBlockType.Block_96Wells;
         }
 
         private void GetRowsColsForPlateSetup(out int TotalRows, out int TotalCols)
         {
-            if (CurrentExperimentPlateBlockType == PlateBlockType.Block384)
+            if (CurrentExperimentPlateBlockType == PlateBlockType.Block_384Wells)
             {
                 TotalRows = 16;
                 TotalCols = 24;

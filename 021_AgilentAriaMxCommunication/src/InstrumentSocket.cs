@@ -1,20 +1,13 @@
-using NamedPipeWrapper;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows;
 using Agilent.AriaMx.QPCRSimulator;
-using Agilent.AriaMx.ThermalProfileSetup.Service;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Util;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
 using Agilent.AriaMx.Communication.CommunicatorService;
-using Agilent.AriaMx.ManualMode;
-using MultiMap;
-using Agilent.AriaMx.Generic;
-using Agilent.AriaMx.ManualMode.SendManualLEDParamConfiguration.Model;
-using Agilent.AriaMx.ManualMode.SendManualTECParamConfiguration.Model;
 
 namespace Agilent.AriaMx.Communication
 {

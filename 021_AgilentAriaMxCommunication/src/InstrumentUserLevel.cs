@@ -13,6 +13,8 @@ namespace Agilent.AriaMx.Communication
         Administrator = 1,  // 1   Administrator (admin)
         User = 2,           // 2   General (general)
         Guest = 3,          // 3   Guest (guest)
-        IQT = 4             // 4   IQT(iqz)
+        IQT = 4,            // 4   IQT(iqz)
+        Operator,           // level of a logged-in user who is not a CFR user
+        CFRGuest            // guest on the local simulated instrument in CFR compliance mode
     }
 }

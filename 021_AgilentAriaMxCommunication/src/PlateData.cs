@@ -2,21 +2,12 @@ using System;
 using System.Collections.Generic;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
 using Agilent.AriaMx.Util;
-using Agilent.AriaMx.ModelNew.Common;
 using Agilent.AriaMx.Communication;
 using System.Net.Sockets;
 using Agilent.AriaMx.ModelNew.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using Agilent.AriaMx.Resources.Languages;
 using Agilent.AriaMx.Configuration;
-using Agilent.AriaMx.Util.Settings;
-using Agilent.AriaMx.Workspace.Shared.Constants.MainWindow;
-using Agilent.AriaMx.ModelNew.Experiment.Assay;
-using Agilent.AriaMx.Communication.Utilities;
-using Agilent.AriaMx.Workspace.CFRUtility.ViewModels;
-using Agilent.AriaMx.Workspace.CFRUtility;
-using Agilent.AriaMx.Generic;
 
 
 namespace Agilent.AriaMx.Communication

@@ -1,5 +1,3 @@
-using Agilent.AriaMx.Workspace.CFRUtility;
-using Agilent.AriaMx.Workspace.CFRUtility.ViewModels;
 namespace Agilent.AriaMx.Communication
 {
     /// <summary>

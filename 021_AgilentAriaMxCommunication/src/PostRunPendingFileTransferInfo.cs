@@ -1,16 +1,11 @@
 using System.Collections.Generic;
 using System.Threading;
-using Agilent.AriaMx.Workspace.Infrastructure.Command;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
 using Agilent.AriaMx.Util;
 using Agilent.AriaMx.Configuration;
 using System.Net.Sockets;
 using Agilent.AriaMx.Communication.CommunicatorService;
-using Agilent.AriaMx.Generic;
 using System.Windows;
-using Agilent.AriaMx.Resources.Languages;
-using Agilent.AriaMx.ModelNew.Experiment.Assay;
-using Agilent.AriaMx.Communication.Utilities;
 
 namespace Agilent.AriaMx.Communication
 {

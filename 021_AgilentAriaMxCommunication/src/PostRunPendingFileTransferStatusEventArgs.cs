@@ -1,7 +1,5 @@
 using System;
 using Agilent.AriaMx.ModelNew.Generic.Plate;
-using Agilent.AriaMx.Workspace.CFRUtility;
-using Agilent.AriaMx.Workspace.CFRUtility.ViewModels;
 
 namespace Agilent.AriaMx.Communication
 {

@@ -1,7 +1,6 @@
 using Agilent.AriaMx.Communication.CommunicatorService;
 using Agilent.AriaMx.QPCRSimulator;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
-using Agilent.AriaMx.ModelNew.Experiment.Assay;
 using Agilent.AriaMx.ModelNew.Generic.Plate;
 using Agilent.AriaMx.InstrumentCommunicator;
 using System.IO;

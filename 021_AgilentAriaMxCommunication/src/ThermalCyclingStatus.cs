@@ -1,7 +1,6 @@
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
 using Agilent.AriaMx.Util;
-using Agilent.AriaMx.Util.Settings;
 using System;
 using System.Linq;
 
@@ -144,7 +143,7 @@ namespace Agilent.AriaMx.Communication
             get
             {
                 // Averaged and rounded to one decimal place. Example: 95.04 and 95.13 give 95.1.
-                return Math.Round((LeftTemperature + RightTemperature) / 2.0, 1);
+                return System.Math.Round((LeftTemperature + RightTemperature) / 2.0, 1);
             }
         }
 

@@ -1,4 +1,3 @@
-using Agilent.AriaMx.Workspace.CFRUtility;
 
 namespace Agilent.AriaMx.Communication
 {

@@ -9,6 +9,7 @@ namespace Agilent.AriaMx.ModelNew.Generic.Plate
     {
         Block_96Wells = 96,
         Block_384Wells = 384,
+        _5X,
     }
     #endregion EnumTypes
 

@@ -1,3 +1,4 @@
+// A copy of embedded interop types of Excel, moved here from part 024 (its [TypeIdentifier]s removed).
 #pragma warning disable 1591
 namespace Microsoft.Office.Interop.Excel {
     using System.Runtime.CompilerServices;
@@ -6,7 +7,6 @@ namespace Microsoft.Office.Interop.Excel {
     #region 
     [ComImport()]
     [GuidAttribute("00020846-0000-0000-C000-000000000046")]
-    [TypeIdentifierAttribute()]
     [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface Range {
         
@@ -139,6 +139,41 @@ namespace Microsoft.Office.Interop.Excel {
             [return: MarshalAs(UnmanagedType.Struct)]
             get;
         }
+        #endregion
+
+        #region Members the callers use (bound by name)
+
+        /// <summary>
+        /// The whole columns that hold the range.
+        /// </summary>
+        Range EntireColumn { get; }
+
+        /// <summary>
+        /// The number format of the cells, e.g. "@" for text or "0.000".
+        /// </summary>
+        object NumberFormat { get; set; }
+
+        /// <summary>
+        /// The values of the cells, as Excel holds them.
+        /// </summary>
+        object Value2 { get; set; }
+
+        /// <summary>
+        /// Fits the widths of the columns to their contents.
+        /// </summary>
+        object AutoFit();
+
+        /// <summary>
+        /// The range of the given size that starts at the first cell of this one: the get accessor
+        /// of Excel's indexed property Resize, which C# cannot declare.
+        /// </summary>
+        Range get_Resize([In, Optional] object RowSize, [In, Optional] object ColumnSize);
+
+        /// <summary>
+        /// Sets the values of the cells: the set accessor of Excel's indexed property Value, which
+        /// C# cannot declare.
+        /// </summary>
+        void set_Value([In, Optional] object RangeValueDataType, object value);
         #endregion
 
     }

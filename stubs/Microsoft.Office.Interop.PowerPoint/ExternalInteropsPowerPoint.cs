@@ -1,3 +1,4 @@
+// A copy of embedded interop types of PowerPoint, moved here from part 029 (its [TypeIdentifier]s removed).
 using System;
 using System.Collections;
 using System.Runtime.InteropServices;
@@ -8,11 +9,11 @@ using Microsoft.Office.Core;
 namespace Microsoft.Office.Interop.PowerPoint
 {
     /// <summary>
-    /// [TypeIdentifier] marks this as a local copy matched to the real PowerPoint type by Guid, so
+    /// The Guid is that of the real PowerPoint type, which COM matches by Guid, so
     /// adding members must keep that Guid unchanged.
     /// </summary>
     [ComImport, Guid("91493466-5A91-11CF-8700-00AA0060263B")]
-    [TypeIdentifier]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface PageSetup
     {
         
@@ -28,7 +29,6 @@ namespace Microsoft.Office.Interop.PowerPoint
     /// <summary>
     /// Values must match the PowerPoint type library, as they are passed to COM as raw integers.
     /// </summary>
-    [TypeIdentifier("91493440-5a91-11cf-8700-00aa0060263b", "Microsoft.Office.Interop.PowerPoint.PpParagraphAlignment")]
     public enum PpParagraphAlignment
     {
         /// <summary>
@@ -46,7 +46,7 @@ namespace Microsoft.Office.Interop.PowerPoint
     }
     
     [ComImport, Guid("91493496-5A91-11CF-8700-00AA0060263B")]
-    [TypeIdentifier]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface ParagraphFormat
     {
         
@@ -54,7 +54,7 @@ namespace Microsoft.Office.Interop.PowerPoint
     }
     
 
-    [ComImport, TypeIdentifier, Guid("9149347F-5A91-11CF-8700-00AA0060263B")]
+    [ComImport, InterfaceType(ComInterfaceType.InterfaceIsIDispatch), Guid("9149347F-5A91-11CF-8700-00AA0060263B")]
     public interface LineFormat
     {
         ColorFormat ForeColor
@@ -92,7 +92,7 @@ namespace Microsoft.Office.Interop.PowerPoint
         }
     }
     
-    [ComImport, Guid("91493484-5A91-11CF-8700-00AA0060263B"), TypeIdentifier]
+    [ComImport, Guid("91493484-5A91-11CF-8700-00AA0060263B"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface TextFrame
     {
         TextRange TextRange { [DispId(2004)] [return: MarshalAs(UnmanagedType.Interface)] get; }
@@ -102,7 +102,7 @@ namespace Microsoft.Office.Interop.PowerPoint
     /// Only the members this module calls are declared; a DispId or Guid that differs from the
     /// PowerPoint type library breaks the call at run time, not at build time.
     /// </summary>
-    [ComImport, Guid("9149348F-5A91-11CF-8700-00AA0060263B"), TypeIdentifier]
+    [ComImport, Guid("9149348F-5A91-11CF-8700-00AA0060263B"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [DefaultMember("Text")]
     public interface TextRange : Collection, IEnumerable
     {
@@ -123,7 +123,7 @@ namespace Microsoft.Office.Interop.PowerPoint
         ParagraphFormat ParagraphFormat { [DispId(2023)] [return: MarshalAs(UnmanagedType.Interface)] get; }
     }
     
-    [ComImport, Guid("914934C3-5A91-11CF-8700-00AA0060263B"), TypeIdentifier]
+    [ComImport, Guid("914934C3-5A91-11CF-8700-00AA0060263B"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface Table
     {
         Columns Columns { [DispId(2003)] [return: MarshalAs(UnmanagedType.Interface)] get; }
@@ -131,7 +131,7 @@ namespace Microsoft.Office.Interop.PowerPoint
         Rows Rows { [DispId(2004)] [return: MarshalAs(UnmanagedType.Interface)] get; }
     }
 
-    [ComImport, Guid("91493479-5A91-11CF-8700-00AA0060263B"), TypeIdentifier]
+    [ComImport, Guid("91493479-5A91-11CF-8700-00AA0060263B"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface Shape
     {
         LineFormat Line { [DispId(112)] [return: MarshalAs(UnmanagedType.Interface)] get; }
@@ -141,7 +141,7 @@ namespace Microsoft.Office.Interop.PowerPoint
         Table Table { [DispId(2017)] [return: MarshalAs(UnmanagedType.Interface)] get; }
     }
     
-    [ComImport, Guid("91493475-5A91-11CF-8700-00AA0060263B"), TypeIdentifier, DefaultMember("Item")]
+    [ComImport, Guid("91493475-5A91-11CF-8700-00AA0060263B"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), DefaultMember("Item")]
     public interface Shapes : IEnumerable
     {
         [DispId(14)]
@@ -168,7 +168,7 @@ namespace Microsoft.Office.Interop.PowerPoint
         Shape AddTable([In] int NumRows, [In] int NumColumns, [In] float Left = -1f, [In] float Top = -1f, [In] float Width = -1f, [In] float Height = -1f);
     }
     
-    [ComImport, Guid("914934C6-5A91-11CF-8700-00AA0060263B"), TypeIdentifier]
+    [ComImport, Guid("914934C6-5A91-11CF-8700-00AA0060263B"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface Rows : Collection, IEnumerable
     {
         /// <summary>
@@ -180,13 +180,13 @@ namespace Microsoft.Office.Interop.PowerPoint
         Row this[[In] int Index] { [DispId(0)] [return: MarshalAs(UnmanagedType.Interface)] get; }
     }
 
-    [ComImport, TypeIdentifier, Guid("914934C7-5A91-11CF-8700-00AA0060263B")]
+    [ComImport, InterfaceType(ComInterfaceType.InterfaceIsIDispatch), Guid("914934C7-5A91-11CF-8700-00AA0060263B")]
     public interface Row
     {
         CellRange Cells { [DispId(2003)] [return: MarshalAs(UnmanagedType.Interface)] get; }
     }
     
-    [ComImport, Guid("91493469-5A91-11CF-8700-00AA0060263B"), TypeIdentifier]
+    [ComImport, Guid("91493469-5A91-11CF-8700-00AA0060263B"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface Slides : Collection, IEnumerable
     {
         int Count { [DispId(11)] get; }
@@ -204,7 +204,7 @@ namespace Microsoft.Office.Interop.PowerPoint
         Slide Add([In] int Index, [In] PpSlideLayout Layout);
     }
 
-    [ComImport, TypeIdentifier, Guid("91493462-5A91-11CF-8700-00AA0060263B"), DefaultMember("Item")]
+    [ComImport, InterfaceType(ComInterfaceType.InterfaceIsIDispatch), Guid("91493462-5A91-11CF-8700-00AA0060263B"), DefaultMember("Item")]
     public interface Presentations : Collection, IEnumerable
     {
         /// <summary>
@@ -219,7 +219,6 @@ namespace Microsoft.Office.Interop.PowerPoint
     /// Values must match PowerPoint's own numbering; ppLayoutBlank (12) gives a slide with no
     /// placeholders.
     /// </summary>
-    [TypeIdentifier("91493440-5a91-11cf-8700-00aa0060263b", "Microsoft.Office.Interop.PowerPoint.PpSlideLayout")]
     public enum PpSlideLayout
     {
         ppLayoutMixed = -2,
@@ -260,7 +259,7 @@ namespace Microsoft.Office.Interop.PowerPoint
     /// Only the application members needed to create, show and bring the presentation forward are
     /// declared here.
     /// </summary>
-    [ComImport, Guid("91493442-5A91-11CF-8700-00AA0060263B"), TypeIdentifier, DefaultMember("Name")]
+    [ComImport, Guid("91493442-5A91-11CF-8700-00AA0060263B"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), DefaultMember("Name")]
     public interface _Application
     {
         Presentations Presentations { [DispId(2001)] [return: MarshalAs(UnmanagedType.Interface)] get; }
@@ -278,7 +277,6 @@ namespace Microsoft.Office.Interop.PowerPoint
         void Activate();
     }
 
-    [TypeIdentifier("91493440-5a91-11cf-8700-00aa0060263b", "Microsoft.Office.Interop.PowerPoint.PpWindowState")]
     public enum PpWindowState
     {
         ppWindowNormal = 1,

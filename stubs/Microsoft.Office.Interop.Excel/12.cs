@@ -1,10 +1,10 @@
+// A copy of embedded interop types of Excel, moved here from part 024 (its [TypeIdentifier]s removed).
 #pragma warning disable 1591
 namespace Microsoft.Office.Interop.Excel
 {
     using System.Runtime.InteropServices;
 
     
-    [TypeIdentifierAttribute("00020813-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Excel.XlLookAt")]
     public enum XlLookAt
     {
         
@@ -13,7 +13,6 @@ namespace Microsoft.Office.Interop.Excel
         xlWhole = 1,
     }
 
-    [TypeIdentifierAttribute("00020813-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Excel.XlFindLookIn")]
     public enum XlFindLookIn
     {
             

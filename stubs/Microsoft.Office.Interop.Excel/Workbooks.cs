@@ -1,3 +1,4 @@
+// A copy of embedded interop types of Excel, moved here from part 024 (its [TypeIdentifier]s removed).
 #pragma warning disable 1591
 namespace Microsoft.Office.Interop.Excel {
     using System.Collections;
@@ -7,7 +8,7 @@ namespace Microsoft.Office.Interop.Excel {
     #region 
     [ComImport()]
     [GuidAttribute("000208DB-0000-0000-C000-000000000046")]
-    [TypeIdentifierAttribute()]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [DefaultMemberAttribute("_Default")]
     public interface Workbooks : IEnumerable {
         
@@ -47,6 +48,11 @@ namespace Microsoft.Office.Interop.Excel {
 	                  , [In, Optional, MarshalAs(UnmanagedType.Struct)] object Local
 	                  , [In, Optional, MarshalAs(UnmanagedType.Struct)] object CorruptLoad);
         #endregion
+
+        /// <summary>
+        /// Creates a new workbook, empty or from the given template.
+        /// </summary>
+        Workbook Add([In, Optional] object Template);
 
     }
     #endregion

@@ -1,3 +1,4 @@
+// A copy of embedded interop types of Excel, moved here from part 024 (its [TypeIdentifier]s removed).
 #pragma warning disable 1591
 namespace Microsoft.Office.Interop.Excel {
     using System.Collections;
@@ -6,7 +7,7 @@ namespace Microsoft.Office.Interop.Excel {
     
     #region 
     [ComImport()]
-    [TypeIdentifierAttribute()]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [GuidAttribute("000208D7-0000-0000-C000-000000000046")]
     public interface Sheets : IEnumerable {
 
@@ -31,6 +32,16 @@ namespace Microsoft.Office.Interop.Excel {
             get;
         }
         #endregion
+
+        /// <summary>
+        /// Copies the sheets before or after the given sheet.
+        /// </summary>
+        void Copy([In, Optional] object Before, [In, Optional] object After);
+
+        /// <summary>
+        /// Adds worksheets before or after the given sheet and returns the new sheet.
+        /// </summary>
+        object Add([In, Optional] object Before, [In, Optional] object After, [In, Optional] object Count, [In, Optional] object Type);
 
     }
     #endregion
