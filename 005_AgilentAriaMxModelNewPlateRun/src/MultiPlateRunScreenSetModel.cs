@@ -62,7 +62,7 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
 
                 // The undo record is raised before the list changes, so the index passed is the
                 // position the new plate is about to take, equal to the old count.
-                OnNotifyAction(CollectionActType.ItemAdded, plateRunScreenSetModelObject, plateRunScreenSetModelList.Count);
+                OnNotifyAction(CollectionActType.Insert, plateRunScreenSetModelObject, plateRunScreenSetModelList.Count);
                 
                 plateRunScreenSetModelList.Add(plateRunScreenSetModelObject);
 
@@ -152,7 +152,7 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
             if (IsOkayToAdd(plateRunScreenSetModelObject) && index <= plateRunScreenSetModelList.Count)
             {
                 plateRunScreenSetModelObject.ExperimentKey = ExperimentKey;
-                OnNotifyAction(CollectionActType.ItemInserted, plateRunScreenSetModelObject, index);
+                OnNotifyAction(CollectionActType.Insert, plateRunScreenSetModelObject, index);
                 plateRunScreenSetModelList.Insert(index, plateRunScreenSetModelObject);
                 plateRunScreenSetModelObject.ThermalProfileSetupScreenModel.ThermalProfileChanged += new Action<NotifyCollectionChangedEventArgs>(ThermalProfileSetupScreenModel_ThermalProfileChanged);
                 ((IElementCollection<IPlateProtocolWell>)plateRunScreenSetModelObject.PlateSetupScreenModel.PlateProtocol).ElementCollectionChanged += new EventHandler<ItemEventArgs<IPlateProtocolWell>>(PlateProtocol_ElementCollectionChanged);
@@ -190,7 +190,7 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
                 SinglePlateRunScreenSetModel removedPlatePlateRunScreenModel = plateRunScreenSetModelList[index];
                 removedPlatePlateRunScreenModel.ThermalProfileSetupScreenModel.ThermalProfileChanged -= new Action<NotifyCollectionChangedEventArgs>(ThermalProfileSetupScreenModel_ThermalProfileChanged);
                 ((IElementCollection<IPlateProtocolWell>)removedPlatePlateRunScreenModel.PlateSetupScreenModel.PlateProtocol).ElementCollectionChanged -= new EventHandler<ItemEventArgs<IPlateProtocolWell>>(PlateProtocol_ElementCollectionChanged);
-                OnNotifyAction(CollectionActType.ItemRemoved, removedPlatePlateRunScreenModel, index);
+                OnNotifyAction(CollectionActType.RemoveAt, removedPlatePlateRunScreenModel, index);
 
                 // The dye names are read before the plate leaves the list, because afterwards they
                 // can no longer be compared against the remaining plates.
@@ -226,7 +226,7 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
             if (removedPlateIndex >= 0 && removedPlateIndex <= plateRunScreenSetModelList.Count)
             {
                 //Remove the chart setting for the removed plate
-                AnalysisModel.ChartSettings.RemoveChartSetting(AnalysisMode.Multicomponent, removedPlateIndex.ToString());
+                AnalysisModel.ChartSettings.RemoveChartSetting(AnalysisMode.Data, removedPlateIndex.ToString());
 
                 //Remove the chart settings for the target that is no longer in use
                 IEnumerable<string> allPlateTargets = GetUniqueTargets();
@@ -237,7 +237,7 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
                 //Remove the unused target chart setting
                 foreach (string target in removedPlateTargets)
                 {
-                    AnalysisModel.ChartSettings.RemoveChartSetting(AnalysisMode.MulticomponentBeads, target);
+                    AnalysisModel.ChartSettings.RemoveChartSetting(AnalysisMode.Target, target);
                 }
             }
         }
@@ -471,7 +471,7 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
             {
                 foreach (IThermalProfileProtocolSegment segment in singlePlateRunScreenSetModel.ThermalProfileSetupScreenModel.ThermalProfileProtocol)
                 {
-                    if (segment.SegmentType == SegmentType.Melt_Curve)
+                    if (segment.SegmentType == SegmentType.Melt)
                     {
                         isMeltCurveRequired = true;
                         break;
@@ -520,11 +520,11 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
                         for (int i = 0; i < e.NewItems.Count; i++)
                         {
                             IThermalProfileProtocolSegment segment = e.NewItems[i] as IThermalProfileProtocolSegment;
-                            if (segment.SegmentType == SegmentType.Melt_Curve)
+                            if (segment.SegmentType == SegmentType.Melt)
                             {
                                 if (analysisScreenModel.PlateAnalysis != null)
                                 {
-                                    analysisScreenModel.PlateAnalysis.AddAnalysisResults(AnalysisResultsGroup.MeltCurve);
+                                    analysisScreenModel.PlateAnalysis.AddAnalysisResults(AnalysisResultsGroup.MeltCurveAndDifferencePlots);
                                 }
                             }
                         }
@@ -539,11 +539,11 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
                             // Melt-curve results are kept while any plate still has a melt
                             // segment; this runs after the segment has already left its profile,
                             // so only the remaining segments are counted.
-                            if (segment.SegmentType == SegmentType.Melt_Curve && !IsMeltCurveResultNeeded()) //only remove when all instances are deleted
+                            if (segment.SegmentType == SegmentType.Melt && !IsMeltCurveResultNeeded()) //only remove when all instances are deleted
                             {
                                 if (analysisScreenModel.PlateAnalysis != null)
                                 {
-                                    analysisScreenModel.PlateAnalysis.RemoveAnalysisResults(AnalysisResultsGroup.MeltCurve);
+                                    analysisScreenModel.PlateAnalysis.RemoveAnalysisResults(AnalysisResultsGroup.MeltCurveAndDifferencePlots);
                                 }
                             }
                         }
@@ -567,19 +567,19 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
                     #region Standard Check
                     if (isStandardWellTypeExists())
                     {
-                        // Std_Conc_Measurement serves as the marker for whether the standard
+                        // The standard curve result serves as the marker for whether the standard
                         // result group is present, which keeps it from being added or removed
                         // twice.
-                        if (!analysisScreenModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Std_Conc_Measurement))
+                        if (!analysisScreenModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult))
                         {
-                            analysisScreenModel.PlateAnalysis.AddAnalysisResults(AnalysisResultsGroup.Standard);
+                            analysisScreenModel.PlateAnalysis.AddAnalysisResults(AnalysisResultsGroup.StandardCurve);
                         }
                     }
                     else
                     {
-                        if (analysisScreenModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Std_Conc_Measurement))
+                        if (analysisScreenModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult))
                         {
-                            analysisScreenModel.PlateAnalysis.RemoveAnalysisResults(AnalysisResultsGroup.Standard);
+                            analysisScreenModel.PlateAnalysis.RemoveAnalysisResults(AnalysisResultsGroup.StandardCurve);
                         }
                     }
                     #endregion Standard Check

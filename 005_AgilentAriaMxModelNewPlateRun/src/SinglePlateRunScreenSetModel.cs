@@ -637,7 +637,7 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
         /// A default protocol is relative quantitation, with no specific well type and application
         /// version 0.
         /// </summary>
-        public ProtocolInfo() : this(ProtocolType.RelativeQuantitation)
+        public ProtocolInfo() : this(ProtocolType.ComparativeQuantitation)
         {
         }
 

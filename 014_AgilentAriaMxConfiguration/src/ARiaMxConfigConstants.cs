@@ -195,7 +195,13 @@ namespace Agilent.AriaMx.Configuration
         /// Plate read (end point) protocol
         /// </summary>
         [global::System.ComponentModel.Description("Plate Read")]
-        PlateRead
+        PlateRead,
+
+        /// <summary>
+        /// Experimental protocol that combines a standard curve with allele discrimination
+        /// </summary>
+        [global::System.ComponentModel.Description("Standard Curve Allele Experimental")]
+        StandardCurveAlleleExperimental
     }
 
     #endregion

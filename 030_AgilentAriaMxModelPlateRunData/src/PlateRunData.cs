@@ -208,6 +208,9 @@ namespace Agilent.AriaMx.Model.PlateRunData
     {
         NotStarted,
         InProgress,
-        Completed
+        Completed,
+        DataStructureChanged,
+        MeltCollectionComplete,
+        MeltCollectionUpdate
     }
 }
