@@ -23,6 +23,46 @@ namespace Agilent.AriaMx.Configuration
         /// group analysis by plate: one chart view per plate of the run data
         /// </summary>
         Data,
+
+        /// <summary>
+        /// group analysis by well
+        /// </summary>
+        Well,
+
+        /// <summary>
+        /// group analysis by dye
+        /// </summary>
+        Dye,
+
+        /// <summary>
+        /// group error bars by sample
+        /// </summary>
+        BY_SAMPLE,
+
+        /// <summary>
+        /// group error bars by target
+        /// </summary>
+        BY_TARGET,
+
+        /// <summary>
+        /// relative quantitation against a single standard
+        /// </summary>
+        SingleStandardRelativeQuantitation,
+
+        /// <summary>
+        /// relative quantitation against a standard curve
+        /// </summary>
+        StandardCurveRelativeQuantitation,
+
+        /// <summary>
+        /// absolute quantitation against a standard curve
+        /// </summary>
+        AbsoluteQuantitation,
+
+        /// <summary>
+        /// quantification without the dummy (placeholder) wells
+        /// </summary>
+        QuantificationWithoutDummy
     }
 
 
@@ -201,7 +241,91 @@ namespace Agilent.AriaMx.Configuration
         /// Experimental protocol that combines a standard curve with allele discrimination
         /// </summary>
         [global::System.ComponentModel.Description("Standard Curve Allele Experimental")]
-        StandardCurveAlleleExperimental
+        StandardCurveAlleleExperimental,
+
+        /// <summary>
+        /// End point (plate read) quantitative experiment
+        /// </summary>
+        [global::System.ComponentModel.Description("End Point")]
+        EndPoint,
+
+        /// <summary>
+        /// Real time PCR experiment
+        /// </summary>
+        [global::System.ComponentModel.Description("Real Time PCR")]
+        RealTimePCR,
+
+        /// <summary>
+        /// Real time PCR experiment with a melt curve
+        /// </summary>
+        [global::System.ComponentModel.Description("Real Time Melt")]
+        RealTimeMelt,
+
+        /// <summary>
+        /// Generic real time allele discrimination
+        /// </summary>
+        [global::System.ComponentModel.Description("Allele Discrimination Real Time")]
+        AlleleDiscriminationRealTimeGeneric,
+
+        /// <summary>
+        /// Gene quantification protocol
+        /// </summary>
+        [global::System.ComponentModel.Description("Gene Quantification")]
+        GeneQuantificationProt,
+
+        /// <summary>
+        /// Allelic discrimination protocol
+        /// </summary>
+        [global::System.ComponentModel.Description("Allelic Discrimination")]
+        AllelicDiscriminationProt,
+
+        /// <summary>
+        /// SNP genotyping protocol
+        /// </summary>
+        [global::System.ComponentModel.Description("SNP Genotyping")]
+        SNP_GenotypingProt,
+
+        /// <summary>
+        /// SNV genotyping protocol
+        /// </summary>
+        [global::System.ComponentModel.Description("SNVs Genotyping")]
+        SNVsGenotypingProt,
+
+        /// <summary>
+        /// High resolution melt experiment
+        /// </summary>
+        [global::System.ComponentModel.Description("High Resolution Melt")]
+        HRM,
+
+        /// <summary>
+        /// Generic high resolution melt protocol, 96 wells
+        /// </summary>
+        [global::System.ComponentModel.Description("HRM")]
+        GenericHRMProtocol,
+
+        /// <summary>
+        /// High resolution melt protocol, 96 wells
+        /// </summary>
+        [global::System.ComponentModel.Description("HRM")]
+        HRMProtocol,
+
+        /// <summary>
+        /// Generic high resolution melt protocol, 384 wells
+        /// </summary>
+        [global::System.ComponentModel.Description("HRM")]
+        GenericHRM384Protocol,
+
+        /// <summary>
+        /// High resolution melt protocol, 384 wells
+        /// </summary>
+        [global::System.ComponentModel.Description("HRM")]
+        HRM384Protocol,
+
+        /// <summary>
+        /// Self test protocol
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        SelfTest
     }
 
     #endregion

@@ -65,6 +65,20 @@ namespace Agilent.AriaMx.Model.Analysis
          MinusR,
 
         // -Rn
-         MinusRn
+         MinusRn,
+        // Terms of the analysis results (part 023): a multiplex term and the scatter plot terms
+         R268,
+         EndpointRFU,
+         BackgroundRFU,
+         EndpointNormRFU,
+         BackgroundNormRFU,
+         BackgroundSubtractedRFU,
+         BackgroundSubtractedNormalizedRFU,
+         BackgroundNormalizedRFU,
+         NrcnPlusScatterPoint,
+         NrcnMinusScatterPoint,
+         DrcnPlusScatterPoint,
+         DrcnMinusScatterPoint,
+         RatioOfRatiosScatterPoint
     }
 }

@@ -12,6 +12,7 @@ namespace Agilent.AriaMx.Model.Analysis
         DeltaCt,
         Livak,
         Pfaffl,
-        MultiNormalizers
+        MultiNormalizers,
+        ActualConcentration
     }
 }

@@ -278,6 +278,33 @@ namespace Agilent.AriaMx.Model.Analysis.Results
             }
         }
 
+        /// <summary>
+        /// Calculate the Adaptive Start Cycle of every valid well path from its adaptive end cycle
+        /// and the mean noise of its dye.
+        /// </summary>
+        /// <param name="meanStandardDeviationByTargets">The mean standard deviation by dye name</param>
+        private void ComputeAdaptiveStartCycle(Dictionary<string, double> meanStandardDeviationByTargets)
+        {
+            foreach (var resultData in m_validWellAnaysisResultData)
+            {
+                int wellIndex = resultData.WellIndex;
+                int pathIndex = resultData.PathIndex;
+                var fluorescenceValues = resultData.Data;
+                var dyeName = m_plateProtocolModel[wellIndex][pathIndex].AssignedDyeName;
+
+                if (m_baselineCorrectionData[wellIndex][pathIndex] == null || fluorescenceValues == null ||
+                    fluorescenceValues.Length == 0 || dyeName == null)
+                    continue;
+
+                ErrorManager.SetErrorParameters(ErrorType.AnalysisInvalid,
+                                                new WellPathErrorParam(m_plateIndex, wellIndex, pathIndex));
+                m_baselineCorrectionData[wellIndex][pathIndex].AdaptiveStartCycle =
+                    FluorescenceCalculator.ComputeAdaptiveStartCycle(fluorescenceValues,
+                        m_baselineCorrectionData[wellIndex][pathIndex].AdaptiveEndCycle,
+                        meanStandardDeviationByTargets[dyeName]);
+            }
+        }
+
         private void AdjustAdaptiveBaselineStartCycleToEndCycle()
         {
             IAnalysisCriteriaBaselineCorrectionData analysisCriteria;
@@ -340,7 +367,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
         {
             ReplicateInfo info = m_plateProtocolModel.GetReplicateInfo();
 
-            foreach (var index in info.ReplicateIndexes)
+            foreach (int index in info.ReplicateIndexes)
             {
                 // -1 marks wells that belong to no replicate group.
                 if (index == -1)

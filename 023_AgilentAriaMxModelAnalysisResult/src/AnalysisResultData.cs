@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Linq;
 using Agilent.AriaMx.ModelNew.PlateSetup;
 using Agilent.AriaMx.Math;
-using Agilent.AriaMx.Analysis;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.Generic;
 using System.Windows;
@@ -16,11 +15,11 @@ using Agilent.AriaMx.ModelNew.Generic.GeneralNew;
 namespace Agilent.AriaMx.Model.Analysis.Results
 {
     /// <summary>
-    /// One standard-curve point. ThresholdType accepts only Ct or Cq and asserts on any other term.
+    /// One standard-curve point. ThresholdType accepts only dRn or dR and asserts on any other term.
     /// </summary>
     public class StandardCurveData : AnalysisResultDataWithDye
     {
-        private AnalysisTerm m_thresholdType = AnalysisTerm.Ct;
+        private AnalysisTerm m_thresholdType = AnalysisTerm.dRn;
         public AnalysisTerm ThresholdType
         {
             get
@@ -30,7 +29,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
             set
             {
-                AssertOps.IsTrue(value == AnalysisTerm.Ct || value == AnalysisTerm.Cq);
+                AssertOps.IsTrue(value == AnalysisTerm.dRn || value == AnalysisTerm.dR);
                 m_thresholdType = value;
             }
         }
@@ -51,7 +50,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
     public class StandardCurveResults : ResultDataBase
     {
         /// <summary>
-        /// The threshold type must be Ct or Cq, and the plate index must be zero or greater. The
+        /// The threshold type must be dRn or dR, and the plate index must be zero or greater. The
         /// target name is stored as AssignedDyeName.
         /// </summary>
         public StandardCurveResults(
@@ -61,8 +60,8 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                   StandardCurveResultData resultData)
         {
             AssertOps.IsTrue(
-                        thresholdType == AnalysisTerm.Ct ||
-                        thresholdType == AnalysisTerm.Cq);
+                        thresholdType == AnalysisTerm.dRn ||
+                        thresholdType == AnalysisTerm.dR);
 
             AssertOps.IsTrue(plateIndex >= 0);
             ThresholdType = thresholdType;
@@ -144,7 +143,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                 thresholdResult.AnalysisResultChanged += new EventHandler<AnalysisResultEventArgs>(ThresholdResult_AnalysisResultChanged);
             }
 
-            this.AnalysisType = AnalysisResultType.AvgStdevOfCqs;
+            this.AnalysisType = AnalysisResultType.TextReportAnalysisResult;
 
             m_quantityMap = new TextReportDataCollection();
             m_ctMap = new TextReportDataCollection();
@@ -340,11 +339,11 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                             for (int pathIndex = 0; pathIndex < plateProtocolModel[wellIndex].OpticalPathList.OpticalPathCount; pathIndex++)
                             {
                                 AnalysisScreenModel thresholdAnalysisCriteria = m_multiPlateRunScreenSetModel.AnalysisModel;
-                                if (thresholdAnalysisCriteria != null && thresholdAnalysisCriteria.PlateAnalysis != null && thresholdAnalysisCriteria.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ThresholdCycle))
+                                if (thresholdAnalysisCriteria != null && thresholdAnalysisCriteria.PlateAnalysis != null && thresholdAnalysisCriteria.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ThresholdAnalysisResult))
                                 {
                                     double quantity = 0;
                                     double analysisResult = 0;
-                                    ThresholdAnalysisResult thresholdResult = thresholdAnalysisCriteria.PlateAnalysis.AnalysisResults[AnalysisResultType.ThresholdCycle] as ThresholdAnalysisResult;
+                                    ThresholdAnalysisResult thresholdResult = thresholdAnalysisCriteria.PlateAnalysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult] as ThresholdAnalysisResult;
                                     if (thresholdResult.ThresholdCycleResults.ContainsKey(m_termSettings))
                                     {
                                         if (analysisCriteria.AnalysisCriteria.UseReplicates)
@@ -366,13 +365,13 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                                         // exists. It can stay 0 when the curve is not of the
                                         // expected type or the Ct is NaN, and it is still added in
                                         // that case.
-                                        if (thresholdAnalysisCriteria.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.StandardCurve))
+                                        if (thresholdAnalysisCriteria.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult))
                                         {
                                             isQuantCalc = true;
 
                                             StandardCurveAnalysisResult standardCurveResult =
                                                 thresholdAnalysisCriteria.PlateAnalysis.
-                                                AnalysisResults[AnalysisResultType.StandardCurve]
+                                                AnalysisResults[AnalysisResultType.StandardCurveAnalysisResult]
                                                 as StandardCurveAnalysisResult;
 
                                             if (standardCurveResult != null && !double.IsNaN(analysisResult))
@@ -430,7 +429,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                 }
             }
 
-            AnalysisResultEventArgs e = new AnalysisResultEventArgs(AnalysisResultType.ThresholdCycle);
+            AnalysisResultEventArgs e = new AnalysisResultEventArgs(AnalysisResultType.ThresholdAnalysisResult);
             OnAnalysisResultChanged(e);
         }
 
@@ -463,11 +462,11 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                 // model, which need not be the instance passed to the constructor.
                 if ((m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis != null) &&
                       (m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults != null) &&
-                      m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ThresholdCycle))
+                      m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ThresholdAnalysisResult))
                 {
                     ThresholdAnalysisResult result =
                        (ThresholdAnalysisResult)m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[
-                                                                                               AnalysisResultType.ThresholdCycle];
+                                                                                               AnalysisResultType.ThresholdAnalysisResult];
                     if (result != null)
                     {
                         result.AnalysisResultChanged -= ThresholdResult_AnalysisResultChanged;

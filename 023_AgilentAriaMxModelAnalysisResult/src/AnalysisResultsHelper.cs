@@ -94,9 +94,9 @@ namespace Agilent.AriaMx.Model.Analysis.Results
             WellAnalysisResult rResults = null;
             if (plateAnalysis != null &&
                 plateAnalysis.AnalysisResults != null &&
-                plateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RESULTS_R))
+                plateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.WellAnalysisResult))
             {
-                rResults = plateAnalysis.AnalysisResults[AnalysisResultType.RESULTS_R] as WellAnalysisResult;
+                rResults = plateAnalysis.AnalysisResults[AnalysisResultType.WellAnalysisResult] as WellAnalysisResult;
             }
 
             if (rResults == null)

@@ -47,7 +47,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
             // SPR-7711.
             m_multiPlateRunScreenSetModel = m_meltCurveResultObject.MultiplePlateRunScreenSetModel;
 
-            AnalysisType = AnalysisResultType.DifferencePlots;
+            AnalysisType = AnalysisResultType.DifferencePlotsResult;
             m_meltCurveResultObject.AnalysisResultChanged += MeltCurveResultObject_AnalysisResultChanged;
 
             RValues = new DifferencePlotsAnalysisResultDataCollection();
@@ -122,12 +122,12 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                         if (RValues.HasData || RNValues.HasData || RDash.HasData || RNDash.HasData)
                         {
                             HasData = true;
-                            OnAnalysisResultChanged(new AnalysisResultEventArgs(AnalysisResultType.DifferencePlots));
+                            OnAnalysisResultChanged(new AnalysisResultEventArgs(AnalysisResultType.DifferencePlotsResult));
                         }
                         else
                         {
                             HasData = false;
-                            OnAnalysisResultChanged(new AnalysisResultEventArgs(AnalysisResultType.DifferencePlots));
+                            OnAnalysisResultChanged(new AnalysisResultEventArgs(AnalysisResultType.DifferencePlotsResult));
                         }
                     }
                     catch (Exception ex)

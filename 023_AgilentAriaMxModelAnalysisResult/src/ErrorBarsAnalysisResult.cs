@@ -5,11 +5,12 @@ using Agilent.AriaMx.ModelNew.Generic.GeneralNew;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.PlateSetup;
-using Agilent.AriaMx.Analysis.ThermalCycling.Based;
 using Agilent.AriaMx.ExceptionHandling;
 
 namespace Agilent.AriaMx.Model.Analysis.Results
 {
+    using Math = System.Math;
+
     /// <summary>
     /// Derives error bars from the relative quantity result. Recomputes everything whenever that
     /// result reports a change.
@@ -35,7 +36,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
             r_multiplateModel = multiPlateRunScreenSetModel;
             r_errorBarResult = new Dictionary<int, TermDyeReplicateDataSet<ErrorBarInfo>>();
             r_errorBarResultByTarget = new Dictionary<int, TermDyeReplicateDataSet<ErrorBarInfo>>();
-            AnalysisType = AnalysisResultType.ERRORBARS;
+            AnalysisType = AnalysisResultType.ErrorBarsAnalysisResult;
 
             //subscribe to events
             r_relativeQuantityAnalysisResult.AnalysisResultChanged += new EventHandler<AnalysisResultEventArgs>(RelativeQuantityAnalysisResult_AnalysisResultChanged);

@@ -166,7 +166,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
 		public int SGFilterPoints { get { return (int)m_SGFilter; } set { m_SGFilter = (Agilent.AriaMx.Math.Math.SavitskyGolayFilter)value; } }
 
-		private Agilent.AriaMx.Math.Math.SavitskyGolayFilter m_SGFilter = Agilent.AriaMx.Math.Math.SavitskyGolayFilter.Small;
+		private Agilent.AriaMx.Math.Math.SavitskyGolayFilter m_SGFilter = Agilent.AriaMx.Math.Math.SavitskyGolayFilter.FivePoints;
 
 		public double MinTemperatureRange { get; set; }
 		public double MaxTemperatureRange { get; set; }
@@ -198,7 +198,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 				if (MultiplePlateRunScreenSetModel != null)
 				{
 					m_wellPathErrorParam = new WellPathErrorParam(-1, -1, -1);
-					AnalysisType = AnalysisResultType.CrossTalkAnalysis;
+					AnalysisType = AnalysisResultType.MeltCurveAnalysisResult;
 					MultiplePlateRunScreenSetModel.PlateAdded += new EventHandler(MultiPlateRunScreenSetModel_PlateAdded);
 					MultiplePlateRunScreenSetModel.PlateRemoved += new EventHandler(MultiPlateRunScreenSetModel_PlateRemoved);
 
@@ -222,23 +222,23 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 				RValues = new MeltCurveAnalysisResultDataCollection();
 				RValues.AnalysisTerm = AnalysisTerm.R;
 				RDash = new MeltCurveAnalysisResultDataCollection();
-				RDash.AnalysisTerm = AnalysisTerm.RDash;
+				RDash.AnalysisTerm = AnalysisTerm.MinusR;
 				RNValues = new MeltCurveAnalysisResultDataCollection();
 				RNValues.AnalysisTerm = AnalysisTerm.Rn;
 				RNDash = new MeltCurveAnalysisResultDataCollection();
-				RNDash.AnalysisTerm = AnalysisTerm.RnDash;
+				RNDash.AnalysisTerm = AnalysisTerm.MinusRn;
 
 				Normalization = NormalizationAlgorithms.None;
 
 				ApplySmoothing = true;
 
-				// HRM protocols use the Small Savitzky-Golay window, and all others use Medium. A
+				// HRM protocols use the 5-point Savitzky-Golay window, and all others 9 points. A
 				// stored screen setting loaded below overrides this.
 				m_SGFilter = MultiplePlateRunScreenSetModel[0].CurrentProtocolType == ProtocolType.GenericHRMProtocol ||
 							MultiplePlateRunScreenSetModel[0].CurrentProtocolType == ProtocolType.HRMProtocol ||
 							MultiplePlateRunScreenSetModel[0].CurrentProtocolType == ProtocolType.GenericHRM384Protocol
-								? Agilent.AriaMx.Math.Math.SavitskyGolayFilter.Small
-								: Agilent.AriaMx.Math.Math.SavitskyGolayFilter.Medium;
+								? Agilent.AriaMx.Math.Math.SavitskyGolayFilter.FivePoints
+								: Agilent.AriaMx.Math.Math.SavitskyGolayFilter.NinePoints;
 
 				// Calibration starts enabled only when calibration data exists and has an
 				// experiment name.
@@ -2208,7 +2208,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 				{
 					// A dye-name change is nested two levels deep: a well change caused by an
 					// optical-path change.
-					if (e.CauseEventArgs.GetType().Equals(typeof(ItemChangedEventArgs<IPlateProtocolOpticalPath>)))
+					if (itemEventArgs.CauseEventArgs.GetType().Equals(typeof(ItemChangedEventArgs<IPlateProtocolOpticalPath>)))
 					{
 						var args = (((ItemChangedEventArgs<IPlateProtocolWell>)e).CauseEventArgs as ItemChangedEventArgs<IPlateProtocolOpticalPath>).CauseEventArgs as AssignedDyeNameChangedEventArgs;
 						if (args != null)
@@ -2334,7 +2334,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 			{
 				InstrumentDataEventArgs args = m_instrumentDataEventQueue.Dequeue();
 				// Only gradient element events lead to a recompute.
-				if (args.SegmentElementType == SegmentElement.Gradient)
+				if (args.SegmentElementType == SegmentElement.Ramp)
 				{
 					switch (args.DataCollectionIndicator)
 					{
@@ -2386,7 +2386,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
 			if (MultiplePlateRunScreenSetModel != null && MultiplePlateRunScreenSetModel.PlateCount > 0)
 			{
-				OnAnalysisResultChanged(new AnalysisResultEventArgs(AnalysisResultType.CrossTalkAnalysis));
+				OnAnalysisResultChanged(new AnalysisResultEventArgs(AnalysisResultType.MeltCurveAnalysisResult));
 			}
 		}
 
@@ -2398,7 +2398,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 			// restart runs either way.
 			if (!e.Cancelled && e.Error == null)
 			{
-				OnAnalysisResultChanged(new TmProductResultEventArgs(AnalysisResultType.CrossTalkAnalysis));
+				OnAnalysisResultChanged(new TmProductResultEventArgs(AnalysisResultType.MeltCurveAnalysisResult));
 			}
 			if (m_recalculateTmProduct)
 			{

@@ -1,15 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Agilent.AriaMx.Analysis;
 using Agilent.AriaMx.Configuration;
-using Agilent.AriaMx.HRMOffset;
 using Agilent.AriaMx.Math;
 using Agilent.AriaMx.PeakInterpolation;
-using Agilent.AriaMx.PlateRun;
-using Agilent.AriaMx.PlateRunData;
 using Agilent.AriaMx.PlateSetup;
-using Agilent.AriaMx.ThermalProfileSetup;
 using Agilent.AriaMx.Util;
 
 namespace Agilent.AriaMx.Model.Analysis.Results {

@@ -6,7 +6,6 @@ using Agilent.AriaMx.ExceptionHandling;
 using Agilent.AriaMx.Math;
 using Agilent.AriaMx.Math.Qpcr;
 using Agilent.AriaMx.ModelNew.Generic.GeneralNew;
-using Agilent.AriaMx.Model.Resources;
 using Agilent.AriaMx.ModelNew.Generic.Plate;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.PlateSetup;
@@ -77,25 +76,25 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 			m_wellPathParam = new WellPathErrorParam(-1, -1, -1);
 			m_dyeWellPathParam = new DyeWellPathErrorParam(string.Empty, -1, -1);
 
-			AnalysisType = AnalysisResultType.RQ;
-			RelativeQuantityResults.Add(AnalysisTerm.DR, new Dictionary<ResultType, PlateDataSet<RQData>>());
-			RelativeQuantityResults.Add(AnalysisTerm.DRn, new Dictionary<ResultType, PlateDataSet<RQData>>());
-			RelativeQuantityResultsForDye.Add(AnalysisTerm.DR, new Dictionary<ResultType, Dictionary<string, PlateDataSet<RQData>>>());
-			RelativeQuantityResultsForDye.Add(AnalysisTerm.DRn,
+			AnalysisType = AnalysisResultType.RelativeQuantityAnalysisResult;
+			RelativeQuantityResults.Add(AnalysisTerm.dR, new Dictionary<ResultType, PlateDataSet<RQData>>());
+			RelativeQuantityResults.Add(AnalysisTerm.dRn, new Dictionary<ResultType, PlateDataSet<RQData>>());
+			RelativeQuantityResultsForDye.Add(AnalysisTerm.dR, new Dictionary<ResultType, Dictionary<string, PlateDataSet<RQData>>>());
+			RelativeQuantityResultsForDye.Add(AnalysisTerm.dRn,
 			                                  new Dictionary<ResultType, Dictionary<string, PlateDataSet<RQData>>>());
 
-			m_averageCalibratorCtValues.Add(AnalysisTerm.DR, new PlateDataSet<double>());
-			m_averageCalibratorCtValues.Add(AnalysisTerm.DRn, new PlateDataSet<double>());
-			m_normalizerCtValues.Add(AnalysisTerm.DR, new PlateDataSet<double>());
-			m_normalizerCtValues.Add(AnalysisTerm.DRn,new PlateDataSet<double>());
-			NormalizerStandardDeviationValues.Add(AnalysisTerm.DR, new Dictionary<AnalysisMode, PlateDataSet<double>>());
-			NormalizerStandardDeviationValues.Add(AnalysisTerm.DRn, new Dictionary<AnalysisMode, PlateDataSet<double>>());
-			CalibratorStandardDeviationValues.Add(AnalysisTerm.DR, new Dictionary<AnalysisMode, PlateDataSet<double>>());
-			CalibratorStandardDeviationValues.Add(AnalysisTerm.DRn, new Dictionary<AnalysisMode, PlateDataSet<double>>());
-			NormalizerCVValues.Add(AnalysisTerm.DR, new Dictionary<AnalysisMode, PlateDataSet<double>>());
-			NormalizerCVValues.Add(AnalysisTerm.DRn, new Dictionary<AnalysisMode, PlateDataSet<double>>());
-			CalibratorCVValues.Add(AnalysisTerm.DR, new Dictionary<AnalysisMode, PlateDataSet<double>>());
-			CalibratorCVValues.Add(AnalysisTerm.DRn, new Dictionary<AnalysisMode, PlateDataSet<double>>());
+			m_averageCalibratorCtValues.Add(AnalysisTerm.dR, new PlateDataSet<double>());
+			m_averageCalibratorCtValues.Add(AnalysisTerm.dRn, new PlateDataSet<double>());
+			m_normalizerCtValues.Add(AnalysisTerm.dR, new PlateDataSet<double>());
+			m_normalizerCtValues.Add(AnalysisTerm.dRn,new PlateDataSet<double>());
+			NormalizerStandardDeviationValues.Add(AnalysisTerm.dR, new Dictionary<AnalysisMode, PlateDataSet<double>>());
+			NormalizerStandardDeviationValues.Add(AnalysisTerm.dRn, new Dictionary<AnalysisMode, PlateDataSet<double>>());
+			CalibratorStandardDeviationValues.Add(AnalysisTerm.dR, new Dictionary<AnalysisMode, PlateDataSet<double>>());
+			CalibratorStandardDeviationValues.Add(AnalysisTerm.dRn, new Dictionary<AnalysisMode, PlateDataSet<double>>());
+			NormalizerCVValues.Add(AnalysisTerm.dR, new Dictionary<AnalysisMode, PlateDataSet<double>>());
+			NormalizerCVValues.Add(AnalysisTerm.dRn, new Dictionary<AnalysisMode, PlateDataSet<double>>());
+			CalibratorCVValues.Add(AnalysisTerm.dR, new Dictionary<AnalysisMode, PlateDataSet<double>>());
+			CalibratorCVValues.Add(AnalysisTerm.dRn, new Dictionary<AnalysisMode, PlateDataSet<double>>());
 			IsCalibratorNormalizersExist = new Dictionary<int, bool>();
 			}
 
@@ -324,7 +323,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 					ErrorManager.SetErrorParameters(ErrorType.NormCVErrorForDye, m_dyeWellPathParam);
 					ComputeRelativeQuantityCvValues(AnalysisMode.Dye);
 					}
-				AnalysisResultEventArgs args = new AnalysisResultEventArgs(AnalysisResultType.RQ);
+				AnalysisResultEventArgs args = new AnalysisResultEventArgs(AnalysisResultType.RelativeQuantityAnalysisResult);
 				OnAnalysisResultChanged(args);
 				}
 			finally
@@ -1430,10 +1429,10 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 			WellAnalysisResultDataCollection FLrawAnalysisResult = null;
 			switch (fluoroType)
 				{
-				case AnalysisTerm.DR:
+				case AnalysisTerm.dR:
 					FLrawAnalysisResult = m_wellResult.DRValues;
 					break;
-				case AnalysisTerm.DRn:
+				case AnalysisTerm.dRn:
 					FLrawAnalysisResult = m_wellResult.DRnValues;
 					break;
 				}
@@ -1941,10 +1940,10 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 				WellAnalysisResultDataCollection FLrawAnalysisResult = null;
 				switch (fluoroType)
 					{
-					case AnalysisTerm.DR:
+					case AnalysisTerm.dR:
 						FLrawAnalysisResult = m_wellResult.DRIndividualValues;
 						break;
-					case AnalysisTerm.DRn:
+					case AnalysisTerm.dRn:
 						FLrawAnalysisResult = m_wellResult.DRnIndividualValues;
 						break;
 					}
@@ -1985,10 +1984,10 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 				WellAnalysisResultDataCollection FLrawAnalysisResult = null;
 				switch (fluoroType)
 					{
-					case AnalysisTerm.DR:
+					case AnalysisTerm.dR:
 						FLrawAnalysisResult = m_wellResult.DRIndividualValues;
 						break;
-					case AnalysisTerm.DRn:
+					case AnalysisTerm.dRn:
 						FLrawAnalysisResult = m_wellResult.DRnIndividualValues;
 						break;
 					}
@@ -2175,24 +2174,24 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 		/// </summary>
 		public void ResetResults()
 			{
-			RelativeQuantityResults[AnalysisTerm.DR] = new Dictionary<ResultType, PlateDataSet<RQData>>();
-			RelativeQuantityResults[AnalysisTerm.DRn] = new Dictionary<ResultType, PlateDataSet<RQData>>();
-			RelativeQuantityResultsForDye[AnalysisTerm.DR] =
+			RelativeQuantityResults[AnalysisTerm.dR] = new Dictionary<ResultType, PlateDataSet<RQData>>();
+			RelativeQuantityResults[AnalysisTerm.dRn] = new Dictionary<ResultType, PlateDataSet<RQData>>();
+			RelativeQuantityResultsForDye[AnalysisTerm.dR] =
 				new Dictionary<ResultType, Dictionary<string, PlateDataSet<RQData>>>();
-			RelativeQuantityResultsForDye[AnalysisTerm.DRn] =
+			RelativeQuantityResultsForDye[AnalysisTerm.dRn] =
 				new Dictionary<ResultType, Dictionary<string, PlateDataSet<RQData>>>();
-			m_averageCalibratorCtValues[AnalysisTerm.DR] = new PlateDataSet<double>();
-			m_averageCalibratorCtValues[AnalysisTerm.DRn] = new PlateDataSet<double>();
-			m_normalizerCtValues[AnalysisTerm.DR] = new PlateDataSet<double>();
-			m_normalizerCtValues[AnalysisTerm.DRn] = new PlateDataSet<double>();
-			NormalizerStandardDeviationValues[AnalysisTerm.DR] = new Dictionary<AnalysisMode, PlateDataSet<double>>();
-			NormalizerStandardDeviationValues[AnalysisTerm.DRn] = new Dictionary<AnalysisMode, PlateDataSet<double>>();
-			CalibratorStandardDeviationValues[AnalysisTerm.DR] = new Dictionary<AnalysisMode, PlateDataSet<double>>();
-			CalibratorStandardDeviationValues[AnalysisTerm.DRn] = new Dictionary<AnalysisMode, PlateDataSet<double>>();
-			NormalizerCVValues[AnalysisTerm.DR] = new Dictionary<AnalysisMode, PlateDataSet<double>>();
-			NormalizerCVValues[AnalysisTerm.DRn] = new Dictionary<AnalysisMode, PlateDataSet<double>>();
-			CalibratorCVValues[AnalysisTerm.DR] = new Dictionary<AnalysisMode, PlateDataSet<double>>();
-			CalibratorCVValues[AnalysisTerm.DRn] = new Dictionary<AnalysisMode, PlateDataSet<double>>();
+			m_averageCalibratorCtValues[AnalysisTerm.dR] = new PlateDataSet<double>();
+			m_averageCalibratorCtValues[AnalysisTerm.dRn] = new PlateDataSet<double>();
+			m_normalizerCtValues[AnalysisTerm.dR] = new PlateDataSet<double>();
+			m_normalizerCtValues[AnalysisTerm.dRn] = new PlateDataSet<double>();
+			NormalizerStandardDeviationValues[AnalysisTerm.dR] = new Dictionary<AnalysisMode, PlateDataSet<double>>();
+			NormalizerStandardDeviationValues[AnalysisTerm.dRn] = new Dictionary<AnalysisMode, PlateDataSet<double>>();
+			CalibratorStandardDeviationValues[AnalysisTerm.dR] = new Dictionary<AnalysisMode, PlateDataSet<double>>();
+			CalibratorStandardDeviationValues[AnalysisTerm.dRn] = new Dictionary<AnalysisMode, PlateDataSet<double>>();
+			NormalizerCVValues[AnalysisTerm.dR] = new Dictionary<AnalysisMode, PlateDataSet<double>>();
+			NormalizerCVValues[AnalysisTerm.dRn] = new Dictionary<AnalysisMode, PlateDataSet<double>>();
+			CalibratorCVValues[AnalysisTerm.dR] = new Dictionary<AnalysisMode, PlateDataSet<double>>();
+			CalibratorCVValues[AnalysisTerm.dRn] = new Dictionary<AnalysisMode, PlateDataSet<double>>();
 			IsCalibratorNormalizersExist = new Dictionary<int, bool>();
 			}
 

@@ -141,7 +141,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
             this.ScatterPlotResults = new Dictionary<int, List<ScatterPoint>>();
             this.ThresholdFluoroscenceValues = new Dictionary<AnalysisTerm, PlateDataSet<double>>();
-            this.AnalysisType = AnalysisResultType.ScatterPlotResult;
+            this.AnalysisType = AnalysisResultType.ScatterPlotAnalysisResult;
 
             // Attach all handlers
             if (multiPlateRunScreenSetModel != null)
@@ -541,7 +541,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                 // Raised once after all plates are processed, even when every plate failed
                 // validation.
                 AnalysisResultEventArgs e = 
-                    new AnalysisResultEventArgs(AnalysisResultType.ScatterPlotResult);
+                    new AnalysisResultEventArgs(AnalysisResultType.ScatterPlotAnalysisResult);
 
                 this.OnAnalysisResultChanged(e);
             }
@@ -798,7 +798,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
             bool isRequired = false;
             switch(m_scatterPointType)
             {
-                case AnalysisTerm.AverageDE:
+                case AnalysisTerm.dRn:
                 case AnalysisTerm.NrcnMinusScatterPoint:
                 case AnalysisTerm.DrcnMinusScatterPoint:
                 case AnalysisTerm.EndpointNormRFU:
@@ -964,11 +964,11 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                 // For Ct-type terms, the coordinates depend on the call group, so an uncalled
                 // allele is parked at the edge instead of plotting a missing value. Other terms
                 // plot the raw values of both dyes.
-                if (this.ScatterPointType == AnalysisTerm.AverageCT || this.ScatterPointType == AnalysisTerm.AverageDE)
+                if (this.ScatterPointType == AnalysisTerm.dR || this.ScatterPointType == AnalysisTerm.dRn)
                 {
                     switch (point.AlleleGroup)
                     {
-                        case AlleleGroup.AlleleA_Call:
+                        case AlleleGroup.AlleleA:
                             point.XValue =
                                 this.GetPointData(
                                         term,
@@ -980,7 +980,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                             // threshold cycle.
                             point.YValue = this.GetLastCycleNumber(plateIndex) + 1;
                             break;
-                        case AlleleGroup.AlleleB_Call:
+                        case AlleleGroup.AlleleB:
                             point.YValue =
                                 this.GetPointData(
                                         term,
@@ -991,7 +991,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                             // cycle, so it sits beyond every called point.
                             point.XValue = this.GetLastCycleNumber(plateIndex) + 1;
                             break;
-                        case AlleleGroup.Both_Calls:
+                        case AlleleGroup.AlleleBoth:
                             point.XValue =
                                 this.GetPointData(
                                         term,
@@ -1005,7 +1005,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                                         alleleBWellIndex,
                                         this.GetDyeIndex(plateIndex, alleleBWellIndex, this.AlleleB));
                             break;
-                        case AlleleGroup.None:
+                        case AlleleGroup.AlleleNone:
                             // Neither allele is called, so both axes are pinned to the
                             // last-cycle-plus-one corner of the plot.
                             point.XValue = this.GetLastCycleNumber(plateIndex) + 1;
@@ -1035,7 +1035,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
         private AlleleGroup GetAlleleGroup(int plateIndex, int alleleAWellIndex, int alleleBWellIndex)
         {
-            AlleleGroup alleleGroup = AlleleGroup.None;
+            AlleleGroup alleleGroup = AlleleGroup.AlleleNone;
 
             IPlateProtocolModel plateProtocol =
                 m_multiPlateRunScreenSetModel[plateIndex].PlateSetupScreenModel.PlateProtocol;
@@ -1060,19 +1060,19 @@ namespace Agilent.AriaMx.Model.Analysis.Results
             // is None.
             if (alleleACall == FinalCallResult.Called && alleleBCall == FinalCallResult.Called)
             {
-                alleleGroup = AlleleGroup.Both_Calls;
+                alleleGroup = AlleleGroup.AlleleBoth;
             }
             else if (alleleACall == FinalCallResult.Called)
             {
-                alleleGroup = AlleleGroup.AlleleA_Call;
+                alleleGroup = AlleleGroup.AlleleA;
             }
             else if (alleleBCall == FinalCallResult.Called)
             {
-                alleleGroup = AlleleGroup.AlleleB_Call;
+                alleleGroup = AlleleGroup.AlleleB;
             }
             else
             {
-                alleleGroup = AlleleGroup.None;
+                alleleGroup = AlleleGroup.AlleleNone;
             }
 
             return alleleGroup;
@@ -1096,17 +1096,17 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                 case ProtocolType.RealTimeMelt:
                     switch (analysisTermType)
                     {
-                        case AnalysisTerm.AverageCT:
+                        case AnalysisTerm.dR:
                         case AnalysisTerm.NrcnPlusScatterPoint:
                         case AnalysisTerm.DrcnPlusScatterPoint:
                         case AnalysisTerm.RatioOfRatiosScatterPoint:
-                            value = m_thresholdResult.ThresholdCycleResults[AnalysisTerm.AverageCT][plateIndex, wellIndex, pathIndex];
+                            value = m_thresholdResult.ThresholdCycleResults[AnalysisTerm.dR][plateIndex, wellIndex, pathIndex];
                             break;
 
-                        case AnalysisTerm.AverageDE:
+                        case AnalysisTerm.dRn:
                         case AnalysisTerm.NrcnMinusScatterPoint:
                         case AnalysisTerm.DrcnMinusScatterPoint:
-                            value = m_thresholdResult.ThresholdCycleResults[AnalysisTerm.AverageDE][plateIndex, wellIndex, pathIndex];
+                            value = m_thresholdResult.ThresholdCycleResults[AnalysisTerm.dRn][plateIndex, wellIndex, pathIndex];
                             break;
                     }
 
@@ -1290,7 +1290,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                                 baselineValue.Length >= MIN_PR_CONTROL_WELLS)
                             {
                                 int pathIndex = plateProtocol.GetPathForAssignedDye(dyeName);
-                                ErrorManager.SetErrorParameters(ErrorType.PValuesError, new WellPathErrorParam(plateIndex, wellIndex, pathIndex));
+                                ErrorManager.SetErrorParameters(ErrorType.PValueError, new WellPathErrorParam(plateIndex, wellIndex, pathIndex));
                                 if (dyeName == plateProtocol.ReferenceDye)
                                 {
                                     // The reference dye gets the marker value -2 and Increase set
@@ -1518,11 +1518,11 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                 case ProtocolType.RealTimeMelt:
                     switch (term)
                     {
-                        case AnalysisTerm.AverageCT:
-                            if (m_thresholdResult.ThresholdCycleResults[AnalysisTerm.AverageCT] != null &&
-                                m_thresholdResult.ThresholdCycleResults[AnalysisTerm.AverageCT].HasValue(plateIndex, wellNo, pathNo))
+                        case AnalysisTerm.dR:
+                            if (m_thresholdResult.ThresholdCycleResults[AnalysisTerm.dR] != null &&
+                                m_thresholdResult.ThresholdCycleResults[AnalysisTerm.dR].HasValue(plateIndex, wellNo, pathNo))
                             {
-                                result = m_thresholdResult.ThresholdCycleResults[AnalysisTerm.AverageCT][plateIndex, wellNo, pathNo];
+                                result = m_thresholdResult.ThresholdCycleResults[AnalysisTerm.dR][plateIndex, wellNo, pathNo];
                             }
 
                             // A missing threshold cycle is drawn at m_maxPointValue, which is the
@@ -1531,11 +1531,11 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                             result = double.IsNaN(result) ? m_maxPointValue : result + 1;
                             break;
 
-                        case AnalysisTerm.AverageDE:
-                            if (m_thresholdResult.ThresholdCycleResults[AnalysisTerm.AverageDE] != null &&
-                                m_thresholdResult.ThresholdCycleResults[AnalysisTerm.AverageDE].HasValue(plateIndex, wellNo, pathNo))
+                        case AnalysisTerm.dRn:
+                            if (m_thresholdResult.ThresholdCycleResults[AnalysisTerm.dRn] != null &&
+                                m_thresholdResult.ThresholdCycleResults[AnalysisTerm.dRn].HasValue(plateIndex, wellNo, pathNo))
                             {
-                                result = m_thresholdResult.ThresholdCycleResults[AnalysisTerm.AverageDE][plateIndex, wellNo, pathNo];
+                                result = m_thresholdResult.ThresholdCycleResults[AnalysisTerm.dRn][plateIndex, wellNo, pathNo];
                             }
 
                             // Same rule as AverageCT: a missing value becomes m_maxPointValue, and
@@ -1902,7 +1902,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
         {
             // Only P-value and scatter-plot errors are collected. The shared error dictionary gets
             // a well-path list for each type the first time that type occurs.
-            if (e.ErrorType == ErrorType.PValuesError || e.ErrorType == ErrorType.ScatterPlotError)
+            if (e.ErrorType == ErrorType.PValueError || e.ErrorType == ErrorType.ScatterPlotError)
             {
                 Dictionary<ErrorType, IErrorList> dyeErrors = m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisErrors;
                 if (!dyeErrors.ContainsKey(e.ErrorType))

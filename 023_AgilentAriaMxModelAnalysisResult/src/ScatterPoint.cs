@@ -1,6 +1,4 @@
 using Agilent.AriaMx.ModelNew.PlateSetup;
-using Agilent.AriaMx.ModelNew.PlateRunData;
-using Agilent.AriaMx.Utilities;
 
 namespace Agilent.AriaMx.Model.Analysis.Results
 {

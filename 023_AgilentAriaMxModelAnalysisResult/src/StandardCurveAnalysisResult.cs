@@ -13,6 +13,8 @@ using System.Windows;
 
 namespace Agilent.AriaMx.Model.Analysis.Results
 {
+    using Math = System.Math;
+
     /// <summary>
     /// The standard curve analysis result data.
     /// </summary>
@@ -79,7 +81,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
         {
             m_multiPlateModel = plateRun;
             m_thresholdResult = thresholdResult;
-            AnalysisType = AnalysisResultType.StandardCurve;
+            AnalysisType = AnalysisResultType.StandardCurveAnalysisResult;
             // The subscription is released in Dispose. Without that, the threshold result would
             // keep this object alive and keep recomputing it.
             thresholdResult.AnalysisResultChanged += ThresholdResult_AnalysisResultChanged;
@@ -90,7 +92,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
         }
 
         public StandardCurveAnalysisResult(MultiPlateRunScreenSetModel plateRun)
-            : this(plateRun, (ThresholdAnalysisResult)plateRun.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.Threshold])
+            : this(plateRun, (ThresholdAnalysisResult)plateRun.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult])
         {
         }
 
@@ -182,7 +184,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
         /// </summary>
         /// <param name="analysisMode">Analysis mode result to use for computation</param>
         /// <param name="wellType">The target type of the corresponding well being requested.</param>
-        /// <param name="thresholdType">The threshold type of the corresponding well. Should be <see cref="AnalysisTerm.Cq"/> or <see cref="AnalysisTerm.Ct"/>.</param>
+        /// <param name="thresholdType">The threshold type of the corresponding well. Should be <see cref="AnalysisTerm.dR"/> or <see cref="AnalysisTerm.dRn"/>.</param>
         /// <param name="plateIndex">The plate number of the corresponding well.</param>
         /// <param name="wellIndex">The well number of the corresponding well</param>
         /// <param name="targetName">The target to search in the well.</param>
@@ -219,7 +221,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
         /// Retrives the standard curve result data for the specified analysis condition and target.
         /// </summary>
         /// <param name="analysisMode">The selected analysis mode to use</param>
-        /// <param name="thresholdType">The threshold type of the standard curve result. Should be <see cref="AnalysisTerm.Cq"/> or <see cref="AnalysisTerm.Ct"/>.</param>
+        /// <param name="thresholdType">The threshold type of the standard curve result. Should be <see cref="AnalysisTerm.dR"/> or <see cref="AnalysisTerm.dRn"/>.</param>
         /// <param name="plateIndex">The plate number of the standard curve result</param>
         /// <param name="targetName">The target name</param>
         /// <returns>The standard curve result or null</returns>
@@ -342,7 +344,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                                             foreach (AnalysisTerm thresholdType in AnalysisTermSettings.ThresholdTermsCollection)
                                             {
                                                 // Skip computing for the reference dye
-                                                if(thresholdType != AnalysisTerm.Cr || m_multiPlateModel[plateIndex].PlateSetupScreenModel.PlateProtocol.HaveReferenceDye )
+                                                if(thresholdType != AnalysisTerm.dRn || m_multiPlateModel[plateIndex].PlateSetupScreenModel.PlateProtocol.HaveReferenceDye )
                                                 {
                                                     cyclecount = double.NaN;
 
@@ -401,7 +403,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                             foreach (AnalysisTerm thresholdType in AnalysisTermSettings.ThresholdTermsCollection)
                             {
                                 // Skip computing for the reference dye
-                                if (thresholdType != AnalysisTerm.Cr || m_multiPlateModel[plateIndex].PlateSetupScreenModel.PlateProtocol.HaveReferenceDye)
+                                if (thresholdType != AnalysisTerm.dRn || m_multiPlateModel[plateIndex].PlateSetupScreenModel.PlateProtocol.HaveReferenceDye)
                                 {
                                     ErrorManager.SetErrorParameters(ErrorType.ThresholdFluorescenceErrorType, new ThersholdFluroscenceErrorParam(plateIndex, thresholdType, dye));
                                     curve = m_plotData
@@ -455,7 +457,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                                 ErrorManager.SetErrorParameters(ErrorType.ThresholdFluorescenceErrorType, new ThersholdFluroscenceErrorParam(-1, thresholdType, dye));
                                 var combinedCurve = m_plotData
                                     .Where(p => p.WellType.Equals(QpcrWellType.STANDARD) && p.ThresholdType == thresholdType && p.AssignedDyeName == dye &&
-                                                (p.ThresholdType.Equals(AnalysisTerm.Cq) || (p.ThresholdType.Equals(AnalysisTerm.Cr) && m_multiPlateModel[p.PlateIndex].PlateSetupScreenModel.PlateProtocol.HaveReferenceDye)));
+                                                (p.ThresholdType.Equals(AnalysisTerm.dR) || (p.ThresholdType.Equals(AnalysisTerm.dRn) && m_multiPlateModel[p.PlateIndex].PlateSetupScreenModel.PlateProtocol.HaveReferenceDye)));
 
                                 if (computeConfidenceLevel)
                                 {
@@ -499,7 +501,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
                     // Raised only after all results are stored, so listeners read a complete
                     // result set.
-                    OnAnalysisResultChanged(new AnalysisResultEventArgs(AnalysisResultType.StandardCurve));
+                    OnAnalysisResultChanged(new AnalysisResultEventArgs(AnalysisResultType.StandardCurveAnalysisResult));
                 }
             }
             finally
@@ -907,7 +909,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
         public double GetPopulationDistributionQuantity(int plateIndex, int wellIndex, string targetName = SYBR_DYENAME)
         {
             // The population quantity is read from the combined-mode Cr curve for unknown wells.
-            double quantity = GetQuantity(AnalysisMode.StandardCurveRelativeQuantitation, QpcrWellType.UNKNOWN, AnalysisTerm.Cr, plateIndex, wellIndex, targetName);
+            double quantity = GetQuantity(AnalysisMode.StandardCurveRelativeQuantitation, QpcrWellType.UNKNOWN, AnalysisTerm.dRn, plateIndex, wellIndex, targetName);
             // A selected well without a quantity counts as 0. An unselected well stays NaN and is
             // therefore culled.
             if (double.IsNaN(quantity) && m_multiPlateModel[plateIndex].PlateSetupScreenModel.ShallowPlateSelection.IsSelected(wellIndex))

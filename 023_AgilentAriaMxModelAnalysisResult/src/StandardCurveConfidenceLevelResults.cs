@@ -18,9 +18,9 @@ namespace Agilent.AriaMx.Model.Analysis.Results
             List<PointF> upperConfidence)
             : base()
         {
-            // Only the CtSensitivity and CtR1 threshold types are accepted, and the plate index
+            // Only the dR and dRn threshold types are accepted, and the plate index
             // must not be negative.
-            AssertOps.IsTrue(thresholdType == AnalysisTerm.CtSensitivity || thresholdType == AnalysisTerm.CtR1);
+            AssertOps.IsTrue(thresholdType == AnalysisTerm.dR || thresholdType == AnalysisTerm.dRn);
             AssertOps.IsTrue(plateIndex >= 0);
 
             this.ThresholdType  = thresholdType;

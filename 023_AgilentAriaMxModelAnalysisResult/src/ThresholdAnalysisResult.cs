@@ -1,4 +1,3 @@
-using Agilent.AriaMx.Analysis;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.ExceptionHandling;
 using Agilent.AriaMx.Math;
@@ -21,7 +20,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
         {
             m_wellResult = wellResult;
             m_multiPlateRunScreenSetModel = multiPlateRunScreenSetModel;
-            AnalysisType = AnalysisResultType.THRESHOLD;
+            AnalysisType = AnalysisResultType.ThresholdAnalysisResult;
 
             m_multiPlateRunScreenSetModel.PlateAdded += new EventHandler(multiPlateRunScreenSetModel_PlateAdded);
             m_multiPlateRunScreenSetModel.PlateRemoved += new EventHandler(multiPlateRunScreenSetModel_PlateRemoved);
@@ -42,7 +41,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
             // Lock states are loaded from each plate's control table before any threshold is
             // computed, so locked targets keep their stored values in the computation below.
-            foreach (var plateRun in multiPlateRunScreenSetModel)
+            foreach (SinglePlateRunScreenSetModel plateRun in multiPlateRunScreenSetModel)
             {
                 foreach (ThresholdFluorescenceControlData data in plateRun.AnalysisScreenModel.ThresholdFluorescenceDataCollection)
                 {
@@ -53,7 +52,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
             // Threshold values are computed for every control entry of every plate at
             // construction, which also creates the threshold data and attaches its change
             // handlers.
-            foreach (var plateRun in multiPlateRunScreenSetModel)
+            foreach (SinglePlateRunScreenSetModel plateRun in multiPlateRunScreenSetModel)
             {
                 plateRun.AnalysisScreenModel.AnalysisCriteria.ThresholdAnalysisSettingChanged += AnalysisCriteria_ThresholdAnalysisSettingChanged;
                 foreach (ThresholdFluorescenceControlData  controlData in plateRun.AnalysisScreenModel.ThresholdFluorescenceDataCollection)
@@ -64,10 +63,10 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
             // Dye efficiencies are tracked only for quantitative protocols, judged by the first
             // plate; this assumes the set holds at least one plate.
-            if (m_multiPlateRunScreenSetModel[0].CurrentProtocolType == ProtocolType.Quantitative)
+            if (m_multiPlateRunScreenSetModel[0].CurrentProtocolType == ProtocolType.QuantitativePCR)
             {
                 ComputeDyeEfficiency();
-                foreach (var plateRun in multiPlateRunScreenSetModel)
+                foreach (SinglePlateRunScreenSetModel plateRun in multiPlateRunScreenSetModel)
                 {
                     // Changes to dye assignments re-sync the efficiency list; plates added later
                     // get the same handler in multiPlateRunScreenSetModel_PlateAdded.
@@ -120,7 +119,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
         public void ComputeDyeEfficiency()
         {
             bool changed = false;
-            foreach (var plateRunModel in m_multiPlateRunScreenSetModel)
+            foreach (SinglePlateRunScreenSetModel plateRunModel in m_multiPlateRunScreenSetModel)
             {
                 AnalysisSettings settings = plateRunModel.AnalysisScreenModel;
                 string refDye = plateRunModel.PlateSetupScreenModel.PlateProtocol.ReferenceDye;
@@ -194,7 +193,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                 }
                 // The flag tells listeners whether thresholds were recalculated or kept; the
                 // well-result handler passes false when threshold updates are ignored.
-                AnalysisResultEventArgs eventArgs = new ThresholdAnalysisResultEventArgs(AnalysisResultType.THRESHOLD){RecalculcateThreshold = recalculateThreshold};
+                AnalysisResultEventArgs eventArgs = new ThresholdAnalysisResultEventArgs(AnalysisResultType.ThresholdAnalysisResult){RecalculcateThreshold = recalculateThreshold};
                 OnAnalysisResultChanged(eventArgs);
             }
             else
@@ -211,7 +210,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                         }
                     }
                 }
-                AnalysisResultEventArgs eventArgs = new ThresholdAnalysisResultEventArgs(AnalysisResultType.THRESHOLD) { RecalculcateThreshold = recalculateThreshold };
+                AnalysisResultEventArgs eventArgs = new ThresholdAnalysisResultEventArgs(AnalysisResultType.ThresholdAnalysisResult) { RecalculcateThreshold = recalculateThreshold };
                 OnAnalysisResultChanged(eventArgs);
             }
         }
@@ -273,7 +272,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                     // below.
                     ThresholdFluorescenceResults[rType][plateIndex, dyeName] = thresholdFluorescence;
 
-                    AnalysisResultEventArgs eventArgs = new ThresholdAnalysisResultEventArgs(AnalysisResultType.THRESHOLD) { RecalculcateThreshold = true, Target = dyeName };
+                    AnalysisResultEventArgs eventArgs = new ThresholdAnalysisResultEventArgs(AnalysisResultType.ThresholdAnalysisResult) { RecalculcateThreshold = true, Target = dyeName };
                     OnAnalysisResultChanged(eventArgs);
                 }
             }
@@ -349,7 +348,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
             }
             double fluorescence = ComputeThresholdFluorescenceValue(singlePlateRun, rType, dyeName);
 
-            AnalysisResultEventArgs eventArgs = new ThresholdAnalysisResultEventArgs(AnalysisResultType.THRESHOLD) { RecalculcateThreshold = true, Target = dyeName };
+            AnalysisResultEventArgs eventArgs = new ThresholdAnalysisResultEventArgs(AnalysisResultType.ThresholdAnalysisResult) { RecalculcateThreshold = true, Target = dyeName };
             OnAnalysisResultChanged(eventArgs);
             return fluorescence;
         }
@@ -435,7 +434,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                                     ErrorManager.SetErrorParameters(ErrorType.THRESHOLD_CYCLE,
                                                                     new WellPathErrorParam(plateIndex, wellIndex,
                                                                                            opticalPathIndex));
-                                    if (rType == AnalysisTerm.QFLUOR)
+                                    if (rType == AnalysisTerm.dR)
                                     {
                                         double threshold = double.NaN;
                                         if (m_wellResult.DRValues[plateIndex, wellIndex, opticalPathIndex] != null &&
@@ -487,7 +486,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                                                 threshold;
                                         }
                                     }
-                                    else if (rType == AnalysisTerm.RNFLUOR && setup.PlateProtocol.ReferenceDyeIndex != -1)
+                                    else if (rType == AnalysisTerm.dRn && setup.PlateProtocol.ReferenceDyeIndex != -1)
                                     {
                                         double thresholdCycle = double.NaN;
                                         if (m_wellResult.DRnValues[plateIndex, wellIndex, opticalPathIndex] != null &&
@@ -642,9 +641,9 @@ namespace Agilent.AriaMx.Model.Analysis.Results
             PlateSetupScreenModel setup = singlePlateRun.PlateSetupScreenModel;
             int referenceDyeIndex = setup.PlateProtocol.ReferenceDyeIndex;
 
-            // Only QFLUOR and RNFLUOR thresholds are computed, and RNFLUOR only when the protocol
+            // Only dR and dRn thresholds are computed, and dRn only when the protocol
             // has a reference dye (index not -1); every other case stores NaN for this target.
-            if (rType == AnalysisTerm.QFLUOR || (rType == AnalysisTerm.RNFLUOR && referenceDyeIndex != -1))
+            if (rType == AnalysisTerm.dR || (rType == AnalysisTerm.dRn && referenceDyeIndex != -1))
             {
                 // The ThresholdFluorescenceData for a term is created on first use and its change
                 // handler is attached once, so Dispose detaches it only for terms present in the
@@ -673,7 +672,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                         // well that is not selected contributes no curve.
                         if (setup.PlateProtocol[controlWells[i]][j].AssignedDyeName == dyeName && (setup.ShallowPlateSelection[controlWells[i]]))
                         {
-                            if (rType == AnalysisTerm.QFLUOR)
+                            if (rType == AnalysisTerm.dR)
                             {
                                 if (settings.AnalysisCriteria.UseReplicates)
                                 {
@@ -688,7 +687,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                                             wellResult.DRValues[plateIndex, controlWells[i], j].Data;
                                 }
                             }
-                            else if (rType == AnalysisTerm.RNFLUOR)
+                            else if (rType == AnalysisTerm.dRn)
                             {
                                 if (settings.AnalysisCriteria.UseReplicates)
                                 {
@@ -792,7 +791,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                     for (int j = 0; j < setup.PlateProtocol[i].OpticalPathList.ElementCount; j++)
                     {
                         if (setup.PlateProtocol[controlWells[i]][j].AssignedDyeName != dyeName) continue; //to find allelA wells with target allele B 
-                        if (rType == AnalysisTerm.QFLUOR)
+                        if (rType == AnalysisTerm.dR)
                         {
                             if (settings.AnalysisCriteria.UseReplicates)
                             {
@@ -813,7 +812,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                                 break;
                             }
                         }
-                        else if (rType == AnalysisTerm.RNFLUOR)
+                        else if (rType == AnalysisTerm.dRn)
                         {
                             if (settings.AnalysisCriteria.UseReplicates)
                             {
@@ -899,7 +898,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                     // Both per-plate handlers are detached from every plate still in the set, even
                     // if they were attached only for quantitative protocols; removing a handler
                     // that was never attached has no effect.
-                    foreach (var plateRunScreensSetModel in m_multiPlateRunScreenSetModel)
+                    foreach (SinglePlateRunScreenSetModel plateRunScreensSetModel in m_multiPlateRunScreenSetModel)
                     {
                         plateRunScreensSetModel.PlateSetupScreenModel.PlateProtocol.ElementCollectionChanged -= PlateProtocol_ElementCollectionChanged;
                         plateRunScreensSetModel.AnalysisScreenModel.AnalysisCriteria.ThresholdAnalysisSettingChanged -= AnalysisCriteria_ThresholdAnalysisSettingChanged;

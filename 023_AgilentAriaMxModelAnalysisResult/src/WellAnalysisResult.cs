@@ -147,7 +147,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
             }
 
 
-            AnalysisType = AnalysisResultType.Fluorescence;
+            AnalysisType = AnalysisResultType.WellAnalysisResult;
 
             r_rValues = new WellAnalysisResultDataCollection();
 
@@ -616,7 +616,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                 // computed, a second event for cycle 7 is skipped and cycle 8 triggers a
                 // recompute.
                 if (m_currentPlateRunInstrumentDataObject != null && (
-                        (e1.DataCollectionIndicator == InstrumentDataCollectionProgress.NewCycle &&
+                        (e1.DataCollectionIndicator == InstrumentDataCollectionProgress.InProgress &&
                          e1.CycleIndex > this.m_oldCycleNumber)
                         || e1.DataCollectionIndicator == InstrumentDataCollectionProgress.DataStructureChanged
                         )
@@ -986,7 +986,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
                             IDoubleVector originalData = null;
 
-                            if (analysisCriteria.AmpSegmentElementType == SegmentElement.Acquisition)
+                            if (analysisCriteria.AmpSegmentElementType == SegmentElement.Plateau)
                             {
                                 originalData = fluorescenceData.WellData[wellIndex].PathData[path].GetPlateauCycleValues();
 
@@ -1297,7 +1297,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
         {
             if (AnalysisResultChanged != null)
             {
-                AnalysisResultChanged(this, new AnalysisResultEventArgs(AnalysisResultType.Fluorescence));
+                AnalysisResultChanged(this, new AnalysisResultEventArgs(AnalysisResultType.WellAnalysisResult));
             }
 
         }

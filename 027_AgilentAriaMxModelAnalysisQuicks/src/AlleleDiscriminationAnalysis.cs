@@ -17,10 +17,10 @@ namespace Agilent.AriaMx.Model.Analysis.QuickstartAnalysis
 
             // The final call result takes the scatter plot only when the allele group was added
             // for that protocol.
-            if (this.AnalysisResults.ContainsKey(AnalysisResultType.ScatterPlotResult))
+            if (this.AnalysisResults.ContainsKey(AnalysisResultType.ScatterPlotAnalysisResult))
             {
-                ((FinalCallAnalysisResult)AnalysisResults[AnalysisResultType.FinalCallResult]).ScatterPlotAnalysisResult =
-                    ((ScatterPlotAnalysisResult)AnalysisResults[AnalysisResultType.ScatterPlotResult]);
+                ((FinalCallAnalysisResult)AnalysisResults[AnalysisResultType.FinalCallAnalysisResult]).ScatterPlotAnalysisResult =
+                    ((ScatterPlotAnalysisResult)AnalysisResults[AnalysisResultType.ScatterPlotAnalysisResult]);
             }
         }
     }

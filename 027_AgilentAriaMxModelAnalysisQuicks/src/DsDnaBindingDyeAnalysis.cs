@@ -10,7 +10,7 @@ namespace Agilent.AriaMx.Model.Analysis.QuickstartAnalysis
         {
             // Uses the probe based standard curve and also adds a melt curve, which the
             // fluorescent probe setup does not.
-            this.AddAnalysisResults(Configuration.ProtocolType.DsDNABindingDye);
+            this.AddAnalysisResults(Configuration.ProtocolType.QPCRdsDNABindingDye);
         }
     }
 }

@@ -11,7 +11,7 @@ namespace Agilent.AriaMx.Model.Analysis.QuickstartAnalysis
             : base(multiPlateRunModel)
         {
             // Adds only the standard curve to the base results, with no melt curve.
-            this.AddAnalysisResults(Configuration.ProtocolType.FluorescentProbe);
+            this.AddAnalysisResults(Configuration.ProtocolType.QPCRFluorescentProbe);
         }
 
         #endregion

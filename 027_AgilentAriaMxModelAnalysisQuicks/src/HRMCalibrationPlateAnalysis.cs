@@ -13,7 +13,7 @@ namespace Agilent.AriaMx.Model.Analysis.QuickstartAnalysis
         {
             // The base constructor skips the shared results for a calibration plate, so only the
             // melt results are added here.
-            this.AddAnalysisResults(Configuration.ProtocolType.HighResolutionMeltCalibration);
+            this.AddAnalysisResults(Configuration.ProtocolType.HRMCalibrationPlate);
         }
 
         #endregion

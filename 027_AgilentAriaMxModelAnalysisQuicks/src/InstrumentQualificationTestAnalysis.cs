@@ -10,7 +10,7 @@ namespace Agilent.AriaMx.Model.Analysis.QuickstartAnalysis
         {
             // Set up exactly like the fluorescent probe analysis, with the standard curve added to
             // the base results.
-            this.AddAnalysisResults(Configuration.ProtocolType.FluorescentProbe);
+            this.AddAnalysisResults(Configuration.ProtocolType.QPCRFluorescentProbe);
         }
     }
 }

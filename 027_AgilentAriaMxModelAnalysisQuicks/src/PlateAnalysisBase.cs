@@ -70,7 +70,7 @@ namespace Agilent.AriaMx.Model.Analysis.QuickstartAnalysis
         private void InitializeAnalysisResults()
         {
 			// Only plate 0 is checked; with no plates the full set of results is still built.
-			if (m_multiPlateRunModel.PlateCount > 0 && (m_multiPlateRunModel[0].CurrentProtocolType == ProtocolType.HighResolutionMeltCalibration))
+			if (m_multiPlateRunModel.PlateCount > 0 && (m_multiPlateRunModel[0].CurrentProtocolType == ProtocolType.HRMCalibrationPlate))
 			{
 				return;
 			}
@@ -89,10 +89,10 @@ namespace Agilent.AriaMx.Model.Analysis.QuickstartAnalysis
 
 
             // The keys must be unique, because Add throws on a duplicate.
-            this.AnalysisResults.Add(AnalysisResultType.WellResult, wellResult);
-            this.AnalysisResults.Add(AnalysisResultType.ThresholdResult, thresholdResult);
-            this.AnalysisResults.Add(AnalysisResultType.FinalCallResult, finalCallResult);
-            this.AnalysisResults.Add(AnalysisResultType.TextReportResult, textReportResult);
+            this.AnalysisResults.Add(AnalysisResultType.WellAnalysisResult, wellResult);
+            this.AnalysisResults.Add(AnalysisResultType.ThresholdAnalysisResult, thresholdResult);
+            this.AnalysisResults.Add(AnalysisResultType.FinalCallAnalysisResult, finalCallResult);
+            this.AnalysisResults.Add(AnalysisResultType.TextReportAnalysisResult, textReportResult);
         }
 
         /// <summary>
@@ -104,7 +104,7 @@ namespace Agilent.AriaMx.Model.Analysis.QuickstartAnalysis
             // it reports.
             if (result is FinalCallAnalysisResult) 
             {
-                return AnalysisResults[AnalysisResultType.FinalCallResult];
+                return AnalysisResults[AnalysisResultType.FinalCallAnalysisResult];
             }
 
             // Returns null when the type has no entry, which listeners receive as the event's
@@ -130,28 +130,28 @@ namespace Agilent.AriaMx.Model.Analysis.QuickstartAnalysis
                     {
                         // Melt curve should be done separately due to its different way of handling the plate
                         // specifically, it needs to handle all plates combined for submasters.
-                        this.AddAnalysisResults(AnalysisResultsGroup.AlleleDiscrimination);
+                        this.AddAnalysisResults(AnalysisResultsGroup.ScatterPlot);
                         this.AddMeltCurveAnalysisResult();
                     }
                     break;
                 case ProtocolType.ComparativeQuantitation:
                     {
-                        this.AddAnalysisResults(AnalysisResultsGroup.RelativeQuantitation);
+                        this.AddAnalysisResults(AnalysisResultsGroup.RelativeQuantityAndErrorBars);
                         this.AddMeltCurveAnalysisResult();
                     }
                     break;
-                case ProtocolType.DsDNABindingDye:
+                case ProtocolType.QPCRdsDNABindingDye:
                     {
-                        this.AddAnalysisResults(AnalysisResultsGroup.ProbeBasedQuantitation);
+                        this.AddAnalysisResults(AnalysisResultsGroup.StandardCurve);
                         this.AddMeltCurveAnalysisResult();
                     }
                     break;
-                case ProtocolType.FluorescentProbe:
+                case ProtocolType.QPCRFluorescentProbe:
                     {
-                        this.AddAnalysisResults(AnalysisResultsGroup.ProbeBasedQuantitation);
+                        this.AddAnalysisResults(AnalysisResultsGroup.StandardCurve);
                     }
                     break;
-                case ProtocolType.HighResolutionMeltCalibration:
+                case ProtocolType.HRMCalibrationPlate:
                     {
                         this.AddMeltCurveAnalysisResult();
                     }
@@ -167,61 +167,61 @@ namespace Agilent.AriaMx.Model.Analysis.QuickstartAnalysis
         {
             switch (analysisResultGroup)
             {
-                case AnalysisResultsGroup.ProbeBasedQuantitation:
+                case AnalysisResultsGroup.StandardCurve:
                     {
-                        if (!this.AnalysisResults.ContainsKey(AnalysisResultType.StandardCurveResult))
+                        if (!this.AnalysisResults.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult))
                         {
                             /* Standard Curve */
-                            StandardCurveAnalysisResult standardCurveResult = new StandardCurveAnalysisResult(m_multiPlateRunModel, (ThresholdAnalysisResult)this.AnalysisResults[AnalysisResultType.ThresholdResult]);
+                            StandardCurveAnalysisResult standardCurveResult = new StandardCurveAnalysisResult(m_multiPlateRunModel, (ThresholdAnalysisResult)this.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult]);
                             standardCurveResult.AnalysisResultChanged += Result_AnalysisResultChanged;
-                            this.AnalysisResults.Add(AnalysisResultType.StandardCurveResult, standardCurveResult);
+                            this.AnalysisResults.Add(AnalysisResultType.StandardCurveAnalysisResult, standardCurveResult);
                         }
                     }
                     break;
-                case AnalysisResultsGroup.RelativeQuantitation:
+                case AnalysisResultsGroup.RelativeQuantityAndErrorBars:
                     {
-                        if (!this.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantityResult))
+                        if (!this.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantityAnalysisResult))
                         {
                             // Depends on the threshold and well results from the constructor, so
                             // it fails after a calibration setup.
                             RelativeQuantityAnalysisResult relativeQuantResult = 
                                 new RelativeQuantityAnalysisResult(m_multiPlateRunModel, 
-                                (ThresholdAnalysisResult)this.AnalysisResults[AnalysisResultType.ThresholdResult], 
-                                (WellAnalysisResult)this.AnalysisResults[AnalysisResultType.WellResult]);
+                                (ThresholdAnalysisResult)this.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult], 
+                                (WellAnalysisResult)this.AnalysisResults[AnalysisResultType.WellAnalysisResult]);
                             relativeQuantResult.AnalysisResultChanged += Result_AnalysisResultChanged;
-                            this.AnalysisResults.Add(AnalysisResultType.RelativeQuantityResult, relativeQuantResult);
+                            this.AnalysisResults.Add(AnalysisResultType.RelativeQuantityAnalysisResult, relativeQuantResult);
 
                             // Built from the relative quantity result, so it is added and removed
                             // along with it.
                             ErrorBarsAnalysisResult errorBarResult = new ErrorBarsAnalysisResult(m_multiPlateRunModel, relativeQuantResult);
                             errorBarResult.AnalysisResultChanged += Result_AnalysisResultChanged;
-                            this.AnalysisResults.Add(AnalysisResultType.ErrorBarsResult, errorBarResult);
+                            this.AnalysisResults.Add(AnalysisResultType.ErrorBarsAnalysisResult, errorBarResult);
                         }
                     }
                     break;
-                case AnalysisResultsGroup.AlleleDiscrimination:
+                case AnalysisResultsGroup.ScatterPlot:
                     {
-                        if (!this.AnalysisResults.ContainsKey(AnalysisResultType.ScatterPlotResult))
+                        if (!this.AnalysisResults.ContainsKey(AnalysisResultType.ScatterPlotAnalysisResult))
                         {
                             ScatterPlotAnalysisResult scatterPlotResult = new ScatterPlotAnalysisResult(m_multiPlateRunModel,
-                                (ThresholdAnalysisResult)this.AnalysisResults[AnalysisResultType.ThresholdResult],
-                                (WellAnalysisResult)this.AnalysisResults[AnalysisResultType.WellResult]);
+                                (ThresholdAnalysisResult)this.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult],
+                                (WellAnalysisResult)this.AnalysisResults[AnalysisResultType.WellAnalysisResult]);
                             scatterPlotResult.AnalysisResultChanged += Result_AnalysisResultChanged;
-                            this.AnalysisResults.Add(AnalysisResultType.ScatterPlotResult, scatterPlotResult);
+                            this.AnalysisResults.Add(AnalysisResultType.ScatterPlotAnalysisResult, scatterPlotResult);
                         }
                     }
                     break;
-                case AnalysisResultsGroup.AbsoluteQuantitation:
+                case AnalysisResultsGroup.TextReport:
                     {
-                        if (!this.AnalysisResults.ContainsKey(AnalysisResultType.TextReportResult))
+                        if (!this.AnalysisResults.ContainsKey(AnalysisResultType.TextReportAnalysisResult))
                         {
                             /* Text Report Analysis Results */
-                            TextReportAnalysisResults textReportResult = new TextReportAnalysisResults(m_multiPlateRunModel, (ThresholdAnalysisResult)this.AnalysisResults[AnalysisResultType.ThresholdResult]);
-                            this.AnalysisResults.Add(AnalysisResultType.TextReportResult, textReportResult);         
+                            TextReportAnalysisResults textReportResult = new TextReportAnalysisResults(m_multiPlateRunModel, (ThresholdAnalysisResult)this.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult]);
+                            this.AnalysisResults.Add(AnalysisResultType.TextReportAnalysisResult, textReportResult);         
                         }
                     }
                     break;
-                case AnalysisResultsGroup.MeltCurveAnalysis:
+                case AnalysisResultsGroup.MeltCurveAndDifferencePlots:
                     {
                         this.AddMeltCurveAnalysisResult();
                     }
@@ -237,27 +237,27 @@ namespace Agilent.AriaMx.Model.Analysis.QuickstartAnalysis
         {
             switch (analysisResultGroup)
             {
-                case AnalysisResultsGroup.ProbeBasedQuantitation:
+                case AnalysisResultsGroup.StandardCurve:
                     {
-                        this.RemoveAnalysisResults(AnalysisResultType.StandardCurveResult);
+                        this.RemoveAnalysisResults(AnalysisResultType.StandardCurveAnalysisResult);
                     }
                     break;
-                case AnalysisResultsGroup.RelativeQuantitation:
+                case AnalysisResultsGroup.RelativeQuantityAndErrorBars:
                     {
-                        this.RemoveAnalysisResults(AnalysisResultType.RelativeQuantityResult, AnalysisResultType.ErrorBarsResult);
+                        this.RemoveAnalysisResults(AnalysisResultType.RelativeQuantityAnalysisResult, AnalysisResultType.ErrorBarsAnalysisResult);
                     }
                     break;
-                case AnalysisResultsGroup.AlleleDiscrimination:
+                case AnalysisResultsGroup.ScatterPlot:
                     {
-                        this.RemoveAnalysisResults(AnalysisResultType.ScatterPlotResult);
+                        this.RemoveAnalysisResults(AnalysisResultType.ScatterPlotAnalysisResult);
                     }
                     break;
-                case AnalysisResultsGroup.AbsoluteQuantitation:
+                case AnalysisResultsGroup.TextReport:
                     {
-                        this.RemoveAnalysisResults(AnalysisResultType.TextReportResult);
+                        this.RemoveAnalysisResults(AnalysisResultType.TextReportAnalysisResult);
                     }
                     break;
-                case AnalysisResultsGroup.MeltCurveAnalysis:
+                case AnalysisResultsGroup.MeltCurveAndDifferencePlots:
                     {
                         this.RemoveMeltCurveAnalysisResult();
                     }
@@ -286,7 +286,7 @@ namespace Agilent.AriaMx.Model.Analysis.QuickstartAnalysis
         /// </summary>
         private void AddMeltCurveAnalysisResult()
         {
-            if (this.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurveResult))
+            if (this.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurveAnalysisResult))
             {
                 return;
             }
@@ -301,7 +301,7 @@ namespace Agilent.AriaMx.Model.Analysis.QuickstartAnalysis
                 m_meltResult.AnalysisResultChanged += Result_AnalysisResultChanged;
             }
             
-            this.AnalysisResults.Add(AnalysisResultType.MeltCurveResult, m_meltResult);
+            this.AnalysisResults.Add(AnalysisResultType.MeltCurveAnalysisResult, m_meltResult);
             this.AnalysisResults.Add(AnalysisResultType.DifferencePlotsResult, m_diffPlotsResult);
         }
 
@@ -309,7 +309,7 @@ namespace Agilent.AriaMx.Model.Analysis.QuickstartAnalysis
         {
             // Returns early when not registered, which also keeps the disposal below from running
             // on null fields.
-            if (!this.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurveResult)) 
+            if (!this.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurveAnalysisResult)) 
             {
                 return;
             }
@@ -320,7 +320,7 @@ namespace Agilent.AriaMx.Model.Analysis.QuickstartAnalysis
             }
             // The entries are removed before the objects are disposed, so the dictionary never
             // holds a disposed melt result.
-            this.AnalysisResults.Remove(AnalysisResultType.MeltCurveResult);
+            this.AnalysisResults.Remove(AnalysisResultType.MeltCurveAnalysisResult);
 
             this.AnalysisResults.Remove(AnalysisResultType.DifferencePlotsResult);
 

@@ -11,7 +11,7 @@ namespace Agilent.AriaMx.Model.Analysis.QuickstartAnalysis
         {
             // Uses the fluorescent probe set, not the SelfTest protocol case that adds a scatter
             // plot.
-            this.AddAnalysisResults(Configuration.ProtocolType.FluorescentProbe);
+            this.AddAnalysisResults(Configuration.ProtocolType.QPCRFluorescentProbe);
         }
     }
 }

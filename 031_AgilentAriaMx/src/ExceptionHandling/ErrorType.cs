@@ -132,6 +132,40 @@ namespace Agilent.AriaMx.ExceptionHandling
         /// <summary>
         /// Melting Temperature Error
         /// </summary>
-        MeltingTemperatureError
+        MeltingTemperatureError,
+        /// <summary>
+        /// Error types of the analysis results (part 023)
+        /// </summary>
+        ALL,
+        AdaptiveEndCycleFound,
+        AnalysisComputationErrorType,
+        AnalysisInvalid,
+        CompuationOfRFailed,
+        CompuationOfRampFailed,
+        CompuationOfRdashFailed,
+        CompuationOfRnDashFailed,
+        CompuationOfRnFailed,
+        ErrorBarsComputationError,
+        NormCVError,
+        NormCVErrorForDye,
+        NormStDevError,
+        NormStDevErrorForDye,
+        OneOrMoreWellPathContainsNull,
+        OneOrMoreWellPathContainsZero,
+        RQCAvgCommonError,
+        RQCAvgErrorForDye,
+        RQCAvgMinusStdError,
+        RQCAvgMinusStdErrorForDye,
+        RQCAvgPlusStdError,
+        RQCAvgPlusStdErrorForDye,
+        RQCErrorForDye,
+        RQCommonError,
+        ScatterPlotError,
+        SomeDyeControlErrorData,
+        SomeDyeModelErrorData,
+        StandardCurveComputationErrorType,
+        THRESHOLD_CALCULATION,
+        THRESHOLD_CYCLE,
+        ThresholdFluorescenceErrorType
     }
 }
