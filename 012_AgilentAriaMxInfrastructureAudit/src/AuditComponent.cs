@@ -10,5 +10,41 @@ namespace Agilent.AriaMx.Infrastructure.AuditTrailServices
 
         [LocalizeDescription("Analysis")]
         Analysis,
+
+        [LocalizeDescription("MeltCurveSettings")]
+        MeltCurveSettings,
+
+        [LocalizeDescription("UserInterface")]
+        UserInterface,
+
+        [LocalizeDescription("AnalysisSettings")]
+        AnalysisSettings,
+
+        [LocalizeDescription("WellEdit")]
+        WellEdit,
+
+        [LocalizeDescription("SettingsModel")]
+        SettingsModel,
+
+        [LocalizeDescription("ModifyData")]
+        ModifyData,
+
+        [LocalizeDescription("ReplicateSetWells")]
+        ReplicateSetWells,
+
+        [LocalizeDescription("DifferenceCurvePlot")]
+        DifferenceCurvePlot,
+
+        [LocalizeDescription("Undo")]
+        Undo,
+
+        [LocalizeDescription("SoftwareMethodSampleDetails")]
+        SoftwareMethodSampleDetails,
+
+        [LocalizeDescription("Dye")]
+        DYE,
+
+        [LocalizeDescription("PlateSetupWellSetting")]
+        PlateSetupWellSetting,
     }
 }

@@ -125,5 +125,20 @@ namespace Agilent.AriaMx.Infrastructure.AuditTrailServices
 
         [LocalizeDescription("Hetero")]
         Hetero,
+
+        /// <summary>
+        /// From here on the members are settings written with a two-state word.
+        /// </summary>
+        [LocalizeDescription("TreatAllReplicatesAsOneTarget")]
+        TreatAllReplicatesAsOneTarget,
+
+        [LocalizeDescription("ApplyFoldChange")]
+        ApplyFoldChange,
+
+        [LocalizeDescription("UseCt")]
+        UseCt,
+
+        [LocalizeDescription("IsManualAssignSelected")]
+        IsManualAssignSelected,
     }
 }

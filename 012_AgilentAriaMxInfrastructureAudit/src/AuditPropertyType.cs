@@ -131,6 +131,12 @@ namespace Agilent.AriaMx.Infrastructure.AuditTrailServices
         ConfidenceLevel,
 
         [LocalizeDescription("AuditCrosstalkCorrection")]
-        CrosstalkCorrection
+        CrosstalkCorrection,
+
+        [LocalizeDescription("ThresholdLock")]
+        ThresholdLock,
+
+        [LocalizeDescription("YAxisScale")]
+        YAxisScale
     }
 }

@@ -12,6 +12,11 @@ namespace Agilent.AriaMx.Infrastructure.AuditTrailServices
         AutoManual,
         HorizontalVertical,
         Log2Fold,
-        LockUnlock
+        LockUnlock,
+        SelectedOrUnselected,
+        ShowOrNot,
+        Standard,
+        NONE,
+        StringValue
     }
 }

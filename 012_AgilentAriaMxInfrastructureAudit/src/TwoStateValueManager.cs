@@ -101,6 +101,30 @@ namespace Agilent.AriaMx.Infrastructure.AuditTrailServices
                         text = LocalizationManager.Unlock;
                     }
                     break;
+                case TwoStateMode.SelectedOrUnselected:
+                    if (value)
+                    {
+                        text = LocalizationManager.Selected;
+                    }
+                    else
+                    {
+                        text = LocalizationManager.GetLocalizedString("Unselected");
+                    }
+                    break;
+                case TwoStateMode.ShowOrNot:
+                    if (value)
+                    {
+                        text = LocalizationManager.GetLocalizedString("Show");
+                    }
+                    else
+                    {
+                        text = LocalizationManager.GetLocalizedString("Hide");
+                    }
+                    break;
+                // The value itself, "True" or "False", unlocalized.
+                case TwoStateMode.StringValue:
+                    text = value.ToString();
+                    break;
             }
 
             return text;

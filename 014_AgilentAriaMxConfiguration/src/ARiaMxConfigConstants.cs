@@ -325,7 +325,121 @@ namespace Agilent.AriaMx.Configuration
         /// Self test protocol
         /// </summary>
         [global::System.ComponentModel.Description("Self Test")]
-        SelfTest
+        SelfTest,
+
+        /// <summary>
+        /// Allele discrimination with quantitation
+        /// </summary>
+        [global::System.ComponentModel.Description("Allele Discrimination And Quantitation")]
+        AlleleDiscriminationAndQuantitation,
+
+        /// <summary>
+        /// Allele discrimination with quantitation on FAM
+        /// </summary>
+        [global::System.ComponentModel.Description("Allele Discrimination And Quantitation FAM")]
+        AlleleDiscriminationAndQuantitationFAM,
+
+        /// <summary>
+        /// Power calibration
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        PowerCal,
+
+        /// <summary>
+        /// Verification calibration
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        VerifiCal,
+
+        /// <summary>
+        /// DNA binding dye analysis
+        /// </summary>
+        [global::System.ComponentModel.Description("QPCR")]
+        BindingDyeAnalysis,
+
+        /// <summary>
+        /// SNP QC curve check
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        SNPQCDRCCurvePlus,
+
+        /// <summary>
+        /// Quick start pre-run check
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        QuickstartPreRunCheck,
+
+        /// <summary>
+        /// Quick start post-run check
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        QuickstartPostRunCheck,
+
+        /// <summary>
+        /// Quick start filter calibration
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        QuickstartFilterCalibration,
+
+        /// <summary>
+        /// Quick start alignment
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        QuickstartAlignment,
+
+        /// <summary>
+        /// LED power calibration
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        LEDPowerCal,
+
+        /// <summary>
+        /// Radiometric calibration
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        RadiometricCal,
+
+        /// <summary>
+        /// Offset calibration
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        OffsetCal,
+
+        /// <summary>
+        /// Region of interest calibration
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        ROICal,
+
+        /// <summary>
+        /// Component calibration
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        ComponentCal,
+
+        /// <summary>
+        /// Verification QC
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        VerifiQC,
+
+        /// <summary>
+        /// Verification pre-run check
+        /// </summary>
+        [global::System.ComponentModel.Description("Self Test")]
+        VerifiPreRunCheck,
+
+        /// <summary>
+        /// Quick start quantitative PCR
+        /// </summary>
+        [global::System.ComponentModel.Description("Quantitative PCR")]
+        QuantitativePCR_Quick,
+
+        /// <summary>
+        /// Quick start allele discrimination
+        /// </summary>
+        [global::System.ComponentModel.Description("Allele Discrimination")]
+        Allelic_Discrimination_Quick
     }
 
     #endregion

@@ -442,23 +442,32 @@ namespace Agilent.AriaMx.Communication
             {
                 Int32 result = 0;
                 UInt16 aPid = (ushort)System.Diagnostics.Process.GetCurrentProcess().Id;
+                // A new entry is made before the request goes out, since the service may report the
+                // connection before ConnectToSocket returns; it is taken out again if nothing was sent.
+                bool isNewConnection = !m_listInstrumentConnections.ContainsKey(serverip);
+                if (isNewConnection)
+                {
+                    InstrumentConnection insConnection = new InstrumentConnection();
+                    insConnection.CommunicatorType = communicatorServiceType;
+                    insConnection.Connected = InstrumentState.Pending;
+                    insConnection.IsRunning = InstrumentState.No;
+                    insConnection.ServerIP = serverip;
+                    insConnection.ServerPort = serverport;
+                    insConnection.ServerMAC = "";
+                    m_listInstrumentConnections.Add(serverip, insConnection);
+                }
                 result = m_instrumentCommunicatorService[communicatorServiceType].ConnectToSocket(serverip, serverport, ServerMAC, aPid, withcapture);
+                if (result != 1 && isNewConnection)
+                {
+                    m_listInstrumentConnections.Remove(serverip);
+                }
 
                 // A result of 1 means the request went out. The entry is left Pending and the
                 // method returns Pending, never Yes, for a fresh connect.
                 if (result == 1)
                 {
-                    if (!m_listInstrumentConnections.ContainsKey(serverip))
+                    if (isNewConnection)
                     {
-                        InstrumentConnection insConnection = new InstrumentConnection();
-                        insConnection.CommunicatorType = communicatorServiceType;
-                        insConnection.Connected = InstrumentState.Pending;
-                        insConnection.IsRunning = InstrumentState.No;
-                        insConnection.ServerIP = serverip;
-                        insConnection.ServerPort = serverport;
-                        insConnection.ServerMAC = "";
-                        m_listInstrumentConnections.Add(serverip, insConnection);
-
                         // The local simulated instrument always gets a Guest login, replacing any
                         // stored user name and level. It is CFRGuest in CFR compliance mode.
                         if (serverip == PC_IPAddress)

@@ -4,15 +4,10 @@ using System.IO;
 using System.Linq;
 using System.Net;
 
-using Agilent.AriaMx.Analysis;
 using Agilent.AriaMx.Configuration;
-using Agilent.AriaMx.ExperimentServices;
-using Agilent.AriaMx.Generic;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.ModelNew.PlateRun;
-using Agilent.AriaMx.PlateRun;
 using Agilent.AriaMx.PlateSetup;
-using Agilent.AriaMx.ThermalProfileSetup;
 using Agilent.AriaMx.Util;
 
 using Microsoft.Practices.ServiceLocation;
@@ -251,10 +246,10 @@ namespace Agilent.AriaMx.Infrastructure
                     case ProtocolType.QualificationTestResults:
                         experimentType = LocalizationManager.QualificationTestResultsExperimentType;
                         break;
-                    case ProtocolType.QpcrGreen:
+                    case ProtocolType.QPCRdsDNABindingDye:
                         experimentType = LocalizationManager.QPCRdsDNABindingDyeExperimentType;
                         break;
-                    case ProtocolType.QpcrProbe:
+                    case ProtocolType.QPCRFluorescentProbe:
                         experimentType = LocalizationManager.QPCRFluorescentProbeExperimentType;
                         break;
                     case ProtocolType.ComparativeQuantitation:
@@ -263,7 +258,7 @@ namespace Agilent.AriaMx.Infrastructure
                     case ProtocolType.UserDefined:
                         experimentType = LocalizationManager.UserDefined;
                         break;
-                    case ProtocolType.HRmCalArray:
+                    case ProtocolType.HRMCalibrationPlate:
                         experimentType = LocalizationManager.HRMCalibrationPlateExperimentType;
                         break;
                 }

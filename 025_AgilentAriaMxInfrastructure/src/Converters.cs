@@ -317,13 +317,13 @@ namespace Agilent.AriaMx.Infrastructure
                     if (state == "Selected")
                         return "/Agilent.AriaMx.Images;component/Images/QUANT PCR_C_53x53.png";
                     return "/Agilent.AriaMx.Images;component/Images/QUANT PCR_A_53x53.png";
-                case ProtocolType.RelativeQuantifcation:
+                case ProtocolType.ComparativeQuantitation:
                     if (state == "MouseOver")
                         return "/Agilent.AriaMx.Images;component/Images/COMPARTV_B_53x53.png";
                     if (state == "Selected")
                         return "/Agilent.AriaMx.Images;component/Images/COMPARTV_C_53x53.png";
                     return "/Agilent.AriaMx.Images;component/Images/COMPARTV_A_53x53.png";
-                case ProtocolType.Allelic_Discrimination:
+                case ProtocolType.AlleleDiscrimination:
                     if (state == "MouseOver")
                         return "/Agilent.AriaMx.Images;component/Images/ALLELE 1_B_53x53.png";
                     if (state == "Selected")
@@ -335,7 +335,7 @@ namespace Agilent.AriaMx.Infrastructure
                     if (state == "Selected")
                         return "/Agilent.AriaMx.Images;component/Images/ALLELE 2_C_53x53.png";
                     return "/Agilent.AriaMx.Images;component/Images/ALLELE 2_A_53x53.png";
-                case ProtocolType.UserDefinedQPCR:
+                case ProtocolType.UserDefined:
                     if (state == "MouseOver")
                         return "/Agilent.AriaMx.Images;component/Images/USER DEF_B_53x53.png";
                     if (state == "Selected")

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Agilent.AriaMx.Infrastructure.Enums.Converter;
 using Agilent.AriaMx.Localization;
 
 namespace Agilent.AriaMx.Infrastructure

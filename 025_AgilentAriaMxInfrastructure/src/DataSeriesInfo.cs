@@ -76,7 +76,7 @@ namespace Agilent.AriaMx.Infrastructure
                 RaisePropertyChanged(() => Tag);
             }
         }
-        public ChartSetting.SeriesInfo SeriesInfo { get; set; }
+        public ModelNew.Generic.ChartSetting.SeriesInfo SeriesInfo { get; set; }
         public string Label
         {
             get { return m_label; }

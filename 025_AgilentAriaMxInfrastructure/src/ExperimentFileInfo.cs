@@ -106,19 +106,19 @@ namespace Agilent.AriaMx.Infrastructure
         {
             switch (Protocol)
             {
-                case ProtocolType.Relative:
+                case ProtocolType.QPCRdsDNABindingDye:
                     ExperimentType = LocalizationManager.GetLocalizedString("QuantitativePCR");
                     ExperimentSubtype = LocalizationManager.GetLocalizedString("DNABindingDye");
                     break;
-                case ProtocolType.Standard:
+                case ProtocolType.QPCRFluorescentProbe:
                     ExperimentType = LocalizationManager.GetLocalizedString("QuantitativePCR");
                     ExperimentSubtype = LocalizationManager.GetLocalizedString("FluorescenceProbe");
                     break;
-                case ProtocolType.Comparative:
+                case ProtocolType.ComparativeQuantitation:
                     ExperimentType = LocalizationManager.GetLocalizedString("ComparativeQuantitation");
                     ExperimentSubtype = string.Empty;
                     break;
-                case ProtocolType.Genotyping:
+                case ProtocolType.AlleleDiscriminationRealTime:
                     ExperimentType = LocalizationManager.GetLocalizedString("AlleleDiscrimination");
                     // Reads the flag, so the flag must be set before Protocol for this subtype to
                     // be right.
@@ -126,19 +126,19 @@ namespace Agilent.AriaMx.Infrastructure
                         ? LocalizationManager.GetLocalizedString("FluorescenceProbe")
                         : LocalizationManager.GetLocalizedString("RealTimeWithHRM");
                     break;
-                case ProtocolType.GenotypingPlateRead:
+                case ProtocolType.AlleleDiscriminationPlateRead:
                     ExperimentType = LocalizationManager.GetLocalizedString("AlleleDiscrimination");
                     ExperimentSubtype = LocalizationManager.GetLocalizedString("PlateRead");
                     break;
-                case ProtocolType.Custom:
+                case ProtocolType.UserDefined:
                     ExperimentType = LocalizationManager.GetLocalizedString("UserDefined");
                     ExperimentSubtype = string.Empty;
                     break;
-                case ProtocolType.Qualification:
+                case ProtocolType.QualificationTestResults:
                     ExperimentType = LocalizationManager.GetLocalizedString("QualificationTest");
                     ExperimentSubtype = string.Empty;
                     break;
-                case ProtocolType.GenotypingNoPreRead:
+                case ProtocolType.AlleleDiscriminationFluorescenceProbe:
                     ExperimentType = LocalizationManager.GetLocalizedString("AlleleDiscrimination");
                     ExperimentSubtype = LocalizationManager.GetLocalizedString("FluorescenceProbe");
                     break;

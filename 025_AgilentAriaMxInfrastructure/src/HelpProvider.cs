@@ -3,7 +3,6 @@ namespace Agilent.AriaMx.Infrastructure
     using Agilent.AriaMx.Configuration;
     using Agilent.AriaMx.ModelNew.PlateRun;
     using Agilent.AriaMx.Util;
-    using Agilent.AriaMx.Util.UndoRedoServices;
     using global::System;
     using global::System.Collections.Specialized;
     using global::System.ComponentModel.Composition;
@@ -322,7 +321,7 @@ namespace Agilent.AriaMx.Infrastructure
                             // PlateCount is checked for the flag, but the protocol tests below
                             // still read experiment[0] even when there are no plates.
                             if (experiment.PlateCount > 0)
-                                bDNABindingDye = experiment[0].CurrentProtocolType == ProtocolType.QPCRDNABindingDye;
+                                bDNABindingDye = experiment[0].CurrentProtocolType == ProtocolType.QPCRdsDNABindingDye;
                             bool bMEA = false;
                             MEAExperimentService = ServiceLocator.Current.GetInstance<IExperimentService>();
                             bMEA = MEAExperimentService.IsSelectedExperimentSupportMEA;
@@ -334,7 +333,7 @@ namespace Agilent.AriaMx.Infrastructure
                                 // The assay type of the first plate picks the page. An assay type
                                 // not listed keeps the incoming contextID, which is known to be in
                                 // the mapping.
-                                if (experiment[0].CurrentProtocolType == ProtocolType.QPCRDNABindingDye)
+                                if (experiment[0].CurrentProtocolType == ProtocolType.QPCRdsDNABindingDye)
                                 {
                                     contextID = "PlateSetupQPCRDNABindingDye";
                                     HTMLPath = ContextPaths[contextID];
@@ -350,7 +349,7 @@ namespace Agilent.AriaMx.Infrastructure
                                     contextID = "PlateSetupAlleleDiscriminationRealTime";
                                     HTMLPath = ContextPaths[contextID];
                                 }
-                                else if (experiment[0].CurrentProtocolType == ProtocolType.AlleleDiscriminationFlourescentProbe)
+                                else if (experiment[0].CurrentProtocolType == ProtocolType.AlleleDiscriminationFluorescenceProbe)
                                 {
                                     contextID = "PlateSetupAlleleDiscriminationFluorescentProbe";
                                     HTMLPath = ContextPaths[contextID];
@@ -360,7 +359,7 @@ namespace Agilent.AriaMx.Infrastructure
                                     contextID = "PlateSetupComparativeQuantitation";
                                     HTMLPath = ContextPaths[contextID];
                                 }
-                                else if (experiment[0].CurrentProtocolType == ProtocolType.QualificationTest)
+                                else if (experiment[0].CurrentProtocolType == ProtocolType.QualificationTestResults)
                                 {
                                     contextID = "PlateSetupQualificationTest";
                                     HTMLPath = ContextPaths[contextID];
@@ -397,7 +396,7 @@ namespace Agilent.AriaMx.Infrastructure
                             ExperimentContainer = ServiceLocator.Current.GetInstance<IExperimentsContainer>();
                             var experiment = ExperimentContainer.GetExperiment(ExperimentService.SelectedExperimentKey) as MultiPlateRunScreenSetModel;
                             if (experiment.PlateCount > 0)
-                                bDNABindingDye = experiment[0].CurrentProtocolType == ProtocolType.QPCRDNABindingDye;
+                                bDNABindingDye = experiment[0].CurrentProtocolType == ProtocolType.QPCRdsDNABindingDye;
 
                             bool bMEA = false;
                             MEAExperimentService = ServiceLocator.Current.GetInstance<IExperimentService>();
@@ -405,7 +404,7 @@ namespace Agilent.AriaMx.Infrastructure
 
                             if ((!bDNABindingDye && !bMEA) || (bDNABindingDye && !bMEA))
                             {
-                                if (experiment[0].CurrentProtocolType == ProtocolType.QPCRDNABindingDye)
+                                if (experiment[0].CurrentProtocolType == ProtocolType.QPCRdsDNABindingDye)
                                 {
                                     contextID = "PlateSetupQPCRDNABindingDye";
                                     HTMLPath = ContextPaths[contextID];
@@ -421,7 +420,7 @@ namespace Agilent.AriaMx.Infrastructure
                                     contextID = "PlateSetupAlleleDiscriminationRealTime";
                                     HTMLPath = ContextPaths[contextID];
                                 }
-                                else if (experiment[0].CurrentProtocolType == ProtocolType.AlleleDiscriminationFlourescentProbe)
+                                else if (experiment[0].CurrentProtocolType == ProtocolType.AlleleDiscriminationFluorescenceProbe)
                                 {
                                     contextID = "PlateSetupAlleleDiscriminationFluorescentProbe";
                                     HTMLPath = ContextPaths[contextID];
@@ -431,7 +430,7 @@ namespace Agilent.AriaMx.Infrastructure
                                     contextID = "PlateSetupComparativeQuantitation";
                                     HTMLPath = ContextPaths[contextID];
                                 }
-                                else if (experiment[0].CurrentProtocolType == ProtocolType.QualificationTest)
+                                else if (experiment[0].CurrentProtocolType == ProtocolType.QualificationTestResults)
                                 {
                                     contextID = "PlateSetupQualificationTest";
                                     HTMLPath = ContextPaths[contextID];
@@ -473,13 +472,13 @@ namespace Agilent.AriaMx.Infrastructure
                             ExperimentContainer = ServiceLocator.Current.GetInstance<IExperimentsContainer>();                         
                             var experiment = ExperimentContainer.GetExperiment(ExperimentService.SelectedExperimentKey) as MultiPlateRunScreenSetModel;
                             if (experiment.PlateCount > 0)
-                                bDNABindingDye = experiment[0].CurrentProtocolType == ProtocolType.QPCRDNABindingDye;
+                                bDNABindingDye = experiment[0].CurrentProtocolType == ProtocolType.QPCRdsDNABindingDye;
                             bool bMEA = false;
                             MEAExperimentService = ServiceLocator.Current.GetInstance<IExperimentService>();
                             bMEA = MEAExperimentService.IsSelectedExperimentSupportMEA;
                             if ((!bDNABindingDye && !bMEA) || (bDNABindingDye && !bMEA))
                             {
-                                if (experiment[0].CurrentProtocolType == ProtocolType.QPCRDNABindingDye)
+                                if (experiment[0].CurrentProtocolType == ProtocolType.QPCRdsDNABindingDye)
                                 {
                                     contextID = "ThermalProfileSetupQPCRDNABindingDye";
                                     HTMLPath = ContextPaths[contextID];
@@ -495,7 +494,7 @@ namespace Agilent.AriaMx.Infrastructure
                                     contextID = "ThermalProfileSetupAlleleDiscriminationRealTime";
                                     HTMLPath = ContextPaths[contextID];
                                 }
-                                else if (experiment[0].CurrentProtocolType == ProtocolType.AlleleDiscriminationFlourescentProbe)
+                                else if (experiment[0].CurrentProtocolType == ProtocolType.AlleleDiscriminationFluorescenceProbe)
                                 {
                                     // The AlleleDiscriminationFlourescentProbe keys in this
                                     // section and the graphics section end in "Probe", not
@@ -509,7 +508,7 @@ namespace Agilent.AriaMx.Infrastructure
                                     contextID = "ThermalProfileSetupComparativeQuantitation";
                                     HTMLPath = ContextPaths[contextID];
                                 }
-                                else if (experiment[0].CurrentProtocolType == ProtocolType.QualificationTest)
+                                else if (experiment[0].CurrentProtocolType == ProtocolType.QualificationTestResults)
                                 {
                                     contextID = "ThermalProfileSetupQualificationTest";
                                     HTMLPath = ContextPaths[contextID];
@@ -543,7 +542,7 @@ namespace Agilent.AriaMx.Infrastructure
                             ExperimentContainer = ServiceLocator.Current.GetInstance<IExperimentsContainer>();
                             var experiment = ExperimentContainer.GetExperiment(ExperimentService.SelectedExperimentKey) as MultiPlateRunScreenSetModel;                        
                             if (experiment.PlateCount > 0)
-                                bDNABindingDye = experiment[0].CurrentProtocolType == ProtocolType.QPCRDNABindingDye;
+                                bDNABindingDye = experiment[0].CurrentProtocolType == ProtocolType.QPCRdsDNABindingDye;
 
                             bool bMEA = false;
                             MEAExperimentService = ServiceLocator.Current.GetInstance<IExperimentService>();
@@ -551,7 +550,7 @@ namespace Agilent.AriaMx.Infrastructure
 
                             if ((!bDNABindingDye && !bMEA) || (bDNABindingDye && !bMEA))
                             {
-                                if (experiment[0].CurrentProtocolType == ProtocolType.QPCRDNABindingDye)
+                                if (experiment[0].CurrentProtocolType == ProtocolType.QPCRdsDNABindingDye)
                                 {
                                     contextID = "ThermalProfileSetupQPCRDNABindingDye";
                                     HTMLPath = ContextPaths[contextID];
@@ -567,7 +566,7 @@ namespace Agilent.AriaMx.Infrastructure
                                     contextID = "ThermalProfileSetupAlleleDiscriminationRealTime";
                                     HTMLPath = ContextPaths[contextID];
                                 }
-                                else if (experiment[0].CurrentProtocolType == ProtocolType.AlleleDiscriminationFlourescentProbe)
+                                else if (experiment[0].CurrentProtocolType == ProtocolType.AlleleDiscriminationFluorescenceProbe)
                                 {
                                     contextID = "ThermalProfileSetupAlleleDiscriminationProbe";
                                     HTMLPath = ContextPaths[contextID];
@@ -577,7 +576,7 @@ namespace Agilent.AriaMx.Infrastructure
                                     contextID = "ThermalProfileSetupComparativeQuantitation";
                                     HTMLPath = ContextPaths[contextID];
                                 }
-                                else if (experiment[0].CurrentProtocolType == ProtocolType.QualificationTest)
+                                else if (experiment[0].CurrentProtocolType == ProtocolType.QualificationTestResults)
                                 {
                                     contextID = "ThermalProfileSetupQualificationTest";
                                     HTMLPath = ContextPaths[contextID];
@@ -618,13 +617,13 @@ namespace Agilent.AriaMx.Infrastructure
                             ExperimentService = ServiceLocator.Current.GetInstance<IExperimentService>();
                             ExperimentContainer = ServiceLocator.Current.GetInstance<IExperimentsContainer>();                          
                             var experiment = ExperimentContainer.GetExperiment(ExperimentService.SelectedExperimentKey) as MultiPlateRunScreenSetModel;
-                            bDNABindingDye = experiment[0].CurrentProtocolType == ProtocolType.QPCRDNABindingDye;
+                            bDNABindingDye = experiment[0].CurrentProtocolType == ProtocolType.QPCRdsDNABindingDye;
                             bool bMEA = false;
                             MEAExperimentService = ServiceLocator.Current.GetInstance<IExperimentService>();
                             bMEA = MEAExperimentService.IsSelectedExperimentSupportMEA;
                             if ((!bDNABindingDye && !bMEA) || (bDNABindingDye && !bMEA))
                             {
-                                if (experiment[0].CurrentProtocolType == ProtocolType.QPCRDNABindingDye)
+                                if (experiment[0].CurrentProtocolType == ProtocolType.QPCRdsDNABindingDye)
                                 {
                                     contextID = "GraphicalDisplaysQPCRDNABindingDye";
                                     HTMLPath = ContextPaths[contextID];
@@ -640,7 +639,7 @@ namespace Agilent.AriaMx.Infrastructure
                                     contextID = "GraphicalDisplaysAlleleDiscriminationRealTime";
                                     HTMLPath = ContextPaths[contextID];
                                 }
-                                else if (experiment[0].CurrentProtocolType == ProtocolType.AlleleDiscriminationFlourescentProbe)
+                                else if (experiment[0].CurrentProtocolType == ProtocolType.AlleleDiscriminationFluorescenceProbe)
                                 {
                                     contextID = "GraphicalDisplaysAlleleDiscriminationProbe";
                                     HTMLPath = ContextPaths[contextID];
@@ -650,7 +649,7 @@ namespace Agilent.AriaMx.Infrastructure
                                     contextID = "GraphicalDisplaysComparativeQuantitation";
                                     HTMLPath = ContextPaths[contextID];
                                 }
-                                else if (experiment[0].CurrentProtocolType == ProtocolType.QualificationTest)
+                                else if (experiment[0].CurrentProtocolType == ProtocolType.QualificationTestResults)
                                 {
                                     contextID = "GraphicalDisplaysQualificationTest";
                                     HTMLPath = ContextPaths[contextID];
@@ -684,14 +683,14 @@ namespace Agilent.AriaMx.Infrastructure
                           
                             var experiment = ExperimentContainer.GetExperiment(ExperimentService.SelectedExperimentKey) as MultiPlateRunScreenSetModel;
 
-                            bDNABindingDye = experiment[0].CurrentProtocolType == ProtocolType.QPCRDNABindingDye;
+                            bDNABindingDye = experiment[0].CurrentProtocolType == ProtocolType.QPCRdsDNABindingDye;
                             bool bMEA = false;
                             MEAExperimentService = ServiceLocator.Current.GetInstance<IExperimentService>();
                             bMEA = MEAExperimentService.IsSelectedExperimentSupportMEA;
                             if ((!bDNABindingDye && !bMEA) || (bDNABindingDye && !bMEA))
                             {
                                 
-                                if (experiment[0].CurrentProtocolType == ProtocolType.QPCRDNABindingDye)
+                                if (experiment[0].CurrentProtocolType == ProtocolType.QPCRdsDNABindingDye)
                                 {
                                     contextID = "GraphicalDisplaysQPCRDNABindingDye";
                                     HTMLPath = ContextPaths[contextID];
@@ -707,7 +706,7 @@ namespace Agilent.AriaMx.Infrastructure
                                     contextID = "GraphicalDisplaysAlleleDiscriminationRealTime";
                                     HTMLPath = ContextPaths[contextID];
                                 }
-                                else if (experiment[0].CurrentProtocolType == ProtocolType.AlleleDiscriminationFlourescentProbe)
+                                else if (experiment[0].CurrentProtocolType == ProtocolType.AlleleDiscriminationFluorescenceProbe)
                                 {
                                     contextID = "GraphicalDisplaysAlleleDiscriminationProbe";
                                     HTMLPath = ContextPaths[contextID];
@@ -717,7 +716,7 @@ namespace Agilent.AriaMx.Infrastructure
                                     contextID = "GraphicalDisplaysComparativeQuantitation";
                                     HTMLPath = ContextPaths[contextID];
                                 }
-                                else if (experiment[0].CurrentProtocolType == ProtocolType.QualificationTest)
+                                else if (experiment[0].CurrentProtocolType == ProtocolType.QualificationTestResults)
                                 {
                                     contextID = "GraphicalDisplaysQualificationTest";
                                     HTMLPath = ContextPaths[contextID];
@@ -805,7 +804,7 @@ namespace Agilent.AriaMx.Infrastructure
                             ExperimentService = ServiceLocator.Current.GetInstance<IExperimentService>();
                             ExperimentContainer = ServiceLocator.Current.GetInstance<IExperimentsContainer>();
                             var experiment = ExperimentContainer.GetExperiment(ExperimentService.SelectedExperimentKey) as MultiPlateRunScreenSetModel;
-                            bDNABindingDye = experiment[0].CurrentProtocolType == ProtocolType.QPCRDNABindingDye;
+                            bDNABindingDye = experiment[0].CurrentProtocolType == ProtocolType.QPCRdsDNABindingDye;
                             bool bMEA = false;
                             MEAExperimentService = ServiceLocator.Current.GetInstance<IExperimentService>();
                             bMEA = MEAExperimentService.IsSelectedExperimentSupportMEA;
@@ -828,7 +827,7 @@ namespace Agilent.AriaMx.Infrastructure
                             ExperimentContainer = ServiceLocator.Current.GetInstance<IExperimentsContainer>();
                             var experiment = ExperimentContainer.GetExperiment(ExperimentService.SelectedExperimentKey) as MultiPlateRunScreenSetModel;
 
-                            bDNABindingDye = experiment[0].CurrentProtocolType == ProtocolType.QPCRDNABindingDye;
+                            bDNABindingDye = experiment[0].CurrentProtocolType == ProtocolType.QPCRdsDNABindingDye;
                             bool bMEA = false;
                             MEAExperimentService = ServiceLocator.Current.GetInstance<IExperimentService>();
                             bMEA = MEAExperimentService.IsSelectedExperimentSupportMEA;
@@ -859,7 +858,7 @@ namespace Agilent.AriaMx.Infrastructure
                             ExperimentContainer = ServiceLocator.Current.GetInstance<IExperimentsContainer>();
                             
                             var experiment = ExperimentContainer.GetExperiment(ExperimentService.SelectedExperimentKey) as MultiPlateRunScreenSetModel;
-                            bDNABindingDye = experiment[0].CurrentProtocolType == ProtocolType.QPCRDNABindingDye;
+                            bDNABindingDye = experiment[0].CurrentProtocolType == ProtocolType.QPCRdsDNABindingDye;
                             bool bMEA = false;
                             MEAExperimentService = ServiceLocator.Current.GetInstance<IExperimentService>();
                             bMEA = MEAExperimentService.IsSelectedExperimentSupportMEA;
@@ -882,7 +881,7 @@ namespace Agilent.AriaMx.Infrastructure
                             ExperimentContainer = ServiceLocator.Current.GetInstance<IExperimentsContainer>();
                             var experiment = ExperimentContainer.GetExperiment(ExperimentService.SelectedExperimentKey) as MultiPlateRunScreenSetModel;
 
-                            bDNABindingDye = experiment[0].CurrentProtocolType == ProtocolType.QPCRDNABindingDye;
+                            bDNABindingDye = experiment[0].CurrentProtocolType == ProtocolType.QPCRdsDNABindingDye;
                             bool bMEA = false;
                             MEAExperimentService = ServiceLocator.Current.GetInstance<IExperimentService>();
                             bMEA = MEAExperimentService.IsSelectedExperimentSupportMEA;

@@ -33,8 +33,8 @@ namespace Agilent.AriaMx.Infrastructure
             // next line throws a NullReferenceException.
             IExtendedExperimentService eeService = ServiceLocator.Current.GetInstance<IExperimentService>() as IExtendedExperimentService;
             string currentUserName =  eeService.CurrentUserDetails.UserName;
-            HierarchicalDataInfo<ExperimentDataInfo> ownerA = new HierarchicalDataInfo<ExperimentDataInfo>(null, new ExperimentDataInfo(currentUserName, null), true, false);
-            HierarchicalDataInfo<ExperimentDataInfo> ownerB = new HierarchicalDataInfo<ExperimentDataInfo>(null, new ExperimentDataInfo("Other Users", null), false, false);
+            HierarchicalDataInfo<ExperimentDataInfo> ownerA = new HierarchicalDataInfo<ExperimentDataInfo>(null, new ExperimentDataInfo(currentUserName, null, null), true, false);
+            HierarchicalDataInfo<ExperimentDataInfo> ownerB = new HierarchicalDataInfo<ExperimentDataInfo>(null, new ExperimentDataInfo("Other Users", null, null), false, false);
             ownerList = new List<HierarchicalDataInfo<ExperimentDataInfo>>();
             ownerList.Add(ownerA);
             ownerList.Add(ownerB);
@@ -69,7 +69,7 @@ namespace Agilent.AriaMx.Infrastructure
 
                         // If any record of an experiment belongs to the current user, the
                         // experiment is also put under the current user's group.
-                        if (((experimentInfoNode.Parent.Link as HierarchicalDataInfo<ExperimentDataInfo>).Data.Name != currentUserName) &&
+                        if ((experimentInfoNode.Parent.Data.Name != currentUserName) &&
                            (experimentInfo.DatabaseUserName == currentUserName))
                         {
                             ownerA.AddChild(experimentInfoNode);

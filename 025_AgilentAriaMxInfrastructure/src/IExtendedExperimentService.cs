@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Agilent.AriaMx.ExperimentServices;
 
 namespace Agilent.AriaMx.Infrastructure
 {

@@ -213,8 +213,8 @@ namespace Agilent.AriaMx.Infrastructure
 
             // Both sizes are at least 1 pixel, since an empty visual has zero bounds and
             // RenderTargetBitmap rejects zero sizes.
-            int width = Math.Max(Math.Min((int)Math.Ceiling(bounds.Width), Int32.MaxValue), 1);
-            int height = Math.Max(Math.Min((int)Math.Ceiling(bounds.Height), Int32.MaxValue), 1);
+            int width = System.Math.Max(System.Math.Min((int)System.Math.Ceiling(bounds.Width), Int32.MaxValue), 1);
+            int height = System.Math.Max(System.Math.Min((int)System.Math.Ceiling(bounds.Height), Int32.MaxValue), 1);
 
             // Content under 550 wide and 250 high is rendered at twice the pixels and 192 DPI,
             // keeping its size in device-independent units with more detail. Height is first

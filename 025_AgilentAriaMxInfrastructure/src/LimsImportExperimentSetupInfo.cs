@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
-using Agilent.AriaMx.ModelNew.ToleranceSetting;
-using Agilent.AriaMx.ThermalProfileSetup.Model;
 
 
 namespace Agilent.AriaMx.Infrastructure
@@ -30,7 +28,7 @@ namespace Agilent.AriaMx.Infrastructure
             }
         }
 
-        private ProtocolType m_experimentType = ProtocolType.Unknown_ProtocolType;
+        private ProtocolType m_experimentType = ProtocolType.NULL;
         public ProtocolType ExperimentType
         {
             get

@@ -65,13 +65,13 @@ namespace Agilent.AriaMx.Infrastructure
             }
 
             // Take absolute value of input number and then proceed to calculate exponent/mantissa.
-            inputNumber = Math.Abs(inputNumber);
+            inputNumber = System.Math.Abs(inputNumber);
 
             // Exponent indicates power of 10.
-            exponent = Math.Floor(Math.Log10(inputNumber)) + 1;
+            exponent = System.Math.Floor(System.Math.Log10(inputNumber)) + 1;
 
             // Calculate mantissa accordingly.
-            mantissa = inputNumber / Math.Pow(10, exponent);
+            mantissa = inputNumber / System.Math.Pow(10, exponent);
 
             // Bring back original sign.
             mantissa = sign * mantissa;
@@ -85,7 +85,7 @@ namespace Agilent.AriaMx.Infrastructure
             exponent = exponent - 1;
 
             // Round up to Three digits after decimal point as we need to show that much precision.
-            mantissa = Math.Round(mantissa, 3, MidpointRounding.AwayFromZero);
+            mantissa = System.Math.Round(mantissa, 3, MidpointRounding.AwayFromZero);
 
             // ToLower means both "e" and "E" pick the e form, and the output always uses lowercase
             // e. Any other symbol, including empty, gives the superscript form, and the symbol
@@ -145,13 +145,13 @@ namespace Agilent.AriaMx.Infrastructure
             }
 
             // Take absolute value of input number and then proceed to calculate exponent/mantissa.
-            inputNumber = Math.Abs(inputNumber);
+            inputNumber = System.Math.Abs(inputNumber);
 
             // Exponent indicates power of 1000.
-            exponent = Math.Floor(Math.Log(inputNumber) / Math.Log(1000.0)) + 1;
+            exponent = System.Math.Floor(System.Math.Log(inputNumber) / System.Math.Log(1000.0)) + 1;
 
             // Calculate mantissa accordingly.
-            mantissa = inputNumber / Math.Pow(1000.0, exponent);
+            mantissa = inputNumber / System.Math.Pow(1000.0, exponent);
 
             // Bring back original sign.
             mantissa = sign * mantissa;
@@ -165,7 +165,7 @@ namespace Agilent.AriaMx.Infrastructure
             exponent = exponent - 1;
 
             // Round up to Three digits after decimal point as we need to show that much precision.
-            mantissa = Math.Round(mantissa, 3, MidpointRounding.AwayFromZero);
+            mantissa = System.Math.Round(mantissa, 3, MidpointRounding.AwayFromZero);
 
             // Save as always exponent is a multiple of three...
             exponent = exponent * 3;
@@ -306,7 +306,7 @@ namespace Agilent.AriaMx.Infrastructure
             }
 
             // Get floor power of 10
-            int numOfDigits = (int)Math.Floor(Math.Log10(exponent)) + 1;
+            int numOfDigits = (int)System.Math.Floor(System.Math.Log10(exponent)) + 1;
 
             // while iterating, we need to modify exponent...
             int modifiedExponent = exponent;
@@ -314,9 +314,9 @@ namespace Agilent.AriaMx.Infrastructure
             // floors to 1 leaving 2, then 2 / 1 is 2, giving "¹²", or "⁻¹²" for -12.
             for (int ix = 1; ix <= numOfDigits; ix++)
             {
-                int digit = (int)Math.Floor(modifiedExponent / (Math.Pow(10, numOfDigits - ix)));
+                int digit = (int)System.Math.Floor(modifiedExponent / (System.Math.Pow(10, numOfDigits - ix)));
 
-                modifiedExponent = modifiedExponent - (digit * ((int)(Math.Pow(10, numOfDigits - ix))));
+                modifiedExponent = modifiedExponent - (digit * ((int)(System.Math.Pow(10, numOfDigits - ix))));
 
                 superScriptBuilder.Append(SuperScriptCharsOfDigits(digit));
             }
@@ -402,7 +402,7 @@ namespace Agilent.AriaMx.Infrastructure
                 double sampleValueDouble = double.Parse(sampleString, CultureInfo.InvariantCulture);
                 // Passing values are still rounded to 4 places, which matters for larger counts.
                 // With 8, "0.123456" passes and shows 0.1235.
-                var rounded = Math.Round(sampleValueDouble, 4
+                var rounded = System.Math.Round(sampleValueDouble, 4
                   , MidpointRounding.AwayFromZero);
                 outputString = rounded.ToString();
                 return true;
@@ -538,7 +538,7 @@ namespace Agilent.AriaMx.Infrastructure
             }
             else
             {
-                output = Math.Round(input, decimalPlaces,
+                output = System.Math.Round(input, decimalPlaces,
                     MidpointRounding.AwayFromZero).ToString();
             }
 

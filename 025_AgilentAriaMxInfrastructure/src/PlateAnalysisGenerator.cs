@@ -26,11 +26,11 @@ namespace Agilent.AriaMx.Infrastructure
 			IPlateAnalysis plateAnalysis = null;
 			switch (currentProtocolType)
 			{
-				case ProtocolType.FluorescentProbe:
+				case ProtocolType.QPCRFluorescentProbe:
 					plateAnalysis = new FluorescentProbeAnalysis(multiPlateRunScreenSetModel);
 					break;
 				// BindingDyeAnalysis shares this analysis class.
-				case ProtocolType.DsDnaBindingDye:
+				case ProtocolType.QPCRdsDNABindingDye:
 					plateAnalysis = new DsDnaBindingDyeAnalysis(multiPlateRunScreenSetModel);
 					break;
 				case ProtocolType.ComparativeQuantitation:
@@ -42,10 +42,10 @@ namespace Agilent.AriaMx.Infrastructure
 				case ProtocolType.AlleleDiscriminationAndQuantitationFAM:
 					plateAnalysis = new AlleleDiscriminationAnalysis(multiPlateRunScreenSetModel);
 					break;
-				case ProtocolType.InstrumentQualificationTest:
+				case ProtocolType.QualificationTestResults:
 					plateAnalysis = new InstrumentQualificationTestAnalysis(multiPlateRunScreenSetModel);
 					break;
-				case ProtocolType.HighResolutionMelt:
+				case ProtocolType.HRM:
 					plateAnalysis = new HRMCalibrationPlateAnalysis(multiPlateRunScreenSetModel);
 					break;
 				case ProtocolType.PowerCal:
@@ -103,26 +103,26 @@ namespace Agilent.AriaMx.Infrastructure
 
 			// Melt results are added or removed to match the thermal profile, so the result set
 			// follows the current protocol segments rather than the analysis class defaults.
-			if (isMeltCurveAllowed && plateAnalysis != null && !plateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Melt))
+			if (isMeltCurveAllowed && plateAnalysis != null && !plateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurveAnalysisResult))
 			{
-				plateAnalysis.AddAnalysisResults(AnalysisResultsGroup.MeltCurveAnalysis);
+				plateAnalysis.AddAnalysisResults(AnalysisResultsGroup.MeltCurveAndDifferencePlots);
 			}
-			else if (!isMeltCurveAllowed && plateAnalysis != null && plateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Melt))
+			else if (!isMeltCurveAllowed && plateAnalysis != null && plateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurveAnalysisResult))
 			{
-				plateAnalysis.RemoveAnalysisResults(AnalysisResultsGroup.MeltCurveAnalysis);
+				plateAnalysis.RemoveAnalysisResults(AnalysisResultsGroup.MeltCurveAndDifferencePlots);
 			}
 
-			// The Standard result is tied to the FluorescentProbe group: adding or removing that
+			// The Standard result is tied to the StandardCurve group: adding or removing that
 			// group is how Standard results follow the presence of Standard wells.
 			var isStandardWellTypeAllowed = IsStandardWellTypeExists(multiPlateRunScreenSetModel);
 
-			if (isStandardWellTypeAllowed && plateAnalysis != null && !plateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Standard))
+			if (isStandardWellTypeAllowed && plateAnalysis != null && !plateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult))
 			{
-				plateAnalysis.AddAnalysisResults(AnalysisResultsGroup.FluorescentProbe);
+				plateAnalysis.AddAnalysisResults(AnalysisResultsGroup.StandardCurve);
 			}
-			else if (!isStandardWellTypeAllowed && plateAnalysis != null && plateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Standard))
+			else if (!isStandardWellTypeAllowed && plateAnalysis != null && plateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult))
 			{
-				plateAnalysis.RemoveAnalysisResults(AnalysisResultsGroup.FluorescentProbe);
+				plateAnalysis.RemoveAnalysisResults(AnalysisResultsGroup.StandardCurve);
 			}
 
 			return plateAnalysis;

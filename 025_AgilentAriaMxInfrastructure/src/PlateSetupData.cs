@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Model.Analysis;
 using Agilent.AriaMx.ModelNew.PlateRun;
-using Agilent.AriaMx.Util.ModelExtension;
 
 namespace Agilent.AriaMx.Infrastructure
 {

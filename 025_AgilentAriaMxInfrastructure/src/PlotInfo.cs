@@ -16,7 +16,7 @@ namespace Agilent.AriaMx.Infrastructure
         /// <summary>
         /// The plot type.
         /// </summary>
-        public ChartSetting.Plots PlotType { get; set; }
+        public ModelNew.Generic.ChartSetting.Plots PlotType { get; set; }
 
         /// <summary>
         /// The plot key.

@@ -139,7 +139,7 @@ namespace Agilent.AriaMx.Infrastructure
         /// <summary>
         /// The plot for this data.
         /// </summary>
-        public ChartSetting.Plots Plot { get; set; }
+        public ModelNew.Generic.ChartSetting.Plots Plot { get; set; }
 
         /// <summary>
         /// The name of the plate.

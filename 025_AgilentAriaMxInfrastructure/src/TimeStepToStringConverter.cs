@@ -44,7 +44,7 @@ namespace Agilent.AriaMx.Infrastructure
             {
                 // Integer division truncates toward zero, so -65 gives minutes -1 and seconds -5,
                 // shown as "-01:05".
-                strVal = string.Format("-{0}:{1}", Math.Abs(minutes).ToString("00"), Math.Abs(seconds).ToString("00"));
+                strVal = string.Format("-{0}:{1}", System.Math.Abs(minutes).ToString("00"), System.Math.Abs(seconds).ToString("00"));
             }
 
 
@@ -72,7 +72,7 @@ namespace Agilent.AriaMx.Infrastructure
                         Int32.TryParse(strArray[1], out seconds);
                         if (strArray[0].Contains('-'))
                         {
-                            return ((Math.Abs(minutes) * 60) + Math.Abs(seconds)) * -1;
+                            return ((System.Math.Abs(minutes) * 60) + System.Math.Abs(seconds)) * -1;
                         }
                         else
                         {

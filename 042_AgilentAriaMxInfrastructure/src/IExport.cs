@@ -18,7 +18,17 @@ namespace Agilent.AriaMx.Infrastructure
         /// <summary>
         /// Export to Notepad
         /// </summary>
-        Notepad = 1
+        Notepad = 1,
+
+        /// <summary>
+        /// Export to Excel (the name the export manager uses)
+        /// </summary>
+        MicrosoftExcel = Excel,
+
+        /// <summary>
+        /// Export to a CSV file
+        /// </summary>
+        CSV = 2
     }
 
     /// <summary>
@@ -39,7 +49,37 @@ namespace Agilent.AriaMx.Infrastructure
         /// <summary>
         /// Grouping the data by wells
         /// </summary>
-        ByWells = 2
+        ByWells = 2,
+
+        /// <summary>
+        /// Grouping the data by wells (the name the main menu uses)
+        /// </summary>
+        ByWell = ByWells,
+
+        /// <summary>
+        /// Grouping the data by plate
+        /// </summary>
+        ByPlate = 3,
+
+        /// <summary>
+        /// Grouping the data by well and element
+        /// </summary>
+        ByWellByElement = 4,
+
+        /// <summary>
+        /// Grouping the data by well and dye
+        /// </summary>
+        ByWellByDye = 5,
+
+        /// <summary>
+        /// Grouping the data in columns
+        /// </summary>
+        ByColumns = 6,
+
+        /// <summary>
+        /// Grouping the data by target
+        /// </summary>
+        ByTarget = 7
     }
 
     /// <summary>

@@ -702,9 +702,10 @@ namespace Agilent.AriaMx.Infrastructure
             // CqDetectionMethod
             if (plateRunData.AnalysisScreenModel != null && plateRunData.AnalysisScreenModel.AnalysisCriteria != null)
             {
-                // MyFit is reported when baseline correction data was changed, and ExpRetr
-                // otherwise. The method is left unspecified when there are no analysis criteria.
-                runType.CqDetectionMethod = plateRunData.AnalysisScreenModel.AnalysisCriteria.IsBaselineCorrectionDataChanged ? CqDetectionMethodType.MyFit : CqDetectionMethodType.ExpRetr;
+                // Manual settings are reported when baseline correction data was changed, and
+                // automated settings otherwise. The method is left unspecified when there are no
+                // analysis criteria.
+                runType.CqDetectionMethod = plateRunData.AnalysisScreenModel.AnalysisCriteria.IsBaselineCorrectionDataChanged ? CqDetectionMethodType.Manualthresholdandbaselinesettings : CqDetectionMethodType.Automatedthresholdandbaselinesettings;
                 runType.CqDetectionMethodSpecified = true;
             }
 
@@ -740,7 +741,7 @@ namespace Agilent.AriaMx.Infrastructure
                         {
                             OpticPathData currentOpticalPath = objWellData.PathData[opticalPathKey];
                             // This default is overwritten whenever step data is found below.
-                            SegmentElement segmentElementName = SegmentElement.SegEleRampMelt;
+                            SegmentElement segmentElementName = SegmentElement.Ramp;
                             IDictionary<int, StepData> stepDataKeyValue = null;
 
                             // Plateau data takes precedence. A path carrying both plateau and
@@ -750,12 +751,12 @@ namespace Agilent.AriaMx.Infrastructure
                             {
                                 if (objSegElementData.WellData[wellKey].PathData[opticalPathKey].PlateauStepData.Count > 0)
                                 {
-                                    segmentElementName = SegmentElement.SegEleAmplifyPlateau;
+                                    segmentElementName = SegmentElement.Plateau;
                                     stepDataKeyValue = currentOpticalPath.PlateauStepData;
                                 }
                                 else if (objSegElementData.WellData[wellKey].PathData[opticalPathKey].RampMeltStepData.Count > 0)
                                 {
-                                    segmentElementName = SegmentElement.SegEleRampMelt;
+                                    segmentElementName = SegmentElement.Ramp;
                                     stepDataKeyValue = currentOpticalPath.RampMeltStepData;
                                 }
                             }
@@ -824,13 +825,13 @@ namespace Agilent.AriaMx.Infrastructure
                             // name, not through the target Id.
                             var target = targetList.Where(trgt => trgt.DyeId != null && trgt.DyeId.Id == dyeName).FirstOrDefault();
                             var reactData = new DataType();
-                            AnalysisTerm theTerm = AnalysisTerm.FluoCt;
+                            AnalysisTerm theTerm;
                             ProtocolType protocolType = plateRunData.CurrentProtocolType;
 
                             // Allelic runs read Cq under the allele plate-read term and all others
                             // under the threshold term. If the chosen term has no results, Cq
                             // stays unset and CqSpecified stays false.
-                            if (protocolType == ProtocolType.Allelic)
+                            if (protocolType == ProtocolType.AlleleDiscrimination)
                             {
                                 theTerm = multiPlateRunScreenSetModel.AnalysisModel.TermSettings.AllelePlateReadTerm;
                             }
@@ -843,10 +844,10 @@ namespace Agilent.AriaMx.Infrastructure
 
                             if (multiPlateRunScreenSetModel.AnalysisModel != null && 
                                 multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis != null && 
-                                multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Threshold))
+                                multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ThresholdAnalysisResult))
                             {
 
-                                var thresholdResult = multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.Threshold] as ThresholdAnalysisResult;
+                                var thresholdResult = multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult] as ThresholdAnalysisResult;
                                 if (thresholdResult != null && thresholdResult.ThresholdCycleResults.ContainsKey(theTerm))
                                 {
                                     // Results are indexed by the same well and optical-path keys
@@ -880,7 +881,7 @@ namespace Agilent.AriaMx.Infrastructure
                                     var fluor = stepDataKeyValue[key].FluorescentStepData[k].FluorescentValue;
                                     var temp = stepDataKeyValue[key].FluorescentStepData[k].Temperature;
 
-                                    if (segmentElementName == SegmentElement.SegEleAmplifyPlateau)
+                                    if (segmentElementName == SegmentElement.Plateau)
                                     {
                                         if (reactData.Adp == null)
                                         {
@@ -1009,9 +1010,9 @@ namespace Agilent.AriaMx.Infrastructure
                             temp.RampSpecified = true;
                         }
 
-                        // Every plateau in a melt-curve segment is marked Melting, and every other
+                        // Every plateau in a melt-curve segment is marked Meltcurve, and every other
                         // plateau is marked None.
-                        temp.Measure = segment.SegmentType == SegmentType.MeltCurve ? MeasureType.Melting : MeasureType.None;
+                        temp.Measure = segment.SegmentType == SegmentType.Melt ? MeasureType.Meltcurve : MeasureType.None;
 
                         step.Item = temp;
                         stepList.Add(step);
@@ -1126,28 +1127,28 @@ namespace Agilent.AriaMx.Infrastructure
 
                     sample.Quantity.Value = Convert.ToSingle(plateSetupData.Quantity);
 
-                    // quantity unit; valid values are: "cop", "ng", "other".
+                    // quantity unit; valid values are: "cop", "ng", "other". Masses are converted to ng.
                     switch (plateRunData.PlateSetupScreenModel.PlateProtocol.Unit)
                     {
-                        case QuantityUnit.NONE:
+                        case DyeQuantityUnits.copies:
                             sample.Quantity.Unit = QuantityUnitType.Cop;
                             break;
-                        case QuantityUnit.OTHER:
+                        case DyeQuantityUnits.relative:
                             sample.Quantity.Unit = QuantityUnitType.Other;
                             break;
-                        case QuantityUnit.NG_PER_MILLILITER:
+                        case DyeQuantityUnits.femtograms:
                             sample.Quantity.Value *= (float)0.000001;
                             sample.Quantity.Unit = QuantityUnitType.Ng;
                             break;
-                        case QuantityUnit.PICOGRAM_PER_MILLILITER:
+                        case DyeQuantityUnits.micrograms:
                             sample.Quantity.Value *= (float)1000;
                             sample.Quantity.Unit = QuantityUnitType.Ng;
                             break;
-                        case QuantityUnit.MICROGRAM_PER_MILLILITER:
+                        case DyeQuantityUnits.picograms:
                             sample.Quantity.Value *= (float)0.001;
                             sample.Quantity.Unit = QuantityUnitType.Ng;
                             break;
-                        case QuantityUnit.NG_PER_MICROLITER:
+                        case DyeQuantityUnits.nanograms:
                             sample.Quantity.Unit = QuantityUnitType.Ng;
                             break;
                     }
@@ -1325,7 +1326,7 @@ namespace Agilent.AriaMx.Infrastructure
 
                 // Only the target whose dye equals the reference dye is typed ref, and every other
                 // target is toi.
-                target.Type = referenceDyeName == dyeName ? TargetTypeType.ref_ : TargetTypeType.toi; // "ref" for reference dye
+                target.Type = referenceDyeName == dyeName ? TargetTypeType.Ref : TargetTypeType.Toi; // "ref" for reference dye
                 if (availableDyes.Any(dye => dye.DyeName == dyeName))
                 {
                     // When the dye is in the instrument dye configuration, the target Id gets "1"

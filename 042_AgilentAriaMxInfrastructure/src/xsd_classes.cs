@@ -46,6 +46,11 @@ namespace Agilent.AriaMx.Infrastructure
 		
 		[System.Xml.Serialization.XmlEnumAttribute("meltcurve")]
 		Meltcurve,
+
+		/// <summary>
+		/// No measurement; not an RDML value, so it is only set while MeasureSpecified is false.
+		/// </summary>
+		None,
 	}
 	
 	[System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.0.30319.233")]

@@ -185,18 +185,18 @@ namespace Agilent.AriaMx.Infrastructure.Model
         /// </summary>
         private void UpdateFilterModel()
         {
-            m_multiPlateRunScreenSetModel.AnalysisModel.FilterModel.ToggleFilter(Index, false, ExperimentFilename, FilterType.ProjectCreate);
+            m_multiPlateRunScreenSetModel.AnalysisModel.FilterModel.ToggleFilter(Index, false, ExperimentFilename, FilterType.Experiment);
 
             if (m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis != null)
             {
-                if (m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.AmplificationCqAnalysisResult))
+                if (m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ThresholdAnalysisResult))
                 {
-                    m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.AmplificationCqAnalysisResult].ComputeAnalysisResult();
+                    m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult].ComputeAnalysisResult();
                 }
 
-                if (m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltAnalysisResult))
+                if (m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurveAnalysisResult))
                 {
-                    m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.MeltAnalysisResult].ComputeAnalysisResult();
+                    m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.MeltCurveAnalysisResult].ComputeAnalysisResult();
                 }
             }
         }

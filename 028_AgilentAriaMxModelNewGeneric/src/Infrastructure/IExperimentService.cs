@@ -63,6 +63,8 @@ namespace Agilent.AriaMx.Infrastructure
 
         Dictionary<String, bool> IsExperimentShowPreviewSegment { get; set; }
 
+        Dictionary<String, string> ExperimentName { get; set; }
+
         /// <summary>
         /// Gets the undo/redo manager of one area (plate setup, thermal profile...) of an experiment.
         /// </summary>
@@ -77,5 +79,10 @@ namespace Agilent.AriaMx.Infrastructure
         /// Counts the open experiments that have unsaved changes.
         /// </summary>
         int TotalUnsavedExperiments();
+
+        /// <summary>
+        /// Drops everything kept for an experiment that is closed, its undo/redo managers too.
+        /// </summary>
+        void ClearExperiment(string key);
     }
 }

@@ -1,6 +1,5 @@
 using Microsoft.Practices.Prism.Events;
 using System.Collections.Generic;
-using Agilent.AriaMx.Generic;
 
 namespace Agilent.AriaMx.Infrastructure.ReportServices
 {
