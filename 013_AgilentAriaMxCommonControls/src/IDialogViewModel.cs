@@ -52,7 +52,10 @@ namespace Agilent.AriaMx.CommonControls
         AddExperimentCancel,
 
         /// <summary>The save cancel.</summary>
-        SaveCancel
+        SaveCancel,
+
+        /// <summary>Yes and No, with No as the default button.</summary>
+        YesNoDefaultNo
 
     }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Input;
+using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Localization;
 using Microsoft.Practices.Prism.ViewModel;
 
@@ -354,7 +355,7 @@ namespace Agilent.AriaMx.CommonControls
             m_isExitWithoutSaveCancelButtonVisible = false;
             if (messageDialogButton == MessageBoxCustomButton.OKCancel)
             {
-                // In every set the first button is the default (IsDefault = true) and the rest are
+                // In every set but YesNoDefaultNo the first button is the default (IsDefault = true) and the rest are
                 // not. List order is the order the buttons are bound in.
                 MessageBoxButtonDataList.Add(new MessaveBoxButtonDataInfo() { Content = LocalizationManager.GetLocalizedString("DialogOk"), Command = OKCommand, IsDefault = true });
                 MessageBoxButtonDataList.Add(new MessaveBoxButtonDataInfo() { Content = LocalizationManager.GetLocalizedString("DialogCancel"), Command = CancelCommand, IsDefault = false });
@@ -363,6 +364,11 @@ namespace Agilent.AriaMx.CommonControls
             {
                 MessageBoxButtonDataList.Add(new MessaveBoxButtonDataInfo() { Content = LocalizationManager.GetLocalizedString("Yes"), Command = YesCommand, IsDefault = true });
                 MessageBoxButtonDataList.Add(new MessaveBoxButtonDataInfo() { Content = LocalizationManager.GetLocalizedString("No"), Command = NoCommand, IsDefault = false });
+            }
+            else if (messageDialogButton == MessageBoxCustomButton.YesNoDefaultNo)
+            {
+                MessageBoxButtonDataList.Add(new MessaveBoxButtonDataInfo() { Content = LocalizationManager.GetLocalizedString("Yes"), Command = YesCommand, IsDefault = false });
+                MessageBoxButtonDataList.Add(new MessaveBoxButtonDataInfo() { Content = LocalizationManager.GetLocalizedString("No"), Command = NoCommand, IsDefault = true });
             }
             else if (messageDialogButton == MessageBoxCustomButton.YesNoCancel)
             {

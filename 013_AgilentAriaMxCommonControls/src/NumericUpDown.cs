@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Input;
+using Agilent.AriaMx.Infrastructure;
 
 namespace Agilent.AriaMx.CommonControls
 {

@@ -151,7 +151,7 @@ namespace Agilent.AriaMx.CommonControls
             // 180 if that is smaller.
             if (ux < DefaultWidth + horizontalTooltipMargin)
             {
-                Canvas.SetLeft(tooltipElement, Math.Min(ux + horizontalTooltipMargin, chartSurface.GridLinesPanel.Width - DefaultWidth));
+                Canvas.SetLeft(tooltipElement, System.Math.Min(ux + horizontalTooltipMargin, chartSurface.GridLinesPanel.Width - DefaultWidth));
             }
             else
             {
@@ -160,7 +160,7 @@ namespace Agilent.AriaMx.CommonControls
 
             if (uy < DefaultHeight + tooltipMargin)
             {
-                Canvas.SetTop(tooltipElement, Math.Min(uy + tooltipMargin, chartSurface.GridLinesPanel.Height - DefaultHeight));
+                Canvas.SetTop(tooltipElement, System.Math.Min(uy + tooltipMargin, chartSurface.GridLinesPanel.Height - DefaultHeight));
             }
             else
             {

@@ -106,14 +106,14 @@ namespace Agilent.AriaMx.CommonControls
                 // MaxValue, if not round to certain decimal numbers, there seems to be floating point issue
                 // in comparing value.  The comparing for LastValue (which are not limited by MinValue/MaxValue)
                 // could be larger than MaxValue even when Value is set to MaxValue.
-                return Math.Round((decimal)GetValue(MaxValueProperty), DecimalRoundingValue);
+                return System.Math.Round((decimal)GetValue(MaxValueProperty), DecimalRoundingValue);
             }
             set
             {
                 // MaxValue, if not round to certain decimal numbers, there seems to be floating point issue
                 // in comparing value.  The comparing for LastValue (which are not limited by MinValue/MaxValue)
                 // could be larger than MaxValue even when Value is set to MaxValue.
-                SetValue(MaxValueProperty, Math.Round(value, DecimalRoundingValue));
+                SetValue(MaxValueProperty, System.Math.Round(value, DecimalRoundingValue));
             }
         }
 
@@ -131,7 +131,7 @@ namespace Agilent.AriaMx.CommonControls
             get
             {
                 if (GetValue(ValueProperty) == null) return null;
-                else return Math.Round((decimal)GetValue(ValueProperty), DecimalRoundingValue);
+                else return System.Math.Round((decimal)GetValue(ValueProperty), DecimalRoundingValue);
             }
             set
             {
@@ -453,7 +453,7 @@ namespace Agilent.AriaMx.CommonControls
             // unrounded.
             if ((currentValue != null) && (currentValue >= MinValue) && (currentValue <= MaxValue))
             {
-                return Math.Round(currentValue.Value, DecimalRoundingValue);
+                return System.Math.Round(currentValue.Value, DecimalRoundingValue);
             }
 
             // Lifted comparisons with null are false, so null passes both bound checks and ends up
@@ -471,7 +471,7 @@ namespace Agilent.AriaMx.CommonControls
             // currentValue can only be null at this point because all non-null cases are covered in the if and if-else expressions.
             if (currentValue != null)
             {
-                return Math.Round(currentValue.Value, DecimalRoundingValue);
+                return System.Math.Round(currentValue.Value, DecimalRoundingValue);
             }
 
             return null;
@@ -502,7 +502,7 @@ namespace Agilent.AriaMx.CommonControls
             // The commit delay is one repeat step of the slower step button plus 200 ms. Every
             // repeat restarts the timer, so holding a button keeps changing PreviewValue but
             // commits Value only once, after the user stops.
-            m_valueChangerTimerInterval = Math.Max(upButton.Interval, downButton.Interval) + TIMER_INTERVAL_DELAY;
+            m_valueChangerTimerInterval = System.Math.Max(upButton.Interval, downButton.Interval) + TIMER_INTERVAL_DELAY;
             m_valueChangerTimer = new DispatcherTimer();
             m_valueChangerTimer.Interval = new TimeSpan(0, 0, 0, 0, m_valueChangerTimerInterval);
             m_valueChangerTimer.Tick += new EventHandler(ValueChangerTimer_Tick);
@@ -575,7 +575,7 @@ namespace Agilent.AriaMx.CommonControls
                         decimal.TryParse(tmpText[tmpText.Length - 1 - cnt], NumberStyles.Any, CultureInfo.InvariantCulture, out newValue);
                         // Each part's sign is dropped, so the sign comes only from a leading '-':
                         // "-1:30" gives -90.
-                        totalValue += Math.Abs(newValue) * (Decimal)Math.Pow(60.0, cnt);
+                        totalValue += System.Math.Abs(newValue) * (Decimal)System.Math.Pow(60.0, cnt);
                     }
 
                     if (text[0].ToString().Contains('-'))
@@ -593,7 +593,7 @@ namespace Agilent.AriaMx.CommonControls
                     if (!string.IsNullOrEmpty(txtValue.Text))
                     {
                         decimal.TryParse(text, NumberStyles.Any, CultureInfo.InvariantCulture, out newValue);
-                        previewValueToUpdate = Math.Round(newValue, DecimalRoundingValue);
+                        previewValueToUpdate = System.Math.Round(newValue, DecimalRoundingValue);
                     }
 
                     // The value is already rounded here, so a difference from GetValidValue means
