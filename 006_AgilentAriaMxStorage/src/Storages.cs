@@ -15,7 +15,12 @@ namespace Agilent.AriaMx.Storage
         /// <summary>
         /// Specify object should be stored as an experiment-template object.
         /// </summary>
-        Template
+        Template,
+
+        /// <summary>
+        /// Specify the recently used list keeps both the file and its assay id.
+        /// </summary>
+        BOTH
     }
 
   

@@ -6,19 +6,12 @@ using System.Data.Objects;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Xml;
-using Agilent.AriaMx.Analysis;
 using Agilent.AriaMx.Database;
-using Agilent.AriaMx.ExperimentServices;
-using Agilent.AriaMx.Generic;
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.Infrastructure.StorageServices;
 using Agilent.AriaMx.InstrumentDataConversion;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.ModelNew.PlateRun;
-using Agilent.AriaMx.PlateRun;
-using Agilent.AriaMx.PlateRunData;
 using Agilent.AriaMx.PlateSetup;
-using Agilent.AriaMx.ThermalProfileSetup;
 using Agilent.AriaMx.Util;
 using Microsoft.Practices.Prism.Events;
 
@@ -145,7 +138,7 @@ namespace Agilent.AriaMx.Storage
                 // With no matching row FirstOrDefault gives null, which is passed straight to
                 // decryption; the fields read next depend on m_modifiableXml being set first.
                 m_modifiableXml = DecryptDataToXml(query.FirstOrDefault());
-                Dictionary<string, Object> result = GetAllObjectsAssociatedWithSingleRun(StoragePart.Protocoldata,
+                Dictionary<string, Object> result = GetAllObjectsAssociatedWithSingleRun(StoragePart.ProtocolInfo,
                     false, new ProgressBarChanges(m_eventAggregator, false));
                 ProtocolInfo protocolInfo = null;
 
@@ -155,7 +148,7 @@ namespace Agilent.AriaMx.Storage
                 // Marks the experiment as recently used before the offsets are read, so it is
                 // recorded even when no HCPOffset.xml entry exists.
                 SaveRecentExperiment(experimentId, experimentDataId, protocolInfo, userDetails, false);
-                result = GetAllObjectsAssociatedWithSingleRun(StoragePart.HcpOffset, false,new ProgressBarChanges(m_eventAggregator, false));
+                result = GetAllObjectsAssociatedWithSingleRun(StoragePart.HRMCalibrationPlateData, false,new ProgressBarChanges(m_eventAggregator, false));
 
                 if (result.ContainsKey("HCPOffset.xml"))
                     return result["HCPOffset.xml"];

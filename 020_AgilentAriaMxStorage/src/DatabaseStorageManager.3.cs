@@ -4,10 +4,8 @@ using System.Text;
 using System.Data.SqlClient;
 using System.Data.EntityClient;
 using Agilent.AriaMx.Util;
-using Agilent.AriaMx.Infrastructure.StorageServices;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Localization;
-using Agilent.AriaMx.ModelNew.ThermalProfile;
 using Agilent.AriaMx.ModelNew.PlateSetup;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.Analysis;
@@ -15,10 +13,7 @@ using Agilent.AriaMx.ModelNew;
 using Agilent.AriaMx.Database;
 using System.Xml;
 using System.Xml.Linq;
-using Agilent.AriaMx.PlateRun;
 using Agilent.AriaMx.PlateSetup;
-using Agilent.AriaMx.ThermalProfileSetup;
-using Agilent.AriaMx.Analysis;
 using System.Xml.Serialization;
 using System.Data;
 using Agilent.AriaMx.InstrumentDataConversion;
@@ -34,9 +29,7 @@ using System.Linq.Expressions;
 using System.Data.SqlTypes;
 using System.Windows;
 using System.Windows.Ink;
-using Agilent.AriaMx.Infrastructure.StorageServices;
 using System.Linq;
-using Agilent.AriaMx.Infrastructure.Converter;
 
 namespace Agilent.AriaMx.Storage
 {
@@ -121,7 +114,7 @@ namespace Agilent.AriaMx.Storage
                     experimentMaster.UserName = userDetails.UserName;
                     experimentMaster.NonModifiableData = EncryptXmltoByteData(baseOldPlateRunScreenSetDoc);
 
-                    if (plateRunScreenSetobjectModel.CurrentProtocolType == ProtocolType.HCP)
+                    if (plateRunScreenSetobjectModel.CurrentProtocolType == ProtocolType.HRMCalibrationPlate)
                     {
                         experimentMaster.IsHCP = true;
                     }

@@ -268,7 +268,7 @@ namespace Agilent.AriaMx.Storage
                 }
 
                 // HCP calibration data is only loaded when All or HCPCalibrationData is requested.
-                if ((part == StoragePart.All) || (part == StoragePart.HCPCalibrationData))
+                if ((part == StoragePart.All) || (part == StoragePart.HRMCalibrationPlateData))
                 {
                     XmlNode hcpOffsetChildNode = m_modifiableXml.ChildNodes[0].SelectSingleNode(HRM_CALIBRATION_DATA);
                     if (hcpOffsetChildNode != null)
@@ -285,7 +285,7 @@ namespace Agilent.AriaMx.Storage
 
                 progressBarChanges.ReportProgress(55);
 
-                if ((part == StoragePart.All) || (part == StoragePart.Protocol))
+                if ((part == StoragePart.All) || (part == StoragePart.ProtocolInfo))
                 {
                     XmlNode protocolInfoChildNode = m_modifiableXml.ChildNodes[0].SelectSingleNode(PROTOCOL_INFO);
                     if (protocolInfoChildNode != null)
@@ -320,7 +320,7 @@ namespace Agilent.AriaMx.Storage
             // document, which is decrypted separately.
             if ((m_nonModifiableXml != null) && (m_nonModifiableXml.HasChildNodes))
             {
-                if ((part == StoragePart.All) || (part == StoragePart.Thermal))
+                if ((part == StoragePart.All) || (part == StoragePart.ThermalProfile))
                 {
                     XmlNode thermalProfileChildNodes = m_nonModifiableXml.ChildNodes[0].SelectSingleNode(THERMAL_PROFILE);
                     if (thermalProfileChildNodes != null)

@@ -10,7 +10,6 @@ using System.Data.Objects;
 using System.Data.EntityClient;
 
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.Localization.Extension;
 using Agilent.AriaMx.Util;
 using Agilent.AriaMx.Database;
 using Agilent.AriaMx.ModelNew.PlateRun;

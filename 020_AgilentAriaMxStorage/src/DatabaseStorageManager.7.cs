@@ -1,7 +1,6 @@
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Database;
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.Infrastructure.StorageServices;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.Util;
 using Microsoft.Practices.Prism.Events;
@@ -25,7 +24,7 @@ namespace Agilent.AriaMx.Storage
     {
         /// <summary>
         /// Returns the protocol type stored in the newest saved modifiable data of the experiment.
-        /// Returns ProtocolType.None when there is no such row, when decryption yields nothing, or
+        /// Returns ProtocolType.NULL when there is no such row, when decryption yields nothing, or
         /// when a broken connection was handled.
         /// </summary>
         private ProtocolType LoadProtocol(string experimentId)
@@ -106,7 +105,7 @@ namespace Agilent.AriaMx.Storage
                 }
             }
 
-            return ProtocolType.None;
+            return ProtocolType.NULL;
         }
 
         /// <summary>

@@ -4,16 +4,9 @@ using System.Xml.Linq;
 using System.Data;
 using System.Data.Objects;
 using System.Transactions; 
-using Agilent.AriaMx.Administration;
 using Agilent.AriaMx.Database;
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.Infrastructure.StorageServices;
-using Agilent.AriaMx.Notifications;
-using Agilent.AriaMx.Protocol;
-using Agilent.AriaMx.Setting;
 using Agilent.AriaMx.Util;
-using Agilent.AriaMx.Util.Constants;
-using Agilent.AriaMx.Util.Exceptions;
 using Agilent.AriaMx.PlateSetup;
 
 namespace Agilent.AriaMx.Storage

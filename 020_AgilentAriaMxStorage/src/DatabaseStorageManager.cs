@@ -15,7 +15,6 @@ namespace Agilent.AriaMx.Storage
 	using Agilent.AriaMx.Configuration;
 	using Agilent.AriaMx.Database;
 	using Agilent.AriaMx.Infrastructure;
-	using Agilent.AriaMx.Infrastructure.StorageServices;
 	using Agilent.AriaMx.Util;
 	using Agilent.AriaMx.Localization;
 	using Microsoft.Practices.Prism.Events;

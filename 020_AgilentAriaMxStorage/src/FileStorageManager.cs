@@ -10,7 +10,6 @@ using System.Xml.Linq;
 using System.Xml.Serialization;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.Infrastructure.StorageServices;
 using Agilent.AriaMx.InstrumentDataConversion;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Model.Analysis;
@@ -548,7 +547,7 @@ namespace Agilent.AriaMx.Storage
 
          #region RunStartTime & SPM File Location
 
-         if (part == StoragePart.All || part == StoragePart.RunInformation)
+         if (part == StoragePart.All || part == StoragePart.ExperimentInfo)
          {
             filePath = Path.Combine(directory, "ExperimentInfo.xml");
             if (File.Exists(filePath))
@@ -563,7 +562,7 @@ namespace Agilent.AriaMx.Storage
 
          #region InstrumentData
 
-         if (part == StoragePart.All || part == StoragePart.InstrumentData)
+         if (part == StoragePart.All || part == StoragePart.Instrument)
          {
             filePath = Path.Combine(directory, "InstrumentData.xml");
             // Unlike the other parts, this key is always added, with a null value when the file is
@@ -577,7 +576,7 @@ namespace Agilent.AriaMx.Storage
 
          #region Analysis
 
-         if (part == StoragePart.All || part == StoragePart.AnalysisSetting)
+         if (part == StoragePart.All || part == StoragePart.Analysis)
          {
             filePath = Path.Combine(directory, "Analysis.xml");
             if (File.Exists(filePath))
@@ -624,7 +623,7 @@ namespace Agilent.AriaMx.Storage
 
          #region HCP Offset Data
 
-         if (part == StoragePart.All || part == StoragePart.HCPOffsetData)
+         if (part == StoragePart.All || part == StoragePart.HRMCalibrationPlateData)
          {
             filePath = Path.Combine(directory, "HCPOffset.xml");
             if (File.Exists(filePath))
@@ -699,11 +698,11 @@ namespace Agilent.AriaMx.Storage
                }
 
                ////For single experment, save all the parts
-               if (storageOption == StorageOption.AsExperiment)
+               if (storageOption == StorageOption.Experiment)
                {
                   this.Save(singlePlateAppModel, tempFilePath, StoragePart.All);
                }
-               else if (storageOption == StorageOption.AsTemplate)
+               else if (storageOption == StorageOption.Template)
                {
                   this.Save(singlePlateAppModel, tempFilePath, StoragePart.PlateSetup);
                   this.Save(singlePlateAppModel, tempFilePath, StoragePart.ThermalProfile);
@@ -723,13 +722,13 @@ namespace Agilent.AriaMx.Storage
          this.SaveModelObject(tempFilePath, "Version.xml", new FileVersion() { Version = version });
          // For templates the screen setting is suppressed only while MultiPlate.xml is written,
          // then restored, so the live model is left as it was.
-         if (storageOption == StorageOption.AsTemplate)
+         if (storageOption == StorageOption.Template)
          {
             appModel.AnalysisModel.IgnoreWriteScreenSetting = true;
          }
 
          this.SaveModelObject(tempFilePath, "MultiPlate.xml", appModel);
-         if (storageOption == StorageOption.AsTemplate)
+         if (storageOption == StorageOption.Template)
          {
             appModel.AnalysisModel.IgnoreWriteScreenSetting = false;
          }
@@ -739,7 +738,7 @@ namespace Agilent.AriaMx.Storage
          // flag;time;empty, formatted with the en-US culture so the entry parses the same under
          // any locale.
          if (appModel.PlateCount > 0 &&
-             storageOption == StorageOption.AsExperiment &&
+             storageOption == StorageOption.Experiment &&
              this.MruFilesManager != null)
          {
             if (keepTrackedInMostRecentlyUsed)
@@ -753,8 +752,8 @@ namespace Agilent.AriaMx.Storage
                      appModel[0].OriginalProtocolInfo.IsAlleleDiscriminationFluorescenceProbe,
                      DateTime.Now,
                      string.Empty),
-                  StorageOption.AsExperiment,
-                  StorageUserConfigOption.LocalMachine);
+                  StorageOption.Experiment,
+                  StorageUserConfigOption.OpenFile);
             }
          }
 
@@ -879,7 +878,7 @@ namespace Agilent.AriaMx.Storage
             this.SaveModelObject(directoryPath, "ThermalProfile.xml", appModel.ThermalProfileSetupScreenModel);
          }
 
-         if (isAll || (loadStoragePart == StoragePart.InstrumentData))
+         if (isAll || (loadStoragePart == StoragePart.Instrument))
          {
             string filePath = Path.Combine(directoryPath, "InstrumentData.xml");
             bool convert = false;
@@ -925,7 +924,7 @@ namespace Agilent.AriaMx.Storage
             }       
          }
 
-         if (isAll || (loadStoragePart == StoragePart.AnalysisSetting))
+         if (isAll || (loadStoragePart == StoragePart.Analysis))
          {
             this.SaveModelObject(directoryPath, "Analysis.xml", appModel.AnalysisScreenModel);     
          }
@@ -942,7 +941,7 @@ namespace Agilent.AriaMx.Storage
             this.SaveModelObject(directoryPath, "ProtocolInfo.xml", appModel.OriginalProtocolInfo);
          }
 
-         if (isAll || loadStoragePart == StoragePart.RunInformation)
+         if (isAll || loadStoragePart == StoragePart.ExperimentInfo)
          {
             this.SaveModelObject(directoryPath, "ExperimentInfo.xml", appModel.ExperimentInfo);
          }

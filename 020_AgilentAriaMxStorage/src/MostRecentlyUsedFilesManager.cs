@@ -3,7 +3,6 @@ using System.ComponentModel.Composition;
 using System.IO;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.Infrastructure.StorageServices;
 using Agilent.AriaMx.Localization;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
@@ -68,12 +67,12 @@ namespace Agilent.AriaMx.Storage
 
         public void Initialize()
         {
-            LoadConfig(StorageUserConfigOption.FILELIST);
+            LoadConfig(StorageUserConfigOption.OpenFile);
         }
 
         public void AddItem(string mruFileName, StorageOption option, StorageUserConfigOption userConfigOption)
         {
-            if (option == StorageOption.BOTH)
+            if (option == StorageOption.Experiment || option == StorageOption.BOTH)
             {
                 AddItemToList(mruFileName, m_MruFileList, userConfigOption);
             }
@@ -115,7 +114,7 @@ namespace Agilent.AriaMx.Storage
 
         public void RemoveItemsList(StorageUserConfigOption userConfigOption)
         {
-            if (userConfigOption.Equals(StorageUserConfigOption.FILELIST))
+            if (userConfigOption.Equals(StorageUserConfigOption.OpenFile))
             {
                 MruFileList.Clear();
                 m_MRUStorage.MruOpenFileList = MruFileList;
@@ -133,23 +132,23 @@ namespace Agilent.AriaMx.Storage
         {
             if (m_MruFileList != null && m_MruFileList.Count != 0)
             {
-                if (userConfigOption == StorageUserConfigOption.FILELIST)
+                if (userConfigOption == StorageUserConfigOption.OpenFile)
                 {
                     m_MRUStorage.MruOpenFileList = m_MruFileList;
                 }
-                else if (userConfigOption == StorageUserConfigOption.TEMPLATELIST)
+                else if (userConfigOption == StorageUserConfigOption.ReportTemplate)
                 {
                     m_MRUStorage.MruReportTemplateList = m_MruFileList;
                 }
-                else if (userConfigOption == StorageUserConfigOption.INSTRUMENTLIST)
+                else if (userConfigOption == StorageUserConfigOption.AddedInstrument)
                 {
                     m_MRUStorage.MruAddedInstrumentList = m_MruFileList;
                 }   
-                else if (userConfigOption == StorageUserConfigOption.FILTERSETLIST)
+                else if (userConfigOption == StorageUserConfigOption.OpticConfigFilterSet)
                 {
                     m_MRUStorage.MruOpticConfigFilterSetList = m_MruFileList;
                 }
-                else if (userConfigOption == StorageUserConfigOption.PREFERDIALOGSETTINGLIST)
+                else if (userConfigOption == StorageUserConfigOption.PreferDialogSetting)
                 {
                     m_MRUStorage.MruPreferDialogSettingList = m_MruFileList;
                 }
@@ -189,24 +188,24 @@ namespace Agilent.AriaMx.Storage
             if (m_MRUStorage != null)
             {
                 m_MruFileList.Clear();
-                if (userConfigOption == StorageUserConfigOption.FILELIST)
+                if (userConfigOption == StorageUserConfigOption.OpenFile)
                 {
                     FilterExtensions();
                     m_MruFileList.AddRange(m_MRUStorage.MruOpenFileList);
                 }
-                else if (userConfigOption == StorageUserConfigOption.TEMPLATELIST)
+                else if (userConfigOption == StorageUserConfigOption.ReportTemplate)
                 {
                     m_MruFileList.AddRange(m_MRUStorage.MruReportTemplateList);
                 }
-                else if (userConfigOption == StorageUserConfigOption.INSTRUMENTLIST)
+                else if (userConfigOption == StorageUserConfigOption.AddedInstrument)
                 {
                     m_MruFileList.AddRange(m_MRUStorage.MruAddedInstrumentList);
                 }
-                else if (userConfigOption == StorageUserConfigOption.FILTERSETLIST)
+                else if (userConfigOption == StorageUserConfigOption.OpticConfigFilterSet)
                 {
                     m_MruFileList.AddRange(m_MRUStorage.MruOpticConfigFilterSetList);
                 }
-                else if (userConfigOption == StorageUserConfigOption.PREFERDIALOGSETTINGLIST)
+                else if (userConfigOption == StorageUserConfigOption.PreferDialogSetting)
                 {
                     m_MruFileList.AddRange(m_MRUStorage.MruPreferDialogSettingList);
                 }

@@ -170,7 +170,7 @@ namespace Agilent.AriaMx.Storage
 
                     if (Path.GetExtension(sourceFile) == string.Empty) 
                     {
-                        folderName = folderName.Substring(0, Math.Min(30, folderName.Length));
+                        folderName = folderName.Substring(0, System.Math.Min(30, folderName.Length));
                     }
 
                     m_tmpDescDir = Path.Combine(outputDir, folderName);

@@ -1,5 +1,4 @@
 using System;
-using Agilent.AriaMx.Infrastructure.StorageServices;
 using Microsoft.Practices.Prism.Events;
 using Agilent.AriaMx.Infrastructure;
 

@@ -10,21 +10,15 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 using Agilent.AriaMx.Configuration;
-using Agilent.AriaMx.Configuration.ConfigurationEntities;
-using Agilent.AriaMx.Entities;
-using Agilent.AriaMx.Entities.RunLog;
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.Infrastructure.StorageServices;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Model.Analysis;
-using Agilent.AriaMx.Model.PlateDataAndReporting;
 using Agilent.AriaMx.Model.PlateRunData;
 using Agilent.AriaMx.ModelNew.Generic.Plate;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.PlateSetup;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
 using Agilent.AriaMx.Util;
-using Agilent.AriaMx.Util.Events;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
 using callout = Agilent.AriaMx.Localization.LocalizationManager;
@@ -290,11 +284,11 @@ namespace Agilent.AriaMx.Storage
                     // Complete loads every part of the run. Template loads only plate setup and
                     // thermal profile. Any other option gets empty setup models plus protocol
                     // info.
-                    if (storageOption == StorageOption.Complete)
+                    if (storageOption == StorageOption.Experiment)
                     {
-                        var singleExperimentObjects = m_fileStorageManager.GetAllObjectsAssociatedWithSingleRun(singleExpressionFileFullPath, StoragePart.Complete,
+                        var singleExperimentObjects = m_fileStorageManager.GetAllObjectsAssociatedWithSingleRun(singleExpressionFileFullPath, StoragePart.All,
                                                                                                                 m_isNewInstrumentDataConvertionNeeded, progressBarChanges);
-                        singlePlatemodel = (SinglePlateRunScreenSetModel) Load(singleExperimentObjects, singlePlateName, StoragePart.Complete, progressBarChanges);
+                        singlePlatemodel = (SinglePlateRunScreenSetModel) Load(singleExperimentObjects, singlePlateName, StoragePart.All, progressBarChanges);
 
                         // One run that fails to load discards the whole package.
                         if (singlePlatemodel == null)
@@ -365,7 +359,7 @@ namespace Agilent.AriaMx.Storage
                 // Only complete loads with at least one plate are recorded in the MRU list. The
                 // entry reads "path;original protocol type;allele probe flag;current time;" with
                 // an empty last field, formatted in en-US culture.
-                if (multiplateModel != null && multiplateModel.PlateCount > 0 && storageOption == StorageOption.Complete && MruFilesManager != null)
+                if (multiplateModel != null && multiplateModel.PlateCount > 0 && storageOption == StorageOption.Experiment && MruFilesManager != null)
                 {
                     if (keepTrackedInMostRecentlyUsed)
                     {
@@ -376,8 +370,8 @@ namespace Agilent.AriaMx.Storage
                                                               multiplateModel[0].OriginalProtocolInfo.IsAlleleDiscriminationFluorescenceProbe,
                                                               DateTime.Now,
                                                               string.Empty),
-                                                StorageOption.Complete,
-                                                StorageUserConfigOption.SaveFileSet);
+                                                StorageOption.Experiment,
+                                                StorageUserConfigOption.OpenFile);
                     }
                 }
 
@@ -451,7 +445,7 @@ namespace Agilent.AriaMx.Storage
         /// </summary>
         private object Load(Dictionary<string, object> singleExperimentObjects, String singlePlateSetupName, StoragePart loadStoragePart, ProgressBarChanges progressBarChanges)
         {
-            bool loadComplete = loadStoragePart == StoragePart.Complete;
+            bool loadComplete = loadStoragePart == StoragePart.All;
 
             HRMCalibrationPlateData hrmCalibrationData = null;
             PlateSetupScreenModel plateSetup = null;
@@ -534,7 +528,7 @@ namespace Agilent.AriaMx.Storage
                                                                TargetBrushString = element.Attribute("brush").Value,
                                                            });
 
-                        if (loadStoragePart == StoragePart.Complete || loadStoragePart == StoragePart.PlateSetup)
+                        if (loadStoragePart == StoragePart.All || loadStoragePart == StoragePart.PlateSetup)
                         {
                             if (plateSetup != null)
                             {
@@ -565,20 +559,20 @@ namespace Agilent.AriaMx.Storage
                 }
             } // complete || thermalprofile
 
-            if (loadComplete || loadStoragePart == StoragePart.RunInfo)
+            if (loadComplete || loadStoragePart == StoragePart.ExperimentInfo)
             {
                 // Experiemntinfo.xml
                 if (singleExperimentObjects.ContainsKey("ExperimentInfo.xml"))
                 {
                     experimentInfo = (ExperimentInfo)singleExperimentObjects["ExperimentInfo.xml"];
-                    if (loadStoragePart == StoragePart.RunInfo)
+                    if (loadStoragePart == StoragePart.ExperimentInfo)
                     {
                         result = experimentInfo;
                     }
                 }
             } // complete || runinfo
 
-            if (loadComplete || loadStoragePart == StoragePart.InstrumentData)
+            if (loadComplete || loadStoragePart == StoragePart.Instrument)
             {
                 // InstrumentData.xml
                 if (singleExperimentObjects.ContainsKey("InstrumentData.xml") &&
@@ -591,7 +585,7 @@ namespace Agilent.AriaMx.Storage
 
                 // Unlike the other parts, InstrumentData returns null rather than leaving the
                 // result unset when the entry is missing. Both give null in practice.
-                if (loadStoragePart == StoragePart.InstrumentData)
+                if (loadStoragePart == StoragePart.Instrument)
                 {
                     result = instrumentData;
                 }
@@ -660,14 +654,14 @@ namespace Agilent.AriaMx.Storage
             // Fixed progress value reported after the notes step, whichever part is loading.
             progressBarChanges.ReportProgress(95);
 
-            if (loadComplete || loadStoragePart == StoragePart.HcpOffset)
+            if (loadComplete || loadStoragePart == StoragePart.HRMCalibrationPlateData)
             {
                 // HCPOffset.xml
                 if (singleExperimentObjects.ContainsKey("HCPOffset.xml"))
                 {
                     hrmCalibrationData = (HRMCalibrationPlateData)singleExperimentObjects["HCPOffset.xml"];
 
-                    if (loadStoragePart == StoragePart.HcpOffset)
+                    if (loadStoragePart == StoragePart.HRMCalibrationPlateData)
                     {
                         result = hrmCalibrationData;
                     }
@@ -948,9 +942,9 @@ namespace Agilent.AriaMx.Storage
                         singlePlateName = savedExperimentInfo.ExperimentName;
                     }
 
-                    singlePlatemodel = (SinglePlateRunScreenSetModel)Load(m_databaseStorageManager.GetAllObjectsAssociatedWithSingleRun(StoragePart.Complete,
+                    singlePlatemodel = (SinglePlateRunScreenSetModel)Load(m_databaseStorageManager.GetAllObjectsAssociatedWithSingleRun(StoragePart.All,
                                                                            m_isNewInstrumentDataConvertionNeeded, progressBarChanges),
-                                                                           singlePlateName, StoragePart.Complete, progressBarChanges);
+                                                                           singlePlateName, StoragePart.All, progressBarChanges);
 
                     if (singlePlatemodel == null)
                     {
@@ -1072,6 +1066,11 @@ namespace Agilent.AriaMx.Storage
         public object GetHcpTypeExperimentsFromDatabase()
         {
             return m_databaseStorageManager.GetHcpExperiments();
+        }
+
+        public object LoadInstrumentDataBasedOnExperimentId(string experimentId, string experimentDataId)
+        {
+            return m_databaseStorageManager.LoadInstrumentDataBasedOnExperimentId(experimentId, experimentDataId);
         }
 
         /// <summary>

@@ -8,6 +8,10 @@ namespace Agilent.AriaMx.Infrastructure
         /// </summary>
         Active = 0,
         Closed = 1,
-        ApplicationLocked = 3
+        ApplicationLocked = 3,
+        Opened,
+        Running,
+        New,
+        SavedAs
     }
 }
