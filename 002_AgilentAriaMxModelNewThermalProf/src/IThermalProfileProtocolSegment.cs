@@ -17,6 +17,8 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup
         Melt,
         RT,
         UDG,
+        Gradient,
+        TemperatureExchange,
     }
 
     /// <summary>

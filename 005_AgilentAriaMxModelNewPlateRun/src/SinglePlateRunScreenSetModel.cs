@@ -79,7 +79,8 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
         Graphic = 5,
         GenerateReport = 6,
         ExportData = 7,
-        None = 8
+        None = 8,
+        ExperimentScreen = 9
     };
 
     /// <summary>
@@ -99,7 +100,10 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
         NotReadyToRun,
         Holding,
         Completed,
-        Saving
+        Saving,
+        Stopped,
+        NotStarted,
+        PostRun
     }
 
     public enum SpecificWellType
@@ -107,7 +111,8 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
         None = 0,
         Standard = 1,
         Calibrator = 2,
-        AlleleMixed = 3
+        AlleleMixed = 3,
+        NO_RT = 4
     }
 
     /// <summary>

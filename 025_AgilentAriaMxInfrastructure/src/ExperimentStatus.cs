@@ -12,6 +12,7 @@ namespace Agilent.AriaMx.Infrastructure
         Opened,
         Running,
         New,
-        SavedAs
+        SavedAs,
+        Reserved = 2
     }
 }

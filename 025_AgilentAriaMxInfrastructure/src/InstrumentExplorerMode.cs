@@ -10,6 +10,7 @@ namespace Agilent.AriaMx.Infrastructure
         /// </summary>
         None,
         SendConfiguration,
-        OperationalTest       
+        OperationalTest,
+        Instrument
     }
 }

@@ -5,15 +5,10 @@ using System.Windows.Controls;
 
 using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Configuration;
-using Agilent.AriaMx.ExperimentServices;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.ReportServices;
-using Agilent.AriaMx.Infrastructure.StorageServices;
 using Agilent.AriaMx.Localization;
-using Agilent.AriaMx.PlateRun;
-using Agilent.AriaMx.PlateRunData;
 using Agilent.AriaMx.Util;
-using Agilent.AriaMx.Util.UndoRedoServices;
 using Microsoft.Practices.ServiceLocation;
 
 namespace Agilent.AriaMx.Module.MainMenu
@@ -26,8 +21,8 @@ namespace Agilent.AriaMx.Module.MainMenu
     public partial class DatabaseFileExportDialog : Window
     {
         /// <summary>
-        /// The getter reads DataContext and this property has no setter, so an imported instance is
-        /// not kept; ViewModel stays null unless DataContext is set some other way.
+        /// The setter stores the imported view model as DataContext and hands it this dialog's
+        /// close and message box.
         /// </summary>
         [Import]
         public DatabaseFileExportViewModel ViewModel
@@ -35,6 +30,13 @@ namespace Agilent.AriaMx.Module.MainMenu
             get
             {
                 return DataContext as DatabaseFileExportViewModel;
+            }
+            set
+            {
+                DataContext = value;
+                value.CloseDialog = CloseDialog;
+                value.OpenBrowseFolderDialog = MainMenuView.ShowBrowseFolderDialog;
+                value.ShowMessageBoxFunc = (message, caption, button, icon) => this.ShowMessageBox(message, caption, button, icon);
             }
         }
 

@@ -79,7 +79,7 @@ namespace Agilent.AriaMx.Module.MainMenu
                     // The flat list and m_ownerNodes are rebuilt together from the new collection;
                     // search and selection read m_ownerNodes, so setting this property is what
                     // fills the tree.
-                    ExperimentCollection = HierarchicalExperimentDataGridHelper.GetFlatDataInfoList(m_experimentInfoCol, ref m_ownerNodes);
+                    ExperimentCollection = HierarchicalExperimentDataGridHelper.GetFlatDataInfoList(m_experimentInfoCol, out m_ownerNodes);
                     RaisePropertyChanged(() => ExperimentInfoCollection);
                 }
             }
@@ -197,14 +197,14 @@ namespace Agilent.AriaMx.Module.MainMenu
                         ShowMessageBoxFunc.Invoke(
                                     string.Format(LocalizationManager.GetLocalizedString("MaximuLimitForExportExceeded"), limit),
                                     LocalizationManager.Title,
-                                    MessageBoxCustomButton.Ok, MessageBoxCustomIcon.Information);
+                                    MessageBoxCustomButton.OK, MessageBoxCustomIcon.Information);
                         return;
                     }
                     // More than 10 experiments asks for confirmation; Cancel returns before any
                     // paths are set and keeps the dialog open.
                     if (count > 10)
                     {
-                        MessageBoxCustomResult yesNoResult = ShowMessageBoxFunc.Invoke(LocalizationManager.GetLocalizedString("ActionTakesTime"), LocalizationManager.Title, MessageBoxCustomButton.OkCancel, MessageBoxCustomIcon.Warning);
+                        MessageBoxCustomResult yesNoResult = ShowMessageBoxFunc.Invoke(LocalizationManager.GetLocalizedString("ActionTakesTime"), LocalizationManager.Title, MessageBoxCustomButton.OKCancel, MessageBoxCustomIcon.Warning);
 
                         if (yesNoResult == MessageBoxCustomResult.Cancel)
                         {

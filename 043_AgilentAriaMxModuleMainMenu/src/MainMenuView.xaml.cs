@@ -24,7 +24,7 @@ namespace Agilent.AriaMx.Module.MainMenu
     /// <summary>
     /// Interaction logic for MainMenuView.xaml
     /// </summary>
-    [ViewExport(RegionName = RegionNames.MainMenuRegion)]
+    [ViewExport(RegionName = RegionNames.MAIN_MENU_REGION)]
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public partial class MainMenuView
     {
@@ -51,8 +51,40 @@ namespace Agilent.AriaMx.Module.MainMenu
         [Import]
         public IExperimentsContainer ExperimentContainer { get; set; }
 
+        /// <summary>
+        /// The setter binds the imported view model and hands it the dialogs of this view.
+        /// </summary>
         [Import]
-        public MainMenuViewModel ViewModel => DataContext as MainMenuViewModel;
+        public MainMenuViewModel ViewModel
+        {
+            get { return DataContext as MainMenuViewModel; }
+            set
+            {
+                DataContext = value;
+                value.OpenExperimentFunction = ShowOpenExperimentDialog;
+                value.SaveAsExperimentFunction = ShowSaveExperimentDialog;
+                value.SaveAsTemplateFunction = ShowSaveTemplateDialog;
+                value.LoadMxProDataFunction = ShowLoadMxProDataDialog;
+                value.ImportInstrumentDataFunction = ShowImportInstrumentDataDialog;
+                value.OpenExportFileFunction = ShowExportFileDialog;
+                value.ShowMessageBoxFunc = (message, caption, button, icon) => this.ShowMessageBox(message, caption, button, icon);
+                value.ShowErrorMessageAction = message => this.ShowErrorMessageBox(message);
+                value.ShowWarningMessageMaxTab = ShowInfoMessageBox;
+                value.OpenUserManagementAction = ShowUserManagementDialog;
+                value.OpenLogViewerAction = ShowLogViewerDialog;
+                value.LogoutUserAction = LogoutUser;
+                value.OpenLockDialogAction = OpenLockDialogAction;
+                value.AddDatabaseAction = ShowAddDatabaseDialog;
+                value.RemoveDatabaseAction = ShowRemoveDatabaseDialog;
+                value.ArchiveExperimentAction = ShowArchiveExperimentDialog;
+                value.RestoreExperimentAction = ShowRestoreExperimentDialog;
+                value.TransactionLogAction = ShowTransactionLogDialog;
+                value.ImportExperimentFunction = ShowImportExperimentDialog;
+                value.ExportExperimentFunction = ShowExportExperimentDialog;
+                value.OpenAssignMasterFileDialog = PromptAssignMasterFile;
+                value.OpenBrowseFolderDialog = ShowBrowseFolderDialog;
+            }
+        }
         #endregion
 
         private string ShowLoadMxProDataDialog()
@@ -326,7 +358,7 @@ namespace Agilent.AriaMx.Module.MainMenu
                 {
                     // A template of the same name already in the database makes the name invalid,
                     // and the message is shown by the name dialog.
-                    return new KeyValuePair<bool, string>(false, "SameNameTemplateExist".GetLocalizedString());
+                    return new KeyValuePair<bool, string>(false, LocalizationManager.GetLocalizedString("SameNameTemplateExist"));
                 }
             }
             return new KeyValuePair<bool, string>(true, string.Empty);
@@ -463,7 +495,7 @@ namespace Agilent.AriaMx.Module.MainMenu
                     }
                     else
                     {
-                        var messageBox = new MessageBoxCustom("WritePermissionDeniedErrorMessage".GetLocalizedString(), "Error".GetLocalizedString(), MessageBoxCustomButton.OK, MessageBoxCustomIcon.Warning);
+                        var messageBox = new MessageBoxCustom(LocalizationManager.GetLocalizedString("WritePermissionDeniedErrorMessage"), LocalizationManager.GetLocalizedString("Error"), MessageBoxCustomButton.OK, MessageBoxCustomIcon.Warning);
                         messageBox.Dialog.Owner = Application.Current.MainWindow;
                         messageBox.ShowDialog();
                     }
@@ -471,7 +503,7 @@ namespace Agilent.AriaMx.Module.MainMenu
                 }
                 else 
                 {
-                    var messageBox = new MessageBoxCustom(string.Format("The template directory {0} is not valid", experimentPath), "Error".GetLocalizedString(), MessageBoxCustomButton.OK, MessageBoxCustomIcon.Warning);
+                    var messageBox = new MessageBoxCustom(string.Format("The template directory {0} is not valid", experimentPath), LocalizationManager.GetLocalizedString("Error"), MessageBoxCustomButton.OK, MessageBoxCustomIcon.Warning);
                     messageBox.Dialog.Owner = Application.Current.MainWindow;
                     messageBox.ShowDialog();
                 }              
@@ -687,6 +719,15 @@ namespace Agilent.AriaMx.Module.MainMenu
         private void ShowInfoMessageBox(string message)
         {
             this.ShowMessageBox(message, LocalizationManager.Title, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Information);
+        }
+
+        /// <summary>
+        /// Asks for a folder; null when the user cancels.
+        /// </summary>
+        internal static string ShowBrowseFolderDialog()
+        {
+            var dialog = new System.Windows.Forms.FolderBrowserDialog();
+            return dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK ? dialog.SelectedPath : null;
         }
 
         private static Tuple<string, string> PromptAssignMasterFile() {

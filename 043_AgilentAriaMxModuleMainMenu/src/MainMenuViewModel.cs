@@ -2,7 +2,6 @@ using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.ReportServices;
-using Agilent.AriaMx.Infrastructure.StorageServices;
 using Agilent.AriaMx.InstrumentDataConversion;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.ModelNew.PlateRun;
@@ -280,7 +279,7 @@ namespace Agilent.AriaMx.Module.MainMenu
             OpenInstrumentExplorerCommand = new RelayCommand(n =>
                 {
                     m_eventAggregator.GetEvent<OpenInstrumentConnectionEvent>().Publish(InstrumentExplorerMode.Instrument);
-                    HelpProvider.SetState(Pages.InstrumentExplorerSettings);
+                    HelpProvider.SetState(Pages.InstrumentExplorer);
                 });
 
             #endregion
@@ -290,8 +289,8 @@ namespace Agilent.AriaMx.Module.MainMenu
             // Two caps apply at once: the total experiment count must stay below MaxExperiments,
             // and open MEA experiments must stay below the configured MEA limit. For example, with
             // a limit of 1 and one MEA tab open, adding is disabled.
-            AddNewExperimentCommand = new RelayCommand(n => m_eventAggregator.GetEvent<AddRemoveExperimentEvent>().Publish(ExperimentAction.AddExperiment), n => m_experimentService.Count < m_experimentService.MaxExperiments && m_experimentService.IsExperimentSupportMEA.Count(m => m.Value) < r_maximumExperimentCountForMEA);
-            RemoveExperimentCommand = new RelayCommand(n => m_eventAggregator.GetEvent<AddRemoveExperimentEvent>().Publish(ExperimentAction.RemoveCurrentExperiment), m => m_experimentService.Count > 0);
+            AddNewExperimentCommand = new RelayCommand(n => m_eventAggregator.GetEvent<AddRemoveExperimentEvent>().Publish(ExperimentAction.Add), n => m_experimentService.Count < m_experimentService.MaxExperiments && m_experimentService.IsExperimentSupportMEA.Count(m => m.Value) < r_maximumExperimentCountForMEA);
+            RemoveExperimentCommand = new RelayCommand(n => m_eventAggregator.GetEvent<AddRemoveExperimentEvent>().Publish(ExperimentAction.Remove), m => m_experimentService.Count > 0);
             OpenExperimentCommand = new RelayCommand(n =>
             {
                 var selectedExperimentId = m_experimentService.SelectedExperimentKey;
@@ -409,7 +408,7 @@ namespace Agilent.AriaMx.Module.MainMenu
 
             ImportFromLIMSFileCommand = new RelayCommand(n =>
                 {
-                    m_eventAggregator.GetEvent<AddRemoveExperimentEvent>().Publish(ExperimentAction.ImportLIMSFile);
+                    m_eventAggregator.GetEvent<AddRemoveExperimentEvent>().Publish(ExperimentAction.ImportFromLimsDataFile);
                 }, n => m_experimentService.Count < m_experimentService.MaxExperiments && m_experimentService.IsExperimentSupportMEA.Count(m => m.Value) < r_maximumExperimentCountForMEA);
 
             SaveCurrentExperimentCommand = new RelayCommand(n =>
@@ -426,7 +425,7 @@ namespace Agilent.AriaMx.Module.MainMenu
 
                     // Every exit path below must publish Idle for the same key. Otherwise the tab
                     // stays in the Saving state.
-                    m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_saveExperimentKey, WaitingMode.Saving));
+                    m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_saveExperimentKey, WaitingMode.WaitSaving));
                     if (ApplicationConfigurations.InComplianceMode && m_extendedExperimentService != null && m_extendedExperimentService.SelectedExperimentDatabaseSave)
                     {
                         // The indexer throws KeyNotFoundException when the experiment has no saved
@@ -449,13 +448,13 @@ namespace Agilent.AriaMx.Module.MainMenu
                                 if (!((IDatabaseStorage)StorageManager).IsExperimentPresent(experimentDataId, true))
                                 {
                                     ShowMessageBoxFunc.Invoke(LocalizationManager.GetLocalizedString("SaveAsNotExistDBExperiment"), LocalizationManager.Title, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Information);
-                                    m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_saveExperimentKey, WaitingMode.Idle));
+                                    m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_saveExperimentKey, WaitingMode.NotWaiting));
                                     return;
                                 }
                             }
                             catch (DatabaseStorageException)
                             {
-                                m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_saveExperimentKey, WaitingMode.Idle));
+                                m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_saveExperimentKey, WaitingMode.NotWaiting));
 
                                 var mbCustom = new Agilent.AriaMx.CommonControls.MessageBoxCustom(Agilent.AriaMx.Localization.LocalizationManager.DatabaseConnectionLostMessage, Agilent.AriaMx.Localization.LocalizationManager.DatabaseConnectionLostCaption, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
                                 mbCustom.Dialog.Owner = Application.Current.MainWindow;
@@ -483,7 +482,7 @@ namespace Agilent.AriaMx.Module.MainMenu
                                 }
                                 else
                                 {
-                                    m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_saveExperimentKey, WaitingMode.Idle));
+                                    m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_saveExperimentKey, WaitingMode.NotWaiting));
                                     return;
                                 }
                             }
@@ -548,7 +547,7 @@ namespace Agilent.AriaMx.Module.MainMenu
                                     }
                                     else
                                     {
-                                        m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_saveExperimentKey, WaitingMode.Idle));
+                                        m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_saveExperimentKey, WaitingMode.NotWaiting));
                                         return;
                                     }
                                 }
@@ -562,7 +561,7 @@ namespace Agilent.AriaMx.Module.MainMenu
 
                                     if (string.IsNullOrEmpty(fileName))
                                     {
-                                        m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_saveExperimentKey, WaitingMode.Idle));
+                                        m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_saveExperimentKey, WaitingMode.NotWaiting));
                                         return;
                                     }
                                 }
@@ -579,7 +578,7 @@ namespace Agilent.AriaMx.Module.MainMenu
                         }
                     }
                     
-                    m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_saveExperimentKey, WaitingMode.Idle));
+                    m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_saveExperimentKey, WaitingMode.NotWaiting));
                     // The key is cleared only on the normal path. Every early return above leaves
                     // it set, so the next save reuses that key.
                     m_saveExperimentKey = null;
@@ -594,7 +593,7 @@ namespace Agilent.AriaMx.Module.MainMenu
                     m_saveExperimentKey = m_extendedExperimentService.SelectedExperimentKey;
                 }
 
-                m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_saveExperimentKey, WaitingMode.Saving));
+                m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_saveExperimentKey, WaitingMode.WaitSaving));
                 if (ApplicationConfigurations.InComplianceMode && m_extendedExperimentService != null && m_extendedExperimentService.SelectedExperimentDatabaseSave)
                 {
                     if (IsSelectedExperimentSaveInstrumentData() == false && IsSelectedExperimentHaveInstrumentData())
@@ -614,7 +613,7 @@ namespace Agilent.AriaMx.Module.MainMenu
                         }
                         else
                         {
-                            m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_saveExperimentKey, WaitingMode.Idle));
+                            m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_saveExperimentKey, WaitingMode.NotWaiting));
                             return;
                         }
                     }
@@ -658,7 +657,7 @@ namespace Agilent.AriaMx.Module.MainMenu
 
                     }
 
-                    m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_saveExperimentKey, WaitingMode.Idle));
+                    m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_saveExperimentKey, WaitingMode.NotWaiting));
                 }
                 else
                 {
@@ -676,7 +675,7 @@ namespace Agilent.AriaMx.Module.MainMenu
                         }
                         else
                         {
-                            m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_saveExperimentKey, WaitingMode.Idle));
+                            m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_saveExperimentKey, WaitingMode.NotWaiting));
                             return;
                         }
                     }
@@ -707,7 +706,7 @@ namespace Agilent.AriaMx.Module.MainMenu
                     {
                         // Idle is published here only on cancel. On success the save handlers are
                         // left to clear the Saving state.
-                        m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_saveExperimentKey, WaitingMode.Idle));
+                        m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_saveExperimentKey, WaitingMode.NotWaiting));
                     }
                 }
 
@@ -785,7 +784,7 @@ namespace Agilent.AriaMx.Module.MainMenu
 
             // This only enables the Convert submenu. The actual conversions are the per-protocol
             // commands below.
-            ConvertExperimentType = new RelayCommand(n => { }, n => this.IsSelectedExperimentHaveInstrumentData() && IsSelectedExperimentNotRunning() && !IsSelectedExperimentIsHCPExperiment() && Protocol != ProtocolType.QualificationTest && !m_experimentService.IsSelectedExperimentSupportMEA);
+            ConvertExperimentType = new RelayCommand(n => { }, n => this.IsSelectedExperimentHaveInstrumentData() && IsSelectedExperimentNotRunning() && !IsSelectedExperimentIsHCPExperiment() && Protocol != ProtocolType.QualificationTestResults && !m_experimentService.IsSelectedExperimentSupportMEA);
 
             QuantitativePCRDNA = new RelayCommand(n =>
             {
@@ -794,28 +793,28 @@ namespace Agilent.AriaMx.Module.MainMenu
                 if (SaveBeforeConvert())
                 {
                     this.m_eventAggregator.GetEvent<ConvertExperimentTypeEvent>().Publish(new KeyValuePair<string, ConvertExperimentTypeData>
-                        (m_experimentService.SelectedExperimentKey, new ConvertExperimentTypeData { IsTriggerFromMainMenu = true, NewProtocolType = ProtocolType.QuantitativePCRDNA }));
+                        (m_experimentService.SelectedExperimentKey, new ConvertExperimentTypeData { IsTriggerFromMainMenu = true, NewProtocolType = ProtocolType.QPCRdsDNABindingDye }));
                 }
-            }, n => this.IsSelectedExperimentHaveInstrumentData() && this.Protocol != ProtocolType.QuantitativePCRDNA && this.IsSelectedExperimentNotRunning());
+            }, n => this.IsSelectedExperimentHaveInstrumentData() && this.Protocol != ProtocolType.QPCRdsDNABindingDye && this.IsSelectedExperimentNotRunning());
 
             QuantitativePCRFluorescence = new RelayCommand(n =>
             {
                 if (SaveBeforeConvert())
                 {
                     this.m_eventAggregator.GetEvent<ConvertExperimentTypeEvent>().Publish(new KeyValuePair<string, ConvertExperimentTypeData>
-                        (m_experimentService.SelectedExperimentKey, new ConvertExperimentTypeData { IsTriggerFromMainMenu = true, NewProtocolType = ProtocolType.QuantitativePCRFluorescence }));
+                        (m_experimentService.SelectedExperimentKey, new ConvertExperimentTypeData { IsTriggerFromMainMenu = true, NewProtocolType = ProtocolType.QPCRFluorescentProbe }));
                 }
-            }, n => this.IsSelectedExperimentHaveInstrumentData() && this.Protocol != ProtocolType.QuantitativePCRFluorescence && this.IsSelectedExperimentNotRunning());
+            }, n => this.IsSelectedExperimentHaveInstrumentData() && this.Protocol != ProtocolType.QPCRFluorescentProbe && this.IsSelectedExperimentNotRunning());
 
             AlleleDiscriminationDNA = new RelayCommand(n =>
             {
                 if (SaveBeforeConvert())
                 {
                     this.m_eventAggregator.GetEvent<ConvertExperimentTypeEvent>().Publish(new KeyValuePair<string, ConvertExperimentTypeData>
-                        (m_experimentService.SelectedExperimentKey, new ConvertExperimentTypeData { IsTriggerFromMainMenu = true, NewProtocolType = ProtocolType.AlleleDiscriminationDNA }));
+                        (m_experimentService.SelectedExperimentKey, new ConvertExperimentTypeData { IsTriggerFromMainMenu = true, NewProtocolType = ProtocolType.AlleleDiscriminationRealTime }));
                 }
 
-            }, n => this.IsSelectedExperimentHaveInstrumentData() && this.Protocol != ProtocolType.AlleleDiscriminationDNA && this.Protocol != ProtocolType.AlleleDiscriminationFluorescence && this.IsSelectedExperimentNotRunning());
+            }, n => this.IsSelectedExperimentHaveInstrumentData() && this.Protocol != ProtocolType.AlleleDiscriminationRealTime && this.Protocol != ProtocolType.AlleleDiscriminationFluorescenceProbe && this.IsSelectedExperimentNotRunning());
 
             AlleleDiscriminationFluorescence = new RelayCommand(n =>
             {
@@ -824,10 +823,10 @@ namespace Agilent.AriaMx.Module.MainMenu
                     // The fluorescence menu item converts to the end-point protocol, so both
                     // fluorescence variants disable it.
                     this.m_eventAggregator.GetEvent<ConvertExperimentTypeEvent>().Publish(new KeyValuePair<string, ConvertExperimentTypeData>
-                        (m_experimentService.SelectedExperimentKey, new ConvertExperimentTypeData { IsTriggerFromMainMenu = true, NewProtocolType = ProtocolType.AlleleDiscriminationFluorescenceEndPoint }));
+                        (m_experimentService.SelectedExperimentKey, new ConvertExperimentTypeData { IsTriggerFromMainMenu = true, NewProtocolType = ProtocolType.AlleleDiscriminationPlateRead }));
                 }
 
-            }, n => this.IsSelectedExperimentHaveInstrumentData() && this.Protocol != ProtocolType.AlleleDiscriminationFluorescence && this.Protocol != ProtocolType.AlleleDiscriminationFluorescenceEndPoint && this.IsSelectedExperimentNotRunning());
+            }, n => this.IsSelectedExperimentHaveInstrumentData() && this.Protocol != ProtocolType.AlleleDiscriminationFluorescenceProbe && this.Protocol != ProtocolType.AlleleDiscriminationPlateRead && this.IsSelectedExperimentNotRunning());
 
             ComparativeQuantitation = new RelayCommand(n =>
             {
@@ -897,7 +896,7 @@ namespace Agilent.AriaMx.Module.MainMenu
                 {
                     // The analysis screen is activated before the load event, so the import lands
                     // on the visible screen.
-                    m_eventAggregator.GetEvent<ActivateMainAnalysisEvent>().Publish(new Tuple<string, MajorScreen>(m_experimentService.SelectedExperimentKey, MajorScreen.MainAnalysisScreen));
+                    m_eventAggregator.GetEvent<ActivateMainAnalysisEvent>().Publish(new Tuple<string, MajorScreen>(m_experimentService.SelectedExperimentKey, MajorScreen.Analysis));
                     m_eventAggregator.GetEvent<LoadImportInstrumentDataChangedEvent>().Publish(new KeyValuePair<string, string>(m_experimentService.SelectedExperimentKey, m_selectedFileName));
                 }
             }, n => m_experimentService.IsExperimentCreated.ContainsKey(m_experimentService.SelectedExperimentKey) && m_experimentService.IsExperimentCreated[m_experimentService.SelectedExperimentKey] && IsSelectedExperimentNotRunning() && IsInternal && MultiPlateRunScreenSetModel.PlateCount > 0);
@@ -933,7 +932,7 @@ namespace Agilent.AriaMx.Module.MainMenu
             OpenOpticConfigurationCommand = new RelayCommand(n => 
             {
                 this.m_eventAggregator.GetEvent<OpenOpticsConfigurationEvent>().Publish(false);
-                HelpProvider.SetState(Pages.OpticalConfigurationSettings); 
+                HelpProvider.SetState(Pages.SupportedOpticsConfiguration); 
             });
 
             OpenPreferenceCommand = new RelayCommand(n => 
@@ -982,7 +981,7 @@ namespace Agilent.AriaMx.Module.MainMenu
                         // The file is named after the first plate and written into the chosen
                         // folder. The CSV below reuses the same base path.
                         filepath = Path.Combine(folderPath, screenset[0].Name);
-                        storage.Save(screenset, filepath + LocalizationManager.ExperimentExt, StorageOption.SaveAs);
+                        storage.Save(screenset, filepath + LocalizationManager.ExperimentExt, StorageOption.Experiment, -1, false);
                     }
                 }
 
@@ -1000,7 +999,7 @@ namespace Agilent.AriaMx.Module.MainMenu
                         true));
                 }), DispatcherPriority.ContextIdle);
 
-            }, n => this.IsSelectedExperimentHaveInstrumentData() && this.IsSelectedExperimentNotRunning() && Protocol != ProtocolType.QualificationTest && !m_experimentService.IsSelectedExperimentSupportMEA);
+            }, n => this.IsSelectedExperimentHaveInstrumentData() && this.IsSelectedExperimentNotRunning() && Protocol != ProtocolType.QualificationTestResults && !m_experimentService.IsSelectedExperimentSupportMEA);
 
             PackageMasterFileCommand = new RelayCommand(n =>
                 {
@@ -1220,7 +1219,7 @@ namespace Agilent.AriaMx.Module.MainMenu
                 {
                     // Every login resets template permission: administrators get it, all other
                     // roles lose it.
-                    if (n.Role.Equals(Role.Administrator))
+                    if (n.Role.Equals(Role.Admin))
                     {
                         this.m_canSaveAsTemplate = true;
                     }
@@ -1282,7 +1281,7 @@ namespace Agilent.AriaMx.Module.MainMenu
         {
             MultiPlateRunScreenSetModel screenset = m_experimentContainer.GetExperiment(m_experimentService.SelectedExperimentKey) as MultiPlateRunScreenSetModel;
 
-            return (screenset != null && screenset.PlateCount > 0 && screenset[0].CurrentProtocolType == ProtocolType.QelnostClinical);
+            return (screenset != null && screenset.PlateCount > 0 && screenset[0].CurrentProtocolType == ProtocolType.HRMCalibrationPlate);
         }
 
         private bool IsQualificationTestExperiment()
@@ -1290,7 +1289,7 @@ namespace Agilent.AriaMx.Module.MainMenu
             MultiPlateRunScreenSetModel screenset = m_experimentContainer.GetExperiment(m_experimentService.SelectedExperimentKey) as MultiPlateRunScreenSetModel;
 
             return (screenset != null && screenset.PlateCount > 0 &&
-                (screenset[0].CurrentProtocolType == ProtocolType.QualificationTest && !screenset[0].PlateRunInstrumentData.HaveData));
+                (screenset[0].CurrentProtocolType == ProtocolType.QualificationTestResults && !screenset[0].PlateRunInstrumentData.HaveData));
         }
 
         private bool IsSelectedExperimentSaveInstrumentData()
@@ -1320,7 +1319,7 @@ namespace Agilent.AriaMx.Module.MainMenu
                     {
                         if (m_plateRunScreenSetModel.PlateRunInstrumentData.HaveData)
                         {
-                            exportManager.ExportInstrumentData(m_multiPlateRunScreenSetModel, filename, ExportDestinationProgram.CSV, exportDataGrouping, ref errorMessage);
+                            exportManager.ExportInstrumentData(m_multiPlateRunScreenSetModel, filename, ExportDestinationProgram.CSV, exportDataGrouping, out errorMessage);
                         }
                         else
                         {
@@ -1531,9 +1530,9 @@ namespace Agilent.AriaMx.Module.MainMenu
                             if (File.Exists(unificationFormatFilePath))
                             {
                                 FileInfo fileInfo = new FileInfo(unificationFormatFilePath);
-                                // Each found InstrumentData.xml is converted in place to the V1
+                                // Each found InstrumentData.xml is converted in place to the PC
                                 // format.
-                                InstrumentData.ConvertTo(InstrumentDataFormat.V1, unificationFormatFilePath);
+                                InstrumentData.ConvertTo(InstrumentDataFormat.PC, unificationFormatFilePath);
                             }
                         }
                     }

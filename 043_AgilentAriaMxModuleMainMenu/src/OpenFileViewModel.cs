@@ -130,7 +130,7 @@ namespace Agilent.AriaMx.Module.MainMenu
                     // Rebuilds m_ownerNodes and the flat rows from the new list before raising the
                     // change. SearchFiles works on m_ownerNodes, so a search run before the first
                     // assignment has no tree to search.
-                    ExperimentCollection = HierarchicalExperimentDataGridHelper.GetFlatDataInfoList(m_experimentInfoCol, ref m_ownerNodes);
+                    ExperimentCollection = HierarchicalExperimentDataGridHelper.GetFlatDataInfoList(m_experimentInfoCol, out m_ownerNodes);
                     RaisePropertyChanged(() => ExperimentInfoCollection);
                 }
             }
