@@ -20,10 +20,7 @@ namespace Agilent.AriaMx
     using Agilent.AriaMx.CommonControls;
     using Agilent.AriaMx.Configuration;
     using Agilent.AriaMx.Infrastructure;
-    using Agilent.AriaMx.Infrastructure.StorageServices;
     using Agilent.AriaMx.Localization;
-    using Infrastructure.StorageServices;
-    using AriaMx.PlateRun;
     using Agilent.AriaMx.Util;
 
     using Microsoft.Practices.Prism;

@@ -16,7 +16,6 @@ using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
 
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.ExperimentServices;
 using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Localization;

@@ -11,7 +11,6 @@ using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.ServiceLocation;
 
-using Agilent.AriaMx.UndoRedo.Controls;
 using System.Windows;
 
 namespace Agilent.AriaMx
@@ -329,7 +328,7 @@ namespace Agilent.AriaMx
             {
                 m_progressValueFraction += (m_maxProgressValue - m_progressValueFraction) / PROGRESS_FRACTION;
                 // Floored to whole numbers, so a target of 100 shows at most 99 while easing.
-                ProgressBarValue = Math.Floor(m_progressValueFraction);
+                ProgressBarValue = System.Math.Floor(m_progressValueFraction);
             }
         }
 

@@ -103,7 +103,9 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
         Saving,
         Stopped,
         NotStarted,
-        PostRun
+        PostRun,
+        Failure,
+        QueuedForRun
     }
 
     public enum SpecificWellType
@@ -112,7 +114,8 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
         Standard = 1,
         Calibrator = 2,
         AlleleMixed = 3,
-        NO_RT = 4
+        NO_RT = 4,
+        UserDefined = 5
     }
 
     /// <summary>

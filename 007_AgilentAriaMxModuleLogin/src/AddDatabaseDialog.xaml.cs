@@ -23,16 +23,18 @@ namespace Agilent.AriaMx.Module.Login
         }
 
         /// <summary>
-        /// The getter ignores the import and reads DataContext, so the view model must be assigned
-        /// as DataContext before ViewModel is used.
+        /// Gets or sets the imported view model, kept as DataContext.
         /// </summary>
         [Import(typeof(AddDatabaseViewModel))]
         public AddDatabaseViewModel ViewModel
         {
             get
             {
-                // Bugfix #34899040 - Despite the [Import], DataContext is not automatically getting set :(
                 return (AddDatabaseViewModel)DataContext;
+            }
+            set
+            {
+                DataContext = value;
             }
         }
     }

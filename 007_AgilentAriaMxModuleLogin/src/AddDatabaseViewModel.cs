@@ -12,7 +12,6 @@ using System.Data;
 using System.Data.Sql;
 using Agilent.AriaMx.Localization;
 using System.Net.NetworkInformation;
-using Agilent.AriaMx.Util.Formats;
 
 namespace Agilent.AriaMx.Module.Login
 {
@@ -459,7 +458,7 @@ namespace Agilent.AriaMx.Module.Login
                 {
                     string plzContactAdmin = string.Format("{0} {1}", LocalizationManager.CannotConnectServer, SelectedSQLServer.ServerInstance);
                     string title = LocalizationManager.ConnectToServer;
-                    ShowMessageAction(plzContactAdmin, title, MessageBoxCustomButton.Ok, MessageBoxCustomIcon.Error);
+                    ShowMessageAction(plzContactAdmin, title, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
                     return;
                 }
 
@@ -558,7 +557,7 @@ namespace Agilent.AriaMx.Module.Login
                 {
                     string message = LocalizationManager.DatabaseIsAlreadyAdded;
                     string title = LocalizationManager.AddDatabaseTitle;
-                    ShowMessageAction(message, title, MessageBoxCustomButton.Ok, MessageBoxCustomIcon.Warning);
+                    ShowMessageAction(message, title, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Warning);
                     return;
                 }
                 // The DatabaseInfo takes the host string already in the configuration, which keeps
@@ -581,7 +580,7 @@ namespace Agilent.AriaMx.Module.Login
             {
                 string content = LocalizationManager.GetLocalizedString("FailedToUpdateConfig");
                 string errorMsg = string.Format(content, LocalizationManager.GetLocalizedString("AddDatabaseReferenceSetting"));
-                ShowMessageAction(errorMsg, LocalizationManager.Title, MessageBoxCustomButton.Ok, MessageBoxCustomIcon.Error);
+                ShowMessageAction(errorMsg, LocalizationManager.Title, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
             }
 
             if (CloseDialogAction != null)

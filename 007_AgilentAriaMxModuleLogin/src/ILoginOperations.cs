@@ -1,6 +1,5 @@
 using System.ComponentModel.Composition;
 using Agilent.AriaMx.Configuration;
-using Agilent.AriaMx.ExperimentServices;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Localization;
 using System.Windows;

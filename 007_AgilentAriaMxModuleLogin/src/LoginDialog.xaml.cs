@@ -54,8 +54,11 @@ namespace Agilent.AriaMx.Module.Login
         {
             get
             {
-                // Bugfix #34899040 - Despite the [Import], DataContext is not automatically getting set :(
                 return DataContext != null ? (LoginViewModel)DataContext : null;
+            }
+            set
+            {
+                DataContext = value;
             }
         }
         #endregion

@@ -25,16 +25,18 @@ namespace Agilent.AriaMx.Module.Login
         #endregion
         #region Public Properties
         /// <summary>
-        /// The getter reads DataContext instead of the import, so DataContext must hold a
-        /// RemoveDatabaseViewModel before this is read.
+        /// Gets or sets the imported view model, kept as DataContext.
         /// </summary>
         [Import(typeof(RemoveDatabaseViewModel))]
         public RemoveDatabaseViewModel ViewModel
         {
             get
             {
-                // Bugfix #34899040 - Despite the [Import], DataContext is not automatically getting set :(
                 return (RemoveDatabaseViewModel)DataContext;
+            }
+            set
+            {
+                DataContext = value;
             }
         }
         #endregion

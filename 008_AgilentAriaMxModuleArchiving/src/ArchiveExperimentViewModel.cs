@@ -215,7 +215,7 @@ namespace Agilent.AriaMx.Module.Archiving
                 // Appended last and carries no ArchiveDatabase, which is how the selection setter
                 // tells it apart from a real database.
                 ArchiveDatabaseList.Add(new ComboBoxItem { DisplayText = LocalizationManager.CreateNew, UserAction = CreateNewArchiveDatabase });
-                m_experimentList = m_storage.GetAllExperimentMasterInformationFromDatabase();
+                m_experimentList = m_storage.GetAllExperimentMasterInformationFromDatabase() as List<ComplianceExperimentInfo>;
                 UpdateFilteredExperimentCollection();
             }
         }
@@ -239,7 +239,7 @@ namespace Agilent.AriaMx.Module.Archiving
 
                     if (!operationExecutionResult.IsDatabaseLockAcquired)
                     {
-                        ShowMessageAction(string.Format(LocalizationManager.AcquireDatabaseLockFailed, operationExecutionResult.CurrentLockOwner), LocalizationManager.ArchivalFailedCaption, MessageBoxCustomButton.Ok, MessageBoxCustomIcon.Error);
+                        ShowMessageAction(string.Format(LocalizationManager.AcquireDatabaseLockFailed, operationExecutionResult.CurrentLockOwner), LocalizationManager.ArchivalFailedCaption, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
                         // A lock held by someone else means nothing was archived, so the list is
                         // not reloaded.
                         return;
@@ -254,11 +254,11 @@ namespace Agilent.AriaMx.Module.Archiving
                     }
                     else
                     {
-                        ShowMessageAction(messageToAudit, LocalizationManager.ArchiveTitle, MessageBoxCustomButton.Ok, MessageBoxCustomIcon.Info);
+                        ShowMessageAction(messageToAudit, LocalizationManager.ArchiveTitle, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Information);
                     }
                     // Reload so archived experiments drop out of the list; this also clears all
                     // check marks and the select-all state.
-                    m_experimentList = m_storage.GetAllExperimentMasterInformationFromDatabase();
+                    m_experimentList = m_storage.GetAllExperimentMasterInformationFromDatabase() as List<ComplianceExperimentInfo>;
                     UpdateFilteredExperimentCollection();
                 }
             }
@@ -276,12 +276,12 @@ namespace Agilent.AriaMx.Module.Archiving
                         && ((SqlException)anotherLevelInnerException.InnerException).Number == 8501
                         || anotherLevelInnerException.InnerException is TransactionAbortedException)
                     {
-                        ShowMessageAction(LocalizationManager.ArchivalFailedMSDTCServiceIssue, LocalizationManager.ArchivalFailedCaption, MessageBoxCustomButton.Ok, MessageBoxCustomIcon.Error); 
+                        ShowMessageAction(LocalizationManager.ArchivalFailedMSDTCServiceIssue, LocalizationManager.ArchivalFailedCaption, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error); 
                     }
                     else if(anotherLevelInnerException.InnerException is TransactionManagerCommunicationException 
                         || anotherLevelInnerException.InnerException is TransactionException)
                     {
-                        ShowMessageAction(LocalizationManager.ArchivalFailedMSDTCNetworkAccessIssue, LocalizationManager.ArchivalFailedCaption, MessageBoxCustomButton.Ok, MessageBoxCustomIcon.Error); 
+                        ShowMessageAction(LocalizationManager.ArchivalFailedMSDTCNetworkAccessIssue, LocalizationManager.ArchivalFailedCaption, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error); 
                     }
                     else
                     {
@@ -292,11 +292,11 @@ namespace Agilent.AriaMx.Module.Archiving
                         // with 1 failed of 10 gives 3 of 10.
                         if(results != null && results.ProcessedExperimentCount > 0)
                         {
-                            ShowMessageAction(string.Format(LocalizationManager.ArchiveFailedConnectionLost, results.ProcessedExperimentCount - results.FailedExperiments.Count, selectedComplianceExperimentData.Count()), LocalizationManager.ArchivalFailedCaption, MessageBoxCustomButton.Ok, MessageBoxCustomIcon.Error);
+                            ShowMessageAction(string.Format(LocalizationManager.ArchiveFailedConnectionLost, results.ProcessedExperimentCount - results.FailedExperiments.Count, selectedComplianceExperimentData.Count()), LocalizationManager.ArchivalFailedCaption, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
                         }
                         else
                         {
-                            ShowMessageAction(LocalizationManager.ArchiveFailedMessage, LocalizationManager.ArchivalFailedCaption, MessageBoxCustomButton.Ok, MessageBoxCustomIcon.Error);
+                            ShowMessageAction(LocalizationManager.ArchiveFailedMessage, LocalizationManager.ArchivalFailedCaption, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
                         }
                     }
                 }

@@ -467,8 +467,8 @@ namespace Agilent.AriaMx.Module.Archiving
             try
             {
                 // status starts at -1, so only an explicit 0 from storage counts as success.
-                // m_databasePath is filled by ref and shown in the success message.
-                m_storage.CreateArchiveDatabase(SelectedSQLServer.ServerInstance, Username, Password, DatabaseName, ref status, ref m_databasePath);
+                // m_databasePath is filled by out and shown in the success message.
+                m_storage.CreateArchiveDatabase(SelectedSQLServer.ServerInstance, Username, Password, DatabaseName, ref status, out m_databasePath);
 
                 if (status == 0)
                 {
@@ -481,21 +481,21 @@ namespace Agilent.AriaMx.Module.Archiving
                     sb.Append(Environment.NewLine);
                     sb.Append(LocalizationManager.DatabasePath);
                     sb.Append(m_databasePath);
-                    ShowMessageAction(sb.ToString(), LocalizationManager.CreateArchiveDatabaseTitle, MessageBoxCustomButton.Ok, MessageBoxCustomIcon.Success);
+                    ShowMessageAction(sb.ToString(), LocalizationManager.CreateArchiveDatabaseTitle, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Information);
                     // The dialog closes only on success. On failure it stays open so the user can
                     // correct the input and retry.
                     CloseDialogAction();
                 }
                 else
                 {
-                    ShowMessageAction(LocalizationManager.FailedToCreateArchive, LocalizationManager.CreateArchiveDatabaseTitle, MessageBoxCustomButton.Ok,
+                    ShowMessageAction(LocalizationManager.FailedToCreateArchive, LocalizationManager.CreateArchiveDatabaseTitle, MessageBoxCustomButton.OK,
                     MessageBoxCustomIcon.Error);
                 }
             }
             catch
             {
                 string message = string.Format("{0} {1}", LocalizationManager.CannotConnectServer, SelectedSQLServer.ServerInstance);
-                ShowMessageAction(message, LocalizationManager.CreateArchiveDatabaseTitle, MessageBoxCustomButton.Ok,
+                ShowMessageAction(message, LocalizationManager.CreateArchiveDatabaseTitle, MessageBoxCustomButton.OK,
                 MessageBoxCustomIcon.Error);
             }
         }
@@ -573,7 +573,7 @@ namespace Agilent.AriaMx.Module.Archiving
             // Save Database host info.
             if (!m_accessControlService.SaveDatabaseHostConfiguration())
             {
-                ShowMessageAction(string.Format(LocalizationManager.GetLocalizedString("FailedToUpdateConfig"), LocalizationManager.GetLocalizedString("AddDatabaseReferenceSetting")), LocalizationManager.CreateArchiveDatabaseTitle, MessageBoxCustomButton.Ok,
+                ShowMessageAction(string.Format(LocalizationManager.GetLocalizedString("FailedToUpdateConfig"), LocalizationManager.GetLocalizedString("AddDatabaseReferenceSetting")), LocalizationManager.CreateArchiveDatabaseTitle, MessageBoxCustomButton.OK,
                     MessageBoxCustomIcon.Error);
             }
         }

@@ -281,7 +281,7 @@ namespace Agilent.AriaMx.Module.Archiving
 
                         ShowMessageAction(
                             string.Format(LocalizationManager.AcquireDatabaseLockFailed, archivalResult.CurrentLockOwner),
-                            LocalizationManager.ArchivalFailedCaption, MessageBoxCustomButton.Ok,
+                            LocalizationManager.ArchivalFailedCaption, MessageBoxCustomButton.OK,
                             MessageBoxCustomIcon.Error);
                         return;
                     }
@@ -297,7 +297,7 @@ namespace Agilent.AriaMx.Module.Archiving
                     }
                     else
                     {
-                        ShowMessageAction(message, LocalizationManager.RestoreTitle, MessageBoxCustomButton.Ok, MessageBoxCustomIcon.Information);
+                        ShowMessageAction(message, LocalizationManager.RestoreTitle, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Information);
                     }
                     // The list is reloaded after any completed restore, success or partial
                     // failure, so restored experiments drop out and all ticks and SelectAll are
@@ -320,13 +320,13 @@ namespace Agilent.AriaMx.Module.Archiving
                         exception.InnerException is TransactionAbortedException)
                     {
                         ShowMessageAction(LocalizationManager.ArchivalFailedMSDTCServiceIssue,
-                           LocalizationManager.ArchivalFailedCaption,MessageBoxCustomButton.Ok, MessageBoxCustomIcon.Error);
+                           LocalizationManager.ArchivalFailedCaption,MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
                     }
                     else if (exception.InnerException is TransactionManagerCommunicationException ||
                              exception.InnerException is TransactionException)
                     {
                         ShowMessageAction(LocalizationManager.ArchivalFailedMSDTCNetworkAccessIssue,
-                            LocalizationManager.ArchivalFailedCaption, MessageBoxCustomButton.Ok, MessageBoxCustomIcon.Error);
+                            LocalizationManager.ArchivalFailedCaption, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
                     }
                     else //Generic failure
                     {
@@ -339,13 +339,13 @@ namespace Agilent.AriaMx.Module.Archiving
                         {
                             ShowMessageAction(string.Format(LocalizationManager.RestoreFailedConnectionLost,
                                 result.ProcessedExperimentCount - result.FailedExperiments.Count, restoreItems.Count()), LocalizationManager.ArchivalFailedCaption,
-                              MessageBoxCustomButton.Ok, MessageBoxCustomIcon.Error);
+                              MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
                         }
                         else
                         {
                             ShowMessageAction(
                                         LocalizationManager.RestoreFailedMessage,
-                                        LocalizationManager.RestoreFailedCaption, MessageBoxCustomButton.Ok,
+                                        LocalizationManager.RestoreFailedCaption, MessageBoxCustomButton.OK,
                                         MessageBoxCustomIcon.Error);
                         }
                         return;
@@ -384,7 +384,7 @@ namespace Agilent.AriaMx.Module.Archiving
                     string caption = LocalizationManager.ConnectToServer;
                     ShowMessageAction(
                         message,
-                        caption, MessageBoxCustomButton.Ok,
+                        caption, MessageBoxCustomButton.OK,
                         MessageBoxCustomIcon.Error);
                 }
                 else

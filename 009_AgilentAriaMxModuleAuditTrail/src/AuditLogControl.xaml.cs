@@ -1,12 +1,24 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel.Design;
+using Microsoft.Practices.ServiceLocation;
 
 namespace Agilent.AriaMx.Module.AuditTrail
 {
     public partial class AuditLogControl : UserControl
     {
         private AuditLogViewModel m_viewModel;
+
+        /// <summary>
+        /// Takes its view model from the service locator and lets it show or hide the date column.
+        /// </summary>
+        public AuditLogControl()
+        {
+            InitializeComponent();
+            m_viewModel = ServiceLocator.Current.GetInstance<AuditLogViewModel>();
+            m_viewModel.DateColumnVisiblityAction = ShowDateColumn;
+            DataContext = m_viewModel;
+        }
 
         /// <summary>
         /// Internal, so the dialog's search box can forward keywords; filtering happens in the view

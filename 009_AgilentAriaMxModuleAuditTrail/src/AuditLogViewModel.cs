@@ -286,7 +286,7 @@ namespace Agilent.AriaMx.Module.AuditTrail
         {
             // m_ownerNodes is filled by ref with the top-level nodes. Search and the snapshot
             // parent lookup rely on it.
-            ExperimentInfoCollection = HierarchicalExperimentDataGridHelper.GetFlatDataInfoList(r_auditTrailService.GetExperimentsFromDatabase(), ref m_ownerNodes);
+            ExperimentInfoCollection = HierarchicalExperimentDataGridHelper.GetFlatDataInfoList(r_auditTrailService.GetExperimentsFromDatabase(), out m_ownerNodes);
             var databaseService = m_experimentService as IExtendedExperimentService;
             if (databaseService != null)
             {

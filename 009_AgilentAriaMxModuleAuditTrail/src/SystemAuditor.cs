@@ -57,7 +57,7 @@ namespace Agilent.AriaMx.Module.AuditTrail
         {
             // Returns whatever the storage layer returns, without formatting or removing
             // delimiters.
-            return r_storage.GetSystemLogs();
+            return r_storage.GetSystemLogs() as IList<LogResult>;
         }
         #endregion
 

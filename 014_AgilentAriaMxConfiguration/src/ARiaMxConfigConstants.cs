@@ -439,7 +439,151 @@ namespace Agilent.AriaMx.Configuration
         /// Quick start allele discrimination
         /// </summary>
         [global::System.ComponentModel.Description("Allele Discrimination")]
-        Allelic_Discrimination_Quick
+        Allelic_Discrimination_Quick,
+
+        /// <summary>
+        /// An experiment monitored on the instrument (not set up on this computer)
+        /// </summary>
+        [global::System.ComponentModel.Description("Monitor")]
+        Monitor,
+
+        /// <summary>
+        /// High resolution melt with plate quantitation
+        /// </summary>
+        [global::System.ComponentModel.Description("High Resolution Melt And Plate Quantitation")]
+        HighResolutionMeltAndPlateQuant,
+
+        /// <summary>
+        /// Thermal profile only
+        /// </summary>
+        [global::System.ComponentModel.Description("Thermal Profile")]
+        ThermalProfile,
+
+        /// <summary>
+        /// Tm calling (melt temperature)
+        /// </summary>
+        [global::System.ComponentModel.Description("Tm")]
+        Tm,
+
+        /// <summary>
+        /// Thermal cycling only
+        /// </summary>
+        [global::System.ComponentModel.Description("Thermal")]
+        Thermal,
+
+        /// <summary>
+        /// Post-run
+        /// </summary>
+        [global::System.ComponentModel.Description("Post Run")]
+        PostRun,
+
+        /// <summary>
+        /// Cycling
+        /// </summary>
+        [global::System.ComponentModel.Description("Cycle")]
+        Cycle,
+
+        /// <summary>
+        /// Absolute quantitation, multicomponent
+        /// </summary>
+        [global::System.ComponentModel.Description("Absolute Quantitation Multicomponent")]
+        AQ_MultiComponent,
+
+        /// <summary>
+        /// Absolute quantification
+        /// </summary>
+        [global::System.ComponentModel.Description("Absolute Quantification")]
+        AbsoluteQuantification,
+
+        /// <summary>
+        /// Allele discrimination with alleles A and B
+        /// </summary>
+        [global::System.ComponentModel.Description("Allele Discrimination")]
+        AlleleDiscriminationAB,
+
+        /// <summary>
+        /// Allele discrimination with quantification
+        /// </summary>
+        [global::System.ComponentModel.Description("Allele Discrimination Quantification")]
+        AlleleDiscriminationQuantification,
+
+        /// <summary>
+        /// End point genotyping
+        /// </summary>
+        [global::System.ComponentModel.Description("End Point Genotyping")]
+        EndpointGenotyping,
+
+        /// <summary>
+        /// Generic data
+        /// </summary>
+        [global::System.ComponentModel.Description("Generic Data")]
+        GenericData,
+
+        /// <summary>
+        /// Melt curve experiment
+        /// </summary>
+        [global::System.ComponentModel.Description("Melt")]
+        Melt,
+
+        /// <summary>
+        /// Melt curve
+        /// </summary>
+        [global::System.ComponentModel.Description("Melt Curve")]
+        MeltCurve,
+
+        /// <summary>
+        /// Presence/absence
+        /// </summary>
+        [global::System.ComponentModel.Description("Presence Absence")]
+        Presence_Absence,
+
+        /// <summary>
+        /// Quantitative RT-PCR
+        /// </summary>
+        [global::System.ComponentModel.Description("QRT-PCR")]
+        QRTPCR,
+
+        /// <summary>
+        /// Quantification
+        /// </summary>
+        [global::System.ComponentModel.Description("Quantification")]
+        Quantification,
+
+        /// <summary>
+        /// Quantitative and qualitative display
+        /// </summary>
+        [global::System.ComponentModel.Description("Quantitative Qualitative")]
+        QuantitativeQualitativeDisplay,
+
+        /// <summary>
+        /// Relative quantitation without a reference
+        /// </summary>
+        [global::System.ComponentModel.Description("Relative Quantitation")]
+        RelativeQuantitationNone,
+
+        /// <summary>
+        /// Results review
+        /// </summary>
+        [global::System.ComponentModel.Description("Results Review")]
+        ResultsReview,
+
+        /// <summary>
+        /// Standard curve
+        /// </summary>
+        [global::System.ComponentModel.Description("Standard Curve")]
+        StandardCurve,
+
+        /// <summary>
+        /// Thermal preference
+        /// </summary>
+        [global::System.ComponentModel.Description("Thermal Preference")]
+        ThermalPreference,
+
+        /// <summary>
+        /// User defined optical
+        /// </summary>
+        [global::System.ComponentModel.Description("User Defined Optical")]
+        UserDefinedCFXOptical
     }
 
     #endregion

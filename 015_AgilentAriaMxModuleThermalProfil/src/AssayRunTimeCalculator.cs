@@ -213,7 +213,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                         effectiveMeltStep = segmentType.MeltResolution;
                         meltSoakTime = segmentType.MeltSoakTime;
                     }
-                    holdTime += plateauType.HoldTime;
+                    holdTime += (long)plateauType.HoldTime;
                     //
                     //get the ramp time of the temperature change
                     //
@@ -303,8 +303,8 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                         var lastright = plateauType.RightSetTemp;
                         for (int i = 0; i < cycles; i++)
                         {
-                            leftTemp = lastleft - Math.Abs(plateauType.TemperatureStep);
-                            rightTemp = lastright - Math.Abs(plateauType.TemperatureStep);
+                            leftTemp = lastleft - System.Math.Abs(plateauType.TemperatureStep);
+                            rightTemp = lastright - System.Math.Abs(plateauType.TemperatureStep);
                             if ((cycles > 1) && (plateaus > 1))
                             {
                                 //we need to handle one special case, the Zone boundry, 
@@ -342,8 +342,8 @@ namespace Agilent.AriaMx.Module.ThermalProfile
         private void GetRampBoundry(double lStartTemp, double rStartTemp,
             double lEndTemp, double rEndTemp, ref RampBoundryType rampBounds)
         {
-                var lDelta = Math.Abs(lStartTemp - lEndTemp);
-                var rDelta = Math.Abs(rStartTemp - rEndTemp);
+                var lDelta = System.Math.Abs(lStartTemp - lEndTemp);
+                var rDelta = System.Math.Abs(rStartTemp - rEndTemp);
                 if (lDelta >= rDelta)
                 {
                     rampBounds.StartTemp = lStartTemp;

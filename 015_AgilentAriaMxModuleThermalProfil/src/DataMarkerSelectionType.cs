@@ -7,6 +7,9 @@ namespace Agilent.AriaMx.Module.ThermalProfile
     {
         All,
         Amp,
-        Melt
+        Melt,
+        First,
+        AnyPlateRun,
+        FirstData
     }
 }

@@ -239,11 +239,11 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                 }
 
                 m_isEnabled = value;
-                // Enabling always sets OnCycle, which replaces any other non-None collection type
+                // Enabling always sets End, which replaces any other non-None collection type
                 // the interval had.
                 if (value)
                 {
-                    ThermalProfileProtocolInterval.CollectionType = CollectionType.OnCycle;
+                    ThermalProfileProtocolInterval.CollectionType = CollectionType.End;
                 }
                 else
                 {

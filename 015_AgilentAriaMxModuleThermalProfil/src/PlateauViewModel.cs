@@ -3,15 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Microsoft.Practices.Prism.ViewModel;
-using Agilent.AriaMx.ModelNew.ExperimentSetup;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
 using System.Windows;
 
 using Microsoft.Practices.ServiceLocation;
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.Infrastructure.Module.Commands;
-using Agilent.AriaMx.Infrastructure.Module.Event;
-using Agilent.AriaMx.Infrastructure.Module;
 using Agilent.AriaMx.Module.ThermalProfile.Event;
 using Microsoft.Practices.Prism.Events;
 using Agilent.AriaMx.ModelNew.Generic.GeneralNew;
@@ -444,7 +440,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                 {
                     value = 99;
                 }
-                else if (value < 40 && ParentSegment.SegmentType == SegmentType.Cycling)
+                else if (value < 40 && ParentSegment.SegmentType == SegmentType.Amplification)
                 {
                     value = 40;
                 }
@@ -1245,7 +1241,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
             Point p = new Point();
             p.X = m_intervalWidth / 2;
 
-            double temperatureDifference = Math.Abs(PreviousEndTemperaturePoint.Y - LeftTemperaturePoint.Y) / 2;
+            double temperatureDifference = System.Math.Abs(PreviousEndTemperaturePoint.Y - LeftTemperaturePoint.Y) / 2;
 
             if (PreviousEndTemperaturePoint.Y > LeftTemperaturePoint.Y)
             {

@@ -113,12 +113,12 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                 }
                 // Only the first plate's protocol is checked; a screen set with no plates would
                 // make this index fail.
-                IThermalProfileProtocol protocol = screenSet[0].ThermalProfileSetupScreenModel.ThermalProfileProtocol;
+                IThermalProfileProtocolModel protocol = screenSet[0].ThermalProfileSetupScreenModel.ThermalProfileProtocol;
                 for (int i = 0; i < protocol.SegmentCount; i++)
                 {
                     // A segment counts only if it is a high-resolution melt and already uses the
                     // 0.2 resolution.
-                    if (protocol[i].Resolution.Equals(0.2) && protocol[i].SegmentType.Equals(SegmentType.HighResolutionMelt))
+                    if (protocol[i].Resolution.Equals(0.2) && protocol[i].SegmentType.Equals(SegmentType.Melt))
                     {
                         return true;
                     }
@@ -159,7 +159,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                 if (screenSet != null)
                 {
                     ProtocolType eProtocolType = screenSet[0].OriginalProtocolType;
-                    return eProtocolType.Equals(ProtocolType.HighResolutionMelt) ||          // HRM and PQ
+                    return eProtocolType.Equals(ProtocolType.HRM) ||          // HRM and PQ
                            eProtocolType.Equals(ProtocolType.HighResolutionMeltAndPlateQuant);
                 }
                 return false;

@@ -1,6 +1,4 @@
-using Agilent.AriaMx.ExperimentServices;
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.ModelNew.Experiment;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
 using Microsoft.Practices.Prism.ViewModel;
 

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.ModelNew.PlateRunData;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
 
 namespace Agilent.AriaMx.Module.ThermalProfile

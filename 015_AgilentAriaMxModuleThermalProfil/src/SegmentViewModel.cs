@@ -6,16 +6,12 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Agilent.AriaMx.Configuration;
-using Agilent.AriaMx.DesignPatterns.ModuleCommunication;
-using Agilent.AriaMx.Generic;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.Events;
-using Agilent.AriaMx.Infrastructure.Services;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Module.ThermalProfile.Event;
 using Agilent.AriaMx.ModelNew.Generic.GeneralNew;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
-using Agilent.AriaMx.Util.UndoRedoServices;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.ServiceLocation;
@@ -23,8 +19,6 @@ using ThermalProfileProtocolPlateau = Agilent.AriaMx.ModelNew.ThermalProfileSetu
 using ThermalProfileProtocolRamp = Agilent.AriaMx.ModelNew.ThermalProfileSetup.ThermalProfileProtocolRamp;
 using ThermalProfileProtocolSegment =
     Agilent.AriaMx.ModelNew.ThermalProfileSetup.ThermalProfileProtocolSegment;
-using Agilent.AriaMx.Module.ThermalProfile.ViewModel.UndoRedo;
-using Agilent.AriaMx.Infrastructure.Utility;
 
 namespace Agilent.AriaMx.Module.ThermalProfile
 {
@@ -717,7 +711,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                 // Last.
                 totalIndexCount = m_thermalProfileProtocolSegment.IntervalCount / 2;
 
-                foreach (var element in m_thermalProfileProtocolSegment.IntervalList)
+                foreach (IThermalProfileProtocolInterval element in m_thermalProfileProtocolSegment.IntervalList)
                 {
                     var plateau = element as ThermalProfileProtocolPlateau;
 

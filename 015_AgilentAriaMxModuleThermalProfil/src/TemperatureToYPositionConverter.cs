@@ -36,14 +36,14 @@ namespace Agilent.AriaMx.Module.ThermalProfile
             var deltatemperature = convert2Temperature - rightTemperature;
             if (deltatemperature > 0 && deltatemperature > 0.6)
             {
-                return Math.Ceiling(convert2Temperature);
+                return System.Math.Ceiling(convert2Temperature);
 
             }
             if (deltatemperature < 0 && deltatemperature > -0.5)
             {
-                return Math.Ceiling(convert2Temperature);
+                return System.Math.Ceiling(convert2Temperature);
             }
-            return Math.Round(convert2Temperature);
+            return System.Math.Round(convert2Temperature);
         }
     }
 }

@@ -4,7 +4,6 @@ using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Microsoft.Practices.Prism.Events;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
-using Agilent.AriaMx.ModelNew.PlateRunData;
 
 namespace Agilent.AriaMx.Module.ThermalProfile
 {
@@ -98,9 +97,9 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                     {
                         return;
                     }
-                    // A Hold element highlights the plateau's hold marker and a Ramp element its
+                    // A Plateau element highlights the plateau's hold marker and a Ramp element its
                     // ramp marker; any other element type gets no highlight.
-                    if (analysisCriteria.AmpSegmentElementType == SegmentElement.Hold)
+                    if (analysisCriteria.AmpSegmentElementType == SegmentElement.Plateau)
                     {
                         Segments[analysisCriteria.AmpSegmentNumber].Plateaus[analysisCriteria.AmpSegmentElementNumber].SetCurrentSelectedRawDataMarker(true, false);
                     }
@@ -159,7 +158,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                         return;
                     }
 
-                    if (analysisCriteria.MeltSegmentElementType == SegmentElement.Hold)
+                    if (analysisCriteria.MeltSegmentElementType == SegmentElement.Plateau)
                     {
                         Segments[analysisCriteria.MeltSegmentNumber].Plateaus[analysisCriteria.MeltSegmentElementNumber].SetCurrentSelectedRawDataMarker(true, false);
                     }
@@ -179,7 +178,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
         /// </summary>
         protected override MiniThermalProfileDataMarker GetDataMarkerInRemovedPlateau(SegmentType segmentType, int segmentIndex, int plateauIndex)
         {
-            if (segmentType != SegmentType.MELT_CURVE)
+            if (segmentType != SegmentType.Melt)
             {
                 return MiniThermalProfileDataMarkerUtil.GetFirstDataMarker(m_plateRunScreenSetModel.ThermalProfileSetupScreenModel.ThermalProfileProtocol,
                                                                                 DataMarkerSelectionType.All, false);
@@ -197,7 +196,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
         /// </summary>
         protected override void SelectFirstDataMarkerWhenRemovePlateau(SegmentType segmentType, MiniThermalProfileDataMarker dataMarker)
         {
-            if (segmentType != SegmentType.MELT_CURVE)
+            if (segmentType != SegmentType.Melt)
             {
                 if (dataMarker != null)
                 {
@@ -231,7 +230,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
         protected override void SelectFirstDataMarkerWhenEnabling(SegmentType segmentType)
         {
             MiniThermalProfileDataMarker dataMarker = null;
-            if (segmentType != SegmentType.MELT_CURVE)
+            if (segmentType != SegmentType.Melt)
             {
                 if (SelectedDataMarker[(int)DataMarkerDataType.AmpData].IsSelected)
                 {
@@ -274,7 +273,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
         protected override void SelectFirstDataMarkerWhenDisabling(SegmentType segmentType)
         {
             MiniThermalProfileDataMarker dataMarker = null;
-            if (segmentType != SegmentType.MELT_CURVE)
+            if (segmentType != SegmentType.Melt)
             {
                 if (SelectedDataMarker[(int)DataMarkerDataType.AmpData].IsSelected == false)
                 {
@@ -307,7 +306,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
         protected override void UpdateDataMarkerWhenAddSegment(SegmentType segmentType)
         {
             MiniThermalProfileDataMarker dataMarker = null;
-            if (segmentType != SegmentType.MELT_CURVE)
+            if (segmentType != SegmentType.Melt)
             {
                 dataMarker = MiniThermalProfileDataMarkerUtil.GetFirstDataMarker(m_plateRunScreenSetModel.ThermalProfileSetupScreenModel.ThermalProfileProtocol,
                                                                                    DataMarkerSelectionType.All, false);
@@ -333,7 +332,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
         /// </summary>
         protected override MiniThermalProfileDataMarker GetDataMarkerInRemovedSegment(int segmentIndex)
         {
-            if (Segments[segmentIndex].SegmentType != SegmentType.MELT_CURVE)
+            if (Segments[segmentIndex].SegmentType != SegmentType.Melt)
             {
 
                 if (SelectedDataMarker[(int)DataMarkerDataType.AmpData].IsSelected && segmentIndex == SelectedDataMarker[(int)DataMarkerDataType.AmpData].SegmentNumber)
@@ -358,7 +357,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
         /// </summary>
         protected override void UpdateDataMarkerInRemovedSegment(SegmentType segmentType, MiniThermalProfileDataMarker dataMarker)
         {
-            if (segmentType != SegmentType.MELT_CURVE)
+            if (segmentType != SegmentType.Melt)
             {
                 if (dataMarker != null)
                 {
@@ -459,7 +458,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                 return;
             }
 
-            if (analysisCriteria.MeltSegmentElementType == SegmentElement.Hold)
+            if (analysisCriteria.MeltSegmentElementType == SegmentElement.Plateau)
             {
                 Segments[analysisCriteria.MeltSegmentNumber].Plateaus[analysisCriteria.MeltSegmentElementNumber].SetCurrentSelectedRawDataMarker(true, false);
             }
@@ -478,7 +477,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
         {
             if (dataMarker != null && m_plateRunScreenSetModel != null && m_plateRunScreenSetModel.AnalysisScreenModel != null && m_plateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria != null)
             {
-                if (Segments[segmentViewModelIndex].SegmentType != SegmentType.MELT_CURVE)
+                if (Segments[segmentViewModelIndex].SegmentType != SegmentType.Melt)
                 {
                     if (dataMarker.IsSelected)
                     {
@@ -534,7 +533,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                 return;
             }
 
-            if (analysisCriteria.AmpSegmentElementType == SegmentElement.Hold)
+            if (analysisCriteria.AmpSegmentElementType == SegmentElement.Plateau)
             {
                 Segments[analysisCriteria.AmpSegmentNumber].Plateaus[analysisCriteria.AmpSegmentElementNumber].SetCurrentSelectedRawDataMarker(true, false);
             }

@@ -26,7 +26,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
         public ThermalProfileControlView()
         {
             InitializeComponent();
-            HelpProvider.SetState(Pages.ThermalProfile);
+            HelpProvider.SetState(Pages.ThermalProfilePage);
 
             ExperimentService = ServiceLocator.Current.GetInstance<IExperimentService>();
         }
@@ -66,6 +66,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
         public ThermalProfileControlViewModel ViewModel
         {
             get { return DataContext as ThermalProfileControlViewModel; }
+            set { DataContext = value; }
         }
 
         public IExperimentService ExperimentService { get; set; }

@@ -10,15 +10,12 @@ using System.Windows.Input;
 using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Communication;
 using Agilent.AriaMx.Configuration;
-using Agilent.AriaMx.ExperimentServices;
-using Agilent.AriaMx.Generic.Logging;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.Events;
 using Agilent.AriaMx.Infrastructure.ReportServices;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Model.Analysis;
 using Agilent.AriaMx.Model.PlateRunData;
-using Agilent.AriaMx.ModelNew.Generic.Channels;
 using Agilent.AriaMx.ModelNew.Generic.GeneralNew;
 using Agilent.AriaMx.ModelNew.Generic.ThermalProfile;
 using Agilent.AriaMx.ModelNew.PlateRun;
@@ -195,7 +192,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
         public ThermalProfileControlViewModel()
         {
             this.Key = "Empty";
-            this.CurrentExperimentState = PlateRunState.FinishNew;
+            this.CurrentExperimentState = PlateRunState.NotStarted;
             this.m_currentRunCycle = 0;
             this.m_currentRunTemperature = 0.0;
             this.m_currentRunSegmentNumber = 0;
@@ -1199,7 +1196,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                 {
                     return false;
                 }
-                return m_plateRunScreenSetModel.OriginalProtocolType != ProtocolType.QpcrTestRun;
+                return m_plateRunScreenSetModel.OriginalProtocolType != ProtocolType.QualificationTestResults;
             }
         }
 
@@ -1507,11 +1504,11 @@ namespace Agilent.AriaMx.Module.ThermalProfile
             ProtocolType currentProtocolType = m_plateRunScreenSetModel.CurrentProtocolType;
             if (segmentType == "Melt")
             {
-                if (currentProtocolType == ProtocolType.MeltingCurveAnalysis
-                    || currentProtocolType == ProtocolType.QuantitativePcr
-                    || currentProtocolType == ProtocolType.EndPointGenotyping)
+                if (currentProtocolType == ProtocolType.RealTimeMelt
+                    || currentProtocolType == ProtocolType.QuantitativePCR
+                    || currentProtocolType == ProtocolType.EndPoint)
                 {
-                    if (this.ShowAddRemoveMeltSegmentWarningMessage != null && m_plateRunScreenSetModel.OriginalProtocolType != ProtocolType.QpcrTestRun)
+                    if (this.ShowAddRemoveMeltSegmentWarningMessage != null && m_plateRunScreenSetModel.OriginalProtocolType != ProtocolType.QualificationTestResults)
                     {
                         MessageBoxCustomResult viewResult = this.ShowAddRemoveMeltSegmentWarningMessage.Invoke(
                             string.Format(LocalizationManager.GetLocalizedString("AddMeltSegmentWarningMessage"), ExperimentInfoUtil.GetExperimentType(currentProtocolType)),
@@ -2165,7 +2162,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                 // This is the free space right of the last plateau, floored. With 6 plateaus of
                 // 95, viewport 600 and 3 segments: floor(600 - 570 - 7) = 23. When the plateaus
                 // overflow the viewport, the result is 0.
-                return Math.Floor(ViewportWidth - allPlateausWidth - extraMargin);
+                return System.Math.Floor(ViewportWidth - allPlateausWidth - extraMargin);
             }
         }
 
@@ -2214,7 +2211,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                             case SegmentType.HotStart:
                             case SegmentType.Melt:
                             case SegmentType.RT:
-                            case SegmentType.UDG_DNA:
+                            case SegmentType.UDG:
                                 if (ShowMessageBoxAction != null)
                                 {
                                     ShowMessageBoxAction.Invoke(string.Format(LocalizationManager.GetLocalizedString("CannotMoreThan3SameSegment"), segment.SegmentType.ToString()), 
@@ -2234,10 +2231,10 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                     {
                         switch (currentProtocolType)
                         {
-                            case ProtocolType.MeltingCurveAnalysis:
-                            case ProtocolType.QuantitativePcr:
-                            case ProtocolType.EndPointGenotyping:
-                                if (m_plateRunScreenSetModel.OriginalProtocolType != ProtocolType.QpcrTestRun && ShowAddRemoveMeltSegmentWarningMessage != null)
+                            case ProtocolType.RealTimeMelt:
+                            case ProtocolType.QuantitativePCR:
+                            case ProtocolType.EndPoint:
+                                if (m_plateRunScreenSetModel.OriginalProtocolType != ProtocolType.QualificationTestResults && ShowAddRemoveMeltSegmentWarningMessage != null)
                                 {
                                     MessageBoxCustomResult viewResult = this.ShowAddRemoveMeltSegmentWarningMessage.Invoke(
                                         string.Format(LocalizationManager.GetLocalizedString("AddMeltSegmentWarningMessage"), ExperimentInfoUtil.GetExperimentType(currentProtocolType)),
@@ -2326,7 +2323,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                 case "UDG (DNA)":
                     selectedSegmentModel = new ThermalProfileProtocolSegment(String.Empty, 1);
                     selectedSegmentModel.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(120, 50.0));
-                    selectedSegmentModel.SegmentType = SegmentType.UDG_DNA;
+                    selectedSegmentModel.SegmentType = SegmentType.UDG;
                     break;
 
                 case "Hot Start":
@@ -2339,34 +2336,34 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                     // Amplification presets default to 40 cycles. Fluorescence is collected only
                     // on the 60 °C plateau.
                     selectedSegmentModel = new ThermalProfileProtocolSegment(String.Empty, 40);
-                    selectedSegmentModel.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(5, 95.0, CollectionType.NoData));
-                    selectedSegmentModel.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(DEFAULT_HRM_SOAKTIME, 60.0, CollectionType.CollectFluorescentData));
+                    selectedSegmentModel.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(5, 95.0, CollectionType.None));
+                    selectedSegmentModel.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(DEFAULT_HRM_SOAKTIME, 60.0, CollectionType.End));
                     selectedSegmentModel.SegmentType = SegmentType.Amplification;
                     break;
 
                 case "Amp. 3-Step":
                     selectedSegmentModel = new ThermalProfileProtocolSegment(String.Empty, 40);
-                    selectedSegmentModel.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(5, 95.0, CollectionType.NoData));
-                    selectedSegmentModel.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(DEFAULT_HRM_SOAKTIME, 60.0, CollectionType.CollectFluorescentData));
-                    selectedSegmentModel.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(DEFAULT_HRM_SOAKTIME, 72.0, CollectionType.NoData));
+                    selectedSegmentModel.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(5, 95.0, CollectionType.None));
+                    selectedSegmentModel.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(DEFAULT_HRM_SOAKTIME, 60.0, CollectionType.End));
+                    selectedSegmentModel.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(DEFAULT_HRM_SOAKTIME, 72.0, CollectionType.None));
                     selectedSegmentModel.SegmentType = SegmentType.Amplification;
                     break;
 
                 case "Melt":
                     selectedSegmentModel = new ThermalProfileProtocolSegment(String.Empty, 1);
-                    selectedSegmentModel.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(30, 95.0, CollectionType.NoData));
-                    selectedSegmentModel.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(30, 65.0, CollectionType.NoData));
-                    ThermalProfileProtocolPlateau lastPlateau = new ThermalProfileProtocolPlateau(30, 95.0, CollectionType.NoData);
+                    selectedSegmentModel.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(30, 95.0, CollectionType.None));
+                    selectedSegmentModel.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(30, 65.0, CollectionType.None));
+                    ThermalProfileProtocolPlateau lastPlateau = new ThermalProfileProtocolPlateau(30, 95.0, CollectionType.None);
                     selectedSegmentModel.AddPlateauAndRamp(lastPlateau);
                     // The ramp into the final 95 °C plateau exists only after AddPlateauAndRamp,
                     // so ramp data collection is switched on afterwards.
-                    lastPlateau.PreviousRamp.CollectionType = CollectionType.CollectRampData;
+                    lastPlateau.PreviousRamp.CollectionType = CollectionType.All;
                     selectedSegmentModel.SegmentType = SegmentType.Melt;
                     // Resolutions are compared exactly against 0.2 and 0.5. A melt segment with
                     // any other resolution counts as neither.
                     bool isGuesstimateHRMExists = this.Segments.Any(n => n.Resolution.Equals(DEFAULT_HRM_RESOLUTION) && n.SegmentType == SegmentType.Melt);
                     bool isGuesstimateStandardMeltExists = this.Segments.Any(n => n.Resolution.Equals(DEFAULT_STANDARD_RESOLUTION) && n.SegmentType == SegmentType.Melt);
-                    bool isHrmMelt = base.PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.GenotypingScan;
+                    bool isHrmMelt = base.PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.HRM;
                     // A new melt becomes HRM (0.2, 10 s soak) only in a GenotypingScan experiment
                     // with no melt at 0.2 or 0.5 yet.
                     if (!isGuesstimateHRMExists && !isGuesstimateStandardMeltExists && isHrmMelt != false)
@@ -2816,7 +2813,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                 {
                     this.OnResetThermalProfileCommand();
                 },
-                n => m_plateRunScreenSetModel != null && m_plateRunScreenSetModel.OriginalProtocolType != ProtocolType.QpcrTestRun &&
+                n => m_plateRunScreenSetModel != null && m_plateRunScreenSetModel.OriginalProtocolType != ProtocolType.QualificationTestResults &&
                  (!IsReadOnly && NewSegmentPreviewIndex == -1));
 
             this.ImportThermalProfileSetup = new RelayCommand(
@@ -3230,7 +3227,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                         {
                             Segments[i].Name = LocalizationManager.RT + m_segmentSuffix;
                         }
-                        else if (Segments[i].SegmentType == SegmentType.UDG_DNA)
+                        else if (Segments[i].SegmentType == SegmentType.UDG)
                         {
                             Segments[i].Name = LocalizationManager.UDG + m_segmentSuffix;
                         }
@@ -3436,17 +3433,17 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                     if (m_thermalProfileSetupScreenModel.RawDataPlotsSetupModel.RawDataSegmentNumber == index)
                     {
                         m_thermalProfileSetupScreenModel.RawDataPlotsSetupModel.UpdateRawDataPlotsModel(
-                            -1, -1, SegmentElement.NoSelection);
+                            -1, -1, SegmentElement.Unknown);
                     }
                     if (oldSegmentType == SegmentType.Amplification &&
                         m_plateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.AmpSegmentNumber == index)
                     {
-                        m_plateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.SetSegmentData(-1, -1, SegmentElement.NoSelection);
+                        m_plateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.SetSegmentData(-1, -1, SegmentElement.Unknown);
                     }
                     if (oldSegmentType == SegmentType.Melt &&
                         m_plateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.MeltSegmentNumber == index)
                     {
-                        m_plateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.SetMeltSegmentData(-1, -1, SegmentElement.NoSelection);
+                        m_plateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.SetMeltSegmentData(-1, -1, SegmentElement.Unknown);
                     }
                     oldSegmentVM.SegmentWheelScroll -= Segment_Scroll;
                     foreach (var plt in oldSegmentVM.Plateaus)
@@ -3651,7 +3648,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                         {
                             for (int i = segmentIndex + 1; i < count; i++)
                             {
-                                SegmentData data = null;
+                                Agilent.AriaMx.Model.PlateRunData.SegmentData data = null;
                                 m_plateRunScreenSetModel.PlateRunInstrumentData.SegmentDataList.TryGetValue(i, out data);
                                 if (data != null)
                                 {
@@ -3742,12 +3739,12 @@ namespace Agilent.AriaMx.Module.ThermalProfile
             // The change-melt warning applies only when the experiment was originally a
             // GenotypingScan. Answering No restores HRM settings when the previous resolution was
             // 0.2.
-            if (this.ShowChangeMeltSegmentWarningMessage != null && oriProtocolType.Equals(ProtocolType.GenotypingScan))
+            if (this.ShowChangeMeltSegmentWarningMessage != null && oriProtocolType.Equals(ProtocolType.HRM))
             {
                 MessageBoxCustomResult viewResult = this.ShowChangeMeltSegmentWarningMessage.Invoke(
                     string.Format(LocalizationManager.ChangeMeltSegmentWarningMessage, ExperimentInfoUtil.GetExperimentType(oriProtocolType)),
                     LocalizationManager.ChangeMeltSegment,
-                    MessageBoxCustomButton.YesNoAll,
+                    MessageBoxCustomButton.YesNo,
                     MessageBoxCustomIcon.Question);
 
                 if (viewResult == MessageBoxCustomResult.No)

@@ -26,8 +26,11 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                 case ThermalProfileType.Setup:
                     return new ThermalProfileSetup(m_eventAggregator, m_experimentService, m_experimentContainer, Key);
                 case ThermalProfileType.Run:
+                case ThermalProfileType.PlateRun:
+                case ThermalProfileType.Default:
                     return new ThermalProfileRun(m_eventAggregator, m_experimentService, m_experimentContainer, Key);
                 case ThermalProfileType.Analysis:
+                case ThermalProfileType.EditableMini:
                     return new ThermalProfileAnalysis(m_eventAggregator, m_experimentService, m_experimentContainer, Key);
                 default:
                     return null;

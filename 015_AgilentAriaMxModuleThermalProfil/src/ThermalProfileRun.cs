@@ -186,7 +186,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
             }
             else
             {
-                m_thermalProfileSetupScreenModel.RawDataPlotsSetupModel.UpdateRawDataPlotsModel(-1, -1, SegmentElement.Other);
+                m_thermalProfileSetupScreenModel.RawDataPlotsSetupModel.UpdateRawDataPlotsModel(-1, -1, SegmentElement.Unknown);
             }
 		}
 
@@ -208,7 +208,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
             {
                 SelectedDataMarker[0] = new MiniThermalProfileDataMarker();
 
-                m_thermalProfileSetupScreenModel.RawDataPlotsSetupModel.UpdateRawDataPlotsModel(-1, -1, SegmentElement.Other);
+                m_thermalProfileSetupScreenModel.RawDataPlotsSetupModel.UpdateRawDataPlotsModel(-1, -1, SegmentElement.Unknown);
             }
 		}
 
@@ -272,7 +272,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
             }
             else
             {
-                m_thermalProfileSetupScreenModel.RawDataPlotsSetupModel.UpdateRawDataPlotsModel(-1, -1, SegmentElement.Other);
+                m_thermalProfileSetupScreenModel.RawDataPlotsSetupModel.UpdateRawDataPlotsModel(-1, -1, SegmentElement.Unknown);
             }
 		}
 

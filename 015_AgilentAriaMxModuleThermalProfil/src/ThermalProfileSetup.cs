@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Input;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.Infrastructure.ComponentDataStruct;
 using Agilent.AriaMx.Infrastructure.Events;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
@@ -125,9 +124,9 @@ namespace Agilent.AriaMx.Module.ThermalProfile
 			set
 			{
 				m_hasAnalysisData = value;
-				if (CurrentExperimentState != PlateRunState.Busy &&
-					CurrentExperimentState != PlateRunState.UserPaused &&
-					CurrentExperimentState != PlateRunState.NotBusy)
+				if (CurrentExperimentState != PlateRunState.Started &&
+					CurrentExperimentState != PlateRunState.Paused &&
+					CurrentExperimentState != PlateRunState.Idle)
 				{
 					// A Tm protocol without data is still read-only; in every other case,
 					// read-only follows whether data exists.
@@ -391,7 +390,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
 			{
 				// Nothing is changed when the total limit would be exceeded; the segment keeps its
 				// current step count.
-				ShowMessageBoxAction(string.Format(LocalizationManager.GetLocalizedString("TotalPlateau150")), LocalizationManager.GetLocalizedString("UnableToAddPlateau"), MessageBoxCustomButton.OK, MessageBoxCustomIcon.Exclamation);
+				ShowMessageBoxAction(string.Format(LocalizationManager.GetLocalizedString("TotalPlateau150")), LocalizationManager.GetLocalizedString("UnableToAddPlateau"), MessageBoxCustomButton.OK, MessageBoxCustomIcon.Warning);
 				return;
 			}
 
@@ -558,7 +557,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                                     result = ShowAddRemoveMeltSegmentWarningMessage(
                                         string.Format(LocalizationManager.GetLocalizedString("ChangeMeltSegmentWarningMessage"), ExperimentInfoUtil.GetExperimentType(protocolType)),
                                         LocalizationManager.GetLocalizedString("RemoveHRMMeltSegment"),
-                                        MessageBoxCustomButton.IgnoreCancel,
+                                        MessageBoxCustomButton.RemoveHRMMeltSegmentCancel,
                                         MessageBoxCustomIcon.Warning);
                                 }
                                 else
@@ -566,11 +565,11 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                                     result = ShowAddRemoveMeltSegmentWarningMessage(
                                         string.Format(LocalizationManager.GetLocalizedString("RemoveMeltStandardSegmentWarningMessage"), ExperimentInfoUtil.GetExperimentType(protocolType)),
                                         LocalizationManager.GetLocalizedString("RemoveMeltSegment"),
-                                        MessageBoxCustomButton.CancelKeep,
+                                        MessageBoxCustomButton.RemoveMeltSegmentCancel,
                                         MessageBoxCustomIcon.Warning);
                                 }
-                                // Button2 cancels the removal; any other result continues with it.
-                                if (result == MessageBoxCustomResult.Button2)
+                                // Cancel cancels the removal; any other result continues with it.
+                                if (result == MessageBoxCustomResult.Cancel)
                                 {
                                     return;
                                 }

@@ -7,7 +7,10 @@ namespace Agilent.AriaMx.Module.ThermalProfile
     {
         Setup,
         Run,
-        Analysis
+        Analysis,
+        EditableMini,
+        PlateRun,
+        Default
     }
 
 }

@@ -23,7 +23,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
         {
             InitializeComponent();
 
-            HelpProvider.SetState(Pages.ThermalProfile);
+            HelpProvider.SetState(Pages.ThermalProfilePage);
         }
 
         [Import]
@@ -32,6 +32,10 @@ namespace Agilent.AriaMx.Module.ThermalProfile
             get
             {
                 return DataContext as ThermalProfileViewModel;
+            }
+            set
+            {
+                DataContext = value;
             }
         }
 
@@ -99,7 +103,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                 true,
                 n =>
                 {
-                    return n.Key == ViewModel.Key && n.MajorScreen == MajorScreen.Plateloadthermalprofile;
+                    return n.Key == ViewModel.Key && n.MajorScreen == MajorScreen.ThermalProfileSetup;
                 });
 
             m_getPlotImageToken = EventAggregator.GetEvent<GetPlotImageEvent>().
@@ -134,7 +138,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                 {
                     // Every major screen except Controller triggers a preview image for this
                     // experiment.
-                    return n.Key == ViewModel.Key && n.Value != MajorScreen.Controller;
+                    return n.Key == ViewModel.Key && n.Value != MajorScreen.None;
                 });
 
             m_unsubscribeEventAggregatorToken = EventAggregator.GetEvent<UnsubscribeEventAggregatorEvents>().

@@ -86,7 +86,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
 
         /// <summary>
         /// The parameterless constructor leaves Key as "Empty" until the importing constructor
-        /// replaces it with the selected experiment key. Starting in PlateRunState.Complete lets
+        /// replaces it with the selected experiment key. Starting in PlateRunState.Completed lets
         /// the Run command's state check pass before any run-status event arrives.
         /// </summary>
         public ThermalProfileViewModel()
@@ -96,7 +96,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
             m_maxTemperature = 100;
             m_segments = new ObservableCollection<Segment>();
             m_estimatedRunTime = 0;
-            m_currentPlateRunState = PlateRunState.Complete;
+            m_currentPlateRunState = PlateRunState.Completed;
             ExperimentService = ServiceLocator.Current.GetInstance<IExperimentService>();
         }
 
@@ -135,7 +135,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                     {
                         PowerPointService.ReportImageQuantity(1, false);
                     }
-                }, ThreadOption.PublisherThread, true, n => n.Key == Key && n.MajorScreen == MajorScreen.ThermalProfile);
+                }, ThreadOption.PublisherThread, true, n => n.Key == Key && n.MajorScreen == MajorScreen.ThermalProfileSetup);
 
             m_experimentRunStatusChangedToken =
                 m_eventAggregator.GetEvent<ExperimentRunStatusChangedEvent>().Subscribe(n => { CurrentPlateRunStateNotification(n.Value); },
@@ -744,7 +744,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                 {
                     return !m_thermalProfileControlViewModel.IsReadOnly && m_thermalProfileControlViewModel.NewSegmentPreviewIndex == -1;
                 }
-                return !m_thermalProfileControlViewModel.IsReadOnly && m_plateRunScreenSetModel.OriginalProtocolType != ProtocolType.Meltcurve
+                return !m_thermalProfileControlViewModel.IsReadOnly && m_plateRunScreenSetModel.OriginalProtocolType != ProtocolType.RealTimeMelt
                     && m_thermalProfileControlViewModel.NewSegmentPreviewIndex == -1;
             });
             ImportThermalProfileSetupCommand = new RelayCommand(n => ImportThermalProfileSetup(), n => !m_thermalProfileControlViewModel.IsReadOnly && m_thermalProfileControlViewModel.NewSegmentPreviewIndex == -1);
@@ -757,7 +757,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
         private bool IsRunButtonEnabled()
         {
             bool tpIntervalNonZero = ThermalProfileCtrlViewModel.TotalIntervalsInThermalProfileModel > 0;
-            bool currentPlateRunState = (CurrentPlateRunState == PlateRunState.Complete || CurrentPlateRunState == PlateRunState.PostRun || CurrentPlateRunState == PlateRunState.Stop) && CurrentPlateRunState != PlateRunState.Resume && !(CurrentPlateRunState == PlateRunState.Run);
+            bool currentPlateRunState = (CurrentPlateRunState == PlateRunState.Completed || CurrentPlateRunState == PlateRunState.PostRun || CurrentPlateRunState == PlateRunState.Stopped) && CurrentPlateRunState != PlateRunState.Holding && !(CurrentPlateRunState == PlateRunState.Started);
             bool readyToRun = ThermalProfileCtrlViewModel.IsReadyToRun;
             // Run is disabled when the current protocol type is Cycle, and for multi-experiment
             // (MEA) selections.
@@ -850,9 +850,9 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                     // Order matters: the image count is reported first (one image, via the handler
                     // above), then a new presentation instance is created, then image generation
                     // is requested.
-                    m_eventAggregator.GetEvent<ReportImageAmountEvent>().Publish(new PlotInfo { Key = Key, MajorScreen = MajorScreen.ThermalProfile });
+                    m_eventAggregator.GetEvent<ReportImageAmountEvent>().Publish(new PlotInfo { Key = Key, MajorScreen = MajorScreen.ThermalProfileSetup });
                     PowerPointService.CreateNewInstance();
-                    m_eventAggregator.GetEvent<GenerateImageEvent>().Publish(new PlotInfo { Key = Key, MajorScreen = MajorScreen.ThermalProfile });
+                    m_eventAggregator.GetEvent<GenerateImageEvent>().Publish(new PlotInfo { Key = Key, MajorScreen = MajorScreen.ThermalProfileSetup });
                 }
             }
             catch (COMException)
@@ -943,7 +943,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                 ThermalProfileCtrlViewModel.IsReadOnly = m_plateRunScreenSetModel.PlateRunInstrumentData.HaveData;
                 IsPostExperiment = !IsPreRunExperiment();
 
-                if (m_plateRunScreenSetModel.CurrentProtocolType == ProtocolType.Meltcurve && ThermalProfileCtrlViewModel.TotalIntervalsInThermalProfileModel == 0)
+                if (m_plateRunScreenSetModel.CurrentProtocolType == ProtocolType.RealTimeMelt && ThermalProfileCtrlViewModel.TotalIntervalsInThermalProfileModel == 0)
                 {
                     ThermalProfileCtrlViewModel.IsReadOnly = false;
                     ThermalProfileCtrlViewModel.IsReadyToRun = false;
@@ -979,7 +979,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
         /// </summary>
         private void CurrentPlateRunStateNotification(PlateRunState plateRunState)
         {
-            var wasRun = m_currentPlateRunState == PlateRunState.Complete;
+            var wasRun = m_currentPlateRunState == PlateRunState.Completed;
             CurrentPlateRunState = plateRunState;
             ThermalProfileCtrlViewModel.CurrentExperimentState = plateRunState;
 
@@ -987,18 +987,18 @@ namespace Agilent.AriaMx.Module.ThermalProfile
             {
                 if (m_plateRunScreenSetModel.CurrentProtocolType == ProtocolType.PostRun)
                 {
-                    m_eventAggregator.GetEvent<BodyViewSelectionChangedEvent>().Publish(new KeyValuePair<string, Tuple<MajorScreen, bool>>(Key, Tuple.Create(MajorScreen.PostRun, false)));
+                    m_eventAggregator.GetEvent<BodyViewSelectionChangedEvent>().Publish(new KeyValuePair<string, Tuple<MajorScreen, bool>>(Key, Tuple.Create(MajorScreen.Run, false)));
                 }
                 else if (wasRun)
                 {
-                    m_eventAggregator.GetEvent<BodyViewSelectionChangedEvent>().Publish(new KeyValuePair<string, Tuple<MajorScreen, bool>>(Key, Tuple.Create(MajorScreen.Cycle, false)));
+                    m_eventAggregator.GetEvent<BodyViewSelectionChangedEvent>().Publish(new KeyValuePair<string, Tuple<MajorScreen, bool>>(Key, Tuple.Create(MajorScreen.Run, false)));
                 }
             }
 
             // Editing is locked during Run, Resume and Pause. It is unlocked only when there is no
             // analysis data and the protocol is not PostRun. Other states leave IsReadOnly as it
             // was.
-            if (IsCurrentPlateRunningOrHolding(plateRunState) || plateRunState == PlateRunState.Pause)
+            if (IsCurrentPlateRunningOrHolding(plateRunState) || plateRunState == PlateRunState.Paused)
             {
                 ThermalProfileCtrlViewModel.IsReadOnly = true;
             }
@@ -1011,7 +1011,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
 
         private bool IsCurrentPlateRunningOrHolding(PlateRunState plateRunState)
         {
-            return plateRunState == PlateRunState.Run || plateRunState == PlateRunState.Resume;
+            return plateRunState == PlateRunState.Started || plateRunState == PlateRunState.Holding;
         }
 
         /// <summary>
@@ -1023,8 +1023,8 @@ namespace Agilent.AriaMx.Module.ThermalProfile
         {
             bool tpIntervalNonZero = ThermalProfileCtrlViewModel.TotalIntervalsInThermalProfileModel > 0;
             bool hasAnalysisData = CurrentPlateRunState == PlateRunState.PostRun && ThermalProfileCtrlViewModel.HasAnalysisData;
-            bool currentPlateRunState = (CurrentPlateRunState == PlateRunState.Complete || CurrentPlateRunState == PlateRunState.PostRun || CurrentPlateRunState == PlateRunState.Stop
-                || hasAnalysisData == false) && CurrentPlateRunState != PlateRunState.Resume && !(CurrentPlateRunState == PlateRunState.Run);
+            bool currentPlateRunState = (CurrentPlateRunState == PlateRunState.Completed || CurrentPlateRunState == PlateRunState.PostRun || CurrentPlateRunState == PlateRunState.Stopped
+                || hasAnalysisData == false) && CurrentPlateRunState != PlateRunState.Holding && !(CurrentPlateRunState == PlateRunState.Started);
             bool protocol = m_plateRunScreenSetModel != null && m_plateRunScreenSetModel.CurrentProtocolType == ProtocolType.PostRun &&
                             ThermalProfileCtrlViewModel.HasAnalysisData;
             bool flag1 = ThermalProfileCtrlViewModel.IsReadOnly && m_plateRunScreenSetModel != null && m_plateRunScreenSetModel.CurrentProtocolType != ProtocolType.PostRun;
@@ -1049,7 +1049,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
             // run instead of a normal run.
             if(!IsPreRunExperiment())
             {
-                if (CurrentPlateRunState == PlateRunState.Complete || CurrentPlateRunState == PlateRunState.PostRun)
+                if (CurrentPlateRunState == PlateRunState.Completed || CurrentPlateRunState == PlateRunState.PostRun)
                 {
                     m_eventAggregator.GetEvent<RunPostRunExperimentEvent>().Publish(Key);
                     return;
@@ -1143,7 +1143,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
             var imageData = new ImageData
             {
                 Title = LocalizationManager.GetLocalizedString("ThermalProfileSetup"),
-                Image = ImageHelper.GenerateImage(element, ImageType.Bitmap),
+                Image = ImageHelper.GenerateImage(element, ImageType.Bmp),
                 PageType = pageType,
                 AddedInConsolidatedSlide = true
             };
@@ -1199,7 +1199,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
             {
                 Title = LocalizationManager.GetLocalizedString("ThermalProfileSetup"),
                 ImageIndex = imageIndex,
-                Image = ImageHelper.GenerateImage(element, ImageType.Bitmap),
+                Image = ImageHelper.GenerateImage(element, ImageType.Bmp),
                 PageType = pageType,
                 AddedInConsolidatedSlide = true,
                 ConsolidatedSlideImageIndex = imageIndex,

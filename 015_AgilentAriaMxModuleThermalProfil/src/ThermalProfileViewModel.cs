@@ -52,15 +52,15 @@ namespace Agilent.AriaMx.Module.ThermalProfile
             string expType = string.Empty;
             switch (protocol)
             {
-                case ProtocolType.Melt:
+                case ProtocolType.QPCRdsDNABindingDye:
                     // Fragments are joined with single spaces in a fixed order, so a translation
                     // cannot reorder them.
                     expType = string.Format("{0} {1} {2}", LocalizationManager.GetLocalizedString("QuantitativePCR"), LocalizationManager.GetLocalizedString("DNABindingDye"), LocalizationManager.GetLocalizedString("IncludingMelt"));
                     break;
-                case ProtocolType.QTYFL:
+                case ProtocolType.QPCRFluorescentProbe:
                     expType = string.Format("{0} {1}", LocalizationManager.GetLocalizedString("QuantitativePCR"), LocalizationManager.GetLocalizedString("FluorescenceProbe"));
                     break;
-                case ProtocolType.CompQTY:
+                case ProtocolType.ComparativeQuantitation:
                     expType = LocalizationManager.GetLocalizedString("ComparativeQuantitation");
                     break;
                 case ProtocolType.AlleleDiscrimination:
@@ -68,7 +68,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                     // fragment tells them apart.
                     expType = string.Format("{0} {1}", LocalizationManager.GetLocalizedString("AlleleDiscrimination"), LocalizationManager.GetLocalizedString("RealTimeWithHRM"));
                     break;
-                case ProtocolType.AlleleDiscriminationStandard:
+                case ProtocolType.AlleleDiscriminationFluorescenceProbe:
                     expType = string.Format("{0} {1}", LocalizationManager.GetLocalizedString("AlleleDiscrimination"), LocalizationManager.GetLocalizedString("FluorescenceProbe"));
                     break;
             }

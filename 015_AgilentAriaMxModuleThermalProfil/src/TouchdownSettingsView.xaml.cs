@@ -60,7 +60,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
             else
             {
                 var dialog = new MessageBoxCustom(LocalizationManager.TouchdownSettingsNotInTheValidRange
-                            , LocalizationManager.Title, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Alert);
+                            , LocalizationManager.Title, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Warning);
                 // The message box is owned by the main window rather than this dialog, so it
                 // centres and stays on top there.
                 dialog.Dialog.Owner = Application.Current.MainWindow;

@@ -254,8 +254,8 @@ namespace Agilent.AriaMx.Module.ThermalProfile
             // would throw DivideByZeroException.
             int totalCycles = CyclesRequested == 1 ? CyclesRequested : CyclesRequested - 1;
 
-            int timeMinValue = PlateauTime - Math.Abs(MIN_TIME_STEP * totalCycles);
-            int timeMaxValue = PlateauTime + Math.Abs(MAX_TIME_STEP * totalCycles);
+            int timeMinValue = PlateauTime - System.Math.Abs(MIN_TIME_STEP * totalCycles);
+            int timeMaxValue = PlateauTime + System.Math.Abs(MAX_TIME_STEP * totalCycles);
 
             // The temperature is worked in tenths so the integer division truncates toward zero.
             // Example: plateau 60.0, 5 cycles gives (250-600)/4 = -87, which is -8.7 degrees per

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Windows.Input;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.Infrastructure.StorageServices;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Storage;
 using Microsoft.Practices.Prism.Events;
@@ -468,7 +467,7 @@ namespace Agilent.AriaMx.Module.Templates
 
         void LoadDatabaseTemplates()
         {
-            var documents = ((IDatabaseStorage)m_storageManager).GetAllTemplateInformationFromDatabase();
+            var documents = (IEnumerable<System.Xml.Linq.XDocument>)((IDatabaseStorage)m_storageManager).GetAllTemplateInformationFromDatabase();
             var templates = new List<TemplateViewModel>();
             var extendedExperimentService = (IExtendedExperimentService)m_experimentService;
             // The service cache is rebuilt from scratch. A duplicate TemplateId among the

@@ -4,7 +4,6 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using Agilent.AriaMx.ExperimentFileServices;
 using Agilent.AriaMx.Math;
 using Agilent.AriaMx.ModelNew.Generic.GeneralNew;
 using Agilent.AriaMx.ModelNew.PlateSetup;
@@ -12,7 +11,6 @@ using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Model;
 using Agilent.AriaMx.Model.Analysis;
-using Agilent.AriaMx.Modules.Common;
 using Agilent.AriaMx.Module.PlateSetup.Events;
 using Agilent.AriaMx.Configuration;
 using Microsoft.Practices.Prism.Events;
@@ -217,7 +215,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
         /// </summary>
         protected override void InitializeNewPlateSetupModel()
         {
-            if (m_multiPlateRunScreenSetModel == null || m_multiPlateRunScreenSetModel.AnalysisModel == null || m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis == null || !m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ResultType_Allelic_Discrimination))
+            if (m_multiPlateRunScreenSetModel == null || m_multiPlateRunScreenSetModel.AnalysisModel == null || m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis == null || !m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ScatterPlotAnalysisResult))
             {
                 if (m_multiPlateRunScreenSetModel == null || m_multiPlateRunScreenSetModel.PlateCount <= 0 || m_multiPlateRunScreenSetModel[0].OriginalProtocolType != Agilent.AriaMx.Configuration.ProtocolType.AQ_MultiComponent)
                 {

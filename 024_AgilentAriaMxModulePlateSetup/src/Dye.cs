@@ -11,7 +11,6 @@ using Agilent.AriaMx.Math;
 using Agilent.AriaMx.ModelNew.Generic.GeneralNew;
 using Agilent.AriaMx.ModelNew.PlateSetup;
 using Microsoft.Practices.Prism.ViewModel;
-using Agilent.AriaMx.Model.Generic.General;
 using System.Linq.Expressions;
 using Agilent.AriaMx.Model.Analysis.Results;
 

@@ -8,21 +8,14 @@ using System.ComponentModel.Composition;
 using System.Collections.Generic;
 using Microsoft.Practices.Prism.Events;
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.Model.Generic.Plate;
 using Agilent.AriaMx.Module.PlateSetup.Models;
 using Agilent.AriaMx.Util;
-using Agilent.AriaMx.Constants;
-using Agilent.AriaMx.Logging;
-using Agilent.AriaMx.Generic;
-using Agilent.AriaMx.Generic.DataModel;
 using Agilent.AriaMx.ModelNew.Generic.Plate;
 using Agilent.AriaMx.PlateSetup;
-using Agilent.AriaMx.PlateSetup.PlateSampleModel;
-using Agilent.AriaMx.PlateSetup.PlateProtocolModel;
 
 namespace Agilent.AriaMx.Module.PlateSetup
 {
-    [ViewExport(RegionName = RegionNames.PlateSetupMinimapRegion), PartCreationPolicy(CreationPolicy.NonShared)]
+    [ViewExport(RegionName = RegionNames.PLATE_SETUP_MINIMAP_REGION), PartCreationPolicy(CreationPolicy.NonShared)]
     public partial class MiniMap : UserControl
     {
         #region --- Construction ---
@@ -168,8 +161,8 @@ namespace Agilent.AriaMx.Module.PlateSetup
             double top = Canvas.GetTop(this.zoomThumb) < 0 ? 0 : Canvas.GetTop(this.zoomThumb);
 
             #region Adjust
-            double leftUnitNum = Math.Floor(left / unitWidth);
-            double topUnitNum = Math.Floor(top / unitHeight);
+            double leftUnitNum = System.Math.Floor(left / unitWidth);
+            double topUnitNum = System.Math.Floor(top / unitHeight);
 
             double leftValue = leftUnitNum * unitWidth;
             double rightValue = leftValue + unitWidth;

@@ -458,7 +458,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                         {
                             case PlateRunState.Idle:
                             case PlateRunState.Paused:
-                            case PlateRunState.Running:
+                            case PlateRunState.Started:
                                 IsExperimentRunning = true;
                                 break;
                             default:

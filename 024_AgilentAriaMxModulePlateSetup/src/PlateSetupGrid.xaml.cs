@@ -16,20 +16,14 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
     using Agilent.AriaMx.CommonControls;
     using Agilent.AriaMx.Configuration;
-    using Agilent.AriaMx.ExperimentServices;
-    using Agilent.AriaMx.Generic;
     using Agilent.AriaMx.Infrastructure;
     using Agilent.AriaMx.Infrastructure.AuditTrailServices;
     using Agilent.AriaMx.Infrastructure.ReportServices;
-    using Agilent.AriaMx.Infrastructure.StorageServices;
     using Agilent.AriaMx.Localization;
     using Agilent.AriaMx.ModelNew.Generic.Plate;
-    using Agilent.AriaMx.ModelNew.Generic.Protocol;
     using Agilent.AriaMx.ModelNew.PlateRun;
     using Agilent.AriaMx.Module.PlateSetup.Behaviours;
-    using Agilent.AriaMx.Module.PlateSetup.Converters;
     using Agilent.AriaMx.Module.PlateSetup.Events;
-    using Agilent.AriaMx.Module.PlateSetup.Helpers;
     using Agilent.AriaMx.Module.PlateSetup.Models;
     using Agilent.AriaMx.Util;
 
@@ -94,13 +88,24 @@ namespace Agilent.AriaMx.Module.PlateSetup
         private string m_key;
         private WellItemDataTemplateSelector m_wellItemDataTemplateSelector;
 
+        /// <summary>
+        /// The well template selector the markup declares among this view's resources.
+        /// </summary>
+        private WellItemDataTemplateSelector wellItemDataTemplateSelector
+        {
+            get
+            {
+                return (WellItemDataTemplateSelector)this.Resources["wellItemDataTemplateSelector"];
+            }
+        }
+
         #endregion
         #region Constructor
 
         public PlateSetupGrid()
         {
             InitializeComponent();
-            HelpProvider.SetState(Pages.PLATE_SETUP_GRID);
+            HelpProvider.SetState(Pages.PlateSetupPage);
         }
         #endregion
         #region Properties
@@ -766,7 +771,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                         var pageType = x.Value.Key;
                         // Summary printing is served only on the Results screen, and dye
                         // calibration printing only on Plate Setup.
-                        if (pageType == PageType.Summary && this.ViewModel.MajorScreen != MajorScreen.Results)
+                        if (pageType == PageType.Summary && this.ViewModel.MajorScreen != MajorScreen.Analysis)
                         {
                             return;
                         }
@@ -811,7 +816,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                         }
 
                         var pageType = x.Value.Value;
-                        if (pageType == PageType.Summary && this.ViewModel.MajorScreen != MajorScreen.Results)
+                        if (pageType == PageType.Summary && this.ViewModel.MajorScreen != MajorScreen.Analysis)
                         {
                             return;
                         }
@@ -869,7 +874,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                             this.wellsItemsControl.ItemTemplateSelector = null;
                         }
 
-                        if (zoomModeSettingInfo.ZoomMode == ZoomMode.Mode2X)
+                        if (zoomModeSettingInfo.ZoomMode == ZoomModes.Block_24Wells)
                         {
                             if (this.wellsItemsControl.ItemTemplate != this.wellItemDataTemplateSelector.ZoomPathDataDataTemplate)
                                 this.wellsItemsControl.ItemTemplate = this.wellItemDataTemplateSelector.ZoomPathDataDataTemplate;

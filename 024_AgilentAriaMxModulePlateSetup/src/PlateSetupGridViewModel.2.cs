@@ -4,8 +4,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.Windows;
-using Agilent.AriaMx.ExperimentAgapeInterface.Data;
-using Agilent.AriaMx.ExperimentAgapeInterface.Experiment;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Model.PlateRunData;
 using Microsoft.Practices.Prism.Events;
@@ -13,15 +11,10 @@ using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.PlateSetup;
 using Agilent.AriaMx.Module.PlateSetup.Events;
 using Agilent.AriaMx.UndoRedo;
-using Agilent.AriaMx.Util.UndoRedoServices;
-using Agilent.AriaMx.Util.StorageServices;
 using System.Linq;
-using Agilent.AriaMx.ModelNew.Commands;
 using Agilent.AriaMx.ModelNew.Generic.Plate;
 using Agilent.AriaMx.ModelNew.Generic.GeneralNew;
-using Agilent.AriaMx.ModelNew.PlateSetup.ShallowClone;
 using Agilent.AriaMx.ModelNew;
-using Agilent.AriaMx.Analysis;
 
 
 namespace Agilent.AriaMx.Module.PlateSetup
@@ -233,7 +226,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
 				.GetEvent<ChangeWellNameEvent>()
 				.Subscribe(p =>
 				{
-					if (p.Value == WellNameDisplayLabel.UserDefined)
+					if (p.Value == WellNameDisplayLabel.WellType)
 					{
 						// This loop is bounded by the protocol's well count and indexes
 						// WellCollection by the same index. The collection must hold at least that
@@ -245,21 +238,21 @@ namespace Agilent.AriaMx.Module.PlateSetup
 							if (PlateProtocolModel[i].WellType != null)
 							{
 								WellCollection[i].WellTypeDisplayName = PlateProtocolModel[i].WellType.Abbreviation;
-								WellCollection[i].IsWellNamesToDisplay = WellNameDisplayLabel.UserDefined;
+								WellCollection[i].IsWellNamesToDisplay = WellNameDisplayLabel.WellType;
 							}
 							else
 							{
 								WellCollection[i].WellTypeDisplayName = null;
-								WellCollection[i].IsWellNamesToDisplay = WellNameDisplayLabel.UserDefined;
+								WellCollection[i].IsWellNamesToDisplay = WellNameDisplayLabel.WellType;
 							}
 						}
 					}
-					else if (p.Value == WellNameDisplayLabel.Data)
+					else if (p.Value == WellNameDisplayLabel.WellName)
 					{
 						for (var i = 0; i < PlateProtocolModel.WellCount; i++)
 						{
 							WellCollection[i].WellTypeDisplayName = PlateProtocolModel[i].WellNamesToDisplay ;
-							WellCollection[i].IsWellNamesToDisplay = WellNameDisplayLabel.Data;
+							WellCollection[i].IsWellNamesToDisplay = WellNameDisplayLabel.WellName;
 						}
 					}
 					else
@@ -267,7 +260,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
 						for (var i = 0; i < PlateProtocolModel.WellCount; i++)
 						{
 							WellCollection[i].WellTypeDisplayName = PlateProtocolModel[i].CustomWellName;
-							WellCollection[i].IsWellNamesToDisplay = WellNameDisplayLabel.Custom;
+							WellCollection[i].IsWellNamesToDisplay = WellNameDisplayLabel.SampleName;
 						}
 					}
 				},
@@ -312,7 +305,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
 								// experiment stays read-only. Every other state clears the flag.
 								case PlateRunState.Failure:
 								case PlateRunState.QueuedForRun:
-								case PlateRunState.RunInProgress:
+								case PlateRunState.Started:
 									IsExperimentRunning = true;
 									break;
 								default:

@@ -1,12 +1,5 @@
-using Agilent.AriaMx.CommonControls.ImageChanger;
-using Agilent.AriaMx.CommonControls.PlatelayoutGrid.VmInterface;
-using Agilent.AriaMx.ExperimentServices;
-using Agilent.AriaMx.Globals;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.ReportServices;
-using Agilent.AriaMx.Infrastructure.ReportServices.Pages.PlateSetup;
-using Agilent.AriaMx.Infrastructure.Services;
-using Agilent.AriaMx.Infrastructure.StorageServices;
 using System;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Math;
@@ -14,7 +7,6 @@ using Agilent.AriaMx.ModelNew.Generic.Plate;
 using Agilent.AriaMx.ModelNew.PlateSetup;
 using Agilent.AriaMx.Module.PlateSetup.Behaviours;
 using Agilent.AriaMx.Module.PlateSetup.Events;
-using Agilent.AriaMx.Module.PlateSetup.Pages;
 using Agilent.AriaMx.UndoRedo;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Events;
@@ -285,7 +277,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 },
                 n =>
                 {
-                    return PlateDisplayZoomMode != ZoomModes.MinZoom && MultiPlateRunScreenSetModel.PlateCount > 0;
+                    return PlateDisplayZoomMode != ZoomModes.Block_24Wells && MultiPlateRunScreenSetModel.PlateCount > 0;
                 });
 
             MenuZoomOutCommand = new RelayCommand(
@@ -453,7 +445,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                            IsStandardQuantityNotNull();
                 });
 
-            ExportToPowerPointCommand = new RelayCommand(this.ExportToPowerPoint);
+            ExportToPowerPointCommand = new RelayCommand(this.AddImagesToPowerPoint);
 
             ApplyWellSelectionToAllExperimentsCommand = new RelayCommand(
                 n =>

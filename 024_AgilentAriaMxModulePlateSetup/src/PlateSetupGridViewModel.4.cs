@@ -9,53 +9,23 @@ using System.Windows.Media.Animation;
 using Microsoft.Practices.Prism.ViewModel;
 using Agilent.AriaMx.Model.PlateRunData;
 using Agilent.AriaMx.ModelNew.Generic.GeneralNew;
-using Agilent.AriaMx.ModelNew.Math;
-using Agilent.AriaMx.ModelNew.PlateRun.Math;
 using Agilent.AriaMx.ModelNew.PlateSetup;
 using Agilent.AriaMx.ModelNew.PlateRun;
-using CommonUtil = Agilent.AriaMx.ModelNew.Math.CommonUtil;
-using IAnalysisItemModel = Agilent.AriaMx.Model.Analysis.IAnalysisItemModel;
-using IPlateRunScreenSetModel = Agilent.AriaMx.Model.PlateRun.IPlateRunScreenSetModel;
-using WellsCollection = Agilent.AriaMx.Model.PlateRun.WellsCollection;
-using Size = Agilent.AriaMx.CommonControls.Control.Size;
 using Agilent.AriaMx.Util;
-using Agilent.AriaMx.CommonControls.Chart.Axis;
-using Agilent.AriaMx.CommonControls.Chart.Line;
-using Agilent.AriaMx.CommonControls.Control;
-using Agilent.AriaMx.CommonControls.Line;
-using Agilent.AriaMx.Infrastructure.AuditTrailServices.Events;
-using Agilent.AriaMx.Infrastructure.AuditTrailServices.Export;
 using Agilent.AriaMx.Infrastructure.Events;
-using Agilent.AriaMx.Infrastructure.ExperimentServices;
-using Agilent.AriaMx.Infrastructure.ExperimentServices.Events;
-using Agilent.AriaMx.Infrastructure.StorageServices;
 using Agilent.AriaMx.Infrastructure.ReportServices;
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.Infrastructure.Analysis;
-using Agilent.AriaMx.Module.PlateRun.Analysis;
-using Agilent.AriaMx.PlateRun;
-using Agilent.AriaMx.Utils.SQLite;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
 using Color = System.Windows.Media.Color;
-using Agilent.AriaMx.Infrastructure.ReportServices.Utils;
 using Agilent.AriaMx.Model.Analysis.Results;
-using Agilent.AriaMx.ModelNew.Generic.Instrument;
-using Agilent.AriaMx.ModelNew.Math.Analysis;
-using Agilent.AriaMx.ModelNew.Math.Analysis.Amplification;
-using Agilent.AriaMx.ModelNew.Math.Analysis.MultiComponent;
-using Agilent.AriaMx.ModelNew.Math.Analysis.Results;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Point = System.Windows.Point;
-using WellLayers = Agilent.AriaMx.Infrastructure.WellLayers;
 using DMColor = System.Drawing.Color;
 using Agilent.AriaMx.Model;
-using Agilent.AriaMx.Utility;
 using Agilent.AriaMx.ModelNew.Generic.Plate;
-using Agilent.AriaMx.ModelNew.PlateSetup.Controls;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
-using Agilent.AriaMx.Infrastructure.WellProtocolServices;
 using Agilent.AriaMx.UndoRedo;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Math;
@@ -383,7 +353,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                                 WellCollection[wellIndex].Dyes[pathIndex].AddFluorescenceValue(fluorescentValue, cycle);
                                 WellCollection[wellIndex].UpdateFluorescencePoints(pathIndex, cycle, fluorescentValue, false);
                             }
-                            else if (selectedSegmentElement == SegmentElement.RampMelt &&
+                            else if (selectedSegmentElement == SegmentElement.Ramp &&
                                 !WellCollection[wellIndex].Dyes[pathIndex].MeltTemperatureValues.HaveDataAt(rampStepIndex))
                             {
                                 FluorescentData fluorescentData =
@@ -440,7 +410,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                                     }
                                 }
                                 //update melt temperature and the corresponding FluorescenceValues
-                                else if (segmentElementType == SegmentElement.RampMelt)
+                                else if (segmentElementType == SegmentElement.Ramp)
                                 {
                                     // Melt points are numbered consecutively across all steps and
                                     // readings, so temperature and fluorescence stay paired by the

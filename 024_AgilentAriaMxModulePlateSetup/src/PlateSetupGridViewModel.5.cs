@@ -8,7 +8,6 @@ using Agilent.AriaMx.ModelNew.PlateSetup;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.Generic.GeneralNew;
 using Agilent.AriaMx.Model.Analysis;
-using Agilent.AriaMx.Model.PlateSetup;
 using Agilent.AriaMx.Model.PlateRunData;
 using System.Collections.Generic;
 using System;
@@ -18,13 +17,10 @@ using System.Windows.Input;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Module.PlateSetup.Behaviours;
-using Agilent.AriaMx.ModelNew.PlateAnalysis;
 using Microsoft.Practices.Prism.Events;
 using Agilent.AriaMx.Configuration;
-using Agilent.AriaMx.Controls.ButtonBar;
 using Agilent.AriaMx.Infrastructure.AuditTrailServices;
 using Agilent.AriaMx.UndoRedo;
-using AlleleDisc = Agilent.AriaMx.Module.PlateSetup.View.ControlTemplates.AlleleDiscrimination;
 using Agilent.AriaMx.Model.Analysis.Results;
 using Agilent.AriaMx.Math;
 
@@ -83,8 +79,8 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
             ImageData imageData = new ImageData()
             {
-                Title = m_majorScreen == MajorScreen.PlateSetupScreen ? LocalizationManager.GetLocalizedString("PlateSetup") : LocalizationManager.GetLocalizedString("SetAnalysisCriteria"),
-                Image = ImageHelper.GenerateImage(plate),
+                Title = m_majorScreen == MajorScreen.PlateSetup ? LocalizationManager.GetLocalizedString("PlateSetup") : LocalizationManager.GetLocalizedString("SetAnalysisCriteria"),
+                Image = ImageHelper.GenerateImage(plate, ImageType.Png),
                 AddedInConsolidatedSlide = false,
                 PageType = pageType,
                 IsLegend = false,
@@ -103,8 +99,8 @@ namespace Agilent.AriaMx.Module.PlateSetup
             legend.UpdateLayout();
             ImageData imageDataLegend = new ImageData()
             {
-                Title = m_majorScreen == MajorScreen.PlateSetupScreen ? LocalizationManager.GetLocalizedString("PlateSetup") : LocalizationManager.GetLocalizedString("SetAnalysisCriteria"),
-                Image = ImageHelper.GenerateImage(legend),
+                Title = m_majorScreen == MajorScreen.PlateSetup ? LocalizationManager.GetLocalizedString("PlateSetup") : LocalizationManager.GetLocalizedString("SetAnalysisCriteria"),
+                Image = ImageHelper.GenerateImage(legend, ImageType.Png),
                 AddedInConsolidatedSlide = false,
                 PageType = pageType,
                 IsLegend = true,
@@ -159,9 +155,9 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
                 ImageData imageData = new ImageData()
                 {
-                    Title = m_majorScreen == MajorScreen.PlateSetupScreen ? LocalizationManager.GetLocalizedString("PlateSetup") : LocalizationManager.GetLocalizedString("SetAnalysisCriteria"),
+                    Title = m_majorScreen == MajorScreen.PlateSetup ? LocalizationManager.GetLocalizedString("PlateSetup") : LocalizationManager.GetLocalizedString("SetAnalysisCriteria"),
                     ImageIndex = imageIndex,
-                    Image = ImageHelper.GenerateImage(element),
+                    Image = ImageHelper.GenerateImage(element, ImageType.Png),
                     AddedInConsolidatedSlide = m_addImageInPowerPointConsolidatedSlide,
                     PageType = pageType,
                     IsLegend = m_isLegend
@@ -199,7 +195,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 ImageData imageData = new ImageData()
                 {
                     ImageIndex = imageIndex,
-                    Image = ImageHelper.GenerateImage(element),
+                    Image = ImageHelper.GenerateImage(element, ImageType.Png),
                     AddedInConsolidatedSlide = false,
                     PageType = pageType,
                     ConsolidatedSlideImageIndex = imageIndex,
@@ -231,7 +227,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
             ImageData imageData = new ImageData()
             {
-                Title = m_majorScreen == MajorScreen.PlateSetupScreen ? LocalizationManager.GetLocalizedString("PlateSetup") : LocalizationManager.GetLocalizedString("SetAnalysisCriteria"),
+                Title = m_majorScreen == MajorScreen.PlateSetup ? LocalizationManager.GetLocalizedString("PlateSetup") : LocalizationManager.GetLocalizedString("SetAnalysisCriteria"),
                 ImageIndex = imageIndex,
                 Image = image,
                 AddedInConsolidatedSlide = m_addImageInPowerPointConsolidatedSlide,
@@ -355,9 +351,9 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 this.m_multiPlateRunScreenSetModel.AnalysisModel != null &&
                 this.m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis != null &&
                 this.m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults != null &&
-                this.m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Threshold))
+                this.m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ThresholdAnalysisResult))
             {
-                this.m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.Threshold].AnalysisResultChanged -= this.ThresholdResult_AnalysisResultChanged;
+                this.m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult].AnalysisResultChanged -= this.ThresholdResult_AnalysisResultChanged;
             }
             
             if (this.m_multiPlateRunScreenSetModel != null && this.m_multiPlateRunScreenSetModel.PlateCount > 0 &&

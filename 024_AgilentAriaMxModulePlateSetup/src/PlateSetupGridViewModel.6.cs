@@ -12,46 +12,27 @@ using System.Text;
 using System.Windows;
 using System.Windows.Input;
 using Agilent.AriaMx.PlateSetup;
-using Agilent.AriaMx.Module.PlateSetup.Helper;
 using Agilent.AriaMx.ModelNew;
 using Agilent.AriaMx.ModelNew.Analysis;
-using Agilent.AriaMx.ModelNew.Config;
-using Agilent.AriaMx.ModelNew.ExperimentSetup;
 using Agilent.AriaMx.ModelNew.Generic.GeneralNew;
 using Agilent.AriaMx.ModelNew.PlateRun;
-using Agilent.AriaMx.PlateRunData;
 using Agilent.AriaMx.ModelNew.PlateSetup;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
-using Agilent.AriaMx.AppLog;
 using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Configuration;
-using Agilent.AriaMx.ExperimentServices;
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.Infrastructure.StorageServices;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.UndoRedo;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.ViewModel;
 using Agilent.AriaMx.Util;
-using Agilent.AriaMx.Analysis;
-using Agilent.AriaMx.Generic;
 using Agilent.AriaMx.Model.Analysis;
 using Agilent.AriaMx.Model.Analysis.Results;
-using Agilent.AriaMx.Model.ExperimentSetup;
-using Agilent.AriaMx.Model.PlateRun;
 using Agilent.AriaMx.Model.PlateRunData;
-using Agilent.AriaMx.Model.PlateSetup;
 using Agilent.AriaMx.Util;
 using Agilent.AriaMx.Math;
-using Agilent.AriaMx.Model.ThermalProfileSetup;
-using Agilent.AriaMx.Model.ThermalProfileTags;
-using Agilent.AriaMx.Math.FunctionSmoothers;
 using Agilent.AriaMx.Infrastructure.AuditTrailServices;
-using Agilent.AriaMx.Util.UndoRedoServices;
-using Agilent.AriaMx.Math.FlexibleData;
-using Agilent.AriaMx.RawDataPlotControls;
-using Agilent.AriaMx.ExportPlateSetup;
 using Agilent.AriaMx.Infrastructure.ReportServices;
 using Microsoft.Practices.ServiceLocation;
 
@@ -76,14 +57,14 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 if (m_multiPlateRunScreenSetModel != null && m_multiPlateRunScreenSetModel.AnalysisModel != null
                     && m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis != null 
                     && m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults != null 
-                    && m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Threshold))
+                    && m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ThresholdAnalysisResult))
                 {
                     // The "as" cast yields null for a non-threshold result, and the null check
                     // inside the dye loop then turns every Cq into "No Cq".
-                    ThresholdAnalysisResult result = m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.Threshold] as ThresholdAnalysisResult;
+                    ThresholdAnalysisResult result = m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult] as ThresholdAnalysisResult;
                     var fluorescenceTerm = m_multiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm;
                     //adding the below flags to check if user has configured reference dye and if some dyes in plate setup are mapped to actual reference dye to enable or disable display of Cq on the fly.
-                    var plateRunReferenceDyeFlag = fluorescenceTerm == AnalysisTerm.Sybr && m_plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.ReferenceDyeIndex < 0;
+                    var plateRunReferenceDyeFlag = fluorescenceTerm == AnalysisTerm.dRn && m_plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.ReferenceDyeIndex < 0;
 
                     //Islist added to display Cq on the fly for display targets which dont have dyes mapped as reference dyes and user has configured the reference dye.
                     var displayTargets = m_plateRunScreenSetModel.PlateSetupScreenModel.GetDisplayTargets();
@@ -104,7 +85,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                                 {
                                     // Only Taqman and SYBR terms produce a numeric Cq; any other
                                     // term shows "No Cq".
-                                    if (fluorescenceTerm == AnalysisTerm.Taqman || fluorescenceTerm == AnalysisTerm.Sybr)
+                                    if (fluorescenceTerm == AnalysisTerm.dR || fluorescenceTerm == AnalysisTerm.dRn)
                                     {
                                         // Cq is hidden when the run is SYBR with no reference dye
                                         // configured, when this dye is the reference dye, or when
@@ -173,11 +154,11 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 && m_multiPlateRunScreenSetModel.AnalysisModel != null 
                 && m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis != null 
                 && m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults != null 
-                && m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Threshold))
+                && m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ThresholdAnalysisResult))
             {
                 // This is a direct cast, unlike UpdateCq, so a threshold entry of another type
                 // throws here.
-                var thresholdResult = (ThresholdAnalysisResult)m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.Threshold];
+                var thresholdResult = (ThresholdAnalysisResult)m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult];
                 // Removing the handler before adding it keeps a repeated call from attaching it
                 // twice and running the Cq update twice per change.
                 thresholdResult.AnalysisResultChanged -= ThresholdResult_AnalysisResultChanged;
@@ -478,9 +459,9 @@ namespace Agilent.AriaMx.Module.PlateSetup
         {
             // In analysis view, a plate filter for this plate only needs the analysis inclusion
             // flag refreshed. Nothing else is touched.
-            if (OriginalWellDisplayMode == WellDisplayMode.AnalysisData && e.FilterType == FilterType.PlateFilter)//it is for eplate tab page. current only check if plate is included in analysis.
+            if (OriginalWellDisplayMode == WellDisplayMode.AnalysisData && e.FilterType == FilterType.Experiment)//it is for eplate tab page. current only check if plate is included in analysis.
             {
-                if (e.Filter == this.m_plateRunScreenSetModel.PlateSetupScreenModel.PlateSetupInfo.PlateId)
+                if (e.Filter == this.m_plateRunScreenSetModel.Name)
                 {
                     RaisePropertyChanged(() => this.IsIncludedInAnalysis);
                     PublishPlateSetupChangedEvent();
@@ -489,15 +470,15 @@ namespace Agilent.AriaMx.Module.PlateSetup
             }
             if (m_plateRunFilterPanel != null)
             {
-                if (e.FilterType == FilterType.DyeFilter)
+                if (e.FilterType == FilterType.Dye)
                 {
                     m_plateRunFilterPanel.SetDyeFilter(e.Filter, e.Enabled);
                 }
-                else if (e.FilterType == FilterType.WellFilter)
+                else if (e.FilterType == FilterType.Well)
                 {
                     m_plateRunFilterPanel.SetWellFilter(e.Filter, e.Enabled);
                 }
-                else if (e.FilterType == FilterType.PlateFilter)
+                else if (e.FilterType == FilterType.Experiment)
                 {
                     // Plate filters never change well or dye visibility, so the method returns
                     // without publishing the change event.
@@ -509,7 +490,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 // all plates.
                 if (e.ForceAll || (e.PlateIndex == this.PlateIndex))
                 {
-                    bool isWellFilter = e.FilterType == FilterType.WellFilter;
+                    bool isWellFilter = e.FilterType == FilterType.Well;
                     foreach (Well well in WellCollection)
                     {
                         if (isWellFilter)

@@ -228,9 +228,9 @@ namespace Agilent.AriaMx.Module.PlateSetup
                     // The audit entry records the new orientation as a two-state value, where true
                     // means Horizontal.
                     if (m_orientation == Orientation.Horizontal)
-                        AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.ReplicateSetWells, AuditProperty.Orientation, true, TwoStateMode.Orientation));
+                        AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.ReplicateSetWells, AuditProperty.DirectionOfAssignment, true, TwoStateMode.HorizontalVertical));
                     else
-                        AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.ReplicateSetWells, AuditProperty.Orientation, false, TwoStateMode.Orientation));
+                        AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.ReplicateSetWells, AuditProperty.DirectionOfAssignment, false, TwoStateMode.HorizontalVertical));
                 }
 
                 // For a nullable decimal, ToString() gives an empty string when there is no value,
@@ -288,7 +288,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
                 if (ApplicationConfigurations.InComplianceMode && AuditTrailService != null && value != null && !m_isShowingActiveWellInfo && !m_ignoreAuditTrail)
                 {
-                    AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.ReplicateSetWells, AuditPropertyType.ReplicateNumber, m_replicateNumber.ToString(), value.ToString()));
+                    AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.ReplicateSetWells, AuditPropertyType.AssignReplicate, m_replicateNumber.ToString(), value.ToString()));
                 }
 
                 m_replicateNumber = value;

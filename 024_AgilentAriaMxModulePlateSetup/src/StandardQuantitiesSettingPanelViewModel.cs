@@ -123,7 +123,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 }
                 if (ApplicationConfigurations.InComplianceMode && (AuditTrailService != null) && !m_ignoreAuditTrail)
                 {
-                    AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.PlateSetup, AuditPropertyType.StandardQtyTargetName, m_standardQtyTargetNameSelectedItem, value.ToString()));
+                    AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.PlateSetup, AuditPropertyType.StdQUantitiesTarget, m_standardQtyTargetNameSelectedItem, value.ToString()));
                 }
                 m_standardQtyTargetNameSelectedItem = value;
                 RaisePropertyChanged(() => StandardQtyTargetNameSelectedItem);
@@ -200,7 +200,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                         newAuditValue = newAuditValue.Replace(".", separator);
                     }
                     AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.PlateSetup, 
-                                                                    AuditPropertyType.StandardQtyText,
+                                                                    AuditPropertyType.StdQUantitiesAmount,
                                                                     oldAuditValue,
                                                                     newAuditValue));
                 }
@@ -267,7 +267,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 if (ApplicationConfigurations.InComplianceMode && AuditTrailService != null && value != null)
                 {
                     AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.PlateSetup,
-                        AuditPropertyType.MultiplicityFactorItem,
+                        AuditPropertyType.StdQUantitiesFactors,
                         m_multiplicityFactorSelectedItem,
                         value.ToString()));
                 }
@@ -366,7 +366,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 }
                 if (ApplicationConfigurations.InComplianceMode && (AuditTrailService != null) && !m_ignoreAuditTrail)
                 {
-                    AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.PlateSetup, AuditPropertyType.DefaultUnit, m_dyeQuantityUnits.ToString(), value.ToString()));
+                    AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.PlateSetup, AuditPropertyType.StdQUantitiesUnits, m_dyeQuantityUnits.ToString(), value.ToString()));
                 }
                 m_dyeQuantityUnits = value;
                 RaisePropertyChanged(() => DyeQuantityUnits);
@@ -468,7 +468,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 {
                     // For these protocol types, a conversion flagged by the second tuple item
                     // clears the assignment through the command, which also audits the clear.
-                    if (n.Value.Item1 == ProtocolType.qPCR ||
+                    if (n.Value.Item1 == ProtocolType.QuantitativePCR ||
                         n.Value.Item1 == ProtocolType.QuantitativeQualitativeDisplay ||
                         n.Value.Item1 == ProtocolType.MeltCurve)
                     {
@@ -999,9 +999,9 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 // The standard curve is recomputed inside the undo action so it reflects the new
                 // quantities.
                 var results = MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults;
-                if (results.ContainsKey(AnalysisResultType.StandardCurve))
+                if (results.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult))
                 {
-                    results[AnalysisResultType.StandardCurve].ComputeAnalysisResult();
+                    results[AnalysisResultType.StandardCurveAnalysisResult].ComputeAnalysisResult();
                 }
             }
             finally
@@ -1092,9 +1092,9 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
                     var results = MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults;
 
-                    if (results.ContainsKey(AnalysisResultType.StandardCurve))
+                    if (results.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult))
                     {
-                        results[AnalysisResultType.StandardCurve].ComputeAnalysisResult();
+                        results[AnalysisResultType.StandardCurveAnalysisResult].ComputeAnalysisResult();
                     }
                 }
             }

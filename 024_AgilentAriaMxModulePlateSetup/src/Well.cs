@@ -86,7 +86,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
             else if (plateProtocolWell.CurrentWellNameState.Equals("WellNameState"))
                 IsWellNamesToDisplay = WellNameDisplayLabel.WellName;
             else
-                IsWellNamesToDisplay = WellNameDisplayLabel.Custom;           
+                IsWellNamesToDisplay = WellNameDisplayLabel.SampleName;           
             
             if (m_plateProtocolWell.WellType != null)
             {
@@ -652,7 +652,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                     // For temperature segments the x value comes from the melt temperature
                     // recorded at the same index. Otherwise the reading's index is the x value, so
                     // RunDataMinX and RunDataMaxX are in index units.
-                    var xPosition = (RunDataSelectedSegmentElement.Equals(SegmentElement.Temperature) && Dyes[i].MeltTemperatureValues.Length > j)
+                    var xPosition = (RunDataSelectedSegmentElement.Equals(SegmentElement.Ramp) && Dyes[i].MeltTemperatureValues.Length > j)
                         ? GetPosition(Dyes[i].MeltTemperatureValues[j], RunDataMinX, RunDataMaxX, ActualWidthInPlate)
                         : GetPosition(j, RunDataMinX, RunDataMaxX, ActualWidthInPlate);
                     

@@ -26,5 +26,13 @@ namespace Agilent.AriaMx.Module.PlateSetup
         AnalysisData,
 
         WellTypeOnly,
+
+        None,
+
+        Default,
+
+        PlateRunAuditTrail,
+
+        HideAll,
     }
 }

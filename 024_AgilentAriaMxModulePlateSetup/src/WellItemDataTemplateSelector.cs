@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Agilent.AriaMx.Module.PlateSetup.Views;
 
 namespace Agilent.AriaMx.Module.PlateSetup
 {

@@ -432,7 +432,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                     // When a run starts or completes, the filter sets are validated once against
                     // the instrument's module numbers, unless that was already done. Dye settings
                     // are then matched to the filter sets every time.
-                    if (n.Value == PlateRunState.RUNNING || n.Value == PlateRunState.COMPLETED)
+                    if (n.Value == PlateRunState.Started || n.Value == PlateRunState.Completed)
                     {
                         if (!IsValidateWithInstrument)
                         {
@@ -450,7 +450,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                     // When a run stops or goes idle, instrument data decides the outcome. With
                     // data, the sync status is only disabled. Without data, every dye is marked as
                     // outside the instrument filter set and the sync is undone.
-                    if (n.Value == PlateRunState.STOPPED || n.Value == PlateRunState.IDLE)
+                    if (n.Value == PlateRunState.Stopped || n.Value == PlateRunState.Idle)
                     {
                         // Returns early when there is no run model or no instrument data. In that
                         // case IsValidateWithInstrument is not reset.

@@ -157,7 +157,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
             // Any well count other than 96 is treated as a 384-well block.
             m_is96WellSelected = PlateProtocolModel.WellCount == 96;
-            m_blockType = m_is96WellSelected ? PlateBlockType.Block_96_Well : PlateBlockType.Block_384_Well;
+            m_blockType = m_is96WellSelected ? PlateBlockType.Block_96Wells : PlateBlockType.Block_384Wells;
             // m_isUpdatingUI is raised only while reference dyes are refreshed, so handlers can
             // tell programmatic updates from user edits.
             m_isUpdatingUI = true;
@@ -485,7 +485,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
             //Disable sample name for all others except Q PCR, Relative Quantitation,  and Allele Discrimination
             ShowSampleName = isQuantitativePCR ||
-                             m_plateRunScreenSetModel.CurrentProtocolType == ProtocolType.AllelicDiscrimination ||
+                             m_plateRunScreenSetModel.CurrentProtocolType == ProtocolType.AlleleDiscrimination ||
                              m_plateRunScreenSetModel.OriginalProtocolType == ProtocolType.UserDefinedCFXOptical ||
                              m_plateRunScreenSetModel.CurrentProtocolType == ProtocolType.RelativeQuantitationNone;
 
@@ -498,7 +498,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 case ProtocolType.AbsoluteQuantification:
                     wellTypeList = QpcrWellType.ComparativeQuantification;
                     break;
-                case ProtocolType.AllelicDiscrimination:
+                case ProtocolType.AlleleDiscrimination:
                 case ProtocolType.RelativeQuantitationNone:
                     wellTypeList = QpcrWellType.AlleleDiscrimination;
                     break;
@@ -509,7 +509,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                     wellTypeList = QpcrWellType.HRMCalibrationPlate;
                     break;
                 case ProtocolType.UserDefined:
-                case ProtocolType.None:
+                case ProtocolType.NULL:
                 default:
                     wellTypeList = QpcrWellType.QuantitativePCR;
                     break;

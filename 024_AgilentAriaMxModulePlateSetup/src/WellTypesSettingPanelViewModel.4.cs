@@ -6,14 +6,10 @@ namespace Agilent.AriaMx.Module.PlateSetup
     using System.Diagnostics.CodeAnalysis;
     using System.Linq;
     using Agilent.AriaMx.Configuration;
-    using Agilent.AriaMx.Entity;
-    using Agilent.AriaMx.Excep;
     using Agilent.AriaMx.Infrastructure;
     using Agilent.AriaMx.Localization;
     using Agilent.AriaMx.Math;
     using Agilent.AriaMx.Model.Analysis.Results;
-    using Agilent.AriaMx.Model.PlateSetup;
-    using Agilent.AriaMx.Model.PlateSetup.ModelMappers;
     using Agilent.AriaMx.ModelNew.PlateSetup;
     using Agilent.AriaMx.Module.PlateSetup.Models;
     using Agilent.AriaMx.UndoRedo;
@@ -405,8 +401,8 @@ namespace Agilent.AriaMx.Module.PlateSetup
                         //For SYBR-MELT we cannot add BiologicalReplicateId, so to show it as blank in UI, making it as empty.
                         if (activeWell.WellName != activeWell.WellType.Abbreviation)
                         {
-                            if ((this.PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.SYBRGreenMelt) ||
-                                (this.PlateRunScreenSetModel.OriginalProtocolType == ProtocolType.SyberGreenMelt))
+                            if ((this.PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.QPCRdsDNABindingDye) ||
+                                (this.PlateRunScreenSetModel.OriginalProtocolType == ProtocolType.QPCRdsDNABindingDye))
                             {
                                 // In a SYBR Green melt protocol the well name is split at the
                                 // first dash: "S1-2" gives sample "S1" and replicate "2"; with no

@@ -15,10 +15,8 @@ namespace Agilent.AriaMx.Module.PlateSetup
     using Agilent.AriaMx.Module.PlateSetup.Events;
     using Agilent.AriaMx.Module.PlateSetup.Models;
     using Agilent.AriaMx.ModelNew.PlateSetup;
-    using Agilent.AriaMx.PlateRun;
     using Agilent.AriaMx.Util;
     using Agilent.AriaMx.UndoRedo;
-    using Agilent.AriaMx.Util.UndoRedoServices;
     using Agilent.AriaMx.Infrastructure;
     using Agilent.AriaMx.Infrastructure.AuditTrailServices;
 
@@ -379,7 +377,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                             if (ApplicationConfigurations.InComplianceMode)
                                 if (AuditTrailService != null)
                                 {
-                                    AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.DYE, AuditPropertyType.USED, m_dyeSettings[pathIndex].Dye.DyeName.ToString(), m_dyeSettings[pathIndex].IsUsed, TwoStateMode.NONE));
+                                    AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.DYE, AuditPropertyType.AddDye, m_dyeSettings[pathIndex].Dye.DyeName.ToString(), m_dyeSettings[pathIndex].IsUsed, TwoStateMode.NONE));
                                 }
                             // EndAction stays last in the finally block so the selection refresh
                             // and the publish belong to the same undo step.

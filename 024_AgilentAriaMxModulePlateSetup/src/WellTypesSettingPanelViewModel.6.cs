@@ -13,6 +13,7 @@ using Agilent.AriaMx.UndoRedo;
 using Agilent.AriaMx.Util;
 using Microsoft.Office.Interop.Excel;
 using Application = Microsoft.Office.Interop.Excel.Application;
+using Range = Microsoft.Office.Interop.Excel.Range;
 
 namespace Agilent.AriaMx.Module.PlateSetup
 {
@@ -169,7 +170,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                     IsSampleName = false;
                     m_eventAggregator.GetEvent<ChangeWellNameEvent>()
                     .Publish(new KeyValuePair<string, Infrastructure.WellNameDisplayLabel>(Key,
-                    Infrastructure.WellNameDisplayLabel.WellNamesToDisplay));
+                    Infrastructure.WellNameDisplayLabel.WellName));
                     m_experimentService.GetUndoRedoManager(Key, "PlateSetup").EndAction();
 
                     // These assignments come after EndAction, so they are not part of the undo

@@ -6,8 +6,6 @@ using System.ComponentModel.Composition;
 using Microsoft.Practices.Prism.Events;
 using Agilent.AriaMx.Util;
 using Agilent.AriaMx.UndoRedo;
-using Agilent.AriaMx.Generic;
-using Agilent.AriaMx.ExperimentServices;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Model.Analysis.Results;
 

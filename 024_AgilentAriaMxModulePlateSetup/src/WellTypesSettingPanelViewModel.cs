@@ -563,7 +563,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 {
                     AddAuditTrail(AuditTrailStringBuilder.Compose(
                         AuditComponent.WellEdit,
-                        AuditPropertyType.WellSampleName,
+                        AuditPropertyType.SampleName,
                         m_sampleName,
                         val));
                 }
@@ -611,7 +611,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 {
                     AddAuditTrail(AuditTrailStringBuilder.Compose(
                         AuditComponent.WellEdit,
-                        AuditPropertyType.WellDisplayName,
+                        AuditPropertyType.WellName,
                         m_wellNamesToDisplay,
                         val));
                 }
@@ -736,7 +736,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 {
                     AddAuditTrail(AuditTrailStringBuilder.Compose(
                         AuditComponent.WellEdit,
-                        AuditPropertyType.WellReferenceDye,
+                        AuditPropertyType.ReferenceDye,
                         m_referenceDye.ToString(),
                         value.ToString()));
                 }
@@ -746,7 +746,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
                 // When SetReferenceDye reports failure, the reference list is rebuilt to match the
                 // wells that actually exist instead of the rejected selection.
-                if (!SetReferenceDye(value))
+                if (!SetReferenceDye(value, m_previousReferenceDye))
                 {
                     UpdateReferenceDyes();
                 }
@@ -822,7 +822,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                     // well label shows on the grid.
                     IsWellNamesToDisplay = false;
                     IsSampleName = false;
-                    m_eventAggregator.GetEvent<ChangeWellNameEvent>().Publish(new KeyValuePair<string, WellNameDisplayLabel>(Key, WellNameDisplayLabel.Type));
+                    m_eventAggregator.GetEvent<ChangeWellNameEvent>().Publish(new KeyValuePair<string, WellNameDisplayLabel>(Key, WellNameDisplayLabel.WellType));
                 }
                 RaisePropertyChanged(() => IsTypeSelected);
                 RaisePropertyChanged(() => IsNameSelected);
@@ -886,7 +886,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                     // keeps the label modes mutually exclusive.
                     IsWellNamesToDisplay = true;
                     IsSampleName = false;
-                    m_eventAggregator.GetEvent<ChangeWellNameEvent>().Publish(new KeyValuePair<string, WellNameDisplayLabel>(Key, WellNameDisplayLabel.Name));
+                    m_eventAggregator.GetEvent<ChangeWellNameEvent>().Publish(new KeyValuePair<string, WellNameDisplayLabel>(Key, WellNameDisplayLabel.WellName));
                 }
                 RaisePropertyChanged(() => IsTypeSelected);
                 RaisePropertyChanged(() => IsNameSelected);

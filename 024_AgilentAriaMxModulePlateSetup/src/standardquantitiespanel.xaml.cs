@@ -9,7 +9,6 @@ using System.ComponentModel.Composition;
 using Agilent.AriaMx.Infrastructure;
 using System.Text.RegularExpressions;
 using System.Globalization;
-using Agilent.AriaMx.ExperimentServices;
 
 namespace Agilent.AriaMx.Module.PlateSetup
 {

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
+using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Localization;
 
@@ -30,13 +31,20 @@ namespace Agilent.AriaMx.Module.RecentExperiments
         #region Prop
 
         /// <summary>
-        /// The imported view model is not kept in a field; this getter reads DataContext, so it
-        /// returns null until DataContext holds a RecentExperimentsViewModel.
+        /// Gets or sets the imported view model, kept as DataContext; setting it builds the lists.
         /// </summary>
         [Import]
         public RecentExperimentsViewModel ViewModel
         {
             get { return this.DataContext as RecentExperimentsViewModel; }
+            set
+            {
+                DataContext = value;
+                value.ShowErrorMessageAction = this.ShowErrorMessageBox;
+                value.RefreshListViewAction = RefreshListView;
+                value.UnsubscribeViewEvents = UnsubscribeDataGridWidthChangeEvents;
+                CreateRecentExperimentDataGrid();
+            }
         } 
 
         #endregion Prop

@@ -365,7 +365,7 @@ namespace Agilent.AriaMx.Module.RecentExperiments
                 // Invalid entries are removed from the MRU list before it is read; paths that fail
                 // to convert are skipped, so an empty or fully invalid list gives an empty result.
                 m_mruStorageManager.CleanUpInvalidFileList();
-                m_mruStorageManager.LoadConfig(StorageUserConfigOption.UserConfigDefault);
+                m_mruStorageManager.LoadConfig(StorageUserConfigOption.OpenFile);
                 foreach (string path in m_mruStorageManager.MruFileList)
                 {
                     experimentFileInfo = path.ConvertToExperimentFileInfo();

@@ -163,7 +163,7 @@ namespace Agilent.AriaMx.Module.RecentExperiments
                             // Clearing first leaves the date as the only sort key, so repeated
                             // refreshes don't stack descriptions.
                             defaultView.SortDescriptions.Clear();
-                            defaultView.SortDescriptions.Add(new SortDescription(Localization.LocalizationManager.Date, ListSortDirection.Descending));
+                            defaultView.SortDescriptions.Add(new SortDescription(Agilent.AriaMx.Localization.LocalizationManager.Date, ListSortDirection.Descending));
                             defaultView.Refresh();
                         }));
         }

@@ -9,7 +9,6 @@ namespace Agilent.AriaMx.Module.UserManagement
     using System.Windows.Controls;
     using Agilent.AriaMx.Infrastructure;
     using Agilent.AriaMx.Localization;
-    using Agilent.AriaMx.CommonControls.DataGridInfo;
     using Telerik.Reporting.Processing;
     using Telerik.Reporting;
     using System.Windows.Markup;
@@ -107,7 +106,7 @@ namespace Agilent.AriaMx.Module.UserManagement
             // and always refuses the close.
             if (closureDetails.Item2)
             {
-                var dlg = new MessageBoxCustom(closureDetails.Item1, LocalizationManager.Title, MessageBoxCustomButton.YesNo, MessageBoxCustomIcon.Confirmation);
+                var dlg = new MessageBoxCustom(closureDetails.Item1, LocalizationManager.Title, MessageBoxCustomButton.YesNo, MessageBoxCustomIcon.Question);
                 // Configure dialog box
                 dlg.Dialog.Owner = Application.Current.MainWindow;
 
@@ -127,7 +126,7 @@ namespace Agilent.AriaMx.Module.UserManagement
             }
             else
             {
-                var dlg = new MessageBoxCustom(closureDetails.Item1, LocalizationManager.Title, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Confirmation);
+                var dlg = new MessageBoxCustom(closureDetails.Item1, LocalizationManager.Title, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Question);
                 // Configure dialog box
                 dlg.Dialog.Owner = Application.Current.MainWindow;
 

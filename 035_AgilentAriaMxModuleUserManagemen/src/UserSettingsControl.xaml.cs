@@ -8,10 +8,8 @@ namespace Agilent.AriaMx.Module.UserManagement
     using System.ComponentModel.Composition;
     using Agilent.AriaMx.Localization;
     using Agilent.AriaMx.Infrastructure.ReportServices;
-    using Agilent.AriaMx.CommonControls.DataGridInfo;
     using Agilent.AriaMx.Configuration;
 using Telerik.Reporting.Processing;
-    using Agilent.AriaMx.Infrastructure.AuditTrailServices.Model.Common.EnumUtils;
   using Telerik.Reporting;
 using System.Windows.Markup;
 

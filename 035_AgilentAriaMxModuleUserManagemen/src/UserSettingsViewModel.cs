@@ -13,7 +13,6 @@ using Agilent.AriaMx.Storage;
 using System.ComponentModel.Composition;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.AuditTrailServices;
-using Agilent.AriaMx.Infrastructure.StorageServices;
 using Agilent.AriaMx.Localization;
 
 namespace Agilent.AriaMx.Module.UserManagement
@@ -318,7 +317,7 @@ namespace Agilent.AriaMx.Module.UserManagement
             CreateUserCommand = new RelayCommand(
                 n =>
                 {
-                    NewUser = new UserDetails(true, Role.Analyst, appValue);
+                    NewUser = new UserDetails(true, Role.User, appValue);
                     CreateMode();
                     // Registers a close-confirmation constraint so that closing the dialog during
                     // creation asks first. Cancel and Save remove it.

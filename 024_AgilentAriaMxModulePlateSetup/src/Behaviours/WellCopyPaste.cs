@@ -16,7 +16,6 @@ using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.PlateSetup;
 using Agilent.AriaMx.Module.PlateSetup.Events;
 using Agilent.AriaMx.Module.PlateSetup.Models;
-using Agilent.AriaMx.Module.PlateSetup.Views;
 
 namespace Agilent.AriaMx.Module.PlateSetup.Behaviours
 {
@@ -89,7 +88,7 @@ namespace Agilent.AriaMx.Module.PlateSetup.Behaviours
 
             // Store well data for the wells to be copied; map well location to well number
             int rowNo = 0, colNo = 0;
-            foreach (var wellNo in sourceWellRange)
+            foreach (int wellNo in sourceWellRange)
             {
                 // Each well is copied into a fresh instance so later edits on the plate do not
                 // change what is placed on the clipboard.
@@ -220,7 +219,7 @@ namespace Agilent.AriaMx.Module.PlateSetup.Behaviours
 
                 // Custom sample names are only allowed for Melt, AllelicDiscrimination,
                 // ThermalPreference and StandardCurve protocols.
-                if (protocolType != ProtocolType.Melt && protocolType != ProtocolType.AllelicDiscrimination
+                if (protocolType != ProtocolType.Melt && protocolType != ProtocolType.AlleleDiscrimination
                     && protocolType != ProtocolType.ThermalPreference && protocolType != ProtocolType.StandardCurve
                     && !string.IsNullOrEmpty(copiedWell.Well.CustomWellName))
                 {
@@ -260,7 +259,7 @@ namespace Agilent.AriaMx.Module.PlateSetup.Behaviours
 
                 switch (protocolType)
                 {
-                    case ProtocolType.AllelicDiscrimination:
+                    case ProtocolType.AlleleDiscrimination:
                     case ProtocolType.ThermalPreference:
                         break;
                     default:

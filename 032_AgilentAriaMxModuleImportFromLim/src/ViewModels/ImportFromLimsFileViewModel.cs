@@ -83,10 +83,10 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
                     string closeTabsMessage = m_experimentService.RunningExperimentKey == null ? Localization.LocalizationManager.QualificationUICloseTabsMessage : Localization.LocalizationManager.GetLocalizedString("CloseTabsAndReleaseMonitorMessage");
                     // Called without a null check, so it must be assigned before the command can
                     // run with more than one experiment open.
-                    var result = ShowMessageBoxFunc(closeTabsMessage, Localization.LocalizationManager.QualificationUICloseTabsTitle, MessageBoxCustomButton.OkCancel, MessageBoxCustomIcon.Information);
+                    var result = ShowMessageBoxFunc(closeTabsMessage, Localization.LocalizationManager.QualificationUICloseTabsTitle, MessageBoxCustomButton.OKCancel, MessageBoxCustomIcon.Information);
                     // Anything other than Ok, including a closed dialog, cancels creation with
                     // nothing changed.
-                    if (result != MessageBoxCustomResult.Ok)
+                    if (result != MessageBoxCustomResult.OK)
                         return;
                 }
 

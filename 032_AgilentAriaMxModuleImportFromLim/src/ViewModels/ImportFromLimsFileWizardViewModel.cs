@@ -480,7 +480,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
                     Logger.Log(e);                    
                     if (ShowMessageBoxFunc != null)
                     {
-                        ShowMessageBoxFunc(e.Message, LocalizationManager.LIMSImportError, MessageBoxCustomButton.OK, MessageBoxCustomIcon.ERROR);
+                        ShowMessageBoxFunc(e.Message, LocalizationManager.LIMSImportError, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
                     }
                     
                 }
@@ -503,7 +503,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
                     protocolType = ProtocolType.AlleleDiscriminationFluorescenceProbe;
                     break;
                 case ImportSupportedExperimentType.QPCRdsDNABindingDye:
-                    protocolType = ProtocolType.QuantitativePCRDSDNA;
+                    protocolType = ProtocolType.QPCRdsDNABindingDye;
                     break;
                 case ImportSupportedExperimentType.QPCRFluorescentProbe:
                     protocolType = ProtocolType.QuantitativePCR;
@@ -568,7 +568,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
             ReadOnlyCollection<QpcrWellType> wellTypeDefColl = null;
             switch (wellProtocolType)
             {
-                case ProtocolType.QuantitativePCRDSDNA:
+                case ProtocolType.QPCRdsDNABindingDye:
                 case ProtocolType.QuantitativePCR:
                 default:
                     wellTypeDefColl = QpcrWellType.QuantitativePCR;
@@ -583,7 +583,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
                 case ProtocolType.UserDefined:
                     wellTypeDefColl = QpcrWellType.UserDefined;
                     break;
-                case ProtocolType.HighResolutionMelt:
+                case ProtocolType.HRM:
                     wellTypeDefColl = QpcrWellType.HRMCalibrationPlate;
                     break;
             }
@@ -602,7 +602,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
             ReadOnlyCollection<QpcrWellType> wellTypeDefColl = null;
             switch (wellProtocolType)
             {
-                case ProtocolType.QuantitativePCRDSDNA:
+                case ProtocolType.QPCRdsDNABindingDye:
                 case ProtocolType.QuantitativePCR:
                 default:
                     wellTypeDefColl = QpcrWellType.QuantitativePCR;
@@ -617,7 +617,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
                 case ProtocolType.UserDefined:
                     wellTypeDefColl = QpcrWellType.UserDefined;
                     break;
-                case ProtocolType.HighResolutionMelt:
+                case ProtocolType.HRM:
                     wellTypeDefColl = QpcrWellType.HRMCalibrationPlate;
                     break;
             }
@@ -961,7 +961,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
                     tpSetupInfo.SegmentType = SegmentLabelToType(segType);
                     // Melt segments take their default resolution from the label: 0.2 when it
                     // contains HRM, otherwise 0.5. The block at 1162 may still override it.
-                    if (tpSetupInfo.SegmentType == SegmentType.MeltCurve)
+                    if (tpSetupInfo.SegmentType == SegmentType.Melt)
                     {
                         tpSetupInfo.Resolution = (segType.Contains(LocalizationManager.HRM)) ? DEFAULT_HRM_RESOULUTION : DEFAULT_STD_RESOULUTION;
                     }
@@ -1022,7 +1022,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
                                             throw new Exception(string.Format(LocalizationManager.LIMSImportReadFieldDataInSettingError, LocalizationManager.Cycles, tpSetupInfo.SegmentTypeLabel, e.Message));
                                         }
 
-                                        if (tpSetupInfo.SegmentType == SegmentType.AmplificationSegment)
+                                        if (tpSetupInfo.SegmentType == SegmentType.Amplification)
                                         {
                                             if (cycles < MIN_AMP_CYCLE || cycles > MAX_AMP_CYCLE)
                                             {
@@ -1079,7 +1079,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
 
                                         // Soak time is only accepted for melt segments, in 3..30.
                                         // Other segments accept only 0.
-                                        if (tpSetupInfo.SegmentType == SegmentType.MeltCurve)
+                                        if (tpSetupInfo.SegmentType == SegmentType.Melt)
                                         {
                                             if (soakTime < 3 || soakTime > 30)
                                             {
@@ -1114,7 +1114,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
                                             throw new Exception(string.Format(LocalizationManager.LIMSImportReadFieldDataInSettingError, LocalizationManager.ThermalProfileResolutionMapping, tpSetupInfo.SegmentTypeLabel, e.Message));
                                         }
 
-                                        if (tpSetupInfo.SegmentType == SegmentType.MeltCurve)
+                                        if (tpSetupInfo.SegmentType == SegmentType.Melt)
                                         {
                                             // A melt resolution must be exactly 0.2 or 0.5. Any
                                             // other value is rejected rather than rounded.
@@ -1209,8 +1209,8 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
                         {
                             plateauSetupInfo.HasCollectionMarker = false;
                         }
-                        else if ((tpSetupInfo.SegmentType == SegmentType.MeltCurve && markerString == LocalizationManager.Ramp) ||
-                                 (tpSetupInfo.SegmentType != SegmentType.MeltCurve && markerString == LocalizationManager.Plateau))
+                        else if ((tpSetupInfo.SegmentType == SegmentType.Melt && markerString == LocalizationManager.Ramp) ||
+                                 (tpSetupInfo.SegmentType != SegmentType.Melt && markerString == LocalizationManager.Plateau))
                         {
                             plateauSetupInfo.HasCollectionMarker = true;
                         }
@@ -1228,22 +1228,22 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
                     {
                         switch (tpSetupInfo.SegmentType)
                         {
-                            case SegmentType.Cycling:
+                            case SegmentType.HotStart:
                                 {
                                     segCycles = 1;
                                 }
                                 break;
-                            case SegmentType.RTCycling:
+                            case SegmentType.RT:
                                 {
                                     segCycles = 1;
                                 }
                                 break;
-                            case SegmentType.UDGHold:
+                            case SegmentType.UDG:
                                 {
                                     segCycles = 1;
                                 }
                                 break;
-                            case SegmentType.AmplificationSegment:
+                            case SegmentType.Amplification:
                                 {
                                     segCycles = 40;
                                 }
@@ -1255,7 +1255,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
                     }
                     tpSetupInfo.Cycles = segCycles;
 
-                    if (tpSetupInfo.SegmentType == SegmentType.MeltCurve)
+                    if (tpSetupInfo.SegmentType == SegmentType.Melt)
                     {
                         // An explicit 0.2 resolution on a segment whose label implies 0.5 switches
                         // it to HRM resolution. An explicit 0.5 on an HRM-labelled segment is an
@@ -1286,7 +1286,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
                 double meltResolution = -1, hrmSoakTime = -1;
                 foreach (LimsImportThermalProfileSetupInfo tpSetupInfo in importTPSetupInfo)
                 {
-                    if (tpSetupInfo.SegmentType != SegmentType.MeltCurve)
+                    if (tpSetupInfo.SegmentType != SegmentType.Melt)
                         continue;
 
                     if (meltResolution <= 0)
@@ -1386,19 +1386,19 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
                                     {
                                         if (tempString == LocalizationManager.TFTerm_R)
                                         {
-                                            tfSetting.TermType = AnalysisTerm.RFU;
+                                            tfSetting.TermType = AnalysisTerm.R;
                                         }
                                         else if (tempString == LocalizationManager.TFTerm_Rn)
                                         {
-                                            tfSetting.TermType = AnalysisTerm.RnFU;
+                                            tfSetting.TermType = AnalysisTerm.Rn;
                                         }
                                         else if (tempString == LocalizationManager.TFTerm_dR)
                                         {
-                                            tfSetting.TermType = AnalysisTerm.dRFU;
+                                            tfSetting.TermType = AnalysisTerm.dR;
                                         }
                                         else if (tempString == LocalizationManager.TFTerm_dRn)
                                         {
-                                            tfSetting.TermType = AnalysisTerm.dRnFU;
+                                            tfSetting.TermType = AnalysisTerm.dRn;
                                         }
                                         else
                                         {
@@ -2306,7 +2306,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
                                             delimiter = ',';
                                             break;
                                         }
-                                    case DataFieldDelimiterType.SemiColon:
+                                    case DataFieldDelimiterType.Semicolon:
                                         {
                                             delimiter = ';';
                                             break;
@@ -2971,7 +2971,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
                 var typeName = type != null && type.Count() > 0 ? type.First() : string.Empty;
                 var subTypeName = subtype != null && subtype.Count() > 0 ? subtype.First() : string.Empty;
 
-                ProtocolType enumType = ProtocolType.UNKNOWN;
+                ProtocolType enumType = ProtocolType.NULL;
 
                 // put all cases here
                 switch (typeName)
@@ -2984,12 +2984,12 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
                         break;
 
                     case "DNA Binding Dye":
-                        enumType = ProtocolType.QuantitativePCRDSDNA;
+                        enumType = ProtocolType.QPCRdsDNABindingDye;
                         break;
 
                     case "Quantitative PCR":
                         if (subTypeName.Equals("DNA Binding Dye"))
-                            enumType = ProtocolType.QuantitativePCRDSDNA;
+                            enumType = ProtocolType.QPCRdsDNABindingDye;
                         else if (subTypeName.Equals("Fluorescence Probe"))
                             enumType = ProtocolType.QuantitativePCR;
                         break;
@@ -3003,7 +3003,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
                         break;
 
                     default:
-                        enumType = ProtocolType.UNKNOWN;
+                        enumType = ProtocolType.NULL;
                         break;
                 }
 
@@ -3080,7 +3080,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
                 m_hotStartSegmentCount++;
                 m_previousHotStartSegment = string.Format("{0} {1}", LocalizationManager.HotStart, m_hotStartSegmentCount);
 
-                return SegmentType.Cycling;
+                return SegmentType.HotStart;
             }
             else if (tempLabel.Contains(LocalizationManager.RT))
             {
@@ -3095,7 +3095,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
                 m_RTSegmentCount++;
                 m_previousRTSegment = string.Format("{0} {1}", LocalizationManager.RT, m_RTSegmentCount);
 
-                return SegmentType.RTCycling;
+                return SegmentType.RT;
             }
             else if (tempLabel.Contains(LocalizationManager.UDG))
             {
@@ -3110,7 +3110,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
                 m_UDGSegmentCount++;
                 m_previousUDGSegment = string.Format("{0} {1}", LocalizationManager.UDG, m_UDGSegmentCount);
 
-                return SegmentType.UDGHold;
+                return SegmentType.UDG;
             }
             else if (tempLabel.Contains(LocalizationManager.Amplification))
             {
@@ -3127,7 +3127,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
                 m_AmpSegmentCount++;
                 m_previousAmpSegment = string.Format("{0} {1}", LocalizationManager.Amplification, m_AmpSegmentCount);
 
-                return SegmentType.AmplificationSegment;
+                return SegmentType.Amplification;
             }
             else if (tempLabel.Contains(LocalizationManager.HRM))
             {
@@ -3144,7 +3144,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
 
                 // HRM and standard melt both map to MeltCurve. They are told apart later by their
                 // resolution (0.2 for HRM, 0.5 for standard melt).
-                return SegmentType.MeltCurve;
+                return SegmentType.Melt;
             }
             else if (tempLabel.Contains(LocalizationManager.Melt))
             {
@@ -3159,7 +3159,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
                 m_MeltSegmentCount++;
                 m_previousMeltSegment = string.Format("{0} {1}", LocalizationManager.Melt, m_MeltSegmentCount);
 
-                return SegmentType.MeltCurve;
+                return SegmentType.Melt;
             }
             else
             {

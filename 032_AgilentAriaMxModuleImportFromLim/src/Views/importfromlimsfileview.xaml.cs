@@ -1,4 +1,5 @@
 using Microsoft.Practices.Prism.Events;
+using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Infrastructure;
 using System.ComponentModel.Composition;
 using System.Windows.Controls;
@@ -19,11 +20,10 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.Views
 
         #region Properties
         /// <summary>
-        /// The Import only satisfies MEF; the getter reads the view model from DataContext, so it
-        /// is null until a DataContext of that type is set.
+        /// The imported view model becomes the DataContext; the getter reads it back from there.
         /// </summary>
         [Import]
-        public ImportFromLimsFileViewModel ViewModel { get { return DataContext as ImportFromLimsFileViewModel; } }
+        public ImportFromLimsFileViewModel ViewModel { get { return DataContext as ImportFromLimsFileViewModel; } set { DataContext = value; value.ShowMessageBoxFunc = (m, c, b, i) => this.ShowMessageBox(m, c, b, i); } }
         #endregion Properties
     }
 }

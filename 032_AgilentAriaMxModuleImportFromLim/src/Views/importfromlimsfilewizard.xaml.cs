@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Win32;
 using ActiproSoftware.Windows.Controls.Wizard;
+using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels;
 using Agilent.AriaMx.Localization;
@@ -50,7 +51,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.Views
         }
 
         [Import]
-        public ImportFromLimsFileWizardViewModel ViewModel { get { return DataContext as ImportFromLimsFileWizardViewModel; } }
+        public ImportFromLimsFileWizardViewModel ViewModel { get { return DataContext as ImportFromLimsFileWizardViewModel; } set { DataContext = value; value.ShowMessageBoxFunc = (m, c, b, i) => this.ShowMessageBox(m, c, b, i); } }
         #endregion Properties
 
         private void Wizard_Finished(object sender, RoutedEventArgs e)

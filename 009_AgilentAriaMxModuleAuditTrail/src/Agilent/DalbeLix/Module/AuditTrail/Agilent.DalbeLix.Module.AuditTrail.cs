@@ -1,10 +1,5 @@
-namespace Agilent.DalbeLix.Module.AuditTrail
+namespace Agilent.AriaMx.Module.AuditTrail
 {
-    using Agilent.DalbeLix.Framework;
-    using Agilent.DalbeLix.Infrastructure;
-    using Agilent.DalbeLix.Infrastructure.ExperimentServices;
-    using Agilent.DalbeLix.Infrastructure.Interfaces;
-    using Agilent.DalbeLix.Infrastructure.ModuleServices;
     using Microsoft.Practices.Prism.Modularity;
     using Microsoft.Practices.Prism.Regions;
 

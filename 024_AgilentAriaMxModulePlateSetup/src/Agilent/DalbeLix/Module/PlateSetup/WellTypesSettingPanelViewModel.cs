@@ -1,16 +1,11 @@
-using Agilent.DalbeLix.Analysis;
-using Agilent.DalbeLix.Configuration;
-using Agilent.DalbeLix.Infrastructure;
-using Agilent.DalbeLix.Infrastructure.AuditTrailServices;
-using Agilent.DalbeLix.Model.Analysis;
-using Agilent.DalbeLix.ModelNew.Generic.GeneralNew;
-using Agilent.DalbeLix.ModelNew.PlateSetup;
-using Agilent.DalbeLix.ModelNew.PlateSetup.PlateSetupNew;
-using Agilent.DalbeLix.ModelNew.ThermalProfileSetup;
-using Agilent.DalbeLix.Services;
-using Agilent.DalbeLix.Services.Interface;
-using Agilent.DalbeLix.Util;
-using Agilent.DalbeLix.Utility;
+using Agilent.AriaMx.Configuration;
+using Agilent.AriaMx.Infrastructure;
+using Agilent.AriaMx.Infrastructure.AuditTrailServices;
+using Agilent.AriaMx.Model.Analysis;
+using Agilent.AriaMx.ModelNew.Generic.GeneralNew;
+using Agilent.AriaMx.ModelNew.PlateSetup;
+using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
+using Agilent.AriaMx.Util;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Win32;
 using System;
@@ -22,14 +17,10 @@ using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
 using System.Windows;
-using Agilent.DalbeLix.ResourceDll;
-using Agilent.DalbeLix.Util.UndoRedoServices;
-using Agilent.DalbeLix.Util.Resources;
-using Agilent.DalbeLix.Infrastructure.StorageServices;
 
-namespace Agilent.DalbeLix.Module.PlateSetup
+namespace Agilent.AriaMx.Module.PlateSetup
 {
-    public partial class WellTypesSettingPanelViewModel : PlateSetupViewModelBase, IDataErrorInfo, Agilent.DalbeLix.UndoRedo.INotifyAction
+    public partial class WellTypesSettingPanelViewModel : PlateSetupViewModelBase, IDataErrorInfo, Agilent.AriaMx.UndoRedo.INotifyAction
     {
         #region Public Methods
 
@@ -41,17 +32,17 @@ namespace Agilent.DalbeLix.Module.PlateSetup
         /// </summary>
         private DyeInfo GetDyeInfoToReplace()
         {
-            for (int i = 0; i < m_plateProtocolModel.DalbeLixDyeConfiguration.OpticSet.Count; i++)
+            for (int i = 0; i < m_plateProtocolModel.AriaMxDyeConfiguration.OpticSet.Count; i++)
             {
                 //No dye found with preferred whose filterset has no matching optic path
-                if (!m_plateProtocolModel.DefaultOpticalPathList.Any(n => n.PreferredDye.Equals(m_plateProtocolModel.DalbeLixDyeConfiguration.OpticSet[i])))
+                if (!m_plateProtocolModel.DefaultOpticalPathList.Any(n => n.FilterSet.PreferredDye.Equals(m_plateProtocolModel.AriaMxDyeConfiguration.OpticSet[i])))
                 {
-                    return m_plateProtocolModel.DalbeLixDyeConfiguration.OpticSet[i];
+                    return m_plateProtocolModel.AriaMxDyeConfiguration.OpticSet[i];
                 }
             }
             // Groups optic set dyes by filter set module number; a module with two entries, e.g.
             // (3, 2), means two dyes compete for one filter set.
-            var duplicateCounts = m_plateProtocolModel.DalbeLixDyeConfiguration.OpticSet
+            var duplicateCounts = m_plateProtocolModel.AriaMxDyeConfiguration.OpticSet
                 .GroupBy(n => n.FilterSet.ModuleNumber)
                 .Select(group => Tuple.Create(group.Key, group.Count())).ToList();
 
@@ -59,7 +50,7 @@ namespace Agilent.DalbeLix.Module.PlateSetup
             if (duplicateFilterSet.Count > 0)
             {
                 //multiple dyes with same filterset
-                var dyes = m_plateProtocolModel.DalbeLixDyeConfiguration.Dyes.Where(n => n.FilterSet != null && duplicateFilterSet.Any(m => m.Item1 == n.FilterSet.ModuleNumber)).ToList();
+                var dyes = m_plateProtocolModel.AriaMxDyeConfiguration.Dyes.Where(n => n.FilterSet != null && duplicateFilterSet.Any(m => m.Item1 == n.FilterSet.ModuleNumber)).ToList();
                 // Needs more than one matching dye; a single match falls through to the first
                 // optic set entry instead.
                 if (dyes.Count > 1)
@@ -67,7 +58,7 @@ namespace Agilent.DalbeLix.Module.PlateSetup
                     return dyes[0];
                 }
             }
-            return m_plateProtocolModel.DalbeLixDyeConfiguration.OpticSet[0];
+            return m_plateProtocolModel.AriaMxDyeConfiguration.OpticSet[0];
         }
 
         /// <summary>
@@ -82,7 +73,7 @@ namespace Agilent.DalbeLix.Module.PlateSetup
             #region first we will find count of unique module numbers to find all unique module numbers
             // Gathers the path indexes that hold an assigned dye in at least one typed well. These
             // paths are in use and are never changed below.
-            foreach (var well in m_plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol)
+            foreach (IPlateProtocolWell well in m_plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol)
             {
                 if (well.WellType != null && well.OpticalPathList.OpticalPathCount > 0)
                 {
@@ -215,7 +206,7 @@ namespace Agilent.DalbeLix.Module.PlateSetup
                 DyeInfo dye = new DyeInfo()
                 {
                     DyeName = string.Empty,
-                    FilterSet = new FilterSetInfo(m_plateSetupScreenModel.PlateProtocol.DalbeLixDyeConfiguration)
+                    FilterSet = new FilterSetInfo(m_plateSetupScreenModel.PlateProtocol.AriaMxDyeConfiguration)
                     {
                          FilterName = string.Empty,
                          EmissionWavelength = 0,
@@ -227,12 +218,12 @@ namespace Agilent.DalbeLix.Module.PlateSetup
             }
             else
             {
-                var opticsDyes = m_plateSetupScreenModel.PlateProtocol.DalbeLixDyeConfiguration.OpticSet.ToList();
-                if (m_plateProtocolModel.DalbeLixDyeConfiguration.Filtersets.Any(n => n.ModuleNumber == moduleNumber))
+                var opticsDyes = m_plateSetupScreenModel.PlateProtocol.AriaMxDyeConfiguration.OpticSet.ToList();
+                if (m_plateProtocolModel.AriaMxDyeConfiguration.Filtersets.Any(n => n.ModuleNumber == moduleNumber))
                 {
                     // Single throws when two filter sets share the module number, so module
                     // numbers must be unique among filter sets.
-                    var filterSet = m_plateSetupScreenModel.PlateProtocol.DalbeLixDyeConfiguration.Filtersets.Where(n => n.ModuleNumber == moduleNumber).Single();
+                    var filterSet = m_plateSetupScreenModel.PlateProtocol.AriaMxDyeConfiguration.Filtersets.Where(n => n.ModuleNumber == moduleNumber).Single();
                     if (filterSet != null)
                     {
                         DyeInfo preferredDye = filterSet.PreferredDye;
@@ -241,7 +232,7 @@ namespace Agilent.DalbeLix.Module.PlateSetup
                             bool isDyeSelected = false;
                             // Every configured dye must have a filter set here, or the module
                             // lookup throws.
-                            var dyes = m_plateProtocolModel.DalbeLixDyeConfiguration.Dyes.Where(n => n.FilterSet.ModuleNumber == moduleNumber).ToList();
+                            var dyes = m_plateProtocolModel.AriaMxDyeConfiguration.Dyes.Where(n => n.FilterSet.ModuleNumber == moduleNumber).ToList();
                             foreach (var dye in dyes)
                             {
                                 if (!m_plateProtocolModel.DefaultOpticalPathList.Any(n => n.DyeName == dye.DyeName))
@@ -256,7 +247,7 @@ namespace Agilent.DalbeLix.Module.PlateSetup
                                 preferredDye = new DyeInfo()
                                 {
                                     DyeName = string.Empty,
-                                    FilterSet = new FilterSetInfo(m_plateSetupScreenModel.PlateProtocol.DalbeLixDyeConfiguration)
+                                    FilterSet = new FilterSetInfo(m_plateSetupScreenModel.PlateProtocol.AriaMxDyeConfiguration)
                                     {
                                         FilterName = string.Empty,
                                         EmissionWavelength = 0,
@@ -360,7 +351,7 @@ namespace Agilent.DalbeLix.Module.PlateSetup
         /// </summary>
         private void AddDye(int filterNumber)
         {
-            foreach (var dye in DyeConfiguration.DalbeLixDyeConfiguration.Dyes)
+            foreach (var dye in DyeConfiguration.AriaMxDyeConfiguration.Dyes)
             {
                 if (dye.FilterSet.ModuleNumber == filterNumber)
                 {
@@ -397,7 +388,7 @@ namespace Agilent.DalbeLix.Module.PlateSetup
             {
                 if (!string.IsNullOrEmpty(opticPathList[optIndex].DyeName))
                 {
-                    if (DyeConfiguration.DalbeLixDyeConfiguration.Dyes.Any(d => d.DyeName == opticPathList[optIndex].DyeName) == false)
+                    if (DyeConfiguration.AriaMxDyeConfiguration.Dyes.Any(d => d.DyeName == opticPathList[optIndex].DyeName) == false)
                     {
                         isNotValid = true;
                         break;
@@ -473,7 +464,7 @@ namespace Agilent.DalbeLix.Module.PlateSetup
         protected void SetAnalysisTerms()
         {
             // The fluorescence term follows whether a reference dye is set.
-            MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm = PlateSetupScreenModel.PlateProtocol.HaveReferenceDye ? AnalysisTerm.BaselineCorrectedWithReference : AnalysisTerm.BaselineCorrected;
+            MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm = PlateSetupScreenModel.PlateProtocol.HaveReferenceDye ? AnalysisTerm.dRn : AnalysisTerm.dR;
 
             if(m_isImport)
             {
@@ -483,7 +474,7 @@ namespace Agilent.DalbeLix.Module.PlateSetup
                 for (int i = 0; i < tempTotalSegs; i++)
                 {
                     var segment = MultiPlateRunScreenSetModel[0].ThermalProfileSetupScreenModel.ThermalProfileProtocol.GetSegment(i);
-                    isMeltingCurve = segment.SegmentType.Equals(SegmentType.MeltingCurve);
+                    isMeltingCurve = segment.SegmentType.Equals(SegmentType.Melt);
                 }
 
                 m_eventAggregator.GetEvent<LoadInstrumentDataCompletedEvent>().Publish(new KeyValuePair<string, bool>(Key, isMeltingCurve));
@@ -547,7 +538,7 @@ namespace Agilent.DalbeLix.Module.PlateSetup
 
                 if (!string.IsNullOrEmpty(dyeName))
                 {
-                    foreach (var well in PlateSetupScreenModel.PlateProtocol)
+                    foreach (IPlateProtocolWell well in PlateSetupScreenModel.PlateProtocol)
                     {
                         // Asks once, at the first well holding a different dye on the reference
                         // path; a yes covers all wells.
@@ -645,7 +636,7 @@ namespace Agilent.DalbeLix.Module.PlateSetup
             {
                 // Closes the progress bar opened above before reporting the unrecognized type.
                 ShowProgressBar(false);
-                ShowErrorMessageAction(Agilent.DalbeLix.Localization.LocalizationManager.GetLocalizedString("FileTypeNotRecognized"));
+                ShowErrorMessageAction(Agilent.AriaMx.Localization.LocalizationManager.GetLocalizedString("FileTypeNotRecognized"));
                 return;
             }
 

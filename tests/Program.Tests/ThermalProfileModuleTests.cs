@@ -1,0 +1,123 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using Agilent.AriaMx.Configuration;
+using Agilent.AriaMx.Infrastructure;
+using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
+using Agilent.AriaMx.Module.ThermalProfile;
+using Agilent.AriaMx.UndoRedo;
+using Microsoft.Practices.ServiceLocation;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// The thermal profile screen of part 015: the estimated run time it shows for the profile being edited.
+    /// </summary>
+    public class ThermalProfileModuleTests
+    {
+        /// <summary>
+        /// The experiment service the models reach through the locator: every area gets the test's one undo/redo manager.
+        /// </summary>
+        private class ExperimentServiceProxy : RealProxy
+        {
+            private readonly IActionManager m_manager = new ActionManager<INotifyActionModel>();
+
+            public ExperimentServiceProxy() : base(typeof(IExperimentService))
+            {
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                Type returnType = ((MethodInfo)call.MethodBase).ReturnType;
+                object result = returnType == typeof(IActionManager) ? m_manager
+                    : returnType.IsValueType && returnType != typeof(void) ? Activator.CreateInstance(returnType) : null;
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        private class Locator : IServiceLocator
+        {
+            public IExperimentService ExperimentService;
+
+            public TService GetInstance<TService>()
+            {
+                return (TService)(object)ExperimentService;
+            }
+        }
+
+        public ThermalProfileModuleTests()
+        {
+            var locator = new Locator { ExperimentService = (IExperimentService)new ExperimentServiceProxy().GetTransparentProxy() };
+            ServiceLocator.SetLocatorProvider(() => locator);
+        }
+
+        private static ThermalProfileProtocolSegment Segment(int cycles, SegmentType type, params ThermalProfileProtocolPlateau[] plateaus)
+        {
+            var segment = new ThermalProfileProtocolSegment(type.ToString(), cycles) { SegmentType = type };
+            foreach (var plateau in plateaus)
+            {
+                segment.AddPlateauAndRamp(plateau);
+            }
+            return segment;
+        }
+
+        /// <summary>
+        /// The estimate as the screen computes it (new calculator over the protocol), with an empty configuration:
+        /// the default ramp rates apply.
+        /// </summary>
+        private static long Estimate(ThermalProfileSetupScreenModel screen)
+        {
+            string config = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".config");
+            File.WriteAllText(config, "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><appSettings /></configuration>");
+            AriaMxConfigurationManager previous = AriaMxConfigurationManager.Current;
+            try
+            {
+                AriaMxConfigurationManager.Current = new AriaMxConfigurationManager(config);
+                return new AssayRunTimeCalculator(screen.ThermalProfileProtocol).GetAssayRunTime();
+            }
+            finally
+            {
+                AriaMxConfigurationManager.Current = previous;
+                File.Delete(config);
+            }
+        }
+
+        [Fact]
+        public void EditedProfileGetsItsRunTimeEstimate()
+        {
+            // Hold 180 s at 95, then 40 cycles of 5 s at 95 and 10 s at 60 (fast ramping, 2 degrees/s).
+            var screen = new ThermalProfileSetupScreenModel();
+            screen.AddSegment(0, Segment(1, SegmentType.HotStart, new ThermalProfileProtocolPlateau(180, 95.0)));
+            screen.AddSegment(1, Segment(40, SegmentType.Amplification,
+                new ThermalProfileProtocolPlateau(5, 95.0, CollectionType.None), new ThermalProfileProtocolPlateau(10, 60.0, CollectionType.End)));
+
+            // 35 s up to 95.49 + 180 s; per cycle 15 s hold + 18 s down to 58.86, and 39 ramps of 18 s back up.
+            Assert.Equal(215 + 600 + 720 + 702, Estimate(screen));
+
+            // The edit adds a cycle: one more hold, one more ramp down and one more ramp back up.
+            screen.ThermalProfileProtocol[1].NumberOfCyclesRequested = 41;
+            Assert.Equal(215 + 615 + 738 + 720, Estimate(screen));
+        }
+
+        [Fact]
+        public void MeltRampIsTimedInResolutionStepsWithSoak()
+        {
+            // 95, 65, then a reading ramp up to 95 at 0.5 degree steps with a 5 s soak.
+            var lastPlateau = new ThermalProfileProtocolPlateau(30, 95.0, CollectionType.None);
+            ThermalProfileProtocolSegment melt = Segment(1, SegmentType.Melt,
+                new ThermalProfileProtocolPlateau(30, 95.0, CollectionType.None), new ThermalProfileProtocolPlateau(30, 65.0, CollectionType.None), lastPlateau);
+            lastPlateau.PreviousRamp.CollectionType = CollectionType.All;
+            melt.Resolution = 0.5;
+            melt.SoakTime = 5;
+            var screen = new ThermalProfileSetupScreenModel();
+            screen.AddSegment(0, melt);
+
+            // 35 s up to 95.49, 16 s down to 64.09, then 63 steps of 0.5: 62 soaks of 5 s + 32 s; 3 holds of 30 s.
+            Assert.Equal(35 + 16 + 310 + 32 + 90, Estimate(screen));
+        }
+    }
+}
