@@ -47,7 +47,7 @@ namespace Agilent.AriaMx.ComplianceConfiguration
         /// this program is used to take care of all the commands that come from the kit. it basically 
         /// does all the stuff to configure the compliance package.
         /// </summary>
-        static void Main(string[] args)
+        internal static void Main(string[] args)
         {
 
             // Not read below.
@@ -213,7 +213,7 @@ namespace Agilent.AriaMx.ComplianceConfiguration
         /// by using xml linq.
         /// </summary>
         /// <param name="configFilePath">path of the configuration file to update</param>
-        static void UpdateConfigurationFile(string configFilePath)
+        internal static void UpdateConfigurationFile(string configFilePath)
         {
             // When nothing was supplied, the file is neither loaded nor saved, so its formatting
             // and timestamp stay untouched.
