@@ -297,7 +297,7 @@ namespace Agilent.AriaMx.Module.Communication
 				m_instrumentSocket.ConnectStatusChanged -= m_instrumentSocket_ConnectStatusChanged;
 				// An attempt that never finished is dropped on close, but an instrument that did
 				// connect is left connected.
-				if (!string.IsNullOrEmpty(IPAddress) && m_instrumentSocket.IsConnected(IPAddress) != InstrumentState.Connected)
+				if (!string.IsNullOrEmpty(IPAddress) && m_instrumentSocket.IsConnected(IPAddress) != InstrumentState.Yes)
 				{
 					m_instrumentSocket.DisconnectFromSocket(IPAddress, DEFAULT_TCP_PORT, false, true);
 				}
@@ -329,7 +329,7 @@ namespace Agilent.AriaMx.Module.Communication
 			var connectState = m_instrumentSocket.IsConnected(IPAddress);
 
 			// If the user sends a new request and this current module is already connecting, we don't need to request receiving status again.
-			if (connectState != InstrumentState.Connecting)
+			if (connectState != InstrumentState.Pending)
 			{
 				m_instrumentSocket.ConnectToSocket(IPAddress, DEFAULT_TCP_PORT, false);
 			}
@@ -380,7 +380,7 @@ namespace Agilent.AriaMx.Module.Communication
 				if (e.ServerIPAddress == IPAddress)
 				{
 					var connectState = m_instrumentSocket.IsConnected(IPAddress);
-					if (connectState == InstrumentState.Connected)
+					if (connectState == InstrumentState.Yes)
 					{
 						m_isConnected = true;
 						Close();

@@ -1,13 +1,9 @@
 using Microsoft.Practices.ServiceLocation;
 using Microsoft.Practices.Prism.Modularity;
 using Agilent.AriaMx.Communication;
-using Agilent.AriaMx.Analysis;
 using Agilent.AriaMx.Configuration;
-using Agilent.AriaMx.ExperimentServices;
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.Infrastructure.StorageServices;
 using Agilent.AriaMx.Localization;
-using Agilent.AriaMx.PlateRun;
 using Agilent.AriaMx.Util;
 using Microsoft.Practices.Prism.Regions;
 using System.ComponentModel.Composition;

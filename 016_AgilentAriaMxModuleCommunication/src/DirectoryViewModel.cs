@@ -74,7 +74,7 @@ namespace Agilent.AriaMx.Module.Communication
 		{
 			get
 			{
-				return m_data.FileType == FileType.File || m_data.FileType == FileType.Other;
+				return m_data.FileType == FileType.ExperimentFile || m_data.FileType == FileType.TemplateFile;
 			}
 		}
 

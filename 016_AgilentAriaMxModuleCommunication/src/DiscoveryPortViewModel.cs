@@ -86,7 +86,7 @@ namespace Agilent.AriaMx.Module.Communication
 		{
 			// Search for used port number if Instrument is connected.
 			InstrumentSocket instrumentService = InstrumentSocket.GetInstrumentSocket();
-			if (instrumentService.Connected == InstrumentState.Connected)
+			if (instrumentService.Connected == InstrumentState.Yes)
 			{
 				// This loop runs over the same collection as List, so each used port is compared
 				// with its own entry.

@@ -17,6 +17,30 @@ namespace Agilent.AriaMx.Module.Communication
     /// </summary>
     public partial class FileExplorerView : Window, ICleanable
     {
+        /// <summary>
+        /// Builds the view and its view model, and hands the view model the dialogs it opens.
+        /// </summary>
+        public FileExplorerView()
+        {
+            InitializeComponent();
+            ViewModel = new FileExplorerViewModel();
+            ViewModel.SaveAsExperimentFunction = ShowSaveExperimentDialog;
+            ViewModel.ShowMessageBox = (message, caption, button, icon) => this.ShowMessageBox(message, caption, button, icon);
+            ViewModel.OpenDefaultCopyLocationFunction = ShowCopyLocationDialog;
+            ViewModel.CloseDialog = CloseDialog;
+            ViewModel.EnableWindowCloseButton = EnableCloseWindowButton;
+        }
+
+        /// <summary>
+        /// Returns the folder chosen from the current one, or null when the dialog is cancelled.
+        /// </summary>
+        private string ShowCopyLocationDialog(string currentFolder)
+        {
+            var folderDialog = new System.Windows.Forms.FolderBrowserDialog();
+            folderDialog.SelectedPath = currentFolder;
+            return folderDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK ? folderDialog.SelectedPath : null;
+        }
+
         public FileExplorerViewModel ViewModel
         {
             get { return DataContext as FileExplorerViewModel; }
@@ -53,7 +77,7 @@ namespace Agilent.AriaMx.Module.Communication
                 if (System.IO.Path.GetFileNameWithoutExtension(saveFileDialog.SafeFileName).Length > 90)
                 {
                     var result = ExtensionsMethod.ShowMessageBox(this, string.Format(LocalizationManager.MaxLengthOfExperimentFilenameMessage, 90),
-                        LocalizationManager.Title, MessageBoxCustomButton.YesCancel, MessageBoxCustomIcon.QUESTION);
+                        LocalizationManager.Title, MessageBoxCustomButton.YesNo, MessageBoxCustomIcon.Question);
                     /// Yes
                     if (result == MessageBoxCustomResult.Yes)
                     {
@@ -146,7 +170,7 @@ namespace Agilent.AriaMx.Module.Communication
         {
             FileViewModel fileViewModel = (FileViewModel)((ListBoxItem)sender).Content;
             // Only folders react to a double click; other file types do nothing.
-            if (fileViewModel.FileType == FileType.Folder)
+            if (fileViewModel.FileType == FileType.Directory)
             {
                 ViewModel.OpenSubDirectory(fileViewModel);
             }

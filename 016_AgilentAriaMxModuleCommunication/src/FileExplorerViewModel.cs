@@ -277,9 +277,9 @@ namespace Agilent.AriaMx.Module.Communication
             {
                 Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
-                    string errorMessage = GetInstrumentErrorMessage(InstrumentState.FTPTransferFileError, FileExplorerActionType.DownloadFileList, "");
+                    string errorMessage = GetInstrumentErrorMessage(InstrumentState.FTPFileError, FileExplorerActionType.DownloadFileList, "");
                     ShowMessageBox(errorMessage, LocalizationManager.GetLocalizedString("FileExplorer"),
-                                MessageBoxCustomButton.OK, MessageBoxCustomIcon.Critical);
+                                MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
                     CloseDialog();
                 }));
             }
@@ -296,9 +296,9 @@ namespace Agilent.AriaMx.Module.Communication
                     m_instrumentSocket.EquipmentStatusChanged -= m_instrumentSocket_EquipmentStatusChanged;
                     ShowProgressBar = false;
                     m_InProgressRefreshing = false;
-                    string errorMessage = GetInstrumentErrorMessage(InstrumentState.FTPTransferFileError, FileExplorerActionType.DownloadFileList, "");
+                    string errorMessage = GetInstrumentErrorMessage(InstrumentState.FTPFileError, FileExplorerActionType.DownloadFileList, "");
                     ShowMessageBox(errorMessage, LocalizationManager.GetLocalizedString("FileExplorer"),
-                                    MessageBoxCustomButton.OK, MessageBoxCustomIcon.Critical);
+                                    MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
                     CloseDialog();
                     return;
                 }));
@@ -371,19 +371,19 @@ namespace Agilent.AriaMx.Module.Communication
             if (m_instrumentSocket != null)
             {
                 InstrumentState status = m_instrumentSocket.UploadTemplateFileToInstrument(m_instrumentIPAddress, templateFullPath, templateFileName);
-                if (status == InstrumentState.OK)
+                if (status == InstrumentState.Yes)
                 {
                     string successMessage = string.Format(LocalizationManager.GetLocalizedString("FileExplorer_UploadSuccessfully"), templateFullPath, m_instrumentName);
                     ShowMessageBox(successMessage, LocalizationManager.GetLocalizedString("FileExplorer"),
-                                    MessageBoxCustomButton.OK, MessageBoxCustomIcon.Critical);
+                                    MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
                     // After an upload the tree is reloaded but the current selection is kept
                     // rather than reset to the root.
                     Refresh(false);
                 }
-                else if (status == InstrumentState.UploadTemplateFileExists)
+                else if (status == InstrumentState.FileExists)
                 {
                     string existsMessage = string.Format("{0} exists at instrument. Please save the template with a new name, then try again", templateFileName);
-                    ShowMessageBox(existsMessage, LocalizationManager.GetLocalizedString("FileExplorer"), MessageBoxCustomButton.OK, MessageBoxCustomIcon.Critical);
+                    ShowMessageBox(existsMessage, LocalizationManager.GetLocalizedString("FileExplorer"), MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
                 }
                 else
                 {
@@ -632,8 +632,7 @@ namespace Agilent.AriaMx.Module.Communication
                 // Show error message if cannot overwrite file
                 string destinationFilePath = Path.Combine(DefaultCopyLocation, selectedFile.FullName);
                 // Only non-compliance copies check for an existing local file. OK overwrites it,
-                // Cancel aborts before any progress is shown, and SaveAs picks a new name and
-                // folder.
+                // Cancel aborts before any progress is shown.
                 if (File.Exists(destinationFilePath))
                 {
                     var message = string.Format(LocalizationManager.GetLocalizedString("FileExplorer_FileExists"), selectedFile.FullName, destinationFilePath);
@@ -646,25 +645,6 @@ namespace Agilent.AriaMx.Module.Communication
 
                         case MessageBoxCustomResult.Cancel:
                             return;
-
-                        case MessageBoxCustomResult.SaveAs:
-                            {
-                                //Open File Save dialog 
-                                bool isTemplate = Path.GetExtension(selectedFile.FullName) == StorageData.TEMPLATE_EXT;
-                                string currentSavePath = SaveAsExperimentFunction(selectedFile.FullName, DefaultCopyLocation, isTemplate);
-                                if (string.IsNullOrEmpty(currentSavePath))
-                                {
-                                    return;
-                                }
-
-                                destinationFileName = Path.GetFileName(currentSavePath);
-                                // The chosen path is split into its folder and file name. For
-                                // example, "C:\Data\exp2.amxd" gives the name "exp2.amxd" and the
-                                // destination "C:\Data\", keeping the trailing separator the
-                                // worker expects.
-                                destination = currentSavePath.Substring(0, currentSavePath.Length - destinationFileName.Length);
-                                break;
-                            }
                     }
                 }
             }
@@ -793,8 +773,8 @@ namespace Agilent.AriaMx.Module.Communication
             instrumentFileList = new List<FileData>();
             if (m_instrumentSocket != null)
             {
-                var status = m_instrumentSocket.GetInstrumentExperimentAndTemplateFiles(m_instrumentIPAddress, ref instrumentFileList);
-                if (status != InstrumentState.OK)
+                var status = m_instrumentSocket.GetInstrumentExperimentAndTemplateFiles(m_instrumentIPAddress, out instrumentFileList);
+                if (status != InstrumentState.Yes)
                 {
                     string errorMessage = GetInstrumentErrorMessage(status, FileExplorerActionType.DownloadFileList, string.Empty);
                     Application.Current.Dispatcher.Invoke(new Action(() =>
@@ -823,7 +803,7 @@ namespace Agilent.AriaMx.Module.Communication
             {
                 switch (instrumentState)
                 {
-                    case InstrumentState.None:
+                    case InstrumentState.No:
                         errorMessage = string.Format(LocalizationManager.GetLocalizedString("FileExplorer_ImportCorruptedExperimentFile"), selectedFileName);
                         return errorMessage;
                 }
@@ -831,28 +811,28 @@ namespace Agilent.AriaMx.Module.Communication
 
             switch (instrumentState)
             {
-                case InstrumentState.FTPFileNotExist:
+                case InstrumentState.DownloadFileNotExists:
                     return string.Format(LocalizationManager.GetLocalizedString("FileExplorer_FileDoesNotExists"), selectedFileName, m_instrumentName);
 
                 case InstrumentState.CopyDeleteFileFail:
                     return string.Format(LocalizationManager.GetLocalizedString("UnableCopyDeleteFile"), selectedFileName, m_instrumentName);
 
-                case InstrumentState.FTPDeleteFileFail:
+                case InstrumentState.FailedToDeleteFile:
                     return string.Format(LocalizationManager.GetLocalizedString("FileExplorer_FailedToDeleteFile"), selectedFileName, m_instrumentName);                
 
-                case InstrumentState.ExperimentFilesOpened:
+                case InstrumentState.FTPFileOpened:
                     return string.Format(LocalizationManager.GetLocalizedString("FileExplorer_Opened"), selectedFileName, m_instrumentName);                    
 
                 case InstrumentState.FileBusy:
                     return string.Format(LocalizationManager.GetLocalizedString("FileExplorer_Running"), selectedFileName, m_instrumentName);                    
 
-                case InstrumentState.ExperimentFilesSavingInProgress:
+                case InstrumentState.FTPFileSavingInProgress:
                     return string.Format(LocalizationManager.GetLocalizedString("FileExplorer_SavingInProgress"), selectedFileName, m_instrumentName);
 
-                case InstrumentState.FTPTransferSVCEnableError:
+                case InstrumentState.FTPEnableError:
                     return string.Format(LocalizationManager.GetLocalizedString("FileExplorer_FTPEnableError"), errorMessage);
 
-                case InstrumentState.FTPTimedOut:
+                case InstrumentState.TimedOut:
                     return string.Format(LocalizationManager.GetLocalizedString("FileExplorer_TimedOut"), errorMessage);
 
                 case InstrumentState.FTPConnectionFail:
@@ -861,7 +841,7 @@ namespace Agilent.AriaMx.Module.Communication
                 case InstrumentState.FTPTransferFileLocking:         
                     return string.Format(LocalizationManager.GetLocalizedString("FileCannotBeSavedMessage"), selectedFileName);
 
-                case InstrumentState.Diagnostics:
+                case InstrumentState.Running_Diagnostic:
                     return string.Format(LocalizationManager.GetLocalizedString("FileExplorer_Diagnostic"), m_instrumentName);
 
                 case InstrumentState.FolderBackupFailed:
@@ -952,7 +932,7 @@ namespace Agilent.AriaMx.Module.Communication
             InstrumentState status = (InstrumentState)e.Result;
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
-                if (status == InstrumentState.OK)
+                if (status == InstrumentState.Yes)
                 {
                     // A successful copy reloads the list with Refresh(false), which restores the
                     // directory saved in DoCopyDeleteFile. Refresh's completion handler hides the
@@ -964,7 +944,7 @@ namespace Agilent.AriaMx.Module.Communication
                     ShowProgressBar = false;
                     string errorMessage = GetInstrumentErrorMessage(status, FileExplorerActionType.DownloadFile, m_selectedFileName);
                     ShowMessageBox(errorMessage, LocalizationManager.GetLocalizedString("FileExplorer"),
-                                    MessageBoxCustomButton.OK, MessageBoxCustomIcon.Critical);
+                                    MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
                 }
             }));
         }
@@ -996,7 +976,7 @@ namespace Agilent.AriaMx.Module.Communication
                 e.Result = status;
 
                 // The instrument has copied the experiment to the PC, now we have to import it if we are in compliance mode.
-                if (status == InstrumentState.OK && ApplicationConfigurations.InComplianceMode)
+                if (status == InstrumentState.Yes && ApplicationConfigurations.InComplianceMode)
                 {
                     var experimentName = Path.GetFileNameWithoutExtension(destinationFileName);
                     // Plain concatenation works only because the DefaultCopyLocation setter
@@ -1024,7 +1004,7 @@ namespace Agilent.AriaMx.Module.Communication
                     }
                     catch
                     {
-                        e.Result = InstrumentState.OperationFail;
+                        e.Result = InstrumentState.No;
                         return;
                     }
 
@@ -1063,9 +1043,9 @@ namespace Agilent.AriaMx.Module.Communication
             {
                 Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
-                    string errorMessage = GetInstrumentErrorMessage(InstrumentState.FTPTransferFileError, FileExplorerActionType.DownloadFileList, "");
+                    string errorMessage = GetInstrumentErrorMessage(InstrumentState.FTPFileError, FileExplorerActionType.DownloadFileList, "");
                     ShowMessageBox(errorMessage, LocalizationManager.GetLocalizedString("FileExplorer"),
-                                    MessageBoxCustomButton.OK, MessageBoxCustomIcon.Critical);
+                                    MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
                     CloseDialog();
                 }));
             }
@@ -1086,9 +1066,9 @@ namespace Agilent.AriaMx.Module.Communication
                     m_instrumentSocket.EquipmentStatusChanged -= InstrumentSocket_EquipmentStatusChanged;
                     ShowProgressBar = false;
                     m_InProgressRefreshing = false;
-                    string errorMessage = GetInstrumentErrorMessage(InstrumentState.FTPTransferFileError, FileExplorerActionType.DownloadFileList, "");
+                    string errorMessage = GetInstrumentErrorMessage(InstrumentState.FTPFileError, FileExplorerActionType.DownloadFileList, "");
                     ShowMessageBox(errorMessage, LocalizationManager.GetLocalizedString("FileExplorer"),
-                                    MessageBoxCustomButton.OK, MessageBoxCustomIcon.Critical);
+                                    MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
                     CloseDialog();
                 }));
             }

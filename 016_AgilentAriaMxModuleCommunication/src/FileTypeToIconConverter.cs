@@ -28,11 +28,10 @@ namespace Agilent.AriaMx.Module.Communication
 
                     return "/Agilent.AriaMx.Images;component/Images/Folder Icon_28x28A.png";
 
-                case FileType.Protocol:
-                case FileType.Plate:
+                case FileType.ExperimentFile:
                     return "/Agilent.AriaMx.Images;component/Images/D_28x28.png";
 
-                case FileType.MethodFull:
+                case FileType.TemplateFile:
                     return "/Agilent.AriaMx.Images;component/Images/T_28x28.png";
 
                 default:

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Threading;
 using System.Windows;
 using System.Xml.Linq;
-using Agilent.AriaMx.ExperimentServices;
 using Agilent.AriaMx.Communication;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Storage;
@@ -87,7 +86,7 @@ namespace Agilent.AriaMx.Module.Communication
                                                                                 if (File.Exists(n.Value.Item1.FullPath)) File.Delete(n.Value.Item1.FullPath);
                                                                                 string message = string.Format(LocalizationManager.GetLocalizedString("CFR_PostRunPendingFileTransfer_Completed"), n.Value.Item1.Filename);
                                                                                 m_eventAggregator.GetEvent<NotificationEvent>()
-                                                                                    .Publish(new Notification(message, NotificationType.Exceptional));
+                                                                                    .Publish(new Notification(message, NotificationType.Error, false));
                                                                             }
                                                                             else
                                                                             {
@@ -97,7 +96,7 @@ namespace Agilent.AriaMx.Module.Communication
                                                                                 if (File.Exists(n.Value.Item1.FullPath)) File.Delete(n.Value.Item1.FullPath);
                                                                                 string message = string.Format(LocalizationManager.GetLocalizedString("CFR_PostRunPendingFileTransfer_Failed"), n.Value.Item1.Filename, n.Value.Item5);
                                                                                 m_eventAggregator.GetEvent<NotificationEvent>()
-                                                                                    .Publish(new Notification(message, NotificationType.Exceptional));
+                                                                                    .Publish(new Notification(message, NotificationType.Error, false));
                                                                             }
                                                                             // Only a download started from a notification click
                                                                             // owns the connection, so only that case
@@ -146,7 +145,7 @@ namespace Agilent.AriaMx.Module.Communication
                     catch (Exception)
                     {
                         message = string.Format(LocalizationManager.GetLocalizedString("PostRunPendingFileTransfer_Error"), e.ExperimentFileName);
-                        m_eventAggregator.GetEvent<NotificationEvent>().Publish(new Notification(message, NotificationType.Exceptional));
+                        m_eventAggregator.GetEvent<NotificationEvent>().Publish(new Notification(message, NotificationType.Error, false));
                         // Any read failure disconnects unconditionally and returns, so the
                         // single-file flag stays set.
                         m_socketService.DisconnectFromSocket(e.InstrumentIPAddress);
@@ -191,20 +190,20 @@ namespace Agilent.AriaMx.Module.Communication
                 }
                 // Unknown carries no reason, so it falls back to the generic error text like the
                 // default case.
-                if (e.FileInUsedState != InstrumentState.Unknown)
+                if (e.FileInUsedState != InstrumentState.No)
                 {
                     switch (e.FileInUsedState)
                     {
-                        case InstrumentState.FileOpenInUITab:
+                        case InstrumentState.FTPFileOpened:
                             message = string.Format(LocalizationManager.GetLocalizedString("PostRunPendingFileTransfer_FileOpened"), e.ExperimentFileName);
                             break;
-                        case InstrumentState.AcquisitionInProgress:
+                        case InstrumentState.FTPFileRunning:
                             message = string.Format(LocalizationManager.GetLocalizedString("PostRunPendingFileTransfer_FileRunning"), e.ExperimentFileName);
                             break;
-                        case InstrumentState.FileSavingInProgress:
+                        case InstrumentState.FTPFileSavingInProgress:
                             message = string.Format(LocalizationManager.GetLocalizedString("PostRunPendingFileTransfer_FileSavingInProgress"), e.ExperimentFileName);
                             break;
-                        case InstrumentState.FileNotExist:
+                        case InstrumentState.DownloadFileNotExists:
                             message = string.Format(LocalizationManager.GetLocalizedString("PostRunPendingFileTransfer_FileNotExist"), e.ExperimentFileName);
                             break;
                         default:
@@ -218,7 +217,7 @@ namespace Agilent.AriaMx.Module.Communication
                 }
             }
 
-            m_eventAggregator.GetEvent<NotificationEvent>().Publish(new Notification(message, NotificationType.Exceptional));
+            m_eventAggregator.GetEvent<NotificationEvent>().Publish(new Notification(message, NotificationType.Error, false));
         }
 
         private void m_socketService_InstrumentPendingFilesNotification(object sender, InstrumentPendingFilesArgs e)
@@ -240,12 +239,12 @@ namespace Agilent.AriaMx.Module.Communication
                     if (ApplicationConfigurations.InComplianceMode && e.PendingCFRFileCount > 0)
                     {
                         msg = string.Format(LocalizationManager.GetLocalizedString("CompletedCFRFiles2"), e.InstrumentIP, e.InstrumentName, e.PendingCFRFileCount);
-                        m_eventAggregator.GetEvent<NotificationEvent>().Publish(new Notification(msg, NotificationType.Exceptional));
+                        m_eventAggregator.GetEvent<NotificationEvent>().Publish(new Notification(msg, NotificationType.Error, false));
                     }
                     else if (!ApplicationConfigurations.InComplianceMode && e.PendingNonCFRFileCount > 0)
                     {
                         msg = string.Format(LocalizationManager.GetLocalizedString("CompletedFiles2"),e.InstrumentIP, e.InstrumentName, e.PendingNonCFRFileCount);
-                        m_eventAggregator.GetEvent<NotificationEvent>().Publish(new Notification(msg, NotificationType.Exceptional));
+                        m_eventAggregator.GetEvent<NotificationEvent>().Publish(new Notification(msg, NotificationType.Error, false));
                     }
                 }
                 else
@@ -267,7 +266,7 @@ namespace Agilent.AriaMx.Module.Communication
                     // This notification is clickable and carries the event args as payload for
                     // Notification_Clicked.
                     m_eventAggregator.GetEvent<NotificationEvent>().Publish(
-                       new Notification(msg, NotificationType.Exceptional, true, String.Empty, filenames.Last(), String.Empty,
+                       new Notification(msg, NotificationType.Error, true, String.Empty, filenames.Last(), String.Empty,
                        Notification_Clicked, e));
                 }
                 
@@ -312,16 +311,16 @@ namespace Agilent.AriaMx.Module.Communication
             
 
             InstrumentState ret;
-            if ((ret = m_socketService.IsConnected(instrumentIP)) != InstrumentState.Connected)
+            if ((ret = m_socketService.IsConnected(instrumentIP)) != InstrumentState.Yes)
             {
                 // Connect to the socket first
-                m_socketService.ConnectToSocket(instrumentIP, DEFAULT_TCP_PORT); 
+                m_socketService.ConnectToSocket(instrumentIP, DEFAULT_TCP_PORT, false); 
                 // This blocks the calling thread for up to 5 seconds waiting for
                 // ConnectStatusChanged; on timeout the user is told and the socket closed.
                 if (!m_waitConnect.WaitOne(5000))
                 {
                     var message = string.Format(LocalizationManager.GetLocalizedString("FailToConnectInstrumentForDownload"), eventPayload.InstrumentIP);
-                    m_eventAggregator.GetEvent<NotificationEvent>().Publish(new Notification(message, NotificationType.Exceptional));
+                    m_eventAggregator.GetEvent<NotificationEvent>().Publish(new Notification(message, NotificationType.Error, false));
                     m_socketService.DisconnectFromSocket(instrumentIP);
                     return;
                 }
@@ -360,14 +359,14 @@ namespace Agilent.AriaMx.Module.Communication
                 // Only the file's owner or an instrument admin may download; anyone else gets a
                 // notice and the connection is closed.
                 if (userInfo.UserName == eventPayload.UserName ||
-                       userInfo.UserLevel == InstrumentUserLevel.Admin)
+                       userInfo.UserLevel == InstrumentUserLevel.Administrator)
                 {
                     m_socketService.TransferSinglePostRunPendingFile(eventPayload.InstrumentIP, fileDownloadPath, 
                                                     eventPayload.RecentlyAddedFilename, userInfo);
                     return;
                 }
                 var message = string.Format(LocalizationManager.GetLocalizedString("NoOwnerOrNoAccessRights"), eventPayload.InstrumentIP);
-                m_eventAggregator.GetEvent<NotificationEvent>().Publish(new Notification(message, NotificationType.Exceptional));
+                m_eventAggregator.GetEvent<NotificationEvent>().Publish(new Notification(message, NotificationType.Error, false));
                 m_socketService.DisconnectFromSocket(instrumentIP);
             }
 
@@ -405,7 +404,7 @@ namespace Agilent.AriaMx.Module.Communication
             InstrumentState retLS = m_socketService.GetInstrumentLoggedInUserInfo(ipAddress, out userInfo);
             // Unknown state or an empty stored user name means there are no credentials to replay,
             // so the user must log in through the dialog.
-            if ((retLS == InstrumentState.Unknown) || (userInfo.UserName == String.Empty))
+            if ((retLS == InstrumentState.No) || (userInfo.UserName == String.Empty))
             {
                 // need user entry
                 bEntryReq = true;
@@ -416,7 +415,7 @@ namespace Agilent.AriaMx.Module.Communication
                 InstrumentState retRL = m_socketService.RequestUserLogin(ipAddress, userInfo.UserName, userInfo.Password);
                 // Stored credentials the instrument rejects also fall back to the interactive
                 // dialog.
-                if (InstrumentState.OperationSuccess != retRL)
+                if (InstrumentState.Yes != retRL)
                 {
                     // need user entry
                     bEntryReq = true;

@@ -889,7 +889,7 @@ namespace Agilent.AriaMx.Module.Communication
                 {
                     return LocalizationManager.GetLocalizedString("RunningDiagnostic");
                 }
-                else if (this.InstrumentDiagnosticType == InstrumentDiagnosticType.Calibration)
+                else if (this.InstrumentDiagnosticType == InstrumentDiagnosticType.HRMCalibrationPlate)
                 {
                     return LocalizationManager.GetLocalizedString("RunningCalibration");
                 }
@@ -960,13 +960,13 @@ namespace Agilent.AriaMx.Module.Communication
         {
             switch (instrumentOption)
             {
-                case InstrumentOptions.SendConfiguration:
+                case InstrumentOptions.SendConfiguation:
                     return LocalizationManager.SendConfig;
 
                 case InstrumentOptions.MonitorRun:
                     return LocalizationManager.MonitorRun;
 
-                case InstrumentOptions.StopMonitoring:
+                case InstrumentOptions.StopMonitor:
                     return LocalizationManager.StopMonitoring;
 
                 case InstrumentOptions.OperationalTest:

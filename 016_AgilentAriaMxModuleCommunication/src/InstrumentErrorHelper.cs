@@ -28,76 +28,76 @@ namespace Agilent.AriaMx.Module.Communication
             // the generic undefined text.
             switch (errorCode)
             {
-                case InstrumentError.MEMORY_ALLOC_FAIL:
+                case InstrumentError.MemoryAllocFail:
                     return LocalizationManager.GetLocalizedString("Instrument_MEMORY_ALLOC_FAIL");
 
-                case InstrumentError.FILE_NOT_EXIST:
+                case InstrumentError.FileNotExist:
                     return LocalizationManager.GetLocalizedString("Instrument_FILE_NOT_EXIST");
 
-                case InstrumentError.FILE_ERROR:
+                case InstrumentError.FileError:
                     return LocalizationManager.GetLocalizedString("Instrument_FILE_ERROR");
 
-                case InstrumentError.PROGRAM_ERROR:
+                case InstrumentError.ProgramError:
                     return LocalizationManager.GetLocalizedString("Instrument_PROGRAM_ERROR");
 
-                case InstrumentError.THERMAL_BLOCK_ERROR:
+                case InstrumentError.ThermalBlockError:
                     return LocalizationManager.GetLocalizedString("Instrument_THERMAL_BLOCK_ERROR");
 
-                case InstrumentError.LAB_REPORT_ERROR:
+                case InstrumentError.LabReportError:
                     return LocalizationManager.GetLocalizedString("Instrument_LAB_REPORT_ERROR");
 
-                case InstrumentError.LIBRARY_ERROR:
+                case InstrumentError.LibraryError:
                     return LocalizationManager.GetLocalizedString("Instrument_LIBRARY_ERROR");
 
-                case InstrumentError.THERMAL_BLOCK_NOT_FOUND:
+                case InstrumentError.ThermalBlockNotFound:
                     return LocalizationManager.GetLocalizedString("Instrument_THERMAL_BLOCK_NOT_FOUND");
 
-                case InstrumentError.EEPROM_READ_FAIL:
+                case InstrumentError.EEPromReadFail:
                     return LocalizationManager.GetLocalizedString("Instrument_EEPROM_READ_FAIL");
 
-                case InstrumentError.PROGRAM_RUNNING:
+                case InstrumentError.ProgramRunning:
                     return LocalizationManager.GetLocalizedString("Instrument_PROGRAM_RUNNING");
 
-                case InstrumentError.THERMAL_BLOCK_NOT_ATTACH:
+                case InstrumentError.ThermalBlockNotAttach:
                     return LocalizationManager.GetLocalizedString("Instrument_THERMAL_BLOCK_NOT_ATTACH");
 
-                case InstrumentError.THERMAL_BLOCK_HOT_PLUG:
+                case InstrumentError.ThermalBlockHotPlug:
                     return LocalizationManager.GetLocalizedString("Instrument_THERMAL_BLOCK_HOT_PLUG");
 
-                case InstrumentError.STEP_TIMED_OUT:
+                case InstrumentError.StepTimedOut:
                     return LocalizationManager.GetLocalizedString("Instrument_STEP_TIMED_OUT");
 
                 case InstrumentError.HARD_REBOOT_ERROR:
                     return LocalizationManager.GetLocalizedString("Instrument_HARD_REBOOT_ERROR");
 
-                case InstrumentError.MAIN_FPGA:
+                case InstrumentError.Main_FPGA_Error:
                     return LocalizationManager.GetLocalizedString("Instrument_MAIN_FPGA");
 
-                case InstrumentError.ACQ_FPGA:
+                case InstrumentError.ACQ_FPGA_Error:
                     return LocalizationManager.GetLocalizedString("Instrument_ACQ_FPGA");
 
-                case InstrumentError.MAIN_ACQ_FPGA:
+                case InstrumentError.MAIN_ACQ_FPGA_ERROR:
                     return LocalizationManager.GetLocalizedString("Instrument_MAIN_ACQ_FPGA");
 
-                case InstrumentError.MAIN_FPGA_GOLDEN:
+                case InstrumentError.MAIN_FPGA_GOLDEN_ERROR:
                     return LocalizationManager.GetLocalizedString("Instrument_MAIN_FPGA_GOLDEN");
 
-                case InstrumentError.ACQ_FPGA_GOLDEN:
+                case InstrumentError.ACQ_FPGA_GOLDEN_ERROR:
                     return LocalizationManager.GetLocalizedString("Instrument_ACQ_FPGA_GOLDEN");
 
-                case InstrumentError.MAIN_ACQ_GOLDEN:
+                case InstrumentError.MAIN_ACQ_GOLDEN_ERROR:
                     return LocalizationManager.GetLocalizedString("Instrument_MAIN_ACQ_GOLDEN");
 
                 case InstrumentError.SCAN_UNIT_NOT_READY:
                     return LocalizationManager.GetLocalizedString("Instrument_SCAN_UNIT_NOT_READY");
 
-                case InstrumentError.SMC_WATCHDOG_TIMEOUT:
+                case InstrumentError.SMC_WATCHDOG_TIMEOUT_ERR:
                     return LocalizationManager.GetLocalizedString("Instrument_SMC_WATCHDOG_TIMEOUT");
 
-                case InstrumentError.LED_WATCHDOG_TIMEOUT:
+                case InstrumentError.LED_WATCHDOG_TIMEOUT_ERR:
                     return LocalizationManager.GetLocalizedString("Instrument_LED_WATCHDOG_TIMEOUT");
 
-                case InstrumentError.VOLTAGE_REGULATOR:
+                case InstrumentError.VOLTAGE_REGULATOR_ERR:
                     return LocalizationManager.GetLocalizedString("Instrument_VOLTAGE_REGULATOR");
 
                 case InstrumentError.PELTIER_OVER_CURR:
@@ -139,7 +139,7 @@ namespace Agilent.AriaMx.Module.Communication
                 case InstrumentError.INSUFFICIENT_HARD_DISK_SPACE:
                     return LocalizationManager.GetLocalizedString("Instrument_INSUFFICIENT_HARD_DISK_SPACE");
 
-                case InstrumentError.CARTRIDGE_NOT_CALIBRATE:
+                case InstrumentError.CARTRIDGE_NOT_CALIBRATE_PLEASE_REFER_CARTRIDGE_INFO_PAGE:
                     return LocalizationManager.GetLocalizedString("Instrument_CARTRIDGE_NOT_CALIBRATE");
 
                 case InstrumentError.MOTOR_UPGRADE_FAILURE:
@@ -154,7 +154,7 @@ namespace Agilent.AriaMx.Module.Communication
                 case InstrumentError.FIRMWARE_UPGRADE_FAILURE:
                     return LocalizationManager.GetLocalizedString("Instrument_FIRMWARE_UPGRADE_FAILURE");
 
-                case InstrumentError.OBSERVATION_TEST_ERROR:
+                case InstrumentError.OBSERVATION_TEST_ERROR_PLEASE_REFER_DIAGNOSTIC_REPORT:
                     return LocalizationManager.GetLocalizedString("Instrument_OBSERVATION_TEST_ERROR");
 
                 case InstrumentError.INIT_MOTOR_CAL_FAIL:
@@ -163,34 +163,34 @@ namespace Agilent.AriaMx.Module.Communication
                 case InstrumentError.BLOCK_CONTAMINATION_FAILURE:
                     return LocalizationManager.GetLocalizedString("Instrument_BLOCK_CONTAMINATION_FAILURE");
 
-                case InstrumentError.PELTIER_OOR:
+                case InstrumentError.PeltierOutOfRange:
                     return LocalizationManager.GetLocalizedString("Instrument_PELTIER_OOR");
 
-                case InstrumentError.PELTIER_NAN:
+                case InstrumentError.PeltierNAN:
                     return LocalizationManager.GetLocalizedString("Instrument_PELTIER_NAN");
 
-                case InstrumentError.HOTTOP_OOR:
+                case InstrumentError.HotTopOutOfRange:
                     return LocalizationManager.GetLocalizedString("Instrument_HOTTOP_OOR");
 
-                case InstrumentError.HOTTOP_NAN:
+                case InstrumentError.HotTopNAN:
                     return LocalizationManager.GetLocalizedString("Instrument_HOTTOP_NAN");
 
-                case InstrumentError.HEATSINK_OOR:
+                case InstrumentError.HeatSinkOutOfRange:
                     return LocalizationManager.GetLocalizedString("Instrument_HEATSINK_OOR");
 
-                case InstrumentError.HEATSINK_NAN:
+                case InstrumentError.HeatSinkNAN:
                     return LocalizationManager.GetLocalizedString("Instrument_HEATSINK_NAN");
 
-                case InstrumentError.HOTTOP_RAMP_SLOW:
+                case InstrumentError.HotTopRampSlow:
                     return LocalizationManager.GetLocalizedString("Instrument_HOTTOP_RAMP_SLOW");
 
-                case InstrumentError.HOTTOP_INACCURATE:
+                case InstrumentError.HotTopInaccurate:
                     return LocalizationManager.GetLocalizedString("Instrument_HOTTOP_INACCURATE");
 
-                case InstrumentError.DIAG_NOT_EXECUTED:
+                case InstrumentError.DiagnosticNotExecuted:
                     return LocalizationManager.GetLocalizedString("Instrument_DIAG_NOT_EXECUTED");
 
-                case InstrumentError.STEP_TEMP_INACCURATE:
+                case InstrumentError.StepTemperatureOutOfRange:
                     return LocalizationManager.GetLocalizedString("Instrument_STEP_TEMP_INACCURATE");
 
                 case InstrumentError.SCANAPPS_SYSTEM_INIT_FAIL:
@@ -231,7 +231,7 @@ namespace Agilent.AriaMx.Module.Communication
                 // The resource key here is spelled "ITNERNAL", unlike the enum member name. The
                 // key must match the resource table entry exactly, or the lookup will not find the
                 // localized text.
-                case InstrumentError.SCANAPPS_ALGO_INTERNAL_ERROR:
+                case InstrumentError.SCANAPPS_ALGO_ITNERNAL_ERROR:
                     return LocalizationManager.GetLocalizedString("Instrument_SCANAPPS_ALGO_ITNERNAL_ERROR");
 
                 case InstrumentError.SCANAPPS_ALGO_FAULTY:
@@ -516,7 +516,7 @@ namespace Agilent.AriaMx.Module.Communication
                 // UNDEFINED is returned as raw resource text and is not passed through
                 // string.Format. Any placeholder in the text therefore appears to the user as
                 // written.
-                case InstrumentError.UNDEFINED:
+                case InstrumentError.Undefined:
                     return LocalizationManager.GetLocalizedString("Instrument_UNDEFINED");
 
                 // Codes without a case, such as numeric values cast into the enum, reuse the

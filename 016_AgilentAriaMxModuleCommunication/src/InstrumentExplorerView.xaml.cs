@@ -2,8 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Agilent.AriaMx.PlateRun;
-using Agilent.AriaMx.Analysis;
 using Agilent.AriaMx.Util;
 using Agilent.AriaMx.CommonControls;
 using System.ComponentModel;

@@ -15,12 +15,9 @@ using System.Windows.Threading;
 using Agilent.AriaMx.Communication;
 using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Configuration;
-using Agilent.AriaMx.Entity;
-using Agilent.AriaMx.EventAggregation;
 using Agilent.AriaMx.Infrastructure;
 using Microsoft.Practices.ServiceLocation;
 using Agilent.AriaMx.Localization;
-using Agilent.AriaMx.Modules;
 using Agilent.AriaMx.Storage;
 using Agilent.AriaMx.Util;
 
@@ -90,7 +87,7 @@ namespace Agilent.AriaMx.Module.Communication
             private set { m_isRequestingMonitorRun = value; }
         }
 
-        public bool InOperationTestSelection { get { return m_instrumentExplorerMode == InstrumentExplorerMode.OperationTestSelection; } }
+        public bool InOperationTestSelection { get { return m_instrumentExplorerMode == InstrumentExplorerMode.OperationalTest; } }
         public ISocketService InstrumentSocketService { get { return m_instrumentSocket; } }
         public Func<string, string, MessageBoxCustomButton, MessageBoxCustomIcon, MessageBoxCustomResult> ShowMessageBox { get; set; }
         public Action CloseDialog { get; set; }
@@ -338,7 +335,7 @@ namespace Agilent.AriaMx.Module.Communication
                                 // unusable or its socket is not in the Succeed state. Otherwise a
                                 // MONITOR-mode status request is enough to refresh it.
                                 if (instrument.CurrentInstrumentStatus == InstrumentStatus.NotCompatible || instrument.CurrentInstrumentStatus == InstrumentStatus.NotFound || instrument.CurrentInstrumentStatus == InstrumentStatus.None ||
-                                    m_instrumentSocket.IsConnected(instrument.IPAddress) != InstrumentState.Succeed)
+                                    m_instrumentSocket.IsConnected(instrument.IPAddress) != InstrumentState.Yes)
                                 {
                                     instrument.CurrentInstrumentStatus = InstrumentStatus.NotFound;
                                     instrument.CurrentInstrumentStatusSymbol = InstrumentStatusSymbol.Unavailable;
@@ -372,7 +369,7 @@ namespace Agilent.AriaMx.Module.Communication
                             if (m_instrumentSocket.ActiveInstrumentConnection == lastConnectedInstrument.IPAddress)
                             {
                                 UserInfo primedUserInfo = null;
-                                m_instrumentSocket.GetInstrumentPrimedUserInfo(instrData.IPAddress, ref primedUserInfo);
+                                m_instrumentSocket.GetInstrumentPrimedUserInfo(instrData.IPAddress, out primedUserInfo);
                                 UserInfo loggedUserInfo;
                                 m_instrumentSocket.GetInstrumentLoggedInUserInfo(instrData.IPAddress, out loggedUserInfo);
                                 instrData.IsMonitoring = true;
@@ -451,7 +448,7 @@ namespace Agilent.AriaMx.Module.Communication
                     // true, it is not the active connection, and its socket is connected.
                     // Instruments with a NotFound status are removed in any case. The active
                     // instrument is never disconnected here.
-                    if (m_instrumentSocket.ActiveInstrumentConnection != instrument.IPAddress && includeConnected != false && m_instrumentSocket.IsConnected(instrument.IPAddress) == InstrumentState.Succeed)
+                    if (m_instrumentSocket.ActiveInstrumentConnection != instrument.IPAddress && includeConnected != false && m_instrumentSocket.IsConnected(instrument.IPAddress) == InstrumentState.Yes)
                     {
                         itemToRemove.Add(instrument);
                         m_instrumentSocket.DisconnectFromSocket(instrument.IPAddress, Convert.ToUInt16(instrument.PortNumber), false, false);
@@ -751,7 +748,7 @@ namespace Agilent.AriaMx.Module.Communication
                     : InstrumentStatus.HardwareInitializing;
                 if (sendConfigInfo.ErrorSendConfiguration)
                 {
-                    instrStatus = m_instrumentSocket.IsConnected(instrData.IPAddress) == InstrumentState.Succeed ? GetStatus(instrData) : InstrumentStatus.NotFound;
+                    instrStatus = m_instrumentSocket.IsConnected(instrData.IPAddress) == InstrumentState.Yes ? GetStatus(instrData) : InstrumentStatus.NotFound;
                 }
                 instrData.CurrentInstrumentStatus = instrStatus;
                 UpdateInstrumentStatus(ref instrData, instrData.CurrentInstrumentStatus);
@@ -805,7 +802,7 @@ namespace Agilent.AriaMx.Module.Communication
                 return currentInstrumentStatus;
             }
 
-            if (m_instrumentSocket.IsConnected(instrument.IPAddress) == InstrumentState.Succeed)
+            if (m_instrumentSocket.IsConnected(instrument.IPAddress) == InstrumentState.Yes)
             {
                 // The checks go in priority order: fault, then diagnostic test, then free and
                 // unprimed, then whether monitoring is possible. The final else is unreachable
@@ -814,7 +811,7 @@ namespace Agilent.AriaMx.Module.Communication
                 {
                     currentInstrumentStatus = InstrumentStatus.Error;
                 }
-                else if (instrument.InstrumentDiagnosticType != InstrumentDiagnosticType.NO_TEST)
+                else if (instrument.InstrumentDiagnosticType != InstrumentDiagnosticType.None)
                 {
                     currentInstrumentStatus = InstrumentStatus.QualificationCalibrationDiagnostic;
                 }
@@ -840,15 +837,15 @@ namespace Agilent.AriaMx.Module.Communication
                 // Outside Succeed, PreConnect means a connect is still in flight and maps to None.
                 // Every other state maps to NotFound.
                 var state = m_instrumentSocket.IsConnected(instrument.IPAddress);
-                if (state == InstrumentState.PreConnect)
+                if (state == InstrumentState.Pending)
                 {
                     currentInstrumentStatus = InstrumentStatus.None;
                 }
-                else if (state != InstrumentState.Succeed)
+                else if (state != InstrumentState.Yes)
                 {
                     currentInstrumentStatus = InstrumentStatus.NotFound;
                 }
-                else if (m_instrumentSocket.IsAvailable(instrument.IPAddress) != InstrumentState.Succeed)
+                else if (m_instrumentSocket.IsAvailable(instrument.IPAddress) != InstrumentState.Yes)
                 {
                     currentInstrumentStatus = InstrumentStatus.NotFound;
                 }
@@ -878,7 +875,7 @@ namespace Agilent.AriaMx.Module.Communication
             {
                 currentInstrumentStatus = InstrumentStatus.Error;
             }
-            else if (currentInstrumentData.InstrumentDiagnosticType != InstrumentDiagnosticType.NO_TEST)
+            else if (currentInstrumentData.InstrumentDiagnosticType != InstrumentDiagnosticType.None)
             {
                 currentInstrumentStatus = InstrumentStatus.QualificationCalibrationDiagnostic;
             }
@@ -986,8 +983,8 @@ namespace Agilent.AriaMx.Module.Communication
             instrumentData.CurrentInstrumentStatusSymbol = GetStatusSymbol(instrumentStatus, m_isMonitoring);
             // Send and operational test are only enabled in their matching dialog mode, and never
             // for a faulted instrument or one that is already sending.
-            instrumentData.IsEnableSendConfig = m_instrumentExplorerMode == InstrumentExplorerMode.SendConfigSelection && !instrumentData.IsInstrumentFault && !instrumentData.IsSendingConfigurationStatusVisible;
-            instrumentData.IsEnableOperationalTest = m_instrumentExplorerMode == InstrumentExplorerMode.OperationTestSelection && !instrumentData.IsInstrumentFault && !instrumentData.IsSendingConfigurationStatusVisible;
+            instrumentData.IsEnableSendConfig = m_instrumentExplorerMode == InstrumentExplorerMode.SendConfiguration && !instrumentData.IsInstrumentFault && !instrumentData.IsSendingConfigurationStatusVisible;
+            instrumentData.IsEnableOperationalTest = m_instrumentExplorerMode == InstrumentExplorerMode.OperationalTest && !instrumentData.IsInstrumentFault && !instrumentData.IsSendingConfigurationStatusVisible;
             instrumentData.IsEnableMonitorRun = !instrumentData.IsMonitoring && instrumentData.IsMonitoredAllow;
 
             // All unusable statuses hide and disable the instrument option and the instrument row.
@@ -1042,7 +1039,7 @@ namespace Agilent.AriaMx.Module.Communication
             {
                 instrumentData.InstrumentOptionToShow = InstrumentOptions.ViewRun;
             }
-            else if(m_instrumentExplorerMode == InstrumentExplorerMode.OperationTestSelection)
+            else if(m_instrumentExplorerMode == InstrumentExplorerMode.OperationalTest)
             {
                 instrumentData.InstrumentOptionToShow = InstrumentOptions.OperationalTest;
             }
@@ -1050,7 +1047,7 @@ namespace Agilent.AriaMx.Module.Communication
             {
                 // Outside operational test mode, a free instrument offers Send Config and a busy
                 // one offers Monitor Run.
-                instrumentData.InstrumentOptionToShow = instrumentData.IsInstrumentAvailable ? InstrumentOptions.SendConfig : InstrumentOptions.MonitorRun;
+                instrumentData.InstrumentOptionToShow = instrumentData.IsInstrumentAvailable ? InstrumentOptions.SendConfiguation : InstrumentOptions.MonitorRun;
             }
 
             instrumentData.IsEnableInstrumentOption = IsEnableInstrumentOption(instrumentData);
@@ -1060,7 +1057,7 @@ namespace Agilent.AriaMx.Module.Communication
         {
             switch (instrumentData.InstrumentOptionToShow)
             {
-                case InstrumentOptions.SendConfig:
+                case InstrumentOptions.SendConfiguation:
                     return CanSendConfig(instrumentData);
                 case InstrumentOptions.MonitorRun:
                     return CanMonitorRun(instrumentData);
@@ -1125,7 +1122,7 @@ namespace Agilent.AriaMx.Module.Communication
         {
             switch (instrumentData.InstrumentOptionToShow)
             {
-                case InstrumentOptions.SendConfig:
+                case InstrumentOptions.SendConfiguation:
                     SendConfig(instrumentData);
                     break;
                 case InstrumentOptions.MonitorRun:
@@ -1172,14 +1169,14 @@ namespace Agilent.AriaMx.Module.Communication
 
         private bool FirmwareVersionCheck(InstrumentData instrumentData)
         {
-            InstrumentState firmwareState = InstrumentState.None;
+            InstrumentState firmwareState = InstrumentState.No;
 
             // Subscribe Event for 'InstrumentSocket_FirmwareResponse' (will unsubscribe if event finished)
             m_instrumentSocket.FirmwareResponse += InstrumentSocket_FirmwareResponse;
             firmwareState = m_instrumentSocket.RequestFirmware(instrumentData.IPAddress, Convert.ToUInt16(instrumentData.PortNumber));
 
             // If FirmwareState unsuccessful
-            if (firmwareState != InstrumentState.Succeed)
+            if (firmwareState != InstrumentState.Yes)
             {
                 Application.Current.Dispatcher.Invoke((Action)(() =>
                 {
@@ -1255,7 +1252,7 @@ namespace Agilent.AriaMx.Module.Communication
                 if (!IsUserLoggedIn(instrumentData.IPAddress))
                 {
                     SelectedInstrumentData = instrumentData;
-                    UserLoginMode = LoginMode.SendConfig;
+                    UserLoginMode = LoginMode.SendConfiguration;
                     IsLoggedInUserInfoChanged = false;
                     result = OpenUserLoginDialog();
                 }
@@ -1272,7 +1269,7 @@ namespace Agilent.AriaMx.Module.Communication
                 IsSendingConfiguration = true;
 
                 //Give time to update UI before async sending method.
-                m_eventAggregator.GetEvent<PerformInstrumentOptionEvent>().Publish(new KeyValuePair<string, Tuple<string, InstrumentOptions>>(Key, Tuple.Create(instrumentData.IPAddress, InstrumentOptions.SendConfig)));
+                m_eventAggregator.GetEvent<PerformInstrumentOptionEvent>().Publish(new KeyValuePair<string, Tuple<string, InstrumentOptions>>(Key, Tuple.Create(instrumentData.IPAddress, InstrumentOptions.SendConfiguation)));
                 IsSendingConfiguration = false;
             }
         }
@@ -1287,7 +1284,7 @@ namespace Agilent.AriaMx.Module.Communication
 
             // A missing state or an empty user name counts as not logged in and opens the login
             // dialog.
-            if (loginState == InstrumentState.None || loggedInUser.UserName == string.Empty)
+            if (loginState == InstrumentState.No || loggedInUser.UserName == string.Empty)
             {
                 showLogin = true;
             }
@@ -1296,7 +1293,7 @@ namespace Agilent.AriaMx.Module.Communication
                 // The stored credentials are replayed, so an expired instrument session is renewed
                 // without asking the user.
                 var loginResult = m_instrumentSocket.RequestUserLogin(instrumentData.IPAddress, loggedInUser.UserName, loggedInUser.Password);
-                if (loginResult != InstrumentState.Succeed)
+                if (loginResult != InstrumentState.Yes)
                 {
                     showLogin = true;
                 }
@@ -1305,7 +1302,7 @@ namespace Agilent.AriaMx.Module.Communication
             if (showLogin)
             {
                 SelectedInstrumentData = instrumentData;
-                UserLoginMode = LoginMode.SendConfig;
+                UserLoginMode = LoginMode.SendConfiguration;
                 IsLoggedInUserInfoChanged = true;
                 result = OpenUserLoginDialog();
             }
@@ -1317,7 +1314,7 @@ namespace Agilent.AriaMx.Module.Communication
             // The instrument is logged in with the application's current user, role and database,
             // so it records actions under that identity.
             var state = m_instrumentSocket.RequestCFRUserLogin(serverIPAddress, m_experimentService.CurrentUserDetails.UserName, GetCFRUserLevel(), m_experimentService.DatabaseInfo.DatabaseDetails);
-            if (state != InstrumentState.Succeed)
+            if (state != InstrumentState.Yes)
             {
                 Logger.Log(string.Format("CFR user login failed. State returned : {0}", state.ToString()));
                 return false;
@@ -1330,13 +1327,13 @@ namespace Agilent.AriaMx.Module.Communication
         {
             switch (m_experimentService.CurrentUserDetails.Role)
             {
-                case Role.USER:
-                    return InstrumentUserLevel.USER;
-                case Role.ADMINISTRATOR:
-                    return InstrumentUserLevel.ADMINISTRATOR;
+                case Role.User:
+                    return InstrumentUserLevel.User;
+                case Role.Admin:
+                    return InstrumentUserLevel.Administrator;
                 // Any role other than USER is sent as ADMINISTRATOR.
                 default:
-                    return InstrumentUserLevel.ADMINISTRATOR;
+                    return InstrumentUserLevel.Administrator;
             }
         }
 
@@ -1490,7 +1487,7 @@ namespace Agilent.AriaMx.Module.Communication
             primedUserInfo = null;
             var loginState = m_instrumentSocket.GetInstrumentLoggedInUserInfo(ipAddress, out loggedInUserInfo);
 
-            if (loginState == InstrumentState.None || loggedInUserInfo.UserName == string.Empty)
+            if (loginState == InstrumentState.No || loggedInUserInfo.UserName == string.Empty)
             {
                 var loginResult = string.Format(LocalizationManager.GetLocalizedString("FailedToRetrieveLoggedInUserInfo"), instrumentName);
                 ShowMessageBox(loginResult, LocalizationManager.GetLocalizedString("InstrumentExplorer"), MessageBoxCustomButton.OK, MessageBoxCustomIcon.Warning);
@@ -1503,9 +1500,9 @@ namespace Agilent.AriaMx.Module.Communication
         private bool GetPrimedUserInfo(string ipAddress, string instrumentName, out UserInfo primedUserInfo)
         {
             primedUserInfo = null;
-            var primedState = m_instrumentSocket.GetInstrumentPrimedUserInfo(ipAddress, ref primedUserInfo);
+            var primedState = m_instrumentSocket.GetInstrumentPrimedUserInfo(ipAddress, out primedUserInfo);
 
-            if (primedState == InstrumentState.None || primedUserInfo.UserName == string.Empty)
+            if (primedState == InstrumentState.No || primedUserInfo.UserName == string.Empty)
             {
                 var primedResult = string.Format(LocalizationManager.GetLocalizedString("FailedToRetrievePrimedUserInfo"), instrumentName);
                 ShowMessageBox(primedResult, LocalizationManager.GetLocalizedString("InstrumentExplorer"), MessageBoxCustomButton.OK, MessageBoxCustomIcon.Warning);
@@ -1560,7 +1557,7 @@ namespace Agilent.AriaMx.Module.Communication
 
                 // A diagnostic-level priming with no database is not tied to a compliance user, so
                 // only the compliance login is needed.
-                if (primedUserInfo.UserLevel == InstrumentUserLevel.DIAGNOSTIC && string.IsNullOrEmpty(primedUserInfo.CFRDatabaseName))//if normal mode, db name is empty and user level is diagnostic
+                if (primedUserInfo.UserLevel == InstrumentUserLevel.IQT && string.IsNullOrEmpty(primedUserInfo.CFRDatabaseName))//if normal mode, db name is empty and user level is diagnostic
                 {
                     return CFRUserLogin(ipAddress);
                 }
@@ -1602,7 +1599,7 @@ namespace Agilent.AriaMx.Module.Communication
             if (inLogin)
             {
                 var loginState = m_instrumentSocket.GetInstrumentLoggedInUserInfo(ipAddress, out loggedInUserInfo);
-                if (loginState == InstrumentState.None || loggedInUserInfo.UserName == string.Empty)
+                if (loginState == InstrumentState.No || loggedInUserInfo.UserName == string.Empty)
                 {
                     var loginResult = string.Format(LocalizationManager.GetLocalizedString("FailedToRetrieveLoggedInUserInfo"), instrumentName);
                     ShowMessageBox(loginResult, LocalizationManager.GetLocalizedString("InstrumentExplorer"), MessageBoxCustomButton.OK, MessageBoxCustomIcon.Warning);
@@ -1657,21 +1654,21 @@ namespace Agilent.AriaMx.Module.Communication
             // Permission table: a diagnostic priming allows anyone. A user priming allows only
             // user-level logins. An administrator priming allows user-level logins, and
             // administrators only when the names match. Any other combination is refused.
-            if (primedUserInfo.UserLevel == InstrumentUserLevel.DIAGNOSTIC)
+            if (primedUserInfo.UserLevel == InstrumentUserLevel.IQT)
             {
                 return true;
             }
-            else if (primedUserInfo.UserLevel == InstrumentUserLevel.USER && loggedInUserInfo.UserLevel == InstrumentUserLevel.USER)
+            else if (primedUserInfo.UserLevel == InstrumentUserLevel.User && loggedInUserInfo.UserLevel == InstrumentUserLevel.User)
             {
                 return true;
             }
-            else if (primedUserInfo.UserLevel == InstrumentUserLevel.ADMINISTRATOR)
+            else if (primedUserInfo.UserLevel == InstrumentUserLevel.Administrator)
             {
-                if (loggedInUserInfo.UserLevel == InstrumentUserLevel.USER)
+                if (loggedInUserInfo.UserLevel == InstrumentUserLevel.User)
                 {
                     return true;
                 }
-                else if (loggedInUserInfo.UserLevel == InstrumentUserLevel.ADMINISTRATOR)
+                else if (loggedInUserInfo.UserLevel == InstrumentUserLevel.Administrator)
                 {
                     if (loggedInUserInfo.UserName == primedUserInfo.UserName)
                     {
@@ -1843,9 +1840,9 @@ namespace Agilent.AriaMx.Module.Communication
             {
                 // Known FTP and socket failures get specific text. Every other state falls back to
                 // a generic message with the instrument name.
-                case InstrumentState.EnableFTPServiceError: return string.Format(LocalizationManager.GetLocalizedString("FailToMonitorRun_FTPEnableError"), instrumentName);
-                case InstrumentState.FTPDownloadFileError: return string.Format(LocalizationManager.GetLocalizedString("FailToMonitorRun_FTPFileError"), instrumentName);
-                case InstrumentState.FailReadFromSocket: return LocalizationManager.GetLocalizedString("FailToMonitorRun_InstrumentNotResponding");
+                case InstrumentState.FTPEnableError: return string.Format(LocalizationManager.GetLocalizedString("FailToMonitorRun_FTPEnableError"), instrumentName);
+                case InstrumentState.FailedToDownloadFile: return string.Format(LocalizationManager.GetLocalizedString("FailToMonitorRun_FTPFileError"), instrumentName);
+                case InstrumentState.LostConnection: return LocalizationManager.GetLocalizedString("FailToMonitorRun_InstrumentNotResponding");
                 default:
                     return string.Format(LocalizationManager.GetLocalizedString("MonitorRunError"), instrumentName);
 
@@ -1930,7 +1927,7 @@ namespace Agilent.AriaMx.Module.Communication
                 return;
             }
 
-            var connected = m_instrumentSocket.IsConnected(connectStatus.ServerIPAddress) == InstrumentState.Succeed;
+            var connected = m_instrumentSocket.IsConnected(connectStatus.ServerIPAddress) == InstrumentState.Yes;
 
             InstrumentData instrument = null;
             var instrDatas = InstrumentList.ToList();
@@ -2112,7 +2109,7 @@ namespace Agilent.AriaMx.Module.Communication
                     var state = m_instrumentSocket.IsConnected(discoveryInfo.InstrumentIPAddress);
                     // A socket in PreConnect already has a connect attempt in flight, so a second
                     // one is not started.
-                    if (state != InstrumentState.PreConnect) m_instrumentSocket.ConnectToSocket(discoveryInfo.InstrumentIPAddress, discoveryInfo.InstrumentCommunicationPort, false);
+                    if (state != InstrumentState.Pending) m_instrumentSocket.ConnectToSocket(discoveryInfo.InstrumentIPAddress, discoveryInfo.InstrumentCommunicationPort, false);
                 }
             }
         }
@@ -2176,7 +2173,7 @@ namespace Agilent.AriaMx.Module.Communication
 
                     // An instrument running a diagnostic test is never offered as available,
                     // whatever the instrument reports.
-                    if (equipmentStatusInfo.EquipmentStatus.DiagnosticType != InstrumentDiagnosticType.NO_TEST)
+                    if (equipmentStatusInfo.EquipmentStatus.DiagnosticType != InstrumentDiagnosticType.None)
                     {
                         instrumentData.IsInstrumentAvailable = false;
                     }
@@ -2448,7 +2445,7 @@ namespace Agilent.AriaMx.Module.Communication
                 // This call blocks until the download ends or fails.
                 var state = m_instrumentSocket.MonitorRun(instrumentData.IPAddress, m_downloadPath);
 
-                if (state != InstrumentState.Succeed)
+                if (state != InstrumentState.Yes)
                 {
                     // On failure the message and the flag reset run on the UI thread. Success is
                     // reported through RequestMonitorRunEvent instead.

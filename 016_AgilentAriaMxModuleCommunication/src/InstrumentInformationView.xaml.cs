@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel.Composition;
-using Agilent.AriaMx.PlateRun;
 using System.Windows.Threading;
 using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Infrastructure;

@@ -355,7 +355,7 @@ namespace Agilent.AriaMx.Module.Communication
                 InstrumentState state = m_instrumentSocket.RequestFirmware(this.IPAddress, Convert.ToUInt16(m_instrumentData.PortNumber));
                 // On NotResponding this returns before the handler is detached, so it stays
                 // attached until a matching reply arrives or CleanUp removes it.
-                if (state == InstrumentState.NotResponding)
+                if (state == InstrumentState.TimedOut)
                 {
                     Application.Current.Dispatcher.Invoke(new Action(() =>
                         ShowMessageBox(LocalizationManager.GetLocalizedString("FailedToRetrieveFirmwareVersionFromInstrument"),
@@ -376,7 +376,7 @@ namespace Agilent.AriaMx.Module.Communication
                 // The last argument 0x00 is used to start equipment status here;
                 // StopEquipmentStatus sends 0x01 instead.
                 InstrumentState state = m_instrumentSocket.RequestEquipmentStatus(this.IPAddress, Convert.ToUInt16(m_instrumentData.PortNumber), 0x00);
-                if (state == InstrumentState.NotResponding)
+                if (state == InstrumentState.TimedOut)
                 {
                     Application.Current.Dispatcher.Invoke(new Action(() =>
                         ShowMessageBox(LocalizationManager.GetLocalizedString("FailedToRetrieveFirmwareVersionFromInstrument"),
@@ -394,7 +394,7 @@ namespace Agilent.AriaMx.Module.Communication
             if (m_instrumentSocket != null)
             {
                 InstrumentState state = m_instrumentSocket.RequestEquipmentStatus(this.IPAddress, Convert.ToUInt16(m_instrumentData.PortNumber), 0x01);
-                if (state == InstrumentState.NotResponding)
+                if (state == InstrumentState.TimedOut)
                 {
                     Application.Current.Dispatcher.Invoke(new Action(() =>
                         ShowMessageBox(LocalizationManager.GetLocalizedString("FailedToRetrieveFirmwareVersionFromInstrument"),

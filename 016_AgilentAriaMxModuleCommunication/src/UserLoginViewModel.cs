@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Input;
 using Agilent.AriaMx.Communication;
 using Agilent.AriaMx.CommonControls;
-using Agilent.AriaMx.ExperimentServices;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using System.Linq.Expressions;
@@ -34,7 +33,7 @@ namespace Agilent.AriaMx.Module.Communication
         /// </summary>
         public Func<string> CloseUserLogin { get; set; }
 
-        private LoginMode m_userLoginMode = LoginMode.InstrumentLogin;
+        private LoginMode m_userLoginMode = LoginMode.None;
 
         private string m_instrumentIPAddress;
         private string m_instrumentName;
@@ -66,7 +65,7 @@ namespace Agilent.AriaMx.Module.Communication
             m_guestUserInfo = new UserInfo()
             {
                 UserName = "Guest",
-                UserLevel = InstrumentUserLevel.Level3
+                UserLevel = InstrumentUserLevel.Guest
             };
 
             m_userNameList = new List<string>();
@@ -268,17 +267,17 @@ namespace Agilent.AriaMx.Module.Communication
                 m_userUserInfo = new UserInfo()
                 {
                     UserName = "User",
-                    UserLevel = InstrumentUserLevel.Level2
+                    UserLevel = InstrumentUserLevel.User
                 };
                 m_adminUserInfo = new UserInfo()
                 {
                     UserName = "Admin",
-                    UserLevel = InstrumentUserLevel.Level1
+                    UserLevel = InstrumentUserLevel.Administrator
                 };
                 m_guestUserInfo = new UserInfo()
                 {
                     UserName = "Guest",                    
-                    UserLevel = InstrumentUserLevel.Level3
+                    UserLevel = InstrumentUserLevel.Guest
 
                 };
                 userList.Add(m_userUserInfo.UserName);
@@ -289,14 +288,14 @@ namespace Agilent.AriaMx.Module.Communication
             }
             //Request UserList from the instrument
             var userListState = m_instrumentSocketService.RequestInstrumentUserList(m_instrumentIPAddress, out availableUserList);
-            if (userListState != InstrumentState.Ready)
+            if (userListState != InstrumentState.Yes)
             {
                 // The out list may hold partial data on failure, so it is cleared before
                 // returning.
                 availableUserList.Clear();
                 ShowMessageBox(string.Format(LocalizationManager.GetLocalizedString("FailedToRetrieveUserList"),
                     m_instrumentName), LocalizationManager.GetLocalizedString("Login"),
-                    MessageBoxCustomButton.OK, MessageBoxCustomIcon.ERROR);
+                    MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
                 return false;
             }
             // Guest is never reported by the instrument, so it is always added locally and sits
@@ -348,16 +347,16 @@ namespace Agilent.AriaMx.Module.Communication
            LocalizationManager.GetLocalizedString("FailedToRetrievePrimedUserInfo"),
            m_instrumentName);
                 ShowMessageBox(primedUserInfoMessage, LocalizationManager.GetLocalizedString("Login"),
-                    MessageBoxCustomButton.OK, MessageBoxCustomIcon.ERROR);
+                    MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
                 return false;
             }
             //Filter the UserList per User Level
-            if (m_primedUserInfo.UserLevel == InstrumentUserLevel.Level3) //For Guest, all users will be shown in the combo box
+            if (m_primedUserInfo.UserLevel == InstrumentUserLevel.Guest) //For Guest, all users will be shown in the combo box
             {                
                 // Guest is primed, so every user, including the added Guest, stays selectable.
                 filteredUserList = availableUserList;
             }
-            else if (m_primedUserInfo.UserLevel == InstrumentUserLevel.Level2 || m_primedUserInfo.UserLevel ==  InstrumentUserLevel.Level1)
+            else if (m_primedUserInfo.UserLevel == InstrumentUserLevel.User || m_primedUserInfo.UserLevel ==  InstrumentUserLevel.Administrator)
             {
                 //The primed User and the Level1 users are shown in the combo box during instrument connection/monitor
                 var primedUserInfoResult = availableUserList.Where( n => n.UserName == m_primedUserInfo.UserName);
@@ -367,7 +366,7 @@ namespace Agilent.AriaMx.Module.Communication
                 {
                     filteredUserList.Add(primedUserInfoResult.ElementAt(0));
                 }
-                var users = availableUserList.Where(n => n.UserLevel == InstrumentUserLevel.Level1 && n.UserName != m_primedUserInfo.UserName);
+                var users = availableUserList.Where(n => n.UserLevel == InstrumentUserLevel.Administrator && n.UserName != m_primedUserInfo.UserName);
                 foreach (var user in users)
                 {
                     filteredUserList.Add(user);
@@ -435,11 +434,11 @@ namespace Agilent.AriaMx.Module.Communication
                 else
                 {
                     var loginState = m_instrumentSocketService.RequestUserLogin(m_instrumentIPAddress, SelectedUserName, Password);
-                    if (loginState == InstrumentState.UserPasswordInvld)
+                    if (loginState == InstrumentState.InvalidPassword)
                     {
                         ErrorMessage = LocalizationManager.GetLocalizedString("InvalidPassword");
                     }
-                    else if (loginState == InstrumentState.UserNameInvalid)
+                    else if (loginState == InstrumentState.InvalidUserName)
                     {
                         ErrorMessage = LocalizationManager.GetLocalizedString("InvalidUsername");
                         // An unknown name means the instrument's users changed, so the list is
@@ -455,7 +454,7 @@ namespace Agilent.AriaMx.Module.Communication
 
                     // Only Ready means success; any state not handled above fails without setting
                     // an error text.
-                    if (loginState == InstrumentState.Ready)
+                    if (loginState == InstrumentState.Yes)
                     {
                         return true;
                     }

@@ -521,6 +521,17 @@ namespace Agilent.AriaMx.Communication
         /// <summary>
         /// Starting value of the assay recovery state: no recovery is pending.
         /// </summary>
-        Complete
+        Complete,
+
+        /// <summary>
+        /// File-explorer and login results the module reports (016).
+        /// </summary>
+        CopyDeleteFileFail,
+        FileBusy,
+        FTPConnectionFail,
+        FTPTransferFileLocking,
+        FolderBackupFailed,
+        FTPDeleteTemplateFileFail,
+        Uninitialized
     }
 }

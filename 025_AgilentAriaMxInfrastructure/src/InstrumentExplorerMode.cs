@@ -11,6 +11,7 @@ namespace Agilent.AriaMx.Infrastructure
         None,
         SendConfiguration,
         OperationalTest,
-        Instrument
+        Instrument,
+        RunTest
     }
 }

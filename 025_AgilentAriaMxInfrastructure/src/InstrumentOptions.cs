@@ -29,5 +29,10 @@ namespace Agilent.AriaMx.Infrastructure
         /// Instrument options with operational test.
         /// </summary>
         OperationalTest,
+
+        /// <summary>
+        /// View the run going on the instrument in the running experiment tab.
+        /// </summary>
+        ViewRun,
     }
 }

@@ -13,6 +13,10 @@ namespace Agilent.AriaMx.Infrastructure
         FileExplorer,
         CancelRun,
         StopPauseExperiment,
-        None
+        None,
+        McpRunningLogin,
+        McpStartupLogin,
+        McpRestartLogin,
+        PostRunPendingFileTransfer
     }
 }

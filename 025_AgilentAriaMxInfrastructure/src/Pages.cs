@@ -29,6 +29,7 @@ namespace Agilent.AriaMx.Infrastructure
         SupportedOpticsConfiguration,
         Preferences,
         IQOQPQ,
-        AnalysisTermSetting
+        AnalysisTermSetting,
+        LoginPage
     }
 }

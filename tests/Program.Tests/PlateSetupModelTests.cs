@@ -1,8 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Text;
 using System.Xml;
 using Agilent.AriaMx.Configuration;
@@ -10,7 +7,6 @@ using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.ModelNew.PlateSetup;
 using Agilent.AriaMx.UndoRedo;
 using Agilent.AriaMx.Util;
-using Microsoft.Practices.ServiceLocation;
 using Xunit;
 
 namespace Program.Tests
@@ -26,42 +22,9 @@ namespace Program.Tests
 
         private readonly IActionManager m_undoRedoManager = new ActionManager<INotifyActionModel>();
 
-        /// <summary>
-        /// The experiment service reached through the locator: every area gets the test's undo/redo manager.
-        /// </summary>
-        private class ExperimentServiceProxy : RealProxy
-        {
-            private readonly IActionManager m_manager;
-
-            public ExperimentServiceProxy(IActionManager manager) : base(typeof(IExperimentService))
-            {
-                m_manager = manager;
-            }
-
-            public override IMessage Invoke(IMessage msg)
-            {
-                var call = (IMethodCallMessage)msg;
-                Type returnType = ((MethodInfo)call.MethodBase).ReturnType;
-                object result = returnType == typeof(IActionManager) ? m_manager
-                    : returnType.IsValueType && returnType != typeof(void) ? Activator.CreateInstance(returnType) : null;
-                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
-            }
-        }
-
-        private class Locator : IServiceLocator
-        {
-            public IExperimentService ExperimentService;
-
-            public TService GetInstance<TService>()
-            {
-                return (TService)(object)ExperimentService;
-            }
-        }
-
         public PlateSetupModelTests()
         {
-            var locator = new Locator { ExperimentService = (IExperimentService)new ExperimentServiceProxy(m_undoRedoManager).GetTransparentProxy() };
-            ServiceLocator.SetLocatorProvider(() => locator);
+            TestSetup.UseExperimentService(m_undoRedoManager);
         }
 
         private static IPlateProtocolWell Well(QpcrWellType type, int replicate, string target, double quantity)

@@ -3,6 +3,11 @@ using System.IO;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
+using Agilent.AriaMx.Infrastructure;
+using Agilent.AriaMx.UndoRedo;
+using Microsoft.Practices.ServiceLocation;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using Xunit;
 
 // The program keeps process-wide state (AriaMxConfigurationManager.Current, ServiceLocator.Current,
@@ -48,6 +53,44 @@ namespace Program.Tests
                 type.CreateType();
                 return assembly;
             };
+        }
+        /// <summary>
+        /// Sets the service locator to one that serves an experiment service whose every area has the given
+        /// undo/redo manager (the other members read as null or 0), as the models reach it.
+        /// </summary>
+        internal static void UseExperimentService(IActionManager manager)
+        {
+            var locator = new ExperimentServiceLocator { ExperimentService = (IExperimentService)new ExperimentServiceProxy(manager).GetTransparentProxy() };
+            ServiceLocator.SetLocatorProvider(() => locator);
+        }
+
+        private class ExperimentServiceProxy : RealProxy
+        {
+            private readonly IActionManager m_manager;
+
+            public ExperimentServiceProxy(IActionManager manager) : base(typeof(IExperimentService))
+            {
+                m_manager = manager;
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                Type returnType = ((MethodInfo)call.MethodBase).ReturnType;
+                object result = returnType == typeof(IActionManager) ? m_manager
+                    : returnType.IsValueType && returnType != typeof(void) ? Activator.CreateInstance(returnType) : null;
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        private class ExperimentServiceLocator : IServiceLocator
+        {
+            public IExperimentService ExperimentService;
+
+            public TService GetInstance<TService>()
+            {
+                return (TService)(object)ExperimentService;
+            }
         }
     }
 }

@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Specialized;
 using System.IO;
-using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Xml.Serialization;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
 using Agilent.AriaMx.UndoRedo;
-using Microsoft.Practices.ServiceLocation;
 using Xunit;
 
 namespace Program.Tests
@@ -20,43 +16,9 @@ namespace Program.Tests
     {
         private readonly IActionManager m_undoRedoManager = new ActionManager<INotifyActionModel>();
 
-        /// <summary>
-        /// The experiment service the model reaches through the locator: every area of every experiment gets the one
-        /// undo/redo manager of the test, the keys read as null.
-        /// </summary>
-        private class ExperimentServiceProxy : RealProxy
-        {
-            private readonly IActionManager m_manager;
-
-            public ExperimentServiceProxy(IActionManager manager) : base(typeof(IExperimentService))
-            {
-                m_manager = manager;
-            }
-
-            public override IMessage Invoke(IMessage msg)
-            {
-                var call = (IMethodCallMessage)msg;
-                Type returnType = ((MethodInfo)call.MethodBase).ReturnType;
-                object result = returnType == typeof(IActionManager) ? m_manager
-                    : returnType.IsValueType && returnType != typeof(void) ? Activator.CreateInstance(returnType) : null;
-                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
-            }
-        }
-
-        private class Locator : IServiceLocator
-        {
-            public IExperimentService ExperimentService;
-
-            public TService GetInstance<TService>()
-            {
-                return (TService)(object)ExperimentService;
-            }
-        }
-
         public ThermalProfileModelTests()
         {
-            var locator = new Locator { ExperimentService = (IExperimentService)new ExperimentServiceProxy(m_undoRedoManager).GetTransparentProxy() };
-            ServiceLocator.SetLocatorProvider(() => locator);
+            TestSetup.UseExperimentService(m_undoRedoManager);
         }
 
         private static ThermalProfileProtocolSegment Segment(string name, int cycles, SegmentType type, params ThermalProfileProtocolPlateau[] plateaus)

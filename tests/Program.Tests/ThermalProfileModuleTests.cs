@@ -1,14 +1,10 @@
 using System;
 using System.IO;
-using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
 using Agilent.AriaMx.Module.ThermalProfile;
 using Agilent.AriaMx.UndoRedo;
-using Microsoft.Practices.ServiceLocation;
 using Xunit;
 
 namespace Program.Tests
@@ -18,41 +14,9 @@ namespace Program.Tests
     /// </summary>
     public class ThermalProfileModuleTests
     {
-        /// <summary>
-        /// The experiment service the models reach through the locator: every area gets the test's one undo/redo manager.
-        /// </summary>
-        private class ExperimentServiceProxy : RealProxy
-        {
-            private readonly IActionManager m_manager = new ActionManager<INotifyActionModel>();
-
-            public ExperimentServiceProxy() : base(typeof(IExperimentService))
-            {
-            }
-
-            public override IMessage Invoke(IMessage msg)
-            {
-                var call = (IMethodCallMessage)msg;
-                Type returnType = ((MethodInfo)call.MethodBase).ReturnType;
-                object result = returnType == typeof(IActionManager) ? m_manager
-                    : returnType.IsValueType && returnType != typeof(void) ? Activator.CreateInstance(returnType) : null;
-                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
-            }
-        }
-
-        private class Locator : IServiceLocator
-        {
-            public IExperimentService ExperimentService;
-
-            public TService GetInstance<TService>()
-            {
-                return (TService)(object)ExperimentService;
-            }
-        }
-
         public ThermalProfileModuleTests()
         {
-            var locator = new Locator { ExperimentService = (IExperimentService)new ExperimentServiceProxy().GetTransparentProxy() };
-            ServiceLocator.SetLocatorProvider(() => locator);
+            TestSetup.UseExperimentService(new ActionManager<INotifyActionModel>());
         }
 
         private static ThermalProfileProtocolSegment Segment(int cycles, SegmentType type, params ThermalProfileProtocolPlateau[] plateaus)

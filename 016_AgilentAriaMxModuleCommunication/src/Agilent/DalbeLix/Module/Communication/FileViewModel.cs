@@ -1,9 +1,9 @@
 using System.Collections.Generic;
-using Agilent.DalbeLix.Communication;
+using Agilent.AriaMx.Communication;
 using Microsoft.Practices.Prism.ViewModel;
-using Agilent.DalbeLix.Localization;
+using Agilent.AriaMx.Localization;
 
-namespace Agilent.DalbeLix.Module.Communication
+namespace Agilent.AriaMx.Module.Communication
 {
     public class FileViewModel : NotificationObject
     {
@@ -59,7 +59,7 @@ namespace Agilent.DalbeLix.Module.Communication
         {
             get
             {
-                return m_data.FileType != FileType.Folder;
+                return m_data.FileType != FileType.Directory;
             }
         }
 
@@ -67,7 +67,7 @@ namespace Agilent.DalbeLix.Module.Communication
         {
             get
             {
-                return m_data.FileType == FileType.WorkSpace;    
+                return m_data.FileType == FileType.ExperimentFile;    
             }
         }
 
@@ -75,7 +75,7 @@ namespace Agilent.DalbeLix.Module.Communication
         {
             get
             {
-                return m_data.FileType == FileType.Result || m_data.FileType == FileType.ResultZip;
+                return m_data.FileType == FileType.ExperimentFile || m_data.FileType == FileType.TemplateFile;
             }            
         }
 
