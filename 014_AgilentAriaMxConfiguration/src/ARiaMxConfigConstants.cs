@@ -583,7 +583,55 @@ namespace Agilent.AriaMx.Configuration
         /// User defined optical
         /// </summary>
         [global::System.ComponentModel.Description("User Defined Optical")]
-        UserDefinedCFXOptical
+        UserDefinedCFXOptical,
+
+        /// <summary>
+        /// Absolute quantitation
+        /// </summary>
+        [global::System.ComponentModel.Description("Absolute Quantitation")]
+        AbsoluteQuantitation,
+
+        /// <summary>
+        /// Allele discrimination with a DNA binding dye
+        /// </summary>
+        [global::System.ComponentModel.Description("Allele Discrimination Dye Based")]
+        AlleleDiscriminationDyeBased,
+
+        /// <summary>
+        /// Genotyping with a DNA binding dye
+        /// </summary>
+        [global::System.ComponentModel.Description("Genotyping Dye Based")]
+        GenotypingDyeBased,
+
+        /// <summary>
+        /// User defined (another software's format)
+        /// </summary>
+        [global::System.ComponentModel.Description("User Defined")]
+        UserDefinedMSC,
+
+        /// <summary>
+        /// Discretionary, three steps
+        /// </summary>
+        [global::System.ComponentModel.Description("Discretionary 3 Step")]
+        Discretionary3Step,
+
+        /// <summary>
+        /// Discretionary, two steps
+        /// </summary>
+        [global::System.ComponentModel.Description("Discretionary 2 Step")]
+        Discretionary2Step,
+
+        /// <summary>
+        /// Quantitative PCR, three steps
+        /// </summary>
+        [global::System.ComponentModel.Description("Quantitative PCR 3 Step")]
+        QuantitativePCR3Step,
+
+        /// <summary>
+        /// Quantitative PCR, two steps
+        /// </summary>
+        [global::System.ComponentModel.Description("Quantitative PCR 2 Step")]
+        QuantitativePCR2Step
     }
 
     #endregion

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Localization;
-using Agilent.AriaMx.CommonControls.UserControls;
 using Microsoft.Practices.Prism.ViewModel;
 using System.Windows;
 

@@ -50,7 +50,7 @@ namespace Agilent.AriaMx.Module.NewExperiment
                 else
                 {
                     this.ShowMessageBox(LocalizationManager.GetLocalizedString("BlankExperimentNameError"), LocalizationManager.Title, 
-                        MessageBoxCustomButton.Ok, MessageBoxCustomIcon.Error);
+                        MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
                     newExperimentNameTextBox.Focus();
                 }
             }

@@ -355,7 +355,7 @@ namespace Agilent.AriaMx.Module.NewExperiment.ViewModels
                         item.Comment = LocalizationManager.GetLocalizedString("UserDefinedExperimentTypeIsNotSupported");
                         Experiments.Add(item);
                     }
-                    else if (item.ProtocolType == Configuration.ProtocolType.HCP)
+                    else if (item.ProtocolType == Configuration.ProtocolType.HRMCalibrationPlate)
                     {
                         item.IsValid = false;
                         item.Comment = LocalizationManager.GetLocalizedString("HCPExperimentTypeIsNotSupported");

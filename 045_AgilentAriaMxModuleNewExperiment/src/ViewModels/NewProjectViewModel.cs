@@ -7,10 +7,8 @@ using System.Windows.Input;
 using Microsoft.Practices.Prism.Events;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.CommonControls;
-using Agilent.AriaMx.ExperimentServices;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.Model;
-using Agilent.AriaMx.Infrastructure.StorageServices;
 using Agilent.AriaMx.Localization;
 
 namespace Agilent.AriaMx.Module.NewExperiment.ViewModels
@@ -138,9 +136,9 @@ namespace Agilent.AriaMx.Module.NewExperiment.ViewModels
                             // experiment is open.
                             var result = ShowMessageBoxFunc(
                                 message,
-                                LocalizationManager.QualificationUICloseTabsTitle, MessageBoxCustomButton.OkCancel,
+                                LocalizationManager.QualificationUICloseTabsTitle, MessageBoxCustomButton.OKCancel,
                                 MessageBoxCustomIcon.Warning);
-                            if (result != MessageBoxCustomResult.Ok)
+                            if (result != MessageBoxCustomResult.OK)
                                 return;
                         }
 
@@ -236,7 +234,7 @@ namespace Agilent.AriaMx.Module.NewExperiment.ViewModels
                 var experimentType = newExperimentTypes != null && newExperimentTypes.Count() > 0 ? newExperimentTypes.First() : string.Empty;   
                 var experimentSubType = newExperimentSubTypes != null && newExperimentSubTypes.Count() > 0 ? newExperimentSubTypes.First() : string.Empty;
                 
-                var experimentTypeToCreate = ProtocolType.Unkown;
+                var experimentTypeToCreate = ProtocolType.NULL;
                 // These case strings must match the stored type text exactly, since Equals and
                 // switch compare ordinally and are case-sensitive.
                 switch (experimentType)

@@ -5,12 +5,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.ServiceLocation;
 using Agilent.AriaMx.CommonControls;
-using Agilent.AriaMx.ExperimentServices;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.Model;
-using Agilent.AriaMx.Infrastructure.StorageServices;
 using Agilent.AriaMx.Storage;
+using Agilent.AriaMx.Module.NewExperiment.ViewModels;
 
 namespace Agilent.AriaMx.Module.NewExperiment.Views
 {
@@ -22,6 +22,8 @@ namespace Agilent.AriaMx.Module.NewExperiment.Views
         public ExperimentsSelectionDialog()
         {
             InitializeComponent();
+            // The panel in the XAML is not composed by MEF, so it gets its view model here.
+            experimentsSelectionPanel.ViewModel = ServiceLocator.Current.GetInstance<ExperimentsSelectionPanelViewModel>();
         }
 
         /// <summary>

@@ -122,9 +122,9 @@ namespace Agilent.AriaMx.Module.NewExperiment.Views
                         message.AppendLine();
                         message.AppendLine(LocalizationManager.GetLocalizedString("AddInstrumentInMEAQuestion"));
 
-                        return (MessageBoxCustomResult.Continue ==
+                        return (MessageBoxCustomResult.OK ==
                             this.ShowMessageBox(message.ToString(), LocalizationManager.Title,
-                            (MessageBoxCustomButton.Cancel | MessageBoxCustomButton.Continue), MessageBoxCustomIcon.Question));
+                            MessageBoxCustomButton.OKCancel, MessageBoxCustomIcon.Question));
                     };
             }
         }

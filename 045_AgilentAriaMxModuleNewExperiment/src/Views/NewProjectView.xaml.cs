@@ -25,6 +25,10 @@ namespace Agilent.AriaMx.Module.NewExperiment.Views
             {
                 return DataContext as NewProjectViewModel;
             }
+            set
+            {
+                DataContext = value;
+            }
         }
 
         /// <summary>
