@@ -10,7 +10,14 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup
     {
         All, 
         End, 
-        None
+        None,
+        One,
+        Optical,
+        Zero,
+        Continuous,
+        SingleCollection,
+        Acquisition,
+        Both
     }
     /// <summary>
     /// An interval in this context is a sub-segment of a segment in which the temperature is either constant

@@ -15,6 +15,11 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup
         Plateau,
         Segment,
         Unknown,
+        PlateauOnly,
+        RampOnly,
+        Both,
+        MAIN_READ,
+        SegmentType
     }
 
     /// <summary>

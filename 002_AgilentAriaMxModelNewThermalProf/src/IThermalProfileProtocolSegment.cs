@@ -19,6 +19,14 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup
         UDG,
         Gradient,
         TemperatureExchange,
+        IntermittentRamp,
+        OneStepRT,
+        TwoStepRT,
+        Dissociation,
+        Plateau,
+        Holding,
+        Normal,
+        PreAmplification
     }
 
     /// <summary>

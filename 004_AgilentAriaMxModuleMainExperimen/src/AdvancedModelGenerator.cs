@@ -117,7 +117,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
             // Collection is set on the ramp into the last plateau, so the data comes from the rise
             // from 65 to 95 degrees and not from the holds.
             meltPlateau3.PreviousRamp.CollectionType = ModelNew.ThermalProfileSetup.CollectionType.Continuous;
-            meltSegment.SegmentType = ModelNew.ThermalProfileSetup.SegmentType.MeltCurve;
+            meltSegment.SegmentType = ModelNew.ThermalProfileSetup.SegmentType.Melt;
          }
 
          // Segments are added in run order: pre-amplification, amplification, then melt.
@@ -152,7 +152,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
       {
          // This repeats the segment building of GetThermalProfileProtocolModel for each plate; a
          // change to one set of defaults has to be made in both places.
-         foreach (var oModel in this.GetModel())
+         foreach (SinglePlateRunScreenSetModel oModel in this.GetModel())
          {
             ModelNew.ThermalProfileSetup.ThermalProfileProtocolModel thermalModel =
             oModel.ThermalProfileSetupScreenModel.ThermalProfileProtocol as
@@ -239,7 +239,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                meltSegment.AddPlateauAndRamp(meltPlateau3);
                // As above, continuous collection is on the 65 to 95 degree ramp only.
                meltPlateau3.PreviousRamp.CollectionType = ModelNew.ThermalProfileSetup.CollectionType.Continuous;
-               meltSegment.SegmentType = ModelNew.ThermalProfileSetup.SegmentType.MeltCurve;
+               meltSegment.SegmentType = ModelNew.ThermalProfileSetup.SegmentType.Melt;
             }
 
             // The same segment order applies: pre-amplification, amplification, melt.
@@ -268,7 +268,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
       //Sets the CurrentProtocolInfo for each SinglePlateRunScreenSetModel in the collection to the appropriate value.
       protected override void InitializeProtocolInfo()
       {
-         foreach (var model in this.GetModel())
+         foreach (SinglePlateRunScreenSetModel model in this.GetModel())
          {
             // The well type is saved both in the protocol info and on the plate model itself.
             ProtocolInfo info = new ProtocolInfo { CurrentProtocolType = m_advancedExperimentOptions.ExperimentType, SpecificWellType = m_advancedExperimentOptions.SpecificWellTypeMode};
@@ -285,7 +285,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
       /// </summary>
       protected override void InitializePlateSetupScreenModel()
       {
-         foreach (var model in this.GetModel())
+         foreach (SinglePlateRunScreenSetModel model in this.GetModel())
          {
             // The cast result is used without a null check, so a plate whose protocol is not a
             // PlateProtocolModel throws here.

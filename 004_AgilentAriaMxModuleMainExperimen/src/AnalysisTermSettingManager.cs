@@ -452,7 +452,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                             //calculate and alter tempSetting so that cycle number doesn't go out of bounds for multi plates
                             for (int j1 = 0; j1 < multiPlateRunScreenSetModel[i].ThermalProfileSetupScreenModel.ThermalProfileProtocol.SegmentCount; j1++)
                             {
-                                if (multiPlateRunScreenSetModel[i].ThermalProfileSetupScreenModel.ThermalProfileProtocol[j1].SegmentType == Agilent.AriaMx.ModelNew.ThermalProfileSetup.SegmentType.CyclingStage)
+                                if (multiPlateRunScreenSetModel[i].ThermalProfileSetupScreenModel.ThermalProfileProtocol[j1].SegmentType == Agilent.AriaMx.ModelNew.ThermalProfileSetup.SegmentType.Amplification)
                                 {
                                     // The first cycling stage found on any plate seeds the limit.
                                     // Every later cycling stage, on this plate or later ones, can
@@ -791,7 +791,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                             //calculate and alter tempSetting so that cycle number doesn't go out of bounds
                             for (int j1 = 0; j1 < multiPlateRunScreenSetModel[0].ThermalProfileSetupScreenModel.ThermalProfileProtocol.SegmentCount; j1++)
                             {
-                                if (multiPlateRunScreenSetModel[0].ThermalProfileSetupScreenModel.ThermalProfileProtocol[j1].SegmentType == Agilent.AriaMx.ModelNew.ThermalProfileSetup.SegmentType.CyclingStage)
+                                if (multiPlateRunScreenSetModel[0].ThermalProfileSetupScreenModel.ThermalProfileProtocol[j1].SegmentType == Agilent.AriaMx.ModelNew.ThermalProfileSetup.SegmentType.Amplification)
                                 {
                                     if (!findingMaxValidCycle)
                                     {

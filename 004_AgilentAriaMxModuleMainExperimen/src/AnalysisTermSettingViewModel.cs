@@ -43,7 +43,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
         /// Applied by the analysis-criteria reset. SavitzkyGolayOn also forces this value whenever
         /// it is switched on.
         /// </summary>
-        private const SavitskyGolayFilter DEFAULT_SAVITZKY_POINT = SavitskyGolayFilter.SavGoll9;
+        private const SavitskyGolayFilter DEFAULT_SAVITZKY_POINT = SavitskyGolayFilter.NinePoints;
         private const bool DEFAULT_NOT_USE_REPLICATES = false;
         private const bool DEFAULT_USE_REPLICATES = true;
 
@@ -191,19 +191,19 @@ namespace Agilent.AriaMx.Module.MainExperiment
             // match default smoothPoints field with xml value
             if (m_analysisTermSetting.SavitzkyGolaySmoothingPoint == 5)
             {
-                m_smoothingPointsValue = SavitskyGolayFilter.SavGoll5;
+                m_smoothingPointsValue = SavitskyGolayFilter.FivePoints;
             }
             else if (m_analysisTermSetting.SavitzkyGolaySmoothingPoint == 7)
             {
-                m_smoothingPointsValue = SavitskyGolayFilter.SavGoll7;
+                m_smoothingPointsValue = SavitskyGolayFilter.SevenPoints;
             }
             else if (m_analysisTermSetting.SavitzkyGolaySmoothingPoint == 11)
             {
-                m_smoothingPointsValue = SavitskyGolayFilter.SavGoll11;
+                m_smoothingPointsValue = SavitskyGolayFilter.ElevenPoints;
             }
             else
             {
-                m_smoothingPointsValue = SavitskyGolayFilter.SavGoll9;
+                m_smoothingPointsValue = SavitskyGolayFilter.NinePoints;
                 // An unrecognised point count is corrected, logged and written back straight away.
                 // This save also clears both apply flags and replaces the manager's selected
                 // template with a copy of the corrected one.
@@ -446,7 +446,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 // if Savitzky-Golay is switched on, then hard-set the smooth points to 9
                 if (value == true)
                 {
-                    SmoothingPointsValue = SavitskyGolayFilter.SavGoll9;
+                    SmoothingPointsValue = SavitskyGolayFilter.NinePoints;
                 }
             }
         }
@@ -643,7 +643,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 // display.
                 if (!m_isResetTriggered && !m_isSelectionChanged)
                 {
-                    UpdateBaselineCorrectionCycleDataSource(BaselineCorrectionCycle.Start);
+                    UpdateBaselineCorrectionCycleDataSource(BaselineCorrectionCycle.StartCycle);
                     // The field is set directly so that the end setter does not run and push an
                     // end value to the rows a second time.
                     m_baselineCorrectionEndCycle = System.Math.Max(m_baselineCorrectionEndCycle, m_baselineCorrectionStartCycle);
@@ -671,7 +671,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 // start is lowered to at most the end.
                 if (!m_isResetTriggered && !m_isSelectionChanged)
                 {
-                    UpdateBaselineCorrectionCycleDataSource(BaselineCorrectionCycle.End);
+                    UpdateBaselineCorrectionCycleDataSource(BaselineCorrectionCycle.EndCycle);
                     m_baselineCorrectionStartCycle = System.Math.Min(m_baselineCorrectionStartCycle, m_baselineCorrectionEndCycle);
                     RaisePropertyChanged(() => BaselineCorrectionStartCycle);
 
@@ -804,7 +804,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 {
                     foreach (var presenter in CycleDataGridSelectedItems)
                     {
-                        if (cycle == BaselineCorrectionCycle.Start)
+                        if (cycle == BaselineCorrectionCycle.StartCycle)
                         {
                             presenter.StartCycle = BaselineCorrectionStartCycle;
                             presenter.EndCycle = System.Math.Max(presenter.EndCycle, presenter.StartCycle);

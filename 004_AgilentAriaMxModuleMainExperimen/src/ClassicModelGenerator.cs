@@ -25,7 +25,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
       /// </summary>
       protected override void InitializePlateSetupScreenModel()
       {
-         foreach (var model in this.GetModel())
+         foreach (SinglePlateRunScreenSetModel model in this.GetModel())
          {
             ModelNew.PlateSetup.PlateProtocolModel qPCRPlateSetupModel = model.PlateSetupScreenModel.PlateProtocol as ModelNew.PlateSetup.PlateProtocolModel;
             List<DyeInfo> filterDyeList = qPCRPlateSetupModel.AriaMxDyeConfiguration.OpticSet.ToList<DyeInfo>();
@@ -98,7 +98,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
       //Sets the CurrentProtocolInfo for each SinglePlateRunScreenSetModel in the collection to the appropriate value.
       protected override void InitializeProtocolInfo()
       {
-         foreach (var model in this.GetModel())
+         foreach (SinglePlateRunScreenSetModel model in this.GetModel())
          {
             // Current and original protocol info start equal but are separate objects, so a later
             // change to the current one does not change the original.

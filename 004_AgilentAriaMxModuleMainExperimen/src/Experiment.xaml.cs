@@ -9,9 +9,6 @@ using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.PlateSetup;
 using Agilent.AriaMx.Storage;
-using Agilent.AriaMx.Analysis;
-using Agilent.AriaMx.ExperimentServices;
-using Agilent.AriaMx.PlateSetup.Undo;
 using Microsoft.Practices.ServiceLocation;
 using Microsoft.Win32;
 
@@ -205,7 +202,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
             AssignAlleleDyeDialog assignAlleleDyeDialog = new AssignAlleleDyeDialog();
             // Uses the protocol of the first plate only; First throws if the run model holds no
             // plates.
-            assignAlleleDyeDialog.ViewModel.Initialize(m_viewModel.Key, m_viewModel.MultiPlateRunScreenModel.First().PlateSetupScreenModel.PlateProtocol);
+            assignAlleleDyeDialog.ViewModel.Initialize(m_viewModel.Key, m_viewModel.MultiPlateRunScreenModel[0].PlateSetupScreenModel.PlateProtocol);
             assignAlleleDyeDialog.Owner = Application.Current.MainWindow;
             assignAlleleDyeDialog.ShowDialog();
             return assignAlleleDyeDialog.ViewModel;
@@ -251,6 +248,32 @@ namespace Agilent.AriaMx.Module.MainExperiment
             if (view != null)
             {
                 experimentContentControl.Content = view;
+            }
+        }
+
+        /// <summary>
+        /// Takes the experiment's view model from the tab and hands it the dialogs and views it asks for.
+        /// </summary>
+        private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            m_viewModel = e.NewValue as ExperimentViewModel;
+            if (m_viewModel == null)
+            {
+                return;
+            }
+
+            m_viewModel.SaveAsExperimentFunction = ShowSaveExperimentDialog;
+            m_viewModel.OpenAssignAllelesDialog = OpenAssignAllelesDialog;
+            m_viewModel.ShowMessageBoxFunc = this.ShowMessageBox;
+            m_viewModel.ShowErrorMessageAction = this.ShowErrorMessageBox;
+            m_viewModel.ShowBodyAction = LoadMainBody;
+            if (m_viewModel.HideBody)
+            {
+                ShowGettingStartedPanel();
+            }
+            else
+            {
+                ShowMainBody();
             }
         }
 

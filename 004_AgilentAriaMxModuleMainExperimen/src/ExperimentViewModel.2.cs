@@ -28,7 +28,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         {
                             // Saving mode is set before the prompt so the busy state is already
                             // shown while the warning is open.
-                            this.WaitingMode = WaitingMode.Saving;
+                            this.WaitingMode = WaitingMode.WaitSaving;
                             bool saveInstrumentData = this.IsSelectedExperimentSaveInstrumentData();
 
                             // The prompt appears only when the experiment holds instrument data
@@ -46,7 +46,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                                 // Saving above and nothing else would clear it.
                                 if (result != MessageBoxCustomResult.Yes)
                                 {
-                                    this.WaitingMode = WaitingMode.NoWaiting;
+                                    this.WaitingMode = WaitingMode.NotWaiting;
                                     return;
                                 }
                                 // The discard event is published only after the user agrees, and
@@ -97,7 +97,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
                                     if (result != MessageBoxCustomResult.Yes)
                                     {
-                                        this.WaitingMode = WaitingMode.NoWaiting;
+                                        this.WaitingMode = WaitingMode.NotWaiting;
                                         return;
                                     }
                                     m_eventAggregator.GetEvent<DiscardInstrumentDataEvent>().Publish(Key);
@@ -122,7 +122,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
                                         if (result != MessageBoxCustomResult.Yes)
                                         {
-                                            this.WaitingMode = WaitingMode.NoWaiting;
+                                            this.WaitingMode = WaitingMode.NotWaiting;
                                             return;
                                         }
                                         m_eventAggregator.GetEvent<DiscardInstrumentDataEvent>().Publish(Key);
@@ -144,7 +144,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
                                         if (result != MessageBoxCustomResult.Yes)
                                         {
-                                            this.WaitingMode = WaitingMode.NoWaiting;
+                                            this.WaitingMode = WaitingMode.NotWaiting;
                                             return;
                                         }
                                         m_eventAggregator.GetEvent<DiscardInstrumentDataEvent>().Publish(Key);
@@ -304,7 +304,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
             // ModelCreated is published before the view switch, so listeners see the model before
             // the screen changes.
             this.EventAggregator.GetEvent<ExperimentModelCreatedEvent>().Publish(new KeyValuePair<string, bool>(Key, true));
-            this.EventAggregator.GetEvent<BodyViewSelectionChangedEvent>().Publish(new KeyValuePair<string, Tuple<MajorScreen, bool>>(Key, Tuple.Create(MajorScreen.PlateRun, false)));
+            this.EventAggregator.GetEvent<BodyViewSelectionChangedEvent>().Publish(new KeyValuePair<string, Tuple<MajorScreen, bool>>(Key, Tuple.Create(MajorScreen.Run, false)));
         }
         public void GenerateNewExperiment(ProtocolType type)
         {
@@ -329,10 +329,10 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
             switch (type)
             {
-                case ProtocolType.dsDNA_Binding_Dye:
+                case ProtocolType.QPCRdsDNABindingDye:
                     generator = new DsDnaBindingDyeModelGenerator();
                     break;
-                case ProtocolType.Fluorescent_Probe:
+                case ProtocolType.QPCRFluorescentProbe:
                     generator = new FluorescentProbeModelGenerator();
                     break;
                 case ProtocolType.Classic:
@@ -424,7 +424,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 // The other protocol types stay on the current view.
                 if (type == ProtocolType.Qualification_Test || type == ProtocolType.UserDefined)
                 {
-                    this.EventAggregator.GetEvent<BodyViewSelectionChangedEvent>().Publish(new KeyValuePair<string, Tuple<MajorScreen, bool>>(Key, Tuple.Create(MajorScreen.PlateRun, false)));
+                    this.EventAggregator.GetEvent<BodyViewSelectionChangedEvent>().Publish(new KeyValuePair<string, Tuple<MajorScreen, bool>>(Key, Tuple.Create(MajorScreen.Run, false)));
                 }
             }
             else
@@ -478,10 +478,10 @@ namespace Agilent.AriaMx.Module.MainExperiment
             // type directly instead of passing Protocol.
             switch (Protocol)
             {
-                case ProtocolType.dsDNA_Binding_Dye:
+                case ProtocolType.QPCRdsDNABindingDye:
                     thermalProfileModel = ModelGenerator.GetThermalProfileProtocolModelStatic(Protocol);
                     break;
-                case ProtocolType.Fluorescent_Probe:
+                case ProtocolType.QPCRFluorescentProbe:
                     thermalProfileModel = ModelGenerator.GetThermalProfileProtocolModelStatic(Protocol);
                     break;
                 case ProtocolType.Classic:

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media;
-using Agilent.AriaMx.Analysis;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.Model;
@@ -11,7 +10,6 @@ using Agilent.AriaMx.Model.Analysis;
 using Agilent.AriaMx.Model.Analysis.Results;
 using Agilent.AriaMx.Model.Analysis.Results.Model;
 using Agilent.AriaMx.ModelNew.PlateRun;
-using Agilent.AriaMx.PlateSetup.Models;
 using Agilent.AriaMx.Storage;
 using Microsoft.Practices.Prism.ViewModel;
 
@@ -58,7 +56,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 MultiPlateRunScreenSetModel plateDataModel = null;
                 try
                 {
-                    plateDataModel = StorageManager.Load(pid.FullPath, StorageOption.File, false, true) as MultiPlateRunScreenSetModel; 
+                    plateDataModel = StorageManager.Load(pid.FullPath, StorageOption.Experiment, false, true) as MultiPlateRunScreenSetModel; 
                 }
                 catch (Exception ex)
                 {
@@ -451,7 +449,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                             // A save failure is caught inside the dispatcher call and returned
                             // through result, since the outer catch does not see it as a thrown
                             // error.
-                            StorageManager.Save(multiPlateScreenSetupModel, experimentInfo.FullPath, StorageOption.File);
+                            StorageManager.Save(multiPlateScreenSetupModel, experimentInfo.FullPath, StorageOption.Experiment, 0, true);
                         }
                         catch (Exception e)
                         {
@@ -494,7 +492,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 IsMultipleExperimentsType = string.Compare(System.IO.Path.GetExtension(experimentInfo.FullPath), StorageData.PROJECT_EXT, true) == 0;
                 ValidateExperimentFile(filename);
 
-                var model = StorageManager.Load(experimentInfo.FullPath, StorageOption.File, showProgressBar);
+                var model = StorageManager.Load(experimentInfo.FullPath, StorageOption.Experiment, showProgressBar);
 
                 
                 // When pre-run files are not allowed, a model that is not a post-run experiment is

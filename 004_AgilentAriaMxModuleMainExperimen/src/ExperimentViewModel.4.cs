@@ -1,9 +1,9 @@
 using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Configuration;
-using Agilent.AriaMx.Generic;
 using Agilent.AriaMx.Localization;
-using Agilent.AriaMx.Analysis;
 using Agilent.AriaMx.ModelNew.Analysis;
+using Agilent.AriaMx.Model.Analysis;
+using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.PlateSetup;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
@@ -28,32 +28,14 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Threading;
 using System.Xml;
-using Util;
 using Agilent.AriaMx.Model.Analysis.Results.Model;
-using Agilent.AriaMx.Infrastructure.AuditTrail;
-using Agilent.AriaMx.ModelNew.Analysis.Results;
-using Agilent.AriaMx.ModelNew.ChartSetting;
-using Agilent.AriaMx.Model.Base;
-using Agilent.AriaMx.Analysis.Utility.SetupUtility;
-using Agilent.AriaMx.ModelNew.ExperimentSetting;
 using Agilent.AriaMx.Model;
-using ChartUtilities = Agilent.AriaMx.Model.Analysis.Results.Model.ChartUtilities;
 using Agilent.AriaMx.Model.Analysis.Results;
-using Agilent.AriaMx.Model.Results;
-using Agilent.AriaMx.Util.Logging;
-using Agilent.AriaMx.Util.Installation;
-using MeltCurveDataUitilities = Agilent.AriaMx.Model.Analysis.Results.Model.MeltCurveDataUitilities;
-using Agilent.AriaMx.Util.Language;
-using Agilent.AriaMx.ModelNew.AuditTrail;
-using Agilent.AriaMx.ModelNew.AuditTrailReport;
-using Agilent.AriaMx.ModelNew.TestTypeSetup;
-using ConfigurationData = Util.ConfigurationData;
 using ApplicationConfigurations = Agilent.AriaMx.Infrastructure.ApplicationConfigurations;
 using Agilent.AriaMx.Model.PlateRunData;
 
 namespace Agilent.AriaMx.Module.MainExperiment
 {
-    using ExperimentState = Agilent.AriaMx.Infrastructure.ExperimentState;
 
     /// <summary>
     /// Class representing a view model to view a experiment.
@@ -150,7 +132,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                                 if (thermalProtocolSegment.Resolution == 0)
                                 {
                                     thermalProtocolSegment.Resolution = multiPlateRunScreenSetModel[i].OriginalProtocolType ==
-                                                                        ProtocolType.HighResolutionMelt
+                                                                        ProtocolType.HRM
                                         ? ThermalProfileSetupScreenModel.DefaultHRMResolution
                                         : ThermalProfileSetupScreenModel.DefaultStandardMeltResolution;
                                 }
@@ -205,7 +187,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     }
 
                     // Fix for PMSTF-17798 - a conventional experiment with HRM segment should not do Melt analysis.
-                    if (multiPlateRunScreenSetModel[0].OriginalProtocolType != ProtocolType.HighResolutionMelt 
+                    if (multiPlateRunScreenSetModel[0].OriginalProtocolType != ProtocolType.HRM 
                         && multiPlateRunScreenSetModel[0].OriginalProtocolType != ProtocolType.PostReadHighResolutionMelt
                         && multiPlateRunScreenSetModel[0].OriginalProtocolType != ProtocolType.NetworkTestRun
                         && multiPlateRunScreenSetModel[0].ThermalProfileSetupScreenModel.HasHRMSegmentInThermalProfile())
@@ -321,18 +303,18 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
                         }
 
-                        if (multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Amplification))
+                        if (multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.WellAnalysisResult))
                         {
                             // The endpoint result is computed only when three things hold: no
                             // analysis term setting was applied, the cycles were not clamped here,
                             // and replicate validation did not auto-select FAM.
                             bool computeEndPointResult = !IsAnalysisTermSettingApplied && !isAmplificationCycleChanged && !AutoSelectFAM;
-                            var res = multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.Amplification] as WellAnalysisResult;
+                            var res = multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.WellAnalysisResult] as WellAnalysisResult;
                             res.ComputeAnalysisResult(true, computeEndPointResult);
                         }
-                        if (multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurve))
+                        if (multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurveAnalysisResult))
                         {
-                            multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.MeltCurve].ComputeAnalysisResult();
+                            multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.MeltCurveAnalysisResult].ComputeAnalysisResult();
                         }
                     }
                 }
@@ -375,7 +357,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     // The chart setting is looked up by plate index as a string, so one is
                     // expected to exist for every plate from 0 to PlateCount - 1.
                     targetModel.AnalysisModel.ChartSettings.GetChartSetting(AnalysisMode.WellData, i.ToString(),
-                                                                            ChartSettingKey.MeltCurveData).AxisSettings[0
+                                                                            ChartSettingKey.MeltCurve).AxisSettings[0
                         ].IsAutoLimit = true;
                 }
                 autoScaleTemperatureRange = true;
@@ -402,7 +384,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     if (thermalProtocolSegment.Resolution == 0)
                     {
                         thermalProtocolSegment.Resolution = singlePlateRunScreenSetModel.OriginalProtocolType ==
-                                                            ProtocolType.HighResolutionMelt
+                                                            ProtocolType.HRM
                             ? ThermalProfileSetupScreenModel.DefaultHRMResolution
                             : ThermalProfileSetupScreenModel.DefaultStandardMeltResolution;
                     }
@@ -471,7 +453,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
         /// </summary>
         public bool LoadExperiment(string fileName, bool isTemplate, bool isLoadingMonitorRunFile, string instrumentDataFilename, bool stopPostRunexperimentLoading)
         {
-            StorageOption storageOption = StorageOption.Xml;
+            StorageOption storageOption = StorageOption.Experiment;
             ProtocolType type = ProtocolType.Unknown;
             // A missing or empty path is reported on the UI thread, because this method may run
             // off the dispatcher.
@@ -502,7 +484,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
             #region FOR CHECKSUM VALIDATION
             // The post-run checksum check applies only to XML experiments in compliance mode.
             // Templates skip it.
-            if (storageOption == StorageOption.Xml && ApplicationConfigurations.InComplianceMode &&
+            if (storageOption == StorageOption.Experiment && ApplicationConfigurations.InComplianceMode &&
                 ShouldPostRunExperimentLoaded(experiment as MultiPlateRunScreenSetModel, stopPostRunexperimentLoading))
             {
                 return false;
@@ -648,7 +630,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 {
                     // The temporary copy is saved as XML with -1 as the fourth argument, so the
                     // measured size is that of the XML form.
-                    StorageManager.Save(m_tempLoadedMultiPlateModel, tempDatabaseExpFolderPath, StorageOption.Xml, -1, false);
+                    StorageManager.Save(m_tempLoadedMultiPlateModel, tempDatabaseExpFolderPath, StorageOption.Experiment, -1, false);
                 }
                 catch(Exception exc)
                 {

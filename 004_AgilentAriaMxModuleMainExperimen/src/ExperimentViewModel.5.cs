@@ -414,7 +414,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     }
                 }
 
-                this.StorageManager.Save(this.m_multiPlateRunSreenSetModel, filename, storageOption, selectedPlateIndex);
+                this.StorageManager.Save(this.m_multiPlateRunSreenSetModel, filename, storageOption, selectedPlateIndex, true);
                 if (this.m_isSavePostRunExperiment)
                 {
                     this.m_eventAggregator.GetEvent<SavePostRunExperimentCompletedEvent>().Publish(this.Key);

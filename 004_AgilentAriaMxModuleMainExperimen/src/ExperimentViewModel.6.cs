@@ -14,10 +14,8 @@ using Microsoft.Practices.Prism.Events;
 using Agilent.AriaMx.Util;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.Infrastructure.StorageServices;
 using Agilent.AriaMx.Module.NewExperiment;
 using Agilent.AriaMx.Infrastructure.ReportServices;
-using Agilent.AriaMx.ModelNew.PlateSetup.Converter;
 
 using Agilent.AriaMx.ModelNew.PlateSetup;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
@@ -28,11 +26,8 @@ using Agilent.AriaMx.Model.Analysis;
 using Agilent.AriaMx.Model.Analysis.Results;
 using System.Xml.Linq;
 using System.Xml.Serialization;
-using Agilent.AriaMx.Generic;
-using Agilent.AriaMx.UtilExt;
 using Agilent.AriaMx.Configuration;
 
-using Agilent.AriaMx.Analysis;
 using Microsoft.Practices.ServiceLocation;
 using Agilent.AriaMx.Module.ThermalProfile;
 using Agilent.AriaMx.Infrastructure.AuditTrailServices;
@@ -226,8 +221,8 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     var tmpSegmentElementNumber = -1;
                     multiplateRunSreenSetModel[0].AnalysisScreenModel.AnalysisCriteria.IsIgnoreMeltAnalysis = false;
 
-                    multiplateRunSreenSetModel[0].ThermalProfileSetupScreenModel.ThermalProfileProtocol.GetDefaultMeltSegmentElement(ref tmpSegmentNumber, ref tmpSegmentElementNumber);
-                    multiplateRunSreenSetModel[0].AnalysisScreenModel.AnalysisCriteria.SetMeltSegmentData(tmpSegmentNumber, tmpSegmentElementNumber, SegmentElement.Hold);
+                    multiplateRunSreenSetModel[0].ThermalProfileSetupScreenModel.ThermalProfileProtocol.GetDefaultMeltSegmentElement(out tmpSegmentNumber, out tmpSegmentElementNumber);
+                    multiplateRunSreenSetModel[0].AnalysisScreenModel.AnalysisCriteria.SetMeltSegmentData(tmpSegmentNumber, tmpSegmentElementNumber, SegmentElement.Plateau);
                      
                 }
             }
@@ -315,8 +310,8 @@ namespace Agilent.AriaMx.Module.MainExperiment
                                                         sWellHasBeenChanged,
                                                         sNoMeltAnalysis),
                                           LocalizationManager.ConvertedMessage,
-                                          MessageBoxCustomButton.Ok,
-                                          MessageBoxCustomIcon.Info);
+                                          MessageBoxCustomButton.OK,
+                                          MessageBoxCustomIcon.Information);
 
                 if (ApplicationConfigurations.InComplianceMode)
                 {
@@ -406,8 +401,8 @@ namespace Agilent.AriaMx.Module.MainExperiment
         }
         public void OnRequestClose()
         {
-            // A null hq means the closing handler is not attached; nothing is closed in that case.
-            if (hq == null)
+            // A null RequestClose means the closing handler is not attached; nothing is closed in that case.
+            if (RequestClose == null)
             {
                 return;
             }
@@ -451,7 +446,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     if (m_multiPlateRunSreenSetModel.PlateCount == 0)
                     {
                         result = ShowMessageBoxFunc.Invoke(LocalizationManager.GetLocalizedString("CannotSaveEmptyProjectMessage"),
-                            LocalizationManager.Title, MessageBoxCustomButton.OkCancel, MessageBoxCustomIcon.Question);
+                            LocalizationManager.Title, MessageBoxCustomButton.OKCancel, MessageBoxCustomIcon.Question);
                         
                         if (result == MessageBoxCustomResult.No)
                         {
@@ -477,7 +472,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         // After a Yes, the close happens only after saving finishes; this method
                         // returns here and does not call CloseExperiment.
                         m_closeAfterSaved = true;
-                        WaitingMode = WaitingMode.Save;
+                        WaitingMode = WaitingMode.WaitSaving;
 
                         if (ApplicationConfigurations.InComplianceMode)
                         {
@@ -525,7 +520,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 }
             }
 
-            if (hq != null)
+            if (RequestClose != null)
             {
                 // Each token is cleared after it is unsubscribed, so a second call does not
                 // unsubscribe again.
@@ -605,8 +600,8 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         StorageManager.UpdateExperimentStatus(m_complianceExperimentInfo.ExperimentId, ExperimentStatus.Draft, ExperimentService.CurrentUserDetails);                    
                 }
 
-                // hq is raised before the container and service entries for this Key are removed.
-                hq(this, EventArgs.Empty);
+                // RequestClose is raised before the container and service entries for this Key are removed.
+                RequestClose(this, EventArgs.Empty);
                 ExperimentsContainers.RemoveExperiment(Key);
                 if (ApplicationConfigurations.InComplianceMode)
                 {

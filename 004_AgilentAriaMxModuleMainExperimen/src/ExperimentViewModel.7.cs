@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
 using System.Xml.Serialization;
-using Agilent.AriaMx.Analysis.Results;
 using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
@@ -77,7 +76,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 AllowSaveToDatabase = true;
                 ExperimentService.SelectedExperimentDatabaseSave = true;
             }
-            this.WaitingMode = WaitingMode.None;
+            this.WaitingMode = WaitingMode.NotWaiting;
         }
 
         private void SaveCurrentExperiment()
@@ -145,11 +144,11 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
         public bool ChangeExperimentType(MultiPlateRunScreenSetModel multiPlateRunModel)
         {
-            ProtocolType newProtocolType = ProtocolType.None;
+            ProtocolType newProtocolType = ProtocolType.NULL;
             bool retVal = GetNewProtocolType(multiPlateRunModel, out newProtocolType);
             // The experiment is converted only when a type was found and it differs from the type
             // of plate 0. The return value is false only for the allele-plus-calibrator conflict.
-            if (retVal && newProtocolType != ProtocolType.None && newProtocolType != multiPlateRunModel[0].CurrentProtocolType)
+            if (retVal && newProtocolType != ProtocolType.NULL && newProtocolType != multiPlateRunModel[0].CurrentProtocolType)
             {
                 ConvertExperimentType(newProtocolType, false);
             }
@@ -159,8 +158,8 @@ namespace Agilent.AriaMx.Module.MainExperiment
         private void SetExperimentType(MultiPlateRunScreenSetModel multiPlateRunModel)
         {
             // Set Protocol type based on WellTypes
-            ProtocolType newProtocolType = ProtocolType.None;
-            if (GetNewProtocolType(multiPlateRunModel, out newProtocolType) && newProtocolType != ProtocolType.None)
+            ProtocolType newProtocolType = ProtocolType.NULL;
+            if (GetNewProtocolType(multiPlateRunModel, out newProtocolType) && newProtocolType != ProtocolType.NULL)
             {
                 // Only plate 0 is updated, and the allele probe flag is cleared with every type
                 // change.
@@ -199,7 +198,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
         private bool GetNewProtocolType(MultiPlateRunScreenSetModel multiPlateRunModel, out ProtocolType newProtocolType)
         {
             // Set Protocol type based on WellTypes
-            newProtocolType = ProtocolType.None;
+            newProtocolType = ProtocolType.NULL;
             List<IWellType> wellTypes = GetDistinctSelectedWellTypes(multiPlateRunModel[0].PlateSetupScreenModel);
             // With no typed wells selected, the type comes from the thermal profile alone: HRM
             // first, then melt, then QPCR.
@@ -310,7 +309,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
         public bool GeneralValidation(string selectedFileName, string parentMethod, out string XMLFileName, out string dir)
         {
-            StorageOption option = StorageOption.CSV;
+            StorageOption option = StorageOption.Experiment;
             XMLFileName = null;
             dir = null;
 
@@ -328,7 +327,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
             }
 
             if (string.Compare(Path.GetExtension(selectedFileName), StorageData.TEMPLATE_EXT, true) == 0)
-                option = StorageOption.TEMPLATE;
+                option = StorageOption.Template;
 
             try
             {

@@ -12,17 +12,14 @@ using System.Xml.Linq;
 using System.Xml.Serialization;
 using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Configuration;
-using Agilent.AriaMx.ExperimentServices;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.AuditTrailServices;
 using Agilent.AriaMx.Infrastructure.Model;
-using Agilent.AriaMx.Infrastructure.StorageServices;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Math;
 using Agilent.AriaMx.Model.Analysis;
 using Agilent.AriaMx.Model.PlateRunData;
 using Agilent.AriaMx.Module.Communication;
-using Agilent.AriaMx.Module.MainExperiment.Analysis.Melt;
 using Agilent.AriaMx.Module.MainExperiment.Events;
 using Agilent.AriaMx.Module.MainExperiment.Views;
 using Agilent.AriaMx.Module.NewExperiment;
@@ -31,13 +28,7 @@ using Agilent.AriaMx.ModelNew.Analysis;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.PlateSetup;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
-using Agilent.AriaMx.PlateSetup.PlateStatistics;
-using Agilent.AriaMx.PlateSetup.ViewModel;
 using Agilent.AriaMx.Storage;
-using Agilent.AriaMx.ThermalProfileSetup.QuantificationLogic;
-using Agilent.AriaMx.ThermalProfileSetup.ViewModels;
-using Agilent.AriaMx.UI.Util.ReusableComponents;
-using Agilent.AriaMx.UtilExt;
 using ApplicationConfigurations = Agilent.AriaMx.Infrastructure.ApplicationConfigurations;
 
 namespace Agilent.AriaMx.Module.MainExperiment
@@ -509,9 +500,9 @@ namespace Agilent.AriaMx.Module.MainExperiment
             IsMultipleExperimentsType = true;
             EventAggregator.GetEvent<ExperimentModelCreatedEvent>().Publish(new KeyValuePair<string, bool>(Key, !m_addNewExperiment));
 
-            if (hr != null)
+            if (MultipleExperimentsLoaded != null)
             {
-                hr(this, null);
+                MultipleExperimentsLoaded(this, null);
             }
 
             EventAggregator.GetEvent<ExperimentsAddedInProjectEvent>().Publish(Key);

@@ -14,32 +14,18 @@ using Microsoft.Win32;
 
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.AuditTrailServices;
-using Agilent.AriaMx.Infrastructure.OperatorServices;
 using Agilent.AriaMx.Infrastructure.ReportServices;
-using Agilent.AriaMx.Infrastructure.StorageServices;
-using Agilent.AriaMx.Infrastructure.UserMessageServices;
-using Agilent.AriaMx.Analysis;
-using Agilent.AriaMx.Analysis.HRM;
 using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Configuration;
-using Agilent.AriaMx.Generic;
-using Agilent.AriaMx.Instruments;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Model.Analysis.Results;
 using Agilent.AriaMx.Module.Communication;
-using Agilent.AriaMx.Module.ModuleConstants;
 using Agilent.AriaMx.Module.ThermalProfile;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.PlateSetup;
-using Agilent.AriaMx.ModelNew.ThermalProfile;
-using Agilent.AriaMx.PlateRun;
 using Agilent.AriaMx.PlateSetup;
 using Agilent.AriaMx.Storage;
-using Agilent.AriaMx.ThermalProfileSetup;
-using Agilent.AriaMx.Tracking;
-using Agilent.AriaMx.UtilExt;
 using Agilent.AriaMx.Util;
-using Agilent.AriaMx.Util.UndoRedoServices;
 
 namespace Agilent.AriaMx.Module.MainExperiment
 {
@@ -296,7 +282,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
                 // Only the Experiment mode restores a real name; Saving and Processing swap in a
                 // status label, and any other mode leaves the current tab name as it is.
-                if (WaitingMode.Experiment == m_waitingInstrument)
+                if (WaitingMode.NotWaiting == m_waitingInstrument)
                 {
                     // In compliance mode with database saving allowed, the tab name comes from the
                     // selected experiment's info instead of the plain experiment name, so both the
@@ -312,11 +298,11 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         DisplayName = m_experimentName;
                     }
                 }
-                else if (WaitingMode.Saving == m_waitingInstrument)
+                else if (WaitingMode.WaitSaving == m_waitingInstrument)
                 {
                     DisplayName = LocalizationManager.Saving;
                 }
-                else if (WaitingMode.Processing == m_waitingInstrument)
+                else if (WaitingMode.WaitProcessing == m_waitingInstrument)
                 {
                     DisplayName = LocalizationManager.Processing;
                 }
@@ -466,12 +452,12 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     // Plain "DNA Binding Dye" and "Quantitative PCR" with subtype "DNA Binding
                     // Dye" both map to DsDNABindingDye, so this mapping is not reversible by
                     // protocol alone.
-                    protocolType = ProtocolType.DsDNABindingDye;
+                    protocolType = ProtocolType.QPCRdsDNABindingDye;
                     break;
                 case "Quantitative PCR":
                     if (newExperimentSubType.Equals("DNA Binding Dye"))
                     {
-                        protocolType = ProtocolType.DsDNABindingDye;
+                        protocolType = ProtocolType.QPCRdsDNABindingDye;
                     }
                     else if (newExperimentSubType.Equals("Fluorescence Probe"))
                     {
@@ -522,7 +508,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         currentExpType = LocalizationManager.AlleleDiscriminationFluorescenceProbeExperimentType;
                     }
                     break;
-                case ProtocolType.DsDNABindingDye:
+                case ProtocolType.QPCRdsDNABindingDye:
                     if (!isMessage)
                     {
                         currentExpType = LocalizationManager.QuantitativePCR;

@@ -45,6 +45,20 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 var viewModel = this.DataContext as ExperimentsViewModel;
                 return viewModel;
             }
+            set
+            {
+                this.DataContext = value;
+                value.OpenInstrumentExplorerAction = OpenInstrumentExplorer;
+                value.OpenOpticsConfigurationAction = OpenOpticsConfiguration;
+                value.OpenPreferenceAction = OpenPreferenceDialog;
+                value.OpenQualificationAction = OpenQualificationDialog;
+                value.OpenAnalysisTermSettingAction = OpenAnalysisTermSettingDialog;
+                value.DropFilesAction = DropFiles;
+                value.SelectedExperimentChangedAction = SelectedExperimentChanged;
+                value.AddExperimentAction = AddExperiment;
+                value.CloseExperimentAction = CloseExperiment;
+                homePageContentControl.Content = ServiceLocator.Current.GetInstance<AutoPopulateExportedViewsBehavior>().GetRegisteredView("HomePageRegion");
+            }
         }
 
         [Import]

@@ -9,13 +9,11 @@ using System.Windows.Media.Animation;
 using System.Windows.Shell;
 using Microsoft.Win32;
 using System.IO;
-using Agilent.AriaMx.Generic;
 using Agilent.AriaMx.Storage;
 using Microsoft.Practices.ServiceLocation;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.CommonControls;
 using System.Windows.Controls.Primitives;
-using Agilent.AriaMx.ExperimentServices;
 using System.Windows.Threading;
 
 namespace Agilent.AriaMx.Module.MainExperiment

@@ -635,7 +635,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
             }
             else
             {
-                HelpProvider.SetState(Pages.GettingStartedPage);
+                HelpProvider.SetState(Pages.GettingStarted);
             }
         }
 

@@ -1,5 +1,4 @@
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.Infrastructure.StorageServices;
 using System;
 
 namespace Agilent.AriaMx.Module.MainExperiment

@@ -199,7 +199,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
                     // For example, 3 experiments give max(3 * 20, 17) = 60, so the top margin is
                     // 140 + 60 = 200. With zero experiments the margin is 140 + 17 = 157.
-                    var expHeight = Math.Max(ViewModel.Experiments.Count * experimentEntryHeightFactor, 17);
+                    var expHeight = System.Math.Max(ViewModel.Experiments.Count * experimentEntryHeightFactor, 17);
                     pathGrid.Margin = new Thickness(0, marginFactor + expHeight, 0, 0);
                 }
                 else

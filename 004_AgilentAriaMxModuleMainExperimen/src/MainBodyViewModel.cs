@@ -563,7 +563,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 {
                     if (value)
                     {
-                        m_eventAggregator.GetEvent<PlateRunModeChangedEvent>().Publish(new KeyValuePair<string, PlateRunMode>(Key, PlateRunMode.RunStatusReport));
+                        m_eventAggregator.GetEvent<PlateRunModeChangedEvent>().Publish(new KeyValuePair<string, PlateRunMode>(Key, PlateRunMode.RunStatus));
                     }
                 }
             }
@@ -596,7 +596,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 {
                     if (value)
                     {
-                        m_eventAggregator.GetEvent<PlateRunModeChangedEvent>().Publish(new KeyValuePair<string, PlateRunMode>(Key, PlateRunMode.RunRawDataPlots));
+                        m_eventAggregator.GetEvent<PlateRunModeChangedEvent>().Publish(new KeyValuePair<string, PlateRunMode>(Key, PlateRunMode.RawDataPlots));
                     }
                 }
             }
@@ -740,7 +740,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 {
                     if (value)
                     {
-                        m_eventAggregator.GetEvent<AnalysisSelectionModeChangedEvent>().Publish(new KeyValuePair<string, AnalysisSelectionMode>(Key, AnalysisSelectionMode.AnalysisPlots));
+                        m_eventAggregator.GetEvent<AnalysisSelectionModeChangedEvent>().Publish(new KeyValuePair<string, AnalysisSelectionMode>(Key, AnalysisSelectionMode.Plots));
                     }
                 }
                 if (IsMultipleExperimentsType)
@@ -781,7 +781,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 {
                     if (value)
                     {
-                        m_eventAggregator.GetEvent<AnalysisSelectionModeChangedEvent>().Publish(new KeyValuePair<string, AnalysisSelectionMode>(Key, AnalysisSelectionMode.AnalysisTextReport));
+                        m_eventAggregator.GetEvent<AnalysisSelectionModeChangedEvent>().Publish(new KeyValuePair<string, AnalysisSelectionMode>(Key, AnalysisSelectionMode.TextReport));
                     }
                 }
             }
@@ -1015,7 +1015,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 {
                     // High resolution melt experiments and missing-data experiments never enable
                     // the results pages. A request to enable is turned into false.
-                    if (PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.HighResolutionMelt || (PlateRunScreenSetModel as SinglePlateRunScreenSetModel).ExperimentInfo.Experiment.IsMissingData)
+                    if (PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.HRM || (PlateRunScreenSetModel as SinglePlateRunScreenSetModel).ExperimentInfo.Experiment.IsMissingData)
                     {
                         if(value)
                             value = false;
@@ -2573,7 +2573,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 }
                 
                 bool containsInstrumentWarnings = false;
-                if (PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.HighResolutionMelt)
+                if (PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.HRM)
                 {
                     var hrmCalibrationWarningList = PlateRunScreenSetModel.AnalysisScreenModel.HRMCalibrationData;
                     // Calibration warnings count only when calibration data with at least one
@@ -2613,10 +2613,10 @@ namespace Agilent.AriaMx.Module.MainExperiment
         {
             switch (type)
             {
-                case ProtocolType.DNABindingDye:
+                case ProtocolType.QPCRdsDNABindingDye:
                     return Tuple.Create<string, string>(LocalizationManager.GetLocalizedString("QuantitativePCR"),
                         LocalizationManager.GetLocalizedString("DNABindingDye"));
-                case ProtocolType.FluorescenceProbe:
+                case ProtocolType.QPCRFluorescentProbe:
                     return Tuple.Create<string, string>(LocalizationManager.GetLocalizedString("QuantitativePCR"),
                         LocalizationManager.GetLocalizedString("FluorescenceProbe"));
                 case ProtocolType.ComparativeQuantitation:
@@ -2676,11 +2676,11 @@ namespace Agilent.AriaMx.Module.MainExperiment
             // Types not listed, such as user-defined, leave the current availability unchanged.
             switch (type)
             {
-                case ProtocolType.DNABindingDye:
-                case ProtocolType.FluorescenceProbe:
+                case ProtocolType.QPCRdsDNABindingDye:
+                case ProtocolType.QPCRFluorescentProbe:
                 case ProtocolType.ComparativeQuantitation:
                 case ProtocolType.AlleleDiscrimination:
-                case ProtocolType.HighResolutionMelt:
+                case ProtocolType.HRM:
                     IsThermalProfileAvailable = true;
                     break;
                 case ProtocolType.PlateRead:
@@ -2859,11 +2859,11 @@ namespace Agilent.AriaMx.Module.MainExperiment
             }
             else if (IsRunStatusSelected)
             {
-                HelpProvider.SetState(Pages.Run_Status);
+                HelpProvider.SetState(Pages.RunStatus);
             }
             else if (IsRunRawDataPlotsSelected)
             {
-                HelpProvider.SetState(Pages.Run_RawDataPlots);
+                HelpProvider.SetState(Pages.RunRawDataPlots);
             }
             else if (IsAnalysisCriteriaSelected)
             {

@@ -88,7 +88,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 var segment2 = new ThermalProfileProtocolSegment("", 40);
                 segment2.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(5, 95.0, CollectionType.One));
                 segment2.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(10, 60, CollectionType.None));
-                segment2.SegmentType = SegmentType.Cycling;          
+                segment2.SegmentType = SegmentType.Amplification;          
                 if (model != null)
                 {
                     model.Add(segment1);
@@ -128,7 +128,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 var segment1 = new ThermalProfileProtocolSegment(string.Empty, 1);
                 var plat1 = new ThermalProfileProtocolPlateau(10, 25) { CollectionType = CollectionType.None };
                 segment1.AddPlateauAndRamp(plat1);
-                segment1.SegmentType = SegmentType.Cycling;
+                segment1.SegmentType = SegmentType.Amplification;
 
                 if (model != null)
                 {
@@ -160,7 +160,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     ThermalProfileProtocolSegment segment2 = new ThermalProfileProtocolSegment("", 40);
                     segment2.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(5, 95.0, CollectionType.One));
                     segment2.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(10, 60, CollectionType.None));
-                    segment2.SegmentType = SegmentType.Cycling;
+                    segment2.SegmentType = SegmentType.Amplification;
                     if (model != null)
                     {
                         model.Add(segment1);
@@ -195,7 +195,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     ThermalProfileProtocolSegment segment1 = new ThermalProfileProtocolSegment(string.Empty, 1);
                     var plat1 = new ThermalProfileProtocolPlateau(10, 25) { CollectionType = CollectionType.None };
                     segment1.AddPlateauAndRamp(plat1);
-                    segment1.SegmentType = SegmentType.Cycling;
+                    segment1.SegmentType = SegmentType.Amplification;
                     if (model != null)
                     {
                        model.Add(segment1);
@@ -228,7 +228,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 var segment2 = new ThermalProfileProtocolSegment("", 40);
                 segment2.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(5, 95.0, CollectionType.One));
                 segment2.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(10, 60, CollectionType.None));
-                segment2.SegmentType = SegmentType.Cycling;          
+                segment2.SegmentType = SegmentType.Amplification;          
                 if (model != null)
                 {
                     model.Add(segment1);
@@ -263,7 +263,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 var segment1 = new ThermalProfileProtocolSegment(string.Empty, 1);
                 var plat1 = new ThermalProfileProtocolPlateau(10, 25) { CollectionType = CollectionType.None };
                 segment1.AddPlateauAndRamp(plat1);
-                segment1.SegmentType = SegmentType.Cycling;
+                segment1.SegmentType = SegmentType.Amplification;
 
                 if (model != null)
                 {

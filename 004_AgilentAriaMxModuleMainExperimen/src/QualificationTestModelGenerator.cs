@@ -49,7 +49,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
             amplification.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(0,15,60,CollectionType.SingleCollection));
             // Only the 60 degree plateau has SingleCollection, so a reading is taken once per
             // cycle, giving 40 readings in all.
-            amplification.SegmentType = SegmentType.Cycling;
+            amplification.SegmentType = SegmentType.Amplification;
 
             // Add segments to the model
             model.Add(hotStart);
@@ -100,7 +100,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
                     // Standard quantities below are in copies.
                     singlePlateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.Unit =
-                        DyeQuantityUnits.Copies;
+                        DyeQuantityUnits.copies;
                     model.ReferenceDye = "ROX";
                     // Create the well content.
                     for (int well = 0; well < model.RowCount * model.ColumnCount; well++)
@@ -211,7 +211,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
                 // Create and add plateau number 2 to the segment
                 amplification.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(15, 60, CollectionType.SingleCollection));
-                amplification.SegmentType = SegmentType.Cycling;
+                amplification.SegmentType = SegmentType.Amplification;
 
                 // Add segments to the model
                 thermalProfileProtocolModel.Add(hotStart);

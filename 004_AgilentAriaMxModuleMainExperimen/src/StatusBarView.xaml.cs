@@ -57,7 +57,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     (
                         LocalizationManager.GetLocalizedString("UnableSendEmailMessage"),
                         LocalizationManager.Title,
-                        MessageBoxCustomButton.Ok,
+                        MessageBoxCustomButton.OK,
                         MessageBoxCustomIcon.Warning
                     );
                     return;
@@ -86,7 +86,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 (
                     LocalizationManager.GetLocalizedString("UnableSendEmailMessage"),
                     LocalizationManager.Title,
-                    MessageBoxCustomButton.Ok,
+                    MessageBoxCustomButton.OK,
                     MessageBoxCustomIcon.Warning
                 );
             }

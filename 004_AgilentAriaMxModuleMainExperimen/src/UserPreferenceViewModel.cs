@@ -5,13 +5,9 @@ using System.IO;
 using System.Windows.Input;
 
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.Infrastructure.Event;
 using Agilent.AriaMx.Localization;
-using Agilent.AriaMx.Infrastructure.PlatePreparation;
 using Agilent.AriaMx.Util;
 using Agilent.AriaMx.Model.Analysis;
-using Agilent.AriaMx.Infrastructure.StorageServices;
-using Agilent.AriaMx.Infrastructure.StorageServices.Events;
 using Agilent.AriaMx.CommonControls;
 
 using Microsoft.Practices.ServiceLocation;
@@ -1089,7 +1085,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         {
                             if (file == TextOnComboBox)
                             {
-                                m_messageDialogViewModel = ShowMessageBoxFunc(string.Format(LocalizationManager.DeleteTemplateQuestion, file), MessageBoxCustomButton.OKCancel, MessageBoxCustomIcon.Delete);
+                                m_messageDialogViewModel = ShowMessageBoxFunc(string.Format(LocalizationManager.DeleteTemplateQuestion, file), MessageBoxCustomButton.OKCancel, MessageBoxCustomIcon.Warning);
 
                                 if (m_messageDialogViewModel.DialogResult == MessageBoxCustomResult.OK)
                                 {
@@ -1128,7 +1124,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     if (string.IsNullOrWhiteSpace(TextOnComboBox))
                     {
                         // Confirming with no template leaves no template selected.
-                        m_messageDialogViewModel = ShowMessageBoxFunc(LocalizationManager.TemplateIsNotSelected, MessageBoxCustomButton.YesNo, MessageBoxCustomIcon.Delete);
+                        m_messageDialogViewModel = ShowMessageBoxFunc(LocalizationManager.TemplateIsNotSelected, MessageBoxCustomButton.YesNo, MessageBoxCustomIcon.Warning);
                         if (m_messageDialogViewModel.DialogResult == MessageBoxCustomResult.Yes)
                         {
                             UpdateTemplateListFile(string.Empty);
@@ -1150,7 +1146,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         {
                             // Text that names no saved template must first be added with the add
                             // button.
-                            ShowMessageBoxFunc(LocalizationManager.ChangesMadeOnTemplate, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Delete);
+                            ShowMessageBoxFunc(LocalizationManager.ChangesMadeOnTemplate, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Warning);
                         }
                     }
                 }

@@ -80,7 +80,16 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
         GenerateReport = 6,
         ExportData = 7,
         None = 8,
-        ExperimentScreen = 9
+        ExperimentScreen = 9,
+        Unknown,
+        Analysis_AnalysisCriteria,
+        ExportData_Results,
+        Instrument_PlateSetup,
+        Instrument_ThermalProfile,
+        Run_Status,
+        Analysis_GraphicalDisplays,
+        GenerateReport_Results,
+        Run_RawDataPlots
     };
 
     /// <summary>
@@ -105,7 +114,11 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
         NotStarted,
         PostRun,
         Failure,
-        QueuedForRun
+        QueuedForRun,
+        Aborted,
+        Cancelled,
+        Normal,
+        NotRunning
     }
 
     public enum SpecificWellType
@@ -115,7 +128,8 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
         Calibrator = 2,
         AlleleMixed = 3,
         NO_RT = 4,
-        UserDefined = 5
+        UserDefined = 5,
+        Unknown
     }
 
     /// <summary>

@@ -62,7 +62,12 @@ namespace Agilent.AriaMx.Configuration
         /// <summary>
         /// quantification without the dummy (placeholder) wells
         /// </summary>
-        QuantificationWithoutDummy
+        QuantificationWithoutDummy,
+
+        /// <summary>
+        /// group analysis by the data of each well
+        /// </summary>
+        WellData
     }
 
 
@@ -631,7 +636,271 @@ namespace Agilent.AriaMx.Configuration
         /// Quantitative PCR, two steps
         /// </summary>
         [global::System.ComponentModel.Description("Quantitative PCR 2 Step")]
-        QuantitativePCR2Step
+        QuantitativePCR2Step,
+
+        /// <summary>
+        /// Protocol type AD FMProbe, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("AD FMProbe")]
+        AD_FMProbe,
+
+        /// <summary>
+        /// Protocol type AFTASsay, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("AFTASsay")]
+        AFTASsay,
+
+        /// <summary>
+        /// Protocol type ALLELE DISCRIMINATION FLUORESCENCE PROBE 10, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("ALLELE DISCRIMINATION FLUORESCENCE PROBE 10")]
+        ALLELE_DISCRIMINATION_FLUORESCENCE_PROBE_10,
+
+        /// <summary>
+        /// Protocol type Allele, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Allele")]
+        Allele,
+
+        /// <summary>
+        /// Protocol type Allele Discrimination Fluorescence Probe User Def, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Allele Discrimination Fluorescence Probe User Def")]
+        AlleleDiscriminationFluorescenceProbeUserDef,
+
+        /// <summary>
+        /// Protocol type Allele Discrimination Genotyping, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Allele Discrimination Genotyping")]
+        AlleleDiscriminationGenotyping,
+
+        /// <summary>
+        /// Protocol type Allele Discrimination No Probe, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Allele Discrimination No Probe")]
+        AlleleDiscriminationNoProbe,
+
+        /// <summary>
+        /// Protocol type Allele Plate, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Allele Plate")]
+        AllelePlate,
+
+        /// <summary>
+        /// Protocol type Allele Fluorescent Probe, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Allele Fluorescent Probe")]
+        Allele_Fluorescent_Probe,
+
+        /// <summary>
+        /// Protocol type Allelic Discriminntion Fluorescent Probe, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Allelic Discriminntion Fluorescent Probe")]
+        AllelicDiscriminntionFluorescentProbe,
+
+        /// <summary>
+        /// Protocol type Any Protocol Type, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Any Protocol Type")]
+        AnyProtocolType,
+
+        /// <summary>
+        /// Protocol type Bin Dye With HRM, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Bin Dye With HRM")]
+        BinDyeWithHRM,
+
+        /// <summary>
+        /// Protocol type CNVFluorescence Probe, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("CNVFluorescence Probe")]
+        CNVFluorescenceProbe,
+
+        /// <summary>
+        /// Protocol type Cell Cycle Assay, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Cell Cycle Assay")]
+        CellCycleAssay,
+
+        /// <summary>
+        /// Protocol type Classic, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Classic")]
+        Classic,
+
+        /// <summary>
+        /// Protocol type Dissociation, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Dissociation")]
+        Dissociation,
+
+        /// <summary>
+        /// Protocol type End Point Analysis, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("End Point Analysis")]
+        EndPointAnalysis,
+
+        /// <summary>
+        /// Protocol type FMProbe, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("FMProbe")]
+        FMProbe,
+
+        /// <summary>
+        /// Protocol type Gene Scan, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Gene Scan")]
+        GeneScan,
+
+        /// <summary>
+        /// Protocol type General Purpose, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("General Purpose")]
+        GeneralPurpose,
+
+        /// <summary>
+        /// Protocol type HCPProtocol, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("HCPProtocol")]
+        HCPProtocol,
+
+        /// <summary>
+        /// Protocol type Melt Curve Allele Discrimination, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Melt Curve Allele Discrimination")]
+        MeltCurveAlleleDiscrimination,
+
+        /// <summary>
+        /// Protocol type Melt Curve HRM, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Melt Curve HRM")]
+        MeltCurveHRM,
+
+        /// <summary>
+        /// Protocol type Multi Melt Run Protocol, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Multi Melt Run Protocol")]
+        MultiMeltRunProtocol,
+
+        /// <summary>
+        /// Protocol type Network Test Run, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Network Test Run")]
+        NetworkTestRun,
+
+        /// <summary>
+        /// Protocol type No Amplif No Melt High Res Melt Protocol, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("No Amplif No Melt High Res Melt Protocol")]
+        NoAmplifNoMeltHighResMeltProtocol,
+
+        /// <summary>
+        /// Protocol type No Amplification Data, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("No Amplification Data")]
+        NoAmplificationData,
+
+        /// <summary>
+        /// Protocol type Post Read High Resolution Melt, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Post Read High Resolution Melt")]
+        PostReadHighResolutionMelt,
+
+        /// <summary>
+        /// Protocol type QPCR, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("QPCR")]
+        QPCR,
+
+        /// <summary>
+        /// Protocol type QUANTIFICATION 7, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("QUANTIFICATION 7")]
+        QUANTIFICATION_7,
+
+        /// <summary>
+        /// Protocol type QUANTITATION STANDARD 0, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("QUANTITATION STANDARD 0")]
+        QUANTITATION_STANDARD_0,
+
+        /// <summary>
+        /// Protocol type Qualification, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Qualification")]
+        Qualification,
+
+        /// <summary>
+        /// Protocol type Qualification Test, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Qualification Test")]
+        QualificationTest,
+
+        /// <summary>
+        /// Protocol type Qualification Test, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Qualification Test")]
+        Qualification_Test,
+
+        /// <summary>
+        /// Protocol type Quantitation, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Quantitation")]
+        Quantitation,
+
+        /// <summary>
+        /// Protocol type SNPTyping, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("SNPTyping")]
+        SNPTyping,
+
+        /// <summary>
+        /// Protocol type SQ, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("SQ")]
+        SQ,
+
+        /// <summary>
+        /// Protocol type Std Curve, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Std Curve")]
+        StdCurve,
+
+        /// <summary>
+        /// Protocol type Tm Genotyping, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Tm Genotyping")]
+        TmGenotyping,
+
+        /// <summary>
+        /// Protocol type Unassigned, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Unassigned")]
+        Unassigned,
+
+        /// <summary>
+        /// Protocol type Unknown, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Unknown")]
+        Unknown,
+
+        /// <summary>
+        /// Protocol type Unused, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Unused")]
+        Unused,
+
+        /// <summary>
+        /// Protocol type Variant Calling, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Variant Calling")]
+        VariantCalling,
+
+        /// <summary>
+        /// Protocol type q PCR, as the experiment code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("q PCR")]
+        qPCR
     }
 
     #endregion

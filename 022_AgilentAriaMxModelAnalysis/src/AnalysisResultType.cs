@@ -16,6 +16,18 @@ namespace Agilent.AriaMx.Model.Analysis
         AdaptiveBaselineCorrectionAnalysisResult,
         DifferencePlotsResult,
         TextReportAnalysisResult,
-        FinalCallAnalysisResult
+        FinalCallAnalysisResult,
+        TmProductPlot,
+        CtD,
+        CurveResult,
+        FeatureExtraction,
+        AmpQSBatch,
+        CQ,
+        ExternalGlobalThresholding,
+        ExternalManualThresholding,
+        FluorescenceAnalysisResults,
+        MeltBatch,
+        QuantAnalysisResult,
+        Std
     }
 }

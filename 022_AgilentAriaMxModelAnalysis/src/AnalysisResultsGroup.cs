@@ -9,6 +9,7 @@ namespace Agilent.AriaMx.Model.Analysis
         ScatterPlot,
         RelativeQuantityAndErrorBars,
         MeltCurveAndDifferencePlots,
-        TextReport
+        TextReport,
+        Global
     }
 }

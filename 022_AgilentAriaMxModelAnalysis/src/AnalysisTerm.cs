@@ -79,6 +79,12 @@ namespace Agilent.AriaMx.Model.Analysis
          NrcnMinusScatterPoint,
          DrcnPlusScatterPoint,
          DrcnMinusScatterPoint,
-         RatioOfRatiosScatterPoint
+         RatioOfRatiosScatterPoint,
+         Raw,
+         ChangePoint,
+         ComparativeCT,
+         Normalized,
+         Regulatory,
+         RegulatoryNormalized
     }
 }

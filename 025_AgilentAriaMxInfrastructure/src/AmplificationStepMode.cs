@@ -7,6 +7,8 @@ namespace Agilent.AriaMx.Infrastructure
         /// </summary>
         None = 0,
         TwoSteps = 1,
-        ThreeSteps = 2
+        ThreeSteps = 2,
+        AnnealingAndExtension,
+        AnnealingWithAcquisitionAndExtension
     }
 }

@@ -331,7 +331,8 @@ namespace Agilent.AriaMx.Infrastructure
         /// <summary>
         /// As 2, it is also the value of a cast from 2.
         /// </summary>
-        ImportFromLimsDataFile
+        ImportFromLimsDataFile,
+        AddExperiment_CreateNewProject
     }
 
     /// <summary>

@@ -13,6 +13,17 @@ namespace Agilent.AriaMx.Infrastructure
         Running,
         New,
         SavedAs,
-        Reserved = 2
+        Reserved = 2,
+        NoStatus = 8,
+        Draft,
+        NotCompleted,
+        SetupBeingEdited,
+        UnderProcessing,
+        Completed,
+        DataReviewRequired,
+        Default,
+        Loaded,
+        Ongoing,
+        SetupCompleted
     }
 }

@@ -12,6 +12,7 @@ namespace Agilent.AriaMx.Infrastructure
         SendConfiguration,
         OperationalTest,
         Instrument,
-        RunTest
+        RunTest,
+        Connect
     }
 }

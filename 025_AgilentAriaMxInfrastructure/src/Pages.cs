@@ -30,6 +30,15 @@ namespace Agilent.AriaMx.Infrastructure
         Preferences,
         IQOQPQ,
         AnalysisTermSetting,
-        LoginPage
+        LoginPage,
+        BaselineCorrectionSettings,
+        ExpSetup_PlateSetup,
+        ExpSetup_ThermalProfileSetup,
+        GettingStartedMEAPage,
+        NewExperimentTab,
+        Result_AnalysisCriteria,
+        Result_ExportData,
+        Result_GenerateReport,
+        Result_GraphicalDisplays
     }
 }

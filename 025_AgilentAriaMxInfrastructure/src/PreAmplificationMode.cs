@@ -14,5 +14,10 @@ namespace Agilent.AriaMx.Infrastructure
         HotStart,
         UDGWithHotStart,
         RTWithHotStart,
+        AnnealingAndInitialDenaturation,
+        AnnealingAndInitialDenaturationWithCollection,
+        Extension,
+        ExtensionUsingExternalPrimer,
+        ExtensionUsingExternalPrimerWithCollection
     }
 }

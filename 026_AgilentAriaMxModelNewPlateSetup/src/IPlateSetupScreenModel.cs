@@ -18,5 +18,5 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
     /// <summary>
     /// Values are explicit, so reordering the members does not change their integer meaning.
     /// </summary>
-    public enum ScreenMode { Classic = 0, QuickStart = 1, Wizard = 2 }
+    public enum ScreenMode { Classic = 0, QuickStart = 1, Wizard = 2, Design, Edit, QpcrPlateSetup, View }
 }

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.ComponentModel.Composition;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.CommonControls;
-using Agilent.AriaMx.UtilExt;
 using Agilent.AriaMx.Localization;
 
 namespace Agilent.AriaMx.Module.MainExperiment.Views

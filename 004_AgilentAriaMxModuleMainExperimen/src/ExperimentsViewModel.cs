@@ -1,0 +1,349 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel.Composition;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Input;
+using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.Prism.ViewModel;
+using Microsoft.Practices.ServiceLocation;
+using Agilent.AriaMx.Infrastructure;
+using Agilent.AriaMx.Infrastructure.AuditTrailServices;
+using Agilent.AriaMx.Infrastructure.Model;
+using Agilent.AriaMx.Module.ImportFromLimsFile;
+using Agilent.AriaMx.Module.MainExperiment.Events;
+using Agilent.AriaMx.Module.MainMenu;
+using Agilent.AriaMx.Storage;
+
+namespace Agilent.AriaMx.Module.MainExperiment
+{
+    /// <summary>
+    /// View model of the experiment tabs (the main content): adds and removes the tabs and hands the
+    /// menu's new, open and save requests and dialogs to the experiment they are meant for.
+    /// </summary>
+    [Export]
+    public class ExperimentsViewModel : NotificationObject
+    {
+        private readonly IEventAggregator m_eventAggregator;
+        private ExperimentViewModel m_selectedExperiment;
+        private Notification m_newNotification;
+        private bool m_isHomePageVisible;
+        private bool m_isNotificationDialogVisible;
+        private bool m_isNotificationPanelStaysOpen;
+        private bool m_isNewNotification;
+        private string m_fileToImportAfterLogin;
+
+        /// <summary>
+        /// Subscribes the menu's experiment and dialog events.
+        /// </summary>
+        [ImportingConstructor]
+        public ExperimentsViewModel(IEventAggregator eventAggregator, IExperimentService experimentService, IExperimentsContainer experimentsContainer)
+        {
+            m_eventAggregator = eventAggregator;
+            ExperimentService = experimentService as IExtendedExperimentService;
+            ExperimentsContainer = experimentsContainer as IExtendedExperimentContainer;
+            Experiments = new ObservableCollection<ExperimentViewModel>();
+
+            AddExperimentCommand = new RelayCommand(n => AddExperiment(), n => ExperimentService.Count < ExperimentService.MaxExperiments);
+            OpenHomePageCommand = new RelayCommand(n => IsHomePageVisible = true);
+            CloseHomePageCommand = new RelayCommand(n => IsHomePageVisible = false);
+
+            m_eventAggregator.GetEvent<CloseHomePageEvent>().Subscribe(n => IsHomePageVisible = false, ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<NotificationEvent>().Subscribe(n => { NewNotification = n; IsNewNotification = true; }, ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<AddRemoveExperimentEvent>().Subscribe(OnAddRemoveExperiment, ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<CreateNewExperimentEvent>().Subscribe(n => CreateNewExperiment(GetExperiment(n.Key), n.Value), ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<OpenRecentExperimentEvent>().Subscribe(n => OpenExperiment(GetExperiment(n.Key), n.Value), ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<SaveExperimentEvent>().Subscribe(n => SaveExperiment(GetExperiment(n.Key), n.Value, false), ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<SaveTemplateEvent>().Subscribe(n => SaveExperiment(GetExperiment(n.Key), n.Value, true), ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<OpenInstrumentConnectionEvent>().Subscribe(n => OpenInstrumentExplorerAction(n), ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<OpenOpticsConfigurationEvent>().Subscribe(n => OpenOpticsConfigurationAction(), ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<OpenPreferenceEvent>().Subscribe(n => OpenPreferenceAction(), ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<OpenDragFileEvent>().Subscribe(n => DropFilesAction(n), ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<OpenQualificationDialogEvent>().Subscribe(n => OpenQualificationAction(), ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<OpenAnalysisTermSetEvent>().Subscribe(n => OpenAnalysisTermSettingAction(), ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<ConvertExperimentTypeEvent>().Subscribe(n => GetExperiment(n.Key).ConvertExperimentType(n.Value.NewProtocolType, n.Value.IsTriggerFromMainMenu), ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<ImportExperimentFromLimsFileEvent>().Subscribe(n => GetExperiment(n.Key).LoadExperimentFromLimsDataImporting(n.Value), ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<UserLoginEvent>().Subscribe(n => LoadFileAfterLogin(), ThreadOption.UIThread, true);
+        }
+
+        #region Properties
+
+        public IExtendedExperimentService ExperimentService { get; private set; }
+
+        public IExtendedExperimentContainer ExperimentsContainer { get; private set; }
+
+        public ObservableCollection<ExperimentViewModel> Experiments { get; private set; }
+
+        public ExperimentViewModel SelectedExperiment
+        {
+            get
+            {
+                return m_selectedExperiment;
+            }
+            set
+            {
+                m_selectedExperiment = value;
+                if (value != null)
+                {
+                    ExperimentService.SelectedExperimentKey = value.Key;
+                    ExperimentService.SelectedExperimentName = value.DisplayName;
+                }
+                RaisePropertyChanged(() => SelectedExperiment);
+            }
+        }
+
+        public Notification NewNotification
+        {
+            get { return m_newNotification; }
+            set { m_newNotification = value; RaisePropertyChanged(() => NewNotification); }
+        }
+
+        public bool IsHomePageVisible
+        {
+            get { return m_isHomePageVisible; }
+            set { m_isHomePageVisible = value; RaisePropertyChanged(() => IsHomePageVisible); }
+        }
+
+        public bool IsNotificationDialogVisible
+        {
+            get { return m_isNotificationDialogVisible; }
+            set { m_isNotificationDialogVisible = value; RaisePropertyChanged(() => IsNotificationDialogVisible); }
+        }
+
+        public bool IsNotificationPanelStaysOpen
+        {
+            get { return m_isNotificationPanelStaysOpen; }
+            set { m_isNotificationPanelStaysOpen = value; RaisePropertyChanged(() => IsNotificationPanelStaysOpen); }
+        }
+
+        public bool IsNewNotification
+        {
+            get { return m_isNewNotification; }
+            set { m_isNewNotification = value; RaisePropertyChanged(() => IsNewNotification); }
+        }
+
+        public bool IsOpenExperimentFromCommandArgs { get; set; }
+
+        public ICommand AddExperimentCommand { get; private set; }
+
+        public ICommand OpenHomePageCommand { get; private set; }
+
+        public ICommand CloseHomePageCommand { get; private set; }
+
+        /// <summary>
+        /// The view's dialogs and tab arrangement, set by the Experiments view.
+        /// </summary>
+        public Action<InstrumentExplorerMode> OpenInstrumentExplorerAction { get; set; }
+
+        public Action OpenOpticsConfigurationAction { get; set; }
+
+        public Action OpenPreferenceAction { get; set; }
+
+        public Action OpenQualificationAction { get; set; }
+
+        public Action OpenAnalysisTermSettingAction { get; set; }
+
+        public Action<DragEventArgs> DropFilesAction { get; set; }
+
+        public Action<int> SelectedExperimentChangedAction { get; set; }
+
+        public Action<string> AddExperimentAction { get; set; }
+
+        public Action<string> CloseExperimentAction { get; set; }
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// Opens an experiment file in the selected tab when it is still empty, else in a new tab.
+        /// </summary>
+        public void LoadExperimentFile(string filename)
+        {
+            ExperimentViewModel experiment = SelectedExperiment;
+            if (experiment == null || !experiment.HideBody)
+            {
+                experiment = AddExperiment();
+            }
+            if (experiment != null)
+            {
+                OpenExperiment(experiment, new ExperimentFileInfo(filename));
+            }
+        }
+
+        /// <summary>
+        /// Keeps the command-line file until the user has logged in (compliance mode).
+        /// </summary>
+        public void ImportFileAfterLoginInComplianceMode(string filename)
+        {
+            m_fileToImportAfterLogin = filename;
+        }
+
+        private void LoadFileAfterLogin()
+        {
+            if (!string.IsNullOrEmpty(m_fileToImportAfterLogin))
+            {
+                string filename = m_fileToImportAfterLogin;
+                m_fileToImportAfterLogin = null;
+                LoadExperimentFile(filename);
+            }
+        }
+
+        /// <summary>
+        /// Adds an empty experiment tab (showing the getting-started panel) and selects it.
+        /// </summary>
+        private ExperimentViewModel AddExperiment()
+        {
+            if (ExperimentService.Count >= ExperimentService.MaxExperiments)
+            {
+                return null;
+            }
+
+            ExperimentService.Counter++;
+            ExperimentService.Count++;
+            var experiment = ServiceLocator.Current.GetInstance<ExperimentViewModel>();
+            experiment.Key = ExperimentService.Counter.ToString();
+            experiment.DisplayName = ExperimentService.DefaultName;
+            experiment.ExperimentService = ExperimentService;
+            experiment.ExperimentsContainers = ExperimentsContainer;
+            experiment.EventAggregator = m_eventAggregator;
+            experiment.StorageManager = ServiceLocator.Current.GetInstance<IStorage>();
+            if (ApplicationConfigurations.InComplianceMode)
+            {
+                experiment.AuditTrailService = ServiceLocator.Current.GetInstance<IAuditTrailService>();
+            }
+            experiment.RequestClose += Experiment_RequestClose;
+
+            SelectedExperiment = experiment;
+            Experiments.Add(experiment);
+            if (AddExperimentAction != null)
+            {
+                AddExperimentAction(experiment.Key);
+            }
+            if (SelectedExperimentChangedAction != null)
+            {
+                SelectedExperimentChangedAction(Experiments.IndexOf(experiment));
+            }
+            return experiment;
+        }
+
+        private void Experiment_RequestClose(object sender, EventArgs e)
+        {
+            var experiment = (ExperimentViewModel)sender;
+            experiment.RequestClose -= Experiment_RequestClose;
+            ExperimentService.Count--;
+            Experiments.Remove(experiment);
+            if (CloseExperimentAction != null)
+            {
+                CloseExperimentAction(experiment.Key);
+            }
+            SelectedExperiment = Experiments.LastOrDefault();
+            if (SelectedExperimentChangedAction != null && SelectedExperiment != null)
+            {
+                SelectedExperimentChangedAction(Experiments.Count - 1);
+            }
+        }
+
+        private void OnAddRemoveExperiment(ExperimentAction action)
+        {
+            if (action == ExperimentAction.Remove)
+            {
+                if (SelectedExperiment != null)
+                {
+                    SelectedExperiment.CloseCommand.Execute(null);
+                }
+            }
+            else
+            {
+                AddExperiment();
+            }
+        }
+
+        private ExperimentViewModel GetExperiment(string key)
+        {
+            return Experiments.FirstOrDefault(n => n.Key == key) ?? SelectedExperiment;
+        }
+
+        private void CreateNewExperiment(ExperimentViewModel experiment, NewExperimentOptions options)
+        {
+            if (experiment == null || options == null)
+            {
+                return;
+            }
+
+            if (!string.IsNullOrEmpty(options.ExperimentName))
+            {
+                experiment.DisplayName = options.ExperimentName;
+            }
+            if (options is NewMultipleExperimentsOptions)
+            {
+                experiment.GenerateNewMultipleExperiment((NewMultipleExperimentsOptions)options);
+            }
+            else if (options is AdvancedExperimentOptions)
+            {
+                experiment.GenerateNewExperiment((AdvancedExperimentOptions)options);
+            }
+            else
+            {
+                experiment.GenerateNewExperiment(options.ExperimentType);
+            }
+            experiment.HideBody = false;
+        }
+
+        private void OpenExperiment(ExperimentViewModel experiment, ExperimentFileInfo fileInfo)
+        {
+            if (experiment == null || fileInfo == null)
+            {
+                return;
+            }
+
+            var complianceInfo = fileInfo as ComplianceExperimentInfo;
+            if (complianceInfo != null && !fileInfo.ComplainceModeOperationsOnFileSystem)
+            {
+                experiment.LoadExperimentFromDatabase(complianceInfo);
+            }
+            else
+            {
+                bool isTemplate = string.Compare(Path.GetExtension(fileInfo.FullPath), StorageData.TEMPLATE_EXT, true) == 0;
+                if (!experiment.LoadExperiment(fileInfo.FullPath, isTemplate, false, null, fileInfo.StopPostRunExperimentLoading))
+                {
+                    return;
+                }
+            }
+            experiment.HideBody = false;
+        }
+
+        private void SaveExperiment(ExperimentViewModel experiment, ExperimentFileInfo fileInfo, bool isTemplate)
+        {
+            if (experiment == null || fileInfo == null)
+            {
+                return;
+            }
+
+            var complianceInfo = fileInfo as ComplianceExperimentInfo;
+            if (complianceInfo != null)
+            {
+                if (isTemplate)
+                {
+                    experiment.SaveTemplateInDatabase(complianceInfo, experiment.Key);
+                }
+                else
+                {
+                    experiment.SaveExperimentInDatabase(complianceInfo, experiment.Key);
+                }
+            }
+            else if (isTemplate)
+            {
+                experiment.SaveTemplate(fileInfo.FullPath);
+            }
+            else
+            {
+                experiment.SaveExperiment(fileInfo.FullPath);
+            }
+        }
+
+        #endregion
+    }
+}
