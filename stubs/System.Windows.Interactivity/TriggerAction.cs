@@ -7,50 +7,8 @@ namespace System.Windows.Interactivity
     /// <summary>
     /// An action that a trigger invokes on the trigger's element.
     /// </summary>
-    public abstract class TriggerAction : Freezable
+    public abstract class TriggerAction : AttachedObject
     {
-        private DependencyObject m_associatedObject;
-
-        /// <summary>
-        /// The element the action is attached to, or null.
-        /// </summary>
-        protected DependencyObject AssociatedObject
-        {
-            get { return m_associatedObject; }
-        }
-
-        /// <summary>
-        /// Attaches the action to the element.
-        /// </summary>
-        public void Attach(DependencyObject obj)
-        {
-            m_associatedObject = obj;
-            OnAttached();
-        }
-
-        /// <summary>
-        /// Detaches the action.
-        /// </summary>
-        public void Detach()
-        {
-            OnDetaching();
-            m_associatedObject = null;
-        }
-
-        /// <summary>
-        /// Called after the action is attached.
-        /// </summary>
-        protected virtual void OnAttached()
-        {
-        }
-
-        /// <summary>
-        /// Called before the action is detached.
-        /// </summary>
-        protected virtual void OnDetaching()
-        {
-        }
-
         /// <summary>
         /// Does the action's work.
         /// </summary>
@@ -61,18 +19,10 @@ namespace System.Windows.Interactivity
         /// </summary>
         internal void CallInvoke(object parameter)
         {
-            if (m_associatedObject != null)
+            if (AssociatedObject != null)
             {
                 Invoke(parameter);
             }
-        }
-
-        /// <summary>
-        /// Makes a new action of the same type, as freezables must.
-        /// </summary>
-        protected override Freezable CreateInstanceCore()
-        {
-            return (Freezable)Activator.CreateInstance(GetType());
         }
     }
 

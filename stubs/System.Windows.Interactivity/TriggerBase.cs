@@ -9,17 +9,16 @@ namespace System.Windows.Interactivity
     /// A trigger attached to one element; it invokes its actions when it fires.
     /// </summary>
     [ContentProperty("Actions")]
-    public abstract class TriggerBase : Freezable
+    public abstract class TriggerBase : AttachedObject
     {
-        private DependencyObject m_associatedObject;
         private readonly TriggerActionCollection m_actions = new TriggerActionCollection();
 
         /// <summary>
         /// The element the trigger is attached to, or null.
         /// </summary>
-        public DependencyObject AssociatedObject
+        public new DependencyObject AssociatedObject
         {
-            get { return m_associatedObject; }
+            get { return base.AssociatedObject; }
         }
 
         /// <summary>
@@ -33,35 +32,19 @@ namespace System.Windows.Interactivity
         /// <summary>
         /// Attaches the trigger and its actions to the element.
         /// </summary>
-        public void Attach(DependencyObject obj)
+        public override void Attach(DependencyObject obj)
         {
-            m_associatedObject = obj;
             m_actions.Attach(obj);
-            OnAttached();
+            base.Attach(obj);
         }
 
         /// <summary>
         /// Detaches the trigger and its actions.
         /// </summary>
-        public void Detach()
+        public override void Detach()
         {
-            OnDetaching();
+            base.Detach();
             m_actions.Detach();
-            m_associatedObject = null;
-        }
-
-        /// <summary>
-        /// Called after the trigger is attached.
-        /// </summary>
-        protected virtual void OnAttached()
-        {
-        }
-
-        /// <summary>
-        /// Called before the trigger is detached.
-        /// </summary>
-        protected virtual void OnDetaching()
-        {
         }
 
         /// <summary>
@@ -73,14 +56,6 @@ namespace System.Windows.Interactivity
             {
                 action.CallInvoke(parameter);
             }
-        }
-
-        /// <summary>
-        /// Makes a new trigger of the same type, as freezables must.
-        /// </summary>
-        protected override Freezable CreateInstanceCore()
-        {
-            return (Freezable)Activator.CreateInstance(GetType());
         }
     }
 }
