@@ -53,8 +53,8 @@ namespace Agilent.AriaMx.Module.Analysis
     /// start.
     /// </summary>
     [ShowByDefault(Plots.Endpoint)]
-    [ShowByDefault(Plots.AmplificationCurve)]
-    [ShowByDefault(Plots.DissociationCurve)]
+    [ShowByDefault(Plots.AmpPlots)]
+    [ShowByDefault(Plots.Melt_DerivativeCurve)]
     [ShowByDefault(Plots.HRM)]
     [ShowByDefault(Plots.DeltaRnVsPosition)]
     [ShowByDefault(Plots.HRMMaxStackSingleWell)]
@@ -75,10 +75,10 @@ namespace Agilent.AriaMx.Module.Analysis
     [ShowByDefault(Plots.HRMMaxStackSingleWell)]
     [ShowByDefault(Plots.FCPropagation)]
     [ShowByDefault(Plots.HRM)]
-    [ShowByDefault(Plots.AmplificationCurve)]
+    [ShowByDefault(Plots.AmpPlots)]
     [ReportColumnType(ColumnFieldType.StringMappedParameter)]
     [ShowByDefault(Plots.Endpoint)]
-    [ShowByDefault(Plots.DissociationCurve)]
+    [ShowByDefault(Plots.Melt_DerivativeCurve)]
     [ShowByDefault(Plots.DeltaRnVsPosition)]
     [Display("Name", 1, ShowByDefault = true, Width = 100D)]
     public new string PlateName
@@ -120,10 +120,10 @@ namespace Agilent.AriaMx.Module.Analysis
     [ReportColumnType(ColumnFieldType.Replicate)]
     [IncludeAll]
     [Display("Replicate", 1, ShowByDefault = true, Width = 100D)]
-    [ShowByDefault(Plots.DissociationCurve)]
+    [ShowByDefault(Plots.Melt_DerivativeCurve)]
     [ShowByDefault(Plots.FCPropagation)]
     [ShowByDefault(Plots.HRM)]
-    [ShowByDefault(Plots.AmplificationCurve)]
+    [ShowByDefault(Plots.AmpPlots)]
     [ShowByDefault(Plots.DeltaRnVsPosition)]
     [ShowByDefault(Plots.HRMMaxStackSingleWell)]
     public new int Replicate
@@ -138,10 +138,10 @@ namespace Agilent.AriaMx.Module.Analysis
     [ReportColumnType(ColumnFieldType.WellIndex)]
     [IncludeAll]
     [Display("Well", 2, ShowByDefault = true, Width = 70D)]
-    [ShowByDefault(Plots.DissociationCurve)]
+    [ShowByDefault(Plots.Melt_DerivativeCurve)]
     [ShowByDefault(Plots.FCPropagation)]
     [ShowByDefault(Plots.HRM)]
-    [ShowByDefault(Plots.AmplificationCurve)]
+    [ShowByDefault(Plots.AmpPlots)]
     [ShowByDefault(Plots.Endpoint)]
     [ShowByDefault(Plots.DeltaRnVsPosition)]
     public new string Well
@@ -155,10 +155,10 @@ namespace Agilent.AriaMx.Module.Analysis
     [ReportColumnType(ColumnFieldType.WellType)]
     [IncludeAll]
     [Display("Well Type", 3, ShowByDefault = true, Width = 100D)]
-    [ShowByDefault(Plots.DissociationCurve)]
+    [ShowByDefault(Plots.Melt_DerivativeCurve)]
     [ShowByDefault(Plots.FCPropagation)]
     [ShowByDefault(Plots.HRM)]
-    [ShowByDefault(Plots.AmplificationCurve)]
+    [ShowByDefault(Plots.AmpPlots)]
     [ShowByDefault(Plots.Endpoint)]
     [ShowByDefault(Plots.DeltaRnVsPosition)]
     [ShowByDefault(Plots.HRMMaxStackSingleWell)]
@@ -180,7 +180,7 @@ namespace Agilent.AriaMx.Module.Analysis
     [IncludeOnly(ProtocolType.HRMScreening)]
     [Display("Sample Name", 4, Width = 100)]
     [IncludeOnly(ProtocolType.SampleInWellEnd)]
-    [IncludeOnly(ProtocolType.Comparative)]
+    [IncludeOnly(ProtocolType.ComparativeQuantitation)]
     public new string SampleName
     {
       get
@@ -205,9 +205,9 @@ namespace Agilent.AriaMx.Module.Analysis
     [Display("Target", 7, ShowByDefault = true, Width = 70D)]
     [ShowByDefault(Plots.FCPropagation)]
     [ShowByDefault(Plots.HRM)]
-    [ShowByDefault(Plots.AmplificationCurve)]
+    [ShowByDefault(Plots.AmpPlots)]
     [ShowByDefault(Plots.Endpoint)]
-    [ShowByDefault(Plots.DissociationCurve)]
+    [ShowByDefault(Plots.Melt_DerivativeCurve)]
     [ShowByDefault(Plots.DeltaRnVsPosition)]
     [ShowByDefault(Plots.HRMMaxStackSingleWell)]
     public new string Target
@@ -231,7 +231,7 @@ namespace Agilent.AriaMx.Module.Analysis
     [IncludeOnly(ProtocolType.EvaGreenHRMCall)]
     [IncludeOnly(ProtocolType.EndPointHeterozygosityAssay)]
     [IncludeOnly(ProtocolType.AlleleDiscrimination)]
-    [IncludeOnly(ProtocolType.PresenceAbsence)]
+    [IncludeOnly(ProtocolType.Presence_Absence)]
     [IncludeOnly(ProtocolType.UserDefined)]
     [IncludeOnly(ProtocolType.QuantitativePlateRead)]
     [IncludeOnly(ProtocolType.CopyNumberVariation)]
@@ -394,7 +394,7 @@ namespace Agilent.AriaMx.Module.Analysis
     [IncludeOnly(ProtocolType.EvaGreenHRMCall)]
     [IncludeOnly(ProtocolType.EndPointHeterozygosityAssay)]
     [IncludeOnly(ProtocolType.AlleleDiscrimination)]
-    [IncludeOnly(ProtocolType.PresenceAbsence)]
+    [IncludeOnly(ProtocolType.Presence_Absence)]
     [IncludeOnly(ProtocolType.UserDefined)]
     [IncludeOnly(ProtocolType.QuantitativePlateRead)]
     [IncludeOnly(ProtocolType.CopyNumberVariation)]
@@ -420,7 +420,7 @@ namespace Agilent.AriaMx.Module.Analysis
     [IncludeOnly(ProtocolType.EvaGreenHRMCall)]
     [IncludeOnly(ProtocolType.EndPointHeterozygosityAssay)]
     [IncludeOnly(ProtocolType.AlleleDiscrimination)]
-    [IncludeOnly(ProtocolType.PresenceAbsence)]
+    [IncludeOnly(ProtocolType.Presence_Absence)]
     [IncludeOnly(ProtocolType.UserDefined)]
     [IncludeOnly(ProtocolType.QuantitativePlateRead)]
     [IncludeOnly(ProtocolType.CopyNumberVariation)]
@@ -446,7 +446,7 @@ namespace Agilent.AriaMx.Module.Analysis
     [IncludeOnly(ProtocolType.EvaGreenHRMCall)]
     [IncludeOnly(ProtocolType.EndPointHeterozygosityAssay)]
     [IncludeOnly(ProtocolType.AlleleDiscrimination)]
-    [IncludeOnly(ProtocolType.PresenceAbsence)]
+    [IncludeOnly(ProtocolType.Presence_Absence)]
     [IncludeOnly(ProtocolType.UserDefined)]
     [IncludeOnly(ProtocolType.QuantitativePlateRead)]
     [IncludeOnly(ProtocolType.CopyNumberVariation)]
@@ -468,7 +468,7 @@ namespace Agilent.AriaMx.Module.Analysis
     [ReportColumnType(ColumnFieldType.Ct)]
     [Exclude(ProtocolType.QualitativeMelt)]
     [Display("Cq (<term>)", 34, Width = 80)]
-    [ShowByDefault(Plots.DissociationCurve)]
+    [ShowByDefault(Plots.Melt_DerivativeCurve)]
     [IncludeOnly(ProtocolType.GeneExpressionContinuous)]
     public new double Ct
     {
@@ -540,7 +540,7 @@ namespace Agilent.AriaMx.Module.Analysis
     [Display("Quantity (<unit>)", 51, Width = 100)]
     [IncludeOnly(ProtocolType.StdCurve)]
     [IncludeOnly(ProtocolType.QualitativeEndPointQuant)]
-    [IncludeOnly(ProtocolType.Comparative)]
+    [IncludeOnly(ProtocolType.ComparativeQuantitation)]
     [IncludeOnly(ProtocolType.GeneExpressionContinuous)]
     [IncludeOnly(ProtocolType.SampleQuantitation)]
     public new double Quantity
@@ -559,7 +559,7 @@ namespace Agilent.AriaMx.Module.Analysis
     IncludeOnly(ProtocolType.StdCurve)]
     [IncludeOnly(ProtocolType.SampleQuantitation)]
     [IncludeOnly(ProtocolType.QualitativeEndPointQuant)]
-    [IncludeOnly(ProtocolType.Comparative)]
+    [IncludeOnly(ProtocolType.ComparativeQuantitation)]
     [IncludeOnly(ProtocolType.GeneExpressionContinuous)]
     public new double QuantityAverage
     {
@@ -571,7 +571,7 @@ namespace Agilent.AriaMx.Module.Analysis
      IncludeOnly(ProtocolType.StdCurve)]
     [IncludeOnly(ProtocolType.SampleQuantitation)]
     [IncludeOnly(ProtocolType.QualitativeEndPointQuant)]
-    [IncludeOnly(ProtocolType.Comparative)]
+    [IncludeOnly(ProtocolType.ComparativeQuantitation)]
     [IncludeOnly(ProtocolType.GeneExpressionContinuous)]
     public new double QuantitySD
     {
@@ -610,7 +610,7 @@ namespace Agilent.AriaMx.Module.Analysis
     [Display("R² (<term>)", 71, Width = 100)]
     [IncludeOnly(ProtocolType.StdCurve)]
     [IncludeOnly(ProtocolType.QualitativeEndPointQuant)]
-    [IncludeOnly(ProtocolType.Comparative)]
+    [IncludeOnly(ProtocolType.ComparativeQuantitation)]
     [IncludeOnly(ProtocolType.GeneExpressionContinuous)]
     public new double RSq
     {
@@ -624,7 +624,7 @@ namespace Agilent.AriaMx.Module.Analysis
     [Display("Slope (<term>)", 72, Width = 100)]
     [IncludeOnly(ProtocolType.StdCurve)]
     [IncludeOnly(ProtocolType.QualitativeEndPointQuant)]
-    [IncludeOnly(ProtocolType.Comparative)]
+    [IncludeOnly(ProtocolType.ComparativeQuantitation)]
     [IncludeOnly(ProtocolType.GeneExpressionContinuous)]
     public new double Slope
     {
@@ -647,7 +647,7 @@ namespace Agilent.AriaMx.Module.Analysis
     [Display("Efficiency (%)", 73, Width = 100)]
     [IncludeOnly(ProtocolType.StdCurve)]
     [IncludeOnly(ProtocolType.QualitativeEndPointQuant)]
-    [IncludeOnly(ProtocolType.Comparative)]
+    [IncludeOnly(ProtocolType.ComparativeQuantitation)]
     [IncludeOnly(ProtocolType.GeneExpressionContinuous)]
     public new double Efficiency
     {
@@ -684,7 +684,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
     [ReportColumnType(ColumnFieldType.DeltaDeltaCt)]
     [Display("∆∆Cq", 75, Width = 130)]
-    [IncludeOnly(ProtocolType.Comparative)]
+    [IncludeOnly(ProtocolType.ComparativeQuantitation)]
     public new double DeltaDeltaCt
     {
       // Derived from RQC instead of read from the base class: log2(1 / RQC). Example: RQC = 4
@@ -696,12 +696,12 @@ namespace Agilent.AriaMx.Module.Analysis
     #region Relative Quantification
 
     [ReportColumnType(ColumnFieldType.RQN)]
-    [IncludeOnly(ProtocolType.Comparative)]
+    [IncludeOnly(ProtocolType.ComparativeQuantitation)]
     [Display("Rel. Quant. to Norm. (<term>)", 81, Width = 130)]
     public new double RQN { get { return base.RQN; } }
 
     [ReportColumnType(ColumnFieldType.RQN_Avg)]
-    [IncludeOnly(ProtocolType.Comparative)]
+    [IncludeOnly(ProtocolType.ComparativeQuantitation)]
     [Display("Rel. Quant. to Norm. Avg. (<term>)", 82, Width = 130)]
     public new double RQN_Avg
     {
@@ -712,7 +712,7 @@ namespace Agilent.AriaMx.Module.Analysis
     /// Gives no Width, so the column uses Display's default width. RQN_Cv does the same.
     /// </summary>
     [ReportColumnType(ColumnFieldType.RQN_SD)]
-    [IncludeOnly(ProtocolType.Comparative)]
+    [IncludeOnly(ProtocolType.ComparativeQuantitation)]
     [Display("Rel. Quant. to Norm. SD (<term>)", 83)]
     public new double RQN_SD
     {
@@ -720,7 +720,7 @@ namespace Agilent.AriaMx.Module.Analysis
     }
 
     [ReportColumnType(ColumnFieldType.RQN_Cv)]
-    [IncludeOnly(ProtocolType.Comparative)]
+    [IncludeOnly(ProtocolType.ComparativeQuantitation)]
     [Display("Rel. Quant. to Norm. Cv(%) (<term>)", 84)]
     public new double RQN_Cv
     {
@@ -731,7 +731,7 @@ namespace Agilent.AriaMx.Module.Analysis
     /// RQC is also the input to DeltaDeltaCt, so any change to its value changes that column too.
     /// </summary>
     [ReportColumnType(ColumnFieldType.RQC)]
-    [IncludeOnly(ProtocolType.Comparative)]
+    [IncludeOnly(ProtocolType.ComparativeQuantitation)]
     [Display("Rel. Quant. to Cal.", 85, Width = 60)]
     [ShowByDefault(Plots.Endpoint)]
     public new double RQC
@@ -744,7 +744,7 @@ namespace Agilent.AriaMx.Module.Analysis
     /// DeltaDeltaCt.
     /// </summary>
     [ReportColumnType(ColumnFieldType.NoSci3)]
-    [IncludeOnly(ProtocolType.Comparative)]
+    [IncludeOnly(ProtocolType.ComparativeQuantitation)]
     [Display("Log Fold Change to Cal. (<term>)", 86, Width = 95)]
     public new double FoldChangeToCalibrator
     {
@@ -752,7 +752,7 @@ namespace Agilent.AriaMx.Module.Analysis
     }
 
     [ReportColumnType(ColumnFieldType.RQC_Avg)]
-    [IncludeOnly(ProtocolType.Comparative)]
+    [IncludeOnly(ProtocolType.ComparativeQuantitation)]
     [Display("Rel. Quant. to Cal. Avg. (<term>)", 87, Width = 130)]
     public new double RQC_Avg
     {
@@ -760,7 +760,7 @@ namespace Agilent.AriaMx.Module.Analysis
     }
 
     [ReportColumnType(ColumnFieldType.RQC_SD)]
-    [IncludeOnly(ProtocolType.Comparative)]
+    [IncludeOnly(ProtocolType.ComparativeQuantitation)]
     [Display("Rel. Quant. to Cal. SD (<term>)", 88, Width = 130)]
     public new double RQC_SD
     {
@@ -768,7 +768,7 @@ namespace Agilent.AriaMx.Module.Analysis
     }
 
     [ReportColumnType(ColumnFieldType.RQC_Cv)]
-    [IncludeOnly(ProtocolType.Comparative)]
+    [IncludeOnly(ProtocolType.ComparativeQuantitation)]
     [Display("Rel. Quant. to Cal. Cv(%) (<term>)", 89, Width = 130)]
     public new double RQC_Cv
     {
@@ -776,7 +776,7 @@ namespace Agilent.AriaMx.Module.Analysis
     }
 
     [ReportColumnType(ColumnFieldType.RQC_Avg_Minus_1)]
-    [IncludeOnly(ProtocolType.Comparative)]
+    [IncludeOnly(ProtocolType.ComparativeQuantitation)]
     [Display("Rel. Quant. to Cal. Avg. - 1 SEM (<term>)", 90, Width = 130)]
     public new double RQC_Avg_Minus_1
     {
@@ -784,7 +784,7 @@ namespace Agilent.AriaMx.Module.Analysis
     }
 
     [ReportColumnType(ColumnFieldType.RQC_Avg_Plus_1)]
-    [IncludeOnly(ProtocolType.Comparative)]
+    [IncludeOnly(ProtocolType.ComparativeQuantitation)]
     [Display("Rel. Quant. to Cal. Avg. + 1 SEM (<term>)", 91, Width = 130)]
     public new double RQC_Avg_Plus_1
     {
@@ -796,7 +796,7 @@ namespace Agilent.AriaMx.Module.Analysis
     /// together.
     /// </summary>
     [ReportColumnType(ColumnFieldType.RQC_Avg_Minus_1_Ct_SD)]
-    [IncludeOnly(ProtocolType.Comparative)]
+    [IncludeOnly(ProtocolType.ComparativeQuantitation)]
     [Display("Rel. Quant. to Cal. Avg. - 1 Cq SD (<term>)", 90, Width = 130)]
     public new double RQC_Avg_Minus_1_Ct_SD
     {
@@ -804,7 +804,7 @@ namespace Agilent.AriaMx.Module.Analysis
     }
 
     [ReportColumnType(ColumnFieldType.RQC_Avg_Plus_1_Ct_SD)]
-    [IncludeOnly(ProtocolType.Comparative)]
+    [IncludeOnly(ProtocolType.ComparativeQuantitation)]
     [Display("Rel. Quant. to Cal. Avg. + 1 Cq SD (<term>)", 91, Width = 130)]
     public new double RQC_Avg_Plus_1_Ct_SD
     {
@@ -846,9 +846,9 @@ namespace Agilent.AriaMx.Module.Analysis
     [ReportColumnType(ColumnFieldType.Tm1)]
     [ShowByDefault(Plots.FCPropagation)]
     [ShowByDefault(Plots.HRM)]
-    [ShowByDefault(Plots.AmplificationCurve)]
+    [ShowByDefault(Plots.AmpPlots)]
     [ShowByDefault(Plots.Endpoint)]
-    [ShowByDefault(Plots.DissociationCurve)]
+    [ShowByDefault(Plots.Melt_DerivativeCurve)]
     [ShowByDefault(Plots.DeltaRnVsPosition)]
     [ShowByDefault(Plots.HRMMaxStackSingleWell)]
     [IncludeAll]

@@ -900,7 +900,115 @@ namespace Agilent.AriaMx.Configuration
         /// Protocol type q PCR, as the experiment code names it
         /// </summary>
         [global::System.ComponentModel.Description("q PCR")]
-        qPCR
+        qPCR,
+
+        /// <summary>
+        /// Protocol type Copy Number Variation, as the analysis code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Copy Number Variation")]
+        CopyNumberVariation,
+
+        /// <summary>
+        /// Protocol type End Point Heterozygosity Assay, as the analysis code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("End Point Heterozygosity Assay")]
+        EndPointHeterozygosityAssay,
+
+        /// <summary>
+        /// Protocol type Eva Green HRMCall, as the analysis code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Eva Green HRMCall")]
+        EvaGreenHRMCall,
+
+        /// <summary>
+        /// Protocol type Eva Green HRMGenotyping, as the analysis code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Eva Green HRMGenotyping")]
+        EvaGreenHRMGenotyping,
+
+        /// <summary>
+        /// Protocol type Eva Green HRMScreening, as the analysis code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Eva Green HRMScreening")]
+        EvaGreenHRMScreening,
+
+        /// <summary>
+        /// Protocol type Gene Expression Continuous, as the analysis code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Gene Expression Continuous")]
+        GeneExpressionContinuous,
+
+        /// <summary>
+        /// Protocol type HRMCall, as the analysis code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("HRMCall")]
+        HRMCall,
+
+        /// <summary>
+        /// Protocol type HRMGenotype Indel, as the analysis code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("HRMGenotype Indel")]
+        HRMGenotypeIndel,
+
+        /// <summary>
+        /// Protocol type HRMGenotype SNP, as the analysis code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("HRMGenotype SNP")]
+        HRMGenotypeSNP,
+
+        /// <summary>
+        /// Protocol type HRMScreening, as the analysis code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("HRMScreening")]
+        HRMScreening,
+
+        /// <summary>
+        /// Protocol type Multiplex Quantitation, as the analysis code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Multiplex Quantitation")]
+        MultiplexQuantitation,
+
+        /// <summary>
+        /// Protocol type Mutation Detection, as the analysis code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Mutation Detection")]
+        MutationDetection,
+
+        /// <summary>
+        /// Protocol type Qualitative End Point, as the analysis code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Qualitative End Point")]
+        QualitativeEndPoint,
+
+        /// <summary>
+        /// Protocol type Qualitative End Point Quant, as the analysis code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Qualitative End Point Quant")]
+        QualitativeEndPointQuant,
+
+        /// <summary>
+        /// Protocol type Qualitative Melt, as the analysis code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Qualitative Melt")]
+        QualitativeMelt,
+
+        /// <summary>
+        /// Protocol type Quantitative Plate Read, as the analysis code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Quantitative Plate Read")]
+        QuantitativePlateRead,
+
+        /// <summary>
+        /// Protocol type Sample In Well End, as the analysis code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Sample In Well End")]
+        SampleInWellEnd,
+
+        /// <summary>
+        /// Protocol type Sample Quantitation, as the analysis code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Sample Quantitation")]
+        SampleQuantitation
     }
 
     #endregion

@@ -308,7 +308,55 @@ namespace Agilent.AriaMx.Infrastructure
         /// <summary>
         /// TemperatureStep value
         /// </summary>
-        TemperatureStep = 75
+        TemperatureStep = 75,
+        /// <summary>
+        /// Double Check NA value
+        /// </summary>
+        DoubleCheckNA = 76,
+        /// <summary>
+        /// Index value
+        /// </summary>
+        Index = 77,
+        /// <summary>
+        /// Int Check NA value
+        /// </summary>
+        IntCheckNA = 78,
+        /// <summary>
+        /// No Sci2 value
+        /// </summary>
+        NoSci2 = 79,
+        /// <summary>
+        /// No Sci3 value
+        /// </summary>
+        NoSci3 = 80,
+        /// <summary>
+        /// No Sci4 value
+        /// </summary>
+        NoSci4 = 81,
+        /// <summary>
+        /// String Mapped Parameter value
+        /// </summary>
+        StringMappedParameter = 82,
+        /// <summary>
+        /// Tagged String value
+        /// </summary>
+        TaggedString = 83,
+        /// <summary>
+        /// Very Simple String value
+        /// </summary>
+        VerySimpleString = 84,
+        /// <summary>
+        /// Very Simple String HTML value
+        /// </summary>
+        VerySimpleStringHTML = 85,
+        /// <summary>
+        /// Well Index value
+        /// </summary>
+        WellIndex = 86,
+        /// <summary>
+        /// Well Names value
+        /// </summary>
+        WellNames = 87
     }
 
     /// <summary>

@@ -79,7 +79,12 @@ namespace Agilent.AriaMx.ModelNew.Generic.ChartSetting
         None = 6,
         RDP = 7,
         PopulationDistribution = 8,
-        Amplification_Baseline_Corrected = 9
+        Amplification_Baseline_Corrected = 9,
+        Endpoint = 10,
+        DeltaRnVsPosition = 11,
+        FCPropagation = 12,
+        HRM = 13,
+        HRMMaxStackSingleWell = 14
     }
 
     /// <summary>
