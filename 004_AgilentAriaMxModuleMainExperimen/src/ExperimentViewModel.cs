@@ -662,7 +662,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
             m_changeWellNameToken = m_eventAggregator.GetEvent<ChangeWellNameEvent>().
                 Subscribe(wellInfo =>
                 {
-                    PopupWellIDInfo(wellInfo.Value);
+                    OnWellNameDisplayLabelChanged(wellInfo);
                 }, ThreadOption.UIThread, true, wellInfo =>
                 {
                     return this.Key == wellInfo.Key;
@@ -675,7 +675,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                m_eventAggregator.GetEvent<ExperimentRunStopEvent>().
                    Subscribe(experimentState =>
                    {
-                       if (LocalizationManager.runStop.Equals(experimentState.Value.ExperimentState.StateDescription))
+                       if (experimentState.Value == PlateRunState.Stopped || experimentState.Value == PlateRunState.Aborted)
                        {
                            AddNewExpBtnEnable();
                        }
@@ -694,12 +694,12 @@ namespace Agilent.AriaMx.Module.MainExperiment
                       // An auto-save state triggers a save to the event's folder; a run-completed
                       // state with no pending well changes instead reports an auto-save failure
                       // and then allows closing the tab.
-                      if (LocalizationManager.autoSave.Equals(experimentState.Value.ExperimentState.StateDescription))
+                      if (experimentState.Value == PlateRunState.Saving)
                       {
-                          AutoSaveExperiment(experimentState.Value.Folder, true);
+                          SaveCurrentExperiment();
                       }
-                      else if ((LocalizationManager.runCompleted.Equals(experimentState.Value.ExperimentState.StateDescription)) &&
-                               (!MultiPlateRunScreenModel.WellChangedInFuture))
+                      else if ((experimentState.Value == PlateRunState.Completed) &&
+                               (!ExperimentService.GetUndoRedoManager(Key, "PlateSetup").IsChanged))
                       {
                           if (ShowMessageBox(LocalizationManager.AutoSaveFail, LocalizationManager.AutoSaveFailCap,
                               MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error, MessageBoxCustomResult.OK) ==
@@ -730,9 +730,10 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         }
                         else
                         {
+                            ActionCommandForActiveExperiment(true);
                             // On unlock, bindings are refreshed only for an experiment that is not
                             // open, so the disabled commands regain their real state.
-                            if (!ExperimentService.SelectedExperimentInfo.IsOpen)
+                            if (ExperimentService.SelectedExperimentInfo.Status != ExperimentStatus.Opened)
                             {
                                 RaisePropertyChanged(() => IsConverted);
                                 RaisePropertyChanged(() => IsAddSelectTemplateButtonVisible);
@@ -743,14 +744,14 @@ namespace Agilent.AriaMx.Module.MainExperiment
                             // Pending well changes are committed at unlock when the experiment is
                             // not converted, or when saving was enabled before the lock and the
                             // user is not a compliance admin.
-                            if (MultiPlateRunScreenModel.WellChangedInFuture)
+                            if (ExperimentService.GetUndoRedoManager(Key, "PlateSetup").IsChanged)
                             {
                                 if ((!IsConverted) ||
-                                    (m_isSavePostRunExperiment && (GetUserType(UserRoleTypes.ComplianceAdmin) != (int)Infrastructure.AdvancedPermission.ComplianceAdminPanel)))
+                                    (m_isSavePostRunExperiment && (ExperimentService.CurrentUserDetails.Role != Role.Admin)))
                                 {
                                     // Clearing the document-changed flag comes before publishing
                                     // the saved event, so listeners see the experiment as saved.
-                                    MultiPlateRunScreenModel.SaveAsDocumentChanged(false);
+                                    ExperimentService.GetUndoRedoManager(Key, "PlateSetup").IsChanged = false;
                                     // Send an event after Experiment Save.
                                     m_eventAggregator.GetEvent<ExperimentSavedEvent>().Publish(new KeyValuePair<string, bool>(Key, IsConverted));
                                     RaisePropertyChanged(() => IsConverted);
@@ -760,8 +761,8 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
                                     // Closing is re-enabled only when a close-after-save was
                                     // requested or the user is a compliance admin.
-                                    if (MultiPlateRunScreenModel.CloseAfterSave ||
-                                        GetUserType(UserRoleTypes.ComplianceAdmin) == (int)Infrastructure.AdvancedPermission.ComplianceAdminPanel)
+                                    if (ClosedAfterSaved ||
+                                        ExperimentService.CurrentUserDetails.Role == Role.Admin)
                                     {
                                         CloseButtonStatus = true;
                                         RaisePropertyChanged(() => CloseButtonStatus);

@@ -57,6 +57,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 value.SelectedExperimentChangedAction = SelectedExperimentChanged;
                 value.AddExperimentAction = AddExperiment;
                 value.CloseExperimentAction = CloseExperiment;
+                value.SelectExperimentFileFunc = SelectExperimentFile;
                 homePageContentControl.Content = ServiceLocator.Current.GetInstance<AutoPopulateExportedViewsBehavior>().GetRegisteredView("HomePageRegion");
             }
         }

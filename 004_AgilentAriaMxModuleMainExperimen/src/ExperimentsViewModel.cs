@@ -11,6 +11,7 @@ using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.ServiceLocation;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.AuditTrailServices;
+using Agilent.AriaMx.Infrastructure.Events;
 using Agilent.AriaMx.Infrastructure.Model;
 using Agilent.AriaMx.Module.ImportFromLimsFile;
 using Agilent.AriaMx.Module.MainExperiment.Events;
@@ -66,6 +67,10 @@ namespace Agilent.AriaMx.Module.MainExperiment
             m_eventAggregator.GetEvent<ConvertExperimentTypeEvent>().Subscribe(n => GetExperiment(n.Key).ConvertExperimentType(n.Value.NewProtocolType, n.Value.IsTriggerFromMainMenu), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<ImportExperimentFromLimsFileEvent>().Subscribe(n => GetExperiment(n.Key).LoadExperimentFromLimsDataImporting(n.Value), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<UserLoginEvent>().Subscribe(n => LoadFileAfterLogin(), ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<ResetThermalProfileEvent>().Subscribe(n => GetExperiment(n).ResetThermalProfile(), ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<ImportThermalProfileSetupEvent>().Subscribe(n => ImportSetup(n, string.Empty, false), ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<ImportPlateSetupEvent>().Subscribe(n => ImportSetup(n.Item1, n.Item2, true), ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<CloseTillSingleExperimentEvent>().Subscribe(CloseTillSingleExperiment, ThreadOption.UIThread, true);
         }
 
         #region Properties
@@ -152,6 +157,8 @@ namespace Agilent.AriaMx.Module.MainExperiment
         public Action<string> AddExperimentAction { get; set; }
 
         public Action<string> CloseExperimentAction { get; set; }
+
+        public Func<string> SelectExperimentFileFunc { get; set; }
 
         #endregion
 
@@ -258,6 +265,43 @@ namespace Agilent.AriaMx.Module.MainExperiment
             else
             {
                 AddExperiment();
+            }
+        }
+
+        /// <summary>
+        /// Imports the plate setup or the thermal profile of an experiment or template file into the
+        /// experiment (key); without a file name the user picks one.
+        /// </summary>
+        private void ImportSetup(string key, string fileName, bool isPlateSetup)
+        {
+            if (string.IsNullOrEmpty(fileName) && SelectExperimentFileFunc != null)
+            {
+                fileName = SelectExperimentFileFunc();
+            }
+            if (string.IsNullOrEmpty(fileName))
+            {
+                return;
+            }
+
+            if (isPlateSetup)
+            {
+                GetExperiment(key).ImportPlateSetup(fileName);
+            }
+            else
+            {
+                GetExperiment(key).ImportThermalProfileSetup(fileName);
+            }
+        }
+
+        /// <summary>
+        /// Closes every experiment tab but the one of the key; the publishers refuse while experiments
+        /// are unsaved, so nothing is asked.
+        /// </summary>
+        private void CloseTillSingleExperiment(string key)
+        {
+            foreach (ExperimentViewModel experiment in Experiments.Where(n => n.Key != key).ToList())
+            {
+                experiment.CloseWithoutSaving();
             }
         }
 

@@ -89,7 +89,8 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
         Run_Status,
         Analysis_GraphicalDisplays,
         GenerateReport_Results,
-        Run_RawDataPlots
+        Run_RawDataPlots,
+        OpticalSetup
     };
 
     /// <summary>
@@ -118,7 +119,14 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
         Aborted,
         Cancelled,
         Normal,
-        NotRunning
+        NotRunning,
+        Aborting,
+        QualificationTest,
+        Resumed,
+        /// <summary>
+        /// A finished run whose results are being computed anew from its data.
+        /// </summary>
+        NewAnalyzed
     }
 
     public enum SpecificWellType

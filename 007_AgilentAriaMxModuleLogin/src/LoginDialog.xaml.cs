@@ -63,6 +63,25 @@ namespace Agilent.AriaMx.Module.Login
         }
         #endregion
         #region Private
+        /// <summary>
+        /// Logs in with the typed password and closes the dialog once access is granted.
+        /// </summary>
+        private void LoginButton_Click(object sender, RoutedEventArgs e)
+        {
+            if (LoginViewModel.Login(passwordBox.Password))
+            {
+                Close();
+            }
+        }
+
+        /// <summary>
+        /// Leaving without a login ends the application.
+        /// </summary>
+        private void ExitButton_Click(object sender, RoutedEventArgs e)
+        {
+            Application.Current.Shutdown();
+        }
+
         [DllImport("user32.dll", SetLastError = true)]
         private static extern int GetWindowLong(IntPtr hWnd, int nIndex);
         [DllImport("user32.dll")]

@@ -1,6 +1,9 @@
+using System.Collections.Generic;
 using System.ComponentModel.Composition;
+using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.ViewModel;
 using Agilent.AriaMx.Infrastructure;
+using Agilent.AriaMx.Localization;
 
 namespace Agilent.AriaMx.Module.Login
 {
@@ -12,15 +15,76 @@ namespace Agilent.AriaMx.Module.Login
     public class LoginViewModel : NotificationObject
     {
         private readonly IAccessControlService m_accessControlService;
+        private readonly ILoginOperations m_loginOperations;
+        private readonly IEventAggregator m_eventAggregator;
+        private readonly IExtendedExperimentService m_experimentService;
         private bool m_accessCleared;
+        private DatabaseHost m_selectedHost;
+        private string m_errorMessage;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="LoginViewModel"/> class.
         /// </summary>
         [ImportingConstructor]
-        public LoginViewModel(IAccessControlService accessControlService)
+        public LoginViewModel(IAccessControlService accessControlService, ILoginOperations loginOperations, IEventAggregator eventAggregator, IExperimentService experimentService)
         {
             m_accessControlService = accessControlService;
+            m_loginOperations = loginOperations;
+            m_eventAggregator = eventAggregator;
+            m_experimentService = experimentService as IExtendedExperimentService;
+        }
+
+        /// <summary>
+        /// Gets or sets the name the user logs in with.
+        /// </summary>
+        public string UserName { get; set; }
+
+        /// <summary>
+        /// Gets the configured database hosts.
+        /// </summary>
+        public List<DatabaseHost> DatabaseHosts
+        {
+            get { return m_accessControlService.DatabaseHosts; }
+        }
+
+        /// <summary>
+        /// Gets or sets the chosen host; choosing one lists its primary databases.
+        /// </summary>
+        public DatabaseHost SelectedHost
+        {
+            get { return m_selectedHost; }
+            set
+            {
+                m_selectedHost = value;
+                RaisePropertyChanged(() => SelectedHost);
+                RaisePropertyChanged(() => Databases);
+            }
+        }
+
+        /// <summary>
+        /// Gets the primary databases of the chosen host.
+        /// </summary>
+        public List<DatabaseInfo> Databases
+        {
+            get { return m_selectedHost == null ? null : m_accessControlService.FetchPrimaryDatabase(m_selectedHost); }
+        }
+
+        /// <summary>
+        /// Gets or sets the chosen database.
+        /// </summary>
+        public DatabaseInfo SelectedDatabase { get; set; }
+
+        /// <summary>
+        /// Gets the reason the last login attempt failed.
+        /// </summary>
+        public string ErrorMessage
+        {
+            get { return m_errorMessage; }
+            private set
+            {
+                m_errorMessage = value;
+                RaisePropertyChanged(() => ErrorMessage);
+            }
         }
 
         /// <summary>
@@ -42,6 +106,43 @@ namespace Agilent.AriaMx.Module.Login
                 m_accessCleared = value;
                 RaisePropertyChanged(() => AccessCleared);
             }
+        }
+
+        /// <summary>
+        /// Checks the credentials on the chosen database; on success the user becomes the session
+        /// user and the login is announced.
+        /// </summary>
+        /// <returns><c>true</c> if the user was granted access.</returns>
+        public bool Login(string password)
+        {
+            AuthenticationResult result = m_loginOperations.ValidateUserCredentials(UserName, password, SelectedHost, SelectedDatabase);
+            if (result != AuthenticationResult.Success)
+            {
+                ShowError(result);
+                return false;
+            }
+
+            UserDetails user = m_loginOperations.GetUser(UserName);
+            m_experimentService.DatabaseInfo = SelectedDatabase;
+            m_experimentService.CurrentUserDetails = user;
+            m_accessControlService.EnableAdminFeatures = user.Role == Role.Admin;
+            AccessCleared = true;
+            m_eventAggregator.GetEvent<UserChangedEvent>().Publish(user);
+            m_eventAggregator.GetEvent<UserLoginEvent>().Publish(user);
+            if (IsLockEnabled)
+            {
+                m_eventAggregator.GetEvent<UserLockedEvent>().Publish(false);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Tells the user why the login failed.
+        /// </summary>
+        private void ShowError(AuthenticationResult result)
+        {
+            ErrorMessage = result == AuthenticationResult.UserDisabled ? LocalizationManager.DisabledUser :
+                result == AuthenticationResult.DatabaseConnectionFailed ? LocalizationManager.DatabaseConnectionFailed : LocalizationManager.UsernamePasswordIncorrect;
         }
     }
 }

@@ -11,6 +11,7 @@ namespace Agilent.AriaMx.Localization
         /// Each property reads its text through GetLocalizedString on every read; the key is the
         /// property name.
         /// </summary>
+        public static string AbortExperimentMessage { get { return GetLocalizedString("AbortExperimentMessage"); } }
         public static string AcquireDatabaseLockFailed { get { return GetLocalizedString("AcquireDatabaseLockFailed"); } }
         public static string Adaptive { get { return GetLocalizedString("Adaptive"); } }
         public static string AddDatabaseTitle { get { return GetLocalizedString("AddDatabaseTitle"); } }
@@ -143,6 +144,7 @@ namespace Agilent.AriaMx.Localization
         public static string DisableAddExperimentReachLimitTooltip { get { return GetLocalizedString("DisableAddExperimentReachLimitTooltip"); } }
         public static string Disabled { get { return GetLocalizedString("Disabled"); } }
         public static string DisabledUser { get { return GetLocalizedString("DisabledUser"); } }
+        public static string DiscardExperimentData { get { return GetLocalizedString("DiscardExperimentData"); } }
         public static string DiscoveryPort { get { return GetLocalizedString("DiscoveryPort"); } }
         public static string Documentation { get { return GetLocalizedString("Documentation"); } }
         public static string DragDropMessage { get { return GetLocalizedString("DragDropMessage"); } }
@@ -379,7 +381,9 @@ namespace Agilent.AriaMx.Localization
         public static string RequestTCPSuccessful { get { return GetLocalizedString("RequestTCPSuccessful"); } }
         public static string RequestTCPSuccessfulUpload { get { return GetLocalizedString("RequestTCPSuccessfulUpload"); } }
         public static string Reset { get { return GetLocalizedString("Reset"); } }
+        public static string ResetAllExperimentsThreshold { get { return GetLocalizedString("ResetAllExperimentsThreshold"); } }
         public static string ResetColumnsToRepeatAtLeft { get { return GetLocalizedString("ResetColumnsToRepeatAtLeft"); } }
+        public static string ResetCurrentExperimentThreshold { get { return GetLocalizedString("ResetCurrentExperimentThreshold"); } }
         public static string ResetPasswordDontMatch { get { return GetLocalizedString("ResetPasswordDontMatch"); } }
         public static string ResetThresholdFluorescenceErrorMessage { get { return GetLocalizedString("ResetThresholdFluorescenceErrorMessage"); } }
         public static string ResetThresholdFluorescenceErrorPlotsMessage { get { return GetLocalizedString("ResetThresholdFluorescenceErrorPlotsMessage"); } }

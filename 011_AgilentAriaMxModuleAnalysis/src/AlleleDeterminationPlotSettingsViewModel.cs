@@ -17,10 +17,9 @@ using Agilent.AriaMx.Module.PlateSetup.Models;
 using Agilent.AriaMx.ModelNew.Analysis;
 using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
 using Agilent.AriaMx.ModelNew.PlateRun;
-using Agilent.AriaMx.PlateSetup.Model.Layout;
 using Agilent.AriaMx.Util;
-using Agilent.AriaMx.Util.UndoRedoServices;
 using Microsoft.Practices.Prism.Events;
+using AlleleDiscriminationAnalysis = Agilent.AriaMx.ModelNew.Analysis.AlleleDiscriminationAnalysis;
 
 namespace Agilent.AriaMx.Module.Analysis
 {
@@ -137,7 +136,7 @@ namespace Agilent.AriaMx.Module.Analysis
                        AuditComponent.UserInterface,
                        AuditProperty.UseCt,
                        AlleleDeterminationSettingData.UseCt,
-                       TwoStateMode.Enabled));
+                       TwoStateMode.EnabledDisabled));
                 }
 
                 PublishAlleleDiscriminationChangedEvent(AlleleDiscriminationSettingsProperty.UseCt);
@@ -158,7 +157,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     AddAuditTrail(
                     AuditTrailStringBuilder.Compose(
                     AuditComponent.UserInterface,
-                    AuditPropertyType.AlleleDiscriminationLastCycle,
+                    AuditPropertyType.Lastcycle,
                     m_lastcycle.ToString(),
                     value.ToString()));
                 }
@@ -234,7 +233,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     AddAuditTrail(
                      AuditTrailStringBuilder.Compose(
                      AuditComponent.UserInterface,
-                     AuditPropertyType.AlleleDiscriminationAlleleAGroupName,
+                     AuditPropertyType.RenameAlleleA,
                      m_alleleDiscriminationAnalysis.AlleleAGroupName,
                      m_renameAlleleA));
                 }
@@ -260,7 +259,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     AddAuditTrail(
                      AuditTrailStringBuilder.Compose(
                      AuditComponent.UserInterface,
-                     AuditPropertyType.AlleleDiscriminationAlleleBGroupName,
+                     AuditPropertyType.RenameAlleleB,
                      m_alleleDiscriminationAnalysis.AlleleBGroupName,
                      m_renameAlleleB));
                 }
@@ -286,7 +285,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     AddAuditTrail(
                      AuditTrailStringBuilder.Compose(
                      AuditComponent.UserInterface,
-                     AuditPropertyType.AlleleDiscriminationAlleleBothGroupName,
+                     AuditPropertyType.RenameHetero,
                      m_alleleDiscriminationAnalysis.AlleleBothGroupName,
                      m_renameBoth));
                 }
@@ -352,7 +351,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         AddAuditTrail(
                          AuditTrailStringBuilder.Compose(
                          AuditComponent.UserInterface,
-                         AuditPropertyType.AlleleDiscriminationGenotypeCall,
+                         AuditPropertyType.GenotypeCalls,
                          m_alleleDiscriminationAnalysis.GenotypeCall.ToString(),
                          GenotypeCall.None.ToString()));
                     }
@@ -383,7 +382,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         AddAuditTrail(
                          AuditTrailStringBuilder.Compose(
                          AuditComponent.UserInterface,
-                         AuditPropertyType.AlleleDiscriminationGenotypeCall,
+                         AuditPropertyType.GenotypeCalls,
                          m_alleleDiscriminationAnalysis.GenotypeCall.ToString(),
                          GenotypeCall.Auto.ToString()));
                     }
@@ -418,7 +417,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         AddAuditTrail(
                          AuditTrailStringBuilder.Compose(
                          AuditComponent.UserInterface,
-                         AuditPropertyType.AlleleDiscriminationGenotypeCall,
+                         AuditPropertyType.GenotypeCalls,
                          m_alleleDiscriminationAnalysis.GenotypeCall.ToString(),
                          GenotypeCall.Manual.ToString()));
                     }
@@ -542,7 +541,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                     AddAuditTrail(
                                      AuditTrailStringBuilder.Compose(
                                          AuditComponent.UserInterface,
-                                         AuditPropertyType.PlotSettingFluorescenceTerm,
+                                         AuditPropertyType.FluorescenceTerm,
                                          v1,
                                          v2));
                                 }
@@ -839,7 +838,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                     }
                 }
-            }, n => m_multiPlateRunScreenSetModel != null && m_multiPlateRunScreenSetModel.PlateCount > 1 && AnalysisMode == AnalysisMode.Quickstar);
+            }, n => m_multiPlateRunScreenSetModel != null && m_multiPlateRunScreenSetModel.PlateCount > 1 && AnalysisMode == AnalysisMode.Experiment);
 
         }
 
@@ -917,12 +916,12 @@ namespace Agilent.AriaMx.Module.Analysis
             // Only allele discrimination protocols are shown; other protocols return before any
             // handlers are attached.
             if (PlateRunScreenSetModel == null || (PlateRunScreenSetModel.CurrentProtocolType != ProtocolType.AlleleDiscrimination &&
-                PlateRunScreenSetModel.CurrentProtocolType != ProtocolType.MgbAlleleDiscrim)) return;
+                PlateRunScreenSetModel.CurrentProtocolType != ProtocolType.AlleleDiscriminationFluorescenceProbe)) return;
 
             IDictionary<AnalysisResultType, IAnalysisResult> results = MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults;
-            if (results.ContainsKey(AnalysisResultType.ScatterPlot))
+            if (results.ContainsKey(AnalysisResultType.ScatterPlotAnalysisResult))
             {
-                m_scatterPlotResult = (ScatterPlotAnalysisResult)results[AnalysisResultType.ScatterPlot];
+                m_scatterPlotResult = (ScatterPlotAnalysisResult)results[AnalysisResultType.ScatterPlotAnalysisResult];
             }
 
             m_alleleDiscriminationAnalysis = PlateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings;

@@ -425,7 +425,7 @@ namespace Agilent.AriaMx.Module.Analysis
                             // Check if it is in other rects
                             if (alleleGroupName == rectData.Name)
                             {
-                                this.GetShapeForDataSeries(AlleleGroup.Cross, data);
+                                this.GetShapeForDataSeries(AlleleGroup.AlleleExcluded, data);
                                 this.SetRemovedDataSeriesDetails(dataSeries);
                                 alleleGroupName = m_alleleExcludedString;
 
@@ -709,13 +709,13 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 switch (analysisMode)
                 {
-                    case AnalysisMode.Plate:
+                    case AnalysisMode.Experiment:
                         this.CurrentChartSetting = analysisScreenModel.ChartSettings[chartKey, plateIndex];
                         break;
-                    case AnalysisMode.WellGrouping:
+                    case AnalysisMode.Target:
                         this.CurrentChartSetting = analysisScreenModel.ChartSettings[chartKey, targetName];
                         break;
-                    case AnalysisMode.Experiment:
+                    case AnalysisMode.Consolidated:
                         this.CurrentChartSetting = analysisScreenModel.ChartSettings[chartKey];
                         break;
                     default:
@@ -790,11 +790,11 @@ namespace Agilent.AriaMx.Module.Analysis
 
                     if (minValueY != maxValueY)
                     {
-                        YBuffer = Math.Abs((maxValueY - minValueY) * 0.1);
+                        YBuffer = System.Math.Abs((maxValueY - minValueY) * 0.1);
                     }
                     else
                     {
-                        YBuffer = Math.Abs(minValueY * 0.02);
+                        YBuffer = System.Math.Abs(minValueY * 0.02);
                     }
 
                     this.chart.YAxis.VisibleRange = new DoubleRange(minValueY - YBuffer, maxValueY + YBuffer);
@@ -870,7 +870,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 if (m_removedList.Contains(this.ViewModel.DataSeriesList[i].SeriesInfo))
                 {
                     this.SetRemovedDataSeriesDetails(this.ViewModel.DataSeriesList[i]);
-                    this.GetShapeForDataSeries(AlleleGroup.Cross, xySeries);
+                    this.GetShapeForDataSeries(AlleleGroup.AlleleExcluded, xySeries);
                 }
                 else
                 {
@@ -878,7 +878,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     // Enum.Parse in the string overload throws on any unknown name.
                     if (this.ViewModel.DataSeriesList[i].SeriesInfo.Target == m_alleleExcludedString)
                     {
-                        GetShapeForDataSeries(AlleleGroup.Cross, xySeries);
+                        GetShapeForDataSeries(AlleleGroup.AlleleExcluded, xySeries);
                     }
                     else
                     {
@@ -994,11 +994,11 @@ namespace Agilent.AriaMx.Module.Analysis
 
                         if (minValueX != maxValueX)
                         {
-                            XBuffer = Math.Abs((maxValueX - minValueX) * 0.1);
+                            XBuffer = System.Math.Abs((maxValueX - minValueX) * 0.1);
                         }
                         else
                         {
-                            XBuffer = Math.Abs(maxValueX * 0.02);
+                            XBuffer = System.Math.Abs(maxValueX * 0.02);
                             if (minValueX == maxValueX && XBuffer == 0)
                             {
                                 XBuffer = 0.2;
@@ -1150,7 +1150,7 @@ namespace Agilent.AriaMx.Module.Analysis
                             {
                                 Image = ImageHelper.GenerateImageAfterResizing(chartToConvert, false),
                                 Title = this.CurrentChartSetting.GraphTitle,
-                                Tag = Plots.UniqueAlleleScatter.ToString(),
+                                Tag = Plots.AlleleDetermination.ToString(),
                                 PageType = PageType.OverallStatistics,
                                 AddedInConsolidatedSlide = false,
                                 IsLegend = false
@@ -1190,7 +1190,7 @@ namespace Agilent.AriaMx.Module.Analysis
             ImageData image = new ImageData
             {
                 Image = ImageHelper.GenerateImageAfterResizing(grid, true),
-                Tag = Plots.UniqueAlleleScatter.ToString(),
+                Tag = Plots.AlleleDetermination.ToString(),
                 AddedInConsolidatedSlide = false,
                 PageType = PageType.OverallStatistics,
                 IsLegend = true
@@ -1286,7 +1286,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     // In manual mode, a point outside its own zone may join any zone that contains
                     // it. In automatic mode it keeps its parsed group but stays out of range, so
                     // only the "unable" message is shown.
-                    if (ViewModel.GenotypeCall != GenotypeCall.Automatic)
+                    if (ViewModel.GenotypeCall != GenotypeCall.Auto)
                     {
                         foreach (var data in ViewModel.RectangleZones)
                         {
@@ -1300,7 +1300,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     }
                     else
                     {
-                        System.Enum result = Enum.Parse(typeof(AlleleGroup), candidateSeries.SeriesInfo.Target);
+                        System.Enum result = (System.Enum)Enum.Parse(typeof(AlleleGroup), candidateSeries.SeriesInfo.Target);
                         rectData = new RectangleZoneData()
                         {
                             AlleleGroup = (AlleleGroup)result
@@ -1357,7 +1357,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         using (chart.SuspendUpdates())
                         {
                             //update the shape on the graph
-                            GetShapeForDataSeries(AlleleGroup.Cross, series);
+                            GetShapeForDataSeries(AlleleGroup.AlleleExcluded, series);
                         }
 
                         SetRemovedDataSeriesDetails(candidateSeries);
@@ -1406,7 +1406,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
                 else
                 {
-                    ShowMessageBox(caption, message, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Exclamation);
+                    this.ShowMessageBox(caption, message, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Warning);
                 }          
             }
         }
@@ -1448,27 +1448,27 @@ namespace Agilent.AriaMx.Module.Analysis
 
                     switch (alleleGroup)
                     {
-                        case AlleleGroup.Positive:
+                        case AlleleGroup.AlleleA:
                         {
                             template = TryFindResource("EllipseControlTemplate") as ControlTemplate;
                             break;
                         }
-                        case AlleleGroup.Negative:
+                        case AlleleGroup.AlleleB:
                         {
                             template = TryFindResource("DiamondControlTemplate") as ControlTemplate;
                             break;
                         }
-                        case AlleleGroup.Wildcard:
+                        case AlleleGroup.AlleleBoth:
                         {
                             template = TryFindResource("RectangleControlTemplate") as ControlTemplate;
                             break;
                         }
-                        case AlleleGroup.Indefinite:
+                        case AlleleGroup.AlleleNone:
                         {
                             template = TryFindResource("TriangleControlTemplate") as ControlTemplate;
                             break;
                         }
-                        case AlleleGroup.Cross:
+                        case AlleleGroup.AlleleExcluded:
                         {
                             template = TryFindResource("CrossControlTemplate") as ControlTemplate;
                             break;
@@ -1566,7 +1566,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     },
                     ThreadOption.UIThread,
                     true,
-                    n => this.CurrentChartSetting != null && n.Key == this.ViewModel.Key && n.Value.Item1 == Plots.UniqueAlleleScatter);
+                    n => this.CurrentChartSetting != null && n.Key == this.ViewModel.Key && n.Value.Item1 == Plots.AlleleDetermination);
             }
         }
 
@@ -1712,7 +1712,7 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             if (this.ViewModel.MultiPlateRunScreenSetModel != null)
             {
-                this.InitializeChartSetting(ChartSettingKey.AlleleDetermination,
+                this.InitializeChartSetting(ChartSettingKey.DualScatterPlot,
                                             this.ViewModel.AnalysisMode,
                                             this.ViewModel.MultiPlateRunScreenSetModel.AnalysisModel,
                                             this.ViewModel.PlateIndex,
@@ -1747,8 +1747,8 @@ namespace Agilent.AriaMx.Module.Analysis
                             this.chart.XAxis.VisibleRange = new DoubleRange(m_minX, m_maxX);
                             this.CurrentChartSetting.DefaultXmax = m_maxX;
                             this.CurrentChartSetting.DefaultXmin = m_minX;
-                            this.CurrentChartSetting.SetDefaultAxisLimits(AxesRange.XAxisMax);
-                            this.CurrentChartSetting.SetDefaultAxisLimits(AxesRange.XAxisMin);
+                            this.CurrentChartSetting.SetDefaultAxisLimits(AxesRange.XMax);
+                            this.CurrentChartSetting.SetDefaultAxisLimits(AxesRange.XMin);
                         }
                     }
                     else
@@ -1816,8 +1816,8 @@ namespace Agilent.AriaMx.Module.Analysis
                             this.chart.YAxis.VisibleRange = new DoubleRange(m_minY, m_maxY);
                             this.CurrentChartSetting.DefaultYmin = m_minY;
                             this.CurrentChartSetting.DefaultYmax = m_maxY;
-                            this.CurrentChartSetting.SetDefaultAxisLimits(AxesRange.YAxisMin);
-                            this.CurrentChartSetting.SetDefaultAxisLimits(AxesRange.YAxisMax);
+                            this.CurrentChartSetting.SetDefaultAxisLimits(AxesRange.YMin);
+                            this.CurrentChartSetting.SetDefaultAxisLimits(AxesRange.YMax);
                         }
                     }
                     else
@@ -1864,7 +1864,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 case "GraphTitle":
 					this.ViewModel.EventAggregator.GetEvent<ModifyGraphTitleEvent>().Publish(
-						new KeyValuePair<string, ModifyTitleData>(ViewModel.ExperimentService.SelectedExperimentKey, new ModifyTitleData { PlateIndex = ViewModel.PlateIndex, SelectedPlot = Plots.UniqueAlleleScatter, Title = this.CurrentChartSetting.GraphTitle }));
+						new KeyValuePair<string, ModifyTitleData>(ViewModel.ExperimentService.SelectedExperimentKey, new ModifyTitleData { PlateIndex = ViewModel.PlateIndex, SelectedPlot = Plots.AlleleDetermination, Title = this.CurrentChartSetting.GraphTitle }));
                     break;
                 case "FontSizes":
 						LegendListBox.FontSize = (double)CurrentChartSetting.FontSizes;
@@ -1914,17 +1914,17 @@ namespace Agilent.AriaMx.Module.Analysis
                 case "ShowGridLinesType":
                     // Each grid-line option maps to one combination of X and Y major grid line
                     // flags.
-                    if (this.CurrentChartSetting.ShowGridLinesType == ShowGridLines.Both)
+                    if (this.CurrentChartSetting.ShowGridLinesType == ShowGridLines.ShowBothAxis)
                     {
                         this.XAxis.DrawMajorGridLines = true;
                         this.YAxis.DrawMajorGridLines = true;
                     }
-                    else if (this.CurrentChartSetting.ShowGridLinesType == ShowGridLines.Horizontal)
+                    else if (this.CurrentChartSetting.ShowGridLinesType == ShowGridLines.ShowXAxis)
                     {
                         this.XAxis.DrawMajorGridLines = true;
                         this.YAxis.DrawMajorGridLines = false;
                     }
-                    else if (this.CurrentChartSetting.ShowGridLinesType == ShowGridLines.Vertical)
+                    else if (this.CurrentChartSetting.ShowGridLinesType == ShowGridLines.ShowYAxis)
                     {
                         this.XAxis.DrawMajorGridLines = false;
                         this.YAxis.DrawMajorGridLines = true;
@@ -1996,11 +1996,11 @@ namespace Agilent.AriaMx.Module.Analysis
 
                 if (minValueX != maxValueX)
                 {
-                    XBuffer = Math.Abs((maxValueX - minValueX) * 0.1);
+                    XBuffer = System.Math.Abs((maxValueX - minValueX) * 0.1);
                 }
                 else
                 {
-                    XBuffer = Math.Abs(maxValueX * 0.02);
+                    XBuffer = System.Math.Abs(maxValueX * 0.02);
                     if (XBuffer == 0)
                     {
                         XBuffer = 0.2;
@@ -2145,7 +2145,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
                         if (!isInRange)
                         {
-                            this.GetShapeForDataSeries(AlleleGroup.Cross, data);
+                            this.GetShapeForDataSeries(AlleleGroup.AlleleExcluded, data);
                             this.SetRemovedDataSeriesDetails(dataSeries);
                             this.ViewModel.UpdateAlleleGroupInModel(dataSeries, false);
 
@@ -2184,7 +2184,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     // With no zones at all, every point is marked excluded.
                     if (this.ViewModel.RectangleZones.Count == 0)
                     {
-                        this.GetShapeForDataSeries(AlleleGroup.Cross, data);
+                        this.GetShapeForDataSeries(AlleleGroup.AlleleExcluded, data);
                         this.SetRemovedDataSeriesDetails(dataSeries);
                         this.ViewModel.UpdateAlleleGroupInModel(dataSeries, false);
                         if (this.m_removedList.Count == 0)
@@ -2232,7 +2232,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
                             if (!isInRange)
                             {
-                                this.GetShapeForDataSeries(AlleleGroup.Cross, data);
+                                this.GetShapeForDataSeries(AlleleGroup.AlleleExcluded, data);
                                 this.SetRemovedDataSeriesDetails(dataSeries);
                                 this.ViewModel.UpdateAlleleGroupInModel(dataSeries, false);
                                 if (this.m_removedList.Count == 0)
@@ -2351,10 +2351,10 @@ namespace Agilent.AriaMx.Module.Analysis
                 // The decimal count is ceil(log10(gridCount / extent)). For an extent of 0.5 that
                 // is ceil(log10(20)) = 2. For an extent of 3700 it is ceil(log10(0.0027)) = -2,
                 // and the negative value makes RoundUp work in hundreds.
-                int decimalPlaces = (int)Math.Ceiling(Math.Log10(this.m_xAxisGridCount / extent));
+                int decimalPlaces = (int)System.Math.Ceiling(System.Math.Log10(this.m_xAxisGridCount / extent));
                 // Capped at 15 because a double carries no more significant decimal digits than
                 // that.
-                decimalPlaces = Math.Min(decimalPlaces, 15);
+                decimalPlaces = System.Math.Min(decimalPlaces, 15);
                 this.XAxis.MaxAutoTicks = this.m_xAxisGridCount;
                 // The tick spacing is extent / gridCount, rounded up at decimalPlaces. For
                 // example, 3700 / 10 = 370 becomes 400 at -2 places, and 0.5 / 10 = 0.05 stays
@@ -2382,8 +2382,8 @@ namespace Agilent.AriaMx.Module.Analysis
                 double extent = max - min;
                 // The decimal count uses the same rule as the X axis: ceil(log10(gridCount /
                 // extent)), capped at 15.
-                int decimalPlaces = (int)Math.Ceiling(Math.Log10(this.m_yAxisGridCount / extent));
-                decimalPlaces = Math.Min(decimalPlaces, 15);
+                int decimalPlaces = (int)System.Math.Ceiling(System.Math.Log10(this.m_yAxisGridCount / extent));
+                decimalPlaces = System.Math.Min(decimalPlaces, 15);
                 this.YAxis.MaxAutoTicks = this.m_yAxisGridCount;
                 this.YAxis.TextFormatting = this.CalculateTextFormat(decimalPlaces);
             }
@@ -2423,9 +2423,9 @@ namespace Agilent.AriaMx.Module.Analysis
             // Rounds up at a decimal position, where negative positions mean tens and hundreds.
             // For example, 0.123 at 2 gives 12.3, then 13, then 0.13. 370 at -2 gives 3.7, then 4,
             // then 400.
-            value *= Math.Pow(10, decimals);
-            value = Math.Ceiling(value);
-            value /= Math.Pow(10, decimals);
+            value *= System.Math.Pow(10, decimals);
+            value = System.Math.Ceiling(value);
+            value /= System.Math.Pow(10, decimals);
             return value;
         }
         #endregion

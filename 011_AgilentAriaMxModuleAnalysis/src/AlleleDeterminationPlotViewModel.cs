@@ -8,12 +8,12 @@ using System.Text;
 using System.Windows.Input;
 using System.Windows.Media;
 using Agilent.AriaMx.Configuration;
-using Agilent.AriaMx.ExperimentServices;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.ReportServices;
 using Agilent.AriaMx.Model.Analysis;
 using Agilent.AriaMx.Model.Analysis.Results;
 using Agilent.AriaMx.ModelNew.Analysis;
+using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.Module.Analysis.Models;
 using Agilent.AriaMx.PlateSetup;
 using Microsoft.Practices.Prism;
@@ -444,7 +444,7 @@ namespace Agilent.AriaMx.Module.Analysis
             if (m_multiPlateRunScreenSetModel != null &&
                 m_multiPlateRunScreenSetModel.PlateCount > 0
                 && (PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.AlleleDiscrimination || PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.Melt
-                        || PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.SecondDerivative))
+                        || PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.MeltCurveAlleleDiscrimination))
             {
                 InitializeCurrentScreen();
 
@@ -475,7 +475,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 if (m_multiPlateRunScreenSetModel[PlateIndex].CurrentProtocolType == ProtocolType.AlleleDiscrimination ||
                     m_multiPlateRunScreenSetModel[PlateIndex].CurrentProtocolType == ProtocolType.Melt ||
-                    m_multiPlateRunScreenSetModel[PlateIndex].CurrentProtocolType == ProtocolType.SecondDerivative)
+                    m_multiPlateRunScreenSetModel[PlateIndex].CurrentProtocolType == ProtocolType.MeltCurveAlleleDiscrimination)
                 {
                     //Subscribe this plot to plate protocol changes, in order to refresh
                     if (m_multiPlateRunScreenSetModel[PlateIndex].AnalysisScreenModel != null &&
@@ -498,7 +498,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     // This assumes the ScatterPlot result is always in the dictionary. If the key
                     // is missing the indexer throws, and if the entry is another type the cast
                     // gives null and the subscription below fails.
-                    m_scatterPlotResult = (transients[AnalysisResultType.ScatterPlot]) as ScatterPlotAnalysisResult;
+                    m_scatterPlotResult = (transients[AnalysisResultType.ScatterPlotAnalysisResult]) as ScatterPlotAnalysisResult;
 
                     //Subscribe to the changes from scatter
                     m_scatterPlotResult.AnalysisResultChanged += ScatterPlotResult_AnalysisResultChanged;
@@ -755,9 +755,9 @@ namespace Agilent.AriaMx.Module.Analysis
                     // to the threshold term before the plot is redrawn.
                     if (UseCT)
                     {//Update terms if they are not compatible
-                        if (MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.AlleleRealTimeTerm == AnalysisTerm.DeltaRnFvsChart ||
-                           MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.AlleleRealTimeTerm == AnalysisTerm.SYBR ||
-                           MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.AlleleRealTimeTerm == AnalysisTerm.ReferenceNormalized)
+                        if (MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.AlleleRealTimeTerm == AnalysisTerm.dRLastFluoroscence ||
+                           MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.AlleleRealTimeTerm == AnalysisTerm.RLastFluoroscence ||
+                           MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.AlleleRealTimeTerm == AnalysisTerm.RnLastFluoroscence)
                         {
                             //Reset the flooresence term to -ΔRn (dRns)
                             MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm = MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.ThresholdTerm;
@@ -874,14 +874,14 @@ namespace Agilent.AriaMx.Module.Analysis
 
             // With Ct on, the CtDeltaRn and CtDeltaRnS terms have no scatter data, so the chart is
             // cleared and a message is shown instead.
-            if (UseCT && (MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm == AnalysisTerm.CtDeltaRnS ||
-                    MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm == AnalysisTerm.CtDeltaRn))
+            if (UseCT && (MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm == AnalysisTerm.Rn ||
+                    MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm == AnalysisTerm.R))
             {
                 ClearChart();
                 ShowChartMessage();
                 return;
             }
-            else if (MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.AlleleRealTimeTerm == AnalysisTerm.DeltaRnS &&
+            else if (MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.AlleleRealTimeTerm == AnalysisTerm.dRnLastFluoroscence &&
                         string.IsNullOrEmpty(m_multiPlateRunScreenSetModel[PlateIndex].PlateSetupScreenModel.PlateProtocol.ReferenceDye))
             {
                 ClearChart();
@@ -920,15 +920,15 @@ namespace Agilent.AriaMx.Module.Analysis
 
             switch (FluorescenceTerm)
             {
-                case AnalysisTerm.DeltaRn:
-                case AnalysisTerm.DeltaRnS:
-                case AnalysisTerm.DeltaRnFvsChart:
-                case AnalysisTerm.ThresholdCycle:
+                case AnalysisTerm.dRn:
+                case AnalysisTerm.dRnLastFluoroscence:
+                case AnalysisTerm.dRLastFluoroscence:
+                case AnalysisTerm.dR:
                     XAxisMajorValueFormat = "0";
                     break;
-                case AnalysisTerm.ReferenceNormalized:
-                case AnalysisTerm.Rox:
-                case AnalysisTerm.SYBR:
+                case AnalysisTerm.RnLastFluoroscence:
+                case AnalysisTerm.Rn:
+                case AnalysisTerm.RLastFluoroscence:
                     XAxisMajorValueFormat = "0.0";
                     break;
                 default: break;
@@ -985,21 +985,21 @@ namespace Agilent.AriaMx.Module.Analysis
                     {
                         // HasExcludedPoint is checked inside the group loop, but this Any check
                         // keeps it to a single Excluded legend entry.
-                        if (!LegendList.Any(legend => legend.SeriesInfo.Target == AlleleGroup.Excluded.ToString()))
+                        if (!LegendList.Any(legend => legend.SeriesInfo.Target == AlleleGroup.AlleleExcluded.ToString()))
                         {
                             legends.Add(new LegendListInfo
                             {
                                 Label = m_alleleExcludedString,
-                                SeriesInfo = CreateSeriesInfo(AlleleGroup.Excluded.ToString()),
-                                DataSeriesColor = GetAlleleGroupColor(AlleleGroup.Excluded),
+                                SeriesInfo = CreateSeriesInfo(AlleleGroup.AlleleExcluded.ToString()),
+                                DataSeriesColor = GetAlleleGroupColor(AlleleGroup.AlleleExcluded),
                                 SeriesIndex = legends.Count,
                             });
 
                             LegendList.Add(new LegendListInfo
                             {
                                 Label = m_alleleExcludedString,
-                                DataSeriesColor = GetAlleleGroupColor(AlleleGroup.Excluded),
-                                SeriesInfo = CreateSeriesInfo(AlleleGroup.Excluded.ToString()),
+                                DataSeriesColor = GetAlleleGroupColor(AlleleGroup.AlleleExcluded),
+                                SeriesInfo = CreateSeriesInfo(AlleleGroup.AlleleExcluded.ToString()),
                                 SeriesIndex = LegendList.Count,
                             });
                         }
@@ -1029,8 +1029,8 @@ namespace Agilent.AriaMx.Module.Analysis
                         legends.Add(new LegendListInfo
                         {
                             Label = m_alleleExcludedString,
-                            DataSeriesColor = GetAlleleGroupColor(AlleleGroup.Excluded),
-                            SeriesInfo = CreateSeriesInfo(AlleleGroup.Excluded.ToString()),
+                            DataSeriesColor = GetAlleleGroupColor(AlleleGroup.AlleleExcluded),
+                            SeriesInfo = CreateSeriesInfo(AlleleGroup.AlleleExcluded.ToString()),
                             SeriesIndex = LegendList.Count,
                         });
                     }
@@ -1137,7 +1137,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 // model's groups change just by drawing the plot.
                 if (m_alleleDiscriminationAnalysis != null && m_alleleDiscriminationAnalysis.GenotypeCall == GenotypeCall.None)
                 {
-                    dataSeries.SeriesInfo.Target = AlleleGroup.Excluded.ToString();
+                    dataSeries.SeriesInfo.Target = AlleleGroup.AlleleExcluded.ToString();
                     UpdateAlleleGroupInModel(dataSeries, false);
                     dataSeries.Details = string.Format("{0}: {1}{2}{3}: {4}", LocalizationManager.GetLocalizedString("WellType"), data.WellName, Environment.NewLine, LocalizationManager.GetLocalizedString("Genotype"), m_alleleExcludedString);
                 }
@@ -1172,7 +1172,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
                 if (AlleleDiscriminationSettingData != null && AlleleDiscriminationSettingData.UseCt)
                 {
-                    if (MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.AlleleRealTimeTerm == AnalysisTerm.SYBR)
+                    if (MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.AlleleRealTimeTerm == AnalysisTerm.RLastFluoroscence)
                     {
                         term = AnalysisTermSettings.TermsDescription[MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.ThresholdTerm];
                     }
@@ -1181,7 +1181,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         term = AnalysisTermSettings.TermsDescription[MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm];
                     }
                 }
-                else if (term == AnalysisTermSettings.TermsDescription[AnalysisTerm.DeltaRn] || term == AnalysisTermSettings.TermsDescription[AnalysisTerm.DeltaRnS])
+                else if (term == AnalysisTermSettings.TermsDescription[AnalysisTerm.dRn] || term == AnalysisTermSettings.TermsDescription[AnalysisTerm.dRnLastFluoroscence])
                 {
                     // For DeltaRn and DeltaRnS without Ct the axis titles are not changed and keep
                     // what they had before.
@@ -1231,13 +1231,13 @@ namespace Agilent.AriaMx.Module.Analysis
                 case AlleleGroup.AlleleB:
                     gtName = m_alleleDiscriminationAnalysis.AlleleBGroupName;
                     break;
-                case AlleleGroup.BothAlleleAandB:
+                case AlleleGroup.AlleleBoth:
                     gtName = m_alleleDiscriminationAnalysis.AlleleBothGroupName;
                     break;
-                case AlleleGroup.UnKnown:
+                case AlleleGroup.AlleleNone:
                     gtName = LocalizationManager.GetLocalizedString("NoneWithoutBracket");
                     break;
-                case AlleleGroup.Excluded:
+                case AlleleGroup.AlleleExcluded:
                     gtName = m_alleleExcludedString;
                     break;
             }
@@ -1284,15 +1284,15 @@ namespace Agilent.AriaMx.Module.Analysis
                         color = m_knownBrushes[1].ToString();
                         m_alleleBColorString = color;
                         break;
-                    case AlleleGroup.BothAlleleAandB:
+                    case AlleleGroup.AlleleBoth:
                         color = m_knownBrushes[2].ToString();
                         m_alleleBothColorString = color;
                         break;
-                    case AlleleGroup.UnKnown:
+                    case AlleleGroup.AlleleNone:
                         color = m_knownBrushes[3].ToString();
                         m_alleleNoneColorString = color;
                         break;
-                    case AlleleGroup.Excluded:
+                    case AlleleGroup.AlleleExcluded:
                         color = m_knownBrushes[4].ToString();
                         m_removedColorString = color;
                         break;
@@ -1378,11 +1378,11 @@ namespace Agilent.AriaMx.Module.Analysis
                     PowerPointService.SlideTemplate = TemplateOption.OneBlankImageOneTable;
                     // The image count is sent before the PowerPoint instance is made, and the
                     // generate event after it, so the slide knows how many images to expect.
-                    EventAggregator.GetEvent<ReportImageAmountEvent>().Publish(new PlotInfo { Key = ExperimentService.SelectedExperimentKey, MajorScreen = MajorScreen.Results, PlotType = PlotType, PlotKey = ResultDataKey });
+                    EventAggregator.GetEvent<ReportImageAmountEvent>().Publish(new PlotInfo { Key = ExperimentService.SelectedExperimentKey, MajorScreen = MajorScreen.Analysis, PlotType = PlotType, PlotKey = ResultDataKey });
 
                     PowerPointService.CreateNewInstance();
 
-                    EventAggregator.GetEvent<GenerateImageEvent>().Publish(new PlotInfo { Key = ExperimentService.SelectedExperimentKey, MajorScreen = MajorScreen.Results, PlotType = PlotType, PlotKey = ResultDataKey });
+                    EventAggregator.GetEvent<GenerateImageEvent>().Publish(new PlotInfo { Key = ExperimentService.SelectedExperimentKey, MajorScreen = MajorScreen.Analysis, PlotType = PlotType, PlotKey = ResultDataKey });
                 }
             }
             catch (System.Runtime.InteropServices.COMException)
@@ -1424,7 +1424,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 foreach (AlleleGroup alleleGroup in alleleGroups)
                 {
                     // Excluded points never get a zone of their own, not even in automatic mode.
-                    if (alleleGroup == AlleleGroup.Excluded)
+                    if (alleleGroup == AlleleGroup.AlleleExcluded)
                     {
                         continue;
                     }
@@ -1453,7 +1453,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     // back to 1% of the value itself. Example: all X = 5.0 gives temp = 0.05.
                     if (temp == 0)
                     {
-                        temp = Math.Abs(m_maxX * 0.01);
+                        temp = System.Math.Abs(m_maxX * 0.01);
                     }
 
                     // If the single X value is also zero, 1% of it is still zero, so a fixed 0.1
@@ -1468,7 +1468,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     // 0.1 when that is zero too.
                     if (temp1 == 0)
                     {
-                        temp1 = Math.Abs(m_maxY * 0.01);
+                        temp1 = System.Math.Abs(m_maxY * 0.01);
                     }
 
                     if (m_minY == m_maxY && temp1 == 0)
@@ -1520,15 +1520,15 @@ namespace Agilent.AriaMx.Module.Analysis
         /// </summary>
         public void AddLegend()
         {
-            if (!LegendList.Any(d => d.SeriesInfo.Target == AlleleGroup.Excluded.ToString()))
+            if (!LegendList.Any(d => d.SeriesInfo.Target == AlleleGroup.AlleleExcluded.ToString()))
             {
                 LegendList.Add(
                     new LegendListInfo
                     {
                         Label = m_alleleExcludedString,
-                        SeriesInfo = CreateSeriesInfo(AlleleGroup.Excluded.ToString()),
-                        DataSeriesBrush = ShareResources.GetBrush(GetAlleleGroupColor(AlleleGroup.Excluded)) as SolidColorBrush,
-                        DataSeriesColor = GetAlleleGroupColor(AlleleGroup.Excluded),
+                        SeriesInfo = CreateSeriesInfo(AlleleGroup.AlleleExcluded.ToString()),
+                        DataSeriesBrush = ShareResources.GetBrush(GetAlleleGroupColor(AlleleGroup.AlleleExcluded)) as SolidColorBrush,
+                        DataSeriesColor = GetAlleleGroupColor(AlleleGroup.AlleleExcluded),
                         SeriesIndex = LegendList.Count,
                     });
 
@@ -1540,11 +1540,11 @@ namespace Agilent.AriaMx.Module.Analysis
 
         public void RemoveLegendList()
         {
-            if (LegendList.Any(d => d.SeriesInfo.Target == AlleleGroup.Excluded.ToString()))
+            if (LegendList.Any(d => d.SeriesInfo.Target == AlleleGroup.AlleleExcluded.ToString()))
             {
                 // Single throws if there are two Excluded entries. The Any check above only rules
                 // out having none.
-                LegendListInfo removeItem = LegendList.Single(d => d.SeriesInfo.Target == AlleleGroup.Excluded.ToString());
+                LegendListInfo removeItem = LegendList.Single(d => d.SeriesInfo.Target == AlleleGroup.AlleleExcluded.ToString());
                 LegendList.Remove(removeItem);
                 UpdateLegend();
                 RaisePropertyChanged(() => LegendList);
@@ -1554,7 +1554,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
         private void UpdateAlleleGroup(AlleleGroup alleleGroup)
         {
-            if (alleleGroup == AlleleGroup.Excluded)
+            if (alleleGroup == AlleleGroup.AlleleExcluded)
             {
                 return;
             }
@@ -1690,8 +1690,8 @@ namespace Agilent.AriaMx.Module.Analysis
                     return;
                 }
 
-                if (UseCT && (MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm == AnalysisTerm.CtDeltaRnS ||
-                    MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm == AnalysisTerm.CtDeltaRn))
+                if (UseCT && (MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm == AnalysisTerm.Rn ||
+                    MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm == AnalysisTerm.R))
                 {
                     ChartMessage = LocalizationManager.GetLocalizedString("NoDataForSelectedFluorescenceTerm");
                     return;
@@ -1758,7 +1758,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     }
                 }
 
-                if (!m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.Amplifications].HasData)
+                if (!m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.WellAnalysisResult].HasData)
                 {
                     ChartMessage = LocalizationManager.GetLocalizedString("NoAmplificationDataAvailable");
                     return;
@@ -1906,7 +1906,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
                 // A new model entry is made as its own copy, so that later edits to the zone on
                 // screen do not change the stored one except through this sync.
-                if (!found && data.AlleleGroup != AlleleGroup.Excluded)
+                if (!found && data.AlleleGroup != AlleleGroup.AlleleExcluded)
                 {
                     //Create new instance each time
                     RectangleZoneData zone = new RectangleZoneData()
@@ -2124,7 +2124,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 case AnalysisMode.Consolidated:
                     exportData.Title = string.Format("{0} {1}", LocalizationManager.Consolidated, LocalizationManager.GetLocalizedString(exportData.PageType.ToString()));
                     break;
-                case AnalysisMode.ByPlate:
+                case AnalysisMode.Experiment:
                     // The plate name is used only when PlateIndex is in range. Otherwise the title
                     // is just the page name.
                     if (m_multiPlateRunScreenSetModel != null && m_multiPlateRunScreenSetModel.PlateCount > PlateIndex)
@@ -2136,7 +2136,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         exportData.Title = LocalizationManager.GetLocalizedString(exportData.PageType.ToString());
                     }
                     break;
-                case AnalysisMode.ByWell:
+                case AnalysisMode.Target:
                     exportData.Title = TargetName;
                     break;
             }
@@ -2189,13 +2189,13 @@ namespace Agilent.AriaMx.Module.Analysis
                 case AlleleGroup.AlleleB:
                     AlleleBColor = color;
                     break;
-                case AlleleGroup.BothAlleleAandB:
+                case AlleleGroup.AlleleBoth:
                     AlleleBothColor = color;
                     break;
-                case AlleleGroup.UnKnown:
+                case AlleleGroup.AlleleNone:
                     AlleleNoneColor = color;
                     break;
-                case AlleleGroup.Excluded:
+                case AlleleGroup.AlleleExcluded:
                     RemovedColor = color;
                     break;
             }
@@ -2216,7 +2216,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     case AlleleGroup.AlleleB:
                         data.AlleleBGroupName = name;
                         break;
-                    case AlleleGroup.BothAlleleAandB:
+                    case AlleleGroup.AlleleBoth:
                         data.AlleleBothGroupName = name;
                         break;
                 }
@@ -2246,15 +2246,15 @@ namespace Agilent.AriaMx.Module.Analysis
                 case AlleleGroup.AlleleB:
                     gtName = LocalizationManager.GetLocalizedString("HomoAlleleB");
                     break;
-                case AlleleGroup.BothAlleleAandB:
+                case AlleleGroup.AlleleBoth:
                     // The default name for both alleles joins the two dye names, for example "FAM
                     // and HEX".
                     gtName = string.Format("{0} and {1}", PlateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleADye, PlateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleBDye);
                     break;
-                case AlleleGroup.UnKnown:
+                case AlleleGroup.AlleleNone:
                     gtName = LocalizationManager.GetLocalizedString("NoneWithoutBracket");
                     break;
-                case AlleleGroup.Excluded:
+                case AlleleGroup.AlleleExcluded:
                     gtName = m_alleleExcludedString;
                     break;
             }
@@ -2265,7 +2265,7 @@ namespace Agilent.AriaMx.Module.Analysis
         public string GetAnalysisText()
         {
             string analysisText = string.Empty;
-            if (AnalysisMode != AnalysisMode.ByPlate || PlateRunScreenSetModel == null || PlateRunScreenSetModel.AnalysisScreenModel == null ||
+            if (AnalysisMode != AnalysisMode.Experiment || PlateRunScreenSetModel == null || PlateRunScreenSetModel.AnalysisScreenModel == null ||
                 PlateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria == null || PlateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings == null ||
                 AlleleDiscriminationSettingData == null)
             {
@@ -2290,17 +2290,17 @@ namespace Agilent.AriaMx.Module.Analysis
 
             switch (FluorescenceTerm)
             {
-                case AnalysisTerm.DeltaRnS:
-                case AnalysisTerm.ReferenceNormalized:
-                case AnalysisTerm.Rox:
-                case AnalysisTerm.ThresholdCycleReferenceNormalized:
-                case AnalysisTerm.ReferenceNormalizedPerTarget:
-                case AnalysisTerm.ThresholdCyclePerTarget:
+                case AnalysisTerm.dRnLastFluoroscence:
+                case AnalysisTerm.RnLastFluoroscence:
+                case AnalysisTerm.Rn:
+                case AnalysisTerm.RnPre:
+                case AnalysisTerm.RnPost:
+                case AnalysisTerm.RnPostMinusRnPre:
                     referenceDyeRequred = true;
                     break;
-                case AnalysisTerm.DeltaRnFvsChart: break;
-                case AnalysisTerm.ThresholdCycle: break;
-                case AnalysisTerm.ThresholdCycleFvsChart: break;
+                case AnalysisTerm.dRLastFluoroscence: break;
+                case AnalysisTerm.dR: break;
+                case AnalysisTerm.RLastByRFirstFluoroscence: break;
             }
 
             return referenceDyeRequred;
@@ -2329,7 +2329,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // code see it as Excluded.
             if (!isIncluded)
             {
-                dataSeries.SeriesInfo.Target = AlleleGroup.Excluded.ToString();
+                dataSeries.SeriesInfo.Target = AlleleGroup.AlleleExcluded.ToString();
             }
         }
 

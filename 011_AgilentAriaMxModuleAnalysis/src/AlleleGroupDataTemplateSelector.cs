@@ -32,7 +32,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     return fe.TryFindResource("AlleleBothTemplate") as DataTemplate;
                 if (legendListInfo.SeriesInfo.Target == AlleleGroup.AlleleNone.ToString())
                     return fe.TryFindResource("AlleleNoneTemplate") as DataTemplate;
-                if (legendListInfo.SeriesInfo.Target == AlleleGroup.Cross.ToString())
+                if (legendListInfo.SeriesInfo.Target == AlleleGroup.AlleleExcluded.ToString())
                     return fe.TryFindResource("CrossTemplate") as DataTemplate;
             }
 

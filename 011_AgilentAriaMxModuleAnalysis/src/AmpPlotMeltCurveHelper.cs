@@ -69,15 +69,15 @@ namespace Agilent.AriaMx.Module.Analysis
 
             //[1] Wells
             //[2] Targets
-            if (currentChartSetting.PlotColorsBy == PlotColorsBy.Targets)
+            if (currentChartSetting.PlotColorsBy == PlotColorsBy.Dye)
             {
-                multiPlateRunScreenSetModel.AnalysisModel.ChartSettings.SetAmpMeltCurvePlotColorsBy(PlotColorsBy.Targets, analysisMode, this.PlateIndex, this.TargetName);
+                multiPlateRunScreenSetModel.AnalysisModel.ChartSettings.SetAmpMeltCurvePlotColorsBy(PlotColorsBy.Dye, analysisMode, this.PlateIndex, this.TargetName);
                 SetLegendListInfoByDye(multiPlateRunScreenSetModel, analysisMode, currentChartSetting, true, true, applySameColorAcrossExperiment);
 
             }
             else
             {
-                multiPlateRunScreenSetModel.AnalysisModel.ChartSettings.SetAmpMeltCurvePlotColorsBy(PlotColorsBy.Wells, analysisMode, this.PlateIndex, this.TargetName);
+                multiPlateRunScreenSetModel.AnalysisModel.ChartSettings.SetAmpMeltCurvePlotColorsBy(PlotColorsBy.All, analysisMode, this.PlateIndex, this.TargetName);
                 // Any mode other than Targets falls back to the default per-well colours and
                 // labels, with labels chosen by the plate's UseReplicate setting.
                 ResetToDefaultLegend(currentChartSetting, multiPlateRunScreenSetModel[PlateIndex].AnalysisScreenModel.AnalysisCriteria.UseReplicates);
@@ -161,7 +161,7 @@ namespace Agilent.AriaMx.Module.Analysis
         /// </summary>
         public bool GetPlateDyeColor(MultiPlateRunScreenSetModel multiPlateRunScreenSetModel, AnalysisMode analysisMode, string dyeName, ref string dyeColor)
         {
-            if (analysisMode == AnalysisMode.Standard)
+            if (analysisMode == AnalysisMode.Experiment)
             {
                 int pathIndex = multiPlateRunScreenSetModel[this.PlateIndex].PlateSetupScreenModel.PlateProtocol.GetPathForAssignedDye(dyeName);
                 // GetPathForAssignedDye returns -1 when the dye has no path on this plate.
@@ -174,7 +174,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     return false;
                 }
             }
-            else if (analysisMode == AnalysisMode.StudyNoQuant || analysisMode == AnalysisMode.StudyAbsQuant)
+            else if (analysisMode == AnalysisMode.Consolidated || analysisMode == AnalysisMode.Target)
             {
                 bool dyeFound = false;
                 for (int j = 0; j < multiPlateRunScreenSetModel.PlateCount; ++j)
@@ -211,7 +211,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                                 bool haveLegendList,
                                                 bool useReplicate)
         {
-            if (currentChartSetting.PlotColorsBy == PlotColorsBy.Wells)
+            if (currentChartSetting.PlotColorsBy == PlotColorsBy.All)
             {
                 // In well mode nothing is copied when there is no legend list yet, when neither
                 // the replicate grouping nor the analysis result changed, or when the series has
@@ -230,8 +230,8 @@ namespace Agilent.AriaMx.Module.Analysis
                 dataSeries.DataSeriesColor = replicateMasterDyeLegend.OriginalDataSeriesColor;
                 // In well mode the shared label applies only when replicates are in use. Otherwise
                 // each well keeps its own label.
-                if (currentChartSetting.PlotColorsBy == PlotColorsBy.Targets
-                    || (currentChartSetting.PlotColorsBy == PlotColorsBy.Wells && useReplicate))
+                if (currentChartSetting.PlotColorsBy == PlotColorsBy.Dye
+                    || (currentChartSetting.PlotColorsBy == PlotColorsBy.All && useReplicate))
                 {
                     legendListItem.Label = replicateMasterDyeLegend.Label;
                 }                
@@ -247,19 +247,19 @@ namespace Agilent.AriaMx.Module.Analysis
         public LegendListInfo GetReplicateMasterDyeLegend(SeriesInfo dataSeries,
                                                           ChartSetting currentChartSetting,
                                                           MultiPlateRunScreenSetModel multiPlateRunScreenSetModel = null,
-                                                          AnalysisMode analysisMode = AnalysisMode.Standard,
+                                                          AnalysisMode analysisMode = AnalysisMode.Experiment,
                                                           bool useDispatcher = false)
         {
             LegendListInfo legend = null;
 
-            if (currentChartSetting.PlotColorsBy == PlotColorsBy.Wells)
+            if (currentChartSetting.PlotColorsBy == PlotColorsBy.All)
             {
                 legend = currentChartSetting.LegendList.Where(x => x.SeriesInfo.Target == dataSeries.Target
                                                                 && x.SeriesInfo.Replicate == dataSeries.Replicate
                                                                 && x.SeriesInfo.PlateIndex == dataSeries.PlateIndex)
                                                         .FirstOrDefault();
             }
-            else if (currentChartSetting.PlotColorsBy == PlotColorsBy.Targets)
+            else if (currentChartSetting.PlotColorsBy == PlotColorsBy.Dye)
             {
                 legend = currentChartSetting.LegendList.Where(x => x.SeriesInfo.Target == dataSeries.Target).FirstOrDefault();
 
@@ -332,7 +332,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // A null label here means no shared legend supplied one.
             if (newLegend.Label == null)
             {
-                if (currentChartSetting.PlotColorsBy == PlotColorsBy.Targets)
+                if (currentChartSetting.PlotColorsBy == PlotColorsBy.Dye)
                 {
                     newLegend.Label = dataSeries.SeriesInfo.Target;
                 }
@@ -342,7 +342,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
             }
 
-            if (currentChartSetting.PlotColorsBy == PlotColorsBy.Wells)
+            if (currentChartSetting.PlotColorsBy == PlotColorsBy.All)
             {//wi3159
                 // Only the variant for the current replicate mode gets the live label. The other
                 // variant starts from its default.
@@ -388,7 +388,7 @@ namespace Agilent.AriaMx.Module.Analysis
             StringBuilder label = new StringBuilder();
             // The numbered experiment prefix appears only for multiple experiments outside
             // Standard mode.
-            if (isMultipleExperimentsType && analysisMode != AnalysisMode.Standard)
+            if (isMultipleExperimentsType && analysisMode != AnalysisMode.Experiment)
             {
                 label.AppendFormat("{0}. {1}", dataSeries.PlateIndex + 1, multiPlateRunScreenSetModel[dataSeries.PlateIndex].Name);
                 label.AppendLine();
@@ -473,7 +473,7 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             legend.Label = label;//wi3351
 
-            if (currentChartSetting.PlotColorsBy == PlotColorsBy.Wells)//wi3159
+            if (currentChartSetting.PlotColorsBy == PlotColorsBy.All)//wi3159
             {
                 if (useReplicate)
                 {
@@ -520,14 +520,14 @@ namespace Agilent.AriaMx.Module.Analysis
         /// </summary>
         public bool CheckUpdateLegendListItem(PlotColorsBy plotColorsBy, SeriesInfo seriesInfo, SeriesInfo legendSeriesInfo, bool applySameColorAcrossExperiment, bool useReplicate)
         {
-            if (plotColorsBy == PlotColorsBy.Targets)
+            if (plotColorsBy == PlotColorsBy.Dye)
             {
                 if (seriesInfo.Target == legendSeriesInfo.Target)
                 {
                     return true;
                 }
             }
-            else if (plotColorsBy == PlotColorsBy.Wells)
+            else if (plotColorsBy == PlotColorsBy.All)
             {
                 //wi8176
                 if (useReplicate && seriesInfo.Replicate != -1)

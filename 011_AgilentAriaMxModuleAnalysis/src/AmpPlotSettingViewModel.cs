@@ -1,5 +1,3 @@
-using Agilent.AriaMx.Analysis;
-using Agilent.AriaMx.Analysis.AnalysisHelper;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.AuditTrailServices;
@@ -23,9 +21,7 @@ using System.Linq.Expressions;
 using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
-using Agilent.AriaMx.ModelNew.PlateSetup.Technology;
 using System.Windows.Data;
-using Agilent.AriaMx.Generic.Const;
 
 
 namespace Agilent.AriaMx.Module.Analysis
@@ -119,7 +115,7 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             // Equals 1 whenever the segment has any cycles, and 0 when MaxCycleValue is 0, so min
             // never exceeds max.
-            get { return Math.Min(MaxCycleValue, 1); }
+            get { return System.Math.Min(MaxCycleValue, 1); }
         }
 
         private bool m_isThresholdFluorescenceAmplificationSelected;
@@ -168,7 +164,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
                 if (ApplicationConfigurations.InComplianceMode && AuditTrailService != null && m_ignoreAuditTrail == false)
                 {
-                    AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.AnalysisSettings, AuditPropertyType.ThresholdStartCycleChanged, m_thresholdFluorescenceStartCycle.ToString(), value.ToString()));
+                    AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.AnalysisSettings, AuditPropertyType.BackgroundBasedThresholdStartCycle, m_thresholdFluorescenceStartCycle.ToString(), value.ToString()));
                 }
 
                 m_thresholdFluorescenceStartCycle = value;
@@ -205,7 +201,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
                 if (ApplicationConfigurations.InComplianceMode && AuditTrailService != null && m_ignoreAuditTrail == false)
                 {
-                    AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.AnalysisSettings, AuditPropertyType.ThresholdEndCycleChanged, m_thresholdFluorescenceEndCycle.ToString(), value.ToString()));
+                    AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.AnalysisSettings, AuditPropertyType.BackgroundBasedThresholdEndCycle, m_thresholdFluorescenceEndCycle.ToString(), value.ToString()));
                 }
                 m_thresholdFluorescenceEndCycle = value;
 
@@ -238,7 +234,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
                 if (ApplicationConfigurations.InComplianceMode && AuditTrailService != null && m_ignoreAuditTrail == false)
                 {
-                    AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.AnalysisSettings, AuditPropertyType.SigmaMultiplierChanged, m_sigmaMultiplier.ToString(), value.ToString()));
+                    AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.AnalysisSettings, AuditPropertyType.SigmaMultiplier, m_sigmaMultiplier.ToString(), value.ToString()));
                 }
                 m_sigmaMultiplier = value;
 
@@ -303,7 +299,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
                 if (ApplicationConfigurations.InComplianceMode && AuditTrailService != null && m_ignoreAuditTrail == false)
                 {
-                    AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.AnalysisSettings, AuditProperty.SmoothingOption, m_isUseSmoothing, TwoStateMode.On_Off));
+                    AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.AnalysisSettings, AuditProperty.SmoothingOperation, m_isUseSmoothing, TwoStateMode.OnOff));
                 }
 
                 for (int plateIndex = 0; plateIndex < m_multiPlateRunScreenSetModel.PlateCount; plateIndex++)
@@ -351,11 +347,11 @@ namespace Agilent.AriaMx.Module.Analysis
                 {
                     if (m_isUseLogScale)
                     {
-                        AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.AnalysisSettings, AuditPropertyType.YAxisScale, AuditProperty.Logarithmic, true, TwoStateMode.Off_On));
+                        AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.AnalysisSettings, AuditPropertyType.YAxisScale, AuditProperty.Log, true, TwoStateMode.OnOff));
                     }
                     else
                     {
-                        AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.AnalysisSettings, AuditPropertyType.YAxisScale, AuditProperty.Linear, true, TwoStateMode.Off_On));
+                        AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.AnalysisSettings, AuditPropertyType.YAxisScale, AuditProperty.Linear, true, TwoStateMode.OnOff));
                     }
                 }
 
@@ -371,12 +367,12 @@ namespace Agilent.AriaMx.Module.Analysis
                     {
                         // The chart axis setting is written only in multi-experiment mode. The
                         // second axis entry is the one set to logarithmic here.
-                        m_multiPlateRunScreenSetModel.AnalysisModel.ChartSettings[ChartSettingKey.AmplificationPlots].AxisSettings[1].IsLogarithmic = m_isUseLogScale;
+                        m_multiPlateRunScreenSetModel.AnalysisModel.ChartSettings[ChartSettingKey.AmplificationPlot].AxisSettings[1].IsLogarithmic = m_isUseLogScale;
                     }
 
                     if (m_eventAggregator != null)
                     {
-                        m_eventAggregator.GetEvent<GraphTypeYAxisScaleChangedEvent>().Publish(new KeyValuePair<string, Tuple<int, YAxisScaleType>>(Key, Tuple.Create(PlateIndex, m_IsLogarithmic ? YAxisScaleType.Logarithmic : YAxisScaleType.Linear)));
+                        m_eventAggregator.GetEvent<GraphTypeYAxisScaleChangedEvent>().Publish(new KeyValuePair<string, Tuple<int, YAxisScaleType>>(Key, Tuple.Create(PlateIndex, m_IsLogarithmic ? YAxisScaleType.Log : YAxisScaleType.Linear)));
                     }
                 }
 
@@ -540,12 +536,12 @@ namespace Agilent.AriaMx.Module.Analysis
         /// </summary>
         protected override void AnalysisModeChanged(bool publishAnalysisModeChangedEvent)
         {
-            IsExperimentConfigurationEnabled = (AnalysisMode == AnalysisMode.Auto);
+            IsExperimentConfigurationEnabled = (AnalysisMode == AnalysisMode.Experiment);
             IsCrosstalkEnabled = m_multiPlateRunScreenSetModel[PlateIndex].AnalysisScreenModel.AnalysisCriteria.CrosstalkCorrectionData.CrosstalkCorrectionInfoDictionary.Count > 0 && IsExperimentConfigurationEnabled;
-            m_eventAggregator.GetEvent<PlotErrorMessageDataChangedEvent>().Publish(new KeyValuePair<string, PlotsErrorMessageData>(Key, new PlotsErrorMessageData { PlotType = Plots.AmplificationPlots, HasError = false }));
+            m_eventAggregator.GetEvent<PlotErrorMessageDataChangedEvent>().Publish(new KeyValuePair<string, PlotsErrorMessageData>(Key, new PlotsErrorMessageData { PlotType = Plots.AmpPlots, HasError = false }));
             if (publishAnalysisModeChangedEvent)
             {
-                m_eventAggregator.GetEvent<Events.AnalysisModeChangedEvent>().Publish(new KeyValuePair<string, Tuple<Plots, AnalysisMode>>(Key, Tuple.Create(Plots.AmplificationPlots, AnalysisMode)));
+                m_eventAggregator.GetEvent<Events.AnalysisModeChangedEvent>().Publish(new KeyValuePair<string, Tuple<Plots, AnalysisMode>>(Key, Tuple.Create(Plots.AmpPlots, AnalysisMode)));
             }
         }
 
@@ -606,7 +602,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 // Crosstalk stays editable after a stop only for aborted or simulated runs that
                 // carry crosstalk data, and then only when configuration editing is enabled. Every
                 // other outcome disables it.
-                if (n.Value == PlateRunState.Aborted || n.Value == PlateRunState.Simulated)
+                if (n.Value == PlateRunState.Aborted || n.Value == PlateRunState.Completed)
                 {
                     if (base.PlateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.CrosstalkCorrectionData.CrosstalkCorrectionInfoDictionary.Count > 0)
                         IsCrosstalkEnabled = IsExperimentConfigurationEnabled;
@@ -726,8 +722,8 @@ namespace Agilent.AriaMx.Module.Analysis
             if (this.MultiPlateRunScreenSetModel.AnalysisModel.TermSettings != null)
                 this.MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.PropertyChanged += new PropertyChangedEventHandler(TermSettings_PropertyChanged);
 
-            if (this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis != null && this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(Agilent.AriaMx.Model.Analysis.AnalysisResultType.AmplificationResults))
-                this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[Agilent.AriaMx.Model.Analysis.AnalysisResultType.AmplificationResults].AnalysisResultChanged += new EventHandler<AnalysisResultEventArgs>(AnalysisResult_Changed);
+            if (this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis != null && this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(Agilent.AriaMx.Model.Analysis.AnalysisResultType.ThresholdAnalysisResult))
+                this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[Agilent.AriaMx.Model.Analysis.AnalysisResultType.ThresholdAnalysisResult].AnalysisResultChanged += new EventHandler<AnalysisResultEventArgs>(AnalysisResult_Changed);
 
             // The plate-level setup below depends on the focused plate's model. Subscriptions to
             // the multi-plate model above are made even when no plate model exists.
@@ -1068,7 +1064,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             RaiseThresholdFluorescenceValueChanges();
 
-            base.MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm = AnalysisTerm.NormRn_Dividend;
+            base.MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm = AnalysisTerm.Rn;
         }
 
         /// <summary>
@@ -1087,8 +1083,8 @@ namespace Agilent.AriaMx.Module.Analysis
                 base.PlateRunScreenSetModel.PlateSetupScreenModel.ShallowPlateSelection.SelectionChanged -= new EventHandler(ShallowPlateSelection_SelectionChanged);
 
             // AnalysisModel is dereferenced here without the null checks used above.
-            if (this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis != null && this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(Agilent.AriaMx.Model.Analysis.AnalysisResultType.AmplificationResults))
-                this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[Agilent.AriaMx.Model.Analysis.AnalysisResultType.AmplificationResults].AnalysisResultChanged -= new EventHandler<AnalysisResultEventArgs>(AnalysisResult_Changed);
+            if (this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis != null && this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(Agilent.AriaMx.Model.Analysis.AnalysisResultType.ThresholdAnalysisResult))
+                this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[Agilent.AriaMx.Model.Analysis.AnalysisResultType.ThresholdAnalysisResult].AnalysisResultChanged -= new EventHandler<AnalysisResultEventArgs>(AnalysisResult_Changed);
             
             if (FluorescenceTermDataCollection != null)
             {
@@ -1228,7 +1224,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                 AuditProperty oldValue = (AuditProperty)Enum.Parse(typeof(AuditProperty), propertyString, true);
                                 AuditProperty newValue = (AuditProperty)Enum.Parse(typeof(AuditProperty), auditKeyString, true);
 
-                                AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.AnalysisSettings, AuditPropertyType.ChangedSelectedAssayFluorescenceTerm, oldValue, newValue));
+                                AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.AnalysisSettings, AuditPropertyType.FluorescenceTerm, oldValue, newValue));
                             }
                         }
                         

@@ -1,5 +1,4 @@
 using Abt.Controls.SciChart;
-using Abt.Controls.SciChart.Utility.Mouse;
 using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
@@ -495,11 +494,11 @@ namespace Agilent.AriaMx.Module.Analysis
                         var logarithmic = ViewModel.YAxisMode == YAxisScaleType.Log;
                         CurrentChartSetting.AxisSettings[(int)Axis.YAxis].IsLogarithmic = logarithmic;
                         if (ViewModel.ThresholdSettings != null && 
-                            NoiseCutoffHelper.CheckIsYAxisNoiseCutoffVisible(ViewModel.MultiPlateRunScreenSetModel, Plots.Amp, ViewModel.ThresholdSettings, ViewModel.AnalysisMode)) {
+                            NoiseCutoffHelper.CheckIsYAxisNoiseCutoffVisible(ViewModel.MultiPlateRunScreenSetModel, Plots.AmpPlots, ViewModel.ThresholdSettings, ViewModel.AnalysisMode)) {
                             CurrentChartSetting.AxisSettings[(int)Axis.YAxis].IsAutoLimit = true;
                         }
                         // The log-scale choice is pushed to every amplification chart setting.
-                        ViewModel.MultiPlateRunScreenSetModel.AnalysisModel.ChartSettings.ApplyToAllChartSettings(ChartSettingKey.AmpPlot, "IsLogarithmic", logarithmic);
+                        ViewModel.MultiPlateRunScreenSetModel.AnalysisModel.ChartSettings.ApplyToAllChartSettings(ChartSettingKey.AmplificationPlot, "IsLogarithmic", logarithmic);
                     }
                     break;
 
@@ -536,7 +535,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 switch (analysisMode)
                 {
-                    case AnalysisMode.SingleMode:
+                    case AnalysisMode.Experiment:
                         if (ViewModel != null && ViewModel.IsMultipleExperimentsType)
                         {
                             analysisScreenModel.ChartSettings[chartKey, plateIndex].AxisSettings[(int)Axis.YAxis].IsLogarithmic = analysisScreenModel.ChartSettings[chartKey].AxisSettings[(int)Axis.YAxis].IsLogarithmic;
@@ -551,7 +550,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
 
-                    case AnalysisMode.MultipleTarget:
+                    case AnalysisMode.Target:
                         if (ViewModel != null && ViewModel.IsMultipleExperimentsType)
                         {
                             analysisScreenModel.ChartSettings[chartKey, targetName].AxisSettings[(int)Axis.YAxis].IsLogarithmic = analysisScreenModel.ChartSettings[chartKey].AxisSettings[(int)Axis.YAxis].IsLogarithmic;
@@ -559,7 +558,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         CurrentChartSetting = analysisScreenModel.ChartSettings[chartKey, targetName];
                         break;
 
-                    case AnalysisMode.MultipleExperiment:
+                    case AnalysisMode.Consolidated:
                     default:
                         CurrentChartSetting = analysisScreenModel.ChartSettings[chartKey];
                         break;
@@ -767,7 +766,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 {
                     SetMaxYFromSciChart();
                 }
-                else if (NoiseCutoffHelper.CheckIsYAxisNoiseCutoffVisible(ViewModel.MultiPlateRunScreenSetModel, Plots.Amp, ViewModel.ThresholdSettings, ViewModel.AnalysisMode) ||
+                else if (NoiseCutoffHelper.CheckIsYAxisNoiseCutoffVisible(ViewModel.MultiPlateRunScreenSetModel, Plots.AmpPlots, ViewModel.ThresholdSettings, ViewModel.AnalysisMode) ||
                     !CurrentChartSetting.AxisSettings[(int)Axis.YAxis].IsLogarithmic)
                 {
                     chart.YAxis.VisibleRange = new DoubleRange(CurrentChartSetting.AxisSettings[(int)Axis.YAxis].Min, CurrentChartSetting.AxisSettings[(int)Axis.YAxis].Max);
@@ -883,7 +882,7 @@ namespace Agilent.AriaMx.Module.Analysis
             var imageData = new ImageData()
             {
                 Image = image,
-                Tag = Plots.Amp.ToString(),
+                Tag = Plots.AmpPlots.ToString(),
                 AddedInConsolidatedSlide = false,
                 PageType = PageType.BodyTopContent,
                 IsLegend = true
@@ -937,7 +936,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 Title = CurrentChartSetting.GraphTitle,
                 AddedInConsolidatedSlide = false,
                 PageType = PageType.BodyTopContent,
-                Tag = Plots.Amp.ToString(),
+                Tag = Plots.AmpPlots.ToString(),
                 IsLegend = false
             };
             chart.RenderPriority = sciChartRenderPriority;
@@ -1216,7 +1215,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     CurrentChartSetting.AxisSettings[(int)Axis.YAxis].Min = bct.AxisSettings[(int)Axis.YAxis].Min;
                     CurrentChartSetting.AxisSettings[(int)Axis.YAxis].Max = bct.AxisSettings[(int)Axis.YAxis].Max;
                     CurrentChartSetting.AxisSettings[(int)Axis.YAxis].IsYAxisNoiseCutoff = bct.AxisSettings[(int)Axis.YAxis].IsYAxisNoiseCutoff;
-                }, ThreadOption.UIThread, true, (n) => { return (CurrentChartSetting != null && n.Key == ViewModel.Key && n.Value.Item1 == Plots.Amp); });
+                }, ThreadOption.UIThread, true, (n) => { return (CurrentChartSetting != null && n.Key == ViewModel.Key && n.Value.Item1 == Plots.AmpPlots); });
 
                 m_updateLegendDataToken = ViewModel.EventAggregator.GetEvent<UpdateLegendDataEvent>().Subscribe((n) =>
                 {
@@ -1230,8 +1229,8 @@ namespace Agilent.AriaMx.Module.Analysis
                         {
                             switch (ViewModel.AnalysisMode)
                             {
-                                case AnalysisMode.SingleMode:
-                                case AnalysisMode.MultipleExperiment:
+                                case AnalysisMode.Experiment:
+                                case AnalysisMode.Consolidated:
                                     if (n.Value.Key == ViewModel.PlateIndex)
                                     {
                                         ViewModel.AmpPlotMeltCurveHelper.ResetToDefaultLegend(CurrentChartSetting, ViewModel.AmpPlotScreenHelper.AnalysisSettings.AnalysisCriteria.UseReplicates);
@@ -1239,7 +1238,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                     }
                                     break;
 
-                                case AnalysisMode.MultipleTarget:
+                                case AnalysisMode.Target:
                                     if (n.Value.Value.Legend.SeriesInfo.Target == ViewModel.TargetName)
                                     {
                                         ViewModel.AmpPlotMeltCurveHelper.ResetToDefaultLegend(CurrentChartSetting, ViewModel.AmpPlotScreenHelper.AnalysisSettings.AnalysisCriteria.UseReplicates);
@@ -1407,7 +1406,7 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             if (ViewModel.MultiPlateRunScreenSetModel != null)
             {
-                InitializeChartSetting(ChartSettingKey.AmpPlot, ViewModel.AnalysisMode, ViewModel.MultiPlateRunScreenSetModel.AnalysisModel, ViewModel.PlateIndex, ViewModel.TargetName);
+                InitializeChartSetting(ChartSettingKey.AmplificationPlot, ViewModel.AnalysisMode, ViewModel.MultiPlateRunScreenSetModel.AnalysisModel, ViewModel.PlateIndex, ViewModel.TargetName);
             }
         }
 
@@ -1420,7 +1419,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     case "GraphTitle":
                         ViewModel.EventAggregator.GetEvent<ModifyGraphTitleEvent>().Publish(
                             new KeyValuePair<string, ModifyTitleData>(ViewModel.ExperimentService.SelectedExperimentKey,
-                            new ModifyTitleData { PlateIndex = ViewModel.PlateIndex, SelectedPlot = Plots.Amp, Title = CurrentChartSetting.GraphTitle }));
+                            new ModifyTitleData { PlateIndex = ViewModel.PlateIndex, SelectedPlot = Plots.AmpPlots, Title = CurrentChartSetting.GraphTitle }));
                         break;
 
                     case "FontSizes":
@@ -1459,29 +1458,29 @@ namespace Agilent.AriaMx.Module.Analysis
                     case "GridLineColor":
                         var style = new Style { TargetType = typeof(Line) };
                         style.Setters.Add(new Setter(Line.StrokeProperty, ShareResources.GetBrush(CurrentChartSetting.GridLineColor)));
-                        if (CurrentChartSetting.GridLineType == GridLineType.Dash)
+                        if (CurrentChartSetting.GridLineType == GridLineType.Dashed)
                             style.Setters.Add(new Setter(Line.StrokeDashArrayProperty, m_strokeDashArray));
                         chart.YAxis.MajorGridLineStyle = style;
                         chart.XAxis.MajorGridLineStyle = style;
                         break;
 
                     case "ShowGridLinesType":
-                        if (CurrentChartSetting.ShowGridLinesType == ShowGridLines.XY)
+                        if (CurrentChartSetting.ShowGridLinesType == ShowGridLines.ShowBothAxis)
                         {
                             XAxis.DrawMajorGridLines = true;
                             YAxis.DrawMajorGridLines = true;
                         }
-                        else if (CurrentChartSetting.ShowGridLinesType == ShowGridLines.X)
+                        else if (CurrentChartSetting.ShowGridLinesType == ShowGridLines.ShowXAxis)
                         {
                             XAxis.DrawMajorGridLines = true;
                             YAxis.DrawMajorGridLines = false;
                         }
-                        else if (CurrentChartSetting.ShowGridLinesType == ShowGridLines.Y)
+                        else if (CurrentChartSetting.ShowGridLinesType == ShowGridLines.ShowYAxis)
                         {
                             XAxis.DrawMajorGridLines = false;
                             YAxis.DrawMajorGridLines = true;
                         }
-                        else if (CurrentChartSetting.ShowGridLinesType == ShowGridLines.None)
+                        else if (CurrentChartSetting.ShowGridLinesType == ShowGridLines.Hide)
                         {
                             XAxis.DrawMajorGridLines = false;
                             YAxis.DrawMajorGridLines = false;
@@ -1621,7 +1620,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     m_maxX = max;
                 }
 
-                if (!NoiseCutoffHelper.CheckIsYAxisNoiseCutoffVisible(ViewModel.MultiPlateRunScreenSetModel, Plots.Amp, ViewModel.ThresholdSettings, ViewModel.AnalysisMode) &&
+                if (!NoiseCutoffHelper.CheckIsYAxisNoiseCutoffVisible(ViewModel.MultiPlateRunScreenSetModel, Plots.AmpPlots, ViewModel.ThresholdSettings, ViewModel.AnalysisMode) &&
                     CurrentChartSetting.AxisSettings[(int)Axis.YAxis].IsLogarithmic)
                 {
                     UpdateLogChartVisibleRange();
@@ -1661,8 +1660,8 @@ namespace Agilent.AriaMx.Module.Analysis
                             chart.XAxis.VisibleRange = new DoubleRange(m_minX, m_maxX);
                             CurrentChartSetting.DefaultXmax = m_maxX;
                             CurrentChartSetting.DefaultXmin = m_minX;
-                            CurrentChartSetting.SetDefaultAxisLimits(AxesRange.X_Axis);
-                            CurrentChartSetting.SetDefaultAxisLimits(AxesRange.Y_Axis);
+                            CurrentChartSetting.SetDefaultAxisLimits(AxesRange.XMin);
+                            CurrentChartSetting.SetDefaultAxisLimits(AxesRange.XMax);
                         }
                     }
                     else
@@ -1938,8 +1937,8 @@ namespace Agilent.AriaMx.Module.Analysis
                 // ceil(log10(200)) = 3, so the format is "0.000". For a range of 1000 the result
                 // is negative, and CalculateTextFormat then returns "0". The value is capped at 15
                 // digits.
-                var decimalPlaces = (int)Math.Ceiling(Math.Log10(m_yAxisGridCount / totalRange));
-                decimalPlaces = Math.Min(decimalPlaces, 15);
+                var decimalPlaces = (int)System.Math.Ceiling(System.Math.Log10(m_yAxisGridCount / totalRange));
+                decimalPlaces = System.Math.Min(decimalPlaces, 15);
                 YAxis.MaxAutoTicks = m_yAxisGridCount;
                 YAxis.TextFormatting = CalculateTextFormat(decimalPlaces);
             }

@@ -21,7 +21,6 @@ using Agilent.AriaMx.Model.Analysis.QuickstartAnalysis;
 using Agilent.AriaMx.Module.Analysis.Models;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Util;
-using Agilent.AriaMx.ModelNew.ExperimentMetaData;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.Infrastructure.ReportServices;
 using Agilent.AriaMx;
@@ -182,7 +181,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 m_vmCurrentChartSetting = value;
                 // For Veri protocols, analysis settings are locked whenever markers cannot be
                 // edited. For all other protocols, they are never locked.
-                m_vmCurrentChartSetting.IsAnalysisSettingLocked = PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.Protocol_Veri ? !IsMarkerEditable : false;
+                m_vmCurrentChartSetting.IsAnalysisSettingLocked = PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.VerifiQC ? !IsMarkerEditable : false;
                 this.RaisePropertyChanged(() => VMCurrentChartSetting);
             }
         }
@@ -424,7 +423,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     TargetName = TargetName,
                     HasError = ChartMessage != string.Empty,
                     ErrorMessage = ChartMessage,
-                    PlotType = Plots.AmplificationPlots
+                    PlotType = Plots.AmpPlots
                 };
                 if (EventAggregator != null)
                 {
@@ -464,7 +463,7 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             get
             {
-                return NoiseCutoffHelper.CheckLogNoiseCutoffOn(VMCurrentChartSetting, base.MultiPlateRunScreenSetModel, ThresholdSettings, AnalysisMode, Plots.AmplificationPlots);
+                return NoiseCutoffHelper.CheckLogNoiseCutoffOn(VMCurrentChartSetting, base.MultiPlateRunScreenSetModel, ThresholdSettings, AnalysisMode, Plots.AmpPlots);
             }
         }
 
@@ -483,7 +482,7 @@ namespace Agilent.AriaMx.Module.Analysis
             }
 
             IAnalysisCriteria crit = PlateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria;
-            if (AnalysisMode == Agilent.AriaMx.Configuration.AnalysisMode.ThisExperiment)
+            if (AnalysisMode == Agilent.AriaMx.Configuration.AnalysisMode.Experiment)
             {
                 analysisText = string.Format(LocalizationManager.GetLocalizedString("AmpAnalysisSettingText_ExperimentMode"),
                     crit.BackgroundThresholdStartCycle,
@@ -617,7 +616,7 @@ namespace Agilent.AriaMx.Module.Analysis
                            },
                            ThreadOption.UIThread,
                            true,
-                           (e) => e.Key == this.Key && e.Value.ActivePlots == Plots.AmplificationPlots
+                           (e) => e.Key == this.Key && e.Value.ActivePlots == Plots.AmpPlots
                            );
 
             m_generateImageEventToken = m_eventAggregator.GetEvent<GeneratePlotImageEvent>()
@@ -631,7 +630,7 @@ namespace Agilent.AriaMx.Module.Analysis
                            },
                              ThreadOption.UIThread,
                              true,
-                             (e) => e.Key == this.Key && e.PlotType == Plots.AmplificationPlots && e.PlotKey == ResultDataKey
+                             (e) => e.Key == this.Key && e.PlotType == Plots.AmpPlots && e.PlotKey == ResultDataKey
                            );
 
             m_getPlotImageEventToken = m_eventAggregator.GetEvent<GetPlotImageEvent>()
@@ -670,7 +669,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                if (VMCurrentChartSetting == null)
                                    return;
 
-                               if (p.Value.child.PlotType == Plots.AmplificationPlots)
+                               if (p.Value.child.PlotType == Plots.AmpPlots)
                                {
                                    PlotLocationInfo plotInfo = new PlotLocationInfo();
                                    plotInfo.Tag = p.Value.child.PlotType;
@@ -767,7 +766,7 @@ namespace Agilent.AriaMx.Module.Analysis
                           },
                            ThreadOption.UIThread,
                            true,
-                           (e) => e.Key == this.Key && e.Value.Item1 == Plots.AmplificationPlots
+                           (e) => e.Key == this.Key && e.Value.Item1 == Plots.AmpPlots
                            );
 
             m_updateDyeColorEventToken = m_eventAggregator.GetEvent<UpdateDyeColorEvent>()
@@ -779,7 +778,7 @@ namespace Agilent.AriaMx.Module.Analysis
                               {
                                   // In PlatePlots mode, legend colours change only when the dye is
                                   // this view's target.
-                                  if (AnalysisMode != AnalysisMode.PlatePlots || TargetName == e.Value)
+                                  if (AnalysisMode != AnalysisMode.Target || TargetName == e.Value)
                                   {
                                       AmpPlotMeltCurveHelper.UpdateLegendColorForAllDye(MultiPlateRunScreenSetModel, AnalysisMode,
                                           VMCurrentChartSetting, e.Value, ApplySameColorAcrossExperiment);
@@ -828,7 +827,7 @@ namespace Agilent.AriaMx.Module.Analysis
             ThresholdAnalysisResult tar =
                 (ThresholdAnalysisResult)
                     (MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[
-                        AnalysisResultType.ThresholdCycle]);
+                        AnalysisResultType.ThresholdAnalysisResult]);
 
             AnalysisTerm fluoTerm =
                 MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm;
@@ -1066,7 +1065,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     LoadScreenSettings();
                 }
                 // Marker editing is disabled for Veri protocols.
-                this.IsMarkerEditable = !(PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.Protocol_Veri);
+                this.IsMarkerEditable = !(PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.VerifiQC);
             }
         }
 
@@ -1148,11 +1147,11 @@ namespace Agilent.AriaMx.Module.Analysis
                         allWellAnalysisResult = AmpPlotScreenHelper.AnalysisResult.RnValues;
                         YAxisMajorValueFormat = "0.00######";
                         break;
-                    case AnalysisTerm.DR:
+                    case AnalysisTerm.dR:
                         allWellAnalysisResult = AmpPlotScreenHelper.AnalysisResult.DRValues;
                         YAxisMajorValueFormat = "0.######";
                         break;
-                    case AnalysisTerm.DRn:
+                    case AnalysisTerm.dRn:
                         allWellAnalysisResult = AmpPlotScreenHelper.AnalysisResult.DRnValues;
                         YAxisMajorValueFormat = "0.######";
                         break;
@@ -1189,9 +1188,9 @@ namespace Agilent.AriaMx.Module.Analysis
                             if (m_multiPlateRunScreenSetModel.IsPlateFiltered(index)) continue;
 
                             // ThisExperiment mode plots only the view's own plate.
-                            if (AnalysisMode == AnalysisMode.ThisExperiment && index != PlateIndex) continue;
+                            if (AnalysisMode == AnalysisMode.Experiment && index != PlateIndex) continue;
 
-                            if (AnalysisMode == AnalysisMode.PlatePlots && thresholdCycleDataPresenter.PlateIndex != index)
+                            if (AnalysisMode == AnalysisMode.Target && thresholdCycleDataPresenter.PlateIndex != index)
                             {
                                 continue;
                             }
@@ -1214,7 +1213,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                 }
 
                                 // PlatePlots mode plots only this view's target.
-                                if (AnalysisMode == AnalysisMode.PlatePlots && thresholdCycleDataPresenter.DyeName != TargetName)
+                                if (AnalysisMode == AnalysisMode.Target && thresholdCycleDataPresenter.DyeName != TargetName)
                                 {
                                     continue;
                                 }
@@ -1241,7 +1240,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     {
                         rawLocalData = allWellAnalysisResult[highlightedThresholdCycleDataPresenter.PlateIndex, highlightedThresholdCycleDataPresenter.WellIndex, highlightedThresholdCycleDataPresenter.DyeIndex].Data;
                     }
-                    if (AnalysisMode != AnalysisMode.PlatePlots || highlightedThresholdCycleDataPresenter.DyeName == TargetName)
+                    if (AnalysisMode != AnalysisMode.Target || highlightedThresholdCycleDataPresenter.DyeName == TargetName)
                     {
                         if (highlightedThresholdCycleDataPresenter.AnalysisWellData.WellType != null
                             && highlightedThresholdCycleDataPresenter.WellIndex <= m_multiPlateRunScreenSetModel[highlightedThresholdCycleDataPresenter.PlateIndex].PlateSetupScreenModel.ShallowPlateSelection.ElementCount)
@@ -1403,7 +1402,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
                     // The plate number and name only prefix the label when several experiments are
                     // overlaid. The prefix is one-based, so plate index 0 shows as "1. name".
-                    if (IsMultipleExperimentsType && AnalysisMode != AnalysisMode.ThisExperiment)
+                    if (IsMultipleExperimentsType && AnalysisMode != AnalysisMode.Experiment)
                     {
                         m_stringBuilder.AppendFormat("{0}. {1}", graphData.PlateIndex + 1,
                             m_multiPlateRunScreenSetModel[graphData.PlateIndex].Name);
@@ -1467,7 +1466,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // Markers are not rebuilt while one is being dragged, because replacing the collection
             // would drop the marker under the mouse. They are also not rebuilt in multi-experiment
             // modes other than ThisExperiment, because thresholds are per plate.
-            if (IsMarkerChanging || (IsMultipleExperimentsType && AnalysisMode != AnalysisMode.ThisExperiment))
+            if (IsMarkerChanging || (IsMultipleExperimentsType && AnalysisMode != AnalysisMode.Experiment))
             {
                 return;
             }
@@ -1529,7 +1528,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         marker.IsHorizontal = true;
                         marker.IsLocked = data.IsLocked;
-                        marker.PlotType = Plots.AmplificationPlots;
+                        marker.PlotType = Plots.AmpPlots;
 
                         marker.PropertyChanged += MarkerData_PropertyChanged;
 
@@ -1590,11 +1589,11 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 // In PlatePlots mode, only rows for this view's target count. In ThisExperiment
                 // mode, only rows for this plate count.
-                if (AnalysisMode == AnalysisMode.PlatePlots && selectedResults[i].Target != TargetName)
+                if (AnalysisMode == AnalysisMode.Target && selectedResults[i].Target != TargetName)
                 {
                     continue;
                 }
-                if (AnalysisMode == AnalysisMode.ThisExperiment && selectedResults[i].PlateIndex != PlateIndex)
+                if (AnalysisMode == AnalysisMode.Experiment && selectedResults[i].PlateIndex != PlateIndex)
                 {
                     continue;
                 }
@@ -1645,7 +1644,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 int id = selectedGraphData.FirstOrDefault().Item1;
                 int plateIndex = selectedGraphData.FirstOrDefault().Item2.PlateIndex;
-                if (AnalysisMode == AnalysisMode.PlatePlots)
+                if (AnalysisMode == AnalysisMode.Target)
                 {
                     // In PlatePlots mode, every series shares the view's target. A row for another
                     // target therefore matches nothing.
@@ -1820,7 +1819,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     {
                         IsHighlighted = isHighlighted,
                         ResultData = resultData,
-                        CurrentPlot = Plots.AmplificationPlots
+                        CurrentPlot = Plots.AmpPlots
                     };
 
                     // The loop ends once the matching series is found, whether or not there is an
@@ -1943,7 +1942,7 @@ namespace Agilent.AriaMx.Module.Analysis
             }
             // Rn and DRn need a reference dye. Without one, this message takes priority over the
             // data checks.
-            if (FluorescenceTerm == AnalysisTerm.Rn || FluorescenceTerm == AnalysisTerm.DRn)
+            if (FluorescenceTerm == AnalysisTerm.Rn || FluorescenceTerm == AnalysisTerm.dRn)
             {
                 if (String.IsNullOrEmpty(m_multiPlateRunScreenSetModel[PlateIndex].PlateSetupScreenModel.PlateProtocol.ReferenceDye))
                 {
@@ -2109,9 +2108,9 @@ namespace Agilent.AriaMx.Module.Analysis
                 // When colouring by dye, the legend shows one entry per target. It shows one entry
                 // per target and plate when same-colour-across-experiments is enabled in
                 // PlatePlots or OverlayPlot mode.
-                if (AnalysisMode == AnalysisMode.ThisExperiment ||
-                    (AnalysisMode == AnalysisMode.PlatePlots && !data.IsEnabled) ||
-                    (AnalysisMode == AnalysisMode.OverlayPlot && !data.IsEnabled))
+                if (AnalysisMode == AnalysisMode.Experiment ||
+                    (AnalysisMode == AnalysisMode.Target && !data.IsEnabled) ||
+                    (AnalysisMode == AnalysisMode.Consolidated && !data.IsEnabled))
                 {
                     if (LegendList.Any(n => n.SeriesInfo.Target == legend.SeriesInfo.Target))
                     {
@@ -2119,7 +2118,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     }
                 }
 
-                if ((AnalysisMode == AnalysisMode.PlatePlots || AnalysisMode == AnalysisMode.OverlayPlot) && data.IsEnabled)
+                if ((AnalysisMode == AnalysisMode.Target || AnalysisMode == AnalysisMode.Consolidated) && data.IsEnabled)
                 {
                     if (LegendList.Any(n => n.SeriesInfo.Target == legend.SeriesInfo.Target && n.SeriesInfo.PlateIndex == legend.SeriesInfo.PlateIndex))
                     {
@@ -2209,10 +2208,10 @@ namespace Agilent.AriaMx.Module.Analysis
 
             switch (this.AnalysisMode)
             {
-                case AnalysisMode.OverlayPlot:
+                case AnalysisMode.Consolidated:
                     exportData.Title = string.Format("{0} {1}", LocalizationManager.Consolidated, LocalizationManager.GetLocalizedString(exportData.PageType.ToString()));
                     break;
-                case AnalysisMode.ThisExperiment:
+                case AnalysisMode.Experiment:
 
                     if (m_multiPlateRunScreenSetModel != null && m_multiPlateRunScreenSetModel.PlateCount >= PlateIndex)
                     {
@@ -2224,7 +2223,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     }
 
                     break;
-                case AnalysisMode.PlatePlots:
+                case AnalysisMode.Target:
                     exportData.Title = TargetName;
                     break;
             }
@@ -2289,7 +2288,7 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             // When no noise cutoff line is visible on a log axis, the auto limit is turned back on
             // and the zoom is reset to fit.
-            if (NoiseCutoffHelper.CheckIsYAxisNoiseCutoffVisible(base.MultiPlateRunScreenSetModel, Plots.AmplificationPlots, ThresholdSettings, AnalysisMode) == false
+            if (NoiseCutoffHelper.CheckIsYAxisNoiseCutoffVisible(base.MultiPlateRunScreenSetModel, Plots.AmpPlots, ThresholdSettings, AnalysisMode) == false
                 && VMCurrentChartSetting.AxisSettings[1].IsLogarithmic == true)
             {
                 VMCurrentChartSetting.AxisSettings[1].IsAutoLimit = true;

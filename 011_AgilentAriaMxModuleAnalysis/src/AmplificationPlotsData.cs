@@ -43,8 +43,8 @@ namespace Agilent.AriaMx.Module.Analysis
                 GraphData.Clear();
             }
 
-            if (m_multiPlateModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Ct) &&
-                m_multiPlateModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.Ct].HasData)
+            if (m_multiPlateModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ThresholdAnalysisResult) &&
+                m_multiPlateModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult].HasData)
             {
                 for (int plateIndex = 0; plateIndex < m_multiPlateModel.PlateCount; plateIndex++)
                 {

@@ -58,17 +58,17 @@ namespace Agilent.AriaMx.Module.Analysis
 			this.ampPlotsData = new AmplificationPlotsData(multiPlateRunModel, this);
 			
 			if (multiPlateRunModel.AnalysisModel.PlateAnalysis != null &&
-				multiPlateRunModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Threshold))
+				multiPlateRunModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ThresholdAnalysisResult))
 			{
 				thresholdAnalysisResult = (ThresholdAnalysisResult) multiPlateRunModel.AnalysisModel.PlateAnalysis.
-				                                                          AnalysisResults[AnalysisResultType.Threshold];
+				                                                          AnalysisResults[AnalysisResultType.ThresholdAnalysisResult];
 			}
 
 			if (multiPlateRunModel.AnalysisModel.PlateAnalysis != null &&
-				multiPlateRunModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Well))
+				multiPlateRunModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.WellAnalysisResult))
 			{
 				analysisResult = (WellAnalysisResult) multiPlateRunModel.AnalysisModel.PlateAnalysis.
-				                                         AnalysisResults[AnalysisResultType.Well];
+				                                         AnalysisResults[AnalysisResultType.WellAnalysisResult];
 			}
 			
 			dyeReplicateCollection = new NameValueCollection();

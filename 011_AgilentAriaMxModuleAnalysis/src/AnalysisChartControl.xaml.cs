@@ -282,22 +282,22 @@ namespace Agilent.AriaMx.Module.Analysis
 
             switch (CurrentChartSetting.ChartKey)
             {
-                case ChartSettingKey.AmplificationPlots:
+                case ChartSettingKey.AmplificationPlot:
                     chartTitle = LocalizationManager.AmplificationPlots;
                     break;
-                case ChartSettingKey.DerivativeMelt:
+                case ChartSettingKey.DifferencePlot:
                     chartTitle = LocalizationManager.MeltCurveDifferentPlots;
                     break;
-                case ChartSettingKey.RawDataMelt:
+                case ChartSettingKey.MeltCurve:
                     chartTitle = LocalizationManager.MeltCurveRawDerivative;
                     break;
                 case ChartSettingKey.StandardCurve:
                     chartTitle = LocalizationManager.StandardCurve;
                     break;
-                case ChartSettingKey.RelativeQuantification:
+                case ChartSettingKey.RelativeChart:
                     chartTitle = LocalizationManager.RelativeQuantity;
                     break;
-                case ChartSettingKey.AlleleDiscrimination:
+                case ChartSettingKey.DualScatterPlot:
                     chartTitle = LocalizationManager.AlleleDetermination;
                     break;
             };
@@ -432,7 +432,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 {
                     // Well or sample mode looks up a setting per plate, target mode per target
                     // name; plate mode and any other mode use the setting shared by the key alone.
-                    case AnalysisMode.WellOrSample:
+                    case AnalysisMode.Experiment:
                         {
                             CurrentChartSetting = analysisScreenModel.ChartSettings[chartKey, plateIndex];
                             break;
@@ -443,7 +443,7 @@ namespace Agilent.AriaMx.Module.Analysis
                             CurrentChartSetting = analysisScreenModel.ChartSettings[chartKey, targetName];
                             break;
                         }
-                    case AnalysisMode.Plate:
+                    case AnalysisMode.Consolidated:
                         {
                             CurrentChartSetting = analysisScreenModel.ChartSettings[chartKey];
                             break;

@@ -17,7 +17,6 @@ using Agilent.AriaMx.Model.Analysis;
 using System.Diagnostics;
 using System.Windows.Threading;
 using Agilent.AriaMx.Storage;
-using Agilent.AriaMx.Model.Shared;
 using Agilent.AriaMx.Localization;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
@@ -100,7 +99,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 // Each imported FilterPanel is a separate instance, and the filter type set here
                 // is what makes one act on targets and the other on well types.
-                value.FilterType = FilterType.AnalysisTargetFilterType;
+                value.FilterType = FilterType.Dye;
                 targetFilterContentControl.Content = value;
             }
         }
@@ -114,7 +113,7 @@ namespace Agilent.AriaMx.Module.Analysis
             }
             set
             {
-                value.FilterType = FilterType.AnalysisSampleTypeFilterType;
+                value.FilterType = FilterType.Well;
                 wellTypeFilterContentControl.Content = value;
             }
         }
@@ -127,7 +126,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 // The page is set on every assignment, even when the type is unchanged, so both
                 // filter panels always share one page; the view model is updated only on a real
                 // change.
-                TargetFilterPanel.FilterPanelPage = (value == AnalysisFilterPanelType.PlotView) ? Pages.QuickstartTargetPlotFilterPanelPage : Pages.QuickstartTargetGridFilterPanelPage;
+                TargetFilterPanel.FilterPanelPage = (value == AnalysisFilterPanelType.PlotView) ? Pages.GraphicalDisplayPage : Pages.SetAnalysisCriteriaPage;
                 WellTypeFilterPanel.FilterPanelPage = TargetFilterPanel.FilterPanelPage;
 
                 if (m_analysisFilterPanelType == value)
@@ -381,7 +380,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // While the main window is itself a MessageDialog no second dialog is shown, and Ok is
             // returned as if it had been confirmed.
             if (System.Windows.Application.Current.MainWindow as MessageDialog != null)
-                return MessageBoxCustomResult.Ok;
+                return MessageBoxCustomResult.OK;
 
             messageDlg.Dialog.Owner = Application.Current.MainWindow;
             messageDlg.ShowDialog();

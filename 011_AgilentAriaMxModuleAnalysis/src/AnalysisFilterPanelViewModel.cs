@@ -426,7 +426,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 {
                     AddAuditTrail (AuditTrailStringBuilder.Compose (AuditComponent.Analysis ,
                                                                     AuditProperty.TreatAllReplicatesAsOneTarget ,
-                                                                    m_isTreatCollectively , TwoStateMode.Checked));
+                                                                    m_isTreatCollectively , TwoStateMode.CheckUncheck));
                 }
 
                 // The setting is pushed to every plate, not only the current one, so all plates of
@@ -477,12 +477,12 @@ namespace Agilent.AriaMx.Module.Analysis
                 // targets:" otherwise.
                 DisplayTargetTitleLabel = value ? LocalizationManager.GetLocalizedString ("EditColor") : string.Format (LocalizationManager.GetLocalizedString ("DisplayTargets") , ": ");
                 RaisePropertyChanged (() => IsCustomizeTargetColor);
-                if (EventAggregator != null)
+                if (m_eventAggregator != null)
                 {
                     // The page sent with the event is decided by the panel type, so the plot view
                     // and the side bar each toggle only their own colour editor.
-                    var pages = AnalysisFilterPanelType == AnalysisFilterPanelType.PlotView ? Pages.AnalysisPlotView : Pages.AnalysisView;
-                    EventAggregator.GetEvent<CustomizeTargetColorEvent> ().Publish (new KeyValuePair<string , KeyValuePair<Pages , bool>> (Key ,
+                    var pages = AnalysisFilterPanelType == AnalysisFilterPanelType.PlotView ? Pages.GraphicalDisplayPage : Pages.SetAnalysisCriteriaPage;
+                    m_eventAggregator.GetEvent<CustomizeTargetColorEvent> ().Publish (new KeyValuePair<string , KeyValuePair<Pages , bool>> (Key ,
                                                                                                                                           new KeyValuePair<Pages , bool> (pages ,
                                                                                                                                                                           IsCustomizeTargetColor)));
                 }
@@ -579,7 +579,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 // model, no plates or a null first plate the button is enabled.
                 return MultiPlateRunScreenSetModel == null || MultiPlateRunScreenSetModel.PlateCount == 0
                                                            || MultiPlateRunScreenSetModel [0] == null
-                                                           || MultiPlateRunScreenSetModel [0].CurrentPlateRunState != PlateRunState.Running;
+                                                           || MultiPlateRunScreenSetModel [0].CurrentPlateRunState != PlateRunState.Started;
             }
         }
 
@@ -666,9 +666,9 @@ namespace Agilent.AriaMx.Module.Analysis
                     }
                 }
 
-                if (EventAggregator != null)
+                if (m_eventAggregator != null)
                 {
-                    EventAggregator.GetEvent<ShowCqChangedEvent> ().Publish (new KeyValuePair<string , bool> (Key , m_isDisplayCqValues));
+                    m_eventAggregator.GetEvent<ShowCqChangedEvent> ().Publish (new KeyValuePair<string , bool> (Key , m_isDisplayCqValues));
                 }
             }
         }
@@ -759,7 +759,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             // CoSeqNGS experiments lock the analysis settings; the lock also forces the replicate
             // toggle off further down.
-            IsAnalysisSettingsLocked = PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.CoSeqNGS;
+            IsAnalysisSettingsLocked = PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.VerifiQC;
 
             if (IsMultipleExperimentsType)
             {
@@ -881,7 +881,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                                                                                                         } , ThreadOption.UIThread , true , n => n.Key == Key);
 
 
-            m_selectedExperimentModeChangedToken = EventAggregator.GetEvent<SelectedExperimentModeChangedEvent> ().Subscribe (n =>
+            m_selectedExperimentModeChangedToken = m_eventAggregator.GetEvent<SelectedExperimentModeChangedEvent> ().Subscribe (n =>
                                                                                                                               {
                                                                                                                                   // The warning is shown when the selected-experiment
                                                                                                                                   // mode reports false.
@@ -890,10 +890,10 @@ namespace Agilent.AriaMx.Module.Analysis
                                                                                                                               n => n.Key == Key);
 
 
-            m_updateWellFilterButtonImageToken = EventAggregator.GetEvent<UpdateWellFilterButtonImageEvent> ().Subscribe (n => WellFilterStatus = n.Value , ThreadOption.UIThread , true ,
+            m_updateWellFilterButtonImageToken = m_eventAggregator.GetEvent<UpdateWellFilterButtonImageEvent> ().Subscribe (n => WellFilterStatus = n.Value , ThreadOption.UIThread , true ,
                                                                                                                            n => n.Key == Key);
 
-            m_updateTargetFilterButtonImageToken = EventAggregator.GetEvent<UpdateTargetFilterButtonImageEvent> ().Subscribe (n => TargetFilterStatus = n.Value , ThreadOption.UIThread , true ,
+            m_updateTargetFilterButtonImageToken = m_eventAggregator.GetEvent<UpdateTargetFilterButtonImageEvent> ().Subscribe (n => TargetFilterStatus = n.Value , ThreadOption.UIThread , true ,
                                                                                                                                n => n.Key == Key);
 
             // Switching plates moves the model subscriptions from the old plate to the new one;
@@ -959,8 +959,8 @@ namespace Agilent.AriaMx.Module.Analysis
                                                                                                                                   // until unlock.
                                                                                                                                   if (n.Value.Equals(PlateRunState.Completed) && AnalysisFilterPanelType == AnalysisFilterPanelType.PlotView)
                                                                                                                                   {
-                                                                                                                                      if (m_plateRunScreenSetModel.OriginalProtocolType == ProtocolType.PassiveRef ||
-                                                                                                                                          m_plateRunScreenSetModel.OriginalProtocolType == ProtocolType.HighResMelt)
+                                                                                                                                      if (m_plateRunScreenSetModel.OriginalProtocolType == ProtocolType.HighResolutionMeltAndPlateQuant ||
+                                                                                                                                          m_plateRunScreenSetModel.OriginalProtocolType == ProtocolType.HRM)
                                                                                                                                       {
                                                                                                                                           if (m_plateRunScreenSetModel.ThermalProfileSetupScreenModel.HasHRMSegmentInThermalProfile())
                                                                                                                                           {
@@ -1021,7 +1021,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                                                                                                                 PromptHCPFileSelectionIfRequired(n.Value);
                                                                                                                             }
                                                                                                                         }
-                                                                                                                        else if (!IsPromptHCPDialog && m_isFirstTimeLoad && AnalysisFilterPanelType == AnalysisFilterPanelType.SideBar)
+                                                                                                                        else if (!IsPromptHCPDialog && m_isFirstTimeLoad && AnalysisFilterPanelType == AnalysisFilterPanelType.SetAnalysisCriteria)
                                                                                                                         {
                                                                                                                             if (ApplicationConfigurations.InComplianceMode)
                                                                                                                             {
@@ -1050,18 +1050,18 @@ namespace Agilent.AriaMx.Module.Analysis
                                                                                                                              IsPromptHCPDialog = n.Value;
                                                                                                                          } , ThreadOption.UIThread , true , n => n.Key == Key);
 
-            m_appWindowDeactivateToken = EventAggregator.GetEvent<AppWindowDeactivateEvent> ().Subscribe (n =>
+            m_appWindowDeactivateToken = m_eventAggregator.GetEvent<AppWindowDeactivateEvent> ().Subscribe (n =>
                                                                                                     {
                                                                                                         TargetFilterPanelStayOpen = false;
                                                                                                         IsCustomizeTargetColor = false;
                                                                                                     } , ThreadOption.UIThread , true);
 
-            m_setTargetPopupStayOpenEventToken = EventAggregator.GetEvent<SetTargetPopupStayOpen> ().Subscribe (
+            m_setTargetPopupStayOpenEventToken = m_eventAggregator.GetEvent<SetTargetPopupStayOpen> ().Subscribe (
                                                                                                                 n =>
                                                                                                                 {
                                                                                                                     if (AnalysisFilterPanelType == AnalysisFilterPanelType.PlotView)
                                                                                                                     {
-                                                                                                                        if (n.Value.Key == Pages.AnalysisPlotView)
+                                                                                                                        if (n.Value.Key == Pages.GraphicalDisplayPage)
                                                                                                                         {
                                                                                                                             if (n.Value.Value)
                                                                                                                             {
@@ -1085,9 +1085,9 @@ namespace Agilent.AriaMx.Module.Analysis
 
                                                                                                                     // Same handling as above for the side bar, keyed to
                                                                                                                     // the analysis view page.
-                                                                                                                    if (AnalysisFilterPanelType == AnalysisFilterPanelType.SideBar)
+                                                                                                                    if (AnalysisFilterPanelType == AnalysisFilterPanelType.SetAnalysisCriteria)
                                                                                                                     {
-                                                                                                                        if (n.Value.Key == Pages.AnalysisView)
+                                                                                                                        if (n.Value.Key == Pages.SetAnalysisCriteriaPage)
                                                                                                                         {
                                                                                                                             if (n.Value.Value)
                                                                                                                             {
@@ -1107,7 +1107,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                                                                                                     }
                                                                                                                 } , ThreadOption.UIThread , true , n => n.Key == Key);
 
-            m_updateAnalysisSettingToken = EventAggregator.GetEvent<UpdateAnalysisSettingStatusEvent> ().Subscribe (n => IsAnalysisSettingsLocked = n.Value , ThreadOption.UIThread , true ,
+            m_updateAnalysisSettingToken = m_eventAggregator.GetEvent<UpdateAnalysisSettingStatusEvent> ().Subscribe (n => IsAnalysisSettingsLocked = n.Value , ThreadOption.UIThread , true ,
                                                                                                                     n => n.Key == Key);
         }
 
@@ -1199,7 +1199,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
                 if (m_updateAnalysisSettingToken != null)
                 {
-                    EventAggregator.GetEvent<UpdateAnalysisSettingStatusEvent> ().Unsubscribe (m_updateAnalysisSettingToken);
+                    m_eventAggregator.GetEvent<UpdateAnalysisSettingStatusEvent> ().Unsubscribe (m_updateAnalysisSettingToken);
                     m_updateAnalysisSettingToken = null;
                 }
             }
@@ -1378,9 +1378,9 @@ namespace Agilent.AriaMx.Module.Analysis
             bool hasHCPDataRun = PlateRunScreenSetModel.AnalysisScreenModel.HRMCalibrationData == null ||
                                  (PlateRunScreenSetModel.AnalysisScreenModel.HRMCalibrationData != null && PlateRunScreenSetModel.AnalysisScreenModel.HRMCalibrationData.IsEmptyHRMCalibrationData ());
 
-            if (m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults != null && m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey (AnalysisResultType.MeltCurve))
+            if (m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults != null && m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey (AnalysisResultType.MeltCurveAnalysisResult))
             {
-                MeltCurveAnalysisResult hrmResults = (MeltCurveAnalysisResult) m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults [ AnalysisResultType.MeltCurve ];
+                MeltCurveAnalysisResult hrmResults = (MeltCurveAnalysisResult) m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults [ AnalysisResultType.MeltCurveAnalysisResult ];
                 if (hrmResults != null && hrmResults.HasData)
                 {
                     if (isLoaded)
@@ -1390,10 +1390,10 @@ namespace Agilent.AriaMx.Module.Analysis
                             // Prompts only when the first plate is not running, and sets
                             // IsPromptHCPDialog before showing the box so re-entrant events do not
                             // open a second prompt.
-                            if (hasHCPDataRun && ! m_multiPlateRunScreenSetModel [0].CurrentPlateRunState.Equals (PlateRunState.Running) && !IsPromptHCPDialog)
+                            if (hasHCPDataRun && ! m_multiPlateRunScreenSetModel [0].CurrentPlateRunState.Equals (PlateRunState.Started) && !IsPromptHCPDialog)
                             {
                                 IsPromptHCPDialog = true;
-                                MessageBoxCustomResult result = ShowMessageBox (LocalizationManager.ImportHCPFileMessage , LocalizationManager.Title , MessageBoxCustomButton.YesNoCustom , MessageBoxCustomIcon.Question);
+                                MessageBoxCustomResult result = ShowMessageBox (LocalizationManager.ImportHCPFileMessage , LocalizationManager.Title , MessageBoxCustomButton.YesNo , MessageBoxCustomIcon.Question);
 
                                 if (result == MessageBoxCustomResult.Yes)
                                 {
@@ -1413,7 +1413,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                 if (hasHCPDataRun && !IsPromptHCPDialog)
                                 {
                                     IsPromptHCPDialog = true;
-                                    MessageBoxCustomResult result = ShowMessageBox (LocalizationManager.ImportHCPFileMessage , LocalizationManager.Title , MessageBoxCustomButton.YesNoCustom , MessageBoxCustomIcon.Question);
+                                    MessageBoxCustomResult result = ShowMessageBox (LocalizationManager.ImportHCPFileMessage , LocalizationManager.Title , MessageBoxCustomButton.YesNo , MessageBoxCustomIcon.Question);
 
                                     if (result == MessageBoxCustomResult.Yes)
                                     {
@@ -1461,7 +1461,7 @@ namespace Agilent.AriaMx.Module.Analysis
             ProtocolType protocolType = m_experimentStorageManager.LoadProtocol (Path.Combine (extractDir , "ProtocolInfo.xml"));
             // Only HRMDX experiments can supply calibration offsets; any other protocol is
             // rejected with its type named in the message.
-            if (protocolType != ProtocolType.HRMDXProtocol)
+            if (protocolType != ProtocolType.HRMCalibrationPlate)
             {
                 string invalidPrrotocolTypeMessage = string.Format (LocalizationManager.GetLocalizedString ("HCP_InvalidExperimentType") , protocolType.ToString ());
                 ShowMessageBox (invalidPrrotocolTypeMessage , LocalizationManager.Title , MessageBoxCustomButton.OK , MessageBoxCustomIcon.Error);
@@ -1486,9 +1486,9 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             // Does nothing when there is no melt-curve result; the cast is assumed to succeed when
             // the key is present.
-            if (m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis != null && m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey (AnalysisResultType.MeltCurve))
+            if (m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis != null && m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey (AnalysisResultType.MeltCurveAnalysisResult))
             {
-                MeltCurveAnalysisResult meltCurveAnalysisResult = m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults [ AnalysisResultType.MeltCurve ] as MeltCurveAnalysisResult;
+                MeltCurveAnalysisResult meltCurveAnalysisResult = m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults [ AnalysisResultType.MeltCurveAnalysisResult ] as MeltCurveAnalysisResult;
                 meltCurveAnalysisResult.ApplyHRMCalibrationData (isApplyHRMCalibration);
             }
         }
@@ -1711,7 +1711,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
         private bool IsCurrentProtocolTypeAllowHRMCalibration ()
         {
-            return PlateRunScreenSetModel.OriginalProtocolType == ProtocolType.HighResMelt || PlateRunScreenSetModel.OriginalProtocolType == ProtocolType.PassiveRef;
+            return PlateRunScreenSetModel.OriginalProtocolType == ProtocolType.HRM || PlateRunScreenSetModel.OriginalProtocolType == ProtocolType.HighResolutionMeltAndPlateQuant;
         }
 
         private bool IsCurrentSelectedMeltDataMarkerIsHRMSegment ()

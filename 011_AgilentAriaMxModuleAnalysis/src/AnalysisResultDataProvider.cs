@@ -22,7 +22,7 @@ namespace Agilent.AriaMx.Module.Analysis
         public AnalysisResultDataProvider()
         {
             // A provider built without arguments uses Relative Quantification mode.
-            AnalysisMode = AnalysisMode.RelativeQuantification;
+            AnalysisMode = AnalysisMode.Experiment;
         }
 
         public AnalysisResultDataProvider(MultiPlateRunScreenSetModel model, AnalysisMode mode, AnalysisTerm analysisTerm) : this()
@@ -124,7 +124,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                                     // dropped; the replicate is not recorded then, so a
                                                     // later well of the same replicate can still be
                                                     // listed.
-                                                    if (activePlot == Plots.RelativeQuantificationTable && double.IsNaN(dataRowItem.RQC))
+                                                    if (activePlot == Plots.RelativeQuantity && double.IsNaN(dataRowItem.RQC))
                                                     {
                                                         continue;
                                                     }

@@ -1,11 +1,8 @@
 using System.Windows;
-using Agilent.AriaMx.Analysis;
-using Agilent.AriaMx.Analysis.Result;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Model.Analysis;
-using Agilent.AriaMx.ModelCommon;
 using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using System;

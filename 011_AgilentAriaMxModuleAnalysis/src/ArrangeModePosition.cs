@@ -133,7 +133,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 // The Child layout ignores noOfPage, so cascaded panels always stay on the first
                 // page's area.
-                case PlotArrangementMode.Child:
+                case PlotArrangementMode.Mode_Manual_Cascade:
                     {
                          // Each child panel is half the parent's size, centred, then moved 35
                          // units down and right per index. For example, with a 800x600 parent,
@@ -145,7 +145,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         Height = (parentHeight / 2);
                         break;
                     }
-                case PlotArrangementMode.SinglePlot:
+                case PlotArrangementMode.Mode1:
                     {
                         Top = 0;
                         // With a 1000-wide parent, page 3 gives Left 2000.
@@ -154,7 +154,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         Height = parentHeight;
                         break;
                     }
-                case PlotArrangementMode.Twohorizontal:
+                case PlotArrangementMode.Mode2_1:
                     {
                         // index 0 is the top half and any other index is the bottom half. An index
                         // outside the layout's panel count falls into the last branch and overlaps
@@ -175,7 +175,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Twovertical:
+                case PlotArrangementMode.Mode2_2:
                     {
                         if (index == 0)
                         {
@@ -196,7 +196,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Threehorizontal:
+                case PlotArrangementMode.Mode3_1:
                     {
                         if (index == 0)
                         {
@@ -224,7 +224,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Threevertical:
+                case PlotArrangementMode.Mode3_2:
                     {
                         if (index == 0)
                         {
@@ -249,7 +249,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Threevertical1:
+                case PlotArrangementMode.Mode3_3:
                     {
                         if (index == 0)
                         {
@@ -274,7 +274,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Threevertical2:
+                case PlotArrangementMode.Mode3_4:
                     {
                         if (index == 0)
                         {
@@ -299,7 +299,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Foursquare:
+                case PlotArrangementMode.Mode4_1:
                     {
                         if (index == 0)
                         {
@@ -331,7 +331,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Threehorizontal31:
+                case PlotArrangementMode.Mode4_2:
                     {
                         if (index == 0)
                         {
@@ -365,7 +365,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Threehorizontal13:
+                case PlotArrangementMode.Mode4_3:
                     {
                         if (index == 0)
                         {
@@ -397,7 +397,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Threevertical21:
+                case PlotArrangementMode.Mode4_4:
                     {
                         if (index == 0)
                         {
@@ -431,7 +431,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Threevertical12:
+                case PlotArrangementMode.Mode4_5:
                     {
                         if (index == 0)
                         {
@@ -463,7 +463,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Foursquare31:
+                case PlotArrangementMode.Mode5_1:
                     {
                         if (index == 0)
                         {
@@ -505,7 +505,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Foursquare22:
+                case PlotArrangementMode.Mode5_2:
                     {
                         if (index == 0)
                         {
@@ -546,7 +546,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Foursquare21:
+                case PlotArrangementMode.Mode5_3:
                     {
                         if (index == 0)
                         {
@@ -587,7 +587,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Foursquare12:
+                case PlotArrangementMode.Mode5_4:
                     {
                         if (index == 0)
                         {
@@ -649,21 +649,21 @@ namespace Agilent.AriaMx.Module.Analysis
 
             switch (mode)
             {
-                case PlotArrangementMode.Twohorizontal:
-                case PlotArrangementMode.Threehorizontal:
-                case PlotArrangementMode.Threevertical:
-                case PlotArrangementMode.Foursquare:
-                case PlotArrangementMode.Threehorizontal31:
-                case PlotArrangementMode.Threehorizontal13:
+                case PlotArrangementMode.Mode2_1:
+                case PlotArrangementMode.Mode3_1:
+                case PlotArrangementMode.Mode3_2:
+                case PlotArrangementMode.Mode4_1:
+                case PlotArrangementMode.Mode4_2:
+                case PlotArrangementMode.Mode4_3:
                     {
                         isVertical = false;
                         break;
                     }
-                case PlotArrangementMode.Twovertical:
-                case PlotArrangementMode.Threevertical1:
-                case PlotArrangementMode.Threevertical2:
-                case PlotArrangementMode.Threevertical21:
-                case PlotArrangementMode.Threevertical12:
+                case PlotArrangementMode.Mode2_2:
+                case PlotArrangementMode.Mode3_3:
+                case PlotArrangementMode.Mode3_4:
+                case PlotArrangementMode.Mode4_4:
+                case PlotArrangementMode.Mode4_5:
                     {
                         isVertical = true;
                         break;
@@ -794,7 +794,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // leaves the position unchanged.
             switch (mode)
             {
-                case PlotArrangementMode.Child:
+                case PlotArrangementMode.Mode_Manual_Cascade:
                     {
                         // This uses the same cascade as the paged overload: each index shifts the
                         // panel by 35 units.
@@ -804,7 +804,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         Height = (parentHeight / 2);
                         break;
                     }
-                case PlotArrangementMode.Twohorizontal:
+                case PlotArrangementMode.Mode2_1:
                     {
                         if (index == 0)
                         {
@@ -822,7 +822,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Twovertical:
+                case PlotArrangementMode.Mode2_2:
                     {
                         if (index == 0)
                         {
@@ -840,7 +840,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Threehorizontal:
+                case PlotArrangementMode.Mode3_1:
                     {
                         if (index == 0)
                         {
@@ -865,7 +865,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Threevertical:
+                case PlotArrangementMode.Mode3_2:
                     {
                         if (index == 0)
                         {
@@ -890,7 +890,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Foursquare:
+                case PlotArrangementMode.Mode4_1:
                     {
                         if (index == 0)
                         {
@@ -922,7 +922,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Threehorizontal31:
+                case PlotArrangementMode.Mode4_2:
                     {
                         if (index == 0)
                         {
@@ -955,7 +955,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Threehorizontal13:
+                case PlotArrangementMode.Mode4_3:
                     {
                         if (index == 0)
                         {
@@ -987,7 +987,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Threevertical21:
+                case PlotArrangementMode.Mode4_4:
                     {
                         if (index == 0)
                         {
@@ -1019,7 +1019,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Threevertical12:
+                case PlotArrangementMode.Mode4_5:
                     {
                         if (index == 0)
                         {
@@ -1051,7 +1051,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Threevertical1:
+                case PlotArrangementMode.Mode3_3:
                     {
                         if (index == 0)
                         {
@@ -1076,7 +1076,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Threevertical2:
+                case PlotArrangementMode.Mode3_4:
                     {
                         if (index == 0)
                         {
@@ -1101,7 +1101,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Foursquare31:
+                case PlotArrangementMode.Mode5_1:
                     {
                         if (index == 0)
                         {
@@ -1140,7 +1140,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Foursquare22:
+                case PlotArrangementMode.Mode5_2:
                     {
                         if (index == 0)
                         {
@@ -1179,7 +1179,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Foursquare21:
+                case PlotArrangementMode.Mode5_3:
                     {
                         if (index == 0)
                         {
@@ -1218,7 +1218,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         break;
                     }
-                case PlotArrangementMode.Foursquare12:
+                case PlotArrangementMode.Mode5_4:
                     {
                         if (index == 0)
                         {

@@ -14,7 +14,6 @@ using System.Collections.Generic;
 using Microsoft.Practices.Prism.ViewModel;
 using Agilent.AriaMx.Model.Analysis.Results;
 using System.Windows.Input;
-using Agilent.AriaMx.Utilities;
 using Agilent.AriaMx.Module.Analysis.Models;
 #endregion
 
@@ -260,7 +259,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     // end up to match, e.g. start 20 with end 15 gives end 20. The field is
                     // written directly so the end setter does not run and push the change to the
                     // selected wells a second time.
-                    m_baselineCorrectionEndCycle = Math.Max(m_baselineCorrectionEndCycle, m_baselineCorrectionStartCycle);
+                    m_baselineCorrectionEndCycle = System.Math.Max(m_baselineCorrectionEndCycle, m_baselineCorrectionStartCycle);
                     RaisePropertyChanged(() => BaselineCorrectionEndCycle);
                 }
             }
@@ -288,7 +287,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     // Mirror of the start setter: an end lowered below the start pulls the start
                     // down, e.g. end 2 with start 3 gives start 2, without re-entering the start
                     // setter.
-                    m_baselineCorrectionStartCycle = Math.Min(m_baselineCorrectionStartCycle, m_baselineCorrectionEndCycle);
+                    m_baselineCorrectionStartCycle = System.Math.Min(m_baselineCorrectionStartCycle, m_baselineCorrectionEndCycle);
                     RaisePropertyChanged(() => BaselineCorrectionStartCycle);
                 }
             }
@@ -426,12 +425,12 @@ namespace Agilent.AriaMx.Module.Analysis
                         item.StartCycle = BaselineCorrectionStartCycle;
                         // The same ordering rule is kept per well, so every selected well keeps
                         // start <= end even when its own end was lower than the new shared start.
-                        item.EndCycle = Math.Max(item.EndCycle, item.StartCycle);
+                        item.EndCycle = System.Math.Max(item.EndCycle, item.StartCycle);
                     }
                     else
                     {
                         item.EndCycle = BaselineCorrectionEndCycle;
-                        item.StartCycle = Math.Min(item.StartCycle, item.EndCycle);
+                        item.StartCycle = System.Math.Min(item.StartCycle, item.EndCycle);
                     }
                 }
             }

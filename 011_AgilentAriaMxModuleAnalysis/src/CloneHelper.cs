@@ -168,8 +168,8 @@ namespace Agilent.AriaMx.Module.Analysis
             Rect controlBounds = VisualTreeHelper.GetDescendantBounds(visual);
             // Bounds are rounded up to whole pixels and clamped to at least 1, since
             // RenderTargetBitmap rejects zero size; empty bounds still give a 1x1 image.
-            int pixelWidth = Math.Max(Math.Min((int)Math.Ceiling(controlBounds.Width), int.MaxValue), 1);
-            int pixelHeight = Math.Max(Math.Min((int)Math.Ceiling(controlBounds.Height), int.MaxValue), 1);
+            int pixelWidth = System.Math.Max(System.Math.Min((int)System.Math.Ceiling(controlBounds.Width), int.MaxValue), 1);
+            int pixelHeight = System.Math.Max(System.Math.Min((int)System.Math.Ceiling(controlBounds.Height), int.MaxValue), 1);
 
             // Pixel size and DPI scale together, so the output has the same logical size at higher
             // resolution; a 100x40 visual at factor 4 becomes 400x160 pixels at 384 DPI.

@@ -116,11 +116,11 @@ namespace Agilent.AriaMx.Module.Analysis
                 {
                     if (m_multiPlateRunModel != null && m_multiPlateRunModel.PlateCount > 0)
                     {
-                        if (m_multiPlateRunModel[0].OriginalProtocolType == ProtocolType.RelativeStandardCurve)
+                        if (m_multiPlateRunModel[0].OriginalProtocolType == ProtocolType.ComparativeQuantitation)
                         {
                             if (m_multiPlateRunModel.AnalysisModel.PlateAnalysis != null &&
                                 m_multiPlateRunModel.AnalysisModel.PlateAnalysis.AnalysisResults != null &&
-                                m_multiPlateRunModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.StandardCurve))
+                                m_multiPlateRunModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult))
                             {
                                 addToList = true;
                             }
@@ -138,7 +138,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     // end.
                     int index = int.MaxValue;
                     string name = item.Name;
-                    ColumnFieldType type = ColumnFieldType.Data;
+                    ColumnFieldType type = ColumnFieldType.None;
 
                     foreach (var attr in attrs)
                     {
@@ -150,13 +150,13 @@ namespace Agilent.AriaMx.Module.Analysis
                             if (!string.IsNullOrEmpty(headerName))
                             {
                                 name = headerName;
-                                if (term == AnalysisTerm.FoldChangeToCalibratorOfGene ||
-                                    term == AnalysisTerm.FoldChangeToCalibratorOfGeneAndReference ||
-                                    term == AnalysisTerm.FoldChangeToCalibratorAndReferenceOfGene ||
-                                    term == AnalysisTerm.FoldChangeToCalibratorAndReferenceOfGeneAndReference ||
-                                    term == AnalysisTerm.FoldChangeToCalibratorOfGeneAndReferenceAvg ||
-                                    term == AnalysisTerm.FoldChangeToCalibratorAndReferenceOfGeneAndReferenceAvg ||
-                                    term == AnalysisTerm.FoldChangeToCalibratorAndReferenceOfGene_T1byT0)
+                                if (term == AnalysisTerm.ComparativeCT ||
+                                    term == AnalysisTerm.ComparativeCT ||
+                                    term == AnalysisTerm.ComparativeCT ||
+                                    term == AnalysisTerm.ComparativeCT ||
+                                    term == AnalysisTerm.ComparativeCT ||
+                                    term == AnalysisTerm.ComparativeCT ||
+                                    term == AnalysisTerm.ComparativeCT)
                                     name = name.Replace("<term>", AnalysisTermSettings.TermsDescription[term]);
                                 else
                                     name = name.Replace("<term>", AnalysisTermSettings.TermsDescription[term]);
@@ -166,10 +166,10 @@ namespace Agilent.AriaMx.Module.Analysis
                                 // description.
                                 if (name.Contains("<dissociationTerm>"))
                                 {
-                                    if (term == AnalysisTerm.FoldChangeToCalibratorOfGene)
-                                        name = name.Replace("<dissociationTerm>", AnalysisTermSettings.TermsDescription[AnalysisTerm.RefRawDataDissociationOfCalibratorTerm]);
-                                    else if (term == AnalysisTerm.FoldChangeToCalibratorAndReferenceOfGene)
-                                        name = name.Replace("<dissociationTerm>", AnalysisTermSettings.TermsDescription[AnalysisTerm.RefRawDataDissociationOfReferenceTerm]);
+                                    if (term == AnalysisTerm.ComparativeCT)
+                                        name = name.Replace("<dissociationTerm>", AnalysisTermSettings.TermsDescription[AnalysisTerm.ComparativeCT]);
+                                    else if (term == AnalysisTerm.ComparativeCT)
+                                        name = name.Replace("<dissociationTerm>", AnalysisTermSettings.TermsDescription[AnalysisTerm.ComparativeCT]);
                                     else
                                         name = name.Replace("<dissociationTerm>", AnalysisTermSettings.TermsDescription[term]);
                                 }

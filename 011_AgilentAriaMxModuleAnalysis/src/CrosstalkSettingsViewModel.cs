@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
 
-using Agilent.AriaMx.DataStructures;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
@@ -13,7 +12,6 @@ using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.Model.Analysis;
 using Agilent.AriaMx.Infrastructure.AuditTrailServices;
 using Microsoft.Practices.Prism.ViewModel;
-using Agilent.AriaMx.Model.Analysis.Settings;
 
 
 namespace Agilent.AriaMx.Module.Analysis
@@ -192,7 +190,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         // only values that differ are logged and written.
                         if (currentDictionary.ContainsKey(_crosstalkCorrectionDataPresenter.FiltersetName) && currentDictionary[_crosstalkCorrectionDataPresenter.FiltersetName] != _crosstalkCorrectionDataPresenter.Percentage)
                         {
-                            WriteAuditTrailLog(AuditTrailStringBuilder.Compose(AuditComponent.Analysis, AuditPropertyType.Crosstalk, OpticElements[i].FilterSetName, _crosstalkCorrectionDataPresenter.FiltersetName, currentDictionary[_crosstalkCorrectionDataPresenter.FiltersetName].ToString(), _crosstalkCorrectionDataPresenter.Percentage.ToString()));  
+                            WriteAuditTrailLog(AuditTrailStringBuilder.Compose(AuditComponent.Analysis, AuditPropertyType.CrosstalkCorrection, OpticElements[i].FilterSetName, _crosstalkCorrectionDataPresenter.FiltersetName, currentDictionary[_crosstalkCorrectionDataPresenter.FiltersetName].ToString(), _crosstalkCorrectionDataPresenter.Percentage.ToString()));  
                             currentDictionary[_crosstalkCorrectionDataPresenter.FiltersetName] = _crosstalkCorrectionDataPresenter.Percentage;
                         }
                     }
@@ -208,13 +206,13 @@ namespace Agilent.AriaMx.Module.Analysis
                 m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults != null)
             {
                 var analysisResults = m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults;
-                if (analysisResults.ContainsKey(AnalysisResultType.Ct))
+                if (analysisResults.ContainsKey(AnalysisResultType.ThresholdAnalysisResult))
                 {
-                    analysisResults[AnalysisResultType.Ct].ComputeAnalysisResult();
+                    analysisResults[AnalysisResultType.ThresholdAnalysisResult].ComputeAnalysisResult();
                 }
-                if (analysisResults.ContainsKey(AnalysisResultType.Sq))
+                if (analysisResults.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult))
                 {
-                    analysisResults[AnalysisResultType.Sq].ComputeAnalysisResult();
+                    analysisResults[AnalysisResultType.StandardCurveAnalysisResult].ComputeAnalysisResult();
                 }
             }
             

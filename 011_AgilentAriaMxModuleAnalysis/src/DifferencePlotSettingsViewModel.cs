@@ -255,7 +255,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 // are not logged.
                 if (ApplicationConfigurations.InComplianceMode && AuditTrailService != null && SelectedControlTargetWellType != null && value != null && m_ignoreAuditTrail == false)
                 {
-                    AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.DifferenceCurvePlot, AuditPropertyType.DifferenceCurveControlTargetWellType, m_selectedControlTargetWellType.ToString(), value.ToString()));
+                    AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.DifferenceCurvePlot, AuditPropertyType.ControltargetWellType, m_selectedControlTargetWellType.ToString(), value.ToString()));
                 }
 
                 m_selectedControlTargetWellType = value;
@@ -289,7 +289,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
                 if (ApplicationConfigurations.InComplianceMode && AuditTrailService != null && SelectedControlTargetWellID != null && value != null && m_ignoreAuditTrail == false)
                 {
-                    AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.DifferenceCurvePlot, AuditPropertyType.DifferenceCurveControlTargetWellID, m_selectedControlTargetWellID.ToString(), value.ToString()));
+                    AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.DifferenceCurvePlot, AuditPropertyType.ControltargetWellId, m_selectedControlTargetWellID.ToString(), value.ToString()));
                 }
 
                 m_selectedControlTargetWellID = value;
@@ -325,7 +325,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
                 if (ApplicationConfigurations.InComplianceMode && AuditTrailService != null && SelectedControlTargetTarget != null && value != null && m_ignoreAuditTrail == false)
                 {
-                    AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.DifferenceCurvePlot, AuditPropertyType.DifferenceCurveControlTarget, m_selectedControlTargetTarget.ToString(), value.ToString()));
+                    AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.DifferenceCurvePlot, AuditPropertyType.Controltarget, m_selectedControlTargetTarget.ToString(), value.ToString()));
                 }
 
                 m_selectedControlTargetTarget = value;
@@ -386,7 +386,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 ProtocolType protocolType = m_plateRunScreenSetModel.OriginalProtocolType;
                 // Only the first plate's thermal profile is checked, on the assumption that all
                 // plates share it.
-                return ((protocolType == ProtocolType.HRMMelt || protocolType == ProtocolType.HRMMeltReplicate) && m_multiPlateRunScreenSetModel[0].ThermalProfileSetupScreenModel.HasHRMSegmentInThermalProfile());
+                return ((protocolType == ProtocolType.HRM || protocolType == ProtocolType.HRMCall) && m_multiPlateRunScreenSetModel[0].ThermalProfileSetupScreenModel.HasHRMSegmentInThermalProfile());
             }
         }
 
@@ -477,7 +477,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 n =>
                 {
                     if (base.MultiPlateRunScreenSetModel == null || base.MultiPlateRunScreenSetModel.AnalysisModel == null ||
-                        base.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis == null || !base.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurve))
+                        base.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis == null || !base.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurveAnalysisResult))
                     {
                         return;
                     }
@@ -565,8 +565,8 @@ namespace Agilent.AriaMx.Module.Analysis
 
         protected override void AnalysisModeChanged(bool publishAnalysisModeChangedEvent)
         {
-            Plots plot = Plots.Difference;
-            IsExperimentConfigurationEnabled = AnalysisMode == AnalysisMode.FullAnalysis;
+            Plots plot = Plots.Melt_DifferencePlots;
+            IsExperimentConfigurationEnabled = AnalysisMode == AnalysisMode.Experiment;
 
             //publish error message to the chart
             m_eventAggregator.GetEvent<PlotErrorMessageDataChangedEvent>().Publish(new KeyValuePair<string, PlotsErrorMessageData>(this.Key, new PlotsErrorMessageData { PlotType = plot, HasError = false }));
@@ -606,7 +606,7 @@ namespace Agilent.AriaMx.Module.Analysis
             AnalysisScreenModel analysisModel = base.MultiPlateRunScreenSetModel.AnalysisModel;
             // Without melt-curve results there is nothing to set up. Initialize is deferred until
             // a run status change reports them.
-            if (analysisModel.PlateAnalysis == null || !analysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurve))
+            if (analysisModel.PlateAnalysis == null || !analysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurveAnalysisResult))
             {
                 return;
             }
@@ -630,9 +630,9 @@ namespace Agilent.AriaMx.Module.Analysis
             m_filterModel = base.MultiPlateRunScreenSetModel.AnalysisModel.FilterModel;
             m_filterModel.FilterChanged += new EventHandler<FilterChangedEventArgs>(this.FilterModel_OnFilterChange);
 
-            if (analysisModel.PlateAnalysis != null && analysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.DifferencePlots))
+            if (analysisModel.PlateAnalysis != null && analysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.DifferencePlotsResult))
             {
-                m_differencePlotsAnalysisResult = (DifferencePlotsResult)analysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.DifferencePlots];
+                m_differencePlotsAnalysisResult = (DifferencePlotsResult)analysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.DifferencePlotsResult];
             }
 
             // The setting data is created only once. UnsubscribeEvents sets it back to null, so a
@@ -796,10 +796,10 @@ namespace Agilent.AriaMx.Module.Analysis
 
             //Analysis Term Data
             {
-                AnalysisTermData analysisTermData = CreateAnalysisTermDataInstance(AnalysisTerm.DeltaRFU);
+                AnalysisTermData analysisTermData = CreateAnalysisTermDataInstance(AnalysisTerm.R);
                 m_fluorescenceTermDataCollection.Add(analysisTermData);
 
-                analysisTermData = CreateAnalysisTermDataInstance(AnalysisTerm.DeltaDRFU);
+                analysisTermData = CreateAnalysisTermDataInstance(AnalysisTerm.Rn);
                 m_fluorescenceTermDataCollection.Add(analysisTermData);
                 RaisePropertyChanged(() => FluorescenceTermDataCollection);
             }
@@ -814,8 +814,8 @@ namespace Agilent.AriaMx.Module.Analysis
             // A stored temperature variant checks its matching checkbox. When the term matches
             // neither checkbox, m_selectedFluorescenceTerm stays unchanged.
             analysisTermData.IsChecked = m_termSettings.DissociationTerm == analysisTermData.AnalysisTerm || //No converion for AnalysisTerm and FluorescenceTerm as they are same.
-                (m_termSettings.DissociationTerm == AnalysisTerm.dRFUTemp && analysisTermData.AnalysisTerm == AnalysisTerm.DeltaRFU) ||
-                (m_termSettings.DissociationTerm == AnalysisTerm.dDRFUTemp && analysisTermData.AnalysisTerm == AnalysisTerm.DeltaDRFU);
+                (m_termSettings.DissociationTerm == AnalysisTerm.MinusR && analysisTermData.AnalysisTerm == AnalysisTerm.R) ||
+                (m_termSettings.DissociationTerm == AnalysisTerm.MinusRn && analysisTermData.AnalysisTerm == AnalysisTerm.Rn);
 
             analysisTermData.PropertyChanged += AnalysisTermData_PropertyChanged;
 
@@ -1199,15 +1199,15 @@ namespace Agilent.AriaMx.Module.Analysis
 
                 // The settings may use the temperature variants. These are shown as their DeltaRFU
                 // or DeltaDRFU checkbox, and the settings value is left as it is.
-                if (m_termSettings.DissociationTerm == AnalysisTerm.dRFUTemp)
+                if (m_termSettings.DissociationTerm == AnalysisTerm.MinusR)
                 {
                     //DissociationTerm should not be forced to LowSignalSubtracted, as for RPCR 'dRFU vs Temp' should be supported
-                    m_selectedFluorescenceTerm = AnalysisTerm.DeltaRFU;
+                    m_selectedFluorescenceTerm = AnalysisTerm.R;
                 }
-                else if (m_termSettings.DissociationTerm == AnalysisTerm.dDRFUTemp)
+                else if (m_termSettings.DissociationTerm == AnalysisTerm.MinusRn)
                 {
                     //DissociationTerm should not be forced to NormalizedFunction, as for RPCR 'dDRFU vs Temp' should be supported
-                    m_selectedFluorescenceTerm = AnalysisTerm.DeltaDRFU;
+                    m_selectedFluorescenceTerm = AnalysisTerm.Rn;
                 }
                 else
                 {
@@ -1270,7 +1270,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         {
                             AuditProperty oldAuditVal = (AuditProperty)Enum.Parse(typeof(AuditProperty), prevVal, true);
                             AuditProperty currAuditVal = (AuditProperty)Enum.Parse(typeof(AuditProperty), currVal, true);
-                            AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.DifferenceCurvePlot, AuditPropertyType.DifferenceCurveDyeSelectionValue, oldAuditVal, currAuditVal));
+                            AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.DifferenceCurvePlot, AuditPropertyType.FluorescenceTerm, oldAuditVal, currAuditVal));
                         }
 
                         // The second assignment below then sees no change and returns, so the term

@@ -231,10 +231,10 @@ namespace Agilent.AriaMx.Module.Analysis
                 ScatterPlotAnalysisResult scatterPlotResult;
 
                 var analysis = (AlleleDiscriminationAnalysis)plateRunScreenSetModel2.AnalysisModel.PlateAnalysis;
-                wellResult = (WellAnalysisResult)analysis.AnalysisResults[AnalysisResultType.CT];
+                wellResult = (WellAnalysisResult)analysis.AnalysisResults[AnalysisResultType.WellAnalysisResult];
                 wellResult.ComputeAnalysisResult();
-                ThresholdAnalysisResult thresholdResult = (ThresholdAnalysisResult)analysis.AnalysisResults[AnalysisResultType.DYNAMIC_TN];
-                scatterPlotResult = (ScatterPlotAnalysisResult)analysis.AnalysisResults[AnalysisResultType.SCATTER_PLOT];
+                ThresholdAnalysisResult thresholdResult = (ThresholdAnalysisResult)analysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult];
+                scatterPlotResult = (ScatterPlotAnalysisResult)analysis.AnalysisResults[AnalysisResultType.ScatterPlotAnalysisResult];
                 scatterPlotResult.ComputeAnalysisResult();
 
             }
@@ -265,7 +265,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 MultiPlateRunScreenSetModel plateRunScreenSetModel2 = this.MultiPlateRunScreenSetModel;
                 SinglePlateRunScreenSetModel plateRunScreenSetModel = this.MultiPlateRunScreenSetModel[0];
-                plateRunScreenSetModel.CurrentProtocolType = ProtocolType.MULTIPLEX;
+                plateRunScreenSetModel.CurrentProtocolType = ProtocolType.MultiplexQuantitation;
                 var protocol = plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol;
                 var shallowPlateSelection = plateRunScreenSetModel.PlateSetupScreenModel.ShallowPlateSelection;
 
@@ -358,9 +358,9 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
                 WellAnalysisResult wellResult;
                 var analysis = (InstrumentQualificationTestAnalysis)plateRunScreenSetModel2.AnalysisModel.PlateAnalysis;
-                wellResult = (WellAnalysisResult)analysis.AnalysisResults[AnalysisResultType.CT];
+                wellResult = (WellAnalysisResult)analysis.AnalysisResults[AnalysisResultType.WellAnalysisResult];
                 wellResult.ComputeAnalysisResult();
-                ThresholdAnalysisResult thresholdResult = (ThresholdAnalysisResult)analysis.AnalysisResults[AnalysisResultType.DYNAMIC_TN];
+                ThresholdAnalysisResult thresholdResult = (ThresholdAnalysisResult)analysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult];
             }
             finally
             {
@@ -389,7 +389,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 MultiPlateRunScreenSetModel plateRunScreenSetModel2 = this.MultiPlateRunScreenSetModel;
                 SinglePlateRunScreenSetModel plateRunScreenSetModel = this.MultiPlateRunScreenSetModel[0];
-                plateRunScreenSetModel.CurrentProtocolType = ProtocolType.SELF_TEST;
+                plateRunScreenSetModel.CurrentProtocolType = ProtocolType.SelfTest;
                 var protocol = plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol;
                 var shallowPlateSelection = plateRunScreenSetModel.PlateSetupScreenModel.ShallowPlateSelection;
 
@@ -479,9 +479,9 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
                 WellAnalysisResult wellResult;
                 var analysis = (SelfTestAnalysis)plateRunScreenSetModel2.AnalysisModel.PlateAnalysis;
-                wellResult = (WellAnalysisResult)analysis.AnalysisResults[AnalysisResultType.CT];
+                wellResult = (WellAnalysisResult)analysis.AnalysisResults[AnalysisResultType.WellAnalysisResult];
                 wellResult.ComputeAnalysisResult();
-                ThresholdAnalysisResult thresholdResult = (ThresholdAnalysisResult)analysis.AnalysisResults[AnalysisResultType.DYNAMIC_TN];
+                ThresholdAnalysisResult thresholdResult = (ThresholdAnalysisResult)analysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult];
             }
             finally
             {
@@ -509,7 +509,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 MultiPlateRunScreenSetModel plateRunScreenSetModel2 = this.MultiPlateRunScreenSetModel;
                 SinglePlateRunScreenSetModel plateRunScreenSetModel = this.MultiPlateRunScreenSetModel[0];
-                plateRunScreenSetModel.CurrentProtocolType = ProtocolType.INSTRUMENT_QUALIFICATION_TEST;
+                plateRunScreenSetModel.CurrentProtocolType = ProtocolType.SelfTest3StepQPCRResults;
                 var protocol = plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol;
                 var shallowPlateSelection = plateRunScreenSetModel.PlateSetupScreenModel.ShallowPlateSelection;
 
@@ -597,9 +597,9 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
                 WellAnalysisResult wellResult;
                 var analysis = (SelfTestAnalysis)plateRunScreenSetModel2.AnalysisModel.PlateAnalysis;
-                wellResult = (WellAnalysisResult)analysis.AnalysisResults[AnalysisResultType.CT];
+                wellResult = (WellAnalysisResult)analysis.AnalysisResults[AnalysisResultType.WellAnalysisResult];
                 wellResult.ComputeAnalysisResult();
-                ThresholdAnalysisResult thresholdResult = (ThresholdAnalysisResult)analysis.AnalysisResults[AnalysisResultType.DYNAMIC_TN];
+                ThresholdAnalysisResult thresholdResult = (ThresholdAnalysisResult)analysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult];
             }
             finally
             {
@@ -626,7 +626,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 MultiPlateRunScreenSetModel plateRunScreenSetModel2 = this.MultiPlateRunScreenSetModel;
                 SinglePlateRunScreenSetModel plateRunScreenSetModel = this.MultiPlateRunScreenSetModel[0];
-                plateRunScreenSetModel.CurrentProtocolType = ProtocolType.STAT_120;
+                plateRunScreenSetModel.CurrentProtocolType = ProtocolType.SelfTest120CycleResults;
                 var protocol = plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol;
                 var shallowPlateSelection = plateRunScreenSetModel.PlateSetupScreenModel.ShallowPlateSelection;
 
@@ -714,9 +714,9 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
                 WellAnalysisResult wellResult;
                 var analysis = (SelfTestAnalysis)plateRunScreenSetModel2.AnalysisModel.PlateAnalysis;
-                wellResult = (WellAnalysisResult)analysis.AnalysisResults[AnalysisResultType.CT];
+                wellResult = (WellAnalysisResult)analysis.AnalysisResults[AnalysisResultType.WellAnalysisResult];
                 wellResult.ComputeAnalysisResult();
-                ThresholdAnalysisResult thresholdResult = (ThresholdAnalysisResult)analysis.AnalysisResults[AnalysisResultType.DYNAMIC_TN];
+                ThresholdAnalysisResult thresholdResult = (ThresholdAnalysisResult)analysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult];
             }
             finally
             {
@@ -744,7 +744,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 MultiPlateRunScreenSetModel plateRunScreenSetModel2 = this.MultiPlateRunScreenSetModel;
                 SinglePlateRunScreenSetModel plateRunScreenSetModel = this.MultiPlateRunScreenSetModel[0];
-                plateRunScreenSetModel.CurrentProtocolType = ProtocolType.GRADIENT;
+                plateRunScreenSetModel.CurrentProtocolType = ProtocolType.SelfTestGradientResults;
                 var protocol = plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol;
                 var shallowPlateSelection = plateRunScreenSetModel.PlateSetupScreenModel.ShallowPlateSelection;
 
@@ -832,9 +832,9 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
                 WellAnalysisResult wellResult;
                 var analysis = (SelfTestAnalysis)plateRunScreenSetModel2.AnalysisModel.PlateAnalysis;
-                wellResult = (WellAnalysisResult)analysis.AnalysisResults[AnalysisResultType.CT];
+                wellResult = (WellAnalysisResult)analysis.AnalysisResults[AnalysisResultType.WellAnalysisResult];
                 wellResult.ComputeAnalysisResult();
-                ThresholdAnalysisResult thresholdResult = (ThresholdAnalysisResult)analysis.AnalysisResults[AnalysisResultType.DYNAMIC_TN];
+                ThresholdAnalysisResult thresholdResult = (ThresholdAnalysisResult)analysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult];
             }
             finally
             {
@@ -881,7 +881,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 // Efficiencies are set before the data load, so the relative-quantity computation
                 // at the end uses them.
                 plateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.DyeEfficiencies = dyeEfficiencies;
-                plateRunScreenSetModel.CurrentProtocolType = ProtocolType.RELATIVE_QUANTITY;
+                plateRunScreenSetModel.CurrentProtocolType = ProtocolType.ComparativeQuantitation;
                 var protocol = plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol;
                 var shallowPlateSelection = plateRunScreenSetModel.PlateSetupScreenModel.ShallowPlateSelection;
 
@@ -1009,10 +1009,10 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
                 WellAnalysisResult wellResult;
                 var analysis = (ComparativeQuantitationAnalysis)plateRunScreenSetModel2.AnalysisModel.PlateAnalysis;
-                wellResult = (WellAnalysisResult)analysis.AnalysisResults[AnalysisResultType.CT];
+                wellResult = (WellAnalysisResult)analysis.AnalysisResults[AnalysisResultType.WellAnalysisResult];
                 wellResult.ComputeAnalysisResult();
-                ThresholdAnalysisResult thresholdResult = (ThresholdAnalysisResult)analysis.AnalysisResults[AnalysisResultType.DYNAMIC_TN];
-                RelativeQuantityAnalysisResult relQuantitResult = (RelativeQuantityAnalysisResult)analysis.AnalysisResults[AnalysisResultType.RELATIVE_QUANTITY];
+                ThresholdAnalysisResult thresholdResult = (ThresholdAnalysisResult)analysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult];
+                RelativeQuantityAnalysisResult relQuantitResult = (RelativeQuantityAnalysisResult)analysis.AnalysisResults[AnalysisResultType.RelativeQuantityAnalysisResult];
                 relQuantitResult.ComputeAnalysisResult();
             }
             finally
@@ -1171,7 +1171,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         // leaves earlier readings in place.
                         ResetInstrumentData();
                         // Replicates are used for every protocol type except MULTIPLEX.
-                        if (plateRunScreenSetModel.CurrentProtocolType != ProtocolType.MULTIPLEX)
+                        if (plateRunScreenSetModel.CurrentProtocolType != ProtocolType.MultiplexQuantitation)
                         {
                             plateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.UseReplicates = true;
                         }
@@ -1409,55 +1409,55 @@ namespace Agilent.AriaMx.Module.Analysis
                         {
                             case "FluorescentProbeAnalysis":
                                     FluorescentProbeAnalysis fpAnalysis = (FluorescentProbeAnalysis)this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis;
-                                    WellAnalysisResult fpResult = (WellAnalysisResult)fpAnalysis.AnalysisResults[AnalysisResultType.CT];
+                                    WellAnalysisResult fpResult = (WellAnalysisResult)fpAnalysis.AnalysisResults[AnalysisResultType.WellAnalysisResult];
                                     fpResult.ComputeAnalysisResult();
-                                    ThresholdAnalysisResult fpThresholdResult = (ThresholdAnalysisResult)fpAnalysis.AnalysisResults[AnalysisResultType.DYNAMIC_TN];
+                                    ThresholdAnalysisResult fpThresholdResult = (ThresholdAnalysisResult)fpAnalysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult];
                                 hasRamp = true;
                                 break;
                             case "DsDnaBindingDyeAnalysis":
                                     DsDnaBindingDyeAnalysis dsDnaAnalysis = (DsDnaBindingDyeAnalysis)this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis;
-                                    WellAnalysisResult dsDnaResult = (WellAnalysisResult)dsDnaAnalysis.AnalysisResults[AnalysisResultType.CT];
+                                    WellAnalysisResult dsDnaResult = (WellAnalysisResult)dsDnaAnalysis.AnalysisResults[AnalysisResultType.WellAnalysisResult];
                                     dsDnaResult.ComputeAnalysisResult();
-                                    ThresholdAnalysisResult dsDnaThresholdResult = (ThresholdAnalysisResult)dsDnaAnalysis.AnalysisResults[AnalysisResultType.DYNAMIC_TN];
-                                    MeltCurveAnalysisResult meltResult = (MeltCurveAnalysisResult)dsDnaAnalysis.AnalysisResults[AnalysisResultType.MELT_CURVE];
+                                    ThresholdAnalysisResult dsDnaThresholdResult = (ThresholdAnalysisResult)dsDnaAnalysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult];
+                                    MeltCurveAnalysisResult meltResult = (MeltCurveAnalysisResult)dsDnaAnalysis.AnalysisResults[AnalysisResultType.MeltCurveAnalysisResult];
                                     meltResult.ComputeAnalysisResult();
                                 hasRamp = true;
                                 break;
                             case "ComparativeQuantitationAnalysis":
                                 ComparativeQuantitationAnalysis cqAnalysis = (ComparativeQuantitationAnalysis)this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis;
-                                WellAnalysisResult cqResult = (WellAnalysisResult)cqAnalysis.AnalysisResults[AnalysisResultType.CT];
+                                WellAnalysisResult cqResult = (WellAnalysisResult)cqAnalysis.AnalysisResults[AnalysisResultType.WellAnalysisResult];
                                 cqResult.ComputeAnalysisResult();
-                                ThresholdAnalysisResult cqThresholdResult = (ThresholdAnalysisResult)cqAnalysis.AnalysisResults[AnalysisResultType.DYNAMIC_TN];
-                                RelativeQuantityAnalysisResult relQuantitResult = (RelativeQuantityAnalysisResult)cqAnalysis.AnalysisResults[AnalysisResultType.RELATIVE_QUANTITY];
+                                ThresholdAnalysisResult cqThresholdResult = (ThresholdAnalysisResult)cqAnalysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult];
+                                RelativeQuantityAnalysisResult relQuantitResult = (RelativeQuantityAnalysisResult)cqAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantityAnalysisResult];
                                 relQuantitResult.ComputeAnalysisResult();
                                 hasRamp = true;
                             break;
                             case "AlleleDiscriminationAnalysis":
                                 AlleleDiscriminationAnalysis adAnalysis = (AlleleDiscriminationAnalysis)this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis;
-                                WellAnalysisResult adResult = (WellAnalysisResult)adAnalysis.AnalysisResults[AnalysisResultType.CT];
+                                WellAnalysisResult adResult = (WellAnalysisResult)adAnalysis.AnalysisResults[AnalysisResultType.WellAnalysisResult];
                                 adResult.ComputeAnalysisResult();
                                 // Allele discrimination results may lack DYNAMIC_TN and MELT_CURVE
                                 // entries, so both are checked before use; SCATTER_PLOT and CT are
                                 // indexed directly.
-                                if (adAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.DYNAMIC_TN))
+                                if (adAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ThresholdAnalysisResult))
                                 {
-                                    ThresholdAnalysisResult adThresholdResult = (ThresholdAnalysisResult)adAnalysis.AnalysisResults[AnalysisResultType.DYNAMIC_TN];
+                                    ThresholdAnalysisResult adThresholdResult = (ThresholdAnalysisResult)adAnalysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult];
                                 }
 
-                                ScatterPlotAnalysisResult scatterPlotResult = (ScatterPlotAnalysisResult)adAnalysis.AnalysisResults[AnalysisResultType.SCATTER_PLOT];
+                                ScatterPlotAnalysisResult scatterPlotResult = (ScatterPlotAnalysisResult)adAnalysis.AnalysisResults[AnalysisResultType.ScatterPlotAnalysisResult];
                                 scatterPlotResult.ComputeAnalysisResult();
-                                if (adAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MELT_CURVE))
+                                if (adAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurveAnalysisResult))
                                 {
-                                    MeltCurveAnalysisResult adMeltResult = (MeltCurveAnalysisResult)adAnalysis.AnalysisResults[AnalysisResultType.MELT_CURVE];
+                                    MeltCurveAnalysisResult adMeltResult = (MeltCurveAnalysisResult)adAnalysis.AnalysisResults[AnalysisResultType.MeltCurveAnalysisResult];
                                     adMeltResult.ComputeAnalysisResult();
                                 }
                                 hasRamp = true;
                                 break;
                             case "InstrumentQualificationTestAnalysis":
                                 InstrumentQualificationTestAnalysis qualificationAnalysis = (InstrumentQualificationTestAnalysis)this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis;
-                                WellAnalysisResult qualificationResult = (WellAnalysisResult)qualificationAnalysis.AnalysisResults[AnalysisResultType.CT];
+                                WellAnalysisResult qualificationResult = (WellAnalysisResult)qualificationAnalysis.AnalysisResults[AnalysisResultType.WellAnalysisResult];
                                 qualificationResult.ComputeAnalysisResult();
-                                ThresholdAnalysisResult qualificationThresholdResult = (ThresholdAnalysisResult)qualificationAnalysis.AnalysisResults[AnalysisResultType.DYNAMIC_TN];
+                                ThresholdAnalysisResult qualificationThresholdResult = (ThresholdAnalysisResult)qualificationAnalysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult];
                                 hasRamp = true;
                                 break;
                             default:
@@ -1470,7 +1470,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         if (hasRamp)
                         {
                             m_eventAggregator.GetEvent<ExperimentRunStopEvent>().
-                                Publish(new KeyValuePair<string, PlateRunState>(this.m_key, PlateRunState.Imported));
+                                Publish(new KeyValuePair<string, PlateRunState>(this.m_key, PlateRunState.Completed));
                             m_eventAggregator.GetEvent<LoadInstrumentDataCompletedEvent>().Publish(new KeyValuePair<string, bool>(this.m_key, isMeltSegment));
                             m_importInstrumentMsg = String.Format("{0} {1}.", successMagMessage, experimentName);
                             result = true;

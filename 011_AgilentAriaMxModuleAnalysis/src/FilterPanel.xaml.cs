@@ -36,7 +36,7 @@ namespace Agilent.AriaMx.Module.Analysis
         }
 
         public static readonly DependencyProperty FilterTypeProperty = DependencyProperty.Register("FilterType", typeof(FilterType), typeof(FilterPanel), new UIPropertyMetadata(default(FilterType)));
-        public static readonly DependencyProperty FilterPanelPageProperty = DependencyProperty.Register("FilterPanelPage", typeof(Pages), typeof(FilterPanel), new UIPropertyMetadata(Pages.Analysis));
+        public static readonly DependencyProperty FilterPanelPageProperty = DependencyProperty.Register("FilterPanelPage", typeof(Pages), typeof(FilterPanel), new UIPropertyMetadata(Pages.SetAnalysisCriteriaPage));
 
         public FilterType FilterType
         {

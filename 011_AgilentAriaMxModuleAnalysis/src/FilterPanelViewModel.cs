@@ -263,7 +263,7 @@ namespace Agilent.AriaMx.Module.Analysis
             this.m_customizeTargetColorEventToken = this.m_eventAggregator.GetEvent<CustomizeTargetColorEvent>().Subscribe(n =>
             {
                 //if mouse click from left panel, means the context menu will not receive openning event, it must be close it.
-                this.IsCustomizeColor = this.FilterType == FilterType.TargetType ? n.Value.Value : false;
+                this.IsCustomizeColor = this.FilterType == FilterType.Dye ? n.Value.Value : false;
             }, ThreadOption.UIThread, true, n => n.Key == this.Key && n.Value.Key == this.FilterPanelPage);
 
             this.m_toggleSelectedExperimentModeEventToken = this.m_eventAggregator.GetEvent<ToggleSelectedExperimentModeEvent>().Subscribe(n =>
@@ -328,7 +328,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     FilterElementData FilterElementData = FilterElementsList.First();
 
                     //In case if it's target when user checked/unchecked any dye , deselect all the ref dye
-                    if (this.m_filterType == FilterType.TargetType)
+                    if (this.m_filterType == FilterType.Dye)
                     {
                         this.m_filterModel.UpdateManuallyFilteredRefDyesList(FilterElementData.ElementName);
                     }
@@ -349,7 +349,7 @@ namespace Agilent.AriaMx.Module.Analysis
             this.m_filterType = filterType;
             // Leaving the target type drops the colour subscription. Entering it subscribes only
             // when no token is held, which prevents duplicate handlers.
-            if (this.m_filterType != FilterType.TargetType)
+            if (this.m_filterType != FilterType.Dye)
             {
                 if (this.m_eventAggregator != null && this.m_updateTargetColorToken != null)
                 {
@@ -371,12 +371,12 @@ namespace Agilent.AriaMx.Module.Analysis
                 this.m_filterModel = this.m_multiPlateRunScreenSetModel.AnalysisModel.FilterModel;
 
                 List<string> currentFilterElements = new List<string>();
-                if (filterType == FilterType.TargetType || filterType == FilterType.WellType)
+                if (filterType == FilterType.Dye || filterType == FilterType.Well)
                 {
                     for (int index = 0; index < this.m_multiPlateRunScreenSetModel.PlateCount; index++)
                     {
                         SinglePlateRunScreenSetModel singlePlateRunModel = this.m_multiPlateRunScreenSetModel[index];
-                        string[] displays = filterType == FilterType.TargetType ? singlePlateRunModel.PlateSetupScreenModel.GetDisplayTargets() : singlePlateRunModel.PlateSetupScreenModel.GetDisplayWells();
+                        string[] displays = filterType == FilterType.Dye ? singlePlateRunModel.PlateSetupScreenModel.GetDisplayTargets() : singlePlateRunModel.PlateSetupScreenModel.GetDisplayWells();
                         if (displays != null)
                         {
                             foreach (var value in displays)
@@ -386,7 +386,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                     FilterElementData info = new FilterElementData();
                                     info.ElementName = value;
                                     info.ElementColorBrush = GetElementColor(value, singlePlateRunModel);
-                                    info.IsChecked = (filterType == FilterType.TargetType) ?
+                                    info.IsChecked = (filterType == FilterType.Dye) ?
                                         !this.m_multiPlateRunScreenSetModel.AnalysisModel.FilterModel.DyeFilter[index].Contains(value) :
                                         !this.m_multiPlateRunScreenSetModel.AnalysisModel.FilterModel.WellTypeFilter[index].Contains(value);
 
@@ -510,7 +510,7 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             Brush currentColor = null;
 
-            if (this.m_filterType == FilterType.TargetType)
+            if (this.m_filterType == FilterType.Dye)
             {
                 int opticalPathIndex = plateRunModel.PlateSetupScreenModel.PlateProtocol.GetPathForAssignedDye(elementName);
                 if (opticalPathIndex >= 0)
@@ -537,11 +537,11 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             if (this.FilterElements == null)
             {
-                if (this.m_filterType == FilterType.TargetType)
+                if (this.m_filterType == FilterType.Dye)
                 {
                     this.TargetStatus = Infrastructure.TargetStatus.Empty;
                 }
-                else if (this.m_filterType == FilterType.WellType)
+                else if (this.m_filterType == FilterType.Well)
                 {
                     this.WellStatus = Infrastructure.TargetStatus.Empty;
                 }
@@ -551,7 +551,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 var filterElementList = this.FilterElements.Where(d => d.IsChecked == true);
                 int count = filterElementList.Count();
 
-                if (this.m_filterType == FilterType.TargetType)
+                if (this.m_filterType == FilterType.Dye)
                 {
                     if (count == 0)
                     {
@@ -600,7 +600,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             foreach (SinglePlateRunScreenSetModel experimentModel in this.m_multiPlateRunScreenSetModel)
             {
-                string[] displays = this.m_filterType == FilterType.TargetType ? experimentModel.PlateSetupScreenModel.GetDisplayTargets() : experimentModel.PlateSetupScreenModel.GetDisplayWells();
+                string[] displays = this.m_filterType == FilterType.Dye ? experimentModel.PlateSetupScreenModel.GetDisplayTargets() : experimentModel.PlateSetupScreenModel.GetDisplayWells();
 
                 if (displays.Count() != this.FilterElements.Count)
                 {
@@ -628,7 +628,7 @@ namespace Agilent.AriaMx.Module.Analysis
         private bool IsFilterElementChecked(FilterType filterType, string value)
         {
             bool IsChecked = false;
-            if (filterType == FilterType.TargetType)
+            if (filterType == FilterType.Dye)
             {
                 for (int index = 0; index < this.m_multiPlateRunScreenSetModel.PlateCount; index++)
                 {
@@ -639,7 +639,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     }
                 }
             }
-            else if (filterType == FilterType.WellType)
+            else if (filterType == FilterType.Well)
             {
                 for (int index = 0; index < this.m_multiPlateRunScreenSetModel.PlateCount; index++)
                 {
@@ -671,7 +671,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 for (int index = 0; index < this.m_multiPlateRunScreenSetModel.PlateCount; index++)
                 {
                     SinglePlateRunScreenSetModel singlePlateRunModel = this.m_multiPlateRunScreenSetModel[index];
-                    string[] displays = this.m_filterType == FilterType.TargetType ? singlePlateRunModel.PlateSetupScreenModel.GetDisplayTargets() : singlePlateRunModel.PlateSetupScreenModel.GetDisplayWells();
+                    string[] displays = this.m_filterType == FilterType.Dye ? singlePlateRunModel.PlateSetupScreenModel.GetDisplayTargets() : singlePlateRunModel.PlateSetupScreenModel.GetDisplayWells();
                     if (displays != null)
                     {
                         foreach (var value in displays)
@@ -702,7 +702,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     if (!this.ShowSelectedExperimentDataOnly || this.SelectedPlateIndex == index)
                     {
                         SinglePlateRunScreenSetModel singlePlateRunModel = this.m_multiPlateRunScreenSetModel[index];
-                        string[] strValues = this.m_filterType == FilterType.TargetType ? singlePlateRunModel.PlateSetupScreenModel.GetDisplayTargets() : singlePlateRunModel.PlateSetupScreenModel.GetDisplayWells();
+                        string[] strValues = this.m_filterType == FilterType.Dye ? singlePlateRunModel.PlateSetupScreenModel.GetDisplayTargets() : singlePlateRunModel.PlateSetupScreenModel.GetDisplayWells();
 
                         var intersection = from element in this.FilterElements
                                            from value in strValues where element.ElementName == value select element;
@@ -716,7 +716,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         foreach (var d in deleted)
                         {
                             var name = d.ElementName;
-                            if (this.m_filterType == FilterType.TargetType)
+                            if (this.m_filterType == FilterType.Dye)
                             {
                                 if (this.m_multiPlateRunScreenSetModel.AnalysisModel.FilterModel.DyeFilter[index].Contains(name))
                                 {
@@ -736,7 +736,7 @@ namespace Agilent.AriaMx.Module.Analysis
                             // On target panels, a replacement dye takes the slot of the last
                             // removed one, so a renamed dye keeps its place. Well-type panels
                             // append at the end.
-                            if (this.m_filterType == FilterType.TargetType)
+                            if (this.m_filterType == FilterType.Dye)
                             {
                                 insertIndex = this.FilterElements.IndexOf(d);
                             }
@@ -763,7 +763,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                     FilterElementData info = new FilterElementData();
                                     info.ElementName = value;
                                     info.ElementColorBrush = GetElementColor(value, singlePlateRunModel);
-                                    info.IsChecked = (this.m_filterType == FilterType.TargetType) ?
+                                    info.IsChecked = (this.m_filterType == FilterType.Dye) ?
                                         !this.m_multiPlateRunScreenSetModel.AnalysisModel.FilterModel.DyeFilter[index].Contains(value) :
                                         !this.m_multiPlateRunScreenSetModel.AnalysisModel.FilterModel.WellTypeFilter[index].Contains(value);
 
@@ -820,7 +820,7 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             for (int count = 0; count < this.FilterElements.Count; count++)
             {
-                this.FilterElements[count].IsChecked = (this.m_filterType == FilterType.TargetType) ?
+                this.FilterElements[count].IsChecked = (this.m_filterType == FilterType.Dye) ?
                     !this.m_multiPlateRunScreenSetModel.AnalysisModel.FilterModel.DyeFilter[this.SelectedPlateIndex].Contains(this.FilterElements[count].ElementName) :
                     !this.m_multiPlateRunScreenSetModel.AnalysisModel.FilterModel.WellTypeFilter[this.SelectedPlateIndex].Contains(this.FilterElements[count].ElementName);
             }
@@ -929,7 +929,7 @@ namespace Agilent.AriaMx.Module.Analysis
         /// </summary>
         private void RemoveInvisibleDyes()
         {
-            if (this.FilterType != FilterType.TargetType)
+            if (this.FilterType != FilterType.Dye)
             {
                 return;
             }
@@ -1036,12 +1036,12 @@ namespace Agilent.AriaMx.Module.Analysis
                     {
                         if (wellEventArgs.CauseEventArgs is WellTypeChangedEventArgs)
                         {
-                            if (this.m_filterType == FilterType.WellType)
+                            if (this.m_filterType == FilterType.Well)
                             {
                                 this.UpdateFilterElements();
                             }
                         }
-                        else if (this.m_filterType == FilterType.TargetType &&
+                        else if (this.m_filterType == FilterType.Dye &&
                             wellEventArgs.CauseEventArgs.GetType().Equals(typeof(ItemChangedEventArgs<IPlateProtocolOpticalPath>)))
                         {
                             AssignedDyeNameChangedEventArgs opticalPathArgs = (wellEventArgs.CauseEventArgs as ItemChangedEventArgs<IPlateProtocolOpticalPath>).CauseEventArgs as AssignedDyeNameChangedEventArgs;
@@ -1081,7 +1081,7 @@ namespace Agilent.AriaMx.Module.Analysis
         /// <param name="e"></param>
         private void FilterModel_OnFilterChange(object sender, FilterChangedEventArgs e)
         {
-            if (this.m_filterType == FilterType.TargetType)
+            if (this.m_filterType == FilterType.Dye)
             {
                 this.UpdateElements();
             }

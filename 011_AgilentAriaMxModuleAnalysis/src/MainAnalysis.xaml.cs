@@ -13,7 +13,6 @@ using Agilent.AriaMx.Module.Analysis.Views;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.Module.ThermalProfile;
 using Agilent.AriaMx.ModelNew.Generic;
-using Agilent.AriaMx.Module.Analysis.Helper;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
 using Agilent.AriaMx.ModelNew.PlateSetup;
 using Agilent.AriaMx.Localization;
@@ -23,7 +22,7 @@ namespace Agilent.AriaMx.Module.Analysis
     /// <summary>
     /// Interaction logic for MainAnalysis.xaml
     /// </summary>
-    [ViewExport(RegionName = RegionNames.AnalysisRegion)]
+    [ViewExport(RegionName = RegionNames.ANALYSIS_REGION)]
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public partial class MainAnalysis : UserControl
     {
@@ -37,6 +36,21 @@ namespace Agilent.AriaMx.Module.Analysis
         }
 
         #endregion Constructor
+
+        /// <summary>
+        /// MEF supplies the view model, which becomes the DataContext and shows its messages here.
+        /// </summary>
+        [Import]
+        public MainAnalysisViewModel ViewModel
+        {
+            get { return DataContext as MainAnalysisViewModel; }
+            set
+            {
+                DataContext = value;
+                value.ShowErrorMessage = this.ShowErrorMessageBox;
+                value.ShowMessageBoxFunc = this.ShowMessageBox;
+            }
+        }
     }
 
     /// <summary>
@@ -464,7 +478,7 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             for (int i = 0; i < plateRunModel.ThermalProfileSetupScreenModel.ThermalProfileProtocol.SegmentCount; i++)
             {
-                if (plateRunModel.ThermalProfileSetupScreenModel.ThermalProfileProtocol[i].SegmentType == SegmentType.MeltCurve)
+                if (plateRunModel.ThermalProfileSetupScreenModel.ThermalProfileProtocol[i].SegmentType == SegmentType.Melt)
                     return true;
             }
             return false;

@@ -17,8 +17,6 @@ using Agilent.AriaMx.Module.Analysis.Events;
 using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.Model.Analysis.Results.Model;
-using Agilent.AriaMx.Module.Analysis.Localization;
-using Agilent.AriaMx.ModelNew.AnalysisSettings;
 using Agilent.AriaMx.ModelNew.PlateSetup;
 using Microsoft.Practices.ServiceLocation;
 using Agilent.AriaMx.Math.Math;
@@ -189,7 +187,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     m_selectedFluorescenceTerm = value;
 
                     // Product melting temperature is offered only for the FR and FRN terms.
-                    IsShowProductMeltingTemperature = m_selectedFluorescenceTerm == AnalysisTerm.FR || m_selectedFluorescenceTerm == AnalysisTerm.FRN;
+                    IsShowProductMeltingTemperature = m_selectedFluorescenceTerm == AnalysisTerm.MinusR || m_selectedFluorescenceTerm == AnalysisTerm.MinusRn;
                     UpdateIsShowValueLabel(MeltCurveSettingsProperty.EnableProductMeltingTemperatureControl);
 
                     // Writes the term back to the shared term settings;
@@ -221,17 +219,17 @@ namespace Agilent.AriaMx.Module.Analysis
                 if (m_isApplySmoothing != value)
                 {
                     m_isApplySmoothing = value;
-                    // Smoothing cannot be on with no filter width; Thirteen is substituted when
+                    // Smoothing cannot be on with no filter width; nine points (the default) are substituted when
                     // smoothing is switched on with points set to None.
                     if (m_isApplySmoothing && SmoothingPointsValue == SavitskyGolayFilter.None)
                     {
-                        SmoothingPointsValue = SavitskyGolayFilter.Thirteen;
+                        SmoothingPointsValue = SavitskyGolayFilter.NinePoints;
                     }
 
                     if (ApplicationConfigurations.InComplianceMode && AuditTrailService != null && !m_ignoreAuditTrail)
                     {
                         AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.MeltCurveSettings,
-                                                   AuditProperty.ApplySmoothing,
+                                                   AuditProperty.SmoothingOperation,
                                                    m_isApplySmoothing,
                                                    TwoStateMode.OnOff));
                     }
@@ -285,7 +283,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     if (ApplicationConfigurations.InComplianceMode && AuditTrailService != null && !m_ignoreAuditTrail)
                     {
                         AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.MeltCurveSettings,
-                                                                        AuditPropertyType.SmoothingPoints,
+                                                                        AuditPropertyType.Points,
                                                                         ((int)m_smoothingPointsValue).ToString(),
                                                                         ((int)value).ToString()));
                     }
@@ -315,7 +313,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     // For CustomHcpGenotyping any value is forced to true, so this flag stays
                     // selected for that protocol.
                     if (m_plateRunScreenSetModel != null
-                        && m_plateRunScreenSetModel.CurrentProtocolType == ProtocolType.CustomHcpGenotyping)
+                        && m_plateRunScreenSetModel.CurrentProtocolType == ProtocolType.HRMCalibrationPlate)
                     {
                         // Custom HCP protocol can not select "None" radio button.
                         // Therefore pretend "None" is always selected
@@ -348,7 +346,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     // For CustomHcpGenotyping any value is forced to false, so Min/Max can never
                     // be selected for that protocol.
                     if (m_plateRunScreenSetModel != null
-                        && m_plateRunScreenSetModel.CurrentProtocolType == ProtocolType.CustomHcpGenotyping)
+                        && m_plateRunScreenSetModel.CurrentProtocolType == ProtocolType.HRMCalibrationPlate)
                     {
                         // Custom HPC protocol can not select "Min/Max" radio button.
                         // Therefore pretend "Min/Max" is always selected
@@ -548,11 +546,11 @@ namespace Agilent.AriaMx.Module.Analysis
                     // and only for FR or FRN; other terms keep MinPeakHeight alone.
                     if (IsEnableMinPeakHeight)
                     {
-                        if (this.SelectedFluorescenceTerm == AnalysisTerm.FR)
+                        if (this.SelectedFluorescenceTerm == AnalysisTerm.MinusR)
                         {
                             MinPeakHeightR = value;
                         }
-                        else if (this.SelectedFluorescenceTerm == AnalysisTerm.FRN)
+                        else if (this.SelectedFluorescenceTerm == AnalysisTerm.MinusRn)
                         {
                             MinPeakHeightRn = value;
                         }
@@ -637,7 +635,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     if (ApplicationConfigurations.InComplianceMode && AuditTrailService != null && !m_ignoreAuditTrail)
                     {
                         AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.MeltCurveSettings,
-                                                                                AuditPropertyType.MaxNumberOfTmProducts,
+                                                                                AuditPropertyType.ProductMeltingTemperatureMaxNumber,
                                                                                 m_maxNumberOfTmProducts.ToString(),
                                                                                 value.ToString()));
                     }
@@ -674,7 +672,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     if (ApplicationConfigurations.InComplianceMode && AuditTrailService != null && !m_ignoreAuditTrail)
                     {
                         AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.MeltCurveSettings,
-                                                                    AuditProperty.EnableMeltPeakHeight,
+                                                                    AuditProperty.MinPeakHeightOperation,
                                                                     m_isEnableMinPeakHeight,
                                                                     TwoStateMode.OnOff));
                     }
@@ -954,8 +952,8 @@ namespace Agilent.AriaMx.Module.Analysis
                 ProtocolType currentProtocolType = m_plateRunScreenSetModel.OriginalProtocolType;
 
                 // even in alleleCallMode, the protocol may be HRM
-                if ((currentProtocolType == ProtocolType.HighResolutionMelt ||
-                    currentProtocolType == ProtocolType.AlleleCall_HRM) &&
+                if ((currentProtocolType == ProtocolType.HRM ||
+                    currentProtocolType == ProtocolType.HRMCall) &&
                     m_multiPlateRunScreenSetModel[0].ThermalProfileSetupScreenModel.HasHRMSegmentInThermalProfile())
                 {
                     return true;
@@ -973,7 +971,7 @@ namespace Agilent.AriaMx.Module.Analysis
             get
             {
                 // CustomHcpGenotyping never offers the raw/derivative HRM options.
-                if (m_plateRunScreenSetModel.OriginalProtocolType == ProtocolType.CustomHcpGenotyping)
+                if (m_plateRunScreenSetModel.OriginalProtocolType == ProtocolType.HRMCalibrationPlate)
                 {
                     return false;
                 }
@@ -1091,7 +1089,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     if (m_multiPlateRunScreenSetModel != null
                         && m_multiPlateRunScreenSetModel.AnalysisModel != null
                         && m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis != null
-                        && m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurve))
+                        && m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurveAnalysisResult))
                     {
                         // The first status change that brings a melt curve result runs the full
                         // Initialize; later ones only refresh the HRM run state.
@@ -1215,7 +1213,7 @@ namespace Agilent.AriaMx.Module.Analysis
         /// <param name="publishAnalysisModeChangedEvent">if set to <c>true</c> [publish analysis mode changed event].</param>
         protected override void AnalysisModeChanged(bool publishAnalysisModeChangedEvent)
         {
-            Plots type = Plots.RawDerivativePlot;
+            Plots type = Plots.Melt_DerivativeCurve;
             IsExperimentConfigurationEnabled = AnalysisMode == AnalysisMode.Experiment;
 
             // Clean up any ChartSetting before Initializing
@@ -1290,7 +1288,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             AnalysisScreenModel analysisModel = base.MultiPlateRunScreenSetModel.AnalysisModel;
             // Without a melt curve result nothing is initialized and the settings stay cleared.
-            if (analysisModel.PlateAnalysis == null || !analysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurve))
+            if (analysisModel.PlateAnalysis == null || !analysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurveAnalysisResult))
             {
                 return;
             }
@@ -1318,7 +1316,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // Only plate 0 is examined for an HRM segment and its run state.
             if (m_multiPlateRunScreenSetModel[0].ThermalProfileSetupScreenModel.HasHRMSegmentInThermalProfile())
             {
-                IsRunStateHRMMelt = (m_multiPlateRunScreenSetModel[0].CurrentPlateRunState == PlateRunState.Analysis);
+                IsRunStateHRMMelt = (m_multiPlateRunScreenSetModel[0].CurrentPlateRunState == PlateRunState.NotRunning);
 
                 // While an HRM melt is in the Analysis run state, normalization is forced to None.
                 if (IsRunStateHRMMelt)
@@ -1351,9 +1349,9 @@ namespace Agilent.AriaMx.Module.Analysis
 
             m_termSettings = m_multiPlateRunScreenSetModel.AnalysisModel.TermSettings;
 
-            if (base.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis != null && base.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurve))
+            if (base.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis != null && base.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurveAnalysisResult))
             {
-                m_meltCurveAnalysisResult = (MeltCurveAnalysisResult)base.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.MeltCurve];
+                m_meltCurveAnalysisResult = (MeltCurveAnalysisResult)base.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.MeltCurveAnalysisResult];
 
                 if (m_meltCurveAnalysisResult != null)
                 {
@@ -1420,9 +1418,9 @@ namespace Agilent.AriaMx.Module.Analysis
                 id = TargetName;
             }
 
-            if (base.MultiPlateRunScreenSetModel.AnalysisModel.ChartSettings.ContainsChartSetting(AnalysisMode, id, ChartSettingKey.RawDerivative))
+            if (base.MultiPlateRunScreenSetModel.AnalysisModel.ChartSettings.ContainsChartSetting(AnalysisMode, id, ChartSettingKey.MeltCurve))
             {
-                m_chartSetting = base.MultiPlateRunScreenSetModel.AnalysisModel.ChartSettings.GetChartSetting(AnalysisMode, id, ChartSettingKey.RawDerivative);
+                m_chartSetting = base.MultiPlateRunScreenSetModel.AnalysisModel.ChartSettings.GetChartSetting(AnalysisMode, id, ChartSettingKey.MeltCurve);
             }
 
             // If no chart setting is found, m_chartSetting keeps its previous instance, and the
@@ -1493,16 +1491,16 @@ namespace Agilent.AriaMx.Module.Analysis
             this.FluorescenceTermDataCollection = new ObservableCollection<AnalysisTermData>();
 
             // Melt curve doesn't support Re, FRe Dissociation Terms
-            AnalysisTermData analysisTermData = this.CreateAnalysisTermDataInstance(AnalysisTerm.F);
+            AnalysisTermData analysisTermData = this.CreateAnalysisTermDataInstance(AnalysisTerm.Rn);
 
             this.m_fluorescenceTermDataCollection.Add(analysisTermData);
 
             analysisTermData = this.CreateAnalysisTermDataInstance(AnalysisTerm.R);
             this.m_fluorescenceTermDataCollection.Add(analysisTermData);
 
-            analysisTermData = this.CreateAnalysisTermDataInstance(AnalysisTerm.FR);
+            analysisTermData = this.CreateAnalysisTermDataInstance(AnalysisTerm.MinusR);
             this.m_fluorescenceTermDataCollection.Add(analysisTermData);
-            analysisTermData = this.CreateAnalysisTermDataInstance(AnalysisTerm.FRN);
+            analysisTermData = this.CreateAnalysisTermDataInstance(AnalysisTerm.MinusRn);
             this.m_fluorescenceTermDataCollection.Add(analysisTermData);
 
             this.RaisePropertyChanged(() => this.FluorescenceTermDataCollection);

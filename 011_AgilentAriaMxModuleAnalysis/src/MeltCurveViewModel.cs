@@ -1,20 +1,15 @@
-using Abt.Controls.SciChart.ChartModifiers;
-using Agilent.AriaMx.Analysis.Helper;
-using Agilent.AriaMx.CommonControls.AnalysisClustering;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.ReportServices;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Model.Analysis;
 using Agilent.AriaMx.Model.Analysis.Results;
-using Agilent.AriaMx.Module.Analysis.Dialog;
 using Agilent.AriaMx.Module.Analysis.Events;
 using Agilent.AriaMx.Module.Analysis.Models;
-using Agilent.AriaMx.Module.PlateSetup.Dialogs;
 using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
-using Agilent.AriaMx.ModelNew.Generic.Experiment;
 using Agilent.AriaMx.ModelNew.Generic.Plate;
 using Agilent.AriaMx.ModelNew.PlateRun;
+using Agilent.AriaMx.ModelNew.PlateSetup;
 using Agilent.AriaMx.Util;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Events;
@@ -523,7 +518,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     TargetName = TargetName,
                     HasError = m_chartMessage != string.Empty,
                     ErrorMessage = m_chartMessage,
-                    PlotType = !ShowDifferencePlots ? Plots.MeltCurve : Plots.DifferencePlots,
+                    PlotType = !ShowDifferencePlots ? Plots.Melt_DerivativeCurve : Plots.Melt_DifferencePlots,
                 };
 
                 if (EventAggregator != null)
@@ -624,7 +619,7 @@ namespace Agilent.AriaMx.Module.Analysis
                        // Settings are applied when the plate matches or when this view is a melt
                        // curve. Exceptions are swallowed so that one failing view does not break
                        // the others.
-                       if (n.Value.Item1 == PlateIndex || this.PlotType == Plots.MeltCurve)
+                       if (n.Value.Item1 == PlateIndex || this.PlotType == Plots.Melt_DerivativeCurve)
                             UpdateMeltCurveSettingsChanged(n.Value.Item2);
                     }
                     catch
@@ -652,11 +647,11 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 if (this.SendImage != null)
                 {
-                    if (this.ShowDifferencePlots && VMCurrentChartSetting != null && n.PlotType == Plots.DifferencePlots)
+                    if (this.ShowDifferencePlots && VMCurrentChartSetting != null && n.PlotType == Plots.Melt_DifferencePlots)
                     {
                         this.SendImage.Invoke(PageType.Difference, ResultsModule.AmpliPlex); 
                     }
-                    else if (ShowDifferencePlots == false && VMCurrentChartSetting != null && n.PlotType == Plots.MeltCurve)
+                    else if (ShowDifferencePlots == false && VMCurrentChartSetting != null && n.PlotType == Plots.Melt_DerivativeCurve)
                     {
                         SendImage.Invoke(PageType.Difference, ResultsModule.AmpliPlex);
                     }
@@ -696,7 +691,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     // Experiments without a chart setting for this plot ignore location updates.
                     if (VMCurrentChartSetting == null) return;    // The selected experiment may not have MeltCurve ...
 
-                    if (n.Value.child.PlotType == Plots.MeltCurve && !ShowDifferencePlots)
+                    if (n.Value.child.PlotType == Plots.Melt_DerivativeCurve && !ShowDifferencePlots)
                     {
                         var puc = new PlotLocationInfo
                         {
@@ -724,7 +719,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         IsEditLocationData = false;
                     }
-                    else if (n.Value.child.PlotType == Plots.DifferencePlots && ShowDifferencePlots)
+                    else if (n.Value.child.PlotType == Plots.Melt_DifferencePlots && ShowDifferencePlots)
                     {
                         var puc = new PlotLocationInfo
                         {
@@ -763,8 +758,8 @@ namespace Agilent.AriaMx.Module.Analysis
             m_updateExperimentsByColorEventToken = m_eventAggregator.GetEvent<UpdateExperimentsByColorEvent>().
                         Subscribe(n =>
                         {
-                            if (n.Value.Item1 == Plots.MeltCurve && !ShowDifferencePlots ||
-                                n.Value.Item1 == Plots.DifferencePlots && ShowDifferencePlots)
+                            if (n.Value.Item1 == Plots.Melt_DerivativeCurve && !ShowDifferencePlots ||
+                                n.Value.Item1 == Plots.Melt_DifferencePlots && ShowDifferencePlots)
                             {
                                 // Colour mode and traces are stored before the rebuild, because
                                 // legend creation reads them.
@@ -807,7 +802,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             m_experimentRunStatusChangedToken = m_eventAggregator.GetEvent<ExperimentRunStatusChangedEvent>().Subscribe(n =>
             {
-                if (n.Value == PlateRunState.NotStarted || n.Value == PlateRunState.PostRun || n.Value == PlateRunState.CompleteProtocol)
+                if (n.Value == PlateRunState.NotStarted || n.Value == PlateRunState.PostRun || n.Value == PlateRunState.Completed)
                 {
                     PopulateGraph();
                 }
@@ -816,7 +811,7 @@ namespace Agilent.AriaMx.Module.Analysis
             m_updateTargetColorEventToken = m_eventAggregator.GetEvent<UpdateTargetColorEvent>().
                 Subscribe((n) =>
                 {
-                    if (VMCurrentChartSetting != null && VMCurrentChartSetting.PlotColorsBy == PlotColorsBy.Target && n.Value.Item1 == this.PlateIndex)
+                    if (VMCurrentChartSetting != null && VMCurrentChartSetting.PlotColorsBy == PlotColorsBy.Dye && n.Value.Item1 == this.PlateIndex)
                         AmpPlotMeltCurveHelper.UpdateLegendColorForAllDye(base.MultiPlateRunScreenSetModel, this.AnalysisMode, VMCurrentChartSetting, n.Value.Item2, this.ApplySameColorAcrossExperiment);  
                     
                 }, ThreadOption.UIThread, true, n => n.Key == this.Key);
@@ -824,11 +819,11 @@ namespace Agilent.AriaMx.Module.Analysis
             m_updateDyeColorEventToken = m_eventAggregator.GetEvent<UpdateDyeColorEvent>().
                 Subscribe((n) =>
                 {
-                    if (VMCurrentChartSetting != null && VMCurrentChartSetting.PlotColorsBy == PlotColorsBy.Target)
+                    if (VMCurrentChartSetting != null && VMCurrentChartSetting.PlotColorsBy == PlotColorsBy.Dye)
                     {
                         // In AllDyes mode only the view for the changed target updates its legend
                         // colours.
-                        if (AnalysisMode == AnalysisMode.AllDyes && TargetName != n.Value) { return; }
+                        if (AnalysisMode == AnalysisMode.Target && TargetName != n.Value) { return; }
 
                         AmpPlotMeltCurveHelper.UpdateLegendColorForAllDye(base.MultiPlateRunScreenSetModel, this.AnalysisMode, VMCurrentChartSetting, n.Value, this.ApplySameColorAcrossExperiment);
                     }
@@ -1071,9 +1066,9 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                     }
                     //Melt curve analysis result subscription
-                    if (m_analysisScreenModel.PlateAnalysis != null && m_analysisScreenModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurve))
+                    if (m_analysisScreenModel.PlateAnalysis != null && m_analysisScreenModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurveAnalysisResult))
                     {
-                        m_meltCurveAnalysisResult = (MeltCurveAnalysisResult)m_analysisScreenModel.PlateAnalysis.AnalysisResults[AnalysisResultType.MeltCurve];
+                        m_meltCurveAnalysisResult = (MeltCurveAnalysisResult)m_analysisScreenModel.PlateAnalysis.AnalysisResults[AnalysisResultType.MeltCurveAnalysisResult];
 
                         if (m_meltCurveAnalysisResult != null && MeltCurveSettingData != null)
                         {
@@ -1084,9 +1079,9 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                     }
                     //Difference plots result subscription
-                    if (ShowDifferencePlots && m_analysisScreenModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.DifferencePlots))
+                    if (ShowDifferencePlots && m_analysisScreenModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.DifferencePlotsResult))
                     {
-                        m_differencePlotsAnalysisResult = (DifferencePlotsResult)m_analysisScreenModel.PlateAnalysis.AnalysisResults[AnalysisResultType.DifferencePlots];
+                        m_differencePlotsAnalysisResult = (DifferencePlotsResult)m_analysisScreenModel.PlateAnalysis.AnalysisResults[AnalysisResultType.DifferencePlotsResult];
                         m_differencePlotsAnalysisResult.AnalysisResultChanged += DifferencePlotsAnalysisResult_AnalysisResultChanged;
                     }
                 }
@@ -1210,7 +1205,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         m_dissociationAnalysisDataCollection = m_meltCurveAnalysisResult.RNValues;
                     }
                         break;
-                case AnalysisTerm.RDash:
+                case AnalysisTerm.MinusR:
                     if (ShowDifferencePlots)
                     {
                         // Difference plots have no derivative collections. The derivative terms
@@ -1222,7 +1217,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         m_dissociationAnalysisDataCollection = m_meltCurveAnalysisResult.RDash;
                     }
                     break;
-                case AnalysisTerm.RNDash:
+                case AnalysisTerm.MinusRn:
                     if (ShowDifferencePlots)
                     {
                         m_dissociationAnalysisDataCollection = m_differencePlotsAnalysisResult.RNValues;
@@ -1314,7 +1309,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             // In multi-experiment views the label starts with the 1-based plate number and name.
             // For example, plate index 0 named "Run A" gives "1. Run A" on its own line.
-            if (IsMultipleExperimentsType && AnalysisMode != AnalysisMode.Single)
+            if (IsMultipleExperimentsType && AnalysisMode != AnalysisMode.Experiment)
             {
                 m_stringBuilder.AppendFormat("{0}. {1}", graphData.PlateIndex + 1, m_multiPlateRunScreenSetModel[graphData.PlateIndex].Name);
                 m_stringBuilder.AppendLine();
@@ -1427,11 +1422,11 @@ namespace Agilent.AriaMx.Module.Analysis
 
                     // The value is stored against the active derivative term: MinPeakHeight for
                     // RDash and MinPeakHeightMinusRn for RNDash.
-                    if (this.FluorescenceTerm == AnalysisTerm.RDash)
+                    if (this.FluorescenceTerm == AnalysisTerm.MinusR)
                     {
                         this.MeltCurveSettingData.MinPeakHeight = this.MinProductNumber;
                     }
-                    else if (this.FluorescenceTerm == AnalysisTerm.RNDash)
+                    else if (this.FluorescenceTerm == AnalysisTerm.MinusRn)
                     {
                         this.MeltCurveSettingData.MinPeakHeightMinusRn = this.MinProductNumber;
                     }
@@ -1521,7 +1516,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                 // exceeds the maximum because of 3-decimal rounding. For example,
                                 // an axis max of 12.34567 shown as 12.346 maps back to 12.34567.
                                 if (MeltCurveSettingData.MinPeakHeight > VMCurrentChartSetting.AxisSettings[1].Max &&
-                                    Math.Round(VMCurrentChartSetting.AxisSettings[1].Max, 3) == MeltCurveSettingData.MinPeakHeight)
+                                    System.Math.Round(VMCurrentChartSetting.AxisSettings[1].Max, 3) == MeltCurveSettingData.MinPeakHeight)
                                     MeltCurveSettingData.MinPeakHeight = VMCurrentChartSetting.AxisSettings[1].Max;
 
                                 MinProductNumber = MeltCurveSettingData.MinPeakHeight;
@@ -1588,13 +1583,13 @@ namespace Agilent.AriaMx.Module.Analysis
 
                             if (ShowValueLabels)
                             {
-                                if (this.FluorescenceTerm == AnalysisTerm.RDash)
+                                if (this.FluorescenceTerm == AnalysisTerm.MinusR)
                                 {
                                     this.MinProductNumber = this.MeltCurveSettingData.MinPeakHeight;
 
                                     this.m_meltCurveAnalysisResult.MeltingProductTemperatureThreshold = this.MeltCurveSettingData.MinPeakHeight;
                                 }
-                                else if (this.FluorescenceTerm == AnalysisTerm.RNDash)
+                                else if (this.FluorescenceTerm == AnalysisTerm.MinusRn)
                                 {
                                     this.MinProductNumber = this.MeltCurveSettingData.MinPeakHeightMinusRn;
 
@@ -1824,7 +1819,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 int id = selectedGraphData.FirstOrDefault().Item1;
                 int plateIndex = selectedGraphData.FirstOrDefault().Item2.PlateIndex;
-                if (AnalysisMode == AnalysisMode.AllDyes)
+                if (AnalysisMode == AnalysisMode.Target)
                 {
                     // In AllDyes mode a row applies only when its target equals the target of the
                     // first series, since this view shows a single target.
@@ -1976,8 +1971,8 @@ namespace Agilent.AriaMx.Module.Analysis
             // Adds a 5% margin on each side. For example, minY 0 and maxY 100 give -5 and 105.
             yOffset = (maxY - minY) * 0.05;
 
-            this.MinYValue = Math.Round(minY - yOffset, 3);
-            this.MaxYValue = Math.Round(maxY + yOffset, 3);
+            this.MinYValue = System.Math.Round(minY - yOffset, 3);
+            this.MaxYValue = System.Math.Round(maxY + yOffset, 3);
         }
 
         /// <summary>
@@ -2042,11 +2037,11 @@ namespace Agilent.AriaMx.Module.Analysis
                     data.ResultData = sData;
                     if (ShowDifferencePlots)
                     {
-                        data.CurrentPlot = Plots.DifferencePlots;
+                        data.CurrentPlot = Plots.Melt_DifferencePlots;
                     }
                     else
                     {
-                        data.CurrentPlot = Plots.MeltCurve;
+                        data.CurrentPlot = Plots.Melt_DerivativeCurve;
                     }
 
                     if (EventAggregator != null)
@@ -2085,11 +2080,11 @@ namespace Agilent.AriaMx.Module.Analysis
                 {
                     // The threshold follows the term setting's dissociation term, not
                     // FluorescenceTerm. Only the threshold matching that term is updated.
-                    if (m_analysisScreenModel.TermSettings.DissociationTerm == AnalysisTerm.RDash)
+                    if (m_analysisScreenModel.TermSettings.DissociationTerm == AnalysisTerm.MinusR)
                     {
                         this.m_meltCurveAnalysisResult.MeltingProductTemperatureThreshold = MeltCurveSettingData.MinPeakHeight;
                     }
-                    else if (m_analysisScreenModel.TermSettings.DissociationTerm == AnalysisTerm.RNDash)
+                    else if (m_analysisScreenModel.TermSettings.DissociationTerm == AnalysisTerm.MinusRn)
                     {
                         this.m_meltCurveAnalysisResult.MeltingProductTemperatureThresholdMinusRN = MeltCurveSettingData.MinPeakHeightMinusRn;
                     }
@@ -2218,7 +2213,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 // The marker exists only for derivative terms with the peak height enabled.
                 // Otherwise the collection is replaced with an empty one.
-                if (FluorescenceTerm == AnalysisTerm.RDash || FluorescenceTerm == AnalysisTerm.RNDash)
+                if (FluorescenceTerm == AnalysisTerm.MinusR || FluorescenceTerm == AnalysisTerm.MinusRn)
                 {
                     if (MeltCurveSettingData.IsMinPeakHeightEnabled)
                     {
@@ -2227,7 +2222,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         minPeakHeight.MarkerValue = MinProductNumber;
                         minPeakHeight.MarkerBrush = Brushes.Blue.ToString();
                         minPeakHeight.IsHorizontal = true;
-                        minPeakHeight.PlotType = Plots.MeltCurve;
+                        minPeakHeight.PlotType = Plots.Melt_DerivativeCurve;
                         valueMarkerList.Add(minPeakHeight);
 
                         minPeakHeight.PropertyChanged += MarkerData_PropertyChanged;
@@ -2431,15 +2426,15 @@ namespace Agilent.AriaMx.Module.Analysis
                 case AnalysisTerm.Rn:
                     MeltCurveAnalysisResult = m_meltCurveAnalysisResult.RNValues;
                     break;
-                case AnalysisTerm.RDash:
+                case AnalysisTerm.MinusR:
                     MeltCurveAnalysisResult = m_meltCurveAnalysisResult.RDash;
                     break;
-                case AnalysisTerm.RNDash:
+                case AnalysisTerm.MinusRn:
                     MeltCurveAnalysisResult = m_meltCurveAnalysisResult.RNDash;
                     break;
             }
 
-            IDoubleVector tm = null;
+            Agilent.AriaMx.Math.IDoubleVector tm = null;
             if (MeltCurveAnalysisResult != null)
             {
                 tm = MeltCurveAnalysisResult.GetTmProducts(plateIndex, wellIndex, opticalPathIndex);
@@ -2460,7 +2455,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         sbTmProducts.AppendLine();
                     }
 
-                    sbTmProducts.Append(string.Format("{0}{1}: {2}", "Tm Product ", i + 1, (Math.Round(tm[i], 1))));
+                    sbTmProducts.Append(string.Format("{0}{1}: {2}", "Tm Product ", i + 1, (System.Math.Round(tm[i], 1))));
                 }
             }
 
@@ -2502,7 +2497,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 // Rn-based terms need a reference dye. Its absence is reported before the
                 // selection checks.
-                if (FluorescenceTerm == AnalysisTerm.Rn || FluorescenceTerm == AnalysisTerm.RNDash)
+                if (FluorescenceTerm == AnalysisTerm.Rn || FluorescenceTerm == AnalysisTerm.MinusRn)
                 {
                     if (string.IsNullOrEmpty(m_multiPlateRunScreenSetModel[PlateIndex].PlateSetupScreenModel.PlateProtocol.ReferenceDye))
                     {
@@ -2539,7 +2534,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     {
                         if (m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults != null)
                         {
-                            if (m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurve))
+                            if (m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurveAnalysisResult))
                             {
                                 if (ShowDifferencePlots)
                                 {
@@ -2699,10 +2694,10 @@ namespace Agilent.AriaMx.Module.Analysis
                         // When colouring by target, one legend is shown per target. When colouring
                         // by experiment is enabled in Single or AllDyes mode, one legend is shown
                         // per target and plate.
-                        if (VMCurrentChartSetting.PlotColorsBy == ModelNew.Generic.ChartSetting.PlotColorsBy.Target)
+                        if (VMCurrentChartSetting.PlotColorsBy == ModelNew.Generic.ChartSetting.PlotColorsBy.Dye)
                         {
-                            if (AnalysisMode == AnalysisMode.MultiDye ||
-                            ((AnalysisMode == AnalysisMode.Single || AnalysisMode == AnalysisMode.AllDyes)
+                            if (AnalysisMode == AnalysisMode.Consolidated ||
+                            ((AnalysisMode == AnalysisMode.Experiment || AnalysisMode == AnalysisMode.Target)
                                 && !mets.IsEnabled))
                             {
                                 if (LegendList.Any(n => n.SeriesInfo.Target == this.VMCurrentChartSetting.LegendList[i].SeriesInfo.Target))
@@ -2712,7 +2707,7 @@ namespace Agilent.AriaMx.Module.Analysis
                             }
                             else
                             {
-                                if ((AnalysisMode == AnalysisMode.Single || AnalysisMode == AnalysisMode.AllDyes)
+                                if ((AnalysisMode == AnalysisMode.Experiment || AnalysisMode == AnalysisMode.Target)
                                     && mets.IsEnabled && LegendList.Any(n => n.SeriesInfo.Target == this.VMCurrentChartSetting.LegendList[i].SeriesInfo.Target && n.SeriesInfo.PlateIndex == this.VMCurrentChartSetting.LegendList[i].SeriesInfo.PlateIndex))
                                 {
                                     continue;
@@ -2777,10 +2772,10 @@ namespace Agilent.AriaMx.Module.Analysis
 
             switch (AnalysisMode)
             {
-                case AnalysisMode.MultiDye:
+                case AnalysisMode.Consolidated:
                     eData.Title = string.Format("{0} {1}", LocalizationManager.Consolidated, LocalizationManager.GetLocalizedString(eData.PageType.ToString()));
                     break;
-                case AnalysisMode.Single:
+                case AnalysisMode.Experiment:
                     // The check allows PlateIndex equal to PlateCount, which would index past the
                     // last plate.
                     if (m_multiPlateRunScreenSetModel != null && m_multiPlateRunScreenSetModel.PlateCount >= PlateIndex)
@@ -2792,7 +2787,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         eData.Title = LocalizationManager.GetLocalizedString(eData.PageType.ToString());
                     }
                     break;
-                case AnalysisMode.AllDyes:
+                case AnalysisMode.Target:
                     eData.Title = TargetName;
                     break;
             }
@@ -2886,7 +2881,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             if (ShowDifferencePlots)
             {
-                if (AnalysisMode == AnalysisMode.Single)
+                if (AnalysisMode == AnalysisMode.Experiment)
                 {
                     result = String.Format(LocalizationManager.GetLocalizedString("MeltDifferenceAnalysisSettingText"),
                                             analysisCriteria.WellType, analysisCriteria.ReplicateWellID,
@@ -2898,7 +2893,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 result = String.Format(LocalizationManager.GetLocalizedString("MeltRawDerivativeAnalysisSettingText"),
                         MeltCurveSettingData.IsApplySmoothing ? LocalizationManager.On : LocalizationManager.Off, (int)MeltCurveSettingData.SmoothingPoints,
                          MeltCurveSettingData.Normalization == "Min/Max" ? LocalizationManager.On : LocalizationManager.Off,
-                         Math.Round(MeltCurveSettingData.MinTempRangeValue, 1), Math.Round(MeltCurveSettingData.MaxTempRangeValue, 1), Environment.NewLine,
+                         System.Math.Round(MeltCurveSettingData.MinTempRangeValue, 1), System.Math.Round(MeltCurveSettingData.MaxTempRangeValue, 1), Environment.NewLine,
                          MeltCurveSettingData.MaxNumberOfTmProducts,
                          MeltCurveSettingData.IsMinPeakHeightEnabled ? LocalizationManager.On : LocalizationManager.Off);
             }
@@ -2986,12 +2981,12 @@ namespace Agilent.AriaMx.Module.Analysis
             // terms pass through unchanged.
             if (ShowDifferencePlots)
             {
-                if (termSetting.DissociationTerm == AnalysisTerm.RDash)
+                if (termSetting.DissociationTerm == AnalysisTerm.MinusR)
                 {
                     this.FluorescenceTerm = AnalysisTerm.R;
                     return;
                 }
-                else if (termSetting.DissociationTerm == AnalysisTerm.RNDash)
+                else if (termSetting.DissociationTerm == AnalysisTerm.MinusRn)
                 {
                     this.FluorescenceTerm = AnalysisTerm.Rn;
                     return;
@@ -3026,7 +3021,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 SetFluorescenceTerm(termSettings);
                 // Switching to a derivative term sets a flag so that the next rebuild re-derives
                 // the peak height marker.
-                if (FluorescenceTerm == AnalysisTerm.RDash || FluorescenceTerm == AnalysisTerm.RNDash)
+                if (FluorescenceTerm == AnalysisTerm.MinusR || FluorescenceTerm == AnalysisTerm.MinusRn)
                 {
                     m_isChangeFluorescenceTerm = true;
                 }
@@ -3092,7 +3087,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 if (marker.MarkerName == data.MarkerName)
                 {
-                    if (FluorescenceTerm == AnalysisTerm.RDash || FluorescenceTerm == AnalysisTerm.RNDash)
+                    if (FluorescenceTerm == AnalysisTerm.MinusR || FluorescenceTerm == AnalysisTerm.MinusRn)
                     {
                         this.MinProductNumber = marker.MarkerValue;
                         SetMinPeakHeight();
@@ -3172,7 +3167,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
                 if (m_experimentService.ExperimentPlateRunState.ContainsKey(Key))
                 {
-                    plateState = PlateRunState.CompleteProtocol;
+                    plateState = PlateRunState.Completed;
                     Enum.TryParse<PlateRunState>(m_experimentService.ExperimentPlateRunState[Key], out plateState);
                 }
                 else if (!m_experimentService.IsSelectedExperimentSupportMEA && m_multiPlateRunScreenSetModel[0].CurrentPlateRunState != PlateRunState.NotStarted) { plateState = m_multiPlateRunScreenSetModel[0].CurrentPlateRunState; }
@@ -3213,15 +3208,15 @@ namespace Agilent.AriaMx.Module.Analysis
                         if (this.m_analysisScreenModel.FilterModel.ExperimentFilter.Contains(this.m_multiPlateRunScreenSetModel[i].Name))
                             continue;
 
-                        if ((AnalysisMode != AnalysisMode.Single || i == PlateIndex)
+                        if ((AnalysisMode != AnalysisMode.Experiment || i == PlateIndex)
                             && m_multiPlateRunScreenSetModel[i].PlateSetupScreenModel != null 
                             && m_multiPlateRunScreenSetModel[i].PlateSetupScreenModel.PlateProtocol != null)
                         {
-                            if (this.FluorescenceTerm == AnalysisTerm.R || this.FluorescenceTerm == AnalysisTerm.RDash)
+                            if (this.FluorescenceTerm == AnalysisTerm.R || this.FluorescenceTerm == AnalysisTerm.MinusR)
                             {
-                                YAxisMajorValueFormat = m_meltCurveAnalysisResult.Normalization == NormalizationAlgorithms.Off ? "0" : "0.00";
+                                YAxisMajorValueFormat = m_meltCurveAnalysisResult.Normalization == NormalizationAlgorithms.None ? "0" : "0.00";
                             }
-                            else if (this.FluorescenceTerm == AnalysisTerm.Rn || this.FluorescenceTerm == AnalysisTerm.RNDash)
+                            else if (this.FluorescenceTerm == AnalysisTerm.Rn || this.FluorescenceTerm == AnalysisTerm.MinusRn)
                             {
                                 YAxisMajorValueFormat = "0.00";
                             }
@@ -3236,10 +3231,10 @@ namespace Agilent.AriaMx.Module.Analysis
                                     {
                                         DissociationPlotsGraphData currentGraphData = this.m_dissociationPlotsScreenHelper.DissociationPlotsDataObject.PlateGraphData[i][j][k];
 
-                                        if (AnalysisMode == AnalysisMode.Single && currentGraphData.PlateIndex != PlateIndex)
+                                        if (AnalysisMode == AnalysisMode.Experiment && currentGraphData.PlateIndex != PlateIndex)
                                             continue;
 
-                                        if (AnalysisMode == AnalysisMode.AllDyes && currentGraphData.DyeName != TargetName)
+                                        if (AnalysisMode == AnalysisMode.Target && currentGraphData.DyeName != TargetName)
                                             continue;
 
                                         if (currentGraphData.AnalysisWellData == null || currentGraphData.AnalysisWellData.WellType == null || currentGraphData.AnalysisWellData.IsSelected == false)
@@ -3337,9 +3332,9 @@ namespace Agilent.AriaMx.Module.Analysis
                             }
 
                             bool isResetMinPeakHeight = false;
-                            if (this.FluorescenceTerm == AnalysisTerm.RDash && !double.IsNaN(MeltCurveSettingData.MinPeakHeight))
+                            if (this.FluorescenceTerm == AnalysisTerm.MinusR && !double.IsNaN(MeltCurveSettingData.MinPeakHeight))
                                 this.MinProductNumber = MeltCurveSettingData.MinPeakHeight;
-                            else if (this.FluorescenceTerm == AnalysisTerm.RNDash && !double.IsNaN(MeltCurveSettingData.MinPeakHeightMinusRn))
+                            else if (this.FluorescenceTerm == AnalysisTerm.MinusRn && !double.IsNaN(MeltCurveSettingData.MinPeakHeightMinusRn))
                                 this.MinProductNumber = MeltCurveSettingData.MinPeakHeightMinusRn;
                             else
                             {

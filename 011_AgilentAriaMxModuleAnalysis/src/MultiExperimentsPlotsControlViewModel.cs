@@ -1,14 +1,9 @@
-using Agilent.AriaMx.Analysis;
 using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Configuration;
-using Agilent.AriaMx.ExperimentServices;
-using Agilent.AriaMx.Generic;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.AuditTrailServices;
-using Agilent.AriaMx.Infrastructure.StorageServices;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Model.Analysis;
-using Agilent.AriaMx.PlateRunData;
 using Agilent.AriaMx.PlateSetup;
 using Agilent.AriaMx.Storage;
 using Microsoft.Practices.Prism.Events;
@@ -99,7 +94,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // most once however many plates have them.
             for (int plateIndex = 0; plateIndex < MultiPlateRunScreenSetModel.PlateCount; plateIndex++)
             {
-                if (MultiPlateRunScreenSetModel[plateIndex].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.GenotypeCall == GenotypeCall.USERDEFINED)
+                if (MultiPlateRunScreenSetModel[plateIndex].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.GenotypeCall == GenotypeCall.Manual)
                 {
                     manualGenotypeCall = true;
                     break;
@@ -117,7 +112,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 // Published once with this view's Key and PlateIndex, whichever plate triggered
                 // the prompt.
                 m_eventAggregator.GetEvent<GenotypeCallChangedEvent>().Publish(new Tuple<string, int, GenotypeCall>(Key, PlateIndex, 
-                    GenotypeCall.AS_ASSIGNED_DATA_COLLECTED));
+                    GenotypeCall.Auto));
             }
             return true;
         }
@@ -135,7 +130,7 @@ namespace Agilent.AriaMx.Module.Analysis
         /// </summary>
         public bool CheckWellSelectedInPlateSetup()
         {
-            if (m_analysisMode == AnalysisMode.Individual)
+            if (m_analysisMode == AnalysisMode.Experiment)
             {
                 return (m_multiPlateRunScreenSetModel[PlateIndex].PlateSetupScreenModel.ShallowPlateSelection.GetSelectedWells().Length == 0);
             }
@@ -149,7 +144,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
         public bool CheckDisplayTargetPanelSelection()
         {
-            if (m_analysisMode == AnalysisMode.Individual)
+            if (m_analysisMode == AnalysisMode.Experiment)
             {
                 var targets = m_multiPlateRunScreenSetModel[PlateIndex].PlateSetupScreenModel.GetDisplayTargets();
                 // True when every display target is in this plate's dye filter; no display targets
@@ -171,7 +166,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
         public bool CheckDisplayWellPanelSelection()
         {
-            if (m_analysisMode == AnalysisMode.Individual)
+            if (m_analysisMode == AnalysisMode.Experiment)
             {
                 var wells = m_multiPlateRunScreenSetModel[PlateIndex].PlateSetupScreenModel.GetDisplayWells();
                 // True when every display well is in this plate's well-type filter; no display

@@ -70,12 +70,12 @@ namespace Agilent.AriaMx.Module.Analysis
             if (thresholdControlSettings == null)
                 return false;
 
-            if (plotType == Plots.AmplificationPlot)
+            if (plotType == Plots.AmpPlots)
             {
-                if (selectedFluorescenceTerm == AnalysisTerm.Endpoint ||
-                    selectedFluorescenceTerm == AnalysisTerm.Quantity)
+                if (selectedFluorescenceTerm == AnalysisTerm.dR ||
+                    selectedFluorescenceTerm == AnalysisTerm.dRn)
                 {
-                    if (analysisMode == AnalysisMode.Standard)
+                    if (analysisMode == AnalysisMode.Experiment)
                     {
                         // The Any() guard keeps Min() from throwing on an empty sequence.
                         if (thresholdControlSettings.ThresholdFluorescenceData.Where(n => n.RType == selectedFluorescenceTerm && n.IsSelected).Any())

@@ -46,6 +46,7 @@ namespace Agilent.AriaMx.Module.Analysis
         public PlotsAreaViewModel ViewModel
         {
             get { return DataContext as PlotsAreaViewModel; }
+            set { DataContext = value; }
         }
         #endregion
 
@@ -76,7 +77,7 @@ namespace Agilent.AriaMx.Module.Analysis
         private void InitializedEventAggregator()
         {
             // Answers only requests aimed at the Analysis screen.
-            m_generateAllPlotsToken = EventAggregator.GetEvent<GenerateAllPlotsEvent>()
+            m_generateAllPlotsToken = EventAggregator.GetEvent<GeneratePreviewImageEvent>()
              .Subscribe(n =>
              {
                  this.ViewModel.AddToPowerPoint(this);
@@ -160,7 +161,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 if (m_generateAllPlotsToken != null)
                 {
-                    EventAggregator.GetEvent<GenerateAllPlotsEvent>().Unsubscribe(m_generateAllPlotsToken);
+                    EventAggregator.GetEvent<GeneratePreviewImageEvent>().Unsubscribe(m_generateAllPlotsToken);
                     m_generateAllPlotsToken = null;
                 }
 
@@ -191,6 +192,18 @@ namespace Agilent.AriaMx.Module.Analysis
             }
         }
         #endregion
+
+        /// <summary>
+        /// The view model arranges the plots within the size of the area.
+        /// </summary>
+        private void PlotsAreaView_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            if (ViewModel != null)
+            {
+                ViewModel.Width = e.NewSize.Width;
+                ViewModel.Height = e.NewSize.Height;
+            }
+        }
 
         #region IImportsSatisfiedNotification Interface Implementation
 

@@ -28,7 +28,7 @@ namespace Agilent.AriaMx.Module.Analysis
              {
                  // Send priority makes the message appear before the reset work starts.
                  Application.Current.Dispatcher.Invoke(() => m_eventAggregator.GetEvent<UpdateProgressBarEvent>().Publish(new ProgressData { Text = LocalizationManager.Resetting, HideProgressPercentageBar = true }), System.Windows.Threading.DispatcherPriority.Send);
-                 List<PlotsChildControlViewModel> ampPlotList = PlotCtrlList.Where(p => p.PlotType == ChartSetting.Plots.Amplification).ToList();
+                 List<PlotsChildControlViewModel> ampPlotList = PlotCtrlList.Where(p => p.PlotType == Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AmpPlots).ToList();
 
                  if (ampPlotList == null || ampPlotList.Count == 0)
                  {

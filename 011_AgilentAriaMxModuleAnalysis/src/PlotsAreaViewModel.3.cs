@@ -4,22 +4,16 @@ using System.Collections.ObjectModel;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Windows;
-using Agilent.AriaMx.Analysis;
 using Agilent.AriaMx.Configuration;
-using Agilent.AriaMx.EventAggregatorHelper;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.Events;
 using Agilent.AriaMx.Infrastructure.ReportServices;
 using Agilent.AriaMx.Model.Analysis.Results;
-using Agilent.AriaMx.Model.Analysis.Results.PCR;
-using Agilent.AriaMx.Model.Analysis.Results.QPCR;
 using Agilent.AriaMx.Module.Analysis.Events;
 using Agilent.AriaMx.Module.Analysis.Interfaces;
 using Agilent.AriaMx.Module.Reports.Events;
-using Agilent.AriaMx.Module.Reports.Helper;
 using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
 using Agilent.AriaMx.ModelNew.PlateRun;
-using Agilent.AriaMx.PlateRunData;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.ViewModel;
 
@@ -129,16 +123,16 @@ namespace Agilent.AriaMx.Module.Analysis
                         {
                             if (n.Value.ErrorMessage != null && n.Value.AnalysisMode == plotsChildControlViewModel.AnalysisMode)
                             {
-                                if ((n.Value.AnalysisMode == AnalysisMode.ResultFilterMode &&
+                                if ((n.Value.AnalysisMode == AnalysisMode.Experiment &&
                                     ((PlotsControlViewModelBase)plotsChildControlViewModel.Content).PlateIndex == n.Value.PlateIndex) ||
-                                    (n.Value.AnalysisMode == AnalysisMode.TargetSummaryMode && 
+                                    (n.Value.AnalysisMode == AnalysisMode.Target && 
                                     ((PlotsControlViewModelBase)plotsChildControlViewModel.Content).TargetName == n.Value.TargetName))
                                 {
                                     plotsChildControlViewModel.ChartMessage = n.Value.ErrorMessage;
                                     break;
                                 }
 
-                                else if (n.Value.AnalysisMode == AnalysisMode.ExperimentsSummaryMode)
+                                else if (n.Value.AnalysisMode == AnalysisMode.Consolidated)
                                 {
                                     plotsChildControlViewModel.ChartMessage = n.Value.ErrorMessage;
                                     break;
@@ -226,7 +220,7 @@ namespace Agilent.AriaMx.Module.Analysis
               
                 // Single and File layouts only record the mode; the number of visible charts is
                 // left unchanged.
-                if (n.Value == PlotArrangementMode.Single || n.Value == PlotArrangementMode.File)
+                if (n.Value == PlotArrangementMode.Mode_Manual_Cascade || n.Value == PlotArrangementMode.Mode_Manual_Default)
                 {
                     CurrentArrangeMode = n.Value;
                     return;
@@ -292,7 +286,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                {
                                    var key = m_analysisModeList.Keys.ElementAt(i);
 
-                                   if (key != Plots.LeastSquaresFit && key != Plots.ResultSummaryPlateView)
+                                   if (key != Plots.StandardCurve && key != Plots.AlleleDetermination)
                                    {
                                        m_analysisModeList[key] = n.Value.Item2;
 
@@ -411,7 +405,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
                         // On return to single view with a different layout, only chart types that
                         // were visible before entering multi-experiment mode stay visible.
-                        if (PreviousArrangeMode != PlotArrangementMode.Undefined && PreviousArrangeMode != CurrentArrangeMode)
+                        if (PreviousArrangeMode != PlotArrangementMode.Mode0 && PreviousArrangeMode != CurrentArrangeMode)
                         {
                             if (!IsMultipleExperimentMode)
                             {
@@ -441,7 +435,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         // is selected, with Barcode used when none is visible.
                         if (IsMultipleExperimentMode)
                         {
-                            Plots defaultPlot = Plots.Barcode;
+                            Plots defaultPlot = Plots.None;
                             for (int i = 0; i < m_plotsVisibileStates.Count; i++)
                             {
                                 var pair = m_plotsVisibileStates.ElementAt(i);

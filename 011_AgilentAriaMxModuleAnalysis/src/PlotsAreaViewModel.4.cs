@@ -10,10 +10,8 @@ using Agilent.AriaMx.Infrastructure.ReportServices;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Model.Analysis;
 using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
-using Agilent.AriaMx.ModelNew.Generic.DataType;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.Module.Reports.Events;
-using Agilent.AriaMx.PlateRun;
 using Agilent.AriaMx.Util;
 using Microsoft.Practices.Prism.Events;
 using System.ComponentModel.Composition;
@@ -108,7 +106,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 // The screen set model is enumerated for its per-plate models, and each plate's
                 // protocol handler is removed. This assumes every item has a PlateSetupScreenModel
                 // and a PlateProtocol.
-                foreach (var multiPlateRunScreenSetModel in m_multiPlateRunScreenSetModel)
+                foreach (SinglePlateRunScreenSetModel multiPlateRunScreenSetModel in m_multiPlateRunScreenSetModel)
                 {
                     multiPlateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.PropertyChanged -= PlateProtocolModel_PropertyChanged;
                 }

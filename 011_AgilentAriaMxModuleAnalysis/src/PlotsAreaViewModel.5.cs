@@ -4,21 +4,17 @@ using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.Linq;
 using Agilent.AriaMx.Configuration;
-using Agilent.AriaMx.ExperimentServices;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.ModelNew.PlateRun;
-using Agilent.AriaMx.PlateRun;
 using Agilent.AriaMx.Model.Analysis;
 using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
 using Agilent.AriaMx.Infrastructure.ReportServices;
 using Microsoft.Practices.Prism;
 using System.Windows.Media;
-using Agilent.AriaMx.PlateRunData;
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using Agilent.AriaMx.Localization;
-using Agilent.AriaMx.ThermalProfileSetup;
 
 namespace Agilent.AriaMx.Module.Analysis
 {
@@ -278,22 +274,22 @@ namespace Agilent.AriaMx.Module.Analysis
             switch (pageType)
             {
                 case PageType.Amplification:
-                    return Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.Amplification;
+                    return Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AmpPlots;
                 case PageType.MeltCurveDerivativePlot:
-                    return Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.MeltCurveDerivative;
+                    return Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.Melt_DifferencePlots;
                 case PageType.PopulationDistribution:
-                    return Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.DistributionPlot;
+                    return Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.PopulationDistribution;
                 case PageType.AlleleDetermination:
-                    return Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AlleleDeterminationPlot;
+                    return Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AlleleDetermination;
                 case PageType.MeltCurvePlot:
-                    return Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.MeltCurve;
+                    return Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.Melt_DerivativeCurve;
                 case PageType.StandardCurve:
                     return Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.StandardCurve;
                 case PageType.RelativeQuantityBinsPlot:
-                    return Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.ResistanceFrequencyPlot;
+                    return Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.RelativeQuantity;
             }
             return
-                Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.Unassigned;
+                Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.None;
         }
 
         /// <summary>
@@ -334,15 +330,15 @@ namespace Agilent.AriaMx.Module.Analysis
 
             switch (protocolType)
             {
-                case Configuration.ProtocolType.Standard:
-                case Configuration.ProtocolType.MeltingCurve:
+                case Configuration.ProtocolType.QPCRFluorescentProbe:
+                case Configuration.ProtocolType.QPCRdsDNABindingDye:
                     relativeQuantity = true;
                     break;
-                case Configuration.ProtocolType.MultiDyeOriginalTypingGenotyping:
+                case Configuration.ProtocolType.QuantitativePCR_Quick:
                     mutliDyeOriginalGenotypingRun = true;
                     relativeQuantity = true;
                     break;
-                case Configuration.ProtocolType.ThermalProfileSetup:
+                case Configuration.ProtocolType.UserDefined:
                     if (m_multiPlateRunScreenSetModel != null && !IsMultipleExperimentsType && m_multiPlateRunScreenSetModel[0].ThermalProfileSetupScreenModel.HasHRMSegmentInThermalProfile())
                     {
                         thermalProfile = true;
@@ -352,7 +348,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         thermalProfile = false;
                     }
                     break;
-                case Configuration.ProtocolType.StandardCurveType:
+                case Configuration.ProtocolType.AlleleDiscrimination:
                     relativeQuantity = false;
                     multiDyeQuickStart = true;
                     break;
@@ -360,12 +356,12 @@ namespace Agilent.AriaMx.Module.Analysis
                     meltCurve = false;
                     multiDyeQuickStart = true;
                     break;
-                case ProtocolType.MultiDye:
+                case ProtocolType.ComparativeQuantitation:
                     relativeQuantity = true;
                     meltCurve = false;
                     stdCurve = true;
                     break;
-                case Configuration.ProtocolType.FluorescentProbeMeltingCurve:
+                case Configuration.ProtocolType.HRMCalibrationPlate:
                     relativeQuantity = false;
                     amp = false;
                     thermalProfile = true;
@@ -377,7 +373,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // A QuickStart HRM experiment whose thermal profile contains an HRM segment enables
             // the derivative melt chart, whatever the current protocol type. Note that this
             // indexes plate 0 without a null check.
-            if (m_multiPlateRunScreenSetModel[0].OriginalProtocolType == Configuration.ProtocolType.QuickStartHRM
+            if (m_multiPlateRunScreenSetModel[0].OriginalProtocolType == Configuration.ProtocolType.HRM
                 && m_multiPlateRunScreenSetModel[0].ThermalProfileSetupScreenModel.HasHRMSegmentInThermalProfile())
             {
                 thermalProfile = true;
@@ -396,9 +392,9 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 analysisResult =
                    m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults;
-                hasAmp = analysisResult.ContainsKey(AnalysisResultType.FunctionOf3);
-                hasResultDataBin = analysisResult.ContainsKey(AnalysisResultType.TemperatureCorrectedCycleNumberPar);
-                hasStdCurve = analysisResult.ContainsKey(AnalysisResultType.StandardCurve);
+                hasAmp = analysisResult.ContainsKey(AnalysisResultType.WellAnalysisResult);
+                hasResultDataBin = analysisResult.ContainsKey(AnalysisResultType.RelativeQuantityAnalysisResult);
+                hasStdCurve = analysisResult.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult);
             }
 
             if (amp)//amplification requires hasAmp
@@ -408,7 +404,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     selectionData = new PlotsSelectionData
                     {
                         IsEnabled = true,
-                        SelectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.Amplification
+                        SelectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AmpPlots
 
                     };
                     listloviewItem.Add(selectionData);
@@ -423,7 +419,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     selectionData = new PlotsSelectionData
                     {
                         IsEnabled = true,
-                        SelectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.ResistanceFrequencyPlot
+                        SelectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.RelativeQuantity
                     };
                     listloviewItem.Add(selectionData);
                 }
@@ -438,7 +434,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     selectionData = new PlotsSelectionData
                     {
                         IsEnabled = true,
-                        SelectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.MeltCurve
+                        SelectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.Melt_DerivativeCurve
                     };
                     listloviewItem.Add(selectionData);
                 }
@@ -451,7 +447,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     selectionData = new PlotsSelectionData
                     {
                         IsEnabled = true,
-                        SelectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.MeltCurveDerivative
+                        SelectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.Melt_DifferencePlots
                     };
                     listloviewItem.Add(selectionData);
                 }
@@ -467,7 +463,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     selectionData = new PlotsSelectionData
                     {
                         IsEnabled = true,
-                        SelectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.DistributionPlot
+                        SelectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.PopulationDistribution
                     };
                     listloviewItem.Add(selectionData);
                 }
@@ -479,7 +475,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     selectionData = new PlotsSelectionData
                     {
                         IsEnabled = true,
-                        SelectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AlleleDeterminationPlot
+                        SelectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AlleleDetermination
                     };
                     listloviewItem.Add(selectionData);
                 }
@@ -518,9 +514,9 @@ namespace Agilent.AriaMx.Module.Analysis
                
                 foreach (var item in listloviewItem)
                 {
-                    if (m_plateRunScreenSetModel != null && m_plateRunScreenSetModel.CurrentProtocolType == Agilent.AriaMx.Configuration.ProtocolType.StandardCurveType)
+                    if (m_plateRunScreenSetModel != null && m_plateRunScreenSetModel.CurrentProtocolType == Agilent.AriaMx.Configuration.ProtocolType.AlleleDiscrimination)
                     {
-                        if (item.SelectedPlots == Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AlleleDeterminationPlot)
+                        if (item.SelectedPlots == Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AlleleDetermination)
                         {
                             SetPlotsVisibility(new PlotsSelectionData()
                             {
@@ -541,7 +537,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     }
                     else
                     {
-                        if (item.SelectedPlots == Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.Amplification)
+                        if (item.SelectedPlots == Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AmpPlots)
                         {
                             SetPlotsVisibility(new PlotsSelectionData()
                             {
@@ -585,51 +581,51 @@ namespace Agilent.AriaMx.Module.Analysis
         /// </summary>
         private void SetCurrentSelectedChild(List<PlotsSelectionData> selectionData)
         {
-            if (m_plateRunScreenSetModel != null && m_plateRunScreenSetModel.CurrentProtocolType == Agilent.AriaMx.Configuration.ProtocolType.StandardCurveType)
+            if (m_plateRunScreenSetModel != null && m_plateRunScreenSetModel.CurrentProtocolType == Agilent.AriaMx.Configuration.ProtocolType.AlleleDiscrimination)
             {
-                if (selectionData.Exists(p => p.SelectedPlots == Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AlleleDeterminationPlot && p.IsEnabled))
+                if (selectionData.Exists(p => p.SelectedPlots == Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AlleleDetermination && p.IsEnabled))
                 {
-                    m_selectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AlleleDeterminationPlot;
+                    m_selectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AlleleDetermination;
                 } 
             }
-            if (m_selectedPlots == Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.Unassigned)
+            if (m_selectedPlots == Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.None)
             {
                 foreach (var item in selectionData)
                 {
-                    if (item.SelectedPlots == Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.Amplification
+                    if (item.SelectedPlots == Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AmpPlots
                         && item.IsEnabled)
                     {
-                        m_selectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.Amplification;
+                        m_selectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AmpPlots;
                         break;
                     }
-                    else if (item.SelectedPlots == Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.ResistanceFrequencyPlot
+                    else if (item.SelectedPlots == Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.RelativeQuantity
                         && item.IsEnabled)
                     {
-                        m_selectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.ResistanceFrequencyPlot;
+                        m_selectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.RelativeQuantity;
                         break;
                     }
-                    else if (item.SelectedPlots == Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.MeltCurve
+                    else if (item.SelectedPlots == Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.Melt_DerivativeCurve
                         && item.IsEnabled)
                     {
-                        m_selectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.MeltCurve;
+                        m_selectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.Melt_DerivativeCurve;
                         break;
                     }
-                    else if (item.SelectedPlots == Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.MeltCurveDerivative
+                    else if (item.SelectedPlots == Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.Melt_DifferencePlots
                         && item.IsEnabled)
                     {
-                        m_selectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.MeltCurveDerivative;
+                        m_selectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.Melt_DifferencePlots;
                         break;
                     }
-                    else if (item.SelectedPlots == Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.DistributionPlot
+                    else if (item.SelectedPlots == Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.PopulationDistribution
                         && item.IsEnabled)
                     {
-                        m_selectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.DistributionPlot;
+                        m_selectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.PopulationDistribution;
                         break;
                     }
-                    else if (item.SelectedPlots == Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AlleleDeterminationPlot
+                    else if (item.SelectedPlots == Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AlleleDetermination
                         && item.IsEnabled)
                     {
-                        m_selectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AlleleDeterminationPlot;
+                        m_selectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AlleleDetermination;
                         break;
                     }
                 }
@@ -718,21 +714,21 @@ namespace Agilent.AriaMx.Module.Analysis
             m_analysisModeList.Clear();
             if (IsMultipleExperimentsType)
             {//Multiple experiment run
-                m_analysisModeList.Add(Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.Amplification, AnalysisMode.ArrangeByExperiment);
-                m_analysisModeList.Add(Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.MeltCurve, AnalysisMode.ArrangeByExperiment);
-                m_analysisModeList.Add(Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.MeltCurveDerivative, AnalysisMode.ArrangeByExperiment);
-                m_analysisModeList.Add(Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.ResistanceFrequencyPlot, AnalysisMode.ArrangeByExperiment);
-                m_analysisModeList.Add(Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.DistributionPlot, AnalysisMode.ArrangeByExperiment);
-                m_analysisModeList.Add(Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AlleleDeterminationPlot, AnalysisMode.ArrangeByExperiment);
+                m_analysisModeList.Add(Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AmpPlots, AnalysisMode.Experiment);
+                m_analysisModeList.Add(Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.Melt_DerivativeCurve, AnalysisMode.Experiment);
+                m_analysisModeList.Add(Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.Melt_DifferencePlots, AnalysisMode.Experiment);
+                m_analysisModeList.Add(Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.RelativeQuantity, AnalysisMode.Experiment);
+                m_analysisModeList.Add(Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.PopulationDistribution, AnalysisMode.Experiment);
+                m_analysisModeList.Add(Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AlleleDetermination, AnalysisMode.Experiment);
             }
             else
             {
-                m_analysisModeList.Add(Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.Amplification, AnalysisMode.SelectExperiment);
-                m_analysisModeList.Add(Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.MeltCurve, AnalysisMode.SelectExperiment);
-                m_analysisModeList.Add(Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.MeltCurveDerivative, AnalysisMode.SelectExperiment);
-                m_analysisModeList.Add(Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.ResistanceFrequencyPlot, AnalysisMode.SelectExperiment);
-                m_analysisModeList.Add(Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.DistributionPlot, AnalysisMode.SelectExperiment);
-                m_analysisModeList.Add(Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AlleleDeterminationPlot, AnalysisMode.SelectExperiment);
+                m_analysisModeList.Add(Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AmpPlots, AnalysisMode.Experiment);
+                m_analysisModeList.Add(Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.Melt_DerivativeCurve, AnalysisMode.Experiment);
+                m_analysisModeList.Add(Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.Melt_DifferencePlots, AnalysisMode.Experiment);
+                m_analysisModeList.Add(Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.RelativeQuantity, AnalysisMode.Experiment);
+                m_analysisModeList.Add(Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.PopulationDistribution, AnalysisMode.Experiment);
+                m_analysisModeList.Add(Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AlleleDetermination, AnalysisMode.Experiment);
             }
 
 

@@ -6,17 +6,12 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
-using Agilent.AriaMx.Generic.Events;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.ReportServices;
-using Agilent.AriaMx.Infrastructure.ReportServices.Events;
 using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
-using Agilent.AriaMx.PlateRun.MultiPlateRunSet;
-using Agilent.AriaMx.PlateRunData.ModelNew;
 using Agilent.AriaMx.Util;
 using Agilent.AriaMx.Module.Analysis.Events;
 using Agilent.AriaMx.Module.Analysis.Models;
-using Agilent.AriaMx.Module.Analysis.Util;
 using Agilent.AriaMx.Infrastructure.Events;
 
 namespace Agilent.AriaMx.Module.Analysis

@@ -5,14 +5,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using Abt.Controls.SciChart.Visuals.TradeChart;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Localization;
-using Agilent.AriaMx.Messages.Messages.Analysis;
-using Agilent.AriaMx.Messages.Messages.ExperimentSetup;
 using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
-using Agilent.AriaMx.PlateRunData;
 using Microsoft.Practices.Prism.ViewModel;
 using C1.WPF.C1Chart;
 using NotificationObject = Microsoft.Practices.Prism.ViewModel.NotificationObject;
@@ -37,11 +33,11 @@ namespace Agilent.AriaMx.Module.Analysis
             // mode; a plotType missing from that dictionary throws here.
             if (IsMultipleExperimentsType)
             {
-                m_mode = IsMultipleExperimentMode ? m_analysisModeList[plotType] : AnalysisMode.SingleExperimentSingleAnalysis;
+                m_mode = IsMultipleExperimentMode ? m_analysisModeList[plotType] : AnalysisMode.Experiment;
             }
             else
             {
-                m_mode = AnalysisMode.SingleExperimentSingleAnalysis;
+                m_mode = AnalysisMode.Experiment;
             }
 
             // When building plots for a report the existing on-screen plots are left alone;
@@ -75,9 +71,9 @@ namespace Agilent.AriaMx.Module.Analysis
 
             switch (plotType)
             {
-                case Plots.Amplification:
+                case Plots.AmpPlots:
                 {
-                    if (m_mode == AnalysisMode.SingleExperimentSingleAnalysis)
+                    if (m_mode == AnalysisMode.Experiment)
                     {
                             for (int plateIndex = 0; plateIndex < m_multiPlateRunScreenSetModel.PlateCount; plateIndex++)
                             {
@@ -105,7 +101,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                 }
                             }
                     }
-                    else if (m_mode == AnalysisMode.MultipleExperimentsMultipleAnalysis)
+                    else if (m_mode == AnalysisMode.Consolidated)
                     {
                         var plotCtrlVM = new AmpPlotViewModel(Key
                             , m_eventAggregator, m_experimentService, m_experimentContainer, m_powerPoint)
@@ -120,7 +116,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         };
                         plotList.Add(plotCtrlVM);
                     }
-                    else if (m_mode == AnalysisMode.MultipleExperimentsMultipleTargetAnalysis)
+                    else if (m_mode == AnalysisMode.Target)
                     {
                             // The per-target mode builds one plot for each target name not
                             // filtered out, titled "<plot> - <target>".
@@ -147,9 +143,9 @@ namespace Agilent.AriaMx.Module.Analysis
                     } 
                     break;
                 }
-                case Plots.MeltCurveRawData:
+                case Plots.Melt_DerivativeCurve:
                 {
-                    if (m_mode == AnalysisMode.SingleExperimentSingleAnalysis)
+                    if (m_mode == AnalysisMode.Experiment)
                     {
                             for (int plateIndex = 0; plateIndex < m_multiPlateRunScreenSetModel.PlateCount; plateIndex++)
                             {
@@ -177,7 +173,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                 }
                             }
                     }
-                    else if (m_mode == AnalysisMode.MultipleExperimentsMultipleAnalysis)
+                    else if (m_mode == AnalysisMode.Consolidated)
                     {
                         var plotCtrlVM = new MeltCurveViewModel(Key
                             , m_eventAggregator, m_experimentService, m_experimentContainer, m_powerPoint)
@@ -193,7 +189,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         };
                         plotList.Add(plotCtrlVM);
                     }
-                    else if (m_mode == AnalysisMode.MultipleExperimentsMultipleTargetAnalysis)
+                    else if (m_mode == AnalysisMode.Target)
                     {
                             var uniqueDyeList = m_multiPlateRunScreenSetModel.GetUniqueTargets();
                             foreach (var dyeName in uniqueDyeList)
@@ -237,7 +233,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                         , PlateIndex = plateIndex
                                         , IsMultipleExperimentsType = IsMultipleExperimentsType
                                         , ShowMEAOptions = IsMultipleExperimentsType,
-                                        AnalysisMode = AnalysisMode.SingleExperimentSingleAnalysis
+                                        AnalysisMode = AnalysisMode.Experiment
                                         , Title = String.Format("{0} ({1}. {2})"
                                             , LocalizationManager.AlleleDetermination
                                             , plateIndex + 1
@@ -250,9 +246,9 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                     break;
                 }
-                case Plots.RelativeQuantification:
+                case Plots.RelativeQuantity:
                 {
-                    if (m_mode == AnalysisMode.SingleExperimentSingleAnalysis)
+                    if (m_mode == AnalysisMode.Experiment)
                     {
                             for (int plateIndex = 0; plateIndex < m_multiPlateRunScreenSetModel.PlateCount; plateIndex++)
                             {
@@ -278,7 +274,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                 }
                             }
                     }
-                    else if (m_mode == AnalysisMode.MultipleExperimentsMultipleAnalysis)
+                    else if (m_mode == AnalysisMode.Consolidated)
                     {
                         var plotCtrlVM = new RelativeQuantityPlotViewModel(Key
                             , m_eventAggregator, m_experimentService, m_experimentContainer)
@@ -293,7 +289,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         };
                         plotList.Add(plotCtrlVM);
                     }
-                    else if (m_mode == AnalysisMode.MultipleExperimentsMultipleTargetAnalysis)
+                    else if (m_mode == AnalysisMode.Target)
                     {
                             var uniqueDyeList = m_multiPlateRunScreenSetModel.GetUniqueTargets();
                             foreach (var dyeName in uniqueDyeList)
@@ -320,7 +316,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
                 case Plots.StandardCurve:
                 {
-                    if (m_mode == AnalysisMode.SingleExperimentSingleAnalysis)
+                    if (m_mode == AnalysisMode.Experiment)
                     {
                             for (int plateIndex = 0; plateIndex < m_multiPlateRunScreenSetModel.PlateCount; plateIndex++)
                             {
@@ -350,7 +346,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                 }
                             }
                     }
-                    else if (m_mode == AnalysisMode.MultipleExperimentsMultipleAnalysis)
+                    else if (m_mode == AnalysisMode.Consolidated)
                     {
                         var plotCtrlVM = new StandardCurveViewModel(Key
                             , m_eventAggregator, m_experimentService, m_experimentContainer)
@@ -365,7 +361,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         };
                         plotList.Add(plotCtrlVM);
                     }
-                    else if (m_mode == AnalysisMode.MultipleExperimentsMultipleTargetAnalysis)
+                    else if (m_mode == AnalysisMode.Target)
                     {
                             var uniqueDyeList = m_multiPlateRunScreenSetModel.GetUniqueTargets();
                             foreach (var dyeName in uniqueDyeList)
@@ -390,9 +386,9 @@ namespace Agilent.AriaMx.Module.Analysis
                     }
                     break;
                 }
-                case Plots.MeltCurveDifferentialPlot:
+                case Plots.Melt_DifferencePlots:
                 {
-                    if (m_mode == AnalysisMode.SingleExperimentSingleAnalysis)
+                    if (m_mode == AnalysisMode.Experiment)
                     {
                             for (int plateIndex = 0; plateIndex < m_multiPlateRunScreenSetModel.PlateCount; plateIndex++)
                             {
@@ -420,7 +416,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                 }
                             }
                     }
-                    else if (m_mode == AnalysisMode.MultipleExperimentsMultipleAnalysis)
+                    else if (m_mode == AnalysisMode.Consolidated)
                     {
                         var plotCtrlVM = new MeltCurveViewModel(Key
                             , m_eventAggregator, m_experimentService, m_experimentContainer, m_powerPoint)
@@ -436,7 +432,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         };
                         plotList.Add(plotCtrlVM);
                     }
-                    else if (m_mode == AnalysisMode.MultipleExperimentsMultipleTargetAnalysis)
+                    else if (m_mode == AnalysisMode.Target)
                     {
                             var uniqueDyeList = m_multiPlateRunScreenSetModel.GetUniqueTargets();
                             foreach (var dyeName in uniqueDyeList)
@@ -503,11 +499,11 @@ namespace Agilent.AriaMx.Module.Analysis
                 // In single-analysis mode the plot count is the unfiltered plate count in
                 // multiple-experiment mode and the number of plot types otherwise; in the combined
                 // modes it is the number of plots just built.
-                if (m_mode == AnalysisMode.SingleExperimentSingleAnalysis)
+                if (m_mode == AnalysisMode.Experiment)
                 {
                     NoOfPlotExist = IsMultipleExperimentMode ? PlateCount : PlotTypeCount;
                 }
-                else if (m_mode == AnalysisMode.MultipleExperimentsMultipleAnalysis || m_mode == AnalysisMode.MultipleExperimentsMultipleTargetAnalysis)
+                else if (m_mode == AnalysisMode.Consolidated || m_mode == AnalysisMode.Target)
                 {
                     NoOfPlotExist = plotList.Count();
                 }
@@ -535,8 +531,8 @@ namespace Agilent.AriaMx.Module.Analysis
         /// </summary>
         private int GetTotalVisiblePlot(PlotArrangementMode mode)
         {
-            if (mode == PlotArrangementMode.ShowAll ||
-                mode == PlotArrangementMode.OneByMax)
+            if (mode == PlotArrangementMode.Mode_Manual_Cascade ||
+                mode == PlotArrangementMode.Mode_Manual_Default)
             {
                 return PlotCtrlList.Where(list => list.IsVisible).Count();
             }
@@ -570,7 +566,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
                 // OneByMax and ShowAll fit any number of plots, so they are applied without
                 // checking the visible count.
-                if (CurrentArrangeMode == PlotArrangementMode.OneByMax || CurrentArrangeMode == PlotArrangementMode.ShowAll)
+                if (CurrentArrangeMode == PlotArrangementMode.Mode_Manual_Default || CurrentArrangeMode == PlotArrangementMode.Mode_Manual_Cascade)
                 {
                     SetChildPosition(CurrentArrangeMode);
                     return;
@@ -581,18 +577,18 @@ namespace Agilent.AriaMx.Module.Analysis
                     {
                         // With no visible plots the mode becomes None and any maximized state is
                         // cleared, so the next plot shown does not appear maximized.
-                        if (CurrentArrangeMode != PlotArrangementMode.None)
+                        if (CurrentArrangeMode != PlotArrangementMode.Mode0)
                         {
-                            CurrentArrangeMode = PlotArrangementMode.None;
+                            CurrentArrangeMode = PlotArrangementMode.Mode0;
                             ResetMaximize();
                         }
                         break;
                     }
                     case 1:
                     {
-                        if (CurrentArrangeMode != PlotArrangementMode.OnePlot)
+                        if (CurrentArrangeMode != PlotArrangementMode.Mode1)
                         {
-                            CurrentArrangeMode = PlotArrangementMode.OnePlot;
+                            CurrentArrangeMode = PlotArrangementMode.Mode1;
                         }
                         break;
                     }
@@ -601,32 +597,32 @@ namespace Agilent.AriaMx.Module.Analysis
                         // A mode already valid for this count is kept, so a layout the user picked
                         // survives a refresh; only an incompatible mode falls back to the first
                         // layout for that count.
-                        if (CurrentArrangeMode != PlotArrangementMode.TwoVerticalPlot && CurrentArrangeMode != PlotArrangementMode.TwoHorizontalPlot)
+                        if (CurrentArrangeMode != PlotArrangementMode.Mode2_2 && CurrentArrangeMode != PlotArrangementMode.Mode2_1)
                         {
-                            CurrentArrangeMode = PlotArrangementMode.TwoVerticalPlot;
+                            CurrentArrangeMode = PlotArrangementMode.Mode2_2;
                         }
                         break;
                     }
                     case 3:
                     {
-                        if (CurrentArrangeMode != PlotArrangementMode.ThreePlotTypeOne &&
-                            CurrentArrangeMode != PlotArrangementMode.ThreePlotTypeTwo &&
-                            CurrentArrangeMode != PlotArrangementMode.ThreePlotTypeThree &&
-                            CurrentArrangeMode != PlotArrangementMode.ThreePlotTypeFour)
+                        if (CurrentArrangeMode != PlotArrangementMode.Mode3_1 &&
+                            CurrentArrangeMode != PlotArrangementMode.Mode3_2 &&
+                            CurrentArrangeMode != PlotArrangementMode.Mode3_3 &&
+                            CurrentArrangeMode != PlotArrangementMode.Mode3_4)
                         {
-                            CurrentArrangeMode = PlotArrangementMode.ThreePlotTypeOne;
+                            CurrentArrangeMode = PlotArrangementMode.Mode3_1;
                         }
                         break;
                     }
                     case 4:
                     {
-                        if (CurrentArrangeMode != PlotArrangementMode.FourPlot &&
-                            CurrentArrangeMode != PlotArrangementMode.FourPlotVertical &&
-                            CurrentArrangeMode != PlotArrangementMode.FourPlotHorizontal &&
-                            CurrentArrangeMode != PlotArrangementMode.FourPlotTypeFour &&
-                            CurrentArrangeMode != PlotArrangementMode.FourPlotTypeFive)
+                        if (CurrentArrangeMode != PlotArrangementMode.Mode4_1 &&
+                            CurrentArrangeMode != PlotArrangementMode.Mode4_2 &&
+                            CurrentArrangeMode != PlotArrangementMode.Mode4_3 &&
+                            CurrentArrangeMode != PlotArrangementMode.Mode4_4 &&
+                            CurrentArrangeMode != PlotArrangementMode.Mode4_5)
                         {
-                            CurrentArrangeMode = PlotArrangementMode.FourPlot;
+                            CurrentArrangeMode = PlotArrangementMode.Mode4_1;
                         }
                         break;
                     }
@@ -636,24 +632,24 @@ namespace Agilent.AriaMx.Module.Analysis
                         // mode; in that mode they are paged with four per page instead.
                         if (!IsMultipleExperimentMode)
                         {
-                            if (CurrentArrangeMode != PlotArrangementMode.FourPlotTypeSix &&
-                                CurrentArrangeMode != PlotArrangementMode.FourPlotTypeSeven &&
-                                CurrentArrangeMode != PlotArrangementMode.FourPlotTypeEight &&
-                                CurrentArrangeMode != PlotArrangementMode.FourPlotTypeNine)
+                            if (CurrentArrangeMode != PlotArrangementMode.Mode5_1 &&
+                                CurrentArrangeMode != PlotArrangementMode.Mode5_2 &&
+                                CurrentArrangeMode != PlotArrangementMode.Mode5_3 &&
+                                CurrentArrangeMode != PlotArrangementMode.Mode5_4)
                             {
-                                CurrentArrangeMode = PlotArrangementMode.FourPlotTypeSix;
+                                CurrentArrangeMode = PlotArrangementMode.Mode5_1;
                             }
                         }
                         else
                         {
-                            CurrentArrangeMode = PlotArrangementMode.FourPlot;
+                            CurrentArrangeMode = PlotArrangementMode.Mode4_1;
                         }
                         break;
                     }
                     default:
                     {
                         // Six or more visible plots are paged four at a time.
-                        CurrentArrangeMode = PlotArrangementMode.FourPlot;
+                        CurrentArrangeMode = PlotArrangementMode.Mode4_1;
                         break;
                     }
                 }
@@ -720,7 +716,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             ArrangeModePosition position = new ArrangeModePosition();
 
-            if (CurrentArrangeMode == PlotArrangementMode.ShowAll)
+            if (CurrentArrangeMode == PlotArrangementMode.Mode_Manual_Cascade)
             {
                 // ShowAll fits everything into one page width, while paged modes widen the panel
                 // to one page width per page so pages sit side by side.
@@ -736,12 +732,12 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 if (child.IsVisible)
                 {
-                    if (mode != PlotArrangementMode.OneByMax)
+                    if (mode != PlotArrangementMode.Mode_Manual_Default)
                     {
                         // The last page holds fewer plots than a full page, so it uses the
                         // remainder-aware layout; this needs lastPage from CalculateNumberOfPage
                         // and never applies in ShowAll.
-                        if (lastPage && NoOfPage - pageNo == 0 && CurrentArrangeMode != PlotArrangementMode.ShowAll)
+                        if (lastPage && NoOfPage - pageNo == 0 && CurrentArrangeMode != PlotArrangementMode.Mode_Manual_Cascade)
                         {
                             position.SetLastPagePlotPosition(mode,
                                                              remainingPlot,
@@ -752,7 +748,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         else
                         {
-                            if (CurrentArrangeMode == PlotArrangementMode.ShowAll &&
+                            if (CurrentArrangeMode == PlotArrangementMode.Mode_Manual_Cascade &&
                                 child.IsSelected)
                             {
                                 // In ShowAll the selected plot is skipped here without advancing
@@ -778,8 +774,8 @@ namespace Agilent.AriaMx.Module.Analysis
                     // After every NoOfPlotPerPage visible plots the page number advances and the
                     // slot index restarts at 0; with 4 per page, the fifth visible plot becomes
                     // slot 0 of page 2.
-                    if (CurrentArrangeMode != PlotArrangementMode.ShowAll && 
-                        CurrentArrangeMode != PlotArrangementMode.OneByMax && 
+                    if (CurrentArrangeMode != PlotArrangementMode.Mode_Manual_Cascade && 
+                        CurrentArrangeMode != PlotArrangementMode.Mode_Manual_Default && 
                         NoOfPlotPerPage != 0 && 
                         currentIndex % NoOfPlotPerPage == 0)
                     {
@@ -807,7 +803,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             // Second pass for ShowAll: the selected plot that is not maximized gets the slot after
             // the last visible plot.
-            if (CurrentArrangeMode == PlotArrangementMode.ShowAll)
+            if (CurrentArrangeMode == PlotArrangementMode.Mode_Manual_Cascade)
             {
                 foreach (PlotsChildControlViewModel child in PlotCtrlList)
                 {

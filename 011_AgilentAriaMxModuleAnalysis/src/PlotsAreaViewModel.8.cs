@@ -1,12 +1,9 @@
 namespace Agilent.AriaMx.Module.Analysis
 {
-    using Agilent.AriaMx.Analysis;
     using Agilent.AriaMx.Configuration;
-    using Agilent.AriaMx.Generic;
     using Agilent.AriaMx.Infrastructure;
     using Agilent.AriaMx.Model.Analysis;
     using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
-    using Agilent.AriaMx.ModelNew.Generic.Results;
     using Agilent.AriaMx.Module.Analysis.Models;
     using Microsoft.Practices.Prism.ViewModel;
     using System;
@@ -61,9 +58,9 @@ namespace Agilent.AriaMx.Module.Analysis
 
             m_plotsVisibileStates.Clear();
 
-            this.CurrentArrangeMode = PlotArrangementMode.NoArrangement;
+            this.CurrentArrangeMode = PlotArrangementMode.Mode0;
 
-            this.PreviousArrangeMode = PlotArrangementMode.NoArrangement;
+            this.PreviousArrangeMode = PlotArrangementMode.Mode0;
 
             m_selectedPlots = Plots.None;
 
@@ -116,7 +113,7 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             // Plate filter: plots of the filtered plate in Generic mode are removed; clearing the
             // filter regenerates the plots of every Generic plot type that has a saved state.
-            if (e.FilterType == FilterType.Plate) // Experiment/Plate filter
+            if (e.FilterType == FilterType.Experiment) // Experiment/Plate filter
             {
                 if (e.Enabled == true)
                 {
@@ -127,7 +124,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         PlotsControlViewModelBase plotVM = PlotCtrlList[i].Content as PlotsControlViewModelBase;
 
                         if (plotVM != null && plotVM.PlateIndex == e.PlateIndex &&
-                            ((IMultipleExperiments)plotVM).AnalysisMode == AnalysisMode.Generic)
+                            ((IMultipleExperiments)plotVM).AnalysisMode == AnalysisMode.Experiment)
                         {
                             // When only the selected experiment's data is shown, the plot is
                             // removed without first being hidden, so no hide-driven reselection
@@ -166,7 +163,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 {
                     // Get exist multi-target plot types of visible + excluded filter list
                     var plotList = m_plotsVisibileStates.Where((plot) =>
-                    m_analysisModeList[plot.Key] == AnalysisMode.Generic)
+                    m_analysisModeList[plot.Key] == AnalysisMode.Experiment)
                     .Select((plot) => plot.Key);
 
                     // Create the pair for multi-target plot of non-filtered plate(s).
@@ -186,7 +183,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     SetCurrentArrangeMode();
                 }
             }
-            else if (e.FilterType == FilterType.Generic)
+            else if (e.FilterType == FilterType.Dye)
             {
                 if (e.Enabled == true)
                 {
@@ -198,7 +195,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
                         // Target filter applies only to PerPlate plots whose target name matches
                         // the filter.
-                        if (multiData == null || multiData.AnalysisMode != AnalysisMode.PerPlate)
+                        if (multiData == null || multiData.AnalysisMode != AnalysisMode.Target)
                             continue;
 
                         PlotsControlViewModelBase plotVM = multiData as PlotsControlViewModelBase;
@@ -242,7 +239,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     // regenerated here.
                     var plotList = m_plotsVisibileStates.Where((plot) =>
                         plot.Value == true &&
-                        m_analysisModeList[plot.Key] == AnalysisMode.PerPlate)
+                        m_analysisModeList[plot.Key] == AnalysisMode.Target)
                         .Select((plot) => plot.Key);
 
                     // Create the pair for multi-target plot of non-filtered plate(s).
@@ -273,13 +270,13 @@ namespace Agilent.AriaMx.Module.Analysis
             PlateCount = plateCount;
 
 
-            if (m_mode == AnalysisMode.Generic)
+            if (m_mode == AnalysisMode.Experiment)
             {
                 // In Generic mode the plot count is the plate count in multiple-experiment mode,
                 // otherwise the number of plot types.
                 NoOfPlotExist = IsMultipleExperimentMode ? PlateCount : PlotTypeCount;
             }
-            else if (m_mode == AnalysisMode.PerExperiment || m_mode == AnalysisMode.PerPlate)
+            else if (m_mode == AnalysisMode.Consolidated || m_mode == AnalysisMode.Target)
                 NoOfPlotExist = PlotCtrlList.Count();
         }
 
@@ -355,7 +352,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         this.SetPlotControlViewModelSelected(child);
                     }
 
-                    if (CurrentArrangeMode == PlotArrangementMode.ManualExistingDefaultMode)
+                    if (CurrentArrangeMode == PlotArrangementMode.Mode_Manual_Default)
                         SetPlotLocationManualDefaultMode(child);
                 }
                 else
@@ -459,8 +456,8 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 // Swapping runs only while no manual default arrangement is active; under either
                 // manual mode a drop leaves the plot where the user put it.
-                if (child.IsSwapping == true && CurrentArrangeMode != PlotArrangementMode.ManualExistingDefaultMode &&
-                                                CurrentArrangeMode != PlotArrangementMode.ManualNewDefaultMode)
+                if (child.IsSwapping == true && CurrentArrangeMode != PlotArrangementMode.Mode_Manual_Default &&
+                                                CurrentArrangeMode != PlotArrangementMode.Mode_Manual_Cascade)
                 {
                     ArrangeModePosition ArrangeModePos = new ArrangeModePosition();
                     bool XpositionToSwap1 = false;
@@ -605,7 +602,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 if (!IsMultipleExperimentMode)
                     m_eventAggregator.GetEvent<PlotLocationDataChangedEvent>().Publish(
                         new KeyValuePair<string, PlotWindowLocationData>(Key, locationData));
-                else if (IsMultipleExperimentMode == true && AnalysisMode == AnalysisMode.Generic)
+                else if (IsMultipleExperimentMode == true && AnalysisMode == AnalysisMode.Experiment)
                     m_eventAggregator.GetEvent<PlotLocationDataChangedEvent>().Publish(
                         new KeyValuePair<string, PlotWindowLocationData>(child.PlateIndex.ToString(), locationData));
 
@@ -632,7 +629,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             ChartSetting chartSetting;
 
-            ChartSettingKey chartKey = ChartSettingKey.PairedGroups;
+            ChartSettingKey chartKey = ChartSettingKey.None;
             PlotArrangementMode ArrangeModeTemp = CurrentArrangeMode;
 
             foreach (PlotsChildControlViewModel child in this.PlotCtrlList)
@@ -646,7 +643,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
                 // Settings whose arrange mode is NoArrangement are left out, so those plots keep
                 // their current state.
-                if (chartSetting.PlotLocationSetting.ArrangeMode != PlotArrangementMode.NoArrangement)
+                if (chartSetting.PlotLocationSetting.ArrangeMode != PlotArrangementMode.Mode0)
                 {
                     if (CurrentArrangeMode != chartSetting.PlotLocationSetting.ArrangeMode)
                     {
@@ -656,7 +653,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
                     // Saved size and position apply only in ManualExistingDefaultMode; other modes
                     // let SetChildPosition lay the plots out.
-                    if (CurrentArrangeMode == PlotArrangementMode.ManualExistingDefaultMode)
+                    if (CurrentArrangeMode == PlotArrangementMode.Mode_Manual_Default)
                     {
                         child.Height = chartSetting.PlotLocationSetting.Height;
                         child.Width = chartSetting.PlotLocationSetting.Width;
@@ -703,37 +700,37 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             switch (plotType)
             {
-                // grid plot
-                case Plots.GridPlot:
-                    return ChartSettingKey.Background;
-
                 // amplification plot
-                case Plots.AmplificationPlot:
-                    return ChartSettingKey.ReactionPlot;
+                case Plots.AmpPlots:
+                    return ChartSettingKey.AmplificationPlot;
 
-                // dissociation plot
-                case Plots.DissociationPlot:
-                    return ChartSettingKey.ReactionDataPlot;
+                // standard curve
+                case Plots.StandardCurve:
+                    return ChartSettingKey.StandardCurve;
 
-                // Grid plot - Second Xaxis
-                case Plots.GridSecondAxisPlot:
-                    return ChartSettingKey.StartValueModel;
+                // melt (derivative) curve
+                case Plots.Melt_DerivativeCurve:
+                    return ChartSettingKey.MeltCurve;
 
-                // Standard plot
-                case Plots.StandardPlot:
-                    return ChartSettingKey.StandardPlot;
+                // melt difference plots
+                case Plots.Melt_DifferencePlots:
+                    return ChartSettingKey.DifferencePlot;
 
-                // Standard plot - Second Xaxis
-                case Plots.StandardSecondAxisPlot:
-                    return ChartSettingKey.StandardSecondAxisPlot;
+                // relative quantity
+                case Plots.RelativeQuantity:
+                    return ChartSettingKey.RelativeChart;
 
-                // Summary plot
-                case Plots.SummaryPlot:
-                    return ChartSettingKey.ProbeCallDataSummary;
+                // allele determination
+                case Plots.AlleleDetermination:
+                    return ChartSettingKey.DualScatterPlot;
 
-                // Null result plot
-                case Plots.NullResultPlot:
-                    return ChartSettingKey.NullResultPlot;
+                // population distribution
+                case Plots.PopulationDistribution:
+                    return ChartSettingKey.PopulationDitributionChart;
+
+                // HRM
+                case Plots.HRM:
+                    return ChartSettingKey.ZygosityChart;
             }
 
             // Plot types with no case map to the default ChartSettingKey.
@@ -742,8 +739,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
         public void OnResetGraphNotification()
         {
-            if (agj != null)
-                agj(this, new Infrastructure.EventArgs<bool>(true));
+            OnDataChanged();
         }
 
         public void ReceiveImage(System.Drawing.Image image)

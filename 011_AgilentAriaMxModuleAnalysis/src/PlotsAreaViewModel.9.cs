@@ -5,21 +5,13 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using System.Windows;
 using Microsoft.Practices.Prism.Events;
-using Agilent.AriaMx.Analysis;
-using Agilent.AriaMx.ExperimentData.SampleSetup;
-using Agilent.AriaMx.Framework.TaskSetup;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.ReportServices;
-using Agilent.AriaMx.Infrastructure.UndoServices;
 using Agilent.AriaMx.Model.Analysis.Results;
 using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
-using Agilent.AriaMx.PlateRun;
-using Agilent.AriaMx.Util.Chart;
 
 namespace Agilent.AriaMx.Module.Analysis
 {
-    [PartCreationPolicy(CreationPolicy.NonShared)]
-    [Export]
     public partial class PlotsAreaViewModel : PlotsControlViewModelBase, IAddPowerPointSlide
     {
         /// <summary>
@@ -37,18 +29,18 @@ namespace Agilent.AriaMx.Module.Analysis
                     // With no child selected, the mode comes from the AbsQuantificationPlot entry.
                     // Outside multiple-experiment mode, the mode is always RunOnly and the handler
                     // returns.
-                    analysisMode = IsMultipleExperimentMode ? m_analysisModeList[Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AbsQuantificationPlot] : Configuration.AnalysisMode.RunOnly;
+                    analysisMode = IsMultipleExperimentMode ? m_analysisModeList[Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AmpPlots] : Configuration.AnalysisMode.Experiment;
                 }
                 else
                 {
-                    analysisMode = IsMultipleExperimentMode ? m_analysisModeList[SelectedChild.PlotType] : Configuration.AnalysisMode.RunOnly;
+                    analysisMode = IsMultipleExperimentMode ? m_analysisModeList[SelectedChild.PlotType] : Configuration.AnalysisMode.Experiment;
                 }
             }
             else
             {
-                analysisMode = Configuration.AnalysisMode.RunOnly;
+                analysisMode = Configuration.AnalysisMode.Experiment;
             }
-            if (analysisMode != Configuration.AnalysisMode.MultiRun)
+            if (analysisMode != Configuration.AnalysisMode.Target)
             {
                 return;
             }
@@ -76,7 +68,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
                 // Only plot types already present and set to MultiRun get new plots. If there are
                 // none, new targets add nothing.
-                if (!plotTypeList.Contains(plot.PlotType) && m_analysisModeList[plot.PlotType] == Configuration.AnalysisMode.MultiRun)
+                if (!plotTypeList.Contains(plot.PlotType) && m_analysisModeList[plot.PlotType] == Configuration.AnalysisMode.Target)
                 {
                     plotTypeList.Add(plot.PlotType);
                 }
@@ -115,7 +107,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 for (int i = 0; i < PlotCtrlList.Count; i++)
                 {
                     IMultipleExperiments exp = PlotCtrlList[i].Content as IMultipleExperiments;
-                    if (exp != null && exp.AnalysisMode == Configuration.AnalysisMode.MultiRun)
+                    if (exp != null && exp.AnalysisMode == Configuration.AnalysisMode.Target)
                     {
                         var expPlot = exp as PlotsControlViewModelBase;
                         if (expPlot != null && removedExps.Contains(expPlot.TargetName))
@@ -162,7 +154,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
         public ReportPageData GetDataForPrint(FrameworkElement element)
         {
-            Plots currentPlot = Plots.AbsQuantificationPlot;
+            Plots currentPlot = Plots.AmpPlots;
             foreach (var controlViewModel in PlotCtrlList)
             {
                 if (controlViewModel.IsSelected)
@@ -209,7 +201,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 return;
             // If no plot is selected, AbsQuantificationPlot is the selection restored afterwards.
             // If several are selected, the last one wins.
-            Plots currentPlot = Plots.AbsQuantificationPlot;
+            Plots currentPlot = Plots.AmpPlots;
             foreach (var controlViewModel in PlotCtrlList)
             {
                 if (controlViewModel.IsSelected)
@@ -278,7 +270,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 Title = Localization.LocalizationManager.GetLocalizedString("ConsolidatedPlots"),
                 ImageIndex = imageIndex,
-                Image = ImageHelper.GenerateImage(element, ImageType.All),
+                Image = ImageHelper.GenerateImage(element, ImageType.Png),
                 AddedInConsolidatedSlide = false,
                 ConsolidatedSlideImageIndex = imageIndex - 1
             };

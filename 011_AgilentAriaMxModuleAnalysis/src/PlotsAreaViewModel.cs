@@ -9,28 +9,15 @@ using System.Windows.Media;
 using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.ExperimentServices;
 using Agilent.AriaMx.Localization;
-using Agilent.AriaMx.Module.Analysis.Constants;
 using Agilent.AriaMx.Module.Analysis.Events;
-using Agilent.AriaMx.Module.Analysis.Helpers;
 using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
-using Agilent.AriaMx.ModelNew.Generic.PlateSetup;
-using Agilent.AriaMx.ModelNew.Generic.PlateSetup.PlatePreview;
-using Agilent.AriaMx.ModelNew.Generic.Plates;
-using Agilent.AriaMx.PlateRunData;
-using Agilent.AriaMx.ReportServices;
 
 using Microsoft.Practices.Prism.Events;
-using Agilent.AriaMx.ModelNew.Generic.PlateSetup.SampleSetup;
 using Agilent.AriaMx.Model.Analysis;
 using Agilent.AriaMx.Util;
-using Agilent.AriaMx.Module.Analysis.Helpers.CurveAnalysis;
 using Agilent.AriaMx.Module.Analysis.Services;
 using Agilent.AriaMx.Math;
-using Agilent.AriaMx.AuditTrailServices;
-using Agilent.AriaMx.Module.Communication.Events;
-using Agilent.AriaMx.ModelNew.Generic.PlateSetup.SampleSetup.SamplesPropertie;
 using System.Collections.Concurrent;
 
 namespace Agilent.AriaMx.Module.Analysis
@@ -156,11 +143,11 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
                 // Pending changes are cleared in every mode except IndividualVisible, where
                 // windows are placed by hand and their changed state is kept.
-                if (m_currentArrangeMode != PlotArrangementMode.IndividualVisible)
+                if (m_currentArrangeMode != PlotArrangementMode.Mode_Manual_Default)
                     PlotCtrlList.Where(p => p.IsChanged).ToList().ForEach(c => { c.IsChanged = false; });
                 // Only the automatic arrangements size the page from the visible plot count;
                 // Single and IndividualVisible turn auto arrangement off.
-                if (m_currentArrangeMode != PlotArrangementMode.Single && m_currentArrangeMode != PlotArrangementMode.IndividualVisible)
+                if (m_currentArrangeMode != PlotArrangementMode.Mode_Manual_Cascade && m_currentArrangeMode != PlotArrangementMode.Mode_Manual_Default)
                 {
                     NoOfPlotPerPage = GetTotalVisiblePlot(CurrentArrangeMode);
                     IsAutoArrangementMode = true;
@@ -173,7 +160,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
                 // In IndividualVisible mode every window's place is saved straight after
                 // positioning, so a later switch back can restore it.
-                if (CurrentArrangeMode == PlotArrangementMode.IndividualVisible)
+                if (CurrentArrangeMode == PlotArrangementMode.Mode_Manual_Default)
                 {
                     foreach (PlotsChildControlViewModel plotCtrl in PlotCtrlList)
                     {
@@ -505,7 +492,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         // Plots.None and Quantitation, so listeners clear their view of the active
                         // plot; during disposal nothing is published, so closing the screen does
                         // not reset other screens.
-                        m_eventAggregator.GetEvent<ActivePlotsChangedEvent>().Publish(new KeyValuePair<string, Tuple<Int32, Plots, AnalysisMode>>(base.Key, Tuple.Create(0, Plots.None, AnalysisMode.Quantitation)));
+                        m_eventAggregator.GetEvent<ActivePlotsChangedEvent>().Publish(new KeyValuePair<string, Tuple<Int32, Plots, AnalysisMode>>(base.Key, Tuple.Create(0, Plots.None, AnalysisMode.Experiment)));
                     }
 
                     else
@@ -524,7 +511,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         // Only amplification and standard curve plots push threshold settings;
                         // other plot types leave the threshold control as the last such plot set
                         // it.
-                        if (SelectedChild.PlotType == Plots.Amplification)
+                        if (SelectedChild.PlotType == Plots.AmpPlots)
                         {
                             // The direct cast assumes an Amplification child always holds an
                             // AmpPlotViewModel; a null plotCtrl here reaches the ThresholdSettings
@@ -536,7 +523,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                 // AxisSettings[1] is read as the Y axis; the list must hold at
                                 // least two axes whenever a chart setting is present, or this
                                 // indexer throws.
-                                m_eventAggregator.GetEvent<UpdateAmpPlotsSettingYAxisScaleEvent>().Publish(new KeyValuePair<string, YAxisScaleType>(base.Key, ampPlot.VMCurrentChartSetting.AxisSettings[1].IsLogarithmic == true ? YAxisScaleType.Logarithmic : YAxisScaleType.Linear));
+                                m_eventAggregator.GetEvent<UpdateAmpPlotsSettingYAxisScaleEvent>().Publish(new KeyValuePair<string, YAxisScaleType>(base.Key, ampPlot.VMCurrentChartSetting.AxisSettings[1].IsLogarithmic == true ? YAxisScaleType.Log : YAxisScaleType.Linear));
                             }
                         }
                         else if (SelectedChild.PlotType == Plots.StandardCurve)

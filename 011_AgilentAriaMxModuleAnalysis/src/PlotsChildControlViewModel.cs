@@ -100,22 +100,22 @@ namespace Agilent.AriaMx.Module.Analysis
 
             switch (plot)
             {
-                case Plots.AmpChart:
+                case Plots.AmpPlots:
                     IsShowAmpPlots = true;
                     break;
-                case Plots.DerivativeCurveChart:
+                case Plots.Melt_DerivativeCurve:
                     IsShowMeltDerivativeCurve = true;
                     break;
-                case Plots.MeltChart:
+                case Plots.Melt_DifferencePlots:
                     IsShowMeltDifferentPlots = true;
                     break;
-                case Plots.RelativeQuantitativeChart:
+                case Plots.RelativeQuantity:
                     IsShowRelativeQuantityPlots = true;
                     break;
-                case Plots.StandardCurveChart:
+                case Plots.StandardCurve:
 					IsShowStandardCurve = true;
 					break;
-                case Plots.AlleleDeterminationChart:
+                case Plots.AlleleDetermination:
                     IsShowAlleleDeterminationPlot = true;
                     break; 
                 default:

@@ -166,25 +166,25 @@ namespace Agilent.AriaMx.Module.Analysis
                 // Plots.None and any plot not listed give an empty title.
                 switch (m_activePlots)
                 {
-                    case Plots.AmplificationPlots:
+                    case Plots.AmpPlots:
                         return LocalizationManager.AmplificationPlots;
 
-                    case Plots.MeltCurvePlots:
+                    case Plots.Melt_DerivativeCurve:
                         return LocalizationManager.GetLocalizedString("MeltCurveRawDerivative");
 
-                    case Plots.MeltCurveDifferentPlots:
+                    case Plots.Melt_DifferencePlots:
                         return LocalizationManager.GetLocalizedString("MeltCurveDifferentPlots");
 
-                    case Plots.StandardCurvePlots:
+                    case Plots.StandardCurve:
                         return LocalizationManager.StandardCurve;
 
-                    case Plots.RelativeQuantityPlots:
+                    case Plots.RelativeQuantity:
                         return LocalizationManager.RelativeQuantity;
                         
-                    case Plots.AlleleDeterminationPlots:
+                    case Plots.AlleleDetermination:
                         return LocalizationManager.GetLocalizedString("AlleleDetermination");
 
-                    case Plots.PopulationDistributionPlots:
+                    case Plots.PopulationDistribution:
                         return LocalizationManager.PopulationDistribution;
 
                     default:
@@ -395,7 +395,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             if (m_plateRunScreenSetModel != null)
             {
-                IsShowPopulationDistributionResult = m_plateRunScreenSetModel.CurrentProtocolType == ProtocolType.PopulationDistribution;
+                IsShowPopulationDistributionResult = m_plateRunScreenSetModel.CurrentProtocolType == ProtocolType.QuantitativePCR_Quick;
             }
 
             if (ApplicationConfigurations.InComplianceMode)

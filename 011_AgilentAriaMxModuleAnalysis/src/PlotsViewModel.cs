@@ -70,7 +70,7 @@ namespace Agilent.AriaMx.Module.Analysis
         string m_warningMessagePopulationDistribution;
 
         PlotArrangementMode m_arrangeMode;
-        Plots m_activePlots = Plots.NONE;
+        Plots m_activePlots = Plots.None;
         bool m_isInitiliazing;
         bool m_raisePlotChange;
         bool m_isRefreshPlots;
@@ -412,7 +412,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
                 m_isShowAmpPlots = value;
                 RaisePropertyChanged(() => IsShowAmpPlots);
-                RaisePlotsSelectionChangedEvent(Plots.AMP, IsShowAmpPlots);
+                RaisePlotsSelectionChangedEvent(Plots.AmpPlots, IsShowAmpPlots);
             }
         }
 
@@ -433,7 +433,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
                 this.m_isShowRawDerivativeCurve = value;
                 RaisePropertyChanged(() => IsShowRawDerivativeCurve);
-                RaisePlotsSelectionChangedEvent(Plots.DERIVATIVE, IsShowRawDerivativeCurve);
+                RaisePlotsSelectionChangedEvent(Plots.Melt_DerivativeCurve, IsShowRawDerivativeCurve);
             }
         }
 
@@ -454,7 +454,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
                 this.m_isShowDifferencePlots = value;
                 RaisePropertyChanged(() => IsShowDifferencePlots);
-                RaisePlotsSelectionChangedEvent(Plots.DIFFERENCE, IsShowDifferencePlots);
+                RaisePlotsSelectionChangedEvent(Plots.Melt_DifferencePlots, IsShowDifferencePlots);
             }
         }
 
@@ -475,7 +475,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
                 this.m_isShowStandardCurve = value;
                 RaisePropertyChanged(() => IsShowStandardCurve);
-                RaisePlotsSelectionChangedEvent(Plots.CT, IsShowStandardCurve);
+                RaisePlotsSelectionChangedEvent(Plots.StandardCurve, IsShowStandardCurve);
             }
         }
 
@@ -496,7 +496,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
                 this.m_isShowRelativeQuantityPlot = value;
                 RaisePropertyChanged(() => IsShowRelativeQuantityPlot);
-                RaisePlotsSelectionChangedEvent(Plots.RQ, IsShowRelativeQuantityPlot);
+                RaisePlotsSelectionChangedEvent(Plots.RelativeQuantity, IsShowRelativeQuantityPlot);
             }
         }
 
@@ -517,7 +517,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
                 this.m_isShowAlleleDeterminationPlot = value;
                 RaisePropertyChanged(() => IsShowAlleleDeterminationPlot);
-                RaisePlotsSelectionChangedEvent(Plots.AD, IsShowAlleleDeterminationPlot);
+                RaisePlotsSelectionChangedEvent(Plots.AlleleDetermination, IsShowAlleleDeterminationPlot);
             }
         }
 
@@ -538,7 +538,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
                 this.m_isShowPopulationDistribution = value;
                 RaisePropertyChanged(() => IsShowPopulationDistribution);
-                RaisePlotsSelectionChangedEvent(Plots.POP, IsShowPopulationDistribution);
+                RaisePlotsSelectionChangedEvent(Plots.PopulationDistribution, IsShowPopulationDistribution);
             }
         }
 
@@ -971,7 +971,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // ExperimentRunStopEvent
             m_experimentRunStopToken = m_eventAggregator.GetEvent<ExperimentRunStopEvent>().Subscribe((n) =>
             {
-                if (n.Value == PlateRunState.ABORTED || n.Value == PlateRunState.FAILED)
+                if (n.Value == PlateRunState.Aborted || n.Value == PlateRunState.Failure)
                 {
                     ResetAnalysisData();
                     // Update all the plots (Except MEA Summary Plots)
@@ -986,9 +986,9 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 if (m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis != null)
                 {
-                    if (m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.END_POINT))
+                    if (m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ScatterPlotAnalysisResult))
                     {
-                        m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.END_POINT].ComputeAnalysisResult();
+                        m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.ScatterPlotAnalysisResult].ComputeAnalysisResult();
                     }
                 }
             }, ThreadOption.UIThread, true, (n) => { return (n.Key == this.Key); });
@@ -1039,7 +1039,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             m_modeChangeToFloatingModeEventChangedToken = m_eventAggregator.GetEvent<ModeChangeToFloatingModeEventChanged>().Subscribe((n) =>
             {
-                ArrangeMode = PlotArrangementMode.FLOATING;
+                ArrangeMode = PlotArrangementMode.Mode_Manual_Default;
             }, ThreadOption.UIThread, true, (n) => { return (n.Key == this.Key); });
 
             // 
@@ -1133,27 +1133,27 @@ namespace Agilent.AriaMx.Module.Analysis
                 {
                     switch (item.Key)
                     {
-                        case Plots.AMP:
+                        case Plots.AmpPlots:
                             m_isShowAmpPlots = true;
                             RaisePropertyChanged(() => IsShowAmpPlots);
                             break;
-                        case Plots.AD:
+                        case Plots.AlleleDetermination:
                             m_isShowAlleleDeterminationPlot = true;
                             RaisePropertyChanged(() => IsShowAlleleDeterminationPlot);
                             break;
-                        case Plots.DERIVATIVE:
+                        case Plots.Melt_DerivativeCurve:
                             m_isShowRawDerivativeCurve = true;
                             RaisePropertyChanged(() => IsShowRawDerivativeCurve);
                             break;
-                        case Plots.DIFFERENCE:
+                        case Plots.Melt_DifferencePlots:
                             m_isShowDifferencePlots = true;
                             RaisePropertyChanged(() => IsShowDifferencePlots);
                             break;
-                        case Plots.RQ:
+                        case Plots.RelativeQuantity:
                             m_isShowRelativeQuantityPlot = true;
                             RaisePropertyChanged(() => IsShowRelativeQuantityPlot);
                             break;
-                        case Plots.CT:
+                        case Plots.StandardCurve:
                             m_isShowStandardCurve = true;
                             RaisePropertyChanged(() => IsShowStandardCurve);
                             break;
@@ -1166,27 +1166,27 @@ namespace Agilent.AriaMx.Module.Analysis
                 {
                     switch (item.Key)
                     {
-                        case Plots.AMP:
+                        case Plots.AmpPlots:
                             m_isShowAmpPlots = m_plotsVisibileStates[item.Key];
                             RaisePropertyChanged(() => IsShowAmpPlots);
                             break;
-                        case Plots.AD:
+                        case Plots.AlleleDetermination:
                             m_isShowAlleleDeterminationPlot = m_plotsVisibileStates[item.Key];
                             RaisePropertyChanged(() => IsShowAlleleDeterminationPlot);
                             break;
-                        case Plots.DERIVATIVE:
+                        case Plots.Melt_DerivativeCurve:
                             m_isShowRawDerivativeCurve = m_plotsVisibileStates[item.Key];
                             RaisePropertyChanged(() => IsShowRawDerivativeCurve);
                             break;
-                        case Plots.DIFFERENCE:
+                        case Plots.Melt_DifferencePlots:
                             m_isShowDifferencePlots = m_plotsVisibileStates[item.Key];
                             RaisePropertyChanged(() => IsShowDifferencePlots);
                             break;
-                        case Plots.RQ:
+                        case Plots.RelativeQuantity:
                             m_isShowRelativeQuantityPlot = m_plotsVisibileStates[item.Key];
                             RaisePropertyChanged(() => IsShowRelativeQuantityPlot);
                             break;
-                        case Plots.CT:
+                        case Plots.StandardCurve:
                             m_isShowStandardCurve = m_plotsVisibileStates[item.Key];
                             RaisePropertyChanged(() => IsShowStandardCurve);
                             break;
@@ -1393,7 +1393,7 @@ namespace Agilent.AriaMx.Module.Analysis
             m_noOfPlotExist = 0;
             m_visiblePlotList.Clear();
             m_plotsVisibileStates.Clear();
-            m_activePlots = Plots.NONE;
+            m_activePlots = Plots.None;
 
             IsAlleleDeterminationPlotVisible = false;
             IsAmpPlotsVisible = false;
@@ -1469,7 +1469,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // dereferenced here, before its null check.
             if ((analysisCriteria.AmpSegmentNumber == -1
                 && analysisCriteria.AmpSegmentElementNumber == -1)
-                || !thermalProfileProtocolModel.HasDataMarker(analysisCriteria.AmpSegmentNumber, analysisCriteria.AmpSegmentElementNumber, SegmentElement.PLATEAU))
+                || !thermalProfileProtocolModel.HasDataMarker(analysisCriteria.AmpSegmentNumber, analysisCriteria.AmpSegmentElementNumber, SegmentElement.Plateau))
             {
                 // Either DS is uninitialized or the persisted marker does not match any record in the thermal profile.
                 if (thermalProfileProtocolModel != null)
@@ -1478,17 +1478,17 @@ namespace Agilent.AriaMx.Module.Analysis
                     {
                         IThermalProfileProtocolSegment tpSegment = thermalProfileProtocolModel.GetSegment(i);
                         // Get the first Plateau as the amp data marker.
-                        if (tpSegment.SegmentType == SegmentType.USER)
+                        if (tpSegment.SegmentType == SegmentType.Amplification)
                         {
                             for (int j = 0; j < tpSegment.IntervalCount; j++)
                             {// Because PreMelt Plateau is separated into 2 records(highend and lowend), so the index should be "j/2"
                                 IThermalProfileProtocolPlateau tpPlateau = tpSegment[j] as IThermalProfileProtocolPlateau;
-                                if (tpPlateau != null && (tpPlateau.CollectionType != CollectionType.NONE))
+                                if (tpPlateau != null && (tpPlateau.CollectionType != CollectionType.None))
                                 {
                                     // Interval indexes count PreMelt plateaus twice, once for the
                                     // high end and once for the low end. So j / 2 maps to the
                                     // element number. For example, j = 3 gives element 1.
-                                    analysisCriteria.SetSegmentData(i, j / 2, SegmentElement.PLATEAU);
+                                    analysisCriteria.SetSegmentData(i, j / 2, SegmentElement.Plateau);
                                     return;
                                 }
                             }
@@ -1503,8 +1503,8 @@ namespace Agilent.AriaMx.Module.Analysis
                 && analysisCriteria.MeltSegmentElementNumber == -1)
             {
                 // Either DS is uninitialized or the persisted marker does not match any record in the thermal profile.
-                PlateRunScreenSetModel.ThermalProfileSetupScreenModel.ThermalProfileProtocol.GetDefaultMeltSegmentElement(ref segNo, ref intervalNo);
-                analysisCriteria.SetMeltSegmentData(segNo, intervalNo, SegmentElement.DYNAMIC);
+                PlateRunScreenSetModel.ThermalProfileSetupScreenModel.ThermalProfileProtocol.GetDefaultMeltSegmentElement(out segNo, out intervalNo);
+                analysisCriteria.SetMeltSegmentData(segNo, intervalNo, SegmentElement.Ramp);
             }
         }
 
@@ -1527,16 +1527,16 @@ namespace Agilent.AriaMx.Module.Analysis
             // Disable/Enable PlotVisibility depending on each experiment type
             switch (protocolType)
             {
-                case ProtocolType.ENDPOINT:
-                case ProtocolType.PENDING:
+                case ProtocolType.QPCRdsDNABindingDye:
+                case ProtocolType.QPCRFluorescentProbe:
                     //default
                     m_isEnableStandardCurve = true;
                     break;
-                case ProtocolType.ABSOLUTE:
+                case ProtocolType.ComparativeQuantitation:
                     m_isEnableStandardCurve = true;
                     m_isEnableRelativeQuantityPlot = true;
                     break;
-                case ProtocolType.HIGH_RESOLUTION_MELT:
+                case ProtocolType.HRM:
                     if (m_multiPlateRunScreenSetModel != null && !IsMultipleExperimentsType)
                     {
                         // HRM difference plots are offered only for a single experiment whose
@@ -1549,21 +1549,21 @@ namespace Agilent.AriaMx.Module.Analysis
                         m_isEnableDifferentPlot = false;
                     }
                     break;
-                case ProtocolType.MELT_CURVE:
+                case ProtocolType.AlleleDiscrimination:
                     m_isEnableStandardCurve = false;
                     m_isEnableAlleleDeterminationPlot = true;
                     break;
-                case ProtocolType.GENOTYPING:
+                case ProtocolType.AlleleDiscriminationFluorescenceProbe:
                     m_isEnableStandardCurve = false;
                     m_isEnableRawDerivativeCurve = false;
                     m_isEnableAlleleDeterminationPlot = true;
                     break;
-                case ProtocolType.QUANTITATION:
+                case ProtocolType.QuantitativePCR_Quick:
                     m_isEnableStandardCurve = true;
                     m_isEnableRawDerivativeCurve = false;
                     m_isEnablePopulationDistribution = true;
                     break;
-                case ProtocolType.CONVERTED_MEA_HRM_ONLY_TO_QPCR:
+                case ProtocolType.HRMCalibrationPlate:
                     m_isEnableAmpPlots = false;
                     m_isEnableStandardCurve = false;
                     m_isEnableDifferentPlot = true;
@@ -1573,7 +1573,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // This runs after the switch, so an experiment converted from SYBR to TaqMan with an
             // HRM segment gets the difference plot whatever its current type is.
             // m_multiPlateRunScreenSetModel[0] is used here without a null check.
-            if(originalProtocolType == ProtocolType.CONVERTED_FROM_SYBR_TO_TAQMAN_MD)
+            if(originalProtocolType == ProtocolType.AlleleDiscriminationGenotyping)
             {
                 if (m_multiPlateRunScreenSetModel[0].ThermalProfileSetupScreenModel.HasHRMSegmentInThermalProfile())
                 {
@@ -1592,10 +1592,10 @@ namespace Agilent.AriaMx.Module.Analysis
             if (hasAnalysisResult)
             {
                 analysisResults = m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults;
-                hasAMPData = analysisResults.ContainsKey(AnalysisResultType.RAW_AMPLIFICATION);
-                hasSCData = analysisResults.ContainsKey(AnalysisResultType.STANDARD_CURVE);
-                hasRawDerData = analysisResults.ContainsKey(AnalysisResultType.RAW_DERIVATIVE);
-                analysisResults.ContainsKey(AnalysisResultType.RAW_DIFFERENCE);
+                hasAMPData = analysisResults.ContainsKey(AnalysisResultType.WellAnalysisResult);
+                hasSCData = analysisResults.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult);
+                hasRawDerData = analysisResults.ContainsKey(AnalysisResultType.MeltCurveAnalysisResult);
+                analysisResults.ContainsKey(AnalysisResultType.DifferencePlotsResult);
             }
             
             // Now initially set the Visibility depending on both experiment type, and data state
@@ -1638,7 +1638,7 @@ namespace Agilent.AriaMx.Module.Analysis
             else
             {
                 // Probably check if plot has changed first, because it may be inactive from another source
-                m_activePlots = Plots.NONE;
+                m_activePlots = Plots.None;
             }
         }
 
@@ -1654,27 +1654,27 @@ namespace Agilent.AriaMx.Module.Analysis
                 && this.MultiPlateRunScreenSetModel.AnalysisModel != null
                 && this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis != null)
             {
-                if (this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RAW_AMPLIFICATION))
+                if (this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.WellAnalysisResult))
                 {
-                    this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RAW_AMPLIFICATION].ComputeAnalysisResult();
-                    this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RAW_AMPLIFICATION].ResetAnalysisResultData();
+                    this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.WellAnalysisResult].ComputeAnalysisResult();
+                    this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.WellAnalysisResult].ResetAnalysisResultData();
                 }
 
-                if (this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RAW_DERIVATIVE))
+                if (this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurveAnalysisResult))
                 {
-                    this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RAW_DERIVATIVE].ComputeAnalysisResult();
-                    this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RAW_DERIVATIVE].ResetAnalysisResultData();
+                    this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.MeltCurveAnalysisResult].ComputeAnalysisResult();
+                    this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.MeltCurveAnalysisResult].ResetAnalysisResultData();
                 }
 
-                if (this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.HISTOGRAM))
+                if (this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.DifferencePlotsResult))
                 {
                     if(this.MultiPlateRunScreenSetModel[0].AnalysisScreenModel.HRMCalibrationData == null ||
                         this.MultiPlateRunScreenSetModel[0].AnalysisScreenModel.HRMCalibrationData.IsEmptyHRMCalibrationData())
-                        this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.HISTOGRAM].ResetAnalysisResultData();
+                        this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.DifferencePlotsResult].ResetAnalysisResultData();
                     else
                     {
-                        this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.HISTOGRAM].ComputeAnalysisResult();
-                        this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.HISTOGRAM].ResetAnalysisResultData();
+                        this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.DifferencePlotsResult].ComputeAnalysisResult();
+                        this.MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.DifferencePlotsResult].ResetAnalysisResultData();
                     }
                 }
             }
@@ -1746,7 +1746,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 m_isEnableDifferentPlot = false;
             }
-            return m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.HISTOGRAM) && m_isEnableDifferentPlot;
+            return m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.DifferencePlotsResult) && m_isEnableDifferentPlot;
         }
 
         /// <summary>
@@ -1769,24 +1769,24 @@ namespace Agilent.AriaMx.Module.Analysis
             m_raisePlotChange = false;
             // Stays AMP unless a standard curve or derivative change occurs. When both change, the
             // derivative is chosen, because its block runs last.
-            Plots selectedPlots = Plots.AMP;
+            Plots selectedPlots = Plots.AmpPlots;
 
             IDictionary<AnalysisResultType, IAnalysisResult> analysisResult = m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults;
-            if (this.IsStandardCurveVisible != analysisResult.ContainsKey(AnalysisResultType.STANDARD_CURVE))
+            if (this.IsStandardCurveVisible != analysisResult.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult))
             {
-                this.IsStandardCurveVisible = analysisResult.ContainsKey(AnalysisResultType.STANDARD_CURVE);
+                this.IsStandardCurveVisible = analysisResult.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult);
                 this.IsShowStandardCurve = this.IsStandardCurveVisible;
                 isRefresh = true;
-                selectedPlots = Plots.CT;
+                selectedPlots = Plots.StandardCurve;
                 isRawStandardCurveType = this.IsStandardCurveVisible;
             }
 
-            if (this.IsRawDerivativeCurveVisible != analysisResult.ContainsKey(AnalysisResultType.RAW_DERIVATIVE))
+            if (this.IsRawDerivativeCurveVisible != analysisResult.ContainsKey(AnalysisResultType.MeltCurveAnalysisResult))
             {
-                this.IsRawDerivativeCurveVisible = analysisResult.ContainsKey(AnalysisResultType.RAW_DERIVATIVE);
+                this.IsRawDerivativeCurveVisible = analysisResult.ContainsKey(AnalysisResultType.MeltCurveAnalysisResult);
                 this.IsDifferencePlotVisible = CheckDifferencePlotAvailability();
                 isRefresh = true;
-                selectedPlots = Plots.DERIVATIVE;
+                selectedPlots = Plots.Melt_DerivativeCurve;
                 isRawStandardCurveType = this.IsStandardCurveVisible;
             }
 
@@ -1794,10 +1794,10 @@ namespace Agilent.AriaMx.Module.Analysis
             // later in this method.
             foreach (IAnalysisResult value in analysisResult.Values)
             {
-                if (value.AnalysisType == AnalysisResultType.STANDARD_CURVE ||
-                    value.AnalysisType == AnalysisResultType.RAW_DERIVATIVE
-                    || value.AnalysisType == AnalysisResultType.RAW_DIFFERENCE ||
-                    value.AnalysisType == AnalysisResultType.RAW_AMPLIFICATION
+                if (value.AnalysisType == AnalysisResultType.StandardCurveAnalysisResult ||
+                    value.AnalysisType == AnalysisResultType.MeltCurveAnalysisResult
+                    || value.AnalysisType == AnalysisResultType.DifferencePlotsResult ||
+                    value.AnalysisType == AnalysisResultType.WellAnalysisResult
                     )
                 {
                     hasData = value.HasData;
@@ -1848,9 +1848,9 @@ namespace Agilent.AriaMx.Module.Analysis
                             }
                             else
                             {
-                                if ((m_plateRunScreenSetModel != null) && (m_plateRunScreenSetModel.CurrentProtocolType == ProtocolType.MELT_CURVE))
+                                if ((m_plateRunScreenSetModel != null) && (m_plateRunScreenSetModel.CurrentProtocolType == ProtocolType.AlleleDiscrimination))
                                 {
-                                    if (item != Plots.AD)
+                                    if (item != Plots.AlleleDetermination)
                                     {
                                         continue;
                                     }
@@ -1859,7 +1859,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                     break;
                                 }
 
-                                if (item == Plots.AMP)
+                                if (item == Plots.AmpPlots)
                                 {
                                     RaisePlotsSelectionChangedEvent(item, true);
                                     break;
@@ -1878,22 +1878,22 @@ namespace Agilent.AriaMx.Module.Analysis
                         var value = m_plotsVisibileStates.ElementAt(i).Value;
                         switch (key)
                         {
-                            case Plots.AMP:
+                            case Plots.AmpPlots:
                                 this.IsShowAmpPlots = value;
                                 break;
-                            case Plots.AD:
+                            case Plots.AlleleDetermination:
                                 this.IsShowAlleleDeterminationPlot = value;
                                 break;
-                            case Plots.DERIVATIVE:
+                            case Plots.Melt_DerivativeCurve:
                                 this.IsShowRawDerivativeCurve = value;
                                 break;
-                            case Plots.DIFFERENCE:
+                            case Plots.Melt_DifferencePlots:
                                 this.IsShowDifferencePlots = value;
                                 break;
-                            case Plots.RQ:
+                            case Plots.RelativeQuantity:
                                 this.IsShowRelativeQuantityPlot = value;
                                 break;
-                            case Plots.CT:
+                            case Plots.StandardCurve:
                                 this.IsShowStandardCurve = value;
                                 break;
                         }
@@ -1929,25 +1929,25 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             switch (data.SelectedPlots)
             {
-                case Plots.AMP:
+                case Plots.AmpPlots:
                     IsShowAmpPlots = data.IsEnabled;
                     break;
-                case Plots.DERIVATIVE:
+                case Plots.Melt_DerivativeCurve:
                     IsShowRawDerivativeCurve = data.IsEnabled;
                     break;
-                case Plots.DIFFERENCE:
+                case Plots.Melt_DifferencePlots:
                     IsShowDifferencePlots = data.IsEnabled;
                     break;
-                case Plots.RQ:
+                case Plots.RelativeQuantity:
                     IsShowRelativeQuantityPlot = data.IsEnabled;
                     break;
-                case Plots.CT:
+                case Plots.StandardCurve:
                     IsShowStandardCurve = data.IsEnabled;
                     break;
-                case Plots.AD:
+                case Plots.AlleleDetermination:
                     IsShowAlleleDeterminationPlot = data.IsEnabled;
                     break;
-                case Plots.POP:
+                case Plots.PopulationDistribution:
                     IsShowPopulationDistribution = data.IsEnabled;
                     break;
             }
@@ -2019,12 +2019,12 @@ namespace Agilent.AriaMx.Module.Analysis
             if (IsMultipleExperimentsType)
             {
                 m_plotsVisibileStates.Clear();
-                m_plotsVisibileStates.Add(Plots.AMP, false);
-                m_plotsVisibileStates.Add(Plots.CT, false);
-                m_plotsVisibileStates.Add(Plots.DERIVATIVE, false);
-                m_plotsVisibileStates.Add(Plots.DIFFERENCE, false);
-                m_plotsVisibileStates.Add(Plots.RQ, false);
-                m_plotsVisibileStates.Add(Plots.AD, false);
+                m_plotsVisibileStates.Add(Plots.AmpPlots, false);
+                m_plotsVisibileStates.Add(Plots.StandardCurve, false);
+                m_plotsVisibileStates.Add(Plots.Melt_DerivativeCurve, false);
+                m_plotsVisibileStates.Add(Plots.Melt_DifferencePlots, false);
+                m_plotsVisibileStates.Add(Plots.RelativeQuantity, false);
+                m_plotsVisibileStates.Add(Plots.AlleleDetermination, false);
             }
         }
 
@@ -2039,43 +2039,43 @@ namespace Agilent.AriaMx.Module.Analysis
             if (IsAmpPlotsVisible)
             {
                 IsShowAmpPlots = true;
-                m_visiblePlotList.Add(Plots.AMP);
+                m_visiblePlotList.Add(Plots.AmpPlots);
             }
 
             if (IsAlleleDeterminationPlotVisible)
             {
                 IsShowAlleleDeterminationPlot = true;
-                m_visiblePlotList.Add(Plots.AD);
+                m_visiblePlotList.Add(Plots.AlleleDetermination);
             }
 
             if (IsRelativeQuantityPlotVisible)
             {
                 IsShowRelativeQuantityPlot = true;
-                m_visiblePlotList.Add(Plots.RQ);
+                m_visiblePlotList.Add(Plots.RelativeQuantity);
             }
 
             if (IsStandardCurveVisible)
             {
                 IsShowStandardCurve = true;
-                m_visiblePlotList.Add(Plots.CT);
+                m_visiblePlotList.Add(Plots.StandardCurve);
             }
 
             if (IsRawDerivativeCurveVisible)
             {
                 IsShowRawDerivativeCurve = true;
-                m_visiblePlotList.Add(Plots.DERIVATIVE);
+                m_visiblePlotList.Add(Plots.Melt_DerivativeCurve);
             }
 
             if (IsDifferencePlotVisible)
             {
                 IsShowDifferencePlots = true;
-                m_visiblePlotList.Add(Plots.DIFFERENCE);
+                m_visiblePlotList.Add(Plots.Melt_DifferencePlots);
             }
 
             if (IsPopulationDistributionVisible)
             {
                 IsShowPopulationDistribution = true;
-                m_visiblePlotList.Add(Plots.POP);
+                m_visiblePlotList.Add(Plots.PopulationDistribution);
             }
 
             if (!IsMultipleExperimentMode && NoOfPlotExist != m_visiblePlotList.Count)
@@ -2102,25 +2102,25 @@ namespace Agilent.AriaMx.Module.Analysis
             switch (count)
             {
                 case 0:
-                    ArrangeMode = PlotArrangementMode.NONE;
+                    ArrangeMode = PlotArrangementMode.Mode0;
                     break;
                 case 1:
-                    ArrangeMode = PlotArrangementMode.ONE_PLOT_PER_GRID;
+                    ArrangeMode = PlotArrangementMode.Mode1;
                     break;
                 case 2:
-                    ArrangeMode = PlotArrangementMode.ONE_ROW_TWO_COLUMNS;
+                    ArrangeMode = PlotArrangementMode.Mode2_2;
                     break;
                 case 3:
-                    ArrangeMode = PlotArrangementMode.ONE_ROW_THREE_COLUMNS;
+                    ArrangeMode = PlotArrangementMode.Mode3_1;
                     break;
                 case 4:
-                    ArrangeMode = PlotArrangementMode.TWO_ROWS_TWO_COLUMNS;
+                    ArrangeMode = PlotArrangementMode.Mode4_1;
                     break;
                 case 5:
-                    ArrangeMode = IsMultipleExperimentMode ? PlotArrangementMode.TWO_ROWS_TWO_COLUMNS : PlotArrangementMode.SUMMARIZED;
+                    ArrangeMode = IsMultipleExperimentMode ? PlotArrangementMode.Mode4_1 : PlotArrangementMode.Mode5_1;
                     break;
                 default:
-                    ArrangeMode = PlotArrangementMode.TWO_ROWS_TWO_COLUMNS;
+                    ArrangeMode = PlotArrangementMode.Mode4_1;
                     break;
             }
         }
@@ -2129,31 +2129,31 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             switch (messageData.PlotType)
             {
-                case Plots.AMP:
+                case Plots.AmpPlots:
                     IsShowWarningAmpPlots = messageData.HasError;
                     WarningMessageAmpPlots = messageData.ErrorMessage;
                     break;
-                case Plots.DERIVATIVE:
+                case Plots.Melt_DerivativeCurve:
                     IsShowWarningRawDerivativeCurve = messageData.HasError;
                     WarningMessageRawDerivativeCurve = messageData.ErrorMessage;
                     break;
-                case Plots.DIFFERENCE:
+                case Plots.Melt_DifferencePlots:
                     IsShowWarningDifferencePlots = messageData.HasError;
                     WarningMessageDifferencePlots = messageData.ErrorMessage;
                     break;
-                case Plots.RQ:
+                case Plots.RelativeQuantity:
                     IsShowWarningRelativeQuantityPlot = messageData.HasError;
                     WarningMessageRelativeQuantityPlot = messageData.ErrorMessage;
                     break;
-                case Plots.CT:
+                case Plots.StandardCurve:
                     IsShowWarningStandardCurve = messageData.HasError;
                     WarningMessageStandardCurve = messageData.ErrorMessage;
                     break;
-                case Plots.AD:
+                case Plots.AlleleDetermination:
                     IsShowWarningAlleleDeterminationPlot = messageData.HasError;
                     WarningMessageAlleleDeterminationPlot = messageData.ErrorMessage;
                     break;
-                case Plots.POP:
+                case Plots.PopulationDistribution:
                     IsShowWarningPopulationDistribution = messageData.HasError;
                     WarningMessagePopulationDistribution = messageData.ErrorMessage;
                     break;
@@ -2167,7 +2167,7 @@ namespace Agilent.AriaMx.Module.Analysis
         /// </summary>
         private void UpdateExperimentType()
         {
-            if (PlateRunScreenSetModel.OriginalProtocolType != ProtocolType.CONVERTED_FROM_SYBR_TO_TAQMAN_MD)
+            if (PlateRunScreenSetModel.OriginalProtocolType != ProtocolType.AlleleDiscriminationGenotyping)
             {
                 return;
             }

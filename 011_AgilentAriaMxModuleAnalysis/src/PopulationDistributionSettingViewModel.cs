@@ -137,7 +137,7 @@ namespace Agilent.AriaMx.Module.Analysis
             base.PostUpdateForNewMultiPlateRunScreenSetModel();
             // QstarT protocols start locked; for other protocols the lock state is left as it was,
             // not cleared.
-            if (PlateRunScreenSetModel != null && PlateRunScreenSetModel.CurrentProtocolType == Configuration.ProtocolType.QstarT)
+            if (PlateRunScreenSetModel != null && PlateRunScreenSetModel.CurrentProtocolType == Configuration.ProtocolType.QuantitativePCR_Quick)
             {
                 IsLocked = true;
             }

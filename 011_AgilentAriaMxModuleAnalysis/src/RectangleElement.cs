@@ -17,12 +17,6 @@ namespace Agilent.AriaMx.Module.Analysis
     /// </summary>
     public class RectangleElement : Control
     {
-        /// <summary>
-        /// Each value before None is an index into m_hotSpots, so this order must match the order
-        /// the strips are filled in OnRender. None lies past the last index and means no handle.
-        /// </summary>
-        private enum HotSpot { TopLeft1 = 0, TopLeft2, Top, TopRight1, TopRight2, Right, BottomRight1, BottomRight2, Bottom, BottomLeft1, BottomLeft2, Left, None };
-
         public delegate void RectangleSizeChangedEventHandler(object sender, RectangleSizeChangedEventArgs e);
 
         /// <summary>
@@ -176,29 +170,29 @@ namespace Agilent.AriaMx.Module.Analysis
             Rect rect = new Rect(RenderSize);
 
             //top left 1
-            m_hotSpots[0] = new Rect(new Point(-size / 2, size / 2), new Size(Math.Max(size, 0), Math.Max(sizelen * size, 0)));
+            m_hotSpots[0] = new Rect(new Point(-size / 2, size / 2), new Size(System.Math.Max(size, 0), System.Math.Max(sizelen * size, 0)));
             //top left 2
-            m_hotSpots[1] = new Rect(new Point(-size / 2, -size / 2), new Size(Math.Max(sizelen * size, 0), Math.Max(size, 0)));
+            m_hotSpots[1] = new Rect(new Point(-size / 2, -size / 2), new Size(System.Math.Max(sizelen * size, 0), System.Math.Max(size, 0)));
             //topleft - top
-            m_hotSpots[2] = new Rect(new Point(size * (sizelen - 0.5), -size / 2), new Size(Math.Max(rect.Width - 2 * (size * (sizelen - 0.5)), 0), Math.Max(size, 0)));
+            m_hotSpots[2] = new Rect(new Point(size * (sizelen - 0.5), -size / 2), new Size(System.Math.Max(rect.Width - 2 * (size * (sizelen - 0.5)), 0), System.Math.Max(size, 0)));
             //TopRight2
-            m_hotSpots[3] = new Rect(new Point(rect.Width - size * (sizelen - 0.5), -size / 2), new Size(Math.Max(sizelen * size, 0), Math.Max(size, 0)));
+            m_hotSpots[3] = new Rect(new Point(rect.Width - size * (sizelen - 0.5), -size / 2), new Size(System.Math.Max(sizelen * size, 0), System.Math.Max(size, 0)));
             //TopRight1
-            m_hotSpots[4] = new Rect(new Point(rect.Width - size / 2, size / 2), new Size(Math.Max(size, 0), Math.Max(sizelen * size, 0)));
+            m_hotSpots[4] = new Rect(new Point(rect.Width - size / 2, size / 2), new Size(System.Math.Max(size, 0), System.Math.Max(sizelen * size, 0)));
             //top-right to bottom-right --right
-            m_hotSpots[5] = new Rect(new Point(rect.Width - size / 2, size * (sizelen + 0.5)), new Size(Math.Max(size, 0), Math.Max(rect.Height - 2 * (size * (sizelen + 0.5)), 0)));
+            m_hotSpots[5] = new Rect(new Point(rect.Width - size / 2, size * (sizelen + 0.5)), new Size(System.Math.Max(size, 0), System.Math.Max(rect.Height - 2 * (size * (sizelen + 0.5)), 0)));
             //BottomRight1
-            m_hotSpots[6] = new Rect(new Point(rect.Width - size / 2, rect.Height - size * (sizelen + 0.5)), new Size(Math.Max(size, 0), Math.Max(sizelen * size, 0)));
+            m_hotSpots[6] = new Rect(new Point(rect.Width - size / 2, rect.Height - size * (sizelen + 0.5)), new Size(System.Math.Max(size, 0), System.Math.Max(sizelen * size, 0)));
             //BottomRight2
-            m_hotSpots[7] = new Rect(new Point(rect.Width - size * (sizelen - 0.5), rect.Height - size / 2), new Size(Math.Max(sizelen * size, 0), Math.Max(size, 0)));
+            m_hotSpots[7] = new Rect(new Point(rect.Width - size * (sizelen - 0.5), rect.Height - size / 2), new Size(System.Math.Max(sizelen * size, 0), System.Math.Max(size, 0)));
             //bottom middle
-            m_hotSpots[8] = new Rect(new Point(size * (sizelen - 0.5), rect.Height - size / 2), new Size(Math.Max(rect.Width - 2 * (size * (sizelen - 0.5)), 0), Math.Max(size, 0)));
+            m_hotSpots[8] = new Rect(new Point(size * (sizelen - 0.5), rect.Height - size / 2), new Size(System.Math.Max(rect.Width - 2 * (size * (sizelen - 0.5)), 0), System.Math.Max(size, 0)));
             //BottomLeft2
-            m_hotSpots[9] = new Rect(new Point(-size / 2, rect.Height - size / 2), new Size(Math.Max(sizelen * size, 0), Math.Max(size, 0)));
+            m_hotSpots[9] = new Rect(new Point(-size / 2, rect.Height - size / 2), new Size(System.Math.Max(sizelen * size, 0), System.Math.Max(size, 0)));
             //BottomLeft1
-            m_hotSpots[10] = new Rect(new Point(-size / 2, rect.Height - size * (sizelen + 0.5)), new Size(Math.Max(size, 0), Math.Max(sizelen * size, 0)));
+            m_hotSpots[10] = new Rect(new Point(-size / 2, rect.Height - size * (sizelen + 0.5)), new Size(System.Math.Max(size, 0), System.Math.Max(sizelen * size, 0)));
             //top-left to bottom-left --left
-            m_hotSpots[11] = new Rect(new Point(-size / 2, size * (sizelen + 0.5)), new Size(Math.Max(size, 0), Math.Max(rect.Height - 2 * (size * (sizelen + 0.5)), 0)));
+            m_hotSpots[11] = new Rect(new Point(-size / 2, size * (sizelen + 0.5)), new Size(System.Math.Max(size, 0), System.Math.Max(rect.Height - 2 * (size * (sizelen + 0.5)), 0)));
 
 
             for (int i = 0; i < m_hotSpots.Length; i++)

@@ -167,7 +167,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 // gives width 50. When right is not greater than left, the width is left unset.
                 if (plotRight > ModifierSurface.ActualWidth && ModifierSurface.ActualWidth > plotLeft)
                 {
-                    rectangleControl.Width = Math.Abs(ModifierSurface.ActualWidth - plotLeft);
+                    rectangleControl.Width = System.Math.Abs(ModifierSurface.ActualWidth - plotLeft);
                 }
                 else if (plotRight > plotLeft)
                 {
@@ -175,11 +175,11 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
                 if (plotBottom > ModifierSurface.ActualHeight && ModifierSurface.ActualHeight > plotTop)
                 {
-                    rectangleControl.Height = Math.Abs(ModifierSurface.ActualHeight - plotTop);
+                    rectangleControl.Height = System.Math.Abs(ModifierSurface.ActualHeight - plotTop);
                 }
                 else if (plotBottom > plotTop)
                 {
-                    rectangleControl.Height = Math.Abs(plotBottom - plotTop);
+                    rectangleControl.Height = System.Math.Abs(plotBottom - plotTop);
                 }
 
                 rectangleControl.RectangleSizeChanged += RectangleControl_RectangleSizeChanged;

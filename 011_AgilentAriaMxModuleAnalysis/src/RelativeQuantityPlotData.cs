@@ -1,7 +1,6 @@
 using System;
 using Agilent.AriaMx.Infrastructure;
 using System.ComponentModel;
-using Agilent.AriaMx.Model.Generic;
 using Agilent.AriaMx.Model.Analysis.Results;
 using Agilent.AriaMx.Model.Analysis;
 using Agilent.AriaMx.Module.Analysis.Models;
@@ -153,6 +152,11 @@ namespace Agilent.AriaMx.Module.Analysis{
         /// </summary>
         [CustomListView(-1, "Quantity")]
         public double DRValue { get; set; }
+
+        /// <summary>
+        /// A relative quantity row carries no Ct of its own; the value stays 0.
+        /// </summary>
+        public double CTValue { get; private set; }
 
         [CustomListView(-1, "Quantity")]
         public double DRnValue { get; set; }

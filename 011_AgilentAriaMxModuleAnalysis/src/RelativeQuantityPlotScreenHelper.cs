@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Agilent.AriaMx.Configuration;
-using Agilent.AriaMx.Generic;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.ModelNew.Generic.GeneralNew;
 using Agilent.AriaMx.ModelNew.Generic.Plate;
@@ -79,7 +78,7 @@ namespace Agilent.AriaMx.Module.Analysis
         public RelativeQuantityPlotScreenHelper(int plateIndex, MultiPlateRunScreenSetModel multiPlateRunScreenSetModel)
         {
             multiPlateModel = multiPlateRunScreenSetModel;
-            analysisMode = AnalysisMode.Plate;
+            analysisMode = AnalysisMode.Data;
             currentPlateIndex = plateIndex;
 
             Initialize();
@@ -136,14 +135,14 @@ namespace Agilent.AriaMx.Module.Analysis
 
             IDictionary<AnalysisResultType, IAnalysisResult> analysisResults = multiPlateModel.AnalysisModel.PlateAnalysis.AnalysisResults;
 
-            if (analysisResults != null && analysisResults.ContainsKey(AnalysisResultType.RelativeQuantity))
+            if (analysisResults != null && analysisResults.ContainsKey(AnalysisResultType.RelativeQuantityAnalysisResult))
             {
-                relativeQuantityAnalysisResult = analysisResults[AnalysisResultType.RelativeQuantity] as RelativeQuantityAnalysisResult;
+                relativeQuantityAnalysisResult = analysisResults[AnalysisResultType.RelativeQuantityAnalysisResult] as RelativeQuantityAnalysisResult;
                 relativeQuantityAnalysisResult.AnalysisResultChanged += new EventHandler<AnalysisResultEventArgs>(relativeQuantityResult_AnalysisResultChanged);
             }
-            if (analysisResults != null && analysisResults.ContainsKey(AnalysisResultType.ErrorBars))
+            if (analysisResults != null && analysisResults.ContainsKey(AnalysisResultType.ErrorBarsAnalysisResult))
             {
-                errorBarsAnalysisResult = analysisResults[AnalysisResultType.ErrorBars] as ErrorBarsAnalysisResult;
+                errorBarsAnalysisResult = analysisResults[AnalysisResultType.ErrorBarsAnalysisResult] as ErrorBarsAnalysisResult;
             }
             InitializePlotsData();
             collectionView = System.Windows.Data.CollectionViewSource.GetDefaultView(plotDataSet);
@@ -157,12 +156,12 @@ namespace Agilent.AriaMx.Module.Analysis
             rqDatasetList = new List<PlateDataSet<RQData>>();
             switch (analysisMode)
             {
-                case AnalysisMode.Plate:
+                case AnalysisMode.Data:
                     if (relativeQuantityAnalysisResult.RelativeQuantityResults.ContainsKey(termSettings.ThresholdTerm) && relativeQuantityAnalysisResult.RelativeQuantityResults[termSettings.ThresholdTerm].Count > 0)
                     {
-                        if (relativeQuantityAnalysisResult.RelativeQuantityResults[termSettings.ThresholdTerm].ContainsKey(ResultType.Uncategorized))
+                        if (relativeQuantityAnalysisResult.RelativeQuantityResults[termSettings.ThresholdTerm].ContainsKey(ResultType.RQC))
                         {
-                            PlateDataSet<RQData> rqDataset = relativeQuantityAnalysisResult.RelativeQuantityResults[termSettings.ThresholdTerm][ResultType.Uncategorized];
+                            PlateDataSet<RQData> rqDataset = relativeQuantityAnalysisResult.RelativeQuantityResults[termSettings.ThresholdTerm][ResultType.RQC];
                             rqDatasetList.Add(rqDataset);
                         }
                     }
@@ -170,10 +169,10 @@ namespace Agilent.AriaMx.Module.Analysis
                 case AnalysisMode.Target:
                     if (relativeQuantityAnalysisResult.RelativeQuantityResultsForDye.ContainsKey(termSettings.ThresholdTerm) && relativeQuantityAnalysisResult.RelativeQuantityResultsForDye[termSettings.ThresholdTerm].Count > 0)
                     {
-                        if (relativeQuantityAnalysisResult.RelativeQuantityResultsForDye[termSettings.ThresholdTerm].ContainsKey(ResultType.Uncategorized) &&
-                            relativeQuantityAnalysisResult.RelativeQuantityResultsForDye[termSettings.ThresholdTerm][ResultType.Uncategorized].ContainsKey(currentTargetName))
+                        if (relativeQuantityAnalysisResult.RelativeQuantityResultsForDye[termSettings.ThresholdTerm].ContainsKey(ResultType.RQC) &&
+                            relativeQuantityAnalysisResult.RelativeQuantityResultsForDye[termSettings.ThresholdTerm][ResultType.RQC].ContainsKey(currentTargetName))
                         {
-                            PlateDataSet<RQData> rqDataset = relativeQuantityAnalysisResult.RelativeQuantityResultsForDye[termSettings.ThresholdTerm][ResultType.Uncategorized][currentTargetName];
+                            PlateDataSet<RQData> rqDataset = relativeQuantityAnalysisResult.RelativeQuantityResultsForDye[termSettings.ThresholdTerm][ResultType.RQC][currentTargetName];
                             rqDatasetList.Add(rqDataset);
                         }
                     }
@@ -181,14 +180,14 @@ namespace Agilent.AriaMx.Module.Analysis
                 case AnalysisMode.Experiment:
                     if (relativeQuantityAnalysisResult.RelativeQuantityResultsForDye.ContainsKey(termSettings.ThresholdTerm) && relativeQuantityAnalysisResult.RelativeQuantityResultsForDye[termSettings.ThresholdTerm].Count > 0)
                     {
-                        if (relativeQuantityAnalysisResult.RelativeQuantityResultsForDye[termSettings.ThresholdTerm].ContainsKey(ResultType.Uncategorized))
+                        if (relativeQuantityAnalysisResult.RelativeQuantityResultsForDye[termSettings.ThresholdTerm].ContainsKey(ResultType.RQC))
                         {
                             // The keys are copied to a list before the loop, so the loop does not
                             // walk the live key collection.
-                            List<string> keys = relativeQuantityAnalysisResult.RelativeQuantityResultsForDye[termSettings.ThresholdTerm][ResultType.Uncategorized].Keys.ToList();
+                            List<string> keys = relativeQuantityAnalysisResult.RelativeQuantityResultsForDye[termSettings.ThresholdTerm][ResultType.RQC].Keys.ToList();
                             foreach (string key in keys)
                             {
-                                PlateDataSet<RQData> rqDataset = relativeQuantityAnalysisResult.RelativeQuantityResultsForDye[termSettings.ThresholdTerm][ResultType.Uncategorized][key];
+                                PlateDataSet<RQData> rqDataset = relativeQuantityAnalysisResult.RelativeQuantityResultsForDye[termSettings.ThresholdTerm][ResultType.RQC][key];
                                 rqDatasetList.Add(rqDataset);
                             }
                         }
@@ -205,7 +204,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
                 // In Plate mode only the current plate is scanned. The other modes scan every
                 // plate.
-                if (analysisMode != AnalysisMode.Plate || plateIndex == currentPlateIndex)
+                if (analysisMode != AnalysisMode.Data || plateIndex == currentPlateIndex)
                 {
                     // select the ProtocolModel
                     protocolModel = multiPlateModel[plateIndex].PlateSetupScreenModel.PlateProtocol as IPlateProtocolModel;
@@ -249,7 +248,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                         double rqc = rqData.RQC;
 
                                         //Axis changed, but properties were not changed.
-                                        if (termSettings.ThresholdTerm == AnalysisTerm.CW)
+                                        if (termSettings.ThresholdTerm == AnalysisTerm.dR)
                                         {
                                             toAdd.DRValue = rqc;
                                         }

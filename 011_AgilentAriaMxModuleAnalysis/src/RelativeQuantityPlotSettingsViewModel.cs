@@ -248,7 +248,7 @@ namespace Agilent.AriaMx.Module.Analysis
         {
           if (AuditTrailService != null && !m_ignoreAuditTrail)
           {
-            AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.SettingsModel, AuditProperty.ApplyFoldChange, m_isFoldChange, TwoStateMode.Disable));
+            AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.SettingsModel, AuditProperty.ApplyFoldChange, m_isFoldChange, TwoStateMode.EnabledDisabled));
           }
         }
         RaisePropertyChanged(() => IsFoldChange);
@@ -317,7 +317,7 @@ namespace Agilent.AriaMx.Module.Analysis
         {
           if (AuditTrailService != null && !m_ignoreAuditTrail)
           {
-            AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.SettingsModel, AuditProperty.ErrorBar, m_isApplyErrorBar, TwoStateMode.Enable));
+            AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.SettingsModel, AuditProperty.ErrorBar, m_isApplyErrorBar, TwoStateMode.EnabledDisabled));
           }
         }
         RaisePropertyChanged(() => IsApplyErrorBar);
@@ -405,7 +405,7 @@ namespace Agilent.AriaMx.Module.Analysis
         // The confirmation is only asked when moving to ΔΔCt while some efficiency is not exactly
         // 1.0, and not during programmatic changes (m_suppressMessageBox). If the user cancels or
         // closes the box (false or null), the mode is left unchanged and no audit entry is made.
-        if (value == RQAnalysisMode.DeltaDeltaCt && IsAllEfficiencies100Percent() == false && ShowMessageBoxFunc != null && m_suppressMessageBox == false)
+        if (value == RQAnalysisMode.Livak && IsAllEfficiencies100Percent() == false && ShowMessageBoxFunc != null && m_suppressMessageBox == false)
         {
           var state = ShowMessageBoxFunc.Invoke(LocalizationManager.GetLocalizedString("PfafflToLivakWarning"));
 
@@ -419,7 +419,7 @@ namespace Agilent.AriaMx.Module.Analysis
         {
           if (AuditTrailService != null && !m_ignoreAuditTrail)
           {
-            AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.SettingsModel, AuditPropertyType.RQAnalysisMode, m_RQAnalysisMode.ToString(), value.ToString()));
+            AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.SettingsModel, AuditPropertyType.RQMode, m_RQAnalysisMode.ToString(), value.ToString()));
           }
         }
         m_RQAnalysisMode = value;
@@ -428,9 +428,9 @@ namespace Agilent.AriaMx.Module.Analysis
         // Efficiencies are editable only in Livak or Pfaffl, and only while standard-curve
         // efficiencies are not being applied. The setter also forces false outside RQ analysis
         // mode.
-        IsEfficienciesEditable = value != RQAnalysisMode.DeltaDeltaCt && !m_isApplyStdCurveEfficienciesToCQResult;
-        IsDeltaDeltaCtSelected = value == RQAnalysisMode.DeltaDeltaCt;
-        if (value == RQAnalysisMode.DeltaDeltaCt)
+        IsEfficienciesEditable = value != RQAnalysisMode.Livak && !m_isApplyStdCurveEfficienciesToCQResult;
+        IsDeltaDeltaCtSelected = value == RQAnalysisMode.Livak;
+        if (value == RQAnalysisMode.Livak)
         {
           // ΔΔCt cannot use standard-curve efficiencies. Disabling the option also clears it (see
           // the IsApplyStdCurveEfficienciesToCQResultEnabled setter), and the other settings area
@@ -442,7 +442,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
         // The enabled state is only re-evaluated for Livak. In Pfaffl it keeps whatever state it
         // had before.
-        if (value == RQAnalysisMode.Livak && AnalysisMode == AnalysisMode.RelativeQuantification)
+        if (value == RQAnalysisMode.Livak && AnalysisMode == AnalysisMode.Experiment)
         {
           UpdateApplyStdCurveEfficienciesToCQResultEnabledState(false);
         }
@@ -461,9 +461,9 @@ namespace Agilent.AriaMx.Module.Analysis
         // reads the mode from there.
         if (m_multiPlateRunScreenSetModel != null && m_multiPlateRunScreenSetModel.AnalysisModel != null && m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis != null)
         {
-          if (m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults != null && m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantity))
+          if (m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults != null && m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantityAnalysisResult))
           {
-            var rqAnalysisResult = m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantity] as RelativeQuantityAnalysisResult;
+            var rqAnalysisResult = m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantityAnalysisResult] as RelativeQuantityAnalysisResult;
             if (rqAnalysisResult != null)
               rqAnalysisResult.ComputeAnalysisResult();
           }
@@ -493,7 +493,7 @@ namespace Agilent.AriaMx.Module.Analysis
           // MEA mode can't editable, due to the efficiency grid shows all dye efficiency from all plates and experiments, 
           // and need to be synchronized to all experimental grid and plate grids, the modification of which would be too much 
           // to be implemented in current stage.
-          if (AnalysisMode != AnalysisMode.RelativeQuantification)
+          if (AnalysisMode != AnalysisMode.Experiment)
             value = false;
 
           m_isEfficienciesEditable = value;
@@ -563,7 +563,7 @@ namespace Agilent.AriaMx.Module.Analysis
         {
           if (AuditTrailService != null && !m_ignoreAuditTrail)
           {
-            AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.SettingsModel, AuditProperty.ApplyStdCurveEfficiencyToCQResult, m_isApplyStdCurveEfficienciesToCQResult, TwoStateMode.Standard));
+            AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.SettingsModel, AuditProperty.ApplyStdCurveEfficienciesToCQResults, m_isApplyStdCurveEfficienciesToCQResult, TwoStateMode.Standard));
           }
         }
         // The flag is stored on every plate; AssignStandardCurveAnalysisDataToEfficiencies reads
@@ -608,7 +608,7 @@ namespace Agilent.AriaMx.Module.Analysis
           return;
 
         // Outside RQ analysis mode the option is always disabled, whatever value is requested.
-        if (AnalysisMode != AnalysisMode.RelativeQuantification)
+        if (AnalysisMode != AnalysisMode.Experiment)
           value = false;
 
         m_isApplyStdCurveEfficienciesToCQResultEnabled = value;
@@ -657,28 +657,28 @@ namespace Agilent.AriaMx.Module.Analysis
     protected override void AnalysisModeChanged(bool publishAnalysisModeChangedEvent)
     {
       // Experiment configuration can only be edited in RQ analysis mode.
-      IsExperimentConfigurationEnabled = AnalysisMode == AnalysisMode.RelativeQuantification ? true : false;
+      IsExperimentConfigurationEnabled = AnalysisMode == AnalysisMode.Experiment ? true : false;
 
       m_eventAggregator.GetEvent<PlotErrorMessageDataChangedEvent>().Publish(new KeyValuePair<string, PlotsErrorMessageData>(Key, new PlotsErrorMessageData()
       {
-        PlotType = Plots.RelativeQuantification,
+        PlotType = Plots.RelativeQuantity,
         HasError = false,
       }));
 
       if (publishAnalysisModeChangedEvent)
       {
-        m_eventAggregator.GetEvent<AnalysisModeChangedEvent>().Publish(new KeyValuePair<string, Tuple<Plots, AnalysisMode>>(Key, Tuple.Create(Plots.RelativeQuantification, this.AnalysisMode)));
+        m_eventAggregator.GetEvent<AnalysisModeChangedEvent>().Publish(new KeyValuePair<string, Tuple<Plots, AnalysisMode>>(Key, Tuple.Create(Plots.RelativeQuantity, this.AnalysisMode)));
       }
 
       // Outside RQ mode efficiencies are never editable. Inside it, the same rule as in the
       // RQAnalysisMode setter applies.
-      if (AnalysisMode != AnalysisMode.RelativeQuantification)
+      if (AnalysisMode != AnalysisMode.Experiment)
       {
         IsEfficienciesEditable = false;
       }
       else
       {
-        IsEfficienciesEditable = RQAnalysisMode != RQAnalysisMode.DeltaDeltaCt && !m_isApplyStdCurveEfficienciesToCQResult;
+        IsEfficienciesEditable = RQAnalysisMode != RQAnalysisMode.Livak && !m_isApplyStdCurveEfficienciesToCQResult;
       }
     }
 
@@ -770,7 +770,7 @@ namespace Agilent.AriaMx.Module.Analysis
       // In ΔΔCt mode the shown efficiencies were forced to 1.0, so the saved real values go back
       // into the current plate's efficiency objects before the plate is switched. Otherwise 1.0
       // would stay stored on the plate that is being left.
-      if (RQAnalysisMode == RQAnalysisMode.DeltaDeltaCt)
+      if (RQAnalysisMode == RQAnalysisMode.Livak)
       {
         for (int i = 0; i < AmplificationEfficiencies.Count; ++i)
         {
@@ -889,7 +889,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
       m_activePlotsChangedToken = m_eventAggregator.GetEvent<ActivePlotsChangedEvent>().Subscribe(
         ActivePlotsChanged,
-        ThreadOption.UIThread, true, data => data.Key == Key && IsMultipleExperimentsType && data.Value.Item2 == Plots.RelativeQuantification);
+        ThreadOption.UIThread, true, data => data.Key == Key && IsMultipleExperimentsType && data.Value.Item2 == Plots.RelativeQuantity);
     }
 
     /// <summary>
@@ -967,7 +967,7 @@ namespace Agilent.AriaMx.Module.Analysis
       // Only RQ protocol runs that have plate analysis are set up. Otherwise no handlers are
       // attached and RelativeQuantitySettingData stays as it was.
       if (PlateRunScreenSetModel == null ||
-          PlateRunScreenSetModel.CurrentProtocolType != ProtocolType.RelativeQuantification ||
+          PlateRunScreenSetModel.CurrentProtocolType != ProtocolType.ComparativeQuantitation ||
           MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis == null)
         return;
 
@@ -992,14 +992,14 @@ namespace Agilent.AriaMx.Module.Analysis
       {
         PlateIndex = 0;
       }
-      if (MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantity))
+      if (MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantityAnalysisResult))
       {
-        MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantity].AnalysisResultChanged += RelativeQuantity_AnalysisResultChanged;
+        MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantityAnalysisResult].AnalysisResultChanged += RelativeQuantity_AnalysisResultChanged;
       }
 
-      if (MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Threshold))
+      if (MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ThresholdAnalysisResult))
       {
-        var thresholdResult = (ThresholdAnalysisResult)MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.Threshold];
+        var thresholdResult = (ThresholdAnalysisResult)MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult];
         thresholdResult.DyeEfficienciesChanged += ThresholdAnalysisResult_DyeEfficienciesChanged;
       }
 
@@ -1159,9 +1159,9 @@ namespace Agilent.AriaMx.Module.Analysis
     {
       if (m_multiPlateRunScreenSetModel != null && m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis != null)
       {
-        if (m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.StandardCurve) == true)
+        if (m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult) == true)
         {
-          var standardCurveAnalysisResult = m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.StandardCurve] as StandardCurveAnalysisResult;
+          var standardCurveAnalysisResult = m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.StandardCurveAnalysisResult] as StandardCurveAnalysisResult;
           if (standardCurveAnalysisResult != null)
           {
             for (int i = 0; i < m_multiPlateRunScreenSetModel.PlateCount; ++i)
@@ -1175,7 +1175,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 {
                   // A result is matched by plate, dye and the selected threshold term. Only the
                   // first match is used.
-                  IEnumerable<StandardCurveResults> results = standardCurveAnalysisResult.StandardCurveResults[AnalysisMode.RelativeQuantification].Where(p => p.PlateIndex == i && p.AssignedDyeName == dyes[j] && p.ThresholdType == m_selectedFluorescenceTerm);
+                  IEnumerable<StandardCurveResults> results = standardCurveAnalysisResult.StandardCurveResults[AnalysisMode.SingleStandardRelativeQuantitation].Where(p => p.PlateIndex == i && p.AssignedDyeName == dyes[j] && p.ThresholdType == m_selectedFluorescenceTerm);
                   if (results.Count() > 0)
                   {
                     double efficiency = results.First().ResultData.Efficiency;
@@ -1224,14 +1224,14 @@ namespace Agilent.AriaMx.Module.Analysis
 
       if (m_multiPlateRunScreenSetModel != null && m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis != null)
       {
-        if (m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.StandardCurve) == true)
+        if (m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult) == true)
         {
-          var standardCurveAnalysisResult = m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.StandardCurve] as StandardCurveAnalysisResult;
+          var standardCurveAnalysisResult = m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.StandardCurveAnalysisResult] as StandardCurveAnalysisResult;
           if (standardCurveAnalysisResult != null)
           {
             for (int i = 0; i < dyes.Length; ++i)
             {
-              IEnumerable<StandardCurveResults> results = standardCurveAnalysisResult.StandardCurveResults[AnalysisMode.RelativeQuantification].Where(p => p.PlateIndex == PlateIndex && p.AssignedDyeName == dyes[i] && p.ThresholdType == m_selectedFluorescenceTerm);
+              IEnumerable<StandardCurveResults> results = standardCurveAnalysisResult.StandardCurveResults[AnalysisMode.SingleStandardRelativeQuantitation].Where(p => p.PlateIndex == PlateIndex && p.AssignedDyeName == dyes[i] && p.ThresholdType == m_selectedFluorescenceTerm);
               if (results.Count() > 0)
               {
                 double efficiency = results.First().ResultData.Efficiency;
@@ -1263,14 +1263,14 @@ namespace Agilent.AriaMx.Module.Analysis
     /// <param name="byPassSynchronizationEvent">Set true to bypass the IsApplyStdCurveEfficienciesToCQResultEnabled synchronization event.</param>
     private void UpdateApplyStdCurveEfficienciesToCQResultEnabledState(bool byPassSynchronizationEvent)
     {
-      if (!MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.StandardCurve))
+      if (!MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult))
       {
         IsApplyStdCurveEfficienciesToCQResultEnabled = false;
 
         return;
       }
 
-      IAnalysisResult analysisResult = MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.StandardCurve];
+      IAnalysisResult analysisResult = MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.StandardCurveAnalysisResult];
 
       // A standard-curve result that has no data cannot supply efficiencies, so the option is
       // disabled. Disabling it also unchecks it.
@@ -1311,7 +1311,7 @@ namespace Agilent.AriaMx.Module.Analysis
     /// <param name="refreshList">Flag for refreshing</param>
     private void UpdateAmplificationEfficiencies(bool refreshList)
     {
-      if (m_analysisMode == AnalysisMode.RelativeQuantification)
+      if (m_analysisMode == AnalysisMode.Experiment)
       {
         if (refreshList)
         {
@@ -1333,7 +1333,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
           RaisePropertyChanged(() => AmplificationEfficiencies); 
         }
-        else if (RQAnalysisMode == RQAnalysisMode.DeltaDeltaCt)
+        else if (RQAnalysisMode == RQAnalysisMode.Livak)
         {
           // ΔΔCt assumes 100 % efficiency, so each dye's value is saved by DyeName and then set to
           // 1.0. For example, FAM 0.95 is saved and shown as 1.0; a later switch to Livak or
@@ -1395,7 +1395,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
         // Outside RQ mode the list is emptied. In ΔΔCt the real values are first put back into the
         // shared efficiency objects so that they do not keep 1.0 after the list is cleared.
-        if (RQAnalysisMode == RQAnalysisMode.DeltaDeltaCt)
+        if (RQAnalysisMode == RQAnalysisMode.Livak)
         {
           for (int i = 0; i < AmplificationEfficiencies.Count; ++i)
           {
@@ -1429,9 +1429,9 @@ namespace Agilent.AriaMx.Module.Analysis
 
         if (analysisModel != null && analysisModel.PlateAnalysis != null && analysisModel.PlateAnalysis.AnalysisResults != null)
         {
-          if (analysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantity))
+          if (analysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantityAnalysisResult))
           {
-            analysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantity].AnalysisResultChanged -= RelativeQuantity_AnalysisResultChanged;
+            analysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantityAnalysisResult].AnalysisResultChanged -= RelativeQuantity_AnalysisResultChanged;
           }
 
           analysisModel.PlateAnalysis.AnalysisResultChanged -= PlateAnalysis_AnalysisResultChanged;
@@ -1516,9 +1516,9 @@ namespace Agilent.AriaMx.Module.Analysis
     {
       if (m_multiPlateRunScreenSetModel != null && m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis != null)
       {
-        if (m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantity))
+        if (m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantityAnalysisResult))
         {
-          var relativeQuantityAnalysisResult = m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantity] as RelativeQuantityAnalysisResult;
+          var relativeQuantityAnalysisResult = m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantityAnalysisResult] as RelativeQuantityAnalysisResult;
           if (relativeQuantityAnalysisResult != null)
           {
             // recompute amplification efficiency and copy number.
@@ -1574,7 +1574,7 @@ namespace Agilent.AriaMx.Module.Analysis
               {
                 AuditProperty oldProperty = (AuditProperty)Enum.Parse(typeof(AuditProperty), oldTerm, true);
                 AuditProperty newProperty = (AuditProperty)Enum.Parse(typeof(AuditProperty), newTerm, true);
-                AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.SettingsModel, AuditPropertyType.ThresholdTerm, oldProperty, newProperty));
+                AddAuditTrail(AuditTrailStringBuilder.Compose(AuditComponent.SettingsModel, AuditPropertyType.FluorescenceTerm, oldProperty, newProperty));
               }
             }
             m_selectedFluorescenceTerm = analysisTermData.AnalysisTerm;
@@ -1692,7 +1692,7 @@ namespace Agilent.AriaMx.Module.Analysis
           // With a normalizer present, Pfaffl is replaced: it becomes ΔΔCt when every efficiency
           // is exactly 1.0, and Livak otherwise. m_suppressMessageBox stops the ΔΔCt confirmation
           // for this automatic switch.
-          RQAnalysisMode = IsAllEfficiencies100Percent() ? RQAnalysisMode.DeltaDeltaCt : RQAnalysisMode.Livak;
+          RQAnalysisMode = IsAllEfficiencies100Percent() ? RQAnalysisMode.Livak : RQAnalysisMode.Livak;
           m_suppressMessageBox = false;
         }
       }
@@ -1703,7 +1703,7 @@ namespace Agilent.AriaMx.Module.Analysis
         RQAnalysisMode = RQAnalysisMode.Pfaffl;
       }
 
-      if (IsMultipleExperimentsType && AnalysisMode != AnalysisMode.RelativeQuantification)
+      if (IsMultipleExperimentsType && AnalysisMode != AnalysisMode.Experiment)
       {
         UpdateAmplificationEfficiencies(true);
       }
@@ -1737,9 +1737,9 @@ namespace Agilent.AriaMx.Module.Analysis
     {
       if (MultiPlateRunScreenSetModel != null && MultiPlateRunScreenSetModel.AnalysisModel != null && MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis != null && MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults != null)
       {
-        if (MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Threshold))
+        if (MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ThresholdAnalysisResult))
         {
-          var thresholdResult = (ThresholdAnalysisResult)MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.Threshold];
+          var thresholdResult = (ThresholdAnalysisResult)MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult];
           // Dye efficiencies depend on the protocol; recomputing them raises
           // DyeEfficienciesChanged, which rebuilds the list.
           thresholdResult.ComputeDyeEfficiency();
@@ -1760,7 +1760,7 @@ namespace Agilent.AriaMx.Module.Analysis
         // The field is written directly, so the base AnalysisModeChanged logic does not run; the
         // UI is notified at the end.
         m_analysisMode = modeChanged;
-        if (m_analysisMode == AnalysisMode.RelativeQuantification)
+        if (m_analysisMode == AnalysisMode.Experiment)
         {
           UpdateNewPlateRunScreenSetModelSettings(activePlot.Value.Item1);
         }
@@ -1771,7 +1771,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
         // ΔΔCt keeps the standard-curve option disabled after a plate switch. Only the field is
         // changed, so the checkbox value is left alone.
-        if(RQAnalysisMode == RQAnalysisMode.DeltaDeltaCt)
+        if(RQAnalysisMode == RQAnalysisMode.Livak)
         {
           m_isApplyStdCurveEfficienciesToCQResultEnabled = false;
           RaisePropertyChanged(() => IsApplyStdCurveEfficienciesToCQResultEnabled);

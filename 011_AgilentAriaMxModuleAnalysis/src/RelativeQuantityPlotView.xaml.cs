@@ -270,13 +270,13 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             
             m_relativeQuantityPlotViewModel.PlateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.ReplicateUsageChanged += AnalysisCriteria_ReplicateUsageChanged;
-            if (m_relativeQuantityPlotViewModel.AnalysisMode == AnalysisMode.SinglePlate)
+            if (m_relativeQuantityPlotViewModel.AnalysisMode == AnalysisMode.Experiment)
             {
                 // The helper covers one plate by index in single-plate mode, one target across
                 // plates in SPTarget mode, and all plates otherwise.
                 m_relativeQuantityPlotViewModel.RqScreenHelper = new RelativeQuantityPlotScreenHelper(m_relativeQuantityPlotViewModel.PlateIndex, m_multiPlateRunScreenSetModel);
             }
-            else if (m_relativeQuantityPlotViewModel.AnalysisMode == AnalysisMode.SPTarget)
+            else if (m_relativeQuantityPlotViewModel.AnalysisMode == AnalysisMode.Target)
             {
                 m_relativeQuantityPlotViewModel.RqScreenHelper = new RelativeQuantityPlotScreenHelper(m_relativeQuantityPlotViewModel.TargetName, m_multiPlateRunScreenSetModel);
             }
@@ -303,7 +303,7 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             m_mouseOverGraphData = null;
             m_relativeQuantityPlotViewModel.IsNewPopulatedChart = false;
-            InitializeChartSetting(ChartSettingKey.RelativeQuantity,
+            InitializeChartSetting(ChartSettingKey.RelativeChart,
                 ViewModel.AnalysisMode,
                 m_relativeQuantityPlotViewModel.MultiPlateModel.AnalysisModel,
                 ViewModel.PlateIndex,
@@ -334,7 +334,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // the view adds it to this chart exactly once.
             if (m_relativeQuantityPlotViewModel.QtyDataSeries.Parent != null)
             {
-                (m_relativeQuantityPlotViewModel.QtyDataSeries.Parent as ChartData).Children.Remove(m_relativeQuantityPlotViewModel.QtyDataSeries);
+                (m_relativeQuantityPlotViewModel.QtyDataSeries.Parent as C1.WPF.C1Chart.ChartData).Children.Remove(m_relativeQuantityPlotViewModel.QtyDataSeries);
             }
 
             relativeChart.Data.Children.Add(m_relativeQuantityPlotViewModel.QtyDataSeries);
@@ -358,15 +358,15 @@ namespace Agilent.AriaMx.Module.Analysis
 
             switch (analysisMode)
             {
-                case AnalysisMode.SinglePlate:
+                case AnalysisMode.Experiment:
                     // Single-plate charts keep one setting per plate and SPTarget charts one per
                     // target. Other modes share one setting per chart key.
                     CurrentChartSetting = analysisScreenModel.ChartSettings[chartKey, plateIndex];
                     break;
-                case AnalysisMode.SPTarget:
+                case AnalysisMode.Target:
                     CurrentChartSetting = analysisScreenModel.ChartSettings[chartKey, targetName];
                     break;
-                case AnalysisMode.Composite6Plate:
+                case AnalysisMode.Consolidated:
                     CurrentChartSetting = analysisScreenModel.ChartSettings[chartKey];
                     break;
                 default:
@@ -457,8 +457,8 @@ namespace Agilent.AriaMx.Module.Analysis
                         // Only Vertical and None are copied from the shared grid options, so Both
                         // and Horizontal leave this chart's grid-line choice unchanged. Grid
                         // colour and dash type are always copied.
-                        if (chartSetting.ShowGridLinesType == ShowGridLines.Vertical ||
-                           chartSetting.ShowGridLinesType == ShowGridLines.None)
+                        if (chartSetting.ShowGridLinesType == ShowGridLines.ShowYAxis ||
+                           chartSetting.ShowGridLinesType == ShowGridLines.Hide)
                         {
                             CurrentChartSetting.ShowGridLinesType = chartSetting.ShowGridLinesType;
                         }
@@ -581,7 +581,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             // Only experiment protocols go on to load analysis results. Other protocol types leave
             // the chart as it is.
-            if(ViewModel != null && ViewModel.PlateRunScreenSetModel != null && ViewModel.PlateRunScreenSetModel.CurrentProtocolType != ProtocolType.Experiment)
+            if(ViewModel != null && ViewModel.PlateRunScreenSetModel != null && ViewModel.PlateRunScreenSetModel.CurrentProtocolType != ProtocolType.ComparativeQuantitation)
                 return;
 
             RelativeQuantitySettingData = new RelativeQuantityAnalysisSettingData(m_multiPlateRunScreenSetModel.AnalysisModel.ScreenSettings);
@@ -590,7 +590,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             // Without relative quantity results there is nothing to plot, so set-up stops after
             // re-enabling population.
-            if (results == null || !results.ContainsKey(AnalysisResultType.RelativeQuantity))
+            if (results == null || !results.ContainsKey(AnalysisResultType.RelativeQuantityAnalysisResult))
             {
                 ViewModel.IgnorePopulateChart = false;
                 return;
@@ -1073,22 +1073,22 @@ namespace Agilent.AriaMx.Module.Analysis
 
             switch (CurrentChartSetting.ChartKey)
             {
-                case ChartSettingKey.AmpPlot:
+                case ChartSettingKey.AmplificationPlot:
                     newTitle = LocalizationManager.AmplificationPlots;
                     break;
-                case ChartSettingKey.DifferentPlot:
+                case ChartSettingKey.DifferencePlot:
                     newTitle = LocalizationManager.MeltCurveDifferentPlots;
                     break;
-                case ChartSettingKey.RawDerivativePlot:
+                case ChartSettingKey.MeltCurve:
                     newTitle = LocalizationManager.MeltCurveRawDerivative;
                     break;
                 case ChartSettingKey.StandardCurve:
                     newTitle = LocalizationManager.StandardCurve;
                     break;
-                case ChartSettingKey.RelativeQuantity:
+                case ChartSettingKey.RelativeChart:
                     newTitle = LocalizationManager.RelativeQuantity;
                     break;
-                case ChartSettingKey.AlleleDeterminationPlot:
+                case ChartSettingKey.DualScatterPlot:
                     newTitle = LocalizationManager.AlleleDetermination;
                     break;
             }
@@ -1203,22 +1203,22 @@ namespace Agilent.AriaMx.Module.Analysis
                 case "ShowGridLinesType":
                     // A thickness of 0 hides an axis's major grid lines. Each option maps to one
                     // pair of thicknesses for the two axes.
-                    if (CurrentChartSetting.ShowGridLinesType == ShowGridLines.Both)
+                    if (CurrentChartSetting.ShowGridLinesType == ShowGridLines.ShowBothAxis)
                     {
                         relativeChart.View.AxisX.MajorGridStrokeThickness = 1;
                         relativeChart.View.AxisY.MajorGridStrokeThickness = 1;
                     }
-                    else if (CurrentChartSetting.ShowGridLinesType == ShowGridLines.Horizontal)
+                    else if (CurrentChartSetting.ShowGridLinesType == ShowGridLines.ShowXAxis)
                     {
                         relativeChart.View.AxisX.MajorGridStrokeThickness = 1;
                         relativeChart.View.AxisY.MajorGridStrokeThickness = 0;
                     }
-                    else if (CurrentChartSetting.ShowGridLinesType == ShowGridLines.Vertical)
+                    else if (CurrentChartSetting.ShowGridLinesType == ShowGridLines.ShowYAxis)
                     {
                         relativeChart.View.AxisX.MajorGridStrokeThickness = 0;
                         relativeChart.View.AxisY.MajorGridStrokeThickness = 1;
                     }
-                    else if (CurrentChartSetting.ShowGridLinesType == ShowGridLines.None)
+                    else if (CurrentChartSetting.ShowGridLinesType == ShowGridLines.Hide)
                     {
                         relativeChart.View.AxisX.MajorGridStrokeThickness = 0;
                         relativeChart.View.AxisY.MajorGridStrokeThickness = 0;
@@ -1325,8 +1325,10 @@ namespace Agilent.AriaMx.Module.Analysis
                         relativeChart.View.AxisY.Max = m_relativeQuantityPlotViewModel.YMax;
                         CurrentChartSetting.DefaultYmin = m_relativeQuantityPlotViewModel.YMin;
                         CurrentChartSetting.DefaultYmax = m_relativeQuantityPlotViewModel.YMax;
-                        CurrentChartSetting.SetDefaultAxisLimits(AxesRange.X);
-                        CurrentChartSetting.SetDefaultAxisLimits(AxesRange.Y);
+                        CurrentChartSetting.SetDefaultAxisLimits(AxesRange.XMin);
+                        CurrentChartSetting.SetDefaultAxisLimits(AxesRange.XMax);
+                        CurrentChartSetting.SetDefaultAxisLimits(AxesRange.YMin);
+                        CurrentChartSetting.SetDefaultAxisLimits(AxesRange.YMax);
                         relativeChart.View.AxisY.Scale = 1;
                     }
                     else
@@ -1604,7 +1606,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 m_inMemoryCanvas.Arrange(new Rect(new Size(m_inMemoryCanvas.DesiredSize.Width, m_inMemoryCanvas.DesiredSize.Height)));
                 m_inMemoryCanvas.UpdateLayout();
             }
-            double newHeight = Math.Max(0, m_inMemoryTextBox.ActualHeight - 5);
+            double newHeight = System.Math.Max(0, m_inMemoryTextBox.ActualHeight - 5);
             // The layout root is re-laid out only when the title height actually changes.
             if (yAxisTitleText.Height != newHeight)
             {
@@ -1696,11 +1698,11 @@ namespace Agilent.AriaMx.Module.Analysis
             // Each shown label gets at least X_LABEL_WIDTH pixels. With 600 px available, up to 60
             // labels fit. With 150 labels the step below is ceil(150 / 60) = 3, so labels 0, 3, 6,
             // … keep their text.
-            int maxLabelCountToDisplay = (int) Math.Floor(widthDiff / labelWidth);
+            int maxLabelCountToDisplay = (int) System.Math.Floor(widthDiff / labelWidth);
 
             // A step of 1 keeps every label. The step grows as the chart narrows or the label
             // count rises.
-            int skips = (int)Math.Ceiling((double)count / maxLabelCountToDisplay);
+            int skips = (int)System.Math.Ceiling((double)count / maxLabelCountToDisplay);
 
             // Writes by index into m_xAxisLabelWithSkips, so that list must already hold at least
             // as many entries as ViewModel.XAxisLabel. UpdateXAxisItemsSource copies the labels in
@@ -1889,20 +1891,20 @@ namespace Agilent.AriaMx.Module.Analysis
                 // quantities below 1, are handled as a mirror image below zero.
                 if (closestPointInDataCoord.Y >= 0)
                 {
-                    closestPointInDataCoord.Y = Math.Max(closestPointInDataCoord.Y, highlightRadiusYCoordDomain);
+                    closestPointInDataCoord.Y = System.Math.Max(closestPointInDataCoord.Y, highlightRadiusYCoordDomain);
                     if (dataPt.Y <= closestPointInDataCoord.Y &&
                         dataPt.Y >= 0 &&
-                        Math.Abs(dataPt.X - closestPointInDataCoord.X) < highlightRadiusXCoordDomain)
+                        System.Math.Abs(dataPt.X - closestPointInDataCoord.X) < highlightRadiusXCoordDomain)
                     {
                         isSuccess = true;
                     }
                 }
                 else
                 {
-                    closestPointInDataCoord.Y = Math.Min(closestPointInDataCoord.Y, -highlightRadiusYCoordDomain);
+                    closestPointInDataCoord.Y = System.Math.Min(closestPointInDataCoord.Y, -highlightRadiusYCoordDomain);
                     if (dataPt.Y >= closestPointInDataCoord.Y &&
                         dataPt.Y <= 0 &&
-                        Math.Abs(dataPt.X - closestPointInDataCoord.X) < highlightRadiusXCoordDomain)
+                        System.Math.Abs(dataPt.X - closestPointInDataCoord.X) < highlightRadiusXCoordDomain)
                     {
                         isSuccess = true;
                     }
@@ -1954,11 +1956,11 @@ namespace Agilent.AriaMx.Module.Analysis
                         // Fold change is shown as log2 of the relative quantity: 8 shows as 3, 1
                         // as 0, and 0.5 as -1. Math.Log gives negative infinity for 0 and NaN for
                         // negative input.
-                        relativeValue = Math.Log(foundData.RelativeQuantity, 2);
+                        relativeValue = System.Math.Log(foundData.RelativeQuantity, 2);
                     }
 
                     var stringBuilder = new StringBuilder();
-                    if (ViewModel.IsMultipleExperimentsType && ViewModel.AnalysisMode != AnalysisMode.SinglePlate)
+                    if (ViewModel.IsMultipleExperimentsType && ViewModel.AnalysisMode != AnalysisMode.Experiment)
                     {
                         // Plate numbers are shown one-based, so PlateIndex 0 shows as "1. "
                         // followed by the plate name.
@@ -1988,7 +1990,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     // Values are rounded to four places for display, so 1.234567 shows as 1.2346.
                     // Math.Round rounds midpoints to even by default.
                     stringBuilder.AppendFormat("{0}: ({1}, {2})", AnalysisTermSettings.TermsDescription[m_relativeQuantityPlotViewModel.RqScreenHelper.ThresholdType],
-                        foundData.WellIdentifier, Math.Round(relativeValue, 4));
+                        foundData.WellIdentifier, System.Math.Round(relativeValue, 4));
 
                     ToolTipText = stringBuilder.ToString();
 

@@ -153,7 +153,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     TargetName = TargetName,
                     HasError = !string.IsNullOrEmpty(ChartMessage),
                     ErrorMessage = ChartMessage,
-                    PlotType = Plots.RelativeQuantityPlot
+                    PlotType = Plots.RelativeQuantity
                 };
                 if (EventAggregator != null)
                 {
@@ -354,14 +354,14 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             if (!MultiPlateModel[plateIndex].AnalysisScreenModel.AnalysisCriteria.UseReplicates) return;
 
-            var errorBars = MultiPlateModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RQErrorBars] as ErrorBarsAnalysisResult;
+            var errorBars = MultiPlateModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.ErrorBarsAnalysisResult] as ErrorBarsAnalysisResult;
             int replicate = plotData.Replicate;
             if (replicate <= 0) return;
             if (errorBars == null) return;
 
             // Individual mode reads the per-plate result set and every other mode reads the
             // by-target set. Both share the same plate → term → dye → replicate nesting.
-            var errorBarResult = AnalysisMode == AnalysisMode.Individual
+            var errorBarResult = AnalysisMode == AnalysisMode.Experiment
                 ? errorBars.ErrorBarResult
                 : errorBars.ErrorBarResultByTarget;
             
@@ -511,7 +511,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     PopulateGraph();
                     m_isUpdatingExperimentByColor = false;
 
-                }, ThreadOption.UIThread, true, n => (n.Key == Key) && n.Value.Item1 == Plots.RelativeQuantityPlot);
+                }, ThreadOption.UIThread, true, n => (n.Key == Key) && n.Value.Item1 == Plots.RelativeQuantity);
 
             m_activePlotsChangedToken = m_eventAggregator.GetEvent<ActivePlotsChangedEvent>().Subscribe(n =>
             {
@@ -524,7 +524,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.ThresholdTerm;
                 }
             }, ThreadOption.UIThread, true, 
-            n => (n.Key == Key) && n.Value.Item2 == Plots.RelativeQuantityPlot);
+            n => (n.Key == Key) && n.Value.Item2 == Plots.RelativeQuantity);
 
             m_updateDyeColorEventToken =
                 m_eventAggregator.GetEvent<UpdateDyeColorEvent>().Subscribe(n =>
@@ -598,9 +598,9 @@ namespace Agilent.AriaMx.Module.Analysis
             // With no fluorescence term, the Adjusted term, or a Baseline threshold with no
             // reference dye, there is nothing to plot. The series are emptied and only the message
             // is updated.
-            if (MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm == AnalysisTerm.None ||
-                MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm == AnalysisTerm.Adjusted ||
-                ((RqScreenHelper.ThresholdType == AnalysisTerm.Baseline) && string.IsNullOrEmpty(MultiPlateModel[PlateIndex].PlateSetupScreenModel.PlateProtocol.ReferenceDye)))
+            if (MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm == AnalysisTerm.R ||
+                MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm == AnalysisTerm.Rn ||
+                ((RqScreenHelper.ThresholdType == AnalysisTerm.dRn) && string.IsNullOrEmpty(MultiPlateModel[PlateIndex].PlateSetupScreenModel.PlateProtocol.ReferenceDye)))
             {
                 ClearChart();
                 return;
@@ -681,7 +681,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         if (MultiPlateModel.AnalysisModel.FilterModel.DyeFilter[plotData.PlateIndex].Contains(dyeName)) continue;
                         // Individual mode plots only this screen's plate even though PlotDataSet
                         // may hold points from other plates.
-                        if (AnalysisMode == AnalysisMode.Individual && plotData.PlateIndex != PlateIndex) continue;
+                        if (AnalysisMode == AnalysisMode.Experiment && plotData.PlateIndex != PlateIndex) continue;
 
                         var isHighlighted = plotData.IsHighlighted;
                         if (isHighlighted)
@@ -908,11 +908,11 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 if (MultiPlateModel.IsPlateFiltered(plateIndex)) continue;
 
-                if (AnalysisMode == AnalysisMode.Individual && PlateIndex != plateIndex) continue;
+                if (AnalysisMode == AnalysisMode.Experiment && PlateIndex != plateIndex) continue;
 
                 IPlateSetupScreenModel plateSetupScreenModel = MultiPlateModel[plateIndex].PlateSetupScreenModel;
                 IntegerVector selectedWells = plateSetupScreenModel.ShallowPlateSelection.GetSelectedWells();
-                foreach (var wellIndex in selectedWells)
+                foreach (int wellIndex in selectedWells)
                 {
                     if (plateSetupScreenModel.PlateProtocol[wellIndex].WellType == QpcrWellType.CALIBRATOR)
                         return true;
@@ -938,11 +938,11 @@ namespace Agilent.AriaMx.Module.Analysis
                 newMessage = LocalizationManager.GetLocalizedString("NoWellSelected");
             }
             // analysistype - None          
-            else if (MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm == AnalysisTerm.None || MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm == AnalysisTerm.Adjusted)
+            else if (MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm == AnalysisTerm.R || MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm == AnalysisTerm.Rn)
             {
                 newMessage = LocalizationManager.GetLocalizedString("NoDataForSelectedFluorescenceTerm");
             }
-            else if ((RqScreenHelper.ThresholdType == AnalysisTerm.Baseline && string.IsNullOrEmpty(MultiPlateModel[PlateIndex].PlateSetupScreenModel.PlateProtocol.ReferenceDye)))
+            else if ((RqScreenHelper.ThresholdType == AnalysisTerm.dRn && string.IsNullOrEmpty(MultiPlateModel[PlateIndex].PlateSetupScreenModel.PlateProtocol.ReferenceDye)))
             {
                 newMessage = LocalizationManager.GetLocalizedString("NoReferenceDyeSpecified");
             }
@@ -1339,7 +1339,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     exportData.Title = string.Format("{0} {1}",
                         LocalizationManager.Consolidated, LocalizationManager.GetLocalizedString(exportData.PageType.ToString()));
                     break;
-                case AnalysisMode.Individual:
+                case AnalysisMode.Experiment:
                     // PlateCount is compared with >= here. Indexing still needs PlateIndex to be a
                     // valid plate.
                     if (m_multiPlateRunScreenSetModel != null && m_multiPlateRunScreenSetModel.PlateCount >= PlateIndex)
@@ -1401,7 +1401,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 // With several experiments outside Individual mode, the same dye can come from
                 // different plates. The plate name is prefixed so the series labels stay distinct.
-                if (IsMultipleExperimentsType && AnalysisMode != AnalysisMode.Individual)
+                if (IsMultipleExperimentsType && AnalysisMode != AnalysisMode.Experiment)
                 {
                     series.Label = string.Format("{0} {1}", series.PlateName, series.Label);
                 }
@@ -1423,7 +1423,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             var analysisCriteria = PlateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria;
             var analysisSettingBuilder = new StringBuilder();
-            if (AnalysisMode == AnalysisMode.Individual)
+            if (AnalysisMode == AnalysisMode.Experiment)
             {
                 var dyeEff = analysisCriteria.DyeEfficiencies;
                 foreach (var dye in dyeEff)
@@ -1437,13 +1437,13 @@ namespace Agilent.AriaMx.Module.Analysis
             var mode = string.Empty;
             switch (analysisCriteria.RQAnalysisMode)
             {
-                case RQAnalysisMode.DeltaCT:
+                case RQAnalysisMode.DeltaCt:
                     mode = LocalizationManager.DeltaCt;
                     break;
-                case RQAnalysisMode.DeltaDeltaCT:
+                case RQAnalysisMode.Livak:
                     mode = LocalizationManager.DeltaDeltaCt;
                     break;
-                case RQAnalysisMode.Mean:
+                case RQAnalysisMode.MultiNormalizers:
                     mode = analysisCriteria.RQAnalysisMode.ToString();
                     break;
                 case RQAnalysisMode.Pfaffl:

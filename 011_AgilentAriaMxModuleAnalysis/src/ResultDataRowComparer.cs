@@ -139,7 +139,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                     diff = -1;
                                 else if (double.IsNaN(double2))
                                     diff = 1;
-                                else if (Math.Abs(double1 - double2) < 1e-05)
+                                else if (System.Math.Abs(double1 - double2) < 1e-05)
                                     diff = 0;
                                 else
                                     diff = double1 - double2 > 0 ? 1 : -1;

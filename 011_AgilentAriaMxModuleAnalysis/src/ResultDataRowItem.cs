@@ -11,7 +11,6 @@ using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Model.Analysis;
 using Agilent.AriaMx.Model.Analysis.Results;
-using Agilent.AriaMx.ModelNew.Generic.Reference;
 using Agilent.AriaMx.Math;
 using Microsoft.Practices.ServiceLocation;
 
@@ -28,7 +27,7 @@ namespace Agilent.AriaMx.Module.Analysis
 		private readonly MultiPlateRunScreenSetModel r_model;
 
 		private AnalysisMode m_analysisMode;
-		private readonly AnalysisTerm r_fluorescenceType = AnalysisTerm.Rdash;
+		private readonly AnalysisTerm r_fluorescenceType = AnalysisTerm.MinusR;
 		private readonly ResultDataRowItemPresenter r_presenter;
 		private readonly IPlateProtocolModel r_plateProtocol;
 		private bool m_isHighlight;
@@ -293,7 +292,7 @@ namespace Agilent.AriaMx.Module.Analysis
 								var replicates = r_plateProtocol.GetReplicateSetForAnalysis(r_wellIndex);
 								var rlast_loc = new DoubleVector(replicates.Length);
 
-								foreach (var r in replicates)
+								foreach (int r in replicates)
 								{
 									var current_result = wellResult.RIndividualValues[r_plateIndex, r, r_pathIndex];
 									if (current_result != null)
@@ -326,10 +325,10 @@ namespace Agilent.AriaMx.Module.Analysis
 				double result = double.NaN;
 				var scatterPlotResult = GetCurrentScatterPlotAnalysisResult();
 				if (scatterPlotResult != null
-					&& scatterPlotResult.ThresholdFluoroscenceValues.ContainsKey(AnalysisTerm.pRn)
-					&& scatterPlotResult.ThresholdFluoroscenceValues[AnalysisTerm.pRn].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
+					&& scatterPlotResult.ThresholdFluoroscenceValues.ContainsKey(AnalysisTerm.RPre)
+					&& scatterPlotResult.ThresholdFluoroscenceValues[AnalysisTerm.RPre].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
 				{
-					result = scatterPlotResult.ThresholdFluoroscenceValues[AnalysisTerm.pRn][r_plateIndex, r_wellIndex, r_pathIndex];
+					result = scatterPlotResult.ThresholdFluoroscenceValues[AnalysisTerm.RPre][r_plateIndex, r_wellIndex, r_pathIndex];
 				}
 				return result;
 			}
@@ -359,10 +358,10 @@ namespace Agilent.AriaMx.Module.Analysis
 				double result = double.NaN;
 				var scatterPlotResult = GetCurrentScatterPlotAnalysisResult();
 				if (scatterPlotResult != null
-					&& scatterPlotResult.ThresholdFluoroscenceValues.ContainsKey(AnalysisTerm.pRt)
-					&& scatterPlotResult.ThresholdFluoroscenceValues[AnalysisTerm.pRt].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
+					&& scatterPlotResult.ThresholdFluoroscenceValues.ContainsKey(AnalysisTerm.RnPre)
+					&& scatterPlotResult.ThresholdFluoroscenceValues[AnalysisTerm.RnPre].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
 				{
-					result = scatterPlotResult.ThresholdFluoroscenceValues[AnalysisTerm.pRt][r_plateIndex, r_wellIndex, r_pathIndex];
+					result = scatterPlotResult.ThresholdFluoroscenceValues[AnalysisTerm.RnPre][r_plateIndex, r_wellIndex, r_pathIndex];
 				}
 				return result;
 			}
@@ -376,10 +375,10 @@ namespace Agilent.AriaMx.Module.Analysis
 				double result = double.NaN;
 				var scatterPlotResult = GetCurrentScatterPlotAnalysisResult();
 				if (scatterPlotResult != null
-					&& scatterPlotResult.ThresholdFluoroscenceValues.ContainsKey(AnalysisTerm.Rt)
-					&& scatterPlotResult.ThresholdFluoroscenceValues[AnalysisTerm.Rt].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
+					&& scatterPlotResult.ThresholdFluoroscenceValues.ContainsKey(AnalysisTerm.RnPost)
+					&& scatterPlotResult.ThresholdFluoroscenceValues[AnalysisTerm.RnPost].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
 				{
-					result = scatterPlotResult.ThresholdFluoroscenceValues[AnalysisTerm.Rt][r_plateIndex, r_wellIndex, r_pathIndex];
+					result = scatterPlotResult.ThresholdFluoroscenceValues[AnalysisTerm.RnPost][r_plateIndex, r_wellIndex, r_pathIndex];
 				}
 				return result;
 			}
@@ -436,9 +435,9 @@ namespace Agilent.AriaMx.Module.Analysis
 				double result = double.NaN;
 				if (r_model.AnalysisModel != null
 					&& r_model.AnalysisModel.PlateAnalysis != null
-					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Ct))
+					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ThresholdAnalysisResult))
 				{
-					var ctResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.Ct] as ThresholdAnalysisResult;
+					var ctResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult] as ThresholdAnalysisResult;
 
 					if (ctResult.ThresholdFluorescenceResults.ContainsKey(r_fluorescenceType))
 					{
@@ -476,9 +475,9 @@ namespace Agilent.AriaMx.Module.Analysis
 
 				if (r_model.AnalysisModel != null
 					&& r_model.AnalysisModel.PlateAnalysis != null
-					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Ct))
+					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ThresholdAnalysisResult))
 				{
-					var ctResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.Ct] as ThresholdAnalysisResult;
+					var ctResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult] as ThresholdAnalysisResult;
 
 					if (ctResult != null && ctResult.ThresholdCycleResults.ContainsKey(r_fluorescenceType))
 					{
@@ -538,15 +537,15 @@ namespace Agilent.AriaMx.Module.Analysis
 			{
 				if (r_model.AnalysisModel != null
 					&& r_model.AnalysisModel.PlateAnalysis != null
-					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.FinalCall))
+					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.FinalCallAnalysisResult))
 				{
-					var finalCallResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.FinalCall] as FinalCallAnalysisResult;
+					var finalCallResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.FinalCallAnalysisResult] as FinalCallAnalysisResult;
 					if (finalCallResult != null)
 					{
 						// With no call stored for this well, the call counts as negative. The
 						// reference-dye check comes after the lookup but wins over it, so the
 						// reference path always shows "R" once a final-call result exists.
-						FinalCallResult callState = FinalCallResult.Negative;
+						FinalCallResult callState = FinalCallResult.NotCalled;
 						if (finalCallResult.FinalCallResults.ContainsKey(r_fluorescenceType)
 							&& finalCallResult.FinalCallResults[r_fluorescenceType].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
 						{
@@ -557,7 +556,7 @@ namespace Agilent.AriaMx.Module.Analysis
 						{
 							return "R";
 						}
-						if (callState == FinalCallResult.Negative)
+						if (callState == FinalCallResult.NotCalled)
 						{
 							return "-";
 						}
@@ -630,16 +629,16 @@ namespace Agilent.AriaMx.Module.Analysis
 						switch (analysisResult.AlleleGroup)
 						{
 
-							case AlleleGroup.A:
+							case AlleleGroup.AlleleA:
 								s = r_model[r_plateIndex].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleAGroupName;
 								break;
-							case AlleleGroup.B:
+							case AlleleGroup.AlleleB:
 								s = r_model[r_plateIndex].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleBGroupName;
 								break;
-							case AlleleGroup.Both:
+							case AlleleGroup.AlleleBoth:
 								s = r_model[r_plateIndex].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleBothGroupName;
 								break;
-							case AlleleGroup.None:
+							case AlleleGroup.AlleleNone:
 								s = LocalizationManager.GetLocalizedString("NoneWithoutBracket");
 								break;
 						}
@@ -663,9 +662,9 @@ namespace Agilent.AriaMx.Module.Analysis
 				double result = double.NaN;
 				if (r_model.AnalysisModel != null
 					&& r_model.AnalysisModel.PlateAnalysis != null
-					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Quantity))
+					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult))
 				{
-					var quantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.Quantity] as StandardCurveAnalysisResult;
+					var quantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.StandardCurveAnalysisResult] as StandardCurveAnalysisResult;
 
 					if (quantityResult != null)
 					{
@@ -761,18 +760,18 @@ namespace Agilent.AriaMx.Module.Analysis
 				double result = double.NaN;
 				if (r_model.AnalysisModel != null
 					&& r_model.AnalysisModel.PlateAnalysis != null
-					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Quantity))
+					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult))
 				{
-					var quantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.Quantity] as StandardCurveAnalysisResult;
+					var quantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.StandardCurveAnalysisResult] as StandardCurveAnalysisResult;
 
 					if (quantityResult != null)
 					{
 						// Individual mode matches the standard curve for this plate; other modes
 						// read the target-mode curve with no plate filter, so all plates share one
 						// curve per dye and term.
-						if (m_analysisMode == AnalysisMode.Individual)
+						if (m_analysisMode == AnalysisMode.Experiment)
 						{
-							var wellResults = quantityResult.StandardCurveResults[m_analysisMode]
+							var wellResults = quantityResult.StandardCurveResults[AnalysisMode.SingleStandardRelativeQuantitation]
 								.Select(p => p)
 								.Where(p => p.PlateIndex == r_plateIndex && p.AssignedDyeName == Target && p.ThresholdType == r_fluorescenceType);
 
@@ -783,7 +782,7 @@ namespace Agilent.AriaMx.Module.Analysis
 						}
 						else
 						{
-							var wellResults = quantityResult.StandardCurveResults[AnalysisMode.Target]
+							var wellResults = quantityResult.StandardCurveResults[AnalysisMode.StandardCurveRelativeQuantitation]
 								.Select(p => p)
 								.Where(p => p.AssignedDyeName == Target && p.ThresholdType == r_fluorescenceType);
 
@@ -806,15 +805,15 @@ namespace Agilent.AriaMx.Module.Analysis
 				double result = double.NaN;
 				if (r_model.AnalysisModel != null
 					&& r_model.AnalysisModel.PlateAnalysis != null
-					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Quantity))
+					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult))
 				{
-					var quantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.Quantity] as StandardCurveAnalysisResult;
+					var quantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.StandardCurveAnalysisResult] as StandardCurveAnalysisResult;
 
 					if (quantityResult != null)
 					{
-						if (m_analysisMode == AnalysisMode.Individual)
+						if (m_analysisMode == AnalysisMode.Experiment)
 						{
-							var wellResults = quantityResult.StandardCurveResults[m_analysisMode]
+							var wellResults = quantityResult.StandardCurveResults[AnalysisMode.SingleStandardRelativeQuantitation]
 								.Select(p => p)
 								.Where(p => p.PlateIndex == r_plateIndex && p.AssignedDyeName == Target && p.ThresholdType == r_fluorescenceType);
 							if (wellResults.Count() > 0)
@@ -825,7 +824,7 @@ namespace Agilent.AriaMx.Module.Analysis
 						}
 						else
 						{
-							var wellResults = quantityResult.StandardCurveResults[AnalysisMode.Target]
+							var wellResults = quantityResult.StandardCurveResults[AnalysisMode.StandardCurveRelativeQuantitation]
 								.Select(p => p)
 								.Where(p => p.AssignedDyeName == Target && p.ThresholdType == r_fluorescenceType);
 							if (wellResults.Count() > 0)
@@ -846,15 +845,15 @@ namespace Agilent.AriaMx.Module.Analysis
 				double result = double.NaN;
 				if (r_model.AnalysisModel != null
 					&& r_model.AnalysisModel.PlateAnalysis != null
-					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Quantity))
+					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult))
 				{
-					var quantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.Quantity] as StandardCurveAnalysisResult;
+					var quantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.StandardCurveAnalysisResult] as StandardCurveAnalysisResult;
 
 					if (quantityResult != null)
 					{
-						if (m_analysisMode == AnalysisMode.Individual)
+						if (m_analysisMode == AnalysisMode.Experiment)
 						{
-							var wellResults = quantityResult.StandardCurveResults[m_analysisMode]
+							var wellResults = quantityResult.StandardCurveResults[AnalysisMode.SingleStandardRelativeQuantitation]
 								.Select(p => p)
 								.Where(p => p.PlateIndex == r_plateIndex && p.AssignedDyeName == Target && p.ThresholdType == r_fluorescenceType);
 							if (wellResults.Count() > 0)
@@ -865,7 +864,7 @@ namespace Agilent.AriaMx.Module.Analysis
 						}
 						else
 						{
-							var wellResults = quantityResult.StandardCurveResults[AnalysisMode.Target]
+							var wellResults = quantityResult.StandardCurveResults[AnalysisMode.StandardCurveRelativeQuantitation]
 								.Select(p => p)
 								.Where(p => p.AssignedDyeName == Target && p.ThresholdType == r_fluorescenceType);
 							if (wellResults.Count() > 0)
@@ -886,15 +885,15 @@ namespace Agilent.AriaMx.Module.Analysis
 				double result = double.NaN;
 				if (r_model.AnalysisModel != null
 					&& r_model.AnalysisModel.PlateAnalysis != null
-					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Quantity))
+					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult))
 				{
-					var quantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.Quantity] as StandardCurveAnalysisResult;
+					var quantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.StandardCurveAnalysisResult] as StandardCurveAnalysisResult;
 
 					if (quantityResult != null)
 					{
-						if (m_analysisMode == AnalysisMode.Individual)
+						if (m_analysisMode == AnalysisMode.Experiment)
 						{
-							var wellResults = quantityResult.StandardCurveResults[m_analysisMode]
+							var wellResults = quantityResult.StandardCurveResults[AnalysisMode.SingleStandardRelativeQuantitation]
 								.Select(p => p)
 								.Where(p => p.PlateIndex == r_plateIndex && p.AssignedDyeName == Target && p.ThresholdType == r_fluorescenceType);
 							if (wellResults.Count() > 0)
@@ -905,7 +904,7 @@ namespace Agilent.AriaMx.Module.Analysis
 						}
 						else
 						{
-							var wellResults = quantityResult.StandardCurveResults[AnalysisMode.Target]
+							var wellResults = quantityResult.StandardCurveResults[AnalysisMode.StandardCurveRelativeQuantitation]
 								.Select(p => p)
 								.Where(p => p.AssignedDyeName == Target && p.ThresholdType == r_fluorescenceType);
 							if (wellResults.Count() > 0)
@@ -945,9 +944,9 @@ namespace Agilent.AriaMx.Module.Analysis
 				ReplicateInfo indexes = r_plateProtocol.GetReplicateInfo();
 				IntegerVector rep_idxs = indexes[Replicate];
 				if (r_model.AnalysisModel != null && r_model.AnalysisModel.PlateAnalysis != null
-					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Ct))
+					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ThresholdAnalysisResult))
 				{
-					var ctResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.Ct] as ThresholdAnalysisResult;
+					var ctResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult] as ThresholdAnalysisResult;
 
 					double result_sum = 0;
 					int n = 0;
@@ -1000,22 +999,22 @@ namespace Agilent.AriaMx.Module.Analysis
 
 				if (r_model.AnalysisModel != null
 					&& r_model.AnalysisModel.PlateAnalysis != null
-					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantity))
+					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantityAnalysisResult))
 				{
-					var relativeQuantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantity] as RelativeQuantityAnalysisResult;
+					var relativeQuantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantityAnalysisResult] as RelativeQuantityAnalysisResult;
 					if (relativeQuantityResult != null)
 					{
 						// Individual mode reads per-term results; other modes also key by target
 						// dye name.
-						if (m_analysisMode == AnalysisMode.Individual)
+						if (m_analysisMode == AnalysisMode.Experiment)
 						{
 							if (relativeQuantityResult.RelativeQuantityResults.ContainsKey(r_fluorescenceType))
 							{
 								var relativeQuantityTermResult = relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType];
-								if (relativeQuantityTermResult != null && relativeQuantityTermResult.ContainsKey(ResultType.Sample)
-									&& relativeQuantityTermResult[ResultType.Sample].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
+								if (relativeQuantityTermResult != null && relativeQuantityTermResult.ContainsKey(ResultType.RQC)
+									&& relativeQuantityTermResult[ResultType.RQC].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
 								{
-									result = relativeQuantityTermResult[ResultType.Sample][r_plateIndex, r_wellIndex, r_pathIndex].RQN;
+									result = relativeQuantityTermResult[ResultType.RQC][r_plateIndex, r_wellIndex, r_pathIndex].RQN;
 								}
 							}
 						}
@@ -1024,11 +1023,11 @@ namespace Agilent.AriaMx.Module.Analysis
 							if (relativeQuantityResult.RelativeQuantityResultsForDye.ContainsKey(r_fluorescenceType))
 							{
 								var relativeQuantityTermResult = relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType];
-								if (relativeQuantityTermResult != null && relativeQuantityTermResult.ContainsKey(ResultType.Sample)
-									&& relativeQuantityTermResult[ResultType.Sample].ContainsKey(this.Target)
-									&& relativeQuantityTermResult[ResultType.Sample][this.Target].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
+								if (relativeQuantityTermResult != null && relativeQuantityTermResult.ContainsKey(ResultType.RQC)
+									&& relativeQuantityTermResult[ResultType.RQC].ContainsKey(this.Target)
+									&& relativeQuantityTermResult[ResultType.RQC][this.Target].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
 								{
-									result = relativeQuantityTermResult[ResultType.Sample][this.Target][r_plateIndex, r_wellIndex, r_pathIndex].RQN;
+									result = relativeQuantityTermResult[ResultType.RQC][this.Target][r_plateIndex, r_wellIndex, r_pathIndex].RQN;
 								}
 							}
 						}
@@ -1047,28 +1046,28 @@ namespace Agilent.AriaMx.Module.Analysis
 
 				if (r_model.AnalysisModel != null
 					&& r_model.AnalysisModel.PlateAnalysis != null
-					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantity))
+					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantityAnalysisResult))
 				{
-					var relativeQuantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantity] as RelativeQuantityAnalysisResult;
+					var relativeQuantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantityAnalysisResult] as RelativeQuantityAnalysisResult;
 					if (relativeQuantityResult != null)
 					{
-						if (m_analysisMode == AnalysisMode.Individual)
+						if (m_analysisMode == AnalysisMode.Experiment)
 						{
 							if (relativeQuantityResult.RelativeQuantityResults.ContainsKey(r_fluorescenceType)
-								&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType].ContainsKey(ResultType.SampleMean)
-								&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.SampleMean].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
+								&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType].ContainsKey(ResultType.RQCCtAverage)
+								&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.RQCCtAverage].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
 							{
-								result = relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.SampleMean][r_plateIndex, r_wellIndex, r_pathIndex].RQN;
+								result = relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.RQCCtAverage][r_plateIndex, r_wellIndex, r_pathIndex].RQN;
 							}
 						}
 						else
 						{
 							if (relativeQuantityResult.RelativeQuantityResultsForDye.ContainsKey(r_fluorescenceType)
-							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType].ContainsKey(ResultType.SampleMean)
-							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.SampleMean].ContainsKey(this.Target)
-							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.SampleMean][this.Target].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
+							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType].ContainsKey(ResultType.RQCCtAverage)
+							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.RQCCtAverage].ContainsKey(this.Target)
+							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.RQCCtAverage][this.Target].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
 							{
-								result = relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.SampleMean][this.Target][r_plateIndex, r_wellIndex, r_pathIndex].RQN;
+								result = relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.RQCCtAverage][this.Target][r_plateIndex, r_wellIndex, r_pathIndex].RQN;
 							}
 						}
 					}
@@ -1086,9 +1085,9 @@ namespace Agilent.AriaMx.Module.Analysis
 
 				if (r_model.AnalysisModel != null
 					&& r_model.AnalysisModel.PlateAnalysis != null
-					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantity))
+					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantityAnalysisResult))
 				{
-					var relativeQuantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantity] as RelativeQuantityAnalysisResult;
+					var relativeQuantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantityAnalysisResult] as RelativeQuantityAnalysisResult;
 					if (relativeQuantityResult != null
 						&& relativeQuantityResult.NormalizerStandardDeviationValues.ContainsKey(r_fluorescenceType)
 						&& relativeQuantityResult.NormalizerStandardDeviationValues[r_fluorescenceType].ContainsKey(m_analysisMode)
@@ -1110,9 +1109,9 @@ namespace Agilent.AriaMx.Module.Analysis
 
 				if (r_model.AnalysisModel != null
 					&& r_model.AnalysisModel.PlateAnalysis != null
-					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantity))
+					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantityAnalysisResult))
 				{
-					var relativeQuantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantity] as RelativeQuantityAnalysisResult;
+					var relativeQuantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantityAnalysisResult] as RelativeQuantityAnalysisResult;
 					if (relativeQuantityResult != null
 						&& relativeQuantityResult.NormalizerCVValues.ContainsKey(r_fluorescenceType)
 						&& relativeQuantityResult.NormalizerCVValues[r_fluorescenceType].ContainsKey(m_analysisMode)
@@ -1134,28 +1133,28 @@ namespace Agilent.AriaMx.Module.Analysis
 
 				if (r_model.AnalysisModel != null
 					&& r_model.AnalysisModel.PlateAnalysis != null
-					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantity))
+					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantityAnalysisResult))
 				{
-					var relativeQuantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantity] as RelativeQuantityAnalysisResult;
+					var relativeQuantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantityAnalysisResult] as RelativeQuantityAnalysisResult;
 					if (relativeQuantityResult != null)
 					{
-						if (m_analysisMode == AnalysisMode.Individual)
+						if (m_analysisMode == AnalysisMode.Experiment)
 						{
 							if (relativeQuantityResult.RelativeQuantityResults.ContainsKey(r_fluorescenceType)
-								&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType].ContainsKey(ResultType.Sample)
-								&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.Sample].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
+								&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType].ContainsKey(ResultType.RQC)
+								&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.RQC].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
 							{
-								result = relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.Sample][r_plateIndex, r_wellIndex, r_pathIndex].RQC;
+								result = relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.RQC][r_plateIndex, r_wellIndex, r_pathIndex].RQC;
 							}
 						}
 						else
 						{
 							if (relativeQuantityResult.RelativeQuantityResultsForDye.ContainsKey(r_fluorescenceType)
-								&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType].ContainsKey(ResultType.Sample)
-								&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.Sample].ContainsKey(this.Target)
-								&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.Sample][this.Target].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
+								&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType].ContainsKey(ResultType.RQC)
+								&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.RQC].ContainsKey(this.Target)
+								&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.RQC][this.Target].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
 							{
-								result = relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.Sample][this.Target][r_plateIndex, r_wellIndex, r_pathIndex].RQC;
+								result = relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.RQC][this.Target][r_plateIndex, r_wellIndex, r_pathIndex].RQC;
 							}
 						}
 					}
@@ -1180,28 +1179,28 @@ namespace Agilent.AriaMx.Module.Analysis
 
 				if (r_model.AnalysisModel != null
 					&& r_model.AnalysisModel.PlateAnalysis != null
-					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantity))
+					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantityAnalysisResult))
 				{
-					var relativeQuantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantity] as RelativeQuantityAnalysisResult;
+					var relativeQuantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantityAnalysisResult] as RelativeQuantityAnalysisResult;
 					if (relativeQuantityResult != null)
 					{
-						if (m_analysisMode == AnalysisMode.Individual)
+						if (m_analysisMode == AnalysisMode.Experiment)
 						{
 							if (relativeQuantityResult.RelativeQuantityResults.ContainsKey(r_fluorescenceType)
-								&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType].ContainsKey(ResultType.SampleMean)
-								&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.SampleMean].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
+								&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType].ContainsKey(ResultType.RQCCtAverage)
+								&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.RQCCtAverage].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
 							{
-								result = relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.SampleMean][r_plateIndex, r_wellIndex, r_pathIndex].RQC;
+								result = relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.RQCCtAverage][r_plateIndex, r_wellIndex, r_pathIndex].RQC;
 							}
 						}
 						else
 						{
 							if (relativeQuantityResult.RelativeQuantityResultsForDye.ContainsKey(r_fluorescenceType)
-								&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType].ContainsKey(ResultType.SampleMean)
-								&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.SampleMean].ContainsKey(this.Target)
-								&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.SampleMean][this.Target].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
+								&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType].ContainsKey(ResultType.RQCCtAverage)
+								&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.RQCCtAverage].ContainsKey(this.Target)
+								&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.RQCCtAverage][this.Target].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
 							{
-								result = relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.SampleMean][this.Target][r_plateIndex, r_wellIndex, r_pathIndex].RQC;
+								result = relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.RQCCtAverage][this.Target][r_plateIndex, r_wellIndex, r_pathIndex].RQC;
 							}
 						}
 					}
@@ -1219,9 +1218,9 @@ namespace Agilent.AriaMx.Module.Analysis
 
 				if (r_model.AnalysisModel != null
 					&& r_model.AnalysisModel.PlateAnalysis != null
-					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantity))
+					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantityAnalysisResult))
 				{
-					var relativeQuantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantity] as RelativeQuantityAnalysisResult;
+					var relativeQuantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantityAnalysisResult] as RelativeQuantityAnalysisResult;
 					if (relativeQuantityResult != null
 						&& relativeQuantityResult.CalibratorStandardDeviationValues.ContainsKey(r_fluorescenceType)
 						&& relativeQuantityResult.CalibratorStandardDeviationValues[r_fluorescenceType].ContainsKey(m_analysisMode)
@@ -1243,9 +1242,9 @@ namespace Agilent.AriaMx.Module.Analysis
 
 				if (r_model.AnalysisModel != null
 					&& r_model.AnalysisModel.PlateAnalysis != null
-					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantity))
+					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantityAnalysisResult))
 				{
-					var relativeQuantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantity] as RelativeQuantityAnalysisResult;
+					var relativeQuantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantityAnalysisResult] as RelativeQuantityAnalysisResult;
 					if (relativeQuantityResult != null
 						&& relativeQuantityResult.CalibratorCVValues.ContainsKey(r_fluorescenceType)
 						&& relativeQuantityResult.CalibratorCVValues[r_fluorescenceType].ContainsKey(m_analysisMode)
@@ -1267,9 +1266,9 @@ namespace Agilent.AriaMx.Module.Analysis
 
 				if (r_model.AnalysisModel != null
 					&& r_model.AnalysisModel.PlateAnalysis != null
-					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ErrorBars))
+					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ErrorBarsAnalysisResult))
 				{
-					var errorBarsResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.ErrorBars] as ErrorBarsAnalysisResult;
+					var errorBarsResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.ErrorBarsAnalysisResult] as ErrorBarsAnalysisResult;
 					if (errorBarsResult != null)
 					{
 						// Error bars exist only with replicates on and are looked up by plate,
@@ -1277,7 +1276,7 @@ namespace Agilent.AriaMx.Module.Analysis
 						if (r_model[r_plateIndex].AnalysisScreenModel.AnalysisCriteria.UseReplicates)
 						{
 							Dictionary<int, TermDyeReplicateDataSet<ErrorBarInfo>> errorBarResult;
-							if (AnalysisMode == AnalysisMode.Individual)
+							if (AnalysisMode == AnalysisMode.Experiment)
 								errorBarResult = errorBarsResult.ErrorBarResult;
 							else
 								 errorBarResult = errorBarsResult.ErrorBarResultByTarget;
@@ -1305,15 +1304,15 @@ namespace Agilent.AriaMx.Module.Analysis
 
 				if (r_model.AnalysisModel != null
 					&& r_model.AnalysisModel.PlateAnalysis != null
-					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ErrorBars))
+					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ErrorBarsAnalysisResult))
 				{
-					var errorBarsResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.ErrorBars] as ErrorBarsAnalysisResult;
+					var errorBarsResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.ErrorBarsAnalysisResult] as ErrorBarsAnalysisResult;
 					if (errorBarsResult != null)
 					{
 						if (r_model[r_plateIndex].AnalysisScreenModel.AnalysisCriteria.UseReplicates)
 						{
 							Dictionary<int, TermDyeReplicateDataSet<ErrorBarInfo>> errorBarResult;
-							if (AnalysisMode == AnalysisMode.Individual)
+							if (AnalysisMode == AnalysisMode.Experiment)
 								errorBarResult = errorBarsResult.ErrorBarResult;
 							else
 								errorBarResult = errorBarsResult.ErrorBarResultByTarget;
@@ -1343,30 +1342,30 @@ namespace Agilent.AriaMx.Module.Analysis
 
 				if (r_model.AnalysisModel != null
 				&& r_model.AnalysisModel.PlateAnalysis != null
-				&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantity))
+				&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantityAnalysisResult))
 				{
-					relativeQuantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantity] as RelativeQuantityAnalysisResult;
+					relativeQuantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantityAnalysisResult] as RelativeQuantityAnalysisResult;
 				}
 
 				if (relativeQuantityResult != null)
 				{
-					if (m_analysisMode == AnalysisMode.Individual)
+					if (m_analysisMode == AnalysisMode.Experiment)
 					{
 						if (relativeQuantityResult.RelativeQuantityResults.ContainsKey(r_fluorescenceType)
-							&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType].ContainsKey(ResultType.CalibratorMinusOneSD)
-							&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.CalibratorMinusOneSD].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
+							&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType].ContainsKey(ResultType.RQCAvgMinusStandardDeviation)
+							&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.RQCAvgMinusStandardDeviation].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
 						{
-							result = relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.CalibratorMinusOneSD][r_plateIndex, r_wellIndex, r_pathIndex].RQC;
+							result = relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.RQCAvgMinusStandardDeviation][r_plateIndex, r_wellIndex, r_pathIndex].RQC;
 						}
 					}
 					else
 					{
 						if (relativeQuantityResult.RelativeQuantityResultsForDye.ContainsKey(r_fluorescenceType)
-							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType].ContainsKey(ResultType.CalibratorMinusOneSD)
-							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.CalibratorMinusOneSD].ContainsKey(this.Target)
-							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.CalibratorMinusOneSD][this.Target].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
+							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType].ContainsKey(ResultType.RQCAvgMinusStandardDeviation)
+							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.RQCAvgMinusStandardDeviation].ContainsKey(this.Target)
+							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.RQCAvgMinusStandardDeviation][this.Target].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
 						{
-							result = relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.CalibratorMinusOneSD][this.Target][r_plateIndex, r_wellIndex, r_pathIndex].RQC;
+							result = relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.RQCAvgMinusStandardDeviation][this.Target][r_plateIndex, r_wellIndex, r_pathIndex].RQC;
 						}
 					}
 				}
@@ -1376,23 +1375,23 @@ namespace Agilent.AriaMx.Module.Analysis
 				double avgValue = double.NaN;
 				if (relativeQuantityResult != null)
 				{
-					if (m_analysisMode == AnalysisMode.Individual)
+					if (m_analysisMode == AnalysisMode.Experiment)
 					{
 						if (relativeQuantityResult.RelativeQuantityResults.ContainsKey(r_fluorescenceType)
-							&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType].ContainsKey(ResultType.CalibratorPlusOneSD)
-							&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.CalibratorPlusOneSD].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
+							&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType].ContainsKey(ResultType.RQCAvgPlusStandardDeviation)
+							&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.RQCAvgPlusStandardDeviation].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
 						{
-							avgValue = relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.CalibratorPlusOneSD][r_plateIndex, r_wellIndex, r_pathIndex].RQC;
+							avgValue = relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.RQCAvgPlusStandardDeviation][r_plateIndex, r_wellIndex, r_pathIndex].RQC;
 						}
 					}
 					else
 					{
 						if (relativeQuantityResult.RelativeQuantityResultsForDye.ContainsKey(r_fluorescenceType)
-							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType].ContainsKey(ResultType.CalibratorPlusOneSD)
-							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.CalibratorPlusOneSD].ContainsKey(this.Target)
-							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.CalibratorPlusOneSD][this.Target].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
+							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType].ContainsKey(ResultType.RQCAvgPlusStandardDeviation)
+							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.RQCAvgPlusStandardDeviation].ContainsKey(this.Target)
+							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.RQCAvgPlusStandardDeviation][this.Target].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
 						{
-							avgValue = relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.CalibratorPlusOneSD][this.Target][r_plateIndex, r_wellIndex, r_pathIndex].RQC;
+							avgValue = relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.RQCAvgPlusStandardDeviation][this.Target][r_plateIndex, r_wellIndex, r_pathIndex].RQC;
 						}
 					}
 				}
@@ -1411,30 +1410,30 @@ namespace Agilent.AriaMx.Module.Analysis
 
 				if (r_model.AnalysisModel != null
 				&& r_model.AnalysisModel.PlateAnalysis != null
-				&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantity))
+				&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantityAnalysisResult))
 				{
-					relativeQuantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantity] as RelativeQuantityAnalysisResult;
+					relativeQuantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantityAnalysisResult] as RelativeQuantityAnalysisResult;
 				}
 
 				if (relativeQuantityResult != null)
 				{
-					if (m_analysisMode == AnalysisMode.Individual)
+					if (m_analysisMode == AnalysisMode.Experiment)
 					{
 						if (relativeQuantityResult.RelativeQuantityResults.ContainsKey(r_fluorescenceType)
-							&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType].ContainsKey(ResultType.CalibratorPlusOneSD)
-							&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.CalibratorPlusOneSD].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
+							&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType].ContainsKey(ResultType.RQCAvgPlusStandardDeviation)
+							&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.RQCAvgPlusStandardDeviation].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
 						{
-							result = relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.CalibratorPlusOneSD][r_plateIndex, r_wellIndex, r_pathIndex].RQC;
+							result = relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.RQCAvgPlusStandardDeviation][r_plateIndex, r_wellIndex, r_pathIndex].RQC;
 						}
 					}
 					else
 					{
 						if (relativeQuantityResult.RelativeQuantityResultsForDye.ContainsKey(r_fluorescenceType)
-							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType].ContainsKey(ResultType.CalibratorPlusOneSD)
-							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.CalibratorPlusOneSD].ContainsKey(this.Target)
-							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.CalibratorPlusOneSD][this.Target].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
+							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType].ContainsKey(ResultType.RQCAvgPlusStandardDeviation)
+							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.RQCAvgPlusStandardDeviation].ContainsKey(this.Target)
+							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.RQCAvgPlusStandardDeviation][this.Target].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
 						{
-							result = relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.CalibratorPlusOneSD][this.Target][r_plateIndex, r_wellIndex, r_pathIndex].RQC;
+							result = relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.RQCAvgPlusStandardDeviation][this.Target][r_plateIndex, r_wellIndex, r_pathIndex].RQC;
 						}
 					}
 				}
@@ -1444,23 +1443,23 @@ namespace Agilent.AriaMx.Module.Analysis
 				double avgValue = double.NaN;
 				if (relativeQuantityResult != null)
 				{
-					if (m_analysisMode == AnalysisMode.Individual)
+					if (m_analysisMode == AnalysisMode.Experiment)
 					{
 						if (relativeQuantityResult.RelativeQuantityResults.ContainsKey(r_fluorescenceType)
-							&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType].ContainsKey(ResultType.CalibratorMinusOneSD)
-							&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.CalibratorMinusOneSD].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
+							&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType].ContainsKey(ResultType.RQCAvgMinusStandardDeviation)
+							&& relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.RQCAvgMinusStandardDeviation].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
 						{
-							avgValue = relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.CalibratorMinusOneSD][r_plateIndex, r_wellIndex, r_pathIndex].RQC;
+							avgValue = relativeQuantityResult.RelativeQuantityResults[r_fluorescenceType][ResultType.RQCAvgMinusStandardDeviation][r_plateIndex, r_wellIndex, r_pathIndex].RQC;
 						}
 					}
 					else
 					{
 						if (relativeQuantityResult.RelativeQuantityResultsForDye.ContainsKey(r_fluorescenceType)
-							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType].ContainsKey(ResultType.CalibratorMinusOneSD)
-							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.CalibratorMinusOneSD].ContainsKey(this.Target)
-							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.CalibratorMinusOneSD][this.Target].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
+							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType].ContainsKey(ResultType.RQCAvgMinusStandardDeviation)
+							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.RQCAvgMinusStandardDeviation].ContainsKey(this.Target)
+							&& relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.RQCAvgMinusStandardDeviation][this.Target].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
 						{
-							avgValue = relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.CalibratorMinusOneSD][this.Target][r_plateIndex, r_wellIndex, r_pathIndex].RQC;
+							avgValue = relativeQuantityResult.RelativeQuantityResultsForDye[r_fluorescenceType][ResultType.RQCAvgMinusStandardDeviation][this.Target][r_plateIndex, r_wellIndex, r_pathIndex].RQC;
 						}
 					}
 				}
@@ -1476,9 +1475,9 @@ namespace Agilent.AriaMx.Module.Analysis
 			{
 				if (r_model.AnalysisModel != null
 				&& r_model.AnalysisModel.PlateAnalysis != null
-				&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurve))
+				&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurveAnalysisResult))
 				{
-					var analysisResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.MeltCurve] as MeltCurveAnalysisResult;
+					var analysisResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.MeltCurveAnalysisResult] as MeltCurveAnalysisResult;
 					// Smoothing points are reported only when smoothing is applied; 0 means none.
 					if (analysisResult != null && analysisResult.ApplySmoothing)
 					{
@@ -1496,9 +1495,9 @@ namespace Agilent.AriaMx.Module.Analysis
 			{
 				if (r_model.AnalysisModel != null
 				&& r_model.AnalysisModel.PlateAnalysis != null
-				&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurve))
+				&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurveAnalysisResult))
 				{
-					var analysisResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.MeltCurve] as MeltCurveAnalysisResult;
+					var analysisResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.MeltCurveAnalysisResult] as MeltCurveAnalysisResult;
 					if (analysisResult != null)
 					{
 						string sgNumber = string.Empty;
@@ -1565,9 +1564,9 @@ namespace Agilent.AriaMx.Module.Analysis
 			{
 				if (r_model.AnalysisModel != null
 					&& r_model.AnalysisModel.PlateAnalysis != null
-					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Quantity))
+					&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult))
 				{
-					var quantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.Quantity] as StandardCurveAnalysisResult;
+					var quantityResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.StandardCurveAnalysisResult] as StandardCurveAnalysisResult;
 					if (quantityResult != null)
 					{
 						var currentPath = GetCurrentPlateProtocolPath();
@@ -1689,9 +1688,9 @@ namespace Agilent.AriaMx.Module.Analysis
 		{
 			if (r_model.AnalysisModel != null &&
 				r_model.AnalysisModel.PlateAnalysis != null &&
-				r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Well))
+				r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.WellAnalysisResult))
 			{
-				return r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.Well] as WellAnalysisResult;
+				return r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.WellAnalysisResult] as WellAnalysisResult;
 			}
 
 			return null;
@@ -1701,9 +1700,9 @@ namespace Agilent.AriaMx.Module.Analysis
 		{
 			if (r_model.AnalysisModel != null &&
 				r_model.AnalysisModel.PlateAnalysis != null &&
-				r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.TextReport))
+				r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.TextReportAnalysisResult))
 			{
-				return r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.TextReport]
+				return r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.TextReportAnalysisResult]
 					as TextReportAnalysisResults;
 			}
 
@@ -1714,9 +1713,9 @@ namespace Agilent.AriaMx.Module.Analysis
 		{
 			if (r_model.AnalysisModel != null &&
 				r_model.AnalysisModel.PlateAnalysis != null &&
-				r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ScatterPlot))
+				r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ScatterPlotAnalysisResult))
 			{
-				return r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.ScatterPlot]
+				return r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.ScatterPlotAnalysisResult]
 					as ScatterPlotAnalysisResult;
 			}
 
@@ -1821,22 +1820,22 @@ namespace Agilent.AriaMx.Module.Analysis
 		{
 			if (r_model.AnalysisModel != null
 				&& r_model.AnalysisModel.PlateAnalysis != null
-				&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurve))
+				&& r_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurveAnalysisResult))
 			{
-				var meltCurveResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.MeltCurve] as MeltCurveAnalysisResult;
+				var meltCurveResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.MeltCurveAnalysisResult] as MeltCurveAnalysisResult;
 				if (meltCurveResult != null)
 				{
 					IDoubleVector list=new DoubleVector();
 					// The melt curve is picked by fluorescence term, with plain and p-prefixed
 					// forms sharing a curve. Any other term leaves the list empty, so every Tm is
 					// NaN.
-					if ((this.r_fluorescenceType == AnalysisTerm.Rdash) || (this.r_fluorescenceType == AnalysisTerm.pRdash))
+					if ((this.r_fluorescenceType == AnalysisTerm.MinusR) || (this.r_fluorescenceType == AnalysisTerm.MinusR))
 						list = meltCurveResult.RDash.GetTmProducts(r_plateIndex, r_wellIndex, r_pathIndex);
 					else if (this.r_fluorescenceType == AnalysisTerm.R)
 						list = meltCurveResult.RValues.GetTmProducts(r_plateIndex, r_wellIndex, r_pathIndex);
-					else if (this.r_fluorescenceType == AnalysisTerm.Rnorm)
+					else if (this.r_fluorescenceType == AnalysisTerm.Rn)
 						list = meltCurveResult.RNValues.GetTmProducts(r_plateIndex, r_wellIndex, r_pathIndex);
-					else if ((this.r_fluorescenceType == AnalysisTerm.RnDash) || (this.r_fluorescenceType == AnalysisTerm.pRnDash))
+					else if ((this.r_fluorescenceType == AnalysisTerm.MinusRn) || (this.r_fluorescenceType == AnalysisTerm.MinusRn))
 						list = meltCurveResult.RNDash.GetTmProducts(r_plateIndex, r_wellIndex, r_pathIndex);
 					if (list != null && list.Length > index)
 					{

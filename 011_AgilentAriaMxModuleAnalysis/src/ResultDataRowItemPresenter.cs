@@ -65,45 +65,26 @@ namespace Agilent.AriaMx.Module.Analysis
             // should be looked up requires adding it to the matching case group.
             switch (errorType)
             {
-                case ErrorType.AMPLITUDE:
-                case ErrorType.BASELINEENDCYCLE:
-                case ErrorType.BASELINEENDCORRECTIONCYCLE:
-                case ErrorType.BASELINESTARTCORRECTIONCYCLE:
-                case ErrorType.BASELINESTARTCYCLE:
-                case ErrorType.CT:
-                case ErrorType.FINALCALL:
-                case ErrorType.FOLD_CHANGE:
-                case ErrorType.NEGATIVE_NORMALIZER:
-                case ErrorType.NORMALIZEDDELTARN:
-                case ErrorType.NORMALIZEDRN:
-                case ErrorType.OUTLIER:
-                case ErrorType.PVALUE_NOTCOMPUTED:
-                case ErrorType.QUANTITY:
-                case ErrorType.RELATIVE_QUANTITY:
-                case ErrorType.RELATIVE_QUANTITY_AVERAGE:
-                case ErrorType.RELATIVE_QUANTITY_STDDEVIATION:
-                case ErrorType.RFIRST:
-                case ErrorType.RLAST:
-                case ErrorType.RLASTBYRFIRST:
+                case ErrorType.BaselineCorrectionEndCycleError:
+                case ErrorType.BaselineCorrectionStartCycleError:
+                case ErrorType.THRESHOLD_CYCLE:
+                case ErrorType.FinalCallError:
+                case ErrorType.DRnError:
+                case ErrorType.StandardCurveExperimentError:
+                case ErrorType.RQCommonError:
+                case ErrorType.DRError:
+                case ErrorType.CompuationOfRFailed:
+                case ErrorType.RError:
                     errorParam = new WellPathErrorParam(r_resultDataRow.PlateIndex, r_resultDataRow.WellIndex,
                                                         r_resultDataRow.PathIndex);
                     break;
 
-                case ErrorType.ERRORBAR:
+                case ErrorType.ErrorBarsComputationError:
                     errorParam = new ErrorBarErrorParam(r_resultDataRow.PlateIndex, r_resultDataRow.AnalysisTerm, r_resultDataRow.Dye, r_resultDataRow.Replicate);
                     break;
 
-                case ErrorType.DELTA_RN_NEGATIVE:
-                case ErrorType.DELTA_RN_CALIBRATOR:
-                case ErrorType.DELTA_RN_NORMALIZER:
-                case ErrorType.DELTA_RN_STANDARD:
-                case ErrorType.DELTA_RN_UNKOWN:
-                case ErrorType.DELTA_RN_CONTROL:
-                    errorParam = new DyeWellPathErrorParam(r_resultDataRow.Dye, r_resultDataRow.WellIndex, r_resultDataRow.PathIndex);
-                    break;
-
-                case ErrorType.THRESHHOLD_FLUORESCENCE:
-                case ErrorType.RSQUARED:
+                case ErrorType.ThresholdFluorescenceErrorType:
+                case ErrorType.StandardCurveError:
                     errorParam = new ThersholdFluroscenceErrorParam(r_resultDataRow.PlateIndex, r_resultDataRow.AnalysisTerm, r_resultDataRow.Dye);
                     break;
             }
@@ -325,7 +306,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
                 bool hasHRMSegment = r_resultDataRow.Model[r_resultDataRow.PlateIndex].ThermalProfileSetupScreenModel.HasHRMSegmentInThermalProfile();
                 PlateRunState plateRunState = r_resultDataRow.Model[r_resultDataRow.PlateIndex].CurrentPlateRunState;
-                if (hasHRMSegment && plateRunState.Equals(PlateRunState.Active))
+                if (hasHRMSegment && plateRunState.Equals(PlateRunState.Started))
                 {
                     return NOT_AVAILABLE;
                 }
@@ -367,9 +348,9 @@ namespace Agilent.AriaMx.Module.Analysis
 
             ScatterPlotAnalysisResult scatterPlotAnalysisResult = null;
             if (r_resultDataRow.Model.AnalysisModel.PlateAnalysis.AnalysisResults
-                    .ContainsKey(AnalysisResultType.SCATTERPLOT))
+                    .ContainsKey(AnalysisResultType.ScatterPlotAnalysisResult))
             {
-                scatterPlotAnalysisResult = r_resultDataRow.Model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.SCATTERPLOT] as ScatterPlotAnalysisResult;
+                scatterPlotAnalysisResult = r_resultDataRow.Model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.ScatterPlotAnalysisResult] as ScatterPlotAnalysisResult;
             }
 
             // Plate-read cycle 0 is the pre read and cycle 1 is the post read, going by how the
@@ -382,7 +363,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             switch (term)
             {
-                case AnalysisTerm.RPRE:
+                case AnalysisTerm.RPre:
                     {
                         if (!isPlateReadCycleValid)
                         {
@@ -391,7 +372,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
                         break;
                     }
-                case AnalysisTerm.RPOST:
+                case AnalysisTerm.RPost:
                     {
                         if (!isPlateReadCycleValid1)
                         {
@@ -400,7 +381,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
                         break;
                     }
-                case AnalysisTerm.RNPRE:
+                case AnalysisTerm.RnPre:
                     {
                         if (!isPlateReadCycleValid)
                         {
@@ -413,7 +394,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
                         break;
                     }
-                case AnalysisTerm.RNPOST:
+                case AnalysisTerm.RnPost:
                     {
                         if (!isPlateReadCycleValid1)
                         {
@@ -428,8 +409,8 @@ namespace Agilent.AriaMx.Module.Analysis
                     }
                 // For the difference and ratio terms, the pre read is checked before the post
                 // read. When both are missing, only "No pre" is shown.
-                case AnalysisTerm.RPOSTMINUSRPRE:
-                case AnalysisTerm.RPOSTBYRPRE:
+                case AnalysisTerm.RPostMinusRPre:
+                case AnalysisTerm.RPostByRPre:
                     {
                         if (!isPlateReadCycleValid)
                         {
@@ -444,7 +425,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     }
                 // The normalized difference also needs a reference dye, but that is only reported
                 // once both reads are present.
-                case AnalysisTerm.RNPOSTMINUSRNPRE:
+                case AnalysisTerm.RnPostMinusRnPre:
                     {
                         if (!isPlateReadCycleValid)
                         {
@@ -504,7 +485,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // For QPLEX protocols, a plate-read problem for the row's own AnalysisTerm replaces
             // the p-value entirely. The reference-dye and control-count rules below are then
             // skipped.
-            if (r_resultDataRow.Model[r_resultDataRow.PlateIndex].CurrentProtocolType == ProtocolType.QPLEX)
+            if (r_resultDataRow.Model[r_resultDataRow.PlateIndex].CurrentProtocolType == ProtocolType.MultiplexQuantitation)
             {
                 tempValue = GetPlateReadDisplayMessage(r_resultDataRow.AnalysisTerm);
                 if (!string.IsNullOrEmpty(tempValue))
@@ -551,9 +532,9 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 value = REFERENCE;
             }
-            else if (HasErrors(ErrorType.BASELINESTARTCYCLE))
+            else if (HasErrors(ErrorType.BaselineCorrectionStartCycleError))
             {
-                value = ErrorType.BASELINESTARTCYCLE.ToString();
+                value = ErrorType.BaselineCorrectionStartCycleError.ToString();
             }
             else
             {
@@ -573,9 +554,9 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 value = REFERENCE;
             }
-            else if (HasErrors(ErrorType.BASELINEENDCYCLE))
+            else if (HasErrors(ErrorType.BaselineCorrectionEndCycleError))
             {
-                value = ErrorType.BASELINEENDCYCLE.ToString();
+                value = ErrorType.BaselineCorrectionEndCycleError.ToString();
             }
             else
             {
@@ -602,7 +583,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 value = NO_DATA;
             }            
-            else if ((r_plateProtocol.ReferenceDyeIndex < 0) && ((r_resultDataRow.AnalysisTerm == AnalysisTerm.DELTARN) || (r_resultDataRow.AnalysisTerm == AnalysisTerm.NORMALIZEDDELTARN)))
+            else if ((r_plateProtocol.ReferenceDyeIndex < 0) && ((r_resultDataRow.AnalysisTerm == AnalysisTerm.Rn) || (r_resultDataRow.AnalysisTerm == AnalysisTerm.dRn)))
             {
                 value = NO_REFERENCE;
             }
@@ -617,8 +598,8 @@ namespace Agilent.AriaMx.Module.Analysis
             else if (Double.IsNaN(dext_thresholdValue))
             {
                 value = NOT_AVAILABLE;
-                if (HasErrors(ErrorType.THRESHHOLD_FLUORESCENCE))
-                    value = ErrorType.THRESHHOLD_FLUORESCENCE.ToString();
+                if (HasErrors(ErrorType.ThresholdFluorescenceErrorType))
+                    value = ErrorType.ThresholdFluorescenceErrorType.ToString();
             }
             else
             {
@@ -647,8 +628,8 @@ namespace Agilent.AriaMx.Module.Analysis
                 value = REFERENCE;
             }
             else if ((r_plateProtocol.ReferenceDyeIndex < 0) &&
-                ((r_resultDataRow.AnalysisTerm == AnalysisTerm.DELTARN) ||
-                 (r_resultDataRow.AnalysisTerm == AnalysisTerm.NORMALIZEDDELTARN)))
+                ((r_resultDataRow.AnalysisTerm == AnalysisTerm.Rn) ||
+                 (r_resultDataRow.AnalysisTerm == AnalysisTerm.dRn)))
             {
                 value = NO_REFERENCE;
             }
@@ -657,7 +638,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 value = "<2 Unique " + r_resultDataRow.Target + " Standards";
                 // " with Reference" is only appended for the DELTARN term. NORMALIZEDDELTARN shows
                 // the plain standards message.
-                if (r_resultDataRow.AnalysisTerm == AnalysisTerm.DELTARN)
+                if (r_resultDataRow.AnalysisTerm == AnalysisTerm.Rn)
                 {
                     value += " with Reference";
                 }
@@ -670,8 +651,8 @@ namespace Agilent.AriaMx.Module.Analysis
             else if (Double.IsNaN(dextRsq))
             {
                 value = NOT_AVAILABLE;
-                if (HasErrors(ErrorType.RSQUARED))
-                    value = ErrorType.RSQUARED.ToString();
+                if (HasErrors(ErrorType.StandardCurveError))
+                    value = ErrorType.StandardCurveError.ToString();
             }
             else
             {
@@ -696,15 +677,15 @@ namespace Agilent.AriaMx.Module.Analysis
                 value = REFERENCE;
             }
             else if ((r_plateProtocol.ReferenceDyeIndex < 0) &&
-                ((r_resultDataRow.AnalysisTerm == AnalysisTerm.DELTARN) ||
-                 (r_resultDataRow.AnalysisTerm == AnalysisTerm.NORMALIZEDDELTARN)))
+                ((r_resultDataRow.AnalysisTerm == AnalysisTerm.Rn) ||
+                 (r_resultDataRow.AnalysisTerm == AnalysisTerm.dRn)))
             {
                 value = NO_REFERENCE;
             }
             else if (IsValidForStandardWellCheck() && IsLessUniqueStandards())
             {
                 value = "<2 Unique " + r_resultDataRow.Target + " Standards";
-                if (r_resultDataRow.AnalysisTerm == AnalysisTerm.DELTARN)
+                if (r_resultDataRow.AnalysisTerm == AnalysisTerm.Rn)
                 {
                     value += " with Reference";
                 }
@@ -716,8 +697,8 @@ namespace Agilent.AriaMx.Module.Analysis
             else if (Double.IsNaN(dextSlope))
             {
                 value = NOT_AVAILABLE;
-                if (HasErrors(ErrorType.RSQUARED))
-                    value = ErrorType.RSQUARED.ToString();
+                if (HasErrors(ErrorType.StandardCurveError))
+                    value = ErrorType.StandardCurveError.ToString();
             }
             else
             {
@@ -742,8 +723,8 @@ namespace Agilent.AriaMx.Module.Analysis
                 value = REFERENCE;
             }
             else if ((r_plateProtocol.ReferenceDyeIndex < 0) &&
-                ((r_resultDataRow.AnalysisTerm == AnalysisTerm.DELTARN) ||
-                 (r_resultDataRow.AnalysisTerm == AnalysisTerm.NORMALIZEDDELTARN)))
+                ((r_resultDataRow.AnalysisTerm == AnalysisTerm.Rn) ||
+                 (r_resultDataRow.AnalysisTerm == AnalysisTerm.dRn)))
             {
                 value = NO_REFERENCE;
             }
@@ -754,7 +735,7 @@ namespace Agilent.AriaMx.Module.Analysis
             else if (IsValidForStandardWellCheck() && IsLessUniqueStandards())
             {
                 value = "<2 Unique " + r_resultDataRow.Target + " Standards";
-                if (r_resultDataRow.AnalysisTerm == AnalysisTerm.DELTARN)
+                if (r_resultDataRow.AnalysisTerm == AnalysisTerm.Rn)
                 {
                     value += " with Reference";
                 }
@@ -762,8 +743,8 @@ namespace Agilent.AriaMx.Module.Analysis
             else if (double.IsNaN(dexEfficiency))
             {
                 value = "Infinity";
-                if (HasErrors(ErrorType.RSQUARED))
-                    value = ErrorType.RSQUARED.ToString();
+                if (HasErrors(ErrorType.StandardCurveError))
+                    value = ErrorType.StandardCurveError.ToString();
             }
             else
             {
@@ -827,7 +808,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 value = NO_DATA;
             }           
-            else if ((r_plateProtocol.ReferenceDyeIndex < 0) && ((r_resultDataRow.AnalysisTerm == AnalysisTerm.DELTARN) || (r_resultDataRow.AnalysisTerm == AnalysisTerm.NORMALIZEDDELTARN)))
+            else if ((r_plateProtocol.ReferenceDyeIndex < 0) && ((r_resultDataRow.AnalysisTerm == AnalysisTerm.Rn) || (r_resultDataRow.AnalysisTerm == AnalysisTerm.dRn)))
             {
                 value = NO_REFERENCE;
             }
@@ -842,8 +823,8 @@ namespace Agilent.AriaMx.Module.Analysis
             else if (double.IsNaN(dand_ctValue))
             { 
                 value = NO_CQ;
-                if (HasErrors(ErrorType.CT))
-                    value = ErrorType.CT.ToString();
+                if (HasErrors(ErrorType.THRESHOLD_CYCLE))
+                    value = ErrorType.THRESHOLD_CYCLE.ToString();
             } 
             else
             {
@@ -865,7 +846,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 value = NO_DATA;
             }            
-            else if ((r_plateProtocol.ReferenceDyeIndex < 0) && ((r_resultDataRow.AnalysisTerm == AnalysisTerm.DELTARN) || (r_resultDataRow.AnalysisTerm == AnalysisTerm.NORMALIZEDDELTARN)))
+            else if ((r_plateProtocol.ReferenceDyeIndex < 0) && ((r_resultDataRow.AnalysisTerm == AnalysisTerm.Rn) || (r_resultDataRow.AnalysisTerm == AnalysisTerm.dRn)))
             {
                 value = NO_REFERENCE;
             }
@@ -896,7 +877,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 value = NO_DATA;
             }            
-            else if ((r_plateProtocol.ReferenceDyeIndex < 0) && ((r_resultDataRow.AnalysisTerm == AnalysisTerm.DELTARN) || (r_resultDataRow.AnalysisTerm == AnalysisTerm.NORMALIZEDDELTARN)))
+            else if ((r_plateProtocol.ReferenceDyeIndex < 0) && ((r_resultDataRow.AnalysisTerm == AnalysisTerm.Rn) || (r_resultDataRow.AnalysisTerm == AnalysisTerm.dRn)))
             {
                 value = NO_REFERENCE;
             }
@@ -933,15 +914,15 @@ namespace Agilent.AriaMx.Module.Analysis
                 value = REFERENCE;
             }
             else if ((r_plateProtocol.ReferenceDyeIndex < 0) &&
-                ((r_resultDataRow.AnalysisTerm == AnalysisTerm.DELTARN) ||
-                 (r_resultDataRow.AnalysisTerm == AnalysisTerm.NORMALIZEDDELTARN)))
+                ((r_resultDataRow.AnalysisTerm == AnalysisTerm.Rn) ||
+                 (r_resultDataRow.AnalysisTerm == AnalysisTerm.dRn)))
             {
                 value = NO_REFERENCE;
             }
             else if (r_resultDataRow.WellType != "Standard" && IsValidForStandardWellCheck() && IsLessUniqueStandards())
             {
                 value = "<2 Unique " + r_resultDataRow.Target + " Standards";
-                if (r_resultDataRow.AnalysisTerm == AnalysisTerm.DELTARN)
+                if (r_resultDataRow.AnalysisTerm == AnalysisTerm.Rn)
                 {
                     value += " with Reference";
                 }
@@ -953,8 +934,8 @@ namespace Agilent.AriaMx.Module.Analysis
             else if (Double.IsNaN(ctValue))
             {
                 value = NO_CQ;
-                if (HasErrors(ErrorType.QUANTITY))
-                    value = ErrorType.QUANTITY.ToString();
+                if (HasErrors(ErrorType.StandardCurveExperimentError))
+                    value = ErrorType.StandardCurveExperimentError.ToString();
             }
             else if (double.IsNaN(quantityValue))
             {
@@ -984,7 +965,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             for (int plateIndex = 0; plateIndex < r_resultDataRow.Model.PlateCount; plateIndex++)
             {
-                if (r_resultDataRow.AnalysisMode != AnalysisMode.INDIVIDUAL || plateIndex == r_resultDataRow.PlateIndex)
+                if (r_resultDataRow.AnalysisMode != AnalysisMode.Experiment || plateIndex == r_resultDataRow.PlateIndex)
                 {
                     PlateSetupScreenModel plateSetupScreenModel = r_resultDataRow.Model[plateIndex].PlateSetupScreenModel;
 
@@ -1041,8 +1022,8 @@ namespace Agilent.AriaMx.Module.Analysis
             else if (Double.IsNaN(dext_quantityAverage))
             {
                 value = NOT_AVAILABLE;
-                if (HasErrors(ErrorType.QUANTITY))
-                    value = ErrorType.QUANTITY.ToString();
+                if (HasErrors(ErrorType.StandardCurveExperimentError))
+                    value = ErrorType.StandardCurveExperimentError.ToString();
             }
             else
             {
@@ -1071,9 +1052,9 @@ namespace Agilent.AriaMx.Module.Analysis
             bool useReplicates = r_resultDataRow.Model[r_resultDataRow.PlateIndex].AnalysisScreenModel.AnalysisCriteria.UseReplicates;
             List<int> controlWells = AnalysisResultsHelper.GetControlWellsForPath(r_resultDataRow.Model, r_resultDataRow.PlateIndex, r_resultDataRow.Target, r_resultDataRow.AnalysisTerm);
             RelativeQuantityAnalysisResult rqResult = null;
-            if (r_resultDataRow.Model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RELATIVEQUANTITY))
+            if (r_resultDataRow.Model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantityAnalysisResult))
             {
-                rqResult = r_resultDataRow.Model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RELATIVEQUANTITY] as RelativeQuantityAnalysisResult;
+                rqResult = r_resultDataRow.Model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantityAnalysisResult] as RelativeQuantityAnalysisResult;
             }
 
             List<NormalizerInfo> normaizers = null;
@@ -1089,7 +1070,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 // exists. This return comes before the no-data, reference and normalizer checks
                 // below. Without a relative-quantity result, those terms fall through to the
                 // message chain instead.
-                if ((r_resultDataRow.AnalysisTerm == AnalysisTerm.R) || (r_resultDataRow.AnalysisTerm == AnalysisTerm.NORMALIZEDDELTARN))
+                if ((r_resultDataRow.AnalysisTerm == AnalysisTerm.R) || (r_resultDataRow.AnalysisTerm == AnalysisTerm.dRn))
                 {
                     message = NOT_AVAILABLE;
                     return message;
@@ -1098,9 +1079,9 @@ namespace Agilent.AriaMx.Module.Analysis
                 // STUDY_GROUP rows look up normalizer Ct values as if the mode were COMBINED. The
                 // row's own AnalysisMode is left unchanged; only the local copy passed to
                 // GetNormalizerCtValue and used for the calibrator-normalizer scan is remapped.
-                if (analysisMode == AnalysisMode.STUDY_GROUP)
+                if (analysisMode == AnalysisMode.BY_SAMPLE)
                 {
-                    analysisMode = AnalysisMode.COMBINED;
+                    analysisMode = AnalysisMode.Consolidated;
                 }
 
                 normaizers = rqResult.GetNormalizerCtValue(r_resultDataRow.PlateIndex, r_resultDataRow.WellIndex, r_resultDataRow.AnalysisTerm, analysisMode, false);
@@ -1116,7 +1097,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     }
                 }
 
-                if (analysisMode == AnalysisMode.INDIVIDUAL)
+                if (analysisMode == AnalysisMode.Experiment)
                 {
                     if (rqResult.IsCalibratorNormalizersExist.ContainsKey(r_resultDataRow.PlateIndex))
                         isCalibratorNormalizersExist = rqResult.IsCalibratorNormalizersExist[r_resultDataRow.PlateIndex];
@@ -1146,7 +1127,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 message = NO_DATA;
             }           
-            else if ((r_resultDataRow.Model[r_resultDataRow.PlateIndex].PlateSetupScreenModel.PlateProtocol.ReferenceDyeIndex < 0) && ((r_resultDataRow.AnalysisTerm == AnalysisTerm.DELTARN)))
+            else if ((r_resultDataRow.Model[r_resultDataRow.PlateIndex].PlateSetupScreenModel.PlateProtocol.ReferenceDyeIndex < 0) && ((r_resultDataRow.AnalysisTerm == AnalysisTerm.Rn)))
             {
                 message = NO_REFERENCE;
             }
@@ -1166,8 +1147,8 @@ namespace Agilent.AriaMx.Module.Analysis
             else if (double.IsNaN(r_resultDataRow.Ct)) 
             {
                 message = NO_CQ;
-                if (HasErrors(ErrorType.CT))
-                    message = ErrorType.CT.ToString();
+                if (HasErrors(ErrorType.THRESHOLD_CYCLE))
+                    message = ErrorType.THRESHOLD_CYCLE.ToString();
             }
             else if (isNormalizerExists && (normaizers == null || normaizers.Count == 0))
             {
@@ -1186,8 +1167,8 @@ namespace Agilent.AriaMx.Module.Analysis
                 else
                 {
                     message = NOT_AVAILABLE;
-                    if (HasErrors(ErrorType.RELATIVE_QUANTITY))
-                        message = ErrorType.RELATIVE_QUANTITY.ToString();
+                    if (HasErrors(ErrorType.RQCommonError))
+                        message = ErrorType.RQCommonError.ToString();
                 }
             }
             else
@@ -1221,7 +1202,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         break;
                     }
                 }
-                if (!isUnity && analysisCriteria.RQAnalysisMode != RQAnalysisMode.PFAFFL)
+                if (!isUnity && analysisCriteria.RQAnalysisMode != RQAnalysisMode.Pfaffl)
                     return string.Empty;
             }
 
@@ -1232,9 +1213,9 @@ namespace Agilent.AriaMx.Module.Analysis
 
             bool useReplicates = analysisCriteria.UseReplicates;
             RelativeQuantityAnalysisResult rqResult = null;
-            if (r_resultDataRow.Model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RELATIVEQUANTITY))
+            if (r_resultDataRow.Model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.RelativeQuantityAnalysisResult))
             {
-                rqResult = r_resultDataRow.Model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RELATIVEQUANTITY] as RelativeQuantityAnalysisResult;
+                rqResult = r_resultDataRow.Model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.RelativeQuantityAnalysisResult] as RelativeQuantityAnalysisResult;
             }
 
             List<NormalizerInfo> normaizers = null;
@@ -1244,14 +1225,14 @@ namespace Agilent.AriaMx.Module.Analysis
             AnalysisMode analysisMode = r_resultDataRow.AnalysisMode;
             if (rqResult != null)
             {
-                if ((r_resultDataRow.AnalysisTerm == AnalysisTerm.R) || (r_resultDataRow.AnalysisTerm == AnalysisTerm.NORMALIZEDDELTARN))
+                if ((r_resultDataRow.AnalysisTerm == AnalysisTerm.R) || (r_resultDataRow.AnalysisTerm == AnalysisTerm.dRn))
                 {
                     return NOT_AVAILABLE;
                 }
 
-                if (analysisMode == AnalysisMode.STUDY_GROUP)
+                if (analysisMode == AnalysisMode.BY_SAMPLE)
                 {
-                    analysisMode = AnalysisMode.COMBINED;
+                    analysisMode = AnalysisMode.Consolidated;
                 }
 
                 normaizers = rqResult.GetNormalizerCtValue(r_resultDataRow.PlateIndex, r_resultDataRow.WellIndex, r_resultDataRow.AnalysisTerm, analysisMode, false);
@@ -1274,7 +1255,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 message = NO_DATA;
             }            
-            else if ((r_resultDataRow.Model[r_resultDataRow.PlateIndex].PlateSetupScreenModel.PlateProtocol.ReferenceDyeIndex < 0) && ((r_resultDataRow.AnalysisTerm == AnalysisTerm.DELTARN)))
+            else if ((r_resultDataRow.Model[r_resultDataRow.PlateIndex].PlateSetupScreenModel.PlateProtocol.ReferenceDyeIndex < 0) && ((r_resultDataRow.AnalysisTerm == AnalysisTerm.Rn)))
             {
                 message = NO_REFERENCE;
             }
@@ -1286,8 +1267,8 @@ namespace Agilent.AriaMx.Module.Analysis
             else if (double.IsNaN(r_resultDataRow.Ct))
             {
                 message = NO_CQ;
-                if (HasErrors(ErrorType.CT))
-                    message = ErrorType.CT.ToString();
+                if (HasErrors(ErrorType.THRESHOLD_CYCLE))
+                    message = ErrorType.THRESHOLD_CYCLE.ToString();
             }
             else if (isNormalizerExists && (normaizers == null || normaizers.Count == 0))
             {
@@ -1300,8 +1281,8 @@ namespace Agilent.AriaMx.Module.Analysis
             else if (Double.IsNaN(relativeQuantity))
             {
                 message = NOT_AVAILABLE;
-                if (HasErrors(ErrorType.RELATIVE_QUANTITY))
-                    message = ErrorType.RELATIVE_QUANTITY.ToString();
+                if (HasErrors(ErrorType.RQCommonError))
+                    message = ErrorType.RQCommonError.ToString();
             }
             else if (fieldName == "FoldChangeToCalibrator" && relativeQuantity == 0)
             {
@@ -1325,9 +1306,9 @@ namespace Agilent.AriaMx.Module.Analysis
             string value;
 
             MeltCurveAnalysisResult meltResult = null;
-            if (r_resultDataRow.Model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MELTCURVE))
+            if (r_resultDataRow.Model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurveAnalysisResult))
             {
-                meltResult = r_resultDataRow.Model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.MELTCURVE] as MeltCurveAnalysisResult;
+                meltResult = r_resultDataRow.Model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.MeltCurveAnalysisResult] as MeltCurveAnalysisResult;
             }
 
             string message = string.Empty;
@@ -1335,8 +1316,8 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 // Only LINEAR and PARABOLIC normalization count as "On"; any other algorithm shows
                 // "Off". Without a MELTCURVE result the value is N/A.
-                if (meltResult.Normalization == NormalizationAlgorithms.LINEAR ||
-                    meltResult.Normalization == NormalizationAlgorithms.PARABOLIC)
+                if (meltResult.Normalization == NormalizationAlgorithms.MinMaxNormalization ||
+                    meltResult.Normalization == NormalizationAlgorithms.EndpointNormalization)
                 {
                     message = Localization.LocalizationManager.On;
                 }
@@ -1365,9 +1346,9 @@ namespace Agilent.AriaMx.Module.Analysis
 
             int points = 0;
             MeltCurveAnalysisResult meltResult = null;
-            if (r_resultDataRow.Model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MELTCURVE))
+            if (r_resultDataRow.Model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurveAnalysisResult))
             {
-                meltResult = r_resultDataRow.Model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.MELTCURVE] as MeltCurveAnalysisResult;
+                meltResult = r_resultDataRow.Model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.MeltCurveAnalysisResult] as MeltCurveAnalysisResult;
             }
             // Smoothing points are shown only when the melt result has data, smoothing is on and
             // the filter point count is positive. Anything else leaves the value empty, and it
@@ -1396,9 +1377,9 @@ namespace Agilent.AriaMx.Module.Analysis
             string value;
 
             MeltCurveAnalysisResult meltResult = null;
-            if (r_resultDataRow.Model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MELTCURVE))
+            if (r_resultDataRow.Model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurveAnalysisResult))
             {
-                meltResult = r_resultDataRow.Model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.MELTCURVE] as MeltCurveAnalysisResult;
+                meltResult = r_resultDataRow.Model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.MeltCurveAnalysisResult] as MeltCurveAnalysisResult;
             }
 
             double tm = double.NaN;
@@ -1456,9 +1437,9 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
                 // TM1 is the error type looked up for a NaN value in every Tm column, not only
                 // Tm1.
-                if (HasErrors(ErrorType.TM1))  
+                if (HasErrors(ErrorType.MeltingTemperatureError))  
                 {
-                    value = ErrorType.TM1.ToString();
+                    value = ErrorType.MeltingTemperatureError.ToString();
                 }
             }
             else
@@ -1490,8 +1471,8 @@ namespace Agilent.AriaMx.Module.Analysis
             else if (double.IsNaN(rLast))
             {
                 value = NOT_AVAILABLE;
-                if (HasErrors(ErrorType.RLAST))
-                    value = ErrorType.RLAST.ToString();
+                if (HasErrors(ErrorType.CompuationOfRFailed))
+                    value = ErrorType.CompuationOfRFailed.ToString();
             }
             else
             {
@@ -1518,8 +1499,8 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 value = NOT_AVAILABLE;
                 // A NaN dRLast looks up the RLASTBYRFIRST error; RnLast looks up RFIRST.
-                if (HasErrors(ErrorType.RLASTBYRFIRST))
-                    value = ErrorType.RLASTBYRFIRST.ToString();
+                if (HasErrors(ErrorType.RError))
+                    value = ErrorType.RError.ToString();
             }
             else
             {
@@ -1547,8 +1528,8 @@ namespace Agilent.AriaMx.Module.Analysis
             else if (double.IsNaN(rnLast))
             {
                 value = NOT_AVAILABLE;
-                if (HasErrors(ErrorType.RFIRST))
-                    value = ErrorType.RFIRST.ToString();
+                if (HasErrors(ErrorType.DRError))
+                    value = ErrorType.DRError.ToString();
             }
             else
             {
@@ -1576,8 +1557,8 @@ namespace Agilent.AriaMx.Module.Analysis
             else if (double.IsNaN(dRnLast))
             {
                 value = NOT_AVAILABLE;
-                if (HasErrors(ErrorType.NORMALIZEDDELTARN))
-                    value = ErrorType.NORMALIZEDDELTARN.ToString();
+                if (HasErrors(ErrorType.DRnError))
+                    value = ErrorType.DRnError.ToString();
             }
             else
             {
@@ -1601,8 +1582,8 @@ namespace Agilent.AriaMx.Module.Analysis
             else if (double.IsNaN(rLastByRFirst))
             {
                 value = NOT_AVAILABLE;
-                if (HasErrors(ErrorType.RLAST))
-                    value = ErrorType.RLAST.ToString();
+                if (HasErrors(ErrorType.CompuationOfRFailed))
+                    value = ErrorType.CompuationOfRFailed.ToString();
             }
             else
             {
@@ -1627,7 +1608,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             // For QPLEX protocols, a plate-read message for the row's own term replaces the
             // genotype before the no-data and reference checks run.
-            if (r_resultDataRow.Model[r_resultDataRow.PlateIndex].CurrentProtocolType == ProtocolType.QPLEX)
+            if (r_resultDataRow.Model[r_resultDataRow.PlateIndex].CurrentProtocolType == ProtocolType.MultiplexQuantitation)
             {
                value = GetPlateReadDisplayMessage(r_resultDataRow.AnalysisTerm);
                if (!string.IsNullOrEmpty(value))
@@ -1640,7 +1621,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 value = NO_DATA;
             }            
-            else if ((r_resultDataRow.Model[r_resultDataRow.PlateIndex].PlateSetupScreenModel.PlateProtocol.ReferenceDyeIndex < 0) && ((r_resultDataRow.AnalysisTerm == AnalysisTerm.DELTARN) || (r_resultDataRow.AnalysisTerm == AnalysisTerm.NORMALIZEDDELTARN)))
+            else if ((r_resultDataRow.Model[r_resultDataRow.PlateIndex].PlateSetupScreenModel.PlateProtocol.ReferenceDyeIndex < 0) && ((r_resultDataRow.AnalysisTerm == AnalysisTerm.Rn) || (r_resultDataRow.AnalysisTerm == AnalysisTerm.dRn)))
             {
                 value = NO_REFERENCE;
             }
@@ -1654,12 +1635,12 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 value = "No " + r_resultDataRow.Target + " Controls";
             }
-            else if (r_resultDataRow.Model[r_resultDataRow.PlateIndex].CurrentProtocolType == ProtocolType.QPLEX && !r_resultDataRow.IsPValueComputable)
+            else if (r_resultDataRow.Model[r_resultDataRow.PlateIndex].CurrentProtocolType == ProtocolType.MultiplexQuantitation && !r_resultDataRow.IsPValueComputable)
             {
                 value = value = "<3 " + r_resultDataRow.Target + " Ctrls.";                
             }
-            else if (HasErrors(ErrorType.QUANTITY))
-                value = ErrorType.QUANTITY.ToString();
+            else if (HasErrors(ErrorType.StandardCurveExperimentError))
+                value = ErrorType.StandardCurveExperimentError.ToString();
             else
             {
                 value = genotype;
@@ -1677,7 +1658,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                                                                   r_resultDataRow.Target,
                                                                                   r_resultDataRow.AnalysisTerm);
 
-            if (r_resultDataRow.Model[r_resultDataRow.PlateIndex].CurrentProtocolType == ProtocolType.QPLEX)
+            if (r_resultDataRow.Model[r_resultDataRow.PlateIndex].CurrentProtocolType == ProtocolType.MultiplexQuantitation)
             {
                 value = GetPlateReadDisplayMessage(r_resultDataRow.AnalysisTerm);
                 if (!string.IsNullOrEmpty(value))
@@ -1690,7 +1671,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 value = NO_DATA;
             }            
-            else if ((r_resultDataRow.Model[r_resultDataRow.PlateIndex].PlateSetupScreenModel.PlateProtocol.ReferenceDyeIndex < 0) && ((r_resultDataRow.AnalysisTerm == AnalysisTerm.DELTARN) || (r_resultDataRow.AnalysisTerm == AnalysisTerm.NORMALIZEDDELTARN)))
+            else if ((r_resultDataRow.Model[r_resultDataRow.PlateIndex].PlateSetupScreenModel.PlateProtocol.ReferenceDyeIndex < 0) && ((r_resultDataRow.AnalysisTerm == AnalysisTerm.Rn) || (r_resultDataRow.AnalysisTerm == AnalysisTerm.dRn)))
             {
                 value = NO_REFERENCE;
             }
@@ -1702,9 +1683,9 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 value = "No " + r_resultDataRow.Target + " Controls";
             }
-            else if (HasErrors(ErrorType.FINALCALL))
-                value = ErrorType.FINALCALL.ToString();
-            else if (r_resultDataRow.Model[r_resultDataRow.PlateIndex].CurrentProtocolType == ProtocolType.QPLEX && !r_resultDataRow.IsPValueComputable)
+            else if (HasErrors(ErrorType.FinalCallError))
+                value = ErrorType.FinalCallError.ToString();
+            else if (r_resultDataRow.Model[r_resultDataRow.PlateIndex].CurrentProtocolType == ProtocolType.MultiplexQuantitation && !r_resultDataRow.IsPValueComputable)
             {
                 value = value = "<3 " + r_resultDataRow.Target + " Ctrls.";                
             }
@@ -1830,7 +1811,7 @@ namespace Agilent.AriaMx.Module.Analysis
             Hashtable FoundIntialQuantityDye = new Hashtable();
             for (int plateIndex = 0; plateIndex < r_resultDataRow.Model.PlateCount; plateIndex++)
             {
-                if (r_resultDataRow.AnalysisMode != AnalysisMode.INDIVIDUAL || plateIndex == r_resultDataRow.PlateIndex)
+                if (r_resultDataRow.AnalysisMode != AnalysisMode.Experiment || plateIndex == r_resultDataRow.PlateIndex)
                 {
                     IPlateProtocolModel plateProtocol = r_resultDataRow.Model[plateIndex].PlateSetupScreenModel.PlateProtocol;
                     for (int wellIndex = 0; wellIndex < plateProtocol.ElementCount; wellIndex++)

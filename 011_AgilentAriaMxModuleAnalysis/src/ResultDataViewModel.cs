@@ -16,7 +16,6 @@ using Agilent.AriaMx.Model.Analysis;
 using Microsoft.Practices.Prism.Events;
 using Agilent.AriaMx.Module.Analysis.Events;
 using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
-using Agilent.AriaMx.ModelNew.Generic.ResultDataTableScreenSetting;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.PlateSetup;
 using Agilent.AriaMx.Module.Analysis.Services;
@@ -279,7 +278,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 {
                     // Both branches store the new plot, so the active plot is always updated
                     // whatever the previous value was.
-                    if (m_activePlot != Plots.TextReport)
+                    if (m_activePlot != Plots.TabularResult)
                     {
                         m_activePlot = n.Value.Item2;
                         return;
@@ -295,7 +294,7 @@ namespace Agilent.AriaMx.Module.Analysis
             m_experimentRunStopToken =
                 m_eventAggregator.GetEvent<Infrastructure.ExperimentRunStopEvent>().Subscribe(n =>
                 {
-                    if (n.Value == PlateRunState.Failed || n.Value == PlateRunState.Completed)
+                    if (n.Value == PlateRunState.Failure || n.Value == PlateRunState.Completed)
                     {
                         // Clear out all essential portion of Result Data screen.
                         ClearResultTable();
@@ -309,9 +308,9 @@ namespace Agilent.AriaMx.Module.Analysis
                 // Only a change of quantity type triggers a refresh, and only while the relative
                 // quantification graph is shown. The refresh is skipped while a refresh is already
                 // in progress.
-                if (n.Value == RelativeQuantitySettingsProperty.RelativeQuantityType
-                    && m_displayMode == ResultDataDisplayMode.Graph
-                    && m_currentActivePlots == Plots.RelativeQuantification
+                if (n.Value == RelativeQuantitySettingsProperty.ApplyFoldChange
+                    && m_displayMode == ResultDataDisplayMode.AnaysisResult
+                    && m_currentActivePlots == Plots.RelativeQuantity
                     && !m_isProcessing)
                 {
                     RefreshResultDataTable(true);
@@ -321,9 +320,9 @@ namespace Agilent.AriaMx.Module.Analysis
             // Handle column option changed.
             m_columnOptionChangedToken = m_eventAggregator.GetEvent<ColumnOptionChangedEvent>().Subscribe(n =>
             {
-                if (m_displayMode == ResultDataDisplayMode.TextReport || m_displayMode == ResultDataDisplayMode.Graph)
+                if (m_displayMode == ResultDataDisplayMode.TextReport || m_displayMode == ResultDataDisplayMode.AnaysisResult)
                 {
-                    string screenName = PreferenceScreencategory.AmpPlots.ToString();
+                    string screenName = Plots.AmpPlots.ToString();
                     if (m_screenSettings != null)
                     {
                         m_screenSettings = null;
@@ -389,7 +388,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 {
                     ShowSelectedExperimentDataOnly = n.Value;
 
-                    if (m_displayMode == ResultDataDisplayMode.Graph && m_currentActivePlots == Plots.TextReport)
+                    if (m_displayMode == ResultDataDisplayMode.AnaysisResult && m_currentActivePlots == Plots.TabularResult)
                     {
                         return;
                     }
@@ -422,7 +421,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 SelectedPlateIndex = n.Value;
                 if (ShowSelectedExperimentDataOnly)
                 {
-                    if (m_displayMode == ResultDataDisplayMode.Graph && m_currentActivePlots == Plots.TextReport)
+                    if (m_displayMode == ResultDataDisplayMode.AnaysisResult && m_currentActivePlots == Plots.TabularResult)
                     {
                         return;
                     }
@@ -714,7 +713,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
 
                 // Letus check if any screen settings exists in PlateRunScreenSetModel.
-                string screenName = PreferenceScreencategory.AmpPlots.ToString();
+                string screenName = Plots.AmpPlots.ToString();
                 if (!String.IsNullOrEmpty(screenName))
                 {
                     m_screenSettings = new TextReportScreenSettings();
@@ -776,7 +775,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 {
                     PlateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.ReplicateUsageChanged += AnalysisCriteria_ReplicateUsageChanged;
 
-                    if (PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.Allelediscrimination
+                    if (PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.AlleleDiscrimination
                         && PlateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.HRMManualCallData != null
                         && ApplicationConfigurations.EnableHRMFeature)
                     {
@@ -1395,6 +1394,37 @@ namespace Agilent.AriaMx.Module.Analysis
 
         #region Methods
         /// <summary>
+        /// Sends the result table of the current plate to one Excel worksheet. With a file name the
+        /// workbook stays hidden and is saved to that file as CSV; otherwise Excel is shown.
+        /// </summary>
+        /// <param name="allColumns">Whether all columns are sent rather than the visible ones.</param>
+        /// <param name="rowsShown">Whether only the rows read back from the table are sent.</param>
+        /// <param name="fileName">Full path of the file to save, or null.</param>
+        /// <param name="plotByTarget">Plot by target option of the report; the table has no plot.</param>
+        private void ExportDataToExcelFile(bool allColumns, bool rowsShown, string fileName, bool plotByTarget)
+        {
+            if (ExcelService == null || m_analysisResultsHelper == null)
+            {
+                return;
+            }
+            object[,] data = m_analysisResultsHelper.GetResultTableData(allColumns, DisplayMode, m_currentActivePlots, PlateIndex,
+                rowsShown ? ResultDataRowItemsForExport : null);
+            if (data == null)
+            {
+                return;
+            }
+            ExcelService.ResetWorkSheetAmount();
+            ExcelService.ReportWorkSheetQuantity(1);
+            ExcelService.CreateNewInstance(string.IsNullOrEmpty(fileName));
+            ExcelService.SendToWorkSheet(new WorkSheetData { Title = LocalizationManager.TabularResults, WorkSheetIndex = 1, Data = data }, false, new List<int>());
+            if (!string.IsNullOrEmpty(fileName))
+            {
+                ExcelService.Save(fileName, Microsoft.Office.Interop.Excel.XlFileFormat.xlCSV);
+                ExcelService.ReleaseInstance();
+            }
+        }
+
+        /// <summary>
         /// Queues a refresh of the result data table and starts the background worker if idle.
         /// </summary>
         /// <param name="refreshColumnList">Whether to refresh column list or not.</param>
@@ -1775,7 +1805,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // For the text report, visibility is reset from DisplayAttribute.ShowByDefault on each
             // row property. This overrides the visibility set in the loop above for any column
             // bound to such a property. A property with no DisplayAttribute hides its columns.
-            if (plotType == Plots.TextReport)
+            if (plotType == Plots.TabularResult)
             {
                 foreach (PropertyInfo propertyInfo in typeof(AnalysisResultDataRowItem).GetProperties())
                 {
@@ -1865,17 +1895,17 @@ namespace Agilent.AriaMx.Module.Analysis
         /// </summary>
         private void ClearAllSelectedResultDataSettings()
         {
-            string screenName = Plots.Replicate.ToString();
+            string screenName = Plots.AmpPlots.ToString();
             ClearSelectedItems(screenName);
-            screenName = Plots.Quantification.ToString();
+            screenName = Plots.StandardCurve.ToString();
             ClearSelectedItems(screenName);
-            screenName = Plots.MeltCurve.ToString();
+            screenName = Plots.Melt_DerivativeCurve.ToString();
             ClearSelectedItems(screenName);
-            screenName = Plots.Amplification.ToString();
+            screenName = Plots.AmpPlots.ToString();
             ClearSelectedItems(screenName);
-            screenName = Plots.RelativeQuantification.ToString();
+            screenName = Plots.RelativeQuantity.ToString();
             ClearSelectedItems(screenName);
-            screenName = Plots.Standard.ToString();
+            screenName = Plots.StandardCurve.ToString();
             ClearSelectedItems(screenName);
             screenName = ResultDataDisplayMode.TextReport.ToString();
             ClearSelectedItems(screenName);
@@ -1906,14 +1936,14 @@ namespace Agilent.AriaMx.Module.Analysis
                 if (selectedIndex >= 0)
                 {
                     ResultDataRowItems[selectedIndex].IsHighlight = IsMouseEnter;
-                    if (m_displayMode == ResultDataDisplayMode.Graph)
+                    if (m_displayMode == ResultDataDisplayMode.AnaysisResult)
                     { 
-                    if (m_currentActivePlots == Plots.Amplification || 
-                        m_currentActivePlots == Plots.Replicate || 
-                        m_currentActivePlots == Plots.Quantification ||
-                        m_currentActivePlots == Plots.RelativeQuantification || 
-                        m_currentActivePlots == Plots.Standard ||
-                        m_currentActivePlots == Plots.MeltCurve
+                    if (m_currentActivePlots == Plots.AmpPlots || 
+                        m_currentActivePlots == Plots.AmpPlots || 
+                        m_currentActivePlots == Plots.StandardCurve ||
+                        m_currentActivePlots == Plots.RelativeQuantity || 
+                        m_currentActivePlots == Plots.StandardCurve ||
+                        m_currentActivePlots == Plots.Melt_DerivativeCurve
                         )
                     {
                         if (m_eventAggregator != null)
@@ -2074,7 +2104,7 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             // While the graph view shows the text report plot, these events are ignored. The table
             // is rebuilt by the other triggers.
-            if (m_displayMode == ResultDataDisplayMode.Graph && m_currentActivePlots == Plots.TextReport)
+            if (m_displayMode == ResultDataDisplayMode.AnaysisResult && m_currentActivePlots == Plots.TabularResult)
             {
                 return;
             }
@@ -2091,7 +2121,7 @@ namespace Agilent.AriaMx.Module.Analysis
         /// <param name="e">Filter changed event arguments.</param>
         private void FilterModel_OnFilterChange(object sender, FilterChangedEventArgs e)
         {
-            if (m_displayMode == ResultDataDisplayMode.Graph && m_currentActivePlots == Plots.TextReport)
+            if (m_displayMode == ResultDataDisplayMode.AnaysisResult && m_currentActivePlots == Plots.TabularResult)
             {
                 return;
             }
@@ -2112,7 +2142,7 @@ namespace Agilent.AriaMx.Module.Analysis
             }
             else 
             {
-                if (m_currentActivePlots == Plots.TextReport)
+                if (m_currentActivePlots == Plots.TabularResult)
                 {
                     return;
                 }
@@ -2127,7 +2157,7 @@ namespace Agilent.AriaMx.Module.Analysis
         /// <param name="e">Event arguments.</param>
         private void AnalysisCriteria_ReplicateUsageChanged(object sender, EventArgs e)
         {
-            if (m_displayMode == ResultDataDisplayMode.Graph && m_currentActivePlots == Plots.TextReport)
+            if (m_displayMode == ResultDataDisplayMode.AnaysisResult && m_currentActivePlots == Plots.TabularResult)
             {
                 return;
             }
@@ -2137,7 +2167,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
         private void ShallowPlateSelection_SelectionChanged(object sender, EventArgs e)
         {
-            if (m_displayMode == ResultDataDisplayMode.Graph && m_currentActivePlots == Plots.TextReport)
+            if (m_displayMode == ResultDataDisplayMode.AnaysisResult && m_currentActivePlots == Plots.TabularResult)
             {
                 return;
             }
@@ -2203,7 +2233,7 @@ namespace Agilent.AriaMx.Module.Analysis
         #endregion Event Handler
         public void SelectedResultDataChanged(bool manualTriggered = false)
         {
-            if (m_displayMode == ResultDataDisplayMode.Graph && m_currentActivePlots == Plots.TextReport)
+            if (m_displayMode == ResultDataDisplayMode.AnaysisResult && m_currentActivePlots == Plots.TabularResult)
             {
                 return;
             }
@@ -2215,7 +2245,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // Letus create a list of selected plateindex,welindex combinantions.
             List<int> rowDataIndices = new List<int>();
 
-            string screenName = PreferenceScreencategory.AmpPlots.ToString();
+            string screenName = Plots.AmpPlots.ToString();
             object screenSettingsObject = PlateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.GetApplicationData(screenName);
             // If no settings are stored for the screen and m_screenSettings exists, the current
             // settings are stored. If both are null, the else branch is taken and throws on
@@ -2252,8 +2282,8 @@ namespace Agilent.AriaMx.Module.Analysis
             IsAllResultDataSelected = SelectedResultDataRowItems.Count > 0 && SelectedResultDataRowItems.Count == ResultDataRowItems.Count;
             // The text report and the Amplification and Standard plots stop here. Only the other
             // plots receive ResultDataSelectionChangedEvent.
-            if (DisplayMode == ResultDataDisplayMode.TextReport || (m_displayMode == ResultDataDisplayMode.Graph &&(m_currentActivePlots == Plots.Amplification
-                    || m_currentActivePlots == Plots.Standard)))
+            if (DisplayMode == ResultDataDisplayMode.TextReport || (m_displayMode == ResultDataDisplayMode.AnaysisResult &&(m_currentActivePlots == Plots.AmpPlots
+                    || m_currentActivePlots == Plots.StandardCurve)))
             {
                 return;
             }

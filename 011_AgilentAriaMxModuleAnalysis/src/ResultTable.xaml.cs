@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Agilent.AriaMx.Infrastructure;
+using Agilent.AriaMx.Module.Reports;
 
 namespace Agilent.AriaMx.Module.Analysis
 {
@@ -24,6 +25,11 @@ namespace Agilent.AriaMx.Module.Analysis
             // Null when the DataContext is not a ResultTableViewModel, so OpenColumnOptionDialog
             // would then fail on its first member access.
             get { return DataContext as ResultTableViewModel; }
+            set
+            {
+                DataContext = value;
+                value.OpenColumnOptionDialog = OpenColumnOptionDialog;
+            }
         }
 
         [Import]

@@ -162,7 +162,7 @@ namespace Agilent.AriaMx.Module.Analysis
             m_activePlotsChangedToken = m_eventAggregator.GetEvent<ActivePlotsChangedEvent>().Subscribe(n =>
             {
                 // Only the melt-curve plot hides the table; every other plot shows it.
-                IsShowResultTable = !(n.Value.Item2 == Plots.MeltCurve);
+                IsShowResultTable = !(n.Value.Item2 == Plots.Melt_DerivativeCurve);
             }, ThreadOption.UIThread, true,
                  (n) =>
                  {

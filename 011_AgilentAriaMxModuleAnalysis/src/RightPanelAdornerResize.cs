@@ -60,7 +60,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // Dragging left gives a negative change, so subtracting it widens the panel: width 400
             // dragged by -50 becomes 450. The thumb's desired width is the smallest width this
             // step allows.
-            double desiredWidth = Math.Max(adornedElement.Width - args.HorizontalChange,
+            double desiredWidth = System.Math.Max(adornedElement.Width - args.HorizontalChange,
                 hitThumb.DesiredSize.Width);
 
             // MaxWidth defaults to infinity, so this clamp only takes effect once a maximum has

@@ -19,7 +19,6 @@ using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
 using PlateRun = Agilent.AriaMx.ModelNew.PlateRun;
 using PlateSetup = Agilent.AriaMx.Module.PlateSetup;
 using PlateRunModel = Agilent.AriaMx.ModelNew.PlateRun;
-using PlateSetupModel = Agilent.AriaMx.Module.PlateSetup.Model;
 using ExperimentInfrastructure = Agilent.AriaMx.Infrastructure;
 using System.Windows;
 using Agilent.AriaMx.Model.Analysis.Results;
@@ -61,7 +60,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
         ObservableCollection<PlateSetup.PlateSetupGridViewModel> m_plateGridViewModels = new ObservableCollection<PlateSetup.PlateSetupGridViewModel>();
 
-        PlotArrangementMode m_platesArrangementMode = PlotArrangementMode.Horizontal;
+        PlotArrangementMode m_platesArrangementMode = PlotArrangementMode.Mode1;
         ScrollBarVisibility m_plateSetupGridsHorizontalScrollBarVisibility = ScrollBarVisibility.Auto;
 
         #region Constructors
@@ -224,7 +223,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     // selected-only mode off can restore it. Setting the mode also recomputes
                     // rows, columns and width when ShowMEAOptions is on.
                     PreviousPlatesArrangementMode = PlatesArrangementMode;
-                    PlatesArrangementMode = PlotArrangementMode.Horizontal;
+                    PlatesArrangementMode = PlotArrangementMode.Mode1;
                 }
                 else
                 {
@@ -543,7 +542,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     // Without MEA options the grids are laid out as a single 1 by 1 cell.
                     Columns = 1;
                     Rows = 1;
-                    PlatesArrangementMode = PlotArrangementMode.Horizontal;
+                    PlatesArrangementMode = PlotArrangementMode.Mode1;
                 }
                 else
                 {
@@ -628,21 +627,21 @@ namespace Agilent.AriaMx.Module.Analysis
             switch (TotalNoOfPlate)
             {
                 case 0:
-                    PlatesArrangementMode = PlotArrangementMode.None;
+                    PlatesArrangementMode = PlotArrangementMode.Mode0;
                     break;
                 case 1:
                 case 3:
-                    PlatesArrangementMode = PlotArrangementMode.Horizontal;
+                    PlatesArrangementMode = PlotArrangementMode.Mode1;
                     break;
                 case 2:
-                    PlatesArrangementMode = PlotArrangementMode.Vertical;
+                    PlatesArrangementMode = PlotArrangementMode.Mode2_1;
                     break;
                 case 4:
           
-                    PlatesArrangementMode = PlotArrangementMode.Quad;
+                    PlatesArrangementMode = PlotArrangementMode.Mode4_1;
                     break;
                 default:
-                    PlatesArrangementMode = PlotArrangementMode.Quad;
+                    PlatesArrangementMode = PlotArrangementMode.Mode4_1;
                     break;
             }
         }
@@ -651,15 +650,15 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             switch (PlatesArrangementMode)
             {
-                case PlotArrangementMode.Horizontal:
-                case PlotArrangementMode.Separated:
+                case PlotArrangementMode.Mode1:
+                case PlotArrangementMode.Mode2_2:
                 // Any other mode falls back to one row holding all plates.
                 default:
                     Rows = 1;
                     Columns = m_multiPlateRunScreenSetModel.PlateCount;
                     break;
-                case PlotArrangementMode.Vertical:
-                case PlotArrangementMode.Quad:
+                case PlotArrangementMode.Mode2_1:
+                case PlotArrangementMode.Mode4_1:
                     Rows = 2;
                     // There are two rows, and Columns is PlateCount divided by 2, rounded up. For
                     // example, 5 plates give 2 rows of 3 columns, and 4 plates give 2 by 2.
@@ -677,15 +676,15 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 switch (PlatesArrangementMode)
                 {
-                    case PlotArrangementMode.Vertical:
-                    case PlotArrangementMode.Horizontal:
+                    case PlotArrangementMode.Mode2_1:
+                    case PlotArrangementMode.Mode1:
                     default:
                         // The container is one viewport width per column. For example, a 400 width
                         // with 3 columns gives 1200.
                         ContainerWidth = containerWidth * Columns;
                         break;
-                    case PlotArrangementMode.Separated:
-                    case PlotArrangementMode.Quad:
+                    case PlotArrangementMode.Mode2_2:
+                    case PlotArrangementMode.Mode4_1:
                         // The container is half a viewport width per column. For example, a 400
                         // width with 3 columns gives 600.
                         ContainerWidth = containerWidth * Columns / 2;
@@ -722,7 +721,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 PlateRunFilterPanelInfo.SetDyeFilter(e.Filter, e.Enabled);
             }
-            else if (e.FilterType == FilterType.WellType)
+            else if (e.FilterType == FilterType.Well)
             {
                 PlateRunFilterPanelInfo.SetWellFilter(e.Filter, e.Enabled);
             }

@@ -109,7 +109,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 if (ApplicationConfigurations.InComplianceMode && AuditTrailService != null && !m_ignoreAuditTrail)
                     AddAuditTrail(AuditTrailStringBuilder.Compose(
                         AuditComponent.Analysis,
-                        AuditPropertyType.StandardCurveConfidenceLevelAnalysis,
+                        AuditPropertyType.ConfidenceLevel,
                         m_confidenceLevel.ToString(),
                         value.ToString()));
 
@@ -171,9 +171,9 @@ namespace Agilent.AriaMx.Module.Analysis
                 if (ApplicationConfigurations.InComplianceMode && AuditTrailService != null && !m_ignoreAuditTrail)
                     AddAuditTrail(AuditTrailStringBuilder.Compose(
                         AuditComponent.Analysis,
-                        AuditProperty.ShowStandardCurveConfidenceInterval,
+                        AuditProperty.ShowConfidenceInterval,
                         m_enableConfidenceLevel,
-                        TwoStateMode.Check));
+                        TwoStateMode.CheckUncheck));
 
                 if (MultiPlateRunScreenSetModel != null && MultiPlateRunScreenSetModel.PlateCount > 0)
                 {
@@ -225,7 +225,7 @@ namespace Agilent.AriaMx.Module.Analysis
         protected override void AnalysisModeChanged(bool publishAnalysisModeChangedEvent)
         {
             // Experiment configuration can be edited only in single analysis mode.
-            IsExperimentConfigurationEnabled = AnalysisMode == AnalysisMode.Single;
+            IsExperimentConfigurationEnabled = AnalysisMode == AnalysisMode.Experiment;
 
             // Clear plot error message.
             m_eventAggregator.GetEvent<PlotErrorMessageDataChangedEvent>().Publish(new KeyValuePair<string, PlotsErrorMessageData>(Key, new PlotsErrorMessageData()
@@ -293,7 +293,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 EnableConfidenceLevel = PlateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.IsStandardCurveConfidenceLevelEnabled;
 
                 // Cannot change setting for protocol type of QCML.
-                IsEnabled = !(PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.QCMelt);
+                IsEnabled = !(PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.QualitativeMelt);
                 // Must be turned off again, or later changes made by the user would go unaudited.
                 m_ignoreAuditTrail = false;
             }
@@ -476,7 +476,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                 AuditProperty newTerm = (AuditProperty)Enum.Parse(typeof(AuditProperty), termName, true);
                                 AddAuditTrail(AuditTrailStringBuilder.Compose(
                                            AuditComponent.Analysis,
-                                           AuditPropertyType.StandardCurveFluorescenceAnalysis,
+                                           AuditPropertyType.FluorescenceTerm,
                                            oldTerm, newTerm));
                             }
                         }

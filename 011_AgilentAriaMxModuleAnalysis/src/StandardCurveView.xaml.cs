@@ -13,7 +13,6 @@ using System.Windows.Threading;
 using C1.WPF.C1Chart;
 using C1.WPF.C1Chart.Extended;
 using Microsoft.Practices.ServiceLocation;
-using Agilent.AriaMx.Analysis;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.ReportServices;
@@ -448,14 +447,14 @@ namespace Agilent.AriaMx.Module.Analysis
                {
                    // Location mode reacts only to its own plate, and target-row mode only to its
                    // own target. Any other mode reacts to every highlight.
-                   if (m_standardCurveViewModel.AnalysisMode == AnalysisMode.Location)
+                   if (m_standardCurveViewModel.AnalysisMode == AnalysisMode.Experiment)
                    {
                        if (n.Value.ResultData.PlateIndex == m_standardCurveViewModel.PlateIndex)
                        {
                            RepopulateGraph(n.Value);
                        }
                    }
-                   else if (m_standardCurveViewModel.AnalysisMode == AnalysisMode.TargetRows)
+                   else if (m_standardCurveViewModel.AnalysisMode == AnalysisMode.Target)
                    {
                        if (n.Value.ResultData.Target == m_standardCurveViewModel.TargetName)
                        {
@@ -600,15 +599,15 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 switch (analysisMode)
                 {
-                    case AnalysisMode.Location:
+                    case AnalysisMode.Experiment:
                         CurrentChartSetting = analysisScreenModel.ChartSettings[chartKey, plateIndex];
                         break;
 
-                    case AnalysisMode.TargetRows:
+                    case AnalysisMode.Target:
                         CurrentChartSetting = analysisScreenModel.ChartSettings[chartKey, targetName];
                         break;
 
-                    case AnalysisMode.Overall:
+                    case AnalysisMode.Consolidated:
                         CurrentChartSetting = analysisScreenModel.ChartSettings[chartKey];
                         break;
 
@@ -685,7 +684,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             m_standardCurveViewModel.MultiPlateModel = multiPlateRunModel;
 
-            AssertOps.IsTrue(thresholdType.Equals(AnalysisTerm.Fixed) || thresholdType.Equals(AnalysisTerm.Manual));
+            AssertOps.IsTrue(thresholdType.Equals(AnalysisTerm.dR) || thresholdType.Equals(AnalysisTerm.dRn));
             m_standardCurveViewModel.ThresholdType = thresholdType;
 
             m_termSettings = m_standardCurveViewModel.MultiPlateModel.AnalysisModel.TermSettings;
@@ -704,12 +703,12 @@ namespace Agilent.AriaMx.Module.Analysis
                     m_standardCurveViewModel.PlateIndex, m_standardCurveViewModel.TargetName);
 
                 IDictionary<AnalysisResultType, IAnalysisResult> results = m_standardCurveViewModel.MultiPlateModel.AnalysisModel.PlateAnalysis.AnalysisResults;
-                if (results != null && results.ContainsKey(AnalysisResultType.StandardCurve))
+                if (results != null && results.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult))
                 {
-                    m_standardCurveViewModel.StandardCurveAnalysis = (StandardCurveAnalysisResult)results[AnalysisResultType.StandardCurve];
+                    m_standardCurveViewModel.StandardCurveAnalysis = (StandardCurveAnalysisResult)results[AnalysisResultType.StandardCurveAnalysisResult];
                     // The threshold result must be present whenever the standard curve result is.
                     // The dictionary indexer throws otherwise.
-                    m_thresholdResult = (ThresholdAnalysisResult)results[AnalysisResultType.Threshold];
+                    m_thresholdResult = (ThresholdAnalysisResult)results[AnalysisResultType.ThresholdAnalysisResult];
 
                     m_standardCurveViewModel.StandardCurveAnalysis.AnalysisResultChanged += StandardCurveAnalysis_AnalysisResultChanged;
                     m_standardCurveViewModel.MultiPlateModel.AnalysisModel.FilterModel.FilterChanged += FilterModel_OnFilterChange;
@@ -791,7 +790,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 case "GridLineType":
                     // An empty dash collection draws solid grid lines. Dash uses the pattern 5, 2.
                     DoubleCollection dbl = new DoubleCollection();
-                    if (CurrentChartSetting.GridLineType == GridLineType.Dash)
+                    if (CurrentChartSetting.GridLineType == GridLineType.Dashed)
                     {
                         dbl.Add(5);
                         dbl.Add(2);
@@ -801,23 +800,23 @@ namespace Agilent.AriaMx.Module.Analysis
                     break;
 
                 case "ShowGridLinesType":
-                    if (CurrentChartSetting.ShowGridLinesType == ShowGridLines.Visible)
+                    if (CurrentChartSetting.ShowGridLinesType == ShowGridLines.ShowBothAxis)
                     {
                         // A stroke thickness of 0 hides that axis's major grid lines.
                         standardCurveChart.View.AxisX.MajorGridStrokeThickness = 1;
                         standardCurveChart.View.AxisY.MajorGridStrokeThickness = 1;
                     }
-                    else if (CurrentChartSetting.ShowGridLinesType == ShowGridLines.Horizontal)
+                    else if (CurrentChartSetting.ShowGridLinesType == ShowGridLines.ShowXAxis)
                     {
                         standardCurveChart.View.AxisX.MajorGridStrokeThickness = 1;
                         standardCurveChart.View.AxisY.MajorGridStrokeThickness = 0;
                     }
-                    else if (CurrentChartSetting.ShowGridLinesType == ShowGridLines.Vertical)
+                    else if (CurrentChartSetting.ShowGridLinesType == ShowGridLines.ShowYAxis)
                     {
                         standardCurveChart.View.AxisX.MajorGridStrokeThickness = 0;
                         standardCurveChart.View.AxisY.MajorGridStrokeThickness = 1;
                     }
-                    else if (CurrentChartSetting.ShowGridLinesType == ShowGridLines.None)
+                    else if (CurrentChartSetting.ShowGridLinesType == ShowGridLines.Hide)
                     {
                         standardCurveChart.View.AxisX.MajorGridStrokeThickness = 0;
                         standardCurveChart.View.AxisY.MajorGridStrokeThickness = 0;
@@ -1042,22 +1041,22 @@ namespace Agilent.AriaMx.Module.Analysis
 
             switch (CurrentChartSetting.ChartKey)
             {
-                case ChartSettingKey.AmpPlot:
+                case ChartSettingKey.AmplificationPlot:
                     title = LocalizationManager.AmplificationPlots;
                     break;
-                case ChartSettingKey.MeltCurveDifPlot:
+                case ChartSettingKey.DifferencePlot:
                     title = LocalizationManager.MeltCurveDifferentPlots;
                     break;
-                case ChartSettingKey.MeltCurveRawDevPlot:
+                case ChartSettingKey.MeltCurve:
                     title = LocalizationManager.MeltCurveRawDerivative;
                     break;
                 case ChartSettingKey.StandardCurve:
                     title = LocalizationManager.StandardCurve;
                     break;
-                case ChartSettingKey.RelativeQuantification:
+                case ChartSettingKey.RelativeChart:
                     title = LocalizationManager.RelativeQuantity;
                     break;
-                case ChartSettingKey.AlleleDetection:
+                case ChartSettingKey.DualScatterPlot:
                     title = LocalizationManager.AlleleDetermination;
                     break;
             }
@@ -1485,7 +1484,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 if (series.Parent != null)
                 {
-                    ((ChartData)series.Parent).Children.Remove(series);
+                    ((C1.WPF.C1Chart.ChartData)series.Parent).Children.Remove(series);
                 }
             }
 
@@ -1956,10 +1955,10 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 // A dissociation term change redraws the graph only for these fluorescence and
                 // threshold term pairs.
-                if (m_termSettings.FluorescenceTerm == AnalysisTerm.Automatic && m_termSettings.ThresholdTerm == AnalysisTerm.Fixed ||
-                    m_termSettings.FluorescenceTerm == AnalysisTerm.Adaptive && m_termSettings.ThresholdTerm == AnalysisTerm.Manual ||
-                    m_termSettings.FluorescenceTerm == AnalysisTerm.Fixed && m_termSettings.ThresholdTerm == AnalysisTerm.Fixed ||
-                    m_termSettings.FluorescenceTerm == AnalysisTerm.Manual && m_termSettings.ThresholdTerm == AnalysisTerm.Manual)
+                if (m_termSettings.FluorescenceTerm == AnalysisTerm.R && m_termSettings.ThresholdTerm == AnalysisTerm.dR ||
+                    m_termSettings.FluorescenceTerm == AnalysisTerm.Rn && m_termSettings.ThresholdTerm == AnalysisTerm.dRn ||
+                    m_termSettings.FluorescenceTerm == AnalysisTerm.dR && m_termSettings.ThresholdTerm == AnalysisTerm.dR ||
+                    m_termSettings.FluorescenceTerm == AnalysisTerm.dRn && m_termSettings.ThresholdTerm == AnalysisTerm.dRn)
                 {
                     ViewModel.IsDataChanged = true;
                     ViewModel.PopulateGraph();
@@ -2048,7 +2047,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
                     StringBuilder builder = new StringBuilder();
                     IPlateProtocolWell plateWell = m_standardCurveViewModel.MultiPlateModel[well.PlateIndex].PlateSetupScreenModel.PlateProtocol[well.WellIndex];
-                    if (ViewModel.IsMultipleExperimentsType && ViewModel.AnalysisMode != AnalysisMode.Location)
+                    if (ViewModel.IsMultipleExperimentsType && ViewModel.AnalysisMode != AnalysisMode.Experiment)
                     {
                         // Plate numbers are shown from 1, while PlateIndex starts at 0.
                         builder.AppendFormat("{0}. {1}", well.PlateIndex + 1, m_multiPlateRunScreenSetModel[well.PlateIndex].Name);

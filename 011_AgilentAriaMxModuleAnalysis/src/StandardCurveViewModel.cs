@@ -250,7 +250,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     TargetName = TargetName,
                     HasError = !String.IsNullOrEmpty(ChartMessage),
                     ErrorMessage = ChartMessage,
-                    PlotType = Plots.STANDARD_CURVE_PLOT
+                    PlotType = Plots.StandardCurve
                 };
 
                 if (EventAggregator != null)
@@ -342,7 +342,7 @@ namespace Agilent.AriaMx.Module.Analysis
             CurrentMouseOverTarget = String.Empty;
             SelectedTargetRowList = new List<string>();
             m_dataSeriesList = new ObservableCollection<DataSeries>();
-            m_thresholdType = AnalysisTerm.CT;
+            m_thresholdType = AnalysisTerm.dR;
             m_legendList = new ObservableCollection<LegendListInfo>();          
         }
 
@@ -377,7 +377,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 m_isUpdatingExperimentByColor = false;
             }, ThreadOption.UIThread, true, arg =>
             {
-                return arg.Key == Key && arg.Value.Item1 == Plots.STANDARD_CURVE_PLOT;
+                return arg.Key == Key && arg.Value.Item1 == Plots.StandardCurve;
             });
 
             m_activePlotsChangedToken = m_eventAggregator.GetEvent<ActivePlotsChangedEvent>().Subscribe(arg =>
@@ -387,7 +387,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 {
                     MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm = MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.ThresholdTerm;
                 }
-            }, ThreadOption.UIThread, true, arg => arg.Key == Key && arg.Value.Item2 == Plots.STANDARD_CURVE_PLOT);
+            }, ThreadOption.UIThread, true, arg => arg.Key == Key && arg.Value.Item2 == Plots.StandardCurve);
 
             // UpdateDyeColor(string) only changes the color stored in the legend. The repaint
             // afterwards is what applies the new color to the series.
@@ -507,9 +507,9 @@ namespace Agilent.AriaMx.Module.Analysis
 
 
             /* Display message for Showing message for specific case */     
-            if ((MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm == AnalysisTerm.CN) ||
-                (MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm == AnalysisTerm.BASELINE_CORRECTED) ||
-                ((ThresholdType == AnalysisTerm.CNRF) && (string.IsNullOrEmpty(MultiPlateModel[PlateIndex].PlateSetupScreenModel.PlateProtocol.ReferenceDye))))
+            if ((MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm == AnalysisTerm.R) ||
+                (MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm == AnalysisTerm.Rn) ||
+                ((ThresholdType == AnalysisTerm.dRn) && (string.IsNullOrEmpty(MultiPlateModel[PlateIndex].PlateSetupScreenModel.PlateProtocol.ReferenceDye))))
             {
                 ClearChart();               
                 return;
@@ -519,11 +519,11 @@ namespace Agilent.AriaMx.Module.Analysis
             ChartLegendVisibility = CurrentChartSetting.ShowLegend ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
 
 
-            if (AnalysisMode == AnalysisMode.Filter)
+            if (AnalysisMode == AnalysisMode.Experiment)
             {
                 visibleDyesCollection = StandardCurveAnalysis.GetVisibleDyes(ThresholdType, PlateIndex);
             }
-            else if (AnalysisMode == AnalysisMode.None)
+            else if (AnalysisMode == AnalysisMode.Consolidated)
             {
                 visibleDyesCollection = StandardCurveAnalysis.GetVisibleDyes(ThresholdType);
             }
@@ -684,10 +684,10 @@ namespace Agilent.AriaMx.Module.Analysis
 		         return;
 	        }
             
-            var analysisMode = AnalysisMode.Filter;
+            var analysisMode = AnalysisMode.SingleStandardRelativeQuantitation;
             // Confidence results are keyed only by Filter or Target, so None mode reads the Target
             // results.
-            if (AnalysisMode != AnalysisMode.Filter) analysisMode = AnalysisMode.Target;
+            if (AnalysisMode != AnalysisMode.Experiment) analysisMode = AnalysisMode.StandardCurveRelativeQuantitation;
 
 			var confidenceLevelResults = StandardCurveAnalysis.ConfidenceLevelResults[analysisMode]
                                                   .Where(data => data.ThresholdType == ThresholdType
@@ -743,7 +743,7 @@ namespace Agilent.AriaMx.Module.Analysis
         private void AddDataPointSeries(String dyeName, Boolean isHighlighted)
         {            
             IEnumerable<StandardCurveData> standardData;
-            if (AnalysisMode == AnalysisMode.Filter)
+            if (AnalysisMode == AnalysisMode.Experiment)
             {            
                 standardData = StandardCurveAnalysis.StandardPlotData
                                                     .Where(p => p.ThresholdType == ThresholdType && p.PlateIndex == PlateIndex && p.AssignedDyeName == dyeName &&
@@ -790,7 +790,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
                 // The highlight applies in Filter mode only when the hovered plate is this plate.
                 // In the other modes it always applies.
-                if ((isHighlighted) && ((AnalysisMode == AnalysisMode.Filter && PlateIndex == CurrentMouseOverPlateIndex) || AnalysisMode != AnalysisMode.Filter))
+                if ((isHighlighted) && ((AnalysisMode == AnalysisMode.Experiment && PlateIndex == CurrentMouseOverPlateIndex) || AnalysisMode != AnalysisMode.Experiment))
                 {                    
                     seriesData.SymbolFill = Brushes.DodgerBlue;
                 }
@@ -866,7 +866,7 @@ namespace Agilent.AriaMx.Module.Analysis
         private XYDataSeries AddUnknownDataPoints(string dye, StandardCurveResults dyeResult, bool isHighlighted)
         {
             IEnumerable<StandardCurveData> unknownDataModels;
-            if (AnalysisMode.Equals(AnalysisMode.Filter))
+            if (AnalysisMode.Equals(AnalysisMode.Experiment))
             {
                 unknownDataModels = StandardCurveAnalysis.NonStandardPlotData.Where(p =>
                                                                                 p.ThresholdType.Equals(ThresholdType) &&
@@ -943,7 +943,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             // Uses the same highlight rule as the symbols: a 3 px line when highlighted, 1 px
             // otherwise.
-            if (isHighlighted && ((AnalysisMode == AnalysisMode.Filter && PlateIndex == CurrentMouseOverPlateIndex) || AnalysisMode != AnalysisMode.Filter))
+            if (isHighlighted && ((AnalysisMode == AnalysisMode.Experiment && PlateIndex == CurrentMouseOverPlateIndex) || AnalysisMode != AnalysisMode.Experiment))
             {
                 seriesTrendline.ConnectionStrokeThickness = 3;                    
             }
@@ -974,12 +974,12 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 message = LocalizationManager.GetLocalizedString("NoWellSelected");
             }
-            else if (MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm == AnalysisTerm.CN ||
-                     MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm == AnalysisTerm.BASELINE_CORRECTED)
+            else if (MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm == AnalysisTerm.R ||
+                     MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm == AnalysisTerm.Rn)
             {
                 message = LocalizationManager.GetLocalizedString("NoDataForSelectedFluorescenceTerm");
             }
-            else if (ThresholdType == AnalysisTerm.CNRF && string.IsNullOrEmpty(MultiPlateModel[PlateIndex].PlateSetupScreenModel.PlateProtocol.ReferenceDye))
+            else if (ThresholdType == AnalysisTerm.dRn && string.IsNullOrEmpty(MultiPlateModel[PlateIndex].PlateSetupScreenModel.PlateProtocol.ReferenceDye))
             {
                 message = LocalizationManager.GetLocalizedString("NoReferenceDyeSpecified");
             }
@@ -1005,11 +1005,11 @@ namespace Agilent.AriaMx.Module.Analysis
                     // Calculation having been done ).. so check for that.
                     IEnumerable<String> dyeList = null;
 
-                    if (AnalysisMode.Equals(AnalysisMode.Filter))
+                    if (AnalysisMode.Equals(AnalysisMode.Experiment))
                     {
                         dyeList = StandardCurveAnalysis.GetVisibleDyes(ThresholdType, PlateIndex);
                     }
-                    else if (AnalysisMode.Equals(AnalysisMode.None))
+                    else if (AnalysisMode.Equals(AnalysisMode.Consolidated))
                     {
                         dyeList = StandardCurveAnalysis.GetVisibleDyes(ThresholdType);
                     }
@@ -1081,7 +1081,7 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             // Returns false as soon as one selected well has the "Standard" well type. In Filter
             // mode only the current plate is checked; otherwise all plates are checked.
-            if (m_analysisMode == AnalysisMode.Filter)
+            if (m_analysisMode == AnalysisMode.Experiment)
             {
                 var WellSelection = MultiPlateModel[PlateIndex].PlateSetupScreenModel.ShallowPlateSelection.GetSelectedWells();
                 foreach (int wellIndex in WellSelection)
@@ -1091,7 +1091,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         return false;
                 }
             }
-            else if (m_analysisMode == AnalysisMode.None || m_analysisMode == AnalysisMode.Target)
+            else if (m_analysisMode == AnalysisMode.Consolidated || m_analysisMode == AnalysisMode.Target)
             {
                 for (int i = 0; i < this.m_multiPlateRunScreenSetModel.PlateCount; i++)
                 {
@@ -1522,10 +1522,10 @@ namespace Agilent.AriaMx.Module.Analysis
             exData.PageType = PageType.STANDARD_CURVE;
             switch (AnalysisMode)
             {
-                case AnalysisMode.None:
+                case AnalysisMode.Consolidated:
                     exData.Title = string.Format("{0} {1}", LocalizationManager.Consolidated, LocalizationManager.GetLocalizedString(exData.PageType.ToString()));
                     break;
-                case AnalysisMode.Filter:
+                case AnalysisMode.Experiment:
                     if (m_multiPlateRunScreenSetModel != null && m_multiPlateRunScreenSetModel.PlateCount > PlateIndex)
                     {
                         exData.Title = string.Format("{0} - {1}", m_multiPlateRunScreenSetModel[PlateIndex].Name, LocalizationManager.GetLocalizedString(exData.PageType.ToString()));
@@ -1617,7 +1617,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
                 // In multi-experiment, non-Filter modes the plate name prefixes the label, because
                 // series from several plates share the same dye label.
-                if (IsMultipleExperimentsType && (AnalysisMode != AnalysisMode.Filter))
+                if (IsMultipleExperimentsType && (AnalysisMode != AnalysisMode.Experiment))
                 {
                     value.Label = string.Format("{0} {1} {2}:{3}", value.PlateName, value.Label, LocalizationManager.StandardsRsq, rsqValue);
                 }
@@ -1632,7 +1632,7 @@ namespace Agilent.AriaMx.Module.Analysis
         public String GetAnalysisText()
         {
             string retStr = string.Empty;
-            if ((AnalysisMode != AnalysisMode.Filter) || (PlateRunScreenSetModel == null) ||
+            if ((AnalysisMode != AnalysisMode.Experiment) || (PlateRunScreenSetModel == null) ||
                 (PlateRunScreenSetModel.AnalysisScreenModel == null) || (PlateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria == null))
                 return retStr;
 
@@ -1645,11 +1645,11 @@ namespace Agilent.AriaMx.Module.Analysis
         public IEnumerable<String> GetTargetList()
         {
             IEnumerable<String> targetList = null;
-            if (AnalysisMode == AnalysisMode.Filter)
+            if (AnalysisMode == AnalysisMode.Experiment)
             {
                 targetList = StandardCurveAnalysis.GetVisibleDyes(ThresholdType, PlateIndex);
             }
-            else if (AnalysisMode == AnalysisMode.None)
+            else if (AnalysisMode == AnalysisMode.Consolidated)
             {
                 targetList = StandardCurveAnalysis.GetVisibleDyes(ThresholdType);
             }

@@ -343,7 +343,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         {
                             // Looks up the threshold by plate index and target name and rounds it
                             // to three places, so 1234.56789 shows as 1234.568.
-                            return Math.Round(result.ThresholdFluorescenceResults[m_term][m_plateIndex, this.Target], 3).ToString();
+                            return System.Math.Round(result.ThresholdFluorescenceResults[m_term][m_plateIndex, this.Target], 3).ToString();
                         }
                     }                   
                 }
@@ -368,12 +368,12 @@ namespace Agilent.AriaMx.Module.Analysis
                         if (result!=null)
                         {
                             IEnumerable<StandardCurveResults> listStandardCurveResult;
-                            if (m_analysisMode == AnalysisMode.PerPlate)    // Information Per Run
+                            if (m_analysisMode == AnalysisMode.Experiment)    // Information Per Run
                             {
                                 // Per-plate results are filtered by plate index, by target matched
                                 // against AssignedDyeName, and by threshold type; only the first
                                 // match is used.
-                                listStandardCurveResult= from p in result.StandardCurveResults[m_analysisMode]
+                                listStandardCurveResult= from p in result.StandardCurveResults[AnalysisMode.SingleStandardRelativeQuantitation]
                                                          where p.PlateIndex == m_plateIndex && p.AssignedDyeName == Target && p.ThresholdType == m_term
                                                          select p;
                             }
@@ -381,7 +381,7 @@ namespace Agilent.AriaMx.Module.Analysis
                             {
                                 // Cross-plate results ignore the plate index, so every plate shows
                                 // the same standard curve for a target and threshold term.
-                                listStandardCurveResult = from p in result.StandardCurveResults[AnalysisMode.CrossPlate]
+                                listStandardCurveResult = from p in result.StandardCurveResults[AnalysisMode.StandardCurveRelativeQuantitation]
                                                           where p.AssignedDyeName == Target && p.ThresholdType == m_term
                                                           select p;
                             }
@@ -452,15 +452,15 @@ namespace Agilent.AriaMx.Module.Analysis
             }
             else
             {
-                Slope = Math.Round(scAnalysisData.Slope, 3).ToString();
-                RSq = Math.Round(scAnalysisData.Rsq, 3).ToString();
+                Slope = System.Math.Round(scAnalysisData.Slope, 3).ToString();
+                RSq = System.Math.Round(scAnalysisData.Rsq, 3).ToString();
                 // The displayed intercept is the stored intercept plus one, rounded to two places:
                 // a stored 21.456 shows as 22.46.
-                Intercept = Math.Round(scAnalysisData.Intercept + 1, 2).ToString();
+                Intercept = System.Math.Round(scAnalysisData.Intercept + 1, 2).ToString();
                 // Efficiency is rounded to four places before scaling to a percentage, so a stored
                 // 0.98765 becomes 0.9877 and shows as 98.77; rounding after the multiply would
                 // give a different digit count.
-                Efficiency = (Math.Round(scAnalysisData.Efficiency, 4) * 100).ToString();
+                Efficiency = (System.Math.Round(scAnalysisData.Efficiency, 4) * 100).ToString();
             }
         }
 

@@ -13,7 +13,6 @@ using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Model.Analysis;
 using Agilent.AriaMx.Model.Analysis.Results;
 using Agilent.AriaMx.Module.Analysis.Events;
-using Agilent.AriaMx.ExperimentServices;
 using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
 using Agilent.AriaMx.ModelNew.Generic.GeneralNew;
 using Agilent.AriaMx.ModelNew.PlateRun;
@@ -176,7 +175,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 // Outside Quant mode the option is forced off whatever value the caller passes.
                 // The equality check above compares the requested value, so a request for true
                 // outside Quant still passes it and stores false.
-                if (m_analysisMode != AnalysisMode.Quant)
+                if (m_analysisMode != AnalysisMode.Experiment)
                     value = false;
 
                 m_isApplyStdCurveEfficienciesToCQResultEnabled = value;
@@ -286,7 +285,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // SynchronizeEfficienciesEvent is published and no plate criteria are rewritten while
             // loading.
             if (m_multiPlateRunScreenSetModel != null && m_multiPlateRunScreenSetModel.PlateCount > 0 &&
-                m_multiPlateRunScreenSetModel[0].CurrentProtocolType == ProtocolType.ABS_QUANT)
+                m_multiPlateRunScreenSetModel[0].CurrentProtocolType == ProtocolType.AbsoluteQuantitation)
             {
                     IsApplyStdCurveEfficienciesToCQResultVisible = true;
                     m_isApplyStdCurveEfficienciesToCQResult =
@@ -297,7 +296,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // Without a standard-curve analysis result the method stops here, leaving the list
             // empty and m_screenSettings null. A null PlateAnalysis does not stop it.
             if (MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis != null && 
-                !MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.StdCurveAnalysis))
+                !MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult))
                 return;
 
             string screenName = "TargetInformationTable";
@@ -342,9 +341,9 @@ namespace Agilent.AriaMx.Module.Analysis
                     // Only hover changes on the standard-curve plot are mirrored. In Quant mode
                     // hovers from other plates are ignored, because the list then holds only the
                     // current plate's rows.
-                    if (n.Value.CurrentPlot == Plots.StdCurve)
+                    if (n.Value.CurrentPlot == Plots.StandardCurve)
                     {
-                        if (m_analysisMode == AnalysisMode.Quant && n.Value.ResultData.PlateIndex != PlateIndex)
+                        if (m_analysisMode == AnalysisMode.Experiment && n.Value.ResultData.PlateIndex != PlateIndex)
                             return;
 
                         HighlightMouseOverTargetInfo(n.Value);
@@ -571,11 +570,11 @@ namespace Agilent.AriaMx.Module.Analysis
                         SelectedResultData selectedResultData = new SelectedResultData();
                         // Outside Quant mode plate 0 is reported, matching how the hover
                         // subscription only compares plate indices in Quant mode.
-                        selectedResultData.PlateIndex = m_analysisMode == AnalysisMode.Quant ? targetInfo.PlateIndex : 0;
+                        selectedResultData.PlateIndex = m_analysisMode == AnalysisMode.Experiment ? targetInfo.PlateIndex : 0;
                         selectedResultData.Target = targetInfo.Target;
 
                         HighlightedResultData highlightedResultData = new HighlightedResultData();
-                        highlightedResultData.CurrentPlot = Plots.StdCurve;
+                        highlightedResultData.CurrentPlot = Plots.StandardCurve;
                         highlightedResultData.IsHighlighted = isMouseEnter;
                         highlightedResultData.ResultData = selectedResultData;
 
@@ -658,11 +657,11 @@ namespace Agilent.AriaMx.Module.Analysis
             if (!m_isApplyStdCurveEfficienciesToCQResultVisible)
                 return;
             
-            if (m_analysisMode == AnalysisMode.Quant)
+            if (m_analysisMode == AnalysisMode.Experiment)
             {
                 if (m_multiPlateRunScreenSetModel != null && m_multiPlateRunScreenSetModel.PlateCount > 0 &&
                     m_multiPlateRunScreenSetModel[0].AnalysisScreenModel.AnalysisCriteria.RQAnalysisMode !=
-                    RQAnalysisMode.CopyNumber)
+                    RQAnalysisMode.ActualConcentration)
                 {
                     // The option is enabled only in Quant mode, when the first plate is not in
                     // copy-number mode and at least one row has a numeric efficiency.
@@ -726,7 +725,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 {
                     // Outside Quant mode rows are gathered from every plate; in Quant mode only
                     // the current plate, and only when it is not filtered.
-                    if (m_analysisMode != AnalysisMode.Quant ||
+                    if (m_analysisMode != AnalysisMode.Experiment ||
                         (!m_multiPlateRunScreenSetModel.IsPlateFiltered(p) && PlateIndex == p))
                     {
                         IEnumerable<string> findTargetResult = m_multiPlateRunScreenSetModel[p].PlateSetupScreenModel.PlateProtocol.GetUniqueAssignedDyeNames();
@@ -783,7 +782,7 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             m_isUpdatingFilterElements = true;
 
-            if (MultiPlateRunScreenSetModel != null && m_analysisMode == AnalysisMode.Quant)
+            if (MultiPlateRunScreenSetModel != null && m_analysisMode == AnalysisMode.Experiment)
             {
                 for (int p = 0; p < m_multiPlateRunScreenSetModel.PlateCount; p++)
                 {
@@ -1006,7 +1005,7 @@ namespace Agilent.AriaMx.Module.Analysis
             
             if (m_multiPlateRunScreenSetModel != null && m_multiPlateRunScreenSetModel.PlateCount > 0 &&
                 m_multiPlateRunScreenSetModel[0].AnalysisScreenModel.AnalysisCriteria.RQAnalysisMode !=
-                RQAnalysisMode.CopyNumber)
+                RQAnalysisMode.ActualConcentration)
             {
                 IsApplyStdCurveEfficienciesToCQResultEnabled = IsAnyValidEfficiencies();
                 if (!IsApplyStdCurveEfficienciesToCQResultEnabled)
@@ -1043,7 +1042,7 @@ namespace Agilent.AriaMx.Module.Analysis
         private void PlateProtocol_ElementChanged(object sender, ElementChangedEventArgs e)
         {
             if (MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis == null || 
-                !MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.StdCurveAnalysis))
+                !MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult))
                 return;
 
             // This re-entry guard stops the rebuild from calling back into itself when it raises
@@ -1104,7 +1103,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
         private void FilterModel_OnFilterChange(object sender, FilterChangedEventArgs e)
         {
-            if(e.FilterType != FilterType.Dyes)
+            if(e.FilterType != FilterType.Dye)
                 return;
 
             if (TargetInfoList != null)

@@ -10,7 +10,6 @@ namespace Agilent.AriaMx.Module.Analysis
     using System.Xml;
     using Agilent.AriaMx.Infrastructure;
     using Agilent.AriaMx.Localization;
-    using Agilent.AriaMx.Ui;
     using Agilent.AriaMx.Model.Analysis;
 
 

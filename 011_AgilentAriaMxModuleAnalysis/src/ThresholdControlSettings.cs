@@ -1,4 +1,3 @@
-using Agilent.AriaMx.Analysis.Model;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Math;
@@ -8,7 +7,6 @@ using Agilent.AriaMx.Model.Analysis.Results;
 using Agilent.AriaMx.ModelNew.Generic.GeneralNew;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.PlateSetup;
-using Agilent.AriaMx.PlateSetup.Commands;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.ViewModel;
@@ -150,10 +148,10 @@ namespace Agilent.AriaMx.Module.Analysis
                 // Threshold entries are built and kept in step only when the plate analysis holds
                 // a threshold result.
                 if ((analysisScreenSetModel.PlateAnalysis != null) &&
-                    analysisScreenSetModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Threshold))
+                    analysisScreenSetModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ThresholdAnalysisResult))
                 {
                     m_thresholdAnalysisResult = (ThresholdAnalysisResult)analysisScreenSetModel.PlateAnalysis.
-                        AnalysisResults[AnalysisResultType.Threshold];
+                        AnalysisResults[AnalysisResultType.ThresholdAnalysisResult];
 
                     // The collection belongs to the plate's analysis settings and is shared with
                     // them; this object keeps a reference to it rather than a copy.
@@ -359,8 +357,8 @@ namespace Agilent.AriaMx.Module.Analysis
                     thresholdData = m_thresholdFluorescenceDataCollection[i];
                     if (thresholdData != null)
                     {
-                        if ((thresholdData.RType == AnalysisTerm.ThresholdFluorescence) ||
-                            (thresholdData.RType == AnalysisTerm.ThresholdFluorescenceSpectral))
+                        if ((thresholdData.RType == AnalysisTerm.dR) ||
+                            (thresholdData.RType == AnalysisTerm.dRn))
                         {
                             SetThresholdVisibility(thresholdData);
                         }
@@ -381,8 +379,8 @@ namespace Agilent.AriaMx.Module.Analysis
                 return;
             }
 
-            if ((thresholdData.RType != AnalysisTerm.ThresholdFluorescence)
-                && (thresholdData.RType != AnalysisTerm.ThresholdFluorescenceSpectral))
+            if ((thresholdData.RType != AnalysisTerm.dR)
+                && (thresholdData.RType != AnalysisTerm.dRn))
             {
                 return;
             }
@@ -398,7 +396,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 var opticPathCollection = (m_plateSetupScreenModel.PlateProtocol[well] as
                     IPlateProtocolWell).OpticalPathList;
 
-                foreach (var opticPathConfig in opticPathCollection)
+                foreach (IPlateProtocolOpticalPath opticPathConfig in opticPathCollection)
                 {
                     if ((!string.IsNullOrEmpty(opticPathConfig.AssignedDyeName)) &&
                         (opticPathConfig.AssignedDyeName.Equals(thresholdData.Target)))
@@ -624,8 +622,8 @@ namespace Agilent.AriaMx.Module.Analysis
                 // as changed; it is always attached again at the end of each pass of the loop.
                 data.PropertyChanged -= ThresholdFluorescenceData_PropertyChanged;
 
-                if ((data.RType == AnalysisTerm.ThresholdFluorescence) ||
-                    (data.RType == AnalysisTerm.ThresholdFluorescenceSpectral))
+                if ((data.RType == AnalysisTerm.dR) ||
+                    (data.RType == AnalysisTerm.dRn))
                 {
                     if (isValueChange)
                     {
@@ -653,7 +651,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
                         // Spectral thresholds have no meaning without a reference dye, so they are
                         // set to NaN and disabled even if a value was just copied in above.
-                        if ((data.RType == AnalysisTerm.ThresholdFluorescenceSpectral) &&
+                        if ((data.RType == AnalysisTerm.dRn) &&
                            string.IsNullOrEmpty(m_plateSetupScreenModel.PlateProtocol.ReferenceDye))
                         {
                             data.ThresholdValue = double.NaN;
@@ -749,7 +747,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     if (m_plateSetupScreenModel.PlateProtocol[selectedWells[i]].OpticalPathList != null)
                     {
                         foreach (
-                            var opticPath in
+                            IPlateProtocolOpticalPath opticPath in
                                 m_plateSetupScreenModel.PlateProtocol[selectedWells[i]].OpticalPathList)
                         {
                             string dyeName = opticPath.AssignedDyeName;
@@ -857,7 +855,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 if (isSelected && m_filterModel.DyeFilter[m_plateIndex].Contains(dyeName))
                 {
                     m_filterModel.ToggleFilter(m_plateIndex, false, dyeName,
-                        FilterType.TargetFilter, isSelected);
+                        FilterType.Dye, isSelected);
                 }
             }
 
@@ -910,8 +908,8 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             // Any term other than the spectral one is written to the result as the plain
             // fluorescence threshold.
-            AnalysisTerm thresholdTerm = (FluorescenceTerm == AnalysisTerm.ThresholdFluorescenceSpectral) ?
-                AnalysisTerm.ThresholdFluorescenceSpectral : AnalysisTerm.ThresholdFluorescence;
+            AnalysisTerm thresholdTerm = (FluorescenceTerm == AnalysisTerm.dRn) ?
+                AnalysisTerm.dRn : AnalysisTerm.dR;
 
             for (int i = 0; i < m_thresholdFluorescenceDataCollection.Count; i++)
             {
@@ -1084,7 +1082,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 return;
             }
 
-            if (e.FilterType == FilterType.TargetFilter)
+            if (e.FilterType == FilterType.Dye)
             {
                 if (!IgnoreFilters)
                 {

@@ -51,7 +51,7 @@ namespace Agilent.AriaMx.Module.Analysis
 				// to all experiments; only OK returns true.
 				value.ApplyThresholdToAllExperimentsFunc = (string message) =>
 				{
-					return this.ShowMessageBox(message, LocalizationManager.Title, MessageBoxCustomButton.OK_Cancel, MessageBoxCustomIcon.Warning)
+					return this.ShowMessageBox(message, LocalizationManager.Title, MessageBoxCustomButton.OKCancel, MessageBoxCustomIcon.Warning)
 						== MessageBoxCustomResult.OK;
 				};
             }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Input;
-using Agilent.AriaMx.Analysis;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.AuditTrailServices;
@@ -12,7 +11,6 @@ using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Model.Analysis;
 using Agilent.AriaMx.Model.Analysis.Results;
 using Agilent.AriaMx.Module.Analysis.Events;
-using Agilent.AriaMx.PlateRun;
 using Agilent.AriaMx.Util;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
@@ -103,10 +101,10 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 // Only the four dye terms are accepted; any other term fails the assertion before
                 // the field changes.
-                AssertOps.IsTrue(value.Equals(AnalysisTerm.Fam) ||
-                    value.Equals(AnalysisTerm.Hex) ||
-                    value.Equals(AnalysisTerm.Rox) ||
-                    value.Equals(AnalysisTerm.Cy5));
+                AssertOps.IsTrue(value.Equals(AnalysisTerm.R) ||
+                    value.Equals(AnalysisTerm.Rn) ||
+                    value.Equals(AnalysisTerm.dR) ||
+                    value.Equals(AnalysisTerm.dRn));
                 if (m_thresholdTerm == value)
                     return;
                 m_thresholdTerm = value;
@@ -271,7 +269,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 // multiplex mode; otherwise the command stays disabled.
                 if (MultiPlateRunScreenSetModel != null &&
                     MultiPlateRunScreenSetModel.PlateCount > 1 &&
-                    AnalysisMode == AnalysisMode.MultiPlex)
+                    AnalysisMode == AnalysisMode.Experiment)
                     return true;
                 return false;
             });
@@ -367,11 +365,11 @@ namespace Agilent.AriaMx.Module.Analysis
                 this.ThresholdTerm = m_termSettings.FluorescenceTerm;
 
                 if (MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis != null &&
-                   MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.Threshold))
+                   MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ThresholdAnalysisResult))
                 {
                     // The threshold result is kept from an earlier model if the new plate analysis
                     // lacks one, and that kept result is then subscribed to again.
-                    this.m_thresholdResult = (ThresholdAnalysisResult)MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.Threshold];
+                    this.m_thresholdResult = (ThresholdAnalysisResult)MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult];
 
                 }
 

@@ -3,7 +3,6 @@ namespace Agilent.AriaMx.Module.Analysis
     using System.Collections.Generic;
     using Microsoft.Practices.Prism.Events;
     using System.Windows;
-    using Agilent.AriaMx.Ui;
 
     /// <summary>
     /// Published when a manual HRM call changes. The payload pairs a string key with the call data.

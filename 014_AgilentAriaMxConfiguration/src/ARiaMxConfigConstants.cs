@@ -1008,7 +1008,19 @@ namespace Agilent.AriaMx.Configuration
         /// Protocol type Sample Quantitation, as the analysis code names it
         /// </summary>
         [global::System.ComponentModel.Description("Sample Quantitation")]
-        SampleQuantitation
+        SampleQuantitation,
+
+        /// <summary>
+        /// Protocol type Contact Temperature, as the analysis code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("Contact Temperature")]
+        ContactTemperature,
+
+        /// <summary>
+        /// Protocol type QBTest, as the analysis code names it
+        /// </summary>
+        [global::System.ComponentModel.Description("QBTest")]
+        QBTest
     }
 
     #endregion

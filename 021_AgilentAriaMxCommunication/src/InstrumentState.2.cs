@@ -532,6 +532,14 @@ namespace Agilent.AriaMx.Communication
         FTPTransferFileLocking,
         FolderBackupFailed,
         FTPDeleteTemplateFileFail,
-        Uninitialized
+        Uninitialized,
+
+        /// <summary>
+        /// Start-of-run results the plate-run screen reports (036).
+        /// </summary>
+        Loading,
+        CouldnotCreateExperimentFile,
+        Exception,
+        UnableRunExperiment
     }
 }

@@ -85,6 +85,7 @@ namespace Agilent.AriaMx.Model.Analysis
          ComparativeCT,
          Normalized,
          Regulatory,
-         RegulatoryNormalized
+         RegulatoryNormalized,
+        Unknown
     }
 }

@@ -27,6 +27,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
         private ObservableCollection<Well> m_wellsToDisplay = new ObservableCollection<Well>();
         private IntegerVector m_selectedWells;
         private FilterPanelInfo m_plateRunFilterPanel;
+        private System.Windows.Media.Brush m_experimentBorderBrush;
         private ShallowPlateBoundary m_boundary;
         private IAccessControlService m_accessControlService;
         private EventHandler<NotifyActionEventArgs> da;

@@ -337,6 +337,37 @@ namespace Agilent.AriaMx.Module.PlateSetup
         /// <summary>Exports the plate to PowerPoint.</summary>
         public ICommand ExportToPowerPointCommand { get; set; }
 
+        /// <summary>
+        /// The dye and well type filters of the run screens; the wells show only what it lets through.
+        /// </summary>
+        public FilterPanelInfo PlateRunFilterPanel
+        {
+            get
+            {
+                return m_plateRunFilterPanel;
+            }
+            set
+            {
+                m_plateRunFilterPanel = value;
+            }
+        }
+
+        /// <summary>
+        /// The border that marks the grid of the selected experiment.
+        /// </summary>
+        public System.Windows.Media.Brush ExperimentBorderBrush
+        {
+            get
+            {
+                return m_experimentBorderBrush;
+            }
+            set
+            {
+                m_experimentBorderBrush = value;
+                RaisePropertyChanged(() => ExperimentBorderBrush);
+            }
+        }
+
         #endregion
     }
 }

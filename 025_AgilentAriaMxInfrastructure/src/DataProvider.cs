@@ -356,7 +356,71 @@ namespace Agilent.AriaMx.Infrastructure
         /// <summary>
         /// Well Names value
         /// </summary>
-        WellNames = 87
+        WellNames = 87,
+        /// <summary>
+        /// Parameter Name value
+        /// </summary>
+        ParameterName = 88,
+        /// <summary>
+        /// Footer value
+        /// </summary>
+        Footer = 89,
+        /// <summary>
+        /// MC Result Header value
+        /// </summary>
+        MCResultHeader = 90,
+        /// <summary>
+        /// MC Replicate Header value
+        /// </summary>
+        MCReplicateHeader = 91,
+        /// <summary>
+        /// Raw Data value
+        /// </summary>
+        RawData = 92,
+        /// <summary>
+        /// Experiment Metadata value
+        /// </summary>
+        ExperimnentMetadata = 93,
+        /// <summary>
+        /// Quality Flag value
+        /// </summary>
+        QualityFlag = 94,
+        /// <summary>
+        /// Comments value
+        /// </summary>
+        Comments = 95,
+        /// <summary>
+        /// System value
+        /// </summary>
+        system = 96,
+        /// <summary>
+        /// LIMS Out value
+        /// </summary>
+        LimsOut = 97,
+        /// <summary>
+        /// Well Color value
+        /// </summary>
+        WellColor = 98,
+        /// <summary>
+        /// Mean Temperature value
+        /// </summary>
+        MeanTempareture = 99,
+        /// <summary>
+        /// Bound Field value
+        /// </summary>
+        BoundField = 100,
+        /// <summary>
+        /// HTML Field value
+        /// </summary>
+        HTMLField = 101,
+        /// <summary>
+        /// Target Result Replicate value
+        /// </summary>
+        TargetResultReplicate = 102,
+        /// <summary>
+        /// Target Result Well value
+        /// </summary>
+        TargetResultWell = 103
     }
 
     /// <summary>

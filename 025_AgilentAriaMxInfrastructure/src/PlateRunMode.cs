@@ -6,6 +6,7 @@ namespace Agilent.AriaMx.Infrastructure
         /// RawDataPlots follows as 1.
         /// </summary>
         RunStatus = 0,
-        RawDataPlots
+        RawDataPlots,
+        StartRun
     }
 }

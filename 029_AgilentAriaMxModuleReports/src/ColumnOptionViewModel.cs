@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Input;
 using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Infrastructure;
+using Agilent.AriaMx.Infrastructure.ReportServices;
 using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.Module.Reports.ViewModels;
@@ -344,7 +345,7 @@ namespace Agilent.AriaMx.Module.Reports
         {
             // For the default plot the list is left as is and only the select-all state is
             // refreshed.
-            if (CurrentActivePlot.Equals(Plots.Deafult))
+            if (CurrentActivePlot.Equals(Plots.None))
             {
                 CheckForSelectAll();
                 return;
@@ -476,17 +477,16 @@ namespace Agilent.AriaMx.Module.Reports
             {
                 switch (CurrentActivePlot)
                 {
-                    case Plots.Amplification:
+                    case Plots.AmpPlots:
                         currentTerm = MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm;
                         break;
-                    case Plots.Melt:
-                    case Plots.NegDerivativeMelt:
+                    case Plots.Melt_DerivativeCurve:
                         currentTerm = MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.DissociationTerm;
                         break;
                     case Plots.Cycle:
                         currentTerm = MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.ThresholdTerm;
                         break;
-                    case Plots.Standard:
+                    case Plots.StandardCurve:
                         currentTerm = MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.ThresholdTerm;
                         break;
                     case Plots.AmplificationPlot:

@@ -62,7 +62,7 @@ namespace Agilent.AriaMx.Module.Reports
         {
             // An empty path for the spreadsheet executable means no installed program can be
             // automated, so the export stops before any COM object is created.
-            if (string.IsNullOrEmpty(OfficeComponentsVersion.GetComponentPath(OfficeComponentsVersion.OfficeComponent.ExcelExe)))
+            if (string.IsNullOrEmpty(OfficeComponentsVersion.GetComponentPath(OfficeComponentsVersion.OfficeComponent.Excel)))
             {
                 throw new Exception(LocalizationManager.GetLocalizedString("NoExcelError"));
             }

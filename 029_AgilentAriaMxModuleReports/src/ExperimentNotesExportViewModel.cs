@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Text;
-using Agilent.AriaMx.ExperimentServices;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.ReportServices;
 using Agilent.AriaMx.Localization;
@@ -14,15 +13,11 @@ using Agilent.AriaMx.Module.Reports.Enum;
 using Agilent.AriaMx.Module.Reports.Events;
 using Agilent.AriaMx.Module.Reports.Models;
 using Agilent.AriaMx.Module.Reports.ViewModels;
-using Agilent.AriaMx.PlateRun;
 using Agilent.AriaMx.Util;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.ViewModel;
-using Agilent.AriaMx.Model.Setup;
 using Agilent.AriaMx.Module.Analysis.Events;
-using Agilent.AriaMx.ModelNew.Applets;
 using Agilent.AriaMx.Model.Analysis;
-using Agilent.AriaMx.Module.Reports.MessageBoxPopUp;
 
 namespace Agilent.AriaMx.Module.Reports
 {
@@ -433,7 +428,7 @@ namespace Agilent.AriaMx.Module.Reports
                 Name = LocalizationManager.GetLocalizedString(NOTES_DATE_TIME),
                 PropertyField = DATE,
                 ShowByDefault = true,
-                TypeOfField = ColumnFieldType.ExperimentNotesDate
+                TypeOfField = ColumnFieldType.NotesDateTime
             });
 
             tempColumns.Add(new ColumnOption
@@ -441,7 +436,7 @@ namespace Agilent.AriaMx.Module.Reports
                 Name = LocalizationManager.GetLocalizedString(NOTES),
                 PropertyField = NOTES,
                 ShowByDefault = true,
-                TypeOfField = ColumnFieldType.ExperimentNotes
+                TypeOfField = ColumnFieldType.Notes
             });
 
             // Indexes are 0-based in insertion order, and all columns start visible.

@@ -32,6 +32,35 @@ namespace Agilent.AriaMx.Module.Reports
         public ExportConfigurationViewModel ViewModel
         {
             get { return this.DataContext as ExportConfigurationViewModel; }
+            set
+            {
+                this.DataContext = value;
+                if (value != null)
+                {
+                    // The view model asks the user through these dialogs of the view.
+                    value.SaveConfirmation = SaveConfirmation;
+                    value.GetDeleteConfirmation = GetDeleteConfirmation;
+                    value.GetPreferenceName = GetPreferenceName;
+                    value.OpenFolderSelectionDialog = OpenFolderSelectionDialog;
+                    value.GetLimsDataExportSingleFilePath = GetLimsDataExportSingleFilePath;
+                    value.ShowError = (message, caption) => this.ShowMessageBox(message, caption, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
+                    value.CleanupAction = Cleanup;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Shows the folder browser starting at the given folder.
+        /// </summary>
+        /// <param name="selectedPath">The folder selected first.</param>
+        /// <returns>the chosen folder, or null when cancelled</returns>
+        private string ShowFolderBrowserDialog(string selectedPath)
+        {
+            using (var dialog = new System.Windows.Forms.FolderBrowserDialog())
+            {
+                dialog.SelectedPath = selectedPath;
+                return dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK ? dialog.SelectedPath : null;
+            }
         }
 
         private bool GetDeleteConfirmation(string configurationName)

@@ -929,7 +929,7 @@ namespace Agilent.AriaMx.Module.Reports
                 var data = itemsToExport[i];
                 try
                 {
-                    var dataAsString = this.ExportManager.GetExportDataAsString(data, "\t");
+                    var dataAsString = this.ExportManager.GetExportDataAsString(data, "\t", false);
                     exportData.Add(dataAsString);
                 }
                 catch (Exception ex)
@@ -970,7 +970,7 @@ namespace Agilent.AriaMx.Module.Reports
 
                     // The text at index i comes from the first pass, which added one entry per
                     // item in order, so the indices line up.
-                    ExportManager.ExportToNote(filePath, m_folderPath, exportData[i]);
+                    ExportManager.ExportToNote(filePath, m_folderPath, exportData[i], false);
 
                     exportSuccessCount += 1;
                 }
@@ -996,7 +996,7 @@ namespace Agilent.AriaMx.Module.Reports
                                               LocalizationManager.GetLocalizedString("NotificationMsg_ExportTextFiles") :
                                               LocalizationManager.GetLocalizedString("NotificationMsg_ExportTextPartiallySucceeded");
                 m_eventAggregator.GetEvent<NotificationEvent>().Publish(new Notification(notificationMessage,
-                                                                                         NotificationType.Normal,
+                                                                                         NotificationType.Information,
                                                                                          true,
                                                                                          LocalizationManager.GetLocalizedString("NotificationMsg_Click"),
                                                                                          LocalizationManager.GetLocalizedString("NotificationMsg_HERE"),
@@ -1096,7 +1096,7 @@ namespace Agilent.AriaMx.Module.Reports
                             }
                             else
                             {
-                                ExcelService.SendToWorkSheet(workSheet, false);
+                                ExcelService.SendToWorkSheet(workSheet, false, null);
                             }
                         }
                         catch (Exception ex)
@@ -1713,7 +1713,7 @@ namespace Agilent.AriaMx.Module.Reports
                             {
                                 sbValue.Clear();
                                 fieldValue = string.Empty;
-                                if (thermalProfileData.GetDisplayValue(header.PropertyField, ref fieldValue))
+                                if (thermalProfileData.GetDisplayValue(header.PropertyField, out fieldValue))
                                 {
                                     sbValue.Append(GetStringToExport(fieldValue, exportSeparator));
                                 }
@@ -1910,7 +1910,7 @@ namespace Agilent.AriaMx.Module.Reports
                                 else
                                 {
                                     fieldValue = string.Empty;
-                                    dataRow.GetDisplayValue(header.PropertyField, ref fieldValue);
+                                    dataRow.GetDisplayValue(header.PropertyField, out fieldValue);
                                     sbValue.Append(GetStringToExport(fieldValue, exportSeparator));
                                 }
                                 // should be cell empty, but in excel
@@ -2175,7 +2175,7 @@ namespace Agilent.AriaMx.Module.Reports
                     LocalizationManager.GetLocalizedString("NotificationMsg_ExportTextFiles") :
                     LocalizationManager.GetLocalizedString("NotificationMsg_ExportTextPartiallySucceeded");
                 m_eventAggregator.GetEvent<NotificationEvent>().Publish(new Notification(notificationMessage,
-                                                                                         NotificationType.Normal,
+                                                                                         NotificationType.Information,
                                                                                          true,
                                                                                          LocalizationManager.GetLocalizedString("NotificationMsg_Click"),
                                                                                          LocalizationManager.GetLocalizedString("NotificationMsg_HERE"),
@@ -2814,7 +2814,7 @@ namespace Agilent.AriaMx.Module.Reports
             {
                 // A run that has stopped or failed reloads the preferences, with the same worker
                 // and the same busy guard as a model change.
-                if (n.Value == PlateRunState.Stopped || n.Value == PlateRunState.Failed)
+                if (n.Value == PlateRunState.Stopped || n.Value == PlateRunState.Failure)
                 {
                     if (m_loadConfigurationWorker == null)
                     {

@@ -153,7 +153,7 @@ namespace Agilent.AriaMx.Module.Reports
                 switch (exportDestinationProgram)
                 {
                     case ExportDestinationProgram.MicrosoftExcel:
-                        if (string.IsNullOrEmpty(OfficeComponentsVersion.GetComponentPath(OfficeComponentsVersion.OfficeComponent.MicrosoftExcel)))
+                        if (string.IsNullOrEmpty(OfficeComponentsVersion.GetComponentPath(OfficeComponentsVersion.OfficeComponent.Excel)))
                         {
                             LogErrorMessage("Excel is not installed.", EXPORT_INSTRUMENT_DATA);
                             errorMessage = LocalizationManager.GetLocalizedString("NoExcelError");
@@ -296,18 +296,18 @@ namespace Agilent.AriaMx.Module.Reports
                         foreach (int pathKey in well.PathData.Keys)
                         {
                             var path = well.PathData[pathKey];
-                            var segmentElementType = SegmentElement.PLATEAU;
+                            var segmentElementType = SegmentElement.Plateau;
                             IDictionary<int, StepData> stepData = null;
                             if (path != null && segmentElement.WellData.Count > 0 && segmentElement.WellData[wellKey].PathData.Count > 0)
                             {
                                 if (segmentElement.WellData[wellKey].PathData[pathKey].PlateauStepData.Count > 0)
                                 {
-                                    segmentElementType = SegmentElement.PLATEAU;
+                                    segmentElementType = SegmentElement.Plateau;
                                     stepData = path.PlateauStepData;
                                 }
                                 else if (segmentElement.WellData[wellKey].PathData[pathKey].RampMeltStepData.Count > 0)
                                 {
-                                    segmentElementType = SegmentElement.RAMP;
+                                    segmentElementType = SegmentElement.Ramp;
                                     stepData = path.RampMeltStepData;
                                 }
                             }
@@ -639,7 +639,7 @@ namespace Agilent.AriaMx.Module.Reports
         {
             StringBuilder sb = new StringBuilder();
             sb.Append(element.SegmentNumber + separator);
-            string segmentElementType = (element.SegmentElementType == SegmentElement.PLATEAU) ? "P" : "R";
+            string segmentElementType = (element.SegmentElementType == SegmentElement.Plateau) ? "P" : "R";
             sb.Append(segmentElementType + separator);
             sb.Append(element.SegmentElementNumber + separator);
             sb.Append(element.WellIndex + separator);
@@ -813,9 +813,9 @@ namespace Agilent.AriaMx.Module.Reports
                 File.Delete(fileNameCorrected);
 
                 //PB1215: File Receive Error If Export to Excel When Editing Excel Macro
-                object originalCellValue = ((Excel.Worksheet)excelWorkbook.ActiveSheet).Range["A1", "A1"].Value2;
-                ((Excel.Worksheet)excelWorkbook.ActiveSheet).Range["A1", "A1"].Value2 = "Edit";
-                ((Excel.Worksheet)excelWorkbook.ActiveSheet).Range["A1", "A1"].Value2 = originalCellValue;
+                object originalCellValue = ((Excel.Worksheet)excelWorkbook.ActiveSheet).get_Range("A1", "A1").Value2;
+                ((Excel.Worksheet)excelWorkbook.ActiveSheet).get_Range("A1", "A1").Value2 = "Edit";
+                ((Excel.Worksheet)excelWorkbook.ActiveSheet).get_Range("A1", "A1").Value2 = originalCellValue;
 
                 excelApp.Visible = true;
                 return true;
@@ -1033,7 +1033,7 @@ namespace Agilent.AriaMx.Module.Reports
                     columnHeaderDataItem.ColumnWidth = columnHeaderDataItem.Name.Length;
                     foreach (var resultDataRow in exportData.ResultDataRowCollection)
                     {
-                        if (resultDataRow.GetDisplayValue(columnHeaderDataItem.PropertyField, ref columnDisplayValue)
+                        if (resultDataRow.GetDisplayValue(columnHeaderDataItem.PropertyField, out columnDisplayValue)
                             && columnDisplayValue != null)
                         {
                             columnDisplayValue = GetStringToExport(columnDisplayValue, exportDecimalSeparator); //PB1296: Export Functional Changes
@@ -1069,7 +1069,7 @@ namespace Agilent.AriaMx.Module.Reports
                     }
                     else
                     {
-                        resultDataRow.GetDisplayValue(columnHeaderDataItem.PropertyField, ref columnDisplayValue);
+                        resultDataRow.GetDisplayValue(columnHeaderDataItem.PropertyField, out columnDisplayValue);
                         columnDisplayValue = GetStringToExport(columnDisplayValue, exportDecimalSeparator); //PB1296: Export Functional Changes
                     }
 
@@ -1114,9 +1114,9 @@ namespace Agilent.AriaMx.Module.Reports
             if (!isCsvFormat && dataSeries.Count > 0)
             {
                 labelMaxLength = dataSeries.Max(data => data.Label.Length);
-                xValueMaxLength = Math.Max(dataSeries.Max(data => data.XValues.Max(xValue => xValue.ToString().Length)), exportData.StandardPlotData.XLabel.Length);
+                xValueMaxLength = System.Math.Max(dataSeries.Max(data => data.XValues.Max(xValue => xValue.ToString().Length)), exportData.StandardPlotData.XLabel.Length);
                 //PB1296: Export Functional Changes
-                yValueMaxLength = Math.Max(dataSeries.Max(data => data.Values.Max(value => value.ToString().Length)), exportData.StandardPlotData.YLabel.Length);
+                yValueMaxLength = System.Math.Max(dataSeries.Max(data => data.Values.Max(value => value.ToString().Length)), exportData.StandardPlotData.YLabel.Length);
             }
 
             foreach (var data in dataSeries)
@@ -1202,16 +1202,16 @@ namespace Agilent.AriaMx.Module.Reports
             {
                 foreach (var data in exportData.RelativePlotData.DataSeries)
                 {
-                    seriesLabelMaxLength = Math.Max(data.Label.Length, seriesLabelMaxLength);
-                    yLabelMaxLength = Math.Max(data.Values.Max(value => value.ToString().Length), exportData.RelativePlotData.YLabel.Length);
+                    seriesLabelMaxLength = System.Math.Max(data.Label.Length, seriesLabelMaxLength);
+                    yLabelMaxLength = System.Math.Max(data.Values.Max(value => value.ToString().Length), exportData.RelativePlotData.YLabel.Length);
                 }
-                xLabelMaxLength = Math.Max(exportData.RelativePlotData.XLabels.Max(value => value.Length), exportData.RelativePlotData.XLabel.Length);
+                xLabelMaxLength = System.Math.Max(exportData.RelativePlotData.XLabels.Max(value => value.Length), exportData.RelativePlotData.XLabel.Length);
 
                 //Error Bars case
                 if (exportData.RelativePlotData.HiLoSeries != null)
                 {
-                    lowLabelMaxLength = Math.Max(((HighLowSeries)exportData.RelativePlotData.HiLoSeries).LowValues.Max(value => value.ToString().Length), LocalizationManager.UpperErrorBars.Length);
-                    hiLabelMaxLength = Math.Max(((HighLowSeries)exportData.RelativePlotData.HiLoSeries).HighValues.Max(value => value.ToString().Length), LocalizationManager.LowerErrorBars.Length);
+                    lowLabelMaxLength = System.Math.Max(((HighLowSeries)exportData.RelativePlotData.HiLoSeries).LowValues.Max(value => value.ToString().Length), LocalizationManager.UpperErrorBars.Length);
+                    hiLabelMaxLength = System.Math.Max(((HighLowSeries)exportData.RelativePlotData.HiLoSeries).HighValues.Max(value => value.ToString().Length), LocalizationManager.LowerErrorBars.Length);
                 }
             }
 
@@ -1628,7 +1628,7 @@ namespace Agilent.AriaMx.Module.Reports
                     columnHeaderDataItem.ColumnWidth = columnHeaderDataItem.Name.Length;
                     foreach (var thermalProfileDataRowItem in exportData.ThermalProfileDataRowCollection)
                     {
-                        if (thermalProfileDataRowItem.GetDisplayValue(columnHeaderDataItem.PropertyField, ref columnDisplayValue))
+                        if (thermalProfileDataRowItem.GetDisplayValue(columnHeaderDataItem.PropertyField, out columnDisplayValue))
                         {
                             columnDisplayValue = GetStringToExport(columnDisplayValue, exportDecimalSeparator); //PB1296: Export Functional Changes
                             if (columnHeaderDataItem.ColumnWidth < columnDisplayValue.Length)
@@ -1652,7 +1652,7 @@ namespace Agilent.AriaMx.Module.Reports
             {
                 foreach (var columnHeaderDataItem in exportData.ColumnHeaderDataCollection)
                 {
-                    if (columnHeaderDataItem.IsVisible && thermalProfileDataRow.GetDisplayValue(columnHeaderDataItem.PropertyField, ref columnDisplayValue))
+                    if (columnHeaderDataItem.IsVisible && thermalProfileDataRow.GetDisplayValue(columnHeaderDataItem.PropertyField, out columnDisplayValue))
                     {
                         columnDisplayValue = GetStringToExport(columnDisplayValue, exportDecimalSeparator); //PB1296: Export Functional Changes
                         if (columnDisplayValue.Length == 0)
@@ -1743,7 +1743,7 @@ namespace Agilent.AriaMx.Module.Reports
                     }
                     else
                     {
-                        resultDataRow.GetDisplayValue(columnHeaderDataItem.PropertyField, ref columnDisplayValue);
+                        resultDataRow.GetDisplayValue(columnHeaderDataItem.PropertyField, out columnDisplayValue);
 
                         //PB1296: Export Functional Changes
                         columnDisplayValue = GetStringToExport(columnDisplayValue, exportDecimalSeparator) as string;
@@ -2070,7 +2070,7 @@ namespace Agilent.AriaMx.Module.Reports
                 rowNumber++;
                 foreach (var columnHeaderDataItem in exportData.ColumnHeaderDataCollection)
                 {
-                    if (!columnHeaderDataItem.IsVisible || !thermalProfileDataRow.GetDisplayValue(columnHeaderDataItem.PropertyField, ref columnDisplayValue))
+                    if (!columnHeaderDataItem.IsVisible || !thermalProfileDataRow.GetDisplayValue(columnHeaderDataItem.PropertyField, out columnDisplayValue))
                     {
                         continue;
                     }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Agilent.AriaMx.Infrastructure.ExperimentServices;
 
 namespace Agilent.AriaMx.Module.Reports
 {

@@ -152,6 +152,22 @@ namespace Agilent.AriaMx.Module.Reports
                 case PageType.InstrumentErrorsPage:
                     SendTextToReportPage(reportPageData);
                     break;
+                default:
+                    // The report pages name many other page types; they are laid out by what they
+                    // hold: a table, a notes or errors text, or else plot images.
+                    if (reportPageData.ReportDataCollection.Exists(data => data is TableData))
+                    {
+                        SendTableDataToPdf(reportPageData);
+                    }
+                    else if (reportPageData.ReportDataCollection.Exists(data => data.Tag == "ExperimentNotes" || data.Tag == "InstrumentErrors"))
+                    {
+                        SendTextToReportPage(reportPageData);
+                    }
+                    else
+                    {
+                        SendPlotPageToPDF(reportPageData);
+                    }
+                    break;
             }
 
             // Each page's data is kept so it can be disposed after rendering or on the next
@@ -630,9 +646,9 @@ namespace Agilent.AriaMx.Module.Reports
         /// Builds one column per DataTable column. Each column is sized to its widest measured
         /// text, and the report width is the sum of the column widths.
         /// </summary>
-        private Report GetReportWithTable(DataTable dataTable)
+        private Telerik.Reporting.Report GetReportWithTable(DataTable dataTable)
         {
-            var report = new Report();
+            var report = new Telerik.Reporting.Report();
             // Link datasource
             report.DataSource = dataTable;
 
@@ -893,11 +909,11 @@ namespace Agilent.AriaMx.Module.Reports
         {
             var ratioX = (double)containerSize.Width / (double)contentSize.Width;
             var ratioY = (double)containerSize.Height / (double)contentSize.Height;
-            var ratio = Math.Min(ratioX, ratioY);
+            var ratio = System.Math.Min(ratioX, ratioY);
 
             return new SizeF(
-                width: (int)Math.Round(contentSize.Width * ratio),
-                height: (int)Math.Round(contentSize.Height * ratio)
+                width: (int)System.Math.Round(contentSize.Width * ratio),
+                height: (int)System.Math.Round(contentSize.Height * ratio)
                 );
         }
 
@@ -922,7 +938,7 @@ namespace Agilent.AriaMx.Module.Reports
                 var messageBox = new MessageBoxCustom(
                     LocalizationManager.FailedToOpenPDFFile,
                     LocalizationManager.GetLocalizedString("Error"),
-                    MessageBoxCustomButton.Ok,
+                    MessageBoxCustomButton.OK,
                     MessageBoxCustomIcon.Error);
                 messageBox.Dialog.Owner = Application.Current.MainWindow;
                 messageBox.ShowDialog();
@@ -932,7 +948,7 @@ namespace Agilent.AriaMx.Module.Reports
                 var messageBox = new MessageBoxCustom(
                     string.Format(LocalizationManager.GetLocalizedString("FileNotFoundError"), fileName),
                     LocalizationManager.GetLocalizedString("Error"),
-                    MessageBoxCustomButton.Ok,
+                    MessageBoxCustomButton.OK,
                     MessageBoxCustomIcon.Error);
                 messageBox.Dialog.Owner = Application.Current.MainWindow;
                 messageBox.ShowDialog();

@@ -564,17 +564,17 @@ namespace Agilent.AriaMx.Module.Reports
             // Without MEA, Replicate sits right after WellType. With MEA, it comes after Target.
             if (!isMea)
             {
-                columns.Add(new ColumnOption() { Name = LocalizationManager.GetLocalizedString(REPLICATE), PropertyField = REPLICATE, ShowByDefault = true, TypeOfField = ColumnFieldType.ReplicationLabel });
+                columns.Add(new ColumnOption() { Name = LocalizationManager.GetLocalizedString(REPLICATE), PropertyField = REPLICATE, ShowByDefault = true, TypeOfField = ColumnFieldType.Replicate });
             }
             columns.Add(new ColumnOption() { Name = LocalizationManager.GetLocalizedString(DYE), PropertyField = DYE, ShowByDefault = true, TypeOfField = ColumnFieldType.Dye });
             columns.Add(new ColumnOption() { Name = LocalizationManager.GetLocalizedString(TARGET), PropertyField = TARGET, ShowByDefault = true, TypeOfField = ColumnFieldType.Target });
             if (isMea)
             {
-                columns.Add(new ColumnOption() { Name = LocalizationManager.GetLocalizedString(REPLICATE), PropertyField = REPLICATE, ShowByDefault = true, TypeOfField = ColumnFieldType.ReplicationLabel });
+                columns.Add(new ColumnOption() { Name = LocalizationManager.GetLocalizedString(REPLICATE), PropertyField = REPLICATE, ShowByDefault = true, TypeOfField = ColumnFieldType.Replicate });
             }
             columns.Add(new ColumnOption() { Name = LocalizationManager.GetLocalizedString(SAMPLE_NAME), PropertyField = SAMPLE_NAME, ShowByDefault = true, TypeOfField = ColumnFieldType.SampleName });
             // The header uses the WellName text, but the cell binds to WellNamesToDisplay.
-            columns.Add(new ColumnOption() { Name = LocalizationManager.GetLocalizedString(WELL_NAME_TITLE), PropertyField = WELL_NAME, ShowByDefault = true, TypeOfField = ColumnFieldType.WellName });
+            columns.Add(new ColumnOption() { Name = LocalizationManager.GetLocalizedString(WELL_NAME_TITLE), PropertyField = WELL_NAME, ShowByDefault = true, TypeOfField = ColumnFieldType.WellNames });
 
             // Indexes follow the final order, starting at 0. For example, with multiple
             // experiments and no MEA the columns are PathIndex 0, PlateName 1, Well 2, WellType 3,
@@ -645,7 +645,7 @@ namespace Agilent.AriaMx.Module.Reports
         public void GetPlateSetupData()
         {
             PlateSetupData plt = new PlateSetupData();
-            plt.Plot = Plots.Amplification;
+            plt.Plot = Plots.AmpPlots;
             m_eventAggregator.GetEvent<GetPlateSetupDataEvent>().Publish(new KeyValuePair<string, PlateSetupData>(Key, plt));
         }
 

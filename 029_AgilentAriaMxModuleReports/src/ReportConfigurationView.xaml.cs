@@ -42,6 +42,22 @@ namespace Agilent.AriaMx.Module.Reports
             {
                 return this.DataContext as ReportConfigurationViewModel;
             }
+
+            set
+            {
+                this.DataContext = value;
+                if (value != null)
+                {
+                    // The view model asks the user through these dialogs of the view.
+                    value.SaveConfirmation = SaveConfirmation;
+                    value.GetDeleteConfirmation = GetDeleteConfirmation;
+                    value.GetPreferenceName = GetPreferenceName;
+                    value.GetFileName = GetFileName;
+                    value.ValidateUser = ValidateUser;
+                    value.ShowErrorMessageAction = this.ShowErrorMessageBox;
+                    value.CleanupAction = Cleanup;
+                }
+            }
         }
 
         /// <summary>

@@ -1343,14 +1343,14 @@ namespace Agilent.AriaMx.Module.Reports
                         Pdf.IsShowInstrumentName = SelectedReportSetting.HasInstrumentName;
                         Pdf.IsShowInstrumentType = SelectedReportSetting.HasInstrumentType;
                         
-                        m_eventAggregator.GetEvent<ImageAmountInReportEvent>().Publish(new KeyValuePair<string, MajorScreen>(Key, MajorScreen.Results));
+                        m_eventAggregator.GetEvent<ImageAmountInReportEvent>().Publish(new KeyValuePair<string, MajorScreen>(Key, MajorScreen.GenerateReport));
 
                         // The image-count event is published before the instance is created, and
                         // image generation is published after it, so the generator knows how many
                         // images to expect.
                         Pdf.CreateNewInstance();
                         
-                        m_eventAggregator.GetEvent<GenerateReportsImageEvent>().Publish(new KeyValuePair<string, MajorScreen>(Key, MajorScreen.Results));
+                        m_eventAggregator.GetEvent<GenerateReportsImageEvent>().Publish(new KeyValuePair<string, MajorScreen>(Key, MajorScreen.GenerateReport));
                     }
                 }
             }
@@ -1535,11 +1535,11 @@ namespace Agilent.AriaMx.Module.Reports
                         }
                         
                         Pdf.ShowPageNumber = SelectedReportSetting.HasPageNumber;
-                        m_eventAggregator.GetEvent<ImageAmountInReportEvent>().Publish(new KeyValuePair<string, MajorScreen>(Key, MajorScreen.Results));
+                        m_eventAggregator.GetEvent<ImageAmountInReportEvent>().Publish(new KeyValuePair<string, MajorScreen>(Key, MajorScreen.GenerateReport));
 
                         Pdf.CreateNewInstance();
 
-                        m_eventAggregator.GetEvent<GenerateReportsImageEvent>().Publish(new KeyValuePair<string, MajorScreen>(Key, MajorScreen.Results));
+                        m_eventAggregator.GetEvent<GenerateReportsImageEvent>().Publish(new KeyValuePair<string, MajorScreen>(Key, MajorScreen.GenerateReport));
                         // The page-number setting and experiment type are reset after generation
                         // so the next use of this service starts from those values.
                         Pdf.ShowPageNumber = true;
@@ -1998,7 +1998,7 @@ namespace Agilent.AriaMx.Module.Reports
 
         public void PublishGenerateImageEvent()
         {
-            m_eventAggregator.GetEvent<GeneratePreviewImageEvent>().Publish(new KeyValuePair<string, MajorScreen>(Key, MajorScreen.Setup));
+            m_eventAggregator.GetEvent<GeneratePreviewImageEvent>().Publish(new KeyValuePair<string, MajorScreen>(Key, MajorScreen.PlateSetup));
         }
 
         #endregion        

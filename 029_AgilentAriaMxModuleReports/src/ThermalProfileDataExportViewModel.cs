@@ -379,7 +379,7 @@ namespace Agilent.AriaMx.Module.Reports
             columnHeaderDataItems.Add(new ColumnOption { Name = LocalizationManager.GetLocalizedString(DURATION), PropertyField = DURATION, ShowByDefault = true, TypeOfField = ColumnFieldType.Duration });
             // Cycles takes its name from a dedicated localization property, not from its key like
             // the other columns.
-            columnHeaderDataItems.Add(new ColumnOption { Name = LocalizationManager.ThermalProfileCycles, PropertyField = CYCLES, ShowByDefault = true, TypeOfField = ColumnFieldType.Cycle });         
+            columnHeaderDataItems.Add(new ColumnOption { Name = LocalizationManager.ThermalProfileCycles, PropertyField = CYCLES, ShowByDefault = true, TypeOfField = ColumnFieldType.Cycles });         
             columnHeaderDataItems.Add(new ColumnOption { Name = LocalizationManager.GetLocalizedString(DATA_MARKER), PropertyField = DATA_MARKER, ShowByDefault = true, TypeOfField = ColumnFieldType.DataMarker });
             columnHeaderDataItems.Add(new ColumnOption { Name = LocalizationManager.GetLocalizedString(TIMESTEP), PropertyField = TIMESTEP, ShowByDefault = true, TypeOfField = ColumnFieldType.TimeStep });
             columnHeaderDataItems.Add(new ColumnOption { Name = LocalizationManager.GetLocalizedString(TEMPERATURESTEP), PropertyField = TEMPERATURESTEP, ShowByDefault = true, TypeOfField = ColumnFieldType.TemperatureStep });

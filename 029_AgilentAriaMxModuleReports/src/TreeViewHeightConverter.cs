@@ -33,9 +33,9 @@ namespace Agilent.AriaMx.Module.Reports
 
             if (double.TryParse(value.ToString(), out height))
             {
-                return Math.Abs(height - CONTROLS_HEIGHT);
+                return System.Math.Abs(height - CONTROLS_HEIGHT);
             }
-            return Math.Abs(height);
+            return System.Math.Abs(height);
         }
 
         public object ConvertBack(object value,

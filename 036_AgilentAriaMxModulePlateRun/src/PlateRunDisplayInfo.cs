@@ -10,7 +10,6 @@ using System.Linq.Expressions;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Storage;
 using Agilent.AriaMx.ModelNew.PlateRun;
-using Agilent.AriaMx.ModelNew.Instrument;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.ModelNew.PlateSetup;
 using Agilent.AriaMx.Configuration;
@@ -20,7 +19,6 @@ using Application = System.Windows.Application;
 using Agilent.AriaMx.ModelNew.Generic.Plate;
 using Agilent.AriaMx.ModelNew.Generic.GeneralNew;
 using Reporting = Agilent.AriaMx.Infrastructure.ReportServices;
-using Agilent.AriaMx.ModelNew.PlateRun.IQWorks;
 using System.Xml.Serialization;
 using System.IO;
 
@@ -119,7 +117,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                     // Any state other than Not_Ready, including errors, is treated as "instrument
                     // busy". Whether the run is ours is then decided by comparing the experiment
                     // key.
-                    if (m_instSocketService.IsRunning != InstrumentState.Not_Ready)
+                    if (m_instSocketService.IsRunning != InstrumentState.No)
                     {
                         if (m_instSocketService.CurrentRunningExperimentKey == experimentKey)
                         {
@@ -141,10 +139,10 @@ namespace Agilent.AriaMx.Module.PlateRun
                             SubscribeInstrumentSocketRuntimeStatusChangedEvent();
                         }
                         else
-                            CurrentPlateRunState = PlateRunState.Disabled;
+                            CurrentPlateRunState = PlateRunState.NotReadyToRun;
                     }
                     else
-                        CurrentPlateRunState = PlateRunState.Connected;
+                        CurrentPlateRunState = PlateRunState.Idle;
                 }
 
                 // Estimated and elapsed time are computed after the run state is set, because
@@ -187,7 +185,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                 // The run timestamp is stamped when entering Started, and also when leaving
                 // Download for any other state. The model is dereferenced here without a null
                 // check, so this setter must not run after CleanUp has cleared the model.
-                if (value == PlateRunState.Started || m_plateRunState == PlateRunState.Download)
+                if (value == PlateRunState.Started || m_plateRunState == PlateRunState.QueuedForRun)
                     m_plateRunScreenSetModel.PlateRunInstrumentData.ExperimentRunTime = DateTime.Now;
                 m_plateRunState = value;
                 // The message is rebuilt before the change is raised, so bindings that read
@@ -358,15 +356,15 @@ namespace Agilent.AriaMx.Module.PlateRun
             Application.Current.Dispatcher.Invoke(new System.Action(() =>
             {
                 string selectedExpkey = m_experimentService.RunningExperimentKey;
-                if (this.CurrentPlateRunState == PlateRunState.Download)
+                if (this.CurrentPlateRunState == PlateRunState.QueuedForRun)
                     this.m_plateRunScreenSetModel.PlateRunInstrumentData.SaveData = false;
-                m_eventAggregator.GetEvent<ExperimentRunStopEvent>().Publish(new KeyValuePair<string, PlateRunState>(selectedExpkey, PlateRunState.RunCompleted));
+                m_eventAggregator.GetEvent<ExperimentRunStopEvent>().Publish(new KeyValuePair<string, PlateRunState>(selectedExpkey, PlateRunState.Completed));
             }));
             // The lock serialises completion handling for this instance with any other code that
             // locks on the same object.
             lock (this)
             {
-                m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_experimentKey, WaitingMode.Start));
+                m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_experimentKey, WaitingMode.WaitProcessing));
                 // Pending status events are dropped and the subscription is removed first, so late
                 // progress cannot move the state back to Started or Paused after completion.
                 m_instrumentRuntimeStatusEventQueue.Clear();
@@ -383,18 +381,18 @@ namespace Agilent.AriaMx.Module.PlateRun
                 string fullpath = Path.Combine(tempFolderPath, fileName);
                 if (IsDownloadExperimentInfo(args.Status, args.IPAddress, args.DiscardData))
                 {
-                    m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_experimentKey, WaitingMode.Download));
+                    m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_experimentKey, WaitingMode.WaitSaving));
                     // Blocks for up to 120 s, waiting for the instrument to report that it has
                     // saved, before downloading.
                     InstrumentState downloadstatus = DownloadExperimentInfo(args.IPAddress, fullpath);
-                    if (downloadstatus == InstrumentState.Success)
+                    if (downloadstatus == InstrumentState.Yes)
                     {
                         if (CanAutoSave(args.DiscardData, m_isSimulation, runStatus))
                         {
                             // Blocks this worker until the save-success subscription signals. The
                             // instrument data is deleted only after the save succeeds.
                             downloadstatus = AutoSaveCurrentExperiment(args.IPAddress);
-                            if (downloadstatus == InstrumentState.Success)
+                            if (downloadstatus == InstrumentState.Yes)
                             {
                                 DeleteCurrentExperiment(args.IPAddress);
                                 m_instSocketService.DisconnectFromSocket(args.IPAddress);
@@ -429,7 +427,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                 }
                 if (IsExperimentRunningOrHolding(prs))
                     RunStatusChanged(this, new RunStatusChangedEventArgs(runStatus,args.DiscardData,args.IPAddress));
-                CurrentPlateRunState = PlateRunState.Connected;
+                CurrentPlateRunState = PlateRunState.Idle;
                 TimeRemaining = 0;
                 if (m_runtimeStatusThread != null)
                 {
@@ -448,21 +446,21 @@ namespace Agilent.AriaMx.Module.PlateRun
         private RunStatus GetRunStatus(InstrumentState state)
         {
             RunStatus runStatus = RunStatus.RunComplete;
-            if (state == InstrumentState.Timedout || state == InstrumentState.Busy)
+            if (state == InstrumentState.TimedOut || state == InstrumentState.LostConnection)
                 runStatus = RunStatus.ConnectionLost;
-            else if (state == InstrumentState.AbortedFromInstrument)
+            else if (state == InstrumentState.ExperimentAbortedFromInstrument)
                 runStatus = RunStatus.RunAbortedFromInstrument;
-            else if (state == InstrumentState.AbortedFromPC)
+            else if (state == InstrumentState.ExperimentAbortedFromPC)
                 runStatus = RunStatus.RunAbortedFromPC;
-            else if (state == InstrumentState.Cancelled)
+            else if (state == InstrumentState.ExperimentCancelPrimeFromInstrument)
                 runStatus = RunStatus.CancelPrimeAtInstrument;
-            else if (state == InstrumentState.PrimingErrorError)
+            else if (state == InstrumentState.ExperimentStopByError)
                 runStatus = RunStatus.CancelPrimeByError;
-            else if (state == InstrumentState.Failed)
+            else if (state == InstrumentState.No)
                 runStatus = RunStatus.FailToDownload;
             else if (state == InstrumentState.Error)
                 runStatus = RunStatus.RunError;
-            else if (state == InstrumentState.Canceled)
+            else if (state == InstrumentState.ExperimentCancelPrimeFromPC)
                 runStatus = RunStatus.CancelPrimeAtPC;
             return runStatus;
         }
@@ -524,8 +522,8 @@ namespace Agilent.AriaMx.Module.PlateRun
                     // A status event received while still in Connected or Download, and not yet
                     // reporting Running, moves the state to Started. The estimate is then
                     // refreshed, because it depends on the Started state.
-                    if ((CurrentPlateRunState == PlateRunState.Connected || CurrentPlateRunState == PlateRunState.Download)
-                        && m_instSocketService.RuntimeMessageStatus.RuntimeStatus.ExperimentStatus.CurrentExperimentRunStatus != ExperimentRunStatus.Running)
+                    if ((CurrentPlateRunState == PlateRunState.Idle || CurrentPlateRunState == PlateRunState.QueuedForRun)
+                        && m_instSocketService.RuntimeMessageStatus.RuntimeStatus.ExperimentStatus.CurrentExperimentRunStatus != ExperimentRunStatus.RunInProgress)
                     {
                         CurrentPlateRunState = PlateRunState.Started;
                         EstimatedRunTime = GetEstimatedRunTime();
@@ -561,7 +559,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                         if (currentRunningInstrumentRuntimeStatus != null && !currentRunningInstrumentRuntimeStatus.RuntimeStatus.ExperimentStatus.IsRunPaused)
                         {
                             m_isPaused = false;
-                            if (m_instSocketService.RuntimeMessageStatus.RuntimeStatus.ExperimentStatus.CurrentExperimentRunStatus != ExperimentRunStatus.Running)
+                            if (m_instSocketService.RuntimeMessageStatus.RuntimeStatus.ExperimentStatus.CurrentExperimentRunStatus != ExperimentRunStatus.RunInProgress)
                             {
                                 CurrentPlateRunState = PlateRunState.Started;
                             }
@@ -569,7 +567,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                             {
                                 // On resume, the state goes back to Started if the instrument does
                                 // not report Running, and to Connected if it does.
-                                CurrentPlateRunState = PlateRunState.Connected;
+                                CurrentPlateRunState = PlateRunState.Idle;
                             }
                         }
                     }
@@ -598,8 +596,8 @@ namespace Agilent.AriaMx.Module.PlateRun
                     return;
                 if (CurrentPlateRunState == PlateRunState.Resumed)
                     return;
-                if ((CurrentPlateRunState == PlateRunState.Connected || CurrentPlateRunState == PlateRunState.Download)
-                    && m_instSocketService.RuntimeMessageStatus.RuntimeStatus.ExperimentStatus.CurrentExperimentRunStatus != ExperimentRunStatus.Running)
+                if ((CurrentPlateRunState == PlateRunState.Idle || CurrentPlateRunState == PlateRunState.QueuedForRun)
+                    && m_instSocketService.RuntimeMessageStatus.RuntimeStatus.ExperimentStatus.CurrentExperimentRunStatus != ExperimentRunStatus.RunInProgress)
                 {
                     CurrentPlateRunState = PlateRunState.Started;
                     EstimatedRunTime = GetEstimatedRunTime();
@@ -632,13 +630,13 @@ namespace Agilent.AriaMx.Module.PlateRun
                     if (currentRunningInstrumentRuntimeStatus != null && !currentRunningInstrumentRuntimeStatus.RuntimeStatus.ExperimentStatus.IsRunPaused)
                     {
                         m_isPaused = false;
-                        if (m_instSocketService.RuntimeMessageStatus.RuntimeStatus.ExperimentStatus.CurrentExperimentRunStatus != ExperimentRunStatus.Running)
+                        if (m_instSocketService.RuntimeMessageStatus.RuntimeStatus.ExperimentStatus.CurrentExperimentRunStatus != ExperimentRunStatus.RunInProgress)
                         {
                             CurrentPlateRunState = PlateRunState.Started;
                         }
                         else
                         {
-                            CurrentPlateRunState = PlateRunState.Connected;
+                            CurrentPlateRunState = PlateRunState.Idle;
                         }
                     }
                 }
@@ -709,7 +707,7 @@ namespace Agilent.AriaMx.Module.PlateRun
         {
             if (e.ExperimentKey != m_experimentKey)
             {
-                CurrentPlateRunState = PlateRunState.Disabled;
+                CurrentPlateRunState = PlateRunState.NotReadyToRun;
             }
         }
 
@@ -776,7 +774,7 @@ namespace Agilent.AriaMx.Module.PlateRun
         {
             // A run can be set up only from Connected. Previous run data is reset before the
             // protocol is sent to the connector.
-            if (m_plateRunState == PlateRunState.Connected)
+            if (m_plateRunState == PlateRunState.Idle)
             {
                 IsRunAborted = false;
                 m_plateRunScreenSetModel.PlateRunInstrumentData.ResetRunData();
@@ -811,7 +809,7 @@ namespace Agilent.AriaMx.Module.PlateRun
             if(InstrumentDyeConfigurationStatus.Dyes.FindAll(n=> n != -1).Count == 0)
             {
                 Logger.Log(instrumentIPAddress + " - SyncDyeConfiguration : Get dye config response timeout"); 
-                return InstrumentState.Timedout;
+                return InstrumentState.TimedOut;
             }
 
             // FilterSetNotUpdated tells the caller that the instrument has a filter set the
@@ -819,11 +817,11 @@ namespace Agilent.AriaMx.Module.PlateRun
             if (IsFilterSetExistsInDyeConfiguration(InstrumentDyeConfigurationStatus.Dyes) == false)
             {
                 FilterSetNotUpdated = true;
-                return InstrumentState.Not_OK;
+                return InstrumentState.OpticConfigurationMismatch;
             }
             if (ValidateDyeConfiguration(InstrumentDyeConfigurationStatus) == false)
-                return InstrumentState.Not_OK;
-            return InstrumentState.Success;
+                return InstrumentState.OpticConfigurationMismatch;
+            return InstrumentState.Yes;
         }
         /// <summary>
         /// Start Run for instrument selected
@@ -834,7 +832,7 @@ namespace Agilent.AriaMx.Module.PlateRun
             try
             {
                 bool errorSendingConfiguration = false;
-                InstrumentState status = InstrumentState.Not_Ready;
+                InstrumentState status = InstrumentState.No;
                 if (m_plateRunScreenSetModel.InstrumentConnector.IsInstrumentInSimulationMode(instrumentIPAddress))
                 {
                     m_plateRunScreenSetModel.InstrumentConnector.StartRun(m_experimentKey, GetPlateBlockType(m_plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.ElementCount));
@@ -848,14 +846,14 @@ namespace Agilent.AriaMx.Module.PlateRun
                     m_isSimulation = false;
                     PlateBlockType plateBlockType = GetPlateBlockType(m_plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.ElementCount);
                     status = m_instSocketService.CheckPlateBlockType(plateBlockType, instrumentIPAddress);
-                    if (status != InstrumentState.Success)
+                    if (status != InstrumentState.Yes)
                     {
                         Logger.Log(instrumentIPAddress + " - StartRun : CheckPlateBlockType returned " + status.ToString());
                         return status;
                     }
                     PublishStartStopSendConfigurationEvent(instrumentIPAddress, true, false);
                     status = CaptureMonitorInstrument(true, true, instrumentIPAddress);
-                    if (status != InstrumentState.Success)
+                    if (status != InstrumentState.Yes)
                     {
                         PublishStartStopSendConfigurationEvent(instrumentIPAddress, false, true);
 
@@ -869,23 +867,23 @@ namespace Agilent.AriaMx.Module.PlateRun
                     {
                         experimentName = m_experimentService.SavedFileName[m_experimentKey];
                         status = m_instSocketService.SendConfiguration(instrumentIPAddress, m_experimentKey, plateBlockType, experimentName, (int)EstimatedRunTime.TotalSeconds  );
-                        if (status != InstrumentState.Success)
+                        if (status != InstrumentState.Yes)
                         {
                             errorSendingConfiguration = true;
                             // A send failure on a connection that has dropped is reported as Busy,
                             // which GetRunStatus reads as a lost connection.
-                            if (m_instSocketService.IsConnected(instrumentIPAddress) != InstrumentState.Success)
+                            if (m_instSocketService.IsConnected(instrumentIPAddress) != InstrumentState.Yes)
                             {
-                                status = InstrumentState.Busy;
+                                status = InstrumentState.LostConnection;
                             }
                         }
 
-                        if(status == InstrumentState.Success)
+                        if(status == InstrumentState.Yes)
                         {
                             errorSendingConfiguration = false;
                             // Download means the configuration has been sent but the run has not
                             // yet reported progress.
-                            SetCurrentPlateRunState(PlateRunState.Download);
+                            SetCurrentPlateRunState(PlateRunState.QueuedForRun);
 
                             UpdateExperimentOwner(IsPrimeUserIsGuest(instrumentIPAddress));
                             status = InstrumentState.Loading;
@@ -902,7 +900,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                     return status;
                 }
 
-                return InstrumentState.Success;
+                return InstrumentState.Yes;
             }
             catch (Exception ex)
             {
@@ -929,7 +927,7 @@ namespace Agilent.AriaMx.Module.PlateRun
         /// </summary>
         public void PlateRunStarted(PlateRunState CurrentPlateRunState)
         {          
-            if (CurrentPlateRunState == PlateRunState.Started || CurrentPlateRunState == PlateRunState.Download)
+            if (CurrentPlateRunState == PlateRunState.Started || CurrentPlateRunState == PlateRunState.QueuedForRun)
             {
                 SubscribeInstrumentSocketRuntimeStatusChangedEvent();
             }
@@ -937,7 +935,7 @@ namespace Agilent.AriaMx.Module.PlateRun
 
         public bool InstSocketServiceIsRunning()
         {
-            return this.m_instSocketService.IsRunning == InstrumentState.Success;
+            return this.m_instSocketService.IsRunning == InstrumentState.Yes;
         }
 
         public bool CurrentPlateRunStateIsStarted()
@@ -1015,14 +1013,14 @@ namespace Agilent.AriaMx.Module.PlateRun
         {
             if (instrumentIPAddress != "0.0.0.0")
             {
-                if (m_instSocketService.IsMonitored(instrumentIPAddress) == InstrumentState.Success)
+                if (m_instSocketService.IsMonitored(instrumentIPAddress) == InstrumentState.Yes)
                 {
                     InstrumentState state = m_instSocketService.CaptureMonitorRelease(false, true, true, instrumentIPAddress);
                     if (isDisconnectSocket)
                     {
                         m_instSocketService.DisconnectFromSocket(instrumentIPAddress);
                     }
-                    SetCurrentPlateRunState(PlateRunState.Connected);
+                    SetCurrentPlateRunState(PlateRunState.Idle);
                     IsWarmUp = false;
                     UnsubcribeInstrumentSocketRuntimeStatusChangedEvent();
                     if (m_runtimeStatusThread != null)
@@ -1034,16 +1032,16 @@ namespace Agilent.AriaMx.Module.PlateRun
                 }
                 else
                 {
-                    SetCurrentPlateRunState(PlateRunState.Connected);
+                    SetCurrentPlateRunState(PlateRunState.Idle);
                     IsWarmUp = false;
-                    return InstrumentState.Success;
+                    return InstrumentState.Yes;
                 }
             }
             else
             {
-                SetCurrentPlateRunState(PlateRunState.Connected);
+                SetCurrentPlateRunState(PlateRunState.Idle);
                 IsWarmUp = false;
-                return InstrumentState.Success;
+                return InstrumentState.Yes;
             }
         }
 
@@ -1063,7 +1061,7 @@ namespace Agilent.AriaMx.Module.PlateRun
             InstrumentState status = m_instSocketService.GetInstrumentPrimedUserInfo(instrumentIPAddress, out primedUserInfo);
             // A Not_Ready status or an empty user name produces a localized error that names the
             // instrument. An empty string means success.
-            if (status == InstrumentState.Not_Ready || primedUserInfo.UserName == string.Empty)
+            if (status == InstrumentState.No || primedUserInfo.UserName == string.Empty)
             {
                 return string.Format((LocalizationManager.GetLocalizedString("FailedToRetrievePrimedUserInfo")), instrumentName);
             }
@@ -1074,9 +1072,9 @@ namespace Agilent.AriaMx.Module.PlateRun
         {
             loggedInUserInfo = new UserInfo();
             string instrumentName = m_instSocketService.GetInstrumentName(instrumentIPAddress);
-            InstrumentState status = m_instSocketService.GetInstrumentLoggedInUserInfo(instrumentIPAddress, ref loggedInUserInfo);
+            InstrumentState status = m_instSocketService.GetInstrumentLoggedInUserInfo(instrumentIPAddress, out loggedInUserInfo);
             // This path checks Failed, whereas the primed-user path checks Not_Ready.
-            if (status == InstrumentState.Failed || loggedInUserInfo.UserName == String.Empty)
+            if (status == InstrumentState.No || loggedInUserInfo.UserName == String.Empty)
             {
                 return string.Format((LocalizationManager.GetLocalizedString("FailedToRetrieveLoggedInUserInfo")), instrumentName);
             }
@@ -1110,7 +1108,7 @@ namespace Agilent.AriaMx.Module.PlateRun
             m_instSocketService.RequestDyeConfigurationStatus(this.GetCurrentMonitoredInstrumentIPAddress());
             PlateBlockType plateBlockType = GetPlateBlockType(m_plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.ElementCount);
             m_instSocketService.UpdateMonitorRunStatus(m_experimentKey, plateBlockType);            
-            SetCurrentPlateRunState(PlateRunState.Download);
+            SetCurrentPlateRunState(PlateRunState.QueuedForRun);
 
             UpdateExperimentOwner(IsPrimeUserIsGuest(this.GetCurrentMonitoredInstrumentIPAddress()));            
             m_isSimulation = m_plateRunScreenSetModel.InstrumentConnector.IsInstrumentInSimulationMode(this.GetCurrentMonitoredInstrumentIPAddress());
@@ -1151,14 +1149,14 @@ namespace Agilent.AriaMx.Module.PlateRun
                 // Otherwise the result is Failed and the instrument is disconnected.
                 if (m_experimentService.IsExperimentSuccesfullySaved && experimentInfo.Key == m_experimentService.RunningExperimentKey)
                 {
-                    m_currentState = InstrumentState.Success;
+                    m_currentState = InstrumentState.Yes;
                     DeleteCurrentExperiment(m_activeInstrument);
                     m_instSocketService.DisconnectFromSocket(m_activeInstrument);
-                    m_eventAggregator.GetEvent<NotificationEvent>().Publish(new Notification(m_plateRunScreenSetModel.Name + " " + LocalizationManager.GetLocalizedString("NotificationMsg_RunCompleted"), NotificationType.Success, false));
+                    m_eventAggregator.GetEvent<NotificationEvent>().Publish(new Notification(m_plateRunScreenSetModel.Name + " " + LocalizationManager.GetLocalizedString("NotificationMsg_RunCompleted"), NotificationType.Information, false));
                 }
                 else
                 {
-                    m_currentState = InstrumentState.Failed;
+                    m_currentState = InstrumentState.No;
                     if (string.IsNullOrEmpty(m_activeInstrument) == false)
                     {
                         m_instSocketService.DisconnectFromSocket(m_activeInstrument);
@@ -1327,8 +1325,8 @@ namespace Agilent.AriaMx.Module.PlateRun
         private PlateBlockType GetPlateBlockType(int totalWells)
         {
             if (totalWells == 384)
-                return PlateBlockType.Block_384_Well;
-            return PlateBlockType.Block_96_Well;
+                return PlateBlockType.Block_384Wells;
+            return PlateBlockType.Block_96Wells;
         }
 
         /// <summary>
@@ -1342,7 +1340,7 @@ namespace Agilent.AriaMx.Module.PlateRun
             if (m_instSocketService == null)
                 return;
 
-            if (m_plateRunState == PlateRunState.Disabled)
+            if (m_plateRunState == PlateRunState.NotReadyToRun)
             {
                 if (String.IsNullOrEmpty(m_instSocketService.CurrentRunningExperimentKey))
                 {
@@ -1380,7 +1378,7 @@ namespace Agilent.AriaMx.Module.PlateRun
         /// <returns>bool - True else false</returns>
         private bool IsExperimentRunningOrHolding(PlateRunState currentPlateRunState)
         {
-            return (currentPlateRunState == PlateRunState.Download
+            return (currentPlateRunState == PlateRunState.QueuedForRun
                 || currentPlateRunState == PlateRunState.Paused
                 || currentPlateRunState == PlateRunState.Started);
         }
@@ -1439,9 +1437,9 @@ namespace Agilent.AriaMx.Module.PlateRun
         {
             UserInfo userInfo;
             InstrumentState status = m_instSocketService.GetInstrumentPrimedUserInfo(instrumentIPAddres, out userInfo);
-            if (status != InstrumentState.Success)
-                status = m_instSocketService.GetInstrumentLoggedInUserInfo(instrumentIPAddres, ref userInfo);
-            if (status == InstrumentState.Timedout)
+            if (status != InstrumentState.Yes)
+                status = m_instSocketService.GetInstrumentLoggedInUserInfo(instrumentIPAddres, out userInfo);
+            if (status == InstrumentState.TimedOut)
                 return true;
             return userInfo.UserLevel == InstrumentUserLevel.Guest;
         }
@@ -1454,7 +1452,7 @@ namespace Agilent.AriaMx.Module.PlateRun
         private InstrumentState AutoSaveCurrentExperiment(string ipAddress)
         {
             if (!m_plateRunScreenSetModel.PlateRunInstrumentData.HaveData)
-                return InstrumentState.Success;
+                return InstrumentState.Yes;
 
             IExtendedExperimentService extendedExpService = (IExtendedExperimentService)m_experimentService;
             string Key = m_experimentService.RunningExperimentKey;
@@ -1462,7 +1460,7 @@ namespace Agilent.AriaMx.Module.PlateRun
             ComplianceExperimentInfo experimentInfo;
             if (ApplicationConfigurations.InComplianceMode)
             {
-                m_eventAggregator.GetEvent<AutoSaveExperimentEvent>().Publish(new KeyValuePair<string, PlateRunState>(Key, PlateRunState.RunCompleted));
+                m_eventAggregator.GetEvent<AutoSaveExperimentEvent>().Publish(new KeyValuePair<string, PlateRunState>(Key, PlateRunState.Completed));
                 experimentInfo = new ComplianceExperimentInfo()
                 {
                     ExperimentDataId = ApplicationConfigurations.GenerateNewUniqueId(),
@@ -1511,11 +1509,11 @@ namespace Agilent.AriaMx.Module.PlateRun
         /// </summary>
         private bool IsDownloadExperimentInfo(InstrumentState runAbortInitiator, string IPAddress, bool DiscardData)
         {
-            if (runAbortInitiator == InstrumentState.RunCompleted || ((runAbortInitiator == InstrumentState.AbortedFromInstrument && !DiscardData) || runAbortInitiator == InstrumentState.AbortedFromPC || runAbortInitiator == InstrumentState.Error))
+            if (runAbortInitiator == InstrumentState.ExperimentCompleted || ((runAbortInitiator == InstrumentState.ExperimentAbortedFromInstrument && !DiscardData) || runAbortInitiator == InstrumentState.ExperimentAbortedFromPC || runAbortInitiator == InstrumentState.Error))
             {
                 if (!m_instSocketService.IsInstrumentInSimulationMode(IPAddress) && !m_instSocketService.IsIQTExperiment(IPAddress) && m_plateRunScreenSetModel.PlateRunInstrumentData.HaveData)
                 {
-                    return runAbortInitiator != InstrumentState.Busy;
+                    return runAbortInitiator != InstrumentState.LostConnection;
                 }
             }
             return false;
@@ -1540,29 +1538,29 @@ namespace Agilent.AriaMx.Module.PlateRun
         private InstrumentState DownloadExperimentInfo(string IPAddress, string fullpath)
         {
             if (m_waitSaveExperimentSucessAtInstrument == null)
-                return InstrumentState.Failed;
+                return InstrumentState.No;
 
             // Waits for either the instrument's save-completed notification or a disconnect of the
             // active instrument. After 120 s it fails.
             if (m_waitSaveExperimentSucessAtInstrument.WaitOne(120000) == true)
             {
                 InstrumentState downloadstatus = m_instSocketService.DownloadExperimentInfo(IPAddress, fullpath);
-                if (downloadstatus != InstrumentState.Success)
-                    return InstrumentState.Failed;
+                if (downloadstatus != InstrumentState.Yes)
+                    return InstrumentState.No;
                 if (File.Exists(fullpath))
                 {
                     DeserializeExperimentInfo(fullpath);
                     ElapsedTime = GetElapsedTime();
                     // Deletes the whole per-process temp folder, not just the downloaded file.
                     System.IO.Directory.Delete(System.IO.Path.GetDirectoryName(fullpath), true);
-                    return InstrumentState.Success;
+                    return InstrumentState.Yes;
                 }
                 else
                 {
-                    return InstrumentState.Failed;
+                    return InstrumentState.No;
                 }
             }
-            return InstrumentState.Failed;
+            return InstrumentState.No;
         }
         #endregion Private Methods
 

@@ -38,6 +38,15 @@ namespace Agilent.AriaMx.Module.PlateRun
             // The view model comes from DataContext, so this is null until DataContext holds a
             // PlateRunViewModel.
             get { return DataContext as PlateRunViewModel; }
+            set
+            {
+                DataContext = value;
+                value.ShowMessageBox = ShowDialog;
+                value.ShowMessageBoxFunc = ShowDialog;
+                value.ShowAbortMessageBoxFunc = ShowAbortDialog;
+                value.OpenUserLoginDialog = OpenUserLoginDialog;
+                value.SaveAsExperimentFunction = ShowSaveExperimentDialog;
+            }
         }
 
         [Import]
@@ -122,6 +131,19 @@ namespace Agilent.AriaMx.Module.PlateRun
             messagebox.Dialog.Owner = Application.Current.MainWindow;
             messagebox.ShowDialog();
             return messagebox.Result.DialogResult;
+        }
+
+        /// <summary>
+        /// Asks whether to abort the run, with the choice to discard the data collected so far.
+        /// </summary>
+        /// <returns>The button pressed and whether the data is to be discarded</returns>
+        private Tuple<MessageBoxCustomResult, bool> ShowAbortDialog()
+        {
+            var messagebox = new MessageBoxCustom(LocalizationManager.GetLocalizedString("AbortExperimentMessage"), LocalizationManager.GetLocalizedString("PlateRun"),
+                MessageBoxCustomButton.AbortExperimentCancel, MessageBoxCustomIcon.Warning, true, LocalizationManager.GetLocalizedString("DiscardExperimentData"));
+            messagebox.Dialog.Owner = Application.Current.MainWindow;
+            messagebox.ShowDialog();
+            return Tuple.Create(messagebox.Result.DialogResult, messagebox.Result.IsChecked);
         }
 
         private bool OpenUserLoginDialog(string instrumentName, string instrumentIPAddress,

@@ -609,7 +609,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                 // Each state sets the button captions, the tooltips and whether the experiment
                 // counts as connected. Aborted also clears the temperature. It shows elapsed time
                 // only when instrument data exists.
-                if (CurrentPlateRunState == PlateRunState.Running)
+                if (CurrentPlateRunState == PlateRunState.Started)
                 {
                     this.IsExperimentHolding = false; // no longer in holding state
                     // This assumes the thermal profile view model is already assigned whenever a
@@ -651,7 +651,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                     PauseResumeButtonToolTip = LocalizationManager.GetLocalizedString("ResumeRunButtonTooltip");
                     this.UpdateExperimentRunningStatus(true);
                 }
-                else if (CurrentPlateRunState == PlateRunState.HoldStage)
+                else if (CurrentPlateRunState == PlateRunState.Holding)
                 {
                     this.IsExperimentHolding = true; // show in holding state
                     this.ChangeTimeDisplayMode(TimeDisplayMode.EstimatedRuntime);
@@ -703,8 +703,8 @@ namespace Agilent.AriaMx.Module.PlateRun
         {
             get
             {
-                return CurrentPlateRunState == PlateRunState.HoldStage
-                    || CurrentPlateRunState == PlateRunState.Running
+                return CurrentPlateRunState == PlateRunState.Holding
+                    || CurrentPlateRunState == PlateRunState.Started
                     || CurrentPlateRunState == PlateRunState.Paused;
             }
         }
@@ -913,7 +913,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                 m_plateRunDisplayInfo.CurrentRunStatusChanged += PlateRunDisplayInfo_CurrentRunStatusChanged;
                 m_plateRunDisplayInfo.RunStatusChanged += PlateRunDisplayInfo_RunStatusChanged;
             }
-            UpdateView(PlateRunMode.Run);
+            UpdateView(PlateRunMode.RunStatus);
             // Edits to the profile recompute the estimated run time.
             m_plateRunScreenSetModel.ThermalProfileSetupScreenModel.ThermalProfileProtocol.CollectionChanged += this.ThermalProfileProtocol_CollectionChanged;
 
@@ -927,11 +927,11 @@ namespace Agilent.AriaMx.Module.PlateRun
         {
             switch (runMode)
             {
-                case PlateRunMode.Run:
+                case PlateRunMode.RunStatus:
                     IsRunStatusSelected = true;
                     IsRawDataPlotsSelected = false;
                     break;
-                case PlateRunMode.Analyze:
+                case PlateRunMode.RawDataPlots:
                     IsRunStatusSelected = false;
                     IsRawDataPlotsSelected = true;
                     break;
@@ -948,11 +948,11 @@ namespace Agilent.AriaMx.Module.PlateRun
         {
             switch (analysisMode)
             {
-                case PlateRunMode.Run:
+                case PlateRunMode.RunStatus:
                     RawDataPlotZIndex = 0;
                     ThermalProfileZIndex = 1;
                     break;
-                case PlateRunMode.Analyze:
+                case PlateRunMode.RawDataPlots:
                     RawDataPlotZIndex = 1;
                     ThermalProfileZIndex = 0;
                     break;
@@ -976,7 +976,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                     MessageBoxCustomButton.YesNo,
                     MessageBoxCustomIcon.Warning);
 
-                if (result == MessageBoxCustomResult.Default)
+                if (result == MessageBoxCustomResult.Yes)
                 {
                     var discardInstrumentDataWorker = new BackgroundWorker();
                     discardInstrumentDataWorker.DoWork += discardInstrumentDataWorker_DoWork;
@@ -1012,11 +1012,11 @@ namespace Agilent.AriaMx.Module.PlateRun
         private void PlateRunDisplayInfo_RunStatusChanged(object sender, RunStatusChangedEventArgs e)
         {
             // Any run status change ends the saving or aborting wait indicator.
-            m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(this.Key, WaitingMode.None));
+            m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(this.Key, WaitingMode.NotWaiting));
             switch (e.ChangedRunStatus)
             {
                 case RunStatus.RunStart:
-                    UpdateExperimentPlateRunStateInExperimentService(PlateRunState.Running);
+                    UpdateExperimentPlateRunStateInExperimentService(PlateRunState.Started);
                     break;
                 case RunStatus.RunComplete:
                     {
@@ -1035,7 +1035,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                             && !m_plateRunScreenSetModel.ExperimentInfo.Experiment.IsMissingData)
                         {
                             m_eventAggregator.GetEvent<BodyViewSelectionChangedEvent>().
-                                                          Publish(new KeyValuePair<string, Tuple<MajorScreen, bool>>(this.Key, Tuple.Create(MajorScreen.AnalysisSummaryScreenset, true)));
+                                                          Publish(new KeyValuePair<string, Tuple<MajorScreen, bool>>(this.Key, Tuple.Create(MajorScreen.Analysis_AnalysisCriteria, true)));
                         }
 
                         break;
@@ -1245,8 +1245,8 @@ namespace Agilent.AriaMx.Module.PlateRun
             {
                 isPostRunExperiment = false;
             }
-            else if (CurrentPlateRunState != PlateRunState.Running
-                && CurrentPlateRunState != PlateRunState.HoldStage
+            else if (CurrentPlateRunState != PlateRunState.Started
+                && CurrentPlateRunState != PlateRunState.Holding
                 && CurrentPlateRunState != PlateRunState.Paused
                 && m_hasAnalysisResult
                || (CurrentPlateRunState == PlateRunState.Completed))
@@ -1314,7 +1314,7 @@ namespace Agilent.AriaMx.Module.PlateRun
             }
 
             bool result = false;
-            bool isRunning = CurrentPlateRunState == PlateRunState.Running || CurrentPlateRunState == PlateRunState.Paused;
+            bool isRunning = CurrentPlateRunState == PlateRunState.Started || CurrentPlateRunState == PlateRunState.Paused;
             bool isWarmUp = false;
             if (m_plateRunDisplayInfo != null)
             {
@@ -1363,7 +1363,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                                             MessageBoxCustomButton.YesNo,
                                             MessageBoxCustomIcon.Question);
 
-                if (result == MessageBoxCustomResult.Default)
+                if (result == MessageBoxCustomResult.Yes)
                 {
                     // Set unknwon type and Pure dye only to all wells before running.
                     var optList = m_plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList;
@@ -1431,7 +1431,7 @@ namespace Agilent.AriaMx.Module.PlateRun
 
         private void DoStartExperiment(bool isEmptyPlate)
         {
-            m_eventAggregator.GetEvent<OpenInstrumentConnectionEvent>().Publish(InstrumentExplorerMode.Run);
+            m_eventAggregator.GetEvent<OpenInstrumentConnectionEvent>().Publish(InstrumentExplorerMode.SendConfiguration);
         }
 
         /// <summary>
@@ -1461,7 +1461,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                 {
                     if (ShowMessageBox != null)
                     {
-                        var messageResult = ShowMessageBox(LocalizationManager.GetLocalizedString("RemoveSegmentWarningMessage"), LocalizationManager.Title, MessageBoxCustomButton.Cancel, MessageBoxCustomIcon.Question);
+                        var messageResult = ShowMessageBox(LocalizationManager.GetLocalizedString("RemoveSegmentWarningMessage"), LocalizationManager.Title, MessageBoxCustomButton.OKCancel, MessageBoxCustomIcon.Question);
                         if (messageResult == MessageBoxCustomResult.Cancel)
                         {
                             return;
@@ -1488,7 +1488,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                                                 MessageBoxCustomButton.YesNo,
                                                 MessageBoxCustomIcon.Information);
 
-                    if (result == MessageBoxCustomResult.Default)
+                    if (result == MessageBoxCustomResult.Yes)
                     {
                         m_eventAggregator.GetEvent<BodyViewSelectionChangedEvent>().Publish(new KeyValuePair<string, Tuple<MajorScreen, bool>>(this.Key, Tuple.Create((MajorScreen)MajorScreen.ThermalProfileSetup, false)));
                         return;
@@ -1527,7 +1527,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                     DoStartExperiment(false);
                 }
             }
-            else if ((CurrentPlateRunState == PlateRunState.Running || CurrentPlateRunState == PlateRunState.Paused) && IsUserAllowToPauseStopRun(LocalizationManager.GetLocalizedString("StopTheRun")))
+            else if ((CurrentPlateRunState == PlateRunState.Started || CurrentPlateRunState == PlateRunState.Paused) && IsUserAllowToPauseStopRun(LocalizationManager.GetLocalizedString("StopTheRun")))
             {
                 bool discardData;
                 bool result = IsAborted(out discardData);
@@ -1536,13 +1536,13 @@ namespace Agilent.AriaMx.Module.PlateRun
                     AbortRun(discardData);
                 }
             }
-            else if (CurrentPlateRunState == PlateRunState.HoldStage && IsUserAllowToPauseStopRun(LocalizationManager.GetLocalizedString("CancelTheRun")))
+            else if (CurrentPlateRunState == PlateRunState.Holding && IsUserAllowToPauseStopRun(LocalizationManager.GetLocalizedString("CancelTheRun")))
             {
                 MessageBoxCustomResult result = ShowMessageBox(LocalizationManager.GetLocalizedString("CancelThisExperiment"),
                                                                LocalizationManager.GetLocalizedString("PlateRun"),
                                                                MessageBoxCustomButton.YesNo,
                                                                MessageBoxCustomIcon.Question);
-                if (result == MessageBoxCustomResult.Default)
+                if (result == MessageBoxCustomResult.Yes)
                 {
                     AbortRun(false);
                 }
@@ -1566,7 +1566,7 @@ namespace Agilent.AriaMx.Module.PlateRun
             // dialog.
             var result = ShowAbortMessageBoxFunc();
 
-            if (result.Item1 == MessageBoxCustomResult.Default)
+            if (result.Item1 == MessageBoxCustomResult.Yes)
             {
                 isAborted = true;
                 isDiscardData = result.Item2;
@@ -1623,14 +1623,14 @@ namespace Agilent.AriaMx.Module.PlateRun
                 // mismatch ends the start attempt through UpdateRunStatus, which reports the
                 // state.
                 result = m_plateRunDisplayInfo.SyncDyeConfiguration(instrumentIPAddress);
-                if (result == InstrumentState.FailToSendConfig)
+                if (result == InstrumentState.SendConfigurationError)
                 {
                     m_instrumentStartRunState = result;
                     this.UpdateRunStatus(false);
                     return;
                 }
 
-                if (result == InstrumentState.FilterSetConfigurationMismatch)
+                if (result == InstrumentState.OpticConfigurationMismatch)
                 {
                     if (m_eventAggregator != null)
                     {
@@ -1683,7 +1683,7 @@ namespace Agilent.AriaMx.Module.PlateRun
         {
             switch (result)
             {
-                case InstrumentState.InstrumentNotResponding:
+                case InstrumentState.TimedOut:
                     {
                         if (ShowMessageBox != null)
                         {
@@ -1694,7 +1694,7 @@ namespace Agilent.AriaMx.Module.PlateRun
 
                             // Choosing Yes retries the whole start on the same worker. The retry's
                             // result comes back through RunWorkerCompleted.
-                            if (messageResult == MessageBoxCustomResult.Default)
+                            if (messageResult == MessageBoxCustomResult.Yes)
                             {
                                 if (!m_startRunWorker.IsBusy)
                                 {
@@ -1706,7 +1706,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                         break;
                     }
 
-                case InstrumentState.InstrumentUnavailable:
+                case InstrumentState.Unavailable:
                     {
                         if (ShowMessageBox != null)
                         {
@@ -1745,7 +1745,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                         break;
                     }
 
-                case InstrumentState.OpticsModuleInaccurate:
+                case InstrumentState.HomePositionFailed:
                     {
                         if (ShowMessageBox != null)
                         {
@@ -1758,7 +1758,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                         break;
                     }
 
-                case InstrumentState.OpticsModuleNotReady:
+                case InstrumentState.DetectorAccessFailed:
                     {
                         if (ShowMessageBox != null)
                         {
@@ -1770,7 +1770,7 @@ namespace Agilent.AriaMx.Module.PlateRun
 
                         break;
                     }
-                case InstrumentState.FailedTDW:
+                case InstrumentState.ExperimentDefinitionError:
                     {
                         if (ShowMessageBox != null)
                         {
@@ -1779,7 +1779,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                                                                 MessageBoxCustomButton.YesNo,
                                                                 MessageBoxCustomIcon.Warning);
 
-                            if (messageResult == MessageBoxCustomResult.Default)
+                            if (messageResult == MessageBoxCustomResult.Yes)
                             {
                                 if (!m_startRunWorker.IsBusy)
                                 {
@@ -1791,7 +1791,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                         break;
                     }
 
-                case InstrumentState.Unprepared:
+                case InstrumentState.ReadyToRunFailed:
                     {
                         if (ShowMessageBox != null)
                         {
@@ -1804,7 +1804,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                         break;
                     }
 
-                case InstrumentState.Failed:
+                case InstrumentState.No:
                     {
                         if (ShowMessageBox != null)
                         {
@@ -1821,11 +1821,11 @@ namespace Agilent.AriaMx.Module.PlateRun
                 // shows the hold stage.
                 case InstrumentState.Pending:
                     {
-                        CurrentPlateRunState = PlateRunState.HoldStage;
+                        CurrentPlateRunState = PlateRunState.Holding;
                         break;
                     }
 
-                case InstrumentState.InstrumentUsingPlateTypeMismatch:
+                case InstrumentState.PlateTypeMismatch:
                     {
                         if (ShowMessageBox != null)
                         {
@@ -1840,7 +1840,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                         break;
                     }
 
-                case InstrumentState.FilterSetConfigurationMismatch:
+                case InstrumentState.OpticConfigurationMismatch:
                     {
                         if (ShowMessageBox != null)
                         {
@@ -1884,7 +1884,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                         break;
                     }
 
-                case InstrumentState.SendConfigurationFail:
+                case InstrumentState.SendConfigurationError:
                     {
                         if (ShowMessageBox != null)
                         {
@@ -1897,7 +1897,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                         break;
                     }
 
-                case InstrumentState.FailToSendConfig_FTPEnableError:
+                case InstrumentState.FTPEnableError:
                     {
                         if (ShowMessageBox != null)
                         {
@@ -1910,7 +1910,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                         break;
                     }
 
-                case InstrumentState.FailToSendConfig_FTPFileError:
+                case InstrumentState.FTPFileError:
                     {
                         if (ShowMessageBox != null)
                         {
@@ -1923,7 +1923,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                         break;
                     }
 
-                case InstrumentState.FailToSendConfig_ExperimentFileNotExists:
+                case InstrumentState.ExperimentFileNotExists:
                     {
                         if (ShowMessageBox != null)
                         {
@@ -1936,7 +1936,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                         break;
                     }
 
-                case InstrumentState.FailToSendConfig_LowDiskSpace:
+                case InstrumentState.Capture_LowDiskSpace:
                     {
                         if (ShowMessageBox != null)
                         {
@@ -1949,7 +1949,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                         break;
                     }
 
-                case InstrumentState.FailToSendConfig_Unavailable:
+                case InstrumentState.Capture_Unavailable:
                     {
                         if (ShowMessageBox != null)
                         {
@@ -1962,7 +1962,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                         break;
                     }
 
-                case InstrumentState.FailToSendConfig_UserType_NotExist:
+                case InstrumentState.Capture_UserType_NotExist:
                     {
                         if (ShowMessageBox != null)
                         {
@@ -1975,7 +1975,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                         break;
                     }
 
-                case InstrumentState.FailToSendConfig_UserFolder_NotExist:
+                case InstrumentState.Capture_UserFolder_NotExist:
                     {
                         if (ShowMessageBox != null)
                         {
@@ -1988,7 +1988,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                         break;
                     }
 
-                case InstrumentState.FailToSendConfig_NotOwner:
+                case InstrumentState.Capture_NotOwner:
                     {
                         if (ShowMessageBox != null)
                         {
@@ -2001,7 +2001,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                         break;
                     }
 
-                case InstrumentState.FailToSendConfig_Diagnostic:
+                case InstrumentState.Capture_Diagnostic:
                     {
                         if (ShowMessageBox != null)
                         {
@@ -2014,7 +2014,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                         break;
                     }
 
-                case InstrumentState.FailToMonitor_LowDiskSpace:
+                case InstrumentState.Monitor_LowDiskSpace:
                     {
                         if (ShowMessageBox != null)
                         {
@@ -2027,7 +2027,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                         break;
                     }
 
-                case InstrumentState.FailToMonitor_Unavailable:
+                case InstrumentState.Monitor_Unavailable:
                     {
                         if (ShowMessageBox != null)
                         {
@@ -2040,7 +2040,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                         break;
                     }
 
-                case InstrumentState.FailToMonitor_UserType_NotExist:
+                case InstrumentState.Monitor_UserType_NotExist:
                     {
                         if (ShowMessageBox != null)
                         {
@@ -2053,7 +2053,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                         break;
                     }
 
-                case InstrumentState.FailToMonitor_UserFolder_NotExist:
+                case InstrumentState.Monitor_UserFolder_NotExist:
                     {
                         if (ShowMessageBox != null)
                         {
@@ -2066,7 +2066,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                         break;
                     }
 
-                case InstrumentState.FailToMonitor_NotOwner:
+                case InstrumentState.Monitor_NotOwner:
                     {
                         if (ShowMessageBox != null)
                         {
@@ -2079,7 +2079,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                         break;
                     }
 
-                case InstrumentState.FailToMonitor_Diagnostic:
+                case InstrumentState.Monitor_Diagnostic:
                     {
                         if (ShowMessageBox != null)
                         {
@@ -2092,7 +2092,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                         break;
                     }
 
-                case InstrumentState.FailToRelease_Available:
+                case InstrumentState.Release_Available:
                     {
                         if (ShowMessageBox != null)
                         {
@@ -2107,13 +2107,13 @@ namespace Agilent.AriaMx.Module.PlateRun
 
                 // Any state not listed above counts as a successful start.
                 default:
-                    CurrentPlateRunState = PlateRunState.Running;
+                    CurrentPlateRunState = PlateRunState.Started;
                     break;
             }
 
             // Every failure path lands here without reaching a started state. The filter set
             // change made for this run is undone.
-            if (CurrentPlateRunState != PlateRunState.HoldStage && CurrentPlateRunState != PlateRunState.Running)
+            if (CurrentPlateRunState != PlateRunState.Holding && CurrentPlateRunState != PlateRunState.Started)
             {
                 // Reinitialize filter set in base view model in case unable to start run
                 m_eventAggregator.GetEvent<UndoSyncInstrumentFilterSet>().Publish(this.Key);
@@ -2125,8 +2125,8 @@ namespace Agilent.AriaMx.Module.PlateRun
             // from this screen on real hardware that actually started.
             if (!isMonitorRun)
             {
-                if (CurrentPlateRunState == PlateRunState.HoldStage
-                 || CurrentPlateRunState == PlateRunState.Running)
+                if (CurrentPlateRunState == PlateRunState.Holding
+                 || CurrentPlateRunState == PlateRunState.Started)
                 {
                     bool isSimulation = m_plateRunScreenSetModel.InstrumentConnector.IsInstrumentInSimulationMode(m_currentRunInstrumentIPAddress);
                     if (!isSimulation)
@@ -2134,7 +2134,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                         InstrumentState checkPendingExperimentFileExistanceAtInstrumentResult = m_plateRunDisplayInfo.IsPostRunExperimentFileExistsAtInstrument(m_currentRunInstrumentIPAddress);
                         // Any result other than "exists" or "does not exist" means the check
                         // itself failed. The user is warned and the transfer is not offered.
-                        if (checkPendingExperimentFileExistanceAtInstrumentResult != InstrumentState.PostRunExperimentFileExists && checkPendingExperimentFileExistanceAtInstrumentResult != InstrumentState.NoPostRunExperimentFileExists)
+                        if (checkPendingExperimentFileExistanceAtInstrumentResult != InstrumentState.Yes && checkPendingExperimentFileExistanceAtInstrumentResult != InstrumentState.No)
                         {
                             string message;
                             if (checkPendingExperimentFileExistanceAtInstrumentResult == InstrumentState.LostConnection)
@@ -2150,10 +2150,10 @@ namespace Agilent.AriaMx.Module.PlateRun
                             return;
                         }
 
-                        if (checkPendingExperimentFileExistanceAtInstrumentResult == InstrumentState.PostRunExperimentFileExists)
+                        if (checkPendingExperimentFileExistanceAtInstrumentResult == InstrumentState.Yes)
                         {
-                            MessageBoxCustomResult transferPostRunPendingFile = ShowMessageBox(LocalizationManager.GetLocalizedString("PostRunPendingFileExists_TransferNoTransfer"), LocalizationManager.GetLocalizedString("Title"), MessageBoxCustomButton.YesNoWithIcon, MessageBoxCustomIcon.Error);
-                            if (transferPostRunPendingFile == MessageBoxCustomResult.Default)
+                            MessageBoxCustomResult transferPostRunPendingFile = ShowMessageBox(LocalizationManager.GetLocalizedString("PostRunPendingFileExists_TransferNoTransfer"), LocalizationManager.GetLocalizedString("Title"), MessageBoxCustomButton.TransferDoNotTransfer, MessageBoxCustomIcon.Error);
+                            if (transferPostRunPendingFile == MessageBoxCustomResult.Yes)
                             {
                                 // The transfer worker is created once. A second request while it
                                 // runs is ignored.
@@ -2184,12 +2184,12 @@ namespace Agilent.AriaMx.Module.PlateRun
         /// </summary>
         private void PauseResumeExperiment()
         {
-            if (CurrentPlateRunState == PlateRunState.Running)
+            if (CurrentPlateRunState == PlateRunState.Started)
             {
                 if (IsUserAllowToPauseStopRun(LocalizationManager.GetLocalizedString("PauseTheRun")) && ShowMessageBox != null)
                 {
                     MessageBoxCustomResult result = PromptPauseExperiment();
-                    if (result == MessageBoxCustomResult.Default)
+                    if (result == MessageBoxCustomResult.Yes)
                     {
                         this.PauseRun();
                     }
@@ -2310,7 +2310,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                                                             MessageBoxCustomButton.YesNo,
                                                             MessageBoxCustomIcon.Error);
 
-                    if (re == MessageBoxCustomResult.Default)
+                    if (re == MessageBoxCustomResult.Yes)
                     {
                         loginRequired = true;
                     }
@@ -2332,7 +2332,7 @@ namespace Agilent.AriaMx.Module.PlateRun
             // if not primed user, open User Login Dialog 
             if (loginRequired)
             {
-                allowed = OpenUserLoginDialog(m_plateRunDisplayInfo.GetInstrumentName(m_currentRunInstrumentIPAddress), m_currentRunInstrumentIPAddress, LoginMode.RequestMonitor, false);
+                allowed = OpenUserLoginDialog(m_plateRunDisplayInfo.GetInstrumentName(m_currentRunInstrumentIPAddress), m_currentRunInstrumentIPAddress, LoginMode.StopPauseExperiment, false);
             }
 
             return allowed;
@@ -2357,7 +2357,7 @@ namespace Agilent.AriaMx.Module.PlateRun
             {
                 // request user login in background
                 var state = m_plateRunDisplayInfo.RequestUserLogin(ipAddress, loggedInUserInfo.UserName, loggedInUserInfo.Password);
-                if (state != InstrumentState.UserLogin)
+                if (state != InstrumentState.Yes)
                 {
                     loginRequired = true;
                 }
@@ -2365,7 +2365,7 @@ namespace Agilent.AriaMx.Module.PlateRun
 
             if (loginRequired)
             {
-                allowed = OpenUserLoginDialog(m_plateRunDisplayInfo.GetInstrumentName(m_currentRunInstrumentIPAddress), m_currentRunInstrumentIPAddress, LoginMode.RequestMonitor, true);
+                allowed = OpenUserLoginDialog(m_plateRunDisplayInfo.GetInstrumentName(m_currentRunInstrumentIPAddress), m_currentRunInstrumentIPAddress, LoginMode.StopPauseExperiment, true);
             }
 
             return allowed;
@@ -2383,7 +2383,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                 m_pauseResumeButtonBusy = true;
                 MessageBoxCustomResult messageResult;
                 InstrumentState stateResult = m_plateRunDisplayInfo.statePauseRun();
-                if (stateResult == InstrumentState.InstrumentNotResponding)
+                if (stateResult == InstrumentState.TimedOut)
                 {
                     if (ShowMessageBox != null)
                     {
@@ -2394,7 +2394,7 @@ namespace Agilent.AriaMx.Module.PlateRun
 
                         // Yes retries recursively, so each further failure asks again. No releases
                         // the button.
-                        if (messageResult == MessageBoxCustomResult.Default)
+                        if (messageResult == MessageBoxCustomResult.Yes)
                         {
                             PauseRun();
                         }
@@ -2424,7 +2424,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                 m_pauseResumeButtonBusy = true;
                 MessageBoxCustomResult messageResult;
                 InstrumentState stateResult = m_plateRunDisplayInfo.stateResumeRun();
-                if (stateResult == InstrumentState.InstrumentNotResponding)
+                if (stateResult == InstrumentState.TimedOut)
                 {
                     if (ShowMessageBox != null)
                     {
@@ -2433,7 +2433,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                                                            MessageBoxCustomButton.YesNo,
                                                            MessageBoxCustomIcon.Information);
 
-                        if (messageResult == MessageBoxCustomResult.Default)
+                        if (messageResult == MessageBoxCustomResult.Yes)
                         {
                             ResumeRun();
                         }
@@ -2447,7 +2447,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                 // Simulator mode: just resume the run when request pass
                 if (m_plateRunScreenSetModel.InstrumentConnector.IsInstrumentInSimulationMode(m_currentRunInstrumentIPAddress))
                 {
-                    m_plateRunDisplayInfo.SetCurrentPlateRunState(PlateRunState.Running);
+                    m_plateRunDisplayInfo.SetCurrentPlateRunState(PlateRunState.Started);
                 }
             }
         }
@@ -2458,7 +2458,7 @@ namespace Agilent.AriaMx.Module.PlateRun
             {
                 return ShowMessageBox(LocalizationManager.GetLocalizedString("PauseRunMessage"),
                               "Plate Run",
-                              MessageBoxCustomButton.YesNoWithoutCancel,
+                              MessageBoxCustomButton.YesNo,
                               MessageBoxCustomIcon.Question);
             }
             else
@@ -2603,17 +2603,17 @@ namespace Agilent.AriaMx.Module.PlateRun
                                                  {
                                                      // The chosen instrument address is stored before the
                                                      // run, because all later instrument calls use it.
-                                                     case InstrumentOptions.RunExperiment:
+                                                     case InstrumentOptions.SendConfiguation:
                                                          m_currentRunInstrumentIPAddress = n.Value.Item1;
                                                          RunExperiment(n.Value.Item1, IsPlateEmpty());
                                                          break;
                                                      // Choosing the simulator releases any current
                                                      // monitoring without a prompt and without
                                                      // disconnecting.
-                                                     case InstrumentOptions.SimulationRun:
+                                                     case InstrumentOptions.StopMonitor:
                                                          ReleaseMonitor(false, false, true);
                                                          break;
-                                                     case InstrumentOptions.MonitorExperiment:
+                                                     case InstrumentOptions.MonitorRun:
                                                      default: break;
                                                  }
                                              }, ThreadOption.PublisherThread, true, n => n.Key == Key);
@@ -2664,7 +2664,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                                          {
                                              m_plateRunDisplayInfo.SetCurrentPlateRunState(PlateRunState.Aborted);
                                          }
-                                         else if (n.Value == PlateRunState.HoldStage || n.Value == PlateRunState.Running || n.Value == PlateRunState.Paused)
+                                         else if (n.Value == PlateRunState.Holding || n.Value == PlateRunState.Started || n.Value == PlateRunState.Paused)
                                          {
                                              if (CurrentPlateRunState != PlateRunState.QualificationTest)
                                              {
@@ -2868,7 +2868,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                                           MessageBoxCustomButton.YesNo,
                                           MessageBoxCustomIcon.Question);
 
-                if (result != MessageBoxCustomResult.Default)
+                if (result != MessageBoxCustomResult.Yes)
                 {
                     return;
                 }
@@ -2964,7 +2964,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                 collectDataEnabled = false;
 
                 segment = m_thermalProfileControlViewModel.ThermalProfileSetupScreenModel.ThermalProfileProtocol.GetSegment(segmentIndex);
-                if (segment.SegmentType != SegmentType.Ramp)
+                if (segment.SegmentType != SegmentType.Melt)
                 {
                     for (int elementIndex = 0; elementIndex < segment.IntervalList.IntervalCount; elementIndex++)
                     {
@@ -2996,7 +2996,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                         plateRunInstrumentData.NumberOfCyclesRequested.Add(segmentIndex, -1);
                     }
                 }
-                else if (segment.SegmentType == SegmentType.Ramp)
+                else if (segment.SegmentType == SegmentType.Melt)
                 {
                     double segmentLowerTemperature = 0, segmentHigherTemperature = 0;
                     // If no interval in a ramp segment collects data, this analysis setting is the
@@ -3049,14 +3049,14 @@ namespace Agilent.AriaMx.Module.PlateRun
                 return false;
             }
 
-            if (primedUserInfo.UserLevel == InstrumentUserLevel.Admin && loggedInUserInfo.UserLevel == InstrumentUserLevel.Admin)
+            if (primedUserInfo.UserLevel == InstrumentUserLevel.Administrator && loggedInUserInfo.UserLevel == InstrumentUserLevel.Administrator)
             {
                 return true;
             }
 
             if (primedUserInfo.UserLevel == InstrumentUserLevel.User)
             {
-                if (loggedInUserInfo.UserLevel == InstrumentUserLevel.Admin)
+                if (loggedInUserInfo.UserLevel == InstrumentUserLevel.Administrator)
                 {
                     return true;
                 }
@@ -3075,7 +3075,7 @@ namespace Agilent.AriaMx.Module.PlateRun
 
         private bool IsExperimentRunningOrHolding(PlateRunState plateRunState)
         {
-            return plateRunState == PlateRunState.HoldStage || plateRunState == PlateRunState.Running;
+            return plateRunState == PlateRunState.Holding || plateRunState == PlateRunState.Started;
         }
 
         /// <summary>
@@ -3253,7 +3253,7 @@ namespace Agilent.AriaMx.Module.PlateRun
         {
             // Aborting disables both buttons until the instrument confirms the stop.
             this.CurrentPlateRunState = PlateRunState.Aborting;
-            m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(this.Key, WaitingMode.Aborting));
+            m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(this.Key, WaitingMode.WaitProcessing));
 
             m_plateRunDisplayInfo.AbortRun(isDiscardData);
         }
@@ -3293,7 +3293,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                                                 LocalizationManager.Title,
                                                 MessageBoxCustomButton.YesNoCancel,
                                                 MessageBoxCustomIcon.Question);
-                    if (result == MessageBoxCustomResult.Default)
+                    if (result == MessageBoxCustomResult.Yes)
                     {
                         string fileNameToSave = string.Empty;
 
@@ -3379,7 +3379,7 @@ namespace Agilent.AriaMx.Module.PlateRun
 
             // Available means the file name is free at the instrument. Filter sets are
             // synchronised and the experiment is saved under this name before the run.
-            if (checkExperimentFileExistanceAtInstrumentResult == InstrumentState.Available)
+            if (checkExperimentFileExistanceAtInstrumentResult == InstrumentState.No)
             {
                 // experiment file has not been preloaded to instrument,
                 // sync instrument dye configuration, save the experiment and send configuration
@@ -3393,7 +3393,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                             }));
                 return true;
             }
-            else if (checkExperimentFileExistanceAtInstrumentResult == InstrumentState.InstrumentNotResponding)
+            else if (checkExperimentFileExistanceAtInstrumentResult == InstrumentState.TimedOut)
             {
                 Util.Logger.Log(string.Format("Check experiment file existance at instrument timed out. Experiment filename {0}", fileNameToSave));
 
@@ -3407,7 +3407,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                 // is cancelled.
                 return SaveExperimentAsNewFile();
             }
-            else if (checkExperimentFileExistanceAtInstrumentResult == InstrumentState.FileNameTooLongCodeDownload)
+            else if (checkExperimentFileExistanceAtInstrumentResult == InstrumentState.FileNameTooLong)
             {
                 if (ShowMessageBoxFunc != null)
                 {
@@ -3416,7 +3416,7 @@ namespace Agilent.AriaMx.Module.PlateRun
 
                 return SaveExperimentAsNewFile();
             }
-            else if (checkExperimentFileExistanceAtInstrumentResult == InstrumentState.DeletedUser)
+            else if (checkExperimentFileExistanceAtInstrumentResult == InstrumentState.InvalidUserName)
             {
                 if (ShowMessageBoxFunc != null)
                 {

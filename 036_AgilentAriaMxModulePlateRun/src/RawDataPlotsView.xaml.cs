@@ -5,10 +5,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-using Abt.Controls.SciChart.Visuals.PointMarkers;
 
 using Agilent.AriaMx.CommonControls;
-using Agilent.AriaMx.Generic;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.ReportServices;
 using Agilent.AriaMx.Localization;
@@ -63,6 +61,14 @@ namespace Agilent.AriaMx.Module.PlateRun
             {
                 return this.DataContext as RawDataPlotsViewModel;
             }
+            set
+            {
+                this.DataContext = value;
+                value.UpdateBorderWidth = UpdateBorderWidth;
+                value.SendImage = SendImage;
+                value.GetDataForPrint = GetDataForPrint;
+                value.WheelScrollThermalProfileAction = WheelScrollThermalProfile;
+            }
         }
 
         /// <summary>
@@ -75,8 +81,8 @@ namespace Agilent.AriaMx.Module.PlateRun
             set
             {
                 FilterPanel panel = value;
-                panel.FilterType = Agilent.AriaMx.Model.Analysis.FilterType.Wells;
-                panel.FilterPanelPage = Pages.RawDataPlotPage;
+                panel.FilterType = Agilent.AriaMx.Model.Analysis.FilterType.Dye;
+                panel.FilterPanelPage = Pages.RawDataPlotsPage;
                 this.TargetFilterContentControl.Content = panel;
             }
         }
@@ -87,8 +93,8 @@ namespace Agilent.AriaMx.Module.PlateRun
             set
             {
                 FilterPanel panel = value;
-                panel.FilterType = Agilent.AriaMx.Model.Analysis.FilterType.WellType;
-                panel.FilterPanelPage = Pages.RawDataPlotPage;
+                panel.FilterType = Agilent.AriaMx.Model.Analysis.FilterType.Well;
+                panel.FilterPanelPage = Pages.RawDataPlotsPage;
                 this.WellTypeFilterContentControl.Content = panel;
             }
         }
@@ -176,7 +182,7 @@ namespace Agilent.AriaMx.Module.PlateRun
 
             ImageData img = new ImageData()
             {
-                Image = ImageHelper.GenerateImage(this, ImageType.PNG),
+                Image = ImageHelper.GenerateImage(this, ImageType.Png),
                 Title = Infrastructure.ReportServices.PageType.RawDataPlots.ToString(),
 
                 AddedInConsolidatedSlide = false,
@@ -216,12 +222,12 @@ namespace Agilent.AriaMx.Module.PlateRun
 
             ImageData img = new ImageData()
             {
-                Image = ImageHelper.GenerateImage(this, ImageType.PNG),
+                Image = ImageHelper.GenerateImage(this, ImageType.Png),
                 Title = Infrastructure.ReportServices.PageType.RawDataPlots.ToString(),
 
                 AddedInConsolidatedSlide = false,
                 PageType = Infrastructure.ReportServices.PageType.RawDataPlots,
-                Tag = ChartSetting.Plots.RawData.ToString(),
+                Tag = ModelNew.Generic.ChartSetting.Plots.RDP.ToString(),
                 IsLegend = false,
             };
 

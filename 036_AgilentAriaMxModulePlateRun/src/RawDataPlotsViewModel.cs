@@ -1,19 +1,15 @@
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.ReportServices;
-using Agilent.AriaMx.Infrastructure.StorageServices;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Model.Analysis;
-using Agilent.AriaMx.Module.ExperimentsFramework;
 using Agilent.AriaMx.Module.PlateRun;
-using Agilent.AriaMx.Module.PlateRun.Views;
 using Agilent.AriaMx.Module.PlateSetup;
 using Agilent.AriaMx.Module.ThermalProfile;
 using Agilent.AriaMx.ModelNew.Generic.GeneralNew;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.PlateSetup;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
-using Abt.Controls.SciChart.Visuals.RenderableSeries;
 using System;
 using System.ComponentModel;
 using System.ComponentModel.Composition;
@@ -25,7 +21,6 @@ using System.Collections.Generic;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.ReportServices;
-using Agilent.AriaMx.Infrastructure.StorageServices;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Model.Analysis;
 using Agilent.AriaMx.Module.Analysis;
@@ -286,7 +281,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                 {
                     // Other views learn that colour editing changed on the raw data plots page for
                     // this experiment's Key.
-                    m_eventAggregator.GetEvent<CustomizeTargetColorEvent>().Publish(new KeyValuePair<string, KeyValuePair<Pages, bool>>(Key, new KeyValuePair<Pages, bool>(Pages.RawDataPlots, IsCustomizeTargetColor)));
+                    m_eventAggregator.GetEvent<CustomizeTargetColorEvent>().Publish(new KeyValuePair<string, KeyValuePair<Pages, bool>>(Key, new KeyValuePair<Pages, bool>(Pages.RawDataPlotsPage, IsCustomizeTargetColor)));
                 }
             }
         }
@@ -438,7 +433,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                     // For an interval marker, only a change in the requested number of cycles
                     // moves its X range, so only that cause recomputes the range and redraws the
                     // plots.
-                    if (m_selectedThermalProfileDataMarker.SegmentElementType == SegmentElement.Interval)
+                    if (m_selectedThermalProfileDataMarker.SegmentElementType == SegmentElement.Plateau)
                     {
                         if (itemChangedEventArgs.CauseEventArgs is NumberOfCyclesRequestedChangedEventArgs)
                         {
@@ -475,11 +470,11 @@ namespace Agilent.AriaMx.Module.PlateRun
         {
             // Only dye and well-type filter changes are copied into the panel info. Any other
             // FilterType is ignored here.
-            if (e.FilterType == FilterType.Dyes)
+            if (e.FilterType == FilterType.Dye)
             {
                 PlateRunFilterPanelInfo.SetDyeFilter(e.Filter, e.Enabled);
             }
-            else if (e.FilterType == FilterType.WellTypes)
+            else if (e.FilterType == FilterType.Well)
             {
                 PlateRunFilterPanelInfo.SetWellFilter(e.Filter, e.Enabled);
             }
@@ -573,7 +568,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                 if (PlateGridViewModel == null)
                 {
                     PlateGridViewModel = new PlateSetupGridViewModel(m_eventAggregator, m_experimentService, m_experimentContainer, ServiceLocator.Current.GetInstance<IPowerPoint>());
-                    PlateGridViewModel.OriginalWellDisplayMode = WellDisplayMode.DyeAndQuadrantColorAndSignal;
+                    PlateGridViewModel.OriginalWellDisplayMode = WellDisplayMode.RunData;
                     PlateGridViewModel.ShowErrorMessageAction = ShowErrorMessageAction;
                 }
                 DisplayTargetTitleLabel = LocalizationManager.GetLocalizedString("DisplayTargets") +": ";
@@ -722,7 +717,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                 {
                     DisposeTimer();
                 }
-            }, ThreadOption.UIThread, true, n => n.Key == Key && n.Value.Key == Pages.RawDataPlots);
+            }, ThreadOption.UIThread, true, n => n.Key == Key && n.Value.Key == Pages.RawDataPlotsPage);
 
             // Filters are disabled while the analysis settings status is true.
             m_updateAnalysisSettingToken = m_eventAggregator.GetEvent<UpdateAnalysisSettingStatusEvent>().Subscribe(n =>

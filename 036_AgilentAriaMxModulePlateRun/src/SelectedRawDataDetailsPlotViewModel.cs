@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.Windows.Media;
-using Agilent.AriaMx.CommonControls.UserDisplay;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.Infrastructure.PlateSetup;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Model.Analysis;
 using Agilent.AriaMx.Model.PlateRunData;
@@ -366,7 +364,7 @@ namespace Agilent.AriaMx.Module.PlateRun
         {
             get
             {
-                return (m_rawDataPlotsModel != null) && (m_rawDataPlotsModel.RawDataSegmentElementType == SegmentElement.AQ);
+                return (m_rawDataPlotsModel != null) && (m_rawDataPlotsModel.RawDataSegmentElementType == SegmentElement.Plateau);
             }
         }
 
@@ -716,7 +714,7 @@ namespace Agilent.AriaMx.Module.PlateRun
             MaxYValue = 70000;
             // Major tick spacing is the max divided into m_defaultYAxisUnitCount steps, e.g. 70000
             // / 20 gives 3500.
-            YAxisUnitMajor = (int)Math.Abs(MaxYValue / m_defaultYAxisUnitCount);
+            YAxisUnitMajor = (int)System.Math.Abs(MaxYValue / m_defaultYAxisUnitCount);
             IsAutoRangeOnXAxis = false;
             IsAutoRangeOnYAxis = false;
         }
@@ -741,8 +739,8 @@ namespace Agilent.AriaMx.Module.PlateRun
             }
             else if (m_plateRunScreenSetModel.PlateRunInstrumentData.MinFluorescenceValue > 0.0 || m_plateRunScreenSetModel.PlateRunInstrumentData.MaxFluorescenceValue > 0.0)
             {
-                temp_minY = Math.Floor(m_plateRunScreenSetModel.PlateRunInstrumentData.MinFluorescenceValue / 1000) * 1000;
-                temp_maxY = Math.Ceiling(m_plateRunScreenSetModel.PlateRunInstrumentData.MaxFluorescenceValue / 1000) * 1000;
+                temp_minY = System.Math.Floor(m_plateRunScreenSetModel.PlateRunInstrumentData.MinFluorescenceValue / 1000) * 1000;
+                temp_maxY = System.Math.Ceiling(m_plateRunScreenSetModel.PlateRunInstrumentData.MaxFluorescenceValue / 1000) * 1000;
             }
             else
             {
@@ -801,12 +799,12 @@ namespace Agilent.AriaMx.Module.PlateRun
 
             if (m_rawDataPlotsModel != null)
             {
-                if (m_rawDataPlotsModel.RawDataSegmentElementType == SegmentElement.AQ)
+                if (m_rawDataPlotsModel.RawDataSegmentElementType == SegmentElement.Plateau)
                 {
                     IsAutoRangeOnXAxis = false;
                     SetChartTitleAndXAxisMajorValueFormat(LocalizationManager.GetLocalizedString("AmplificationData"), LocalizationManager.GetLocalizedString("Cycles"), "##");
                 }
-                else if (m_rawDataPlotsModel.RawDataSegmentElementType == SegmentElement.MC)
+                else if (m_rawDataPlotsModel.RawDataSegmentElementType == SegmentElement.Ramp)
                 {
                     IsAutoRangeOnXAxis = true;
                     SetChartTitleAndXAxisMajorValueFormat(LocalizationManager.GetLocalizedString("MeltData"), LocalizationManager.GetLocalizedString("Temperature"), "0.0####");
@@ -924,7 +922,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                     {
                         DataSeriesInfo data = new DataSeriesInfo();
 
-                        if (m_plateRunScreenSetModel.ThermalProfileSetupScreenModel.RawDataPlotsSetupModel.RawDataSegmentElementType == Agilent.AriaMx.ModelNew.ThermalProfileSetup.SegmentElement.AQ)
+                        if (m_plateRunScreenSetModel.ThermalProfileSetupScreenModel.RawDataPlotsSetupModel.RawDataSegmentElementType == Agilent.AriaMx.ModelNew.ThermalProfileSetup.SegmentElement.Plateau)
                         {
                             //Contains an array of array of cycle values
                             var plateauValues = segmentData.WellData[wellIndex].PathData[pathKey].GetPlateauCycleValues();
@@ -940,7 +938,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                             data.XValues = cycles;
                             data.Values = plateauValues.Data.ToList();
                         }
-                        else if (m_plateRunScreenSetModel.ThermalProfileSetupScreenModel.RawDataPlotsSetupModel.RawDataSegmentElementType == Agilent.AriaMx.ModelNew.ThermalProfileSetup.SegmentElement.MC)
+                        else if (m_plateRunScreenSetModel.ThermalProfileSetupScreenModel.RawDataPlotsSetupModel.RawDataSegmentElementType == Agilent.AriaMx.ModelNew.ThermalProfileSetup.SegmentElement.Ramp)
                         {
                             var temperature = new List<double>();
                             var fluorescence = new List<double>();
@@ -1387,11 +1385,11 @@ namespace Agilent.AriaMx.Module.PlateRun
         /// </summary>
         private void FilterModel_OnFilterChange(object sender, FilterChangedEventArgs e)
         {
-            if (e.FilterType == FilterType.DyeFilter)
+            if (e.FilterType == FilterType.Dye)
             {
                 m_filterData.SetDyeFilter(e.Filter, e.Enabled);
             }
-            else if (e.FilterType == FilterType.WellTypeFilter)
+            else if (e.FilterType == FilterType.Well)
             {
                 m_filterData.SetWellFilter(e.Filter, e.Enabled);
             }
@@ -1415,7 +1413,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                     m_rawDataPlotsModel.RawDataSegmentNumber != -1 && 
                     m_rawDataPlotsModel.RawDataSegmentNumber < base.PlateRunScreenSetModel.ThermalProfileSetupScreenModel.ThermalProfileProtocol.SegmentCount && 
                     args.CauseEventArgs is NumberOfCyclesRequestedChangedEventArgs &&
-                    m_rawDataPlotsModel.RawDataSegmentElementType == SegmentElement.AQ)
+                    m_rawDataPlotsModel.RawDataSegmentElementType == SegmentElement.Plateau)
                 {
                     InitializeGraph();
                     PopulateGraph();

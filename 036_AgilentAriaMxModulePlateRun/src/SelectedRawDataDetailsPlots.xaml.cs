@@ -1001,11 +1001,11 @@ namespace Agilent.AriaMx.Module.PlateRun
         {
             if (this.ViewModel.MultiPlateRunScreenSetModel == null)
             {
-                this.CurrentChartSetting = new ChartSetting(ChartSettingKey.SelectedRawDataPlot);
+                this.CurrentChartSetting = new ChartSetting(ChartSettingKey.RawDataPlot);
             }
             else
             {
-                this.CurrentChartSetting = this.ViewModel.MultiPlateRunScreenSetModel.AnalysisModel.ChartSettings[ChartSettingKey.SelectedRawDataPlot, this.ViewModel.PlateIndex];
+                this.CurrentChartSetting = this.ViewModel.MultiPlateRunScreenSetModel.AnalysisModel.ChartSettings[ChartSettingKey.RawDataPlot, this.ViewModel.PlateIndex];
             }
         }
 
@@ -1074,22 +1074,22 @@ namespace Agilent.AriaMx.Module.PlateRun
 
                 case "ShowGridLinesType":
 
-                    if (this.CurrentChartSetting.ShowGridLinesType == ShowGridLines.Both)
+                    if (this.CurrentChartSetting.ShowGridLinesType == ShowGridLines.ShowBothAxis)
                     {
                         this.XAxis.DrawMajorGridLines = true;
                         this.YAxis.DrawMajorGridLines = true;
                     }
-                    else if (this.CurrentChartSetting.ShowGridLinesType == ShowGridLines.Horizontal)
+                    else if (this.CurrentChartSetting.ShowGridLinesType == ShowGridLines.ShowXAxis)
                     {
                         this.XAxis.DrawMajorGridLines = true;
                         this.YAxis.DrawMajorGridLines = false;
                     }
-                    else if (this.CurrentChartSetting.ShowGridLinesType == ShowGridLines.Vertical)
+                    else if (this.CurrentChartSetting.ShowGridLinesType == ShowGridLines.ShowYAxis)
                     {
                         this.XAxis.DrawMajorGridLines = false;
                         this.YAxis.DrawMajorGridLines = true;
                     }
-                    else if (this.CurrentChartSetting.ShowGridLinesType == ShowGridLines.None)
+                    else if (this.CurrentChartSetting.ShowGridLinesType == ShowGridLines.Hide)
                     {
                         this.XAxis.DrawMajorGridLines = false;
                         this.YAxis.DrawMajorGridLines = false;
@@ -1307,8 +1307,8 @@ namespace Agilent.AriaMx.Module.PlateRun
                             this.CurrentChartSetting.DefaultXmax = this.m_maxX;
                             this.CurrentChartSetting.DefaultXmin = this.m_minX;
 
-                            this.CurrentChartSetting.SetDefaultAxisLimits(AxesRange.DataPlotX);
-                            this.CurrentChartSetting.SetDefaultAxisLimits(AxesRange.DataPlotXY);
+                            this.CurrentChartSetting.SetDefaultAxisLimits(AxesRange.XMin);
+                            this.CurrentChartSetting.SetDefaultAxisLimits(AxesRange.XMax);
                         }
                     }
                     else
@@ -1380,8 +1380,8 @@ namespace Agilent.AriaMx.Module.PlateRun
                                 this.CurrentChartSetting.DefaultYmin = this.m_minY;
                                 this.CurrentChartSetting.DefaultYmax = this.m_maxY;
 
-                                this.CurrentChartSetting.SetDefaultAxisLimits(AxesRange.DataPlotY);
-                                this.CurrentChartSetting.SetDefaultAxisLimits(AxesRange.DataPlotYX);
+                                this.CurrentChartSetting.SetDefaultAxisLimits(AxesRange.YMin);
+                                this.CurrentChartSetting.SetDefaultAxisLimits(AxesRange.YMax);
                             }
                     }
                     else
@@ -1784,7 +1784,7 @@ namespace Agilent.AriaMx.Module.PlateRun
         {
             if (this.ViewModel.IsEnableChartPropertySetting)
             {
-                var view = new GraphPropertiesDialog(this.ViewModel.MultiPlateRunScreenSetModel, AnalysisMode.IndividualDataPlots, string.Empty, this.ViewModel.PlateIndex, this.CurrentChartSetting, GraphPropertiesPanelOption.None, false, null);
+                var view = new GraphPropertiesDialog(this.ViewModel.MultiPlateRunScreenSetModel, AnalysisMode.Experiment, string.Empty, this.ViewModel.PlateIndex, this.CurrentChartSetting, GraphPropertiesPanelOption.GeneralOption, false, null);
                 view.Owner = Application.Current.MainWindow;
                 view.ShowDialog();
             }

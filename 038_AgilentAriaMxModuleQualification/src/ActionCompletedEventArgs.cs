@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Agilent.AriaMx.PlateRun;
 using Telerik.Reporting;
 
 namespace Agilent.AriaMx.Module.Qualification

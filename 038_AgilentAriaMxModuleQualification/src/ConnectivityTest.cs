@@ -18,7 +18,6 @@ using Agilent.AriaMx.PlateSetup;
 using Agilent.AriaMx.Storage;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Communication;
-using Agilent.AriaMx.Communication.Utilities;
 using Agilent.AriaMx.Configuration;
 
 using Agilent.AriaMx.Module.Communication;
@@ -229,19 +228,19 @@ namespace Agilent.AriaMx.Module.Qualification
             try
             {
                 m_runDateTime = System.DateTime.Now;
-                InstrumentState instStatus = InstrumentState.UnknownError;
+                InstrumentState instStatus = InstrumentState.Error;
                 List<UserInfo> instUserList = new List<UserInfo>();
                 // PortNumber must fit in 16 bits. Convert.ToUInt16 throws OverflowException
                 // otherwise, and the catch below handles it.
                 instStatus = m_instSocketService.RequestFirmware(instrument.IPAddress, Convert.ToUInt16(instrument.PortNumber));
                 string fileNamePath = string.Empty;
 
-                if(instStatus != InstrumentState.Available)
+                if(instStatus != InstrumentState.Yes)
                 {
                     m_passed = false;
                     m_resultsStringBuilder.AppendLine(LocalizationManager.RequestFirmwareVersionUnsuccessful);
                     TestCompleted(LocalizationManager.RequestFirmwareVersionUnsuccessful);
-                    return InstrumentState.UnknownError;
+                    return InstrumentState.Error;
                 }
 
                 m_resultsStringBuilder.AppendLine(String.Format(LocalizationManager.ConnectivityTestFirmwareVersion, m_firmwareVersion));
@@ -253,7 +252,7 @@ namespace Agilent.AriaMx.Module.Qualification
                     m_passed = false;
                     m_resultsStringBuilder.AppendLine(LocalizationManager.FirmwareVersionNotCompatibleWithSoftwareVersion);
                     TestCompleted(LocalizationManager.FirmwareVersionNotCompatibleWithSoftwareVersion);
-                    return InstrumentState.UnknownError;
+                    return InstrumentState.Error;
                 }
 
                 //determine which version of the communication protocol it supports. 
@@ -263,14 +262,14 @@ namespace Agilent.AriaMx.Module.Qualification
                     // the test at once. A full pass adds 10 success lines to the results.
                     for(int i = 0; i < 10; i++)
                     {
-                        instStatus = m_instSocketService.RequestInstrumentUserListFTP(instrument.IPAddress, ref instUserList);
+                        instStatus = m_instSocketService.RequestInstrumentUserListFTP(instrument.IPAddress, out instUserList);
 
-                        if(instStatus != InstrumentState.Available || instUserList.Count == 0)
+                        if(instStatus != InstrumentState.Yes || instUserList.Count == 0)
                         {
                             m_passed = false;
                             m_resultsStringBuilder.AppendLine(LocalizationManager.RequestFTPFailed);
                             TestCompleted(LocalizationManager.RequestFTPFailed);
-                            return InstrumentState.UnknownError;
+                            return InstrumentState.Error;
                         }
                         m_passed = true;
                         m_resultsStringBuilder.AppendLine(LocalizationManager.RequestFTPSuccessful);
@@ -280,12 +279,12 @@ namespace Agilent.AriaMx.Module.Qualification
                     // state ends the test as an upload failure.
                     instStatus = m_instSocketService.CaptureMonitorRelease(true, true, false, instrument.IPAddress);
 
-                    if(instStatus != InstrumentState.Available)
+                    if(instStatus != InstrumentState.Yes)
                     {
                         m_passed = false;
                         m_resultsStringBuilder.AppendLine(LocalizationManager.RequestFTPFailedUpload);
                         TestCompleted(LocalizationManager.RequestFTPFailedUpload);
-                        return InstrumentState.UnknownError;
+                        return InstrumentState.Error;
                     }
 
                     //create the file to be used for the upload and the download test
@@ -304,35 +303,35 @@ namespace Agilent.AriaMx.Module.Qualification
                             m_passed = false;
                             m_resultsStringBuilder.AppendLine(LocalizationManager.FailedToGenerateFile);
                             TestCompleted(LocalizationManager.RequestFTPFailedUpload);
-                            return InstrumentState.UnknownError;
+                            return InstrumentState.Error;
                         }
 
-                        if(instStatus != InstrumentState.Available)
+                        if(instStatus != InstrumentState.Yes)
                         {
                             m_passed = false;
                             m_resultsStringBuilder.AppendLine(LocalizationManager.RequestFTPFailedUpload);
                             TestCompleted(LocalizationManager.RequestFTPFailedUpload);
-                            return InstrumentState.UnknownError;
+                            return InstrumentState.Error;
                         }
 
                         m_passed = true;
                         m_resultsStringBuilder.AppendLine(LocalizationManager.RequestFTPSuccessfulUpload);
                     }
                     TestCompleted(LocalizationManager.RequestFTPSuccessful);
-                    return InstrumentState.Available;//dumby return value
+                    return InstrumentState.Yes;//dumby return value
                 }
 
                 //else use TCP
                 for(int i = 0; i < 10; i++)
                 {
-                    instStatus = m_instSocketService.RequestInstrumentUserListTCP(instrument.IPAddress, ref instUserList);
+                    instStatus = m_instSocketService.RequestInstrumentUserListTCP(instrument.IPAddress, out instUserList);
 
-                    if(instStatus != InstrumentState.Available || instUserList.Count == 0)
+                    if(instStatus != InstrumentState.Yes || instUserList.Count == 0)
                     {
                         m_passed = false;
                         m_resultsStringBuilder.AppendLine(LocalizationManager.RequestTCPFailed);
                         TestCompleted(LocalizationManager.RequestTCPFailed);
-                        return InstrumentState.UnknownError;
+                        return InstrumentState.Error;
                     }
                     m_passed = true;
                     m_resultsStringBuilder.AppendLine(LocalizationManager.RequestTCPSuccessful);
@@ -342,12 +341,12 @@ namespace Agilent.AriaMx.Module.Qualification
                 // ends the test as an upload failure.
                 instStatus = m_instSocketService.CaptureMonitorRelease(true, true, false, instrument.IPAddress);
 
-                if(instStatus != InstrumentState.Available)
+                if(instStatus != InstrumentState.Yes)
                 {
                     m_passed = false;
                     m_resultsStringBuilder.AppendLine(LocalizationManager.RequestTCPFailedUpload);
                     TestCompleted(LocalizationManager.RequestTCPFailedUpload);
-                    return InstrumentState.UnknownError;
+                    return InstrumentState.Error;
                 }
 
                 //create the file to be used for the upload and the download test
@@ -366,15 +365,15 @@ namespace Agilent.AriaMx.Module.Qualification
                         m_passed = false;
                         m_resultsStringBuilder.AppendLine(LocalizationManager.FailedToGenerateFile);
                         TestCompleted(LocalizationManager.RequestTCPFailedUpload);
-                        return InstrumentState.UnknownError;
+                        return InstrumentState.Error;
                     }
 
-                    if(instStatus != InstrumentState.Available)
+                    if(instStatus != InstrumentState.Yes)
                     {
                         m_passed = false;
                         m_resultsStringBuilder.AppendLine(LocalizationManager.RequestTCPFailedUpload);
                         TestCompleted(LocalizationManager.RequestTCPFailedUpload);
-                        return InstrumentState.UnknownError;
+                        return InstrumentState.Error;
                     }
 
                     m_passed = true;
@@ -382,13 +381,13 @@ namespace Agilent.AriaMx.Module.Qualification
                 }
 
                 TestCompleted(LocalizationManager.RequestTCPSuccessful);
-                return InstrumentState.Available;//dumby return value
+                return InstrumentState.Yes;//dumby return value
             }
             catch(Exception e)
             {
                 Logger.Log(e);
                 m_instSocketService.ActiveInstrumentConnection = "0.0.0.0";
-                return InstrumentState.ListeningTimeout;
+                return InstrumentState.TimedOut;
             }
             finally
             {
@@ -410,7 +409,7 @@ namespace Agilent.AriaMx.Module.Qualification
 			// With no subscriber, no instrument can be chosen and the test aborts.
 			if(TestInputRequired != null)
 			{
-				InstrumentExplorerEventArgs args = new InstrumentExplorerEventArgs(InstrumentExplorerMode.ConnectivityTest);
+				InstrumentExplorerEventArgs args = new InstrumentExplorerEventArgs(InstrumentExplorerMode.OperationalTest);
 				TestInputRequired(this, args);
 				// An empty IP address is treated the same as a cancelled selection.
 				if(!String.IsNullOrEmpty(args.IPAddress))

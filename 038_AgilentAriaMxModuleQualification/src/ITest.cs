@@ -105,6 +105,27 @@ namespace Agilent.AriaMx.Module.Qualification
     }
 
     /// <summary>
+    /// What a progress report of the test manager's worker carries; sent in place of a percentage.
+    /// </summary>
+    public enum ExecutingTestStatus
+    {
+        /// <summary>
+        /// the progress of the executing test changed.
+        /// </summary>
+        UpdateProgress,
+
+        /// <summary>
+        /// a status message or the test reports.
+        /// </summary>
+        UpdateStatus,
+
+        /// <summary>
+        /// the executing test needs input from the user.
+        /// </summary>
+        InputRequired,
+    }
+
+    /// <summary>
     /// Qualification type.
     /// </summary>
     public enum QualificationType

@@ -400,7 +400,7 @@ namespace Agilent.AriaMx.Module.Qualification
 
             switch (status)
             {
-                case InstrumentState.InstrumentResultOK:
+                case InstrumentState.Yes:
                     //// update version
                     if (!string.IsNullOrEmpty(m_firmwareVersion))
                     {
@@ -421,7 +421,7 @@ namespace Agilent.AriaMx.Module.Qualification
                     // the event and set the field to null, this line throws.
                     m_waitEntireTestCompleted.WaitOne();
                     break;
-                case InstrumentState.InstrumentOpticalPathNotFound:
+                case InstrumentState.OpticConfigurationMismatch:
                     m_passed = false;
                     m_resultsStringBuilder.Clear();
                     m_testStatusStringBuilder.Clear();
@@ -432,8 +432,8 @@ namespace Agilent.AriaMx.Module.Qualification
                     TestCompleted(LocalizationManager.GetLocalizedString("FailedValidateOpticalModule"));
                     CloseSocket();
                     break;
-                case InstrumentState.NetworkConnectedPlateWellTypeComboNotEqual:
-                case InstrumentState.MonitoringError:
+                case InstrumentState.PlateTypeMismatch:
+                case InstrumentState.Error:
                     m_passed = false;
                     m_resultsStringBuilder.Clear();
                     m_testStatusStringBuilder.Clear();
@@ -527,9 +527,9 @@ namespace Agilent.AriaMx.Module.Qualification
             {
                 var allAnalysisResults = m_model.AnalysisModel.PlateAnalysis.AnalysisResults;
 
-                if (allAnalysisResults.ContainsKey(AnalysisResultType.Well))
+                if (allAnalysisResults.ContainsKey(AnalysisResultType.WellAnalysisResult))
                 {
-                    var wellAnalysisResult = allAnalysisResults[AnalysisResultType.Well] as Agilent.AriaMx.Model.Analysis.Results.WellAnalysisResult;
+                    var wellAnalysisResult = allAnalysisResults[AnalysisResultType.WellAnalysisResult] as Agilent.AriaMx.Model.Analysis.Results.WellAnalysisResult;
 
                     if (wellAnalysisResult != null)
                     {
@@ -538,7 +538,7 @@ namespace Agilent.AriaMx.Module.Qualification
 
                     // This indexer has no ContainsKey check of its own. It relies on a
                     // standard-curve result being present whenever a well result is present.
-                    var stdCurveAnalysisResult = allAnalysisResults[AnalysisResultType.StandardCurve] as Agilent.AriaMx.Model.Analysis.Results.StandardCurveAnalysisResult;
+                    var stdCurveAnalysisResult = allAnalysisResults[AnalysisResultType.StandardCurveAnalysisResult] as Agilent.AriaMx.Model.Analysis.Results.StandardCurveAnalysisResult;
 
                     if (stdCurveAnalysisResult != null)
                     {
@@ -635,7 +635,7 @@ namespace Agilent.AriaMx.Module.Qualification
             IStorage storage = ServiceLocator.Current.GetInstance<IStorage>();
 
             //// this is a temp experiment model
-            m_model = storage.Load(m_fileSavePath, StorageOption.CreateReal, false, false) as MultiPlateRunScreenSetModel;
+            m_model = storage.Load(m_fileSavePath, StorageOption.Experiment, false, false) as MultiPlateRunScreenSetModel;
         }
 
         /// <summary>
@@ -684,12 +684,12 @@ namespace Agilent.AriaMx.Module.Qualification
             try
             {
                 //// cfr login check
-                result = InstrumentState.InstrumentUnknowPending;
+                result = InstrumentState.Pending;
                 // The current process ID identifies this PC session to the instrument. It is
                 // reused for monitoring and for the download after a reconnect.
                 m_processID = Process.GetCurrentProcess().Id.ToString();
-                result = m_instSocketService.RequestCFRUserLogin(instrument.IPAddress, m_processID, InstrumentUserLevel.Support, string.Empty);
-                if (result != InstrumentState.InstrumentResultOK)
+                result = m_instSocketService.RequestCFRUserLogin(instrument.IPAddress, m_processID, InstrumentUserLevel.IQT, string.Empty);
+                if (result != InstrumentState.Yes)
                 {
                     ReportProgress(LocalizationManager.GetLocalizedString("InstrumentQualificatonTestLoginFail"));
                     return result;
@@ -703,13 +703,13 @@ namespace Agilent.AriaMx.Module.Qualification
 
                 if (!isPassed)
                 {
-                    result = InstrumentState.InstrumentOpticalPathNotFound;
+                    result = InstrumentState.OpticConfigurationMismatch;
                     return result;
                 }
 
                 ////check the format of this instrument.
                 result = m_instSocketService.RequestInstrumetWellsType(instrument.IPAddress);
-                if (result != InstrumentState.InstrumentResultOK)
+                if (result != InstrumentState.Yes)
                 {
                     return result;
                 }
@@ -717,7 +717,7 @@ namespace Agilent.AriaMx.Module.Qualification
                 // A successful request is followed by a FirmwareResponse event, which fills
                 // m_firmwareVersion for the instrument-details update in RunTest.
                 result = m_instSocketService.RequestFirmware(instrument.IPAddress, Convert.ToUInt16(instrument.PortNumber));
-                if (result != InstrumentState.InstrumentResultOK)
+                if (result != InstrumentState.Yes)
                 {
                     return result;
                 }
@@ -725,11 +725,11 @@ namespace Agilent.AriaMx.Module.Qualification
                 //// start monitoring
                 result = m_instSocketService.CaptureMonitorRelease(true, true, false, instrument.IPAddress);
 
-                if (result == InstrumentState.InstrumentResultOK)
+                if (result == InstrumentState.Yes)
                 {
                     //// send configuration
-                    result = m_instSocketService.SendConfiguration(instrument.IPAddress, "0", PlateBlockType.Block96, experimentFilePath, AssayStartType.Immediately);
-                    if (result == InstrumentState.InstrumentResultOK)
+                    result = m_instSocketService.SendConfiguration(instrument.IPAddress, "0", PlateBlockType.Block_96Wells, experimentFilePath, AssayStartType.Immediately);
+                    if (result == InstrumentState.Yes)
                     {
                         ReportProgress(LocalizationManager.GetLocalizedString("QualificationTestFinishedConfigureAtInstrument"));
                     }
@@ -745,14 +745,14 @@ namespace Agilent.AriaMx.Module.Qualification
                     return result;
                 }
 
-                result = InstrumentState.InstrumentResultOK;
+                result = InstrumentState.Yes;
             }
             catch (Exception ex)
             {
                 Logger.Log(ex);
                 // After any exception the shared socket service's active connection is cleared.
                 m_instSocketService.ActiveInstrumentConnection = "0.0.0.0";
-                result = InstrumentState.MonitoringError;
+                result = InstrumentState.Error;
             }
 
             return result;
@@ -768,7 +768,7 @@ namespace Agilent.AriaMx.Module.Qualification
             InstrumentState result;
             try
             {
-                result = InstrumentState.InstrumentUnknowPending;
+                result = InstrumentState.Pending;
                 if (!m_isConnected)
                 {
                     result = m_instSocketService.ConnectToSocket(m_selectedInstrument.IPAddress, Convert.ToUInt16(m_selectedInstrument.PortNumber), true);
@@ -778,7 +778,7 @@ namespace Agilent.AriaMx.Module.Qualification
                     if (!m_waitConnected.WaitOne(5000, false))
                     {
                         ReportProgress(LocalizationManager.GetLocalizedString("InstrumentQualificatonTestReconnectFail"), m_percent);
-                        return InstrumentState.InstrumentUnknowPending;
+                        return InstrumentState.Pending;
                     }
                 }
 
@@ -788,8 +788,8 @@ namespace Agilent.AriaMx.Module.Qualification
 
                 //// cfr login
                 m_processID = Process.GetCurrentProcess().Id.ToString();
-                result = m_instSocketService.RequestCFRUserLogin(instrument.IPAddress, m_processID, InstrumentUserLevel.Support, string.Empty);
-                if (result != InstrumentState.InstrumentResultOK)
+                result = m_instSocketService.RequestCFRUserLogin(instrument.IPAddress, m_processID, InstrumentUserLevel.IQT, string.Empty);
+                if (result != InstrumentState.Yes)
                 {
                     return result;
                 }
@@ -798,15 +798,15 @@ namespace Agilent.AriaMx.Module.Qualification
                 result = m_instSocketService.MonitorIQT(instrument.IPAddress, m_fileName + StorageData.EXPERIMENT_EXT, m_processID);
                 switch (result)
                 {
-                    case InstrumentState.ExperimentComplete:
+                    case InstrumentState.ExperimentCompleted:
                         TestExecutionPaused(this, new ProgressPausedEventArgs(null, false));
                         HandleExperimentCompleted();
                         break;
-                    case InstrumentState.InstrumentResultOK:
+                    case InstrumentState.Yes:
                         ReportProgress(LocalizationManager.GetLocalizedString("InstrumentQualificatoRemonitorSuccess"), m_percent);
                         TestExecutionPaused(this, new ProgressPausedEventArgs(null, false));
                         break;
-                    case InstrumentState.InstrumentOverWritten:
+                    case InstrumentState.ExperimentFileNotExists:
                         HandleExperimentAborted(LocalizationManager.GetLocalizedString("InstrumentQualificatonOverwritten"));
                         break;
                     default:
@@ -816,13 +816,13 @@ namespace Agilent.AriaMx.Module.Qualification
 
                 // Any outcome of MonitorIQT that does not throw is reported to the caller as OK.
                 // Only an exception becomes MonitoringError.
-                result = InstrumentState.InstrumentResultOK;
+                result = InstrumentState.Yes;
             }
             catch (Exception ex)
             {
                 Logger.Log(ex);
                 m_instSocketService.ActiveInstrumentConnection = "0.0.0.0";
-                result = InstrumentState.MonitoringError;
+                result = InstrumentState.Error;
             }
 
             return result;
@@ -843,7 +843,7 @@ namespace Agilent.AriaMx.Module.Qualification
             //// Prompt user to select the instrument
             if (TestInputRequired != null)
             {
-                InstrumentExplorerEventArgs eventArgs = new InstrumentExplorerEventArgs(InstrumentExplorerMode.Instrument);
+                InstrumentExplorerEventArgs eventArgs = new InstrumentExplorerEventArgs(InstrumentExplorerMode.OperationalTest);
                 this.TestInputRequired(this, eventArgs);
 
                 if (!string.IsNullOrEmpty(eventArgs.IPAddress))
@@ -928,7 +928,7 @@ namespace Agilent.AriaMx.Module.Qualification
                 return monitoringStatus;
             }
 
-            return InstrumentState.InstrumentFileNotFound;
+            return InstrumentState.DownloadFileNotExists;
         }
 
         /// <summary>
@@ -940,7 +940,7 @@ namespace Agilent.AriaMx.Module.Qualification
             // CFR login.
             InstrumentState ret = DownloadIQTFromInstrument(m_selectedInstrument.IPAddress, m_processID, m_fileSavePath, m_fileName);
 
-            if (ret == InstrumentState.InstrumentResultOK)
+            if (ret == InstrumentState.Yes)
             {
                 m_passed = true;
                 ReportProgress(string.Format(LocalizationManager.GetLocalizedString("FinishedRunningQualificationTest"), m_fileName, m_fileSavePath));
@@ -994,7 +994,7 @@ namespace Agilent.AriaMx.Module.Qualification
 
             switch (e.RuntimeStatus.ExperimentStatus.CurrentExperimentRunStatus)
             {
-                case ExperimentRunStatus.ExperimentInProgress:
+                case ExperimentRunStatus.RunInProgress:
                     //// first progress message
                     if (m_MaxRemainigTime == 0)
                     {
@@ -1009,7 +1009,7 @@ namespace Agilent.AriaMx.Module.Qualification
                     m_percent = ((m_MaxRemainigTime - e.RuntimeStatus.RemainingRunTime) / m_MaxRemainigTime) * 100;
                     ReportProgress(string.Empty, m_percent);
                     break;
-                case ExperimentRunStatus.ExperimentStartWait:
+                case ExperimentRunStatus.PreRunWaiting:
                     //// first progress message
                     if (m_MaxRemainigTime == 0)
                     {
@@ -1039,10 +1039,10 @@ namespace Agilent.AriaMx.Module.Qualification
 
             switch (e.Status)
             {
-                case InstrumentState.ExperimentComplete:
+                case InstrumentState.ExperimentCompleted:
                     HandleExperimentCompleted();
                     break;
-                case InstrumentState.ExperimentStopped:
+                case InstrumentState.ExperimentAbortedFromInstrument:
                     m_passed = false;
                     m_testStatusStringBuilder.AppendFormat("{0}, {1}", 
                         LocalizationManager.GetLocalizedString("InstrumentQualificationResultUnableToExecute"), 
@@ -1053,7 +1053,7 @@ namespace Agilent.AriaMx.Module.Qualification
                     TestCompleted(LocalizationManager.GetLocalizedString("QualificationTestAbortedAtInstrument"));
                     CloseSocket();
                     break;
-                case InstrumentState.UserRequestStop:
+                case InstrumentState.ExperimentAbortedFromPC:
                     m_passed = false;
                     m_testStatusStringBuilder.Append(LocalizationManager.GetLocalizedString("ExecutedFailed"));
                     m_resultsStringBuilder.AppendFormat("{0}.", LocalizationManager.GetLocalizedString("InstrumentQualificationResultUnableToExecute"));
@@ -1062,8 +1062,8 @@ namespace Agilent.AriaMx.Module.Qualification
                     TestCompleted(LocalizationManager.GetLocalizedString("QualificationTestAbortedAtPC"));
                     CloseSocket();
                     break;
-                case InstrumentState.ExperimentCancelled:
-                case InstrumentState.LogUserAbort:
+                case InstrumentState.ExperimentCancelPrimeFromPC:
+                case InstrumentState.ExperimentCancelPrimeFromInstrument:
                     // A cancel is reported like an abort: the pass flag is null and, because
                     // m_isAborted is set, GenerateReport returns no report.
                     m_passed = null;
@@ -1077,8 +1077,7 @@ namespace Agilent.AriaMx.Module.Qualification
                     TestCompleted(LocalizationManager.GetLocalizedString("QualificationTestCancelByUser"));
                     CloseSocket();
                     break;
-                case InstrumentState.ErrorDetected:
-                case InstrumentState.ThermalCriticalError:
+                case InstrumentState.ExperimentStopByError:
                     m_passed = false;
                     m_testStatusStringBuilder.Append(LocalizationManager.GetLocalizedString("ExecutedFailed"));
                     m_resultsStringBuilder.AppendFormat("{0}.", LocalizationManager.GetLocalizedString("InstrumentQualificationResultUnableToExecute"));

@@ -1,6 +1,7 @@
 using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Localization;
+using Agilent.AriaMx.Module.Login;
 using Microsoft.Win32;
 using System;
 using System.ComponentModel.Composition;
@@ -64,7 +65,7 @@ namespace Agilent.AriaMx.Module.Qualification
         public QualificationDialog()
         {
             InitializeComponent();
-            HelpProvider.SetState(Infrastructure.Pages.AriaIQOQPQHELP);
+            HelpProvider.SetState(Infrastructure.Pages.IQOQPQ);
         }
         #endregion
 
@@ -78,13 +79,13 @@ namespace Agilent.AriaMx.Module.Qualification
         {
             LoginViewModel loginViewModel = viewModel as LoginViewModel;
             // The view model passed in is cast with "as"; an object that is not a LoginViewModel
-            // leaves it null and fails at the IsAuthenticated read.
-            LoginDialog dialog = new LoginDialog() { ViewModel = loginViewModel, Owner = this };
+            // leaves it null and fails at the AccessCleared read.
+            LoginDialog dialog = new LoginDialog() { LoginViewModel = loginViewModel, Owner = this };
             dialog.ShowDialog();
 
             // The result comes from the view model, not the dialog's return value, so closing the
             // login window without signing in gives false.
-            return loginViewModel.IsAuthenticated;
+            return loginViewModel.AccessCleared;
         }
 
         /// <summary>
@@ -119,7 +120,7 @@ namespace Agilent.AriaMx.Module.Qualification
         /// <param name="message">message.</param>
         private void ShowErrorMessage(string message)
         {
-            MessageBoxCustom messagebox = new MessageBoxCustom(message, LocalizationManager.GetLocalizedString("Error"), MessageBoxCustomButton.Ok, MessageBoxCustomIcon.Error);
+            MessageBoxCustom messagebox = new MessageBoxCustom(message, LocalizationManager.GetLocalizedString("Error"), MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
             messagebox.Dialog.Owner = this;
             messagebox.ShowDialog();
         }
@@ -236,11 +237,11 @@ namespace Agilent.AriaMx.Module.Qualification
             // whatever page was current.
             if (CurrentPage == "IQOQPQ")
             {
-                HelpProvider.SetState(Infrastructure.Pages.STARTUP);
+                HelpProvider.SetState(Infrastructure.Pages.GettingStarted);
             }
             else
             {
-                HelpProvider.SetState(Infrastructure.Pages.STARTUP);
+                HelpProvider.SetState(Infrastructure.Pages.GettingStarted);
             }
             // Dispose runs only after the running check passes, so a cancelled close never tears
             // down a live view model.

@@ -18,11 +18,13 @@ namespace Agilent.AriaMx.Module.Qualification
     using Agilent.AriaMx.CommonControls;
     using Agilent.AriaMx.Infrastructure;
     using Agilent.AriaMx.Localization;
+    using Agilent.AriaMx.Module.Login;
     using Agilent.AriaMx.Storage;
     using Agilent.AriaMx.Util;
     using Microsoft.Practices.Prism.Commands;
     using Microsoft.Practices.Prism.Events;
     using Microsoft.Practices.Prism.ViewModel;
+    using Microsoft.Practices.ServiceLocation;
     using Microsoft.Win32;
     using Telerik.Reporting;
 
@@ -1641,7 +1643,7 @@ namespace Agilent.AriaMx.Module.Qualification
                 var dialogResult = ShowMessageBox(
                     string.Format(LocalizationManager.GetLocalizedString("QualificationQuestionOverwrite"), ReportFileName),
                     LocalizationManager.GetLocalizedString("Error"),
-                    MessageBoxCustomButton.OkCancel,
+                    MessageBoxCustomButton.OKCancel,
                     MessageBoxCustomIcon.Error);
 
                 // A missing message box function returns null, which counts as cancel.
@@ -1679,7 +1681,7 @@ namespace Agilent.AriaMx.Module.Qualification
             var dialogResult = ShowMessageBox(
                 LocalizationManager.GetLocalizedString("QualificationQuestionStopTest"),
                 LocalizationManager.GetLocalizedString("QualificationQuestionStopTestTitle"),
-                MessageBoxCustomButton.OkCancel,
+                MessageBoxCustomButton.OKCancel,
                 MessageBoxCustomIcon.Question);
 
             if (dialogResult == MessageBoxCustomResult.OK)
@@ -1695,7 +1697,7 @@ namespace Agilent.AriaMx.Module.Qualification
                     ShowMessageBox(
                         LocalizationManager.GetLocalizedString("QualificationMessageUnableToStop"),
                         LocalizationManager.GetLocalizedString("QualificationMessageUnableToStopTitle"),
-                        MessageBoxCustomButton.Ok,
+                        MessageBoxCustomButton.OK,
                         MessageBoxCustomIcon.Information);
                 }
             }
@@ -1927,7 +1929,7 @@ namespace Agilent.AriaMx.Module.Qualification
 
             if (showLogin)
             {
-                LoginViewModel loginViewModel = new LoginViewModel();
+                LoginViewModel loginViewModel = ServiceLocator.Current.GetInstance<LoginViewModel>();
                 return ShowLoginFunc(loginViewModel);
             }
             else
@@ -2290,7 +2292,7 @@ namespace Agilent.AriaMx.Module.Qualification
                         dialogResult = ShowMessageBox(
                             LocalizationManager.GetLocalizedString("QualificationErrorReportCannotBeSaved"),
                             LocalizationManager.GetLocalizedString("QualificationErrorSavingReportError"),
-                            MessageBoxCustomButton.OkCancel,
+                            MessageBoxCustomButton.OKCancel,
                             MessageBoxCustomIcon.Error);
                     }), null);
 

@@ -331,7 +331,7 @@ namespace Agilent.AriaMx.Module.Qualification
             }
 
             // load the model 
-            var screenSetModel = m_storageManager.Load(filename, StorageOption.NonContentReadOnly, false, false) as MultiPlateRunScreenSetModel;
+            var screenSetModel = m_storageManager.Load(filename, StorageOption.Experiment, false, false) as MultiPlateRunScreenSetModel;
 
             // create the analysis model
             screenSetModel.AnalysisModel.PlateAnalysis = PlateAnalysisGenerator.GetPlateAnalysis(screenSetModel[0].CurrentProtocolType, screenSetModel);
@@ -353,15 +353,15 @@ namespace Agilent.AriaMx.Module.Qualification
                 screenSetModel[0].CurrentPlateRunState = PlateRunState.NewAnalyzed;
 
                 var analysisResults = screenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults;
-                if (analysisResults.ContainsKey(Model.Analysis.AnalysisResultType.WELL))
+                if (analysisResults.ContainsKey(Model.Analysis.AnalysisResultType.WellAnalysisResult))
                 {
-                    var wellAnalysisResult = analysisResults[Model.Analysis.AnalysisResultType.WELL] as Model.Analysis.Results.WellAnalysisResult;
+                    var wellAnalysisResult = analysisResults[Model.Analysis.AnalysisResultType.WellAnalysisResult] as Model.Analysis.Results.WellAnalysisResult;
                     if (wellAnalysisResult != null) wellAnalysisResult.ComputeAnalysisResult(false, true);
                 }
 
-                if (analysisResults.ContainsKey(Model.Analysis.AnalysisResultType.ALLELE))
+                if (analysisResults.ContainsKey(Model.Analysis.AnalysisResultType.ScatterPlotAnalysisResult))
                 {
-                    var alleleDiscriminationAnalysisResult = analysisResults[Model.Analysis.AnalysisResultType.ALLELE] as Model.Analysis.Results.ScatterPlotAnalysisResult;
+                    var alleleDiscriminationAnalysisResult = analysisResults[Model.Analysis.AnalysisResultType.ScatterPlotAnalysisResult] as Model.Analysis.Results.ScatterPlotAnalysisResult;
 
                     var isAlleleDiscriminationFluorescenceProbe = screenSetModel[0].CurrentProtocolInfo.IsAlleleDiscriminationFluorescenceProbe;
 
@@ -407,10 +407,10 @@ namespace Agilent.AriaMx.Module.Qualification
                     }
                 }
 
-                if (analysisResults.ContainsKey(Model.Analysis.AnalysisResultType.MELT))
+                if (analysisResults.ContainsKey(Model.Analysis.AnalysisResultType.MeltCurveAnalysisResult))
                 {
                     var meltCurveAnalysisSettings = new Model.Analysis.Results.Model.MeltCurveAnalysisSettingData(screenSetModel.AnalysisModel.ScreenSettings);
-                    var meltCurveResult = (Model.Analysis.Results.MeltCurveAnalysisResult)analysisResults[Model.Analysis.AnalysisResultType.MELT];
+                    var meltCurveResult = (Model.Analysis.Results.MeltCurveAnalysisResult)analysisResults[Model.Analysis.AnalysisResultType.MeltCurveAnalysisResult];
 
                     meltCurveResult.MinTemperatureRange = meltCurveAnalysisSettings.MinTempRangeValue;
                     meltCurveResult.MaxTemperatureRange = meltCurveAnalysisSettings.MaxTempRangeValue;

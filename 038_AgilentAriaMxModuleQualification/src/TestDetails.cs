@@ -222,7 +222,7 @@ namespace Agilent.AriaMx.Module.Qualification
                 StatusIconColor = Colors.Red;
                 StatusString = LocalizationManager.QualificationUITestStatusAborted;
             }
-            else if (m_status == TestStatus.CompletedWithSuccess)
+            else if (m_status == TestStatus.CompletedPassed)
             {
                 StatusIconColor = Colors.Green;
                 StatusString = LocalizationManager.QualificationUITestStatusCompletedAndPassed;

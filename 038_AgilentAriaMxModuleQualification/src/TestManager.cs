@@ -12,7 +12,6 @@ using Telerik.Reporting;
 
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Module.Communication;
-using Agilent.AriaMx.ExperimentServices;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Util;
 using Agilent.AriaMx.CommonControls;

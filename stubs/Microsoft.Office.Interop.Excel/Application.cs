@@ -130,6 +130,7 @@ namespace Microsoft.Office.Interop.Excel
     public enum XlFileFormat
     {
         xlWorkbookNormal = -4143,
+        xlCSV = 6,
     }
 
     /// <summary>

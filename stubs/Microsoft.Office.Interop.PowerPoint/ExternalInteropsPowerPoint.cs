@@ -129,6 +129,11 @@ namespace Microsoft.Office.Interop.PowerPoint
         Columns Columns { [DispId(2003)] [return: MarshalAs(UnmanagedType.Interface)] get; }
         
         Rows Rows { [DispId(2004)] [return: MarshalAs(UnmanagedType.Interface)] get; }
+
+        /// <summary>
+        /// Row and Column are 1-based.
+        /// </summary>
+        Cell Cell(int Row, int Column);
     }
 
     [ComImport, Guid("91493479-5A91-11CF-8700-00AA0060263B"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]

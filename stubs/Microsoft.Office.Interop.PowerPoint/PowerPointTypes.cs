@@ -1,5 +1,5 @@
 // A stand-in for the PowerPoint interop assembly, written for this project: the types that the copy
-// beside this file names but lacks. No code of the project calls their members yet, so they have none.
+// beside this file names but lacks, with the members that the slide code of part 029 calls (named, no DispId).
 // Their interface Id is that of IDispatch, which every PowerPoint object answers.
 using System.Runtime.InteropServices;
 
@@ -54,6 +54,10 @@ namespace Microsoft.Office.Interop.PowerPoint
     [ComImport, Guid("00020400-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface Slide
     {
+        /// <summary>
+        /// The shapes on the slide.
+        /// </summary>
+        Shapes Shapes { get; }
     }
 
     /// <summary>
@@ -62,6 +66,27 @@ namespace Microsoft.Office.Interop.PowerPoint
     [ComImport, Guid("00020400-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface Presentation
     {
+        /// <summary>
+        /// The slides of the presentation.
+        /// </summary>
+        Slides Slides { get; }
+
+        /// <summary>
+        /// The slide size.
+        /// </summary>
+        PageSetup PageSetup { get; }
+    }
+
+    /// <summary>
+    /// A cell of a table.
+    /// </summary>
+    [ComImport, Guid("00020400-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    public interface Cell
+    {
+        /// <summary>
+        /// The shape that holds the text of the cell.
+        /// </summary>
+        Shape Shape { get; }
     }
 
     /// <summary>
@@ -89,5 +114,6 @@ namespace Microsoft.Office.Core
     /// </summary>
     public enum MsoTextOrientation
     {
+        msoTextOrientationHorizontal = 1,
     }
 }

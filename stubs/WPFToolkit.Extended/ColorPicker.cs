@@ -34,6 +34,11 @@ namespace Microsoft.Windows.Controls
         }
 
         /// <summary>
+        /// Gets or sets whether the drop-down is open; the stand-in has none, so it stays as set.
+        /// </summary>
+        public bool IsOpen { get; set; }
+
+        /// <summary>
         /// Raised when the selected colour changes.
         /// </summary>
         public event RoutedPropertyChangedEventHandler<Color> SelectedColorChanged

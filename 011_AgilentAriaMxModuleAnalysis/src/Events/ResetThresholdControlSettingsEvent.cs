@@ -1,4 +1,3 @@
-using Agilent.AriaMx.ModelNew.Plot;
 using Microsoft.Practices.Prism.Events;
 using System.Collections.Generic;
 

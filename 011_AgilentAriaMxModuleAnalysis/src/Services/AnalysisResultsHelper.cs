@@ -146,9 +146,9 @@ namespace Agilent.AriaMx.Module.Analysis.Services
             bool isShowStartRow = false;
 
             // add target info table
-            if (m_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.TargetInfoTable))
+            if (m_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult))
             {
-                analysisTerm = GetCurrentTermSetting(displayMode, Plots.StandardCurvePlot);
+                analysisTerm = GetCurrentTermSetting(displayMode, Plots.StandardCurve);
                 var tragetInfoRowItems = UpdateElements(analysisTerm);
                 if (tragetInfoRowItems.Count > 0)
                 {
@@ -273,7 +273,7 @@ namespace Agilent.AriaMx.Module.Analysis.Services
             }
 
             RelativeQuantityAnalysisSettingData relativeQuantityAnalysisSettingData = null;
-            if (displayMode == ResultDataDisplayMode.TextReport && plotType == Plots.RelativeQuantitationPlot)
+            if (displayMode == ResultDataDisplayMode.TextReport && plotType == Plots.RelativeQuantity)
             {
                 relativeQuantityAnalysisSettingData = new RelativeQuantityAnalysisSettingData(m_model.AnalysisModel.ScreenSettings);
             }
@@ -282,7 +282,7 @@ namespace Agilent.AriaMx.Module.Analysis.Services
 
             for (int i = 0; i < columns.Length; i++)
             {
-                if (displayMode == ResultDataDisplayMode.TextReport && plotType == Plots.RelativeQuantitationPlot && relativeQuantityAnalysisSettingData != null)
+                if (displayMode == ResultDataDisplayMode.TextReport && plotType == Plots.RelativeQuantity && relativeQuantityAnalysisSettingData != null)
                 {
                     if (columns[i].PropertyField == "FoldChangeToCalibrator")
                     {
@@ -394,7 +394,7 @@ namespace Agilent.AriaMx.Module.Analysis.Services
                         var dyeName = GetDyenameforTarget(m_model[i], target);
                         var trgtInfoRowItm = new TargetInfoRowItem();
                         trgtInfoRowItm.UpdateAll(m_model, target, dyeName, analysisTerm, i,
-                            AnalysisMode.Automatic);
+                            AnalysisMode.Experiment);
                         if (trgtInfoRowItm.Efficiency != "Reference")
                         {
                             modelList.Add(trgtInfoRowItm);
@@ -408,15 +408,15 @@ namespace Agilent.AriaMx.Module.Analysis.Services
 
         public AnalysisTerm GetCurrentTermSetting(ResultDataDisplayMode displayMode, Plots plotType)
         {
-            // CycleTermA is the default for a null model and for the 3D amplification plot.
-            AnalysisTerm analysisTerm = AnalysisTerm.CycleTermA;
+            // R is the default for a null model and for the 3D amplification plot.
+            AnalysisTerm analysisTerm = AnalysisTerm.R;
 
             if (m_model != null)
             {
                 if (displayMode == ResultDataDisplayMode.TextReport)
                 {
                     ProtocolType currentProtocolType = m_model[m_plateIndex].CurrentProtocolType;
-                    if (currentProtocolType == ProtocolType.AllelicDiscrimination)
+                    if (currentProtocolType == ProtocolType.AlleleDiscrimination)
                     {
                         analysisTerm = m_model.AnalysisModel.TermSettings.AllelePlateReadTerm;
                     }
@@ -427,27 +427,27 @@ namespace Agilent.AriaMx.Module.Analysis.Services
                 }
                 else
                 {
-                    if (plotType == Plots.Amplification3D)
+                    if (plotType == Plots.None)
                     {
                         return analysisTerm;
                     }
 
                     switch (plotType)
                     {
-                        case Plots.FluorescencePlots:
+                        case Plots.AmpPlots:
                             analysisTerm = m_model.AnalysisModel.TermSettings.FluorescenceTerm;
                             break;
-                        case Plots.DerivativePlot:
-                        case Plots.MeltCurvePlot:
+                        case Plots.Melt_DerivativeCurve:
+                        case Plots.Melt_DifferencePlots:
                             analysisTerm = m_model.AnalysisModel.TermSettings.DissociationTerm;
                             break;
-                        case Plots.StandardCurvePlot:
+                        case Plots.StandardCurve:
                             analysisTerm = m_model.AnalysisModel.TermSettings.ThresholdTerm;
                             break;
-                        case Plots.RelativeQuantitationPlot:
+                        case Plots.RelativeQuantity:
                             analysisTerm = m_model.AnalysisModel.TermSettings.ThresholdTerm;
                             break;
-                        case Plots.AmplificationPlot:
+                        case Plots.Amplification_Baseline_Corrected:
                             analysisTerm = m_model.AnalysisModel.TermSettings.ThresholdTerm;
                             break;
                     }
@@ -522,7 +522,7 @@ namespace Agilent.AriaMx.Module.Analysis.Services
             m_model = model;
             m_plateIndex = plateIndex;
             // This overload always builds the fluorescence plot analysis result view.
-            return GetResultTableData(allColumns, ResultDataDisplayMode.AnaysisResult, Plots.FluorescencePlots, m_plateIndex);
+            return GetResultTableData(allColumns, ResultDataDisplayMode.AnaysisResult, Plots.AmpPlots, m_plateIndex);
         }
 
         public object[,] GetResultTableData(bool allColumns, ResultDataDisplayMode displayMode, Plots currentActivePlots,
@@ -531,7 +531,7 @@ namespace Agilent.AriaMx.Module.Analysis.Services
             m_targetInfoColumnOrder = targetInfoColumnOrder;
             // The display mode and plot arguments are ignored here, and the fluorescence analysis
             // result view is always used.
-            return GetResultTableData(allColumns, ResultDataDisplayMode.AnaysisResult, Plots.FluorescencePlots, plateIndex, itemsToExport);
+            return GetResultTableData(allColumns, ResultDataDisplayMode.AnaysisResult, Plots.AmpPlots, plateIndex, itemsToExport);
         }
 
         private StandardCurveTableColumn[] ConvertToStandardEnum()

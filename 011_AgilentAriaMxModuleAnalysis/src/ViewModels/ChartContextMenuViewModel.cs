@@ -281,7 +281,7 @@ namespace Agilent.AriaMx.Module.Analysis.ViewModels
             if (singlePlateRunScreenSetModel != null)
             {
                 // Labels are shown only for high resolution melt protocols.
-                if (singlePlateRunScreenSetModel.CurrentProtocolType != ProtocolType.HighResolutionMelt)
+                if (singlePlateRunScreenSetModel.CurrentProtocolType != ProtocolType.HRM)
                 {
                     this.ShowHRMManualCall = false;
                     return;

@@ -178,22 +178,22 @@ namespace Agilent.AriaMx.Module.Analysis.Views
             ViewModel.SetPlotsSettingVisibility(plot);
             switch (plot)
             {
-                case ModelNewPlots.Amplification:
+                case ModelNewPlots.AmpPlots:
                     plotsConfigurationContentControl.Content = m_ampPlotSettings;
                     break;
                 case ModelNewPlots.StandardCurve:
                     plotsConfigurationContentControl.Content = m_standardCurveSettings;
                     break;
-                case ModelNewPlots.RawCurve:
+                case ModelNewPlots.Melt_DerivativeCurve:
                     plotsConfigurationContentControl.Content = m_rawDerivativeCurveSettings;
                     break;
-                case ModelNewPlots.Difference:
+                case ModelNewPlots.Melt_DifferencePlots:
                     plotsConfigurationContentControl.Content = m_differentPlotSettings;
                     break;
                 case ModelNewPlots.RelativeQuantity:
                     plotsConfigurationContentControl.Content = m_relativeQuantityPlotsSettings;
                     break;
-                case ModelNewPlots.DendrogramOrScatter:
+                case ModelNewPlots.AlleleDetermination:
                     plotsConfigurationContentControl.Content = m_alleleDeterminationSettings;
                     break;
                 default:
@@ -216,23 +216,23 @@ namespace Agilent.AriaMx.Module.Analysis.Views
 
             switch (protocolType)
             {
-                case Agilent.AriaMx.Configuration.ProtocolType.OrganismQuantification:
+                case Agilent.AriaMx.Configuration.ProtocolType.QPCRFluorescentProbe:
                 case Agilent.AriaMx.Configuration.ProtocolType.AbsoluteQuantification:
                     bStandardCurve = true;
                     break;
 
-                case Agilent.AriaMx.Configuration.ProtocolType.RelativeQuantification:
+                case Agilent.AriaMx.Configuration.ProtocolType.ComparativeQuantitation:
                     bStandardCurve = false;
                     bQuantification = true;
                     break;
 
-                case Agilent.AriaMx.Configuration.ProtocolType.DecayQuantification:
+                case Agilent.AriaMx.Configuration.ProtocolType.AlleleDiscrimination:
                     bEndpointGenotyping = true;
                     break;
 
                 // The melt curve is offered only when plate 0's thermal profile contains an HRM
                 // segment.
-                case Agilent.AriaMx.Configuration.ProtocolType.MeltCurveAnalysis:
+                case Agilent.AriaMx.Configuration.ProtocolType.HRM:
                     bStandardCurve = false;
                     if (ViewModel.MultiPlateRunScreenSetModel != null &&
                         ViewModel.MultiPlateRunScreenSetModel[0].ThermalProfileSetupScreenModel.HasHRMSegmentInThermalProfile())
@@ -245,19 +245,19 @@ namespace Agilent.AriaMx.Module.Analysis.Views
                     }
                     break;
 
-                case Agilent.AriaMx.Configuration.ProtocolType.QuickTaqmanPcr:
+                case Agilent.AriaMx.Configuration.ProtocolType.AlleleDiscriminationFluorescenceProbe:
                     bStandardCurve = false;
                     bRawCurve = false;
                     bEndpointGenotyping = true;
                     break;
 
-                case Agilent.AriaMx.Configuration.ProtocolType.QuickSybrGreenPcr:
+                case Agilent.AriaMx.Configuration.ProtocolType.QuantitativePCR_Quick:
                     bStandardCurve = true;
                     bRawCurve = false;
                     bEndpoint = true;
                     break;
 
-                case Agilent.AriaMx.Configuration.ProtocolType.ThermalGradientOptimization:
+                case Agilent.AriaMx.Configuration.ProtocolType.HRMCalibrationPlate:
                     bAmplification = false;
                     bStandardCurve = false;
                     break;
@@ -267,7 +267,7 @@ namespace Agilent.AriaMx.Module.Analysis.Views
             // melt curve can be enabled even when the current protocol's switch case left
             // bMeltCurve false. It indexes plate 0 with no null check on the run model, so it
             // relies on the guard in OnImportsSatisfied.
-            if (ViewModel.MultiPlateRunScreenSetModel[0].OriginalProtocolType == Agilent.AriaMx.Configuration.ProtocolType.QuickSybrGreenMeltCurvePcr &&
+            if (ViewModel.MultiPlateRunScreenSetModel[0].OriginalProtocolType == Agilent.AriaMx.Configuration.ProtocolType.AlleleDiscriminationGenotyping &&
                 ViewModel.MultiPlateRunScreenSetModel[0].ThermalProfileSetupScreenModel.HasHRMSegmentInThermalProfile())
             {
                 bMeltCurve = true;
@@ -285,14 +285,14 @@ namespace Agilent.AriaMx.Module.Analysis.Views
                 // Each result flag is true only when the protocol allows that plot and the
                 // analysis holds a result of the matching type. When the analysis model is absent,
                 // every flag stays false and no content is set.
-                bAmplificationResult = bAmplification ? analysisResults.ContainsKey(Agilent.AriaMx.Model.Analysis.AnalysisResultType.QuantificationAnalysisResult) : false;
-                bMeltCurveResult = bMeltCurve ? analysisResults.ContainsKey(Agilent.AriaMx.Model.Analysis.AnalysisResultType.MeltCurveResult) : false;
-                bStandardCurveResult = bStandardCurve ? analysisResults.ContainsKey(Agilent.AriaMx.Model.Analysis.AnalysisResultType.StandardCurveResult) : false;
+                bAmplificationResult = bAmplification ? analysisResults.ContainsKey(Agilent.AriaMx.Model.Analysis.AnalysisResultType.WellAnalysisResult) : false;
+                bMeltCurveResult = bMeltCurve ? analysisResults.ContainsKey(Agilent.AriaMx.Model.Analysis.AnalysisResultType.MeltCurveAnalysisResult) : false;
+                bStandardCurveResult = bStandardCurve ? analysisResults.ContainsKey(Agilent.AriaMx.Model.Analysis.AnalysisResultType.StandardCurveAnalysisResult) : false;
                 // The raw curve depends on MeltCurveResult, the same key that the melt/difference
                 // plot checks, so a single melt result can enable both plots.
-                bRawCurveResult = bRawCurve ? analysisResults.ContainsKey(Agilent.AriaMx.Model.Analysis.AnalysisResultType.MeltCurveResult) : false;
-                bQuantificationResult = bQuantification ? analysisResults.ContainsKey(Agilent.AriaMx.Model.Analysis.AnalysisResultType.QuantificationAnalysisResult) : false;
-                bEndpointGenotypingResult = bEndpointGenotyping ? analysisResults.ContainsKey(Agilent.AriaMx.Model.Analysis.AnalysisResultType.QuantificationAnalysisResult) : false;
+                bRawCurveResult = bRawCurve ? analysisResults.ContainsKey(Agilent.AriaMx.Model.Analysis.AnalysisResultType.MeltCurveAnalysisResult) : false;
+                bQuantificationResult = bQuantification ? analysisResults.ContainsKey(Agilent.AriaMx.Model.Analysis.AnalysisResultType.WellAnalysisResult) : false;
+                bEndpointGenotypingResult = bEndpointGenotyping ? analysisResults.ContainsKey(Agilent.AriaMx.Model.Analysis.AnalysisResultType.WellAnalysisResult) : false;
             }
 
             if (ViewModel.MultiPlateRunScreenSetModel[0] != null)
@@ -300,12 +300,12 @@ namespace Agilent.AriaMx.Module.Analysis.Views
                 // For melt-curve and decay protocols, an endpoint genotyping result takes priority
                 // over the chain below and opens the Amplification settings rather than
                 // DendrogramOrScatter.
-                if ((ViewModel.MultiPlateRunScreenSetModel[0].CurrentProtocolType == Agilent.AriaMx.Configuration.ProtocolType.MeltCurveAnalysis ||
-                     ViewModel.MultiPlateRunScreenSetModel[0].CurrentProtocolType == Agilent.AriaMx.Configuration.ProtocolType.DecayQuantification))
+                if ((ViewModel.MultiPlateRunScreenSetModel[0].CurrentProtocolType == Agilent.AriaMx.Configuration.ProtocolType.HRM ||
+                     ViewModel.MultiPlateRunScreenSetModel[0].CurrentProtocolType == Agilent.AriaMx.Configuration.ProtocolType.AlleleDiscrimination))
                 {
                     if (bEndpointGenotypingResult)
                     {
-                        SetPlotSettingsContent(ModelNewPlots.Amplification);
+                        SetPlotSettingsContent(ModelNewPlots.AmpPlots);
                         return;
                     }
                 }
@@ -320,11 +320,11 @@ namespace Agilent.AriaMx.Module.Analysis.Views
             }
             else if (bRawCurveResult)
             {
-                SetPlotSettingsContent(ModelNewPlots.RawCurve);
+                SetPlotSettingsContent(ModelNewPlots.Melt_DerivativeCurve);
             }
             else if (bMeltCurveResult)
             {
-                SetPlotSettingsContent(ModelNewPlots.Difference);
+                SetPlotSettingsContent(ModelNewPlots.Melt_DifferencePlots);
             }
             else if (bQuantificationResult)
             {
@@ -332,11 +332,11 @@ namespace Agilent.AriaMx.Module.Analysis.Views
             }
             else if (bAmplificationResult)
             {
-                SetPlotSettingsContent(ModelNewPlots.Amplification);
+                SetPlotSettingsContent(ModelNewPlots.AmpPlots);
             }
             else if (bEndpointGenotypingResult)
             {
-                SetPlotSettingsContent(ModelNewPlots.DendrogramOrScatter);
+                SetPlotSettingsContent(ModelNewPlots.AlleleDetermination);
             }
         }
 

@@ -8,21 +8,16 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using C1.WPF.C1Chart;
-using Agilent.AriaMx.Module.Analysis.UtilityClass;
 using Agilent.AriaMx.Model.Analysis;
-using Agilent.iQPCR.UtilityClasses;
 using Microsoft.Practices.Prism.Events;
-using Agilent.AriaMx.Module.PlateSetup.Views;
 using Agilent.AriaMx.Module.PlateSetup;
-using Agilent.AriaMx.Model.View;
-using Agilent.AriaMx.Module.Analysis.Helper;
 
 namespace Agilent.AriaMx.Module.Analysis.Views
 {
     /// <summary>
     /// Interaction logic for SetAnalysisCriteria.xaml
     /// </summary>
-    [ViewExport(RegionName = AnalysisConstants.AnalysisCriteriaRegion)]
+    [ViewExport(RegionName = RegionNames.ANALYSIS_CRITERIA_REGION)]
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public partial class SetAnalysisCriteria : UserControl
     {
@@ -38,7 +33,7 @@ namespace Agilent.AriaMx.Module.Analysis.Views
 
         //Main view model
         [Import]
-        public SetAnalysisCriteriaViewModel ViewModel { private get { return DataContext as SetAnalysisCriteriaViewModel; } }
+        public SetAnalysisCriteriaViewModel ViewModel { private get { return DataContext as SetAnalysisCriteriaViewModel; } set { DataContext = value; } }
 
         [Import]
         public IEventAggregator EventAggregator { get; set; }

@@ -28,7 +28,9 @@ namespace Agilent.AriaMx.ModelNew.Generic.ChartSetting
         TextReport = 8,
         DifferencePlot = 9,
         RawDataPlot = 10,
-        Amplification_Baseline_Corrected = 11
+        Amplification_Baseline_Corrected = 11,
+        Setting602 = 12,
+        Setting90 = 13
     }
 
     /// <summary>
@@ -84,7 +86,19 @@ namespace Agilent.AriaMx.ModelNew.Generic.ChartSetting
         DeltaRnVsPosition = 11,
         FCPropagation = 12,
         HRM = 13,
-        HRMMaxStackSingleWell = 14
+        HRMMaxStackSingleWell = 14,
+        Cycle = 15,
+        AmplificationPlot = 16,
+        SampleRawData = 17,
+        Well = 18,
+        WellAnalysis = 19,
+        AnalyteResutls = 20,
+        Curve = 21,
+        CycleThreshold = 22,
+        GenotypeDiscrimination = 23,
+        DecisionSummary = 24,
+        TabularResult = 25,
+        ThermalProfilePlot = 26
     }
 
     /// <summary>

@@ -252,8 +252,8 @@ namespace Agilent.AriaMx.Module.Reports.CustomControls
             // Zero means not yet laid out. Subtracting then would give negative sizes.
             if (sizeToArrange.Height != 0)
             {
-                // With MARGIN 10, this removes Math.Ceiling(5.0) = 5.
-                sizeToArrange.Height -= Math.Ceiling(MARGIN * 0.5);
+                // With MARGIN 10, this removes System.Math.Ceiling(5.0) = 5.
+                sizeToArrange.Height -= System.Math.Ceiling(MARGIN * 0.5);
             }
             if (sizeToArrange.Width != 0)
             {

@@ -498,7 +498,7 @@ namespace Agilent.AriaMx.Module.Reports.CustomControls
             {
                 // Trims half the margin, 10 / 2 = 5 rounded up, so a page does not quite fill the
                 // viewport.
-                availableSize.Height -= Math.Ceiling(MARGIN / 2.0);
+                availableSize.Height -= System.Math.Ceiling(MARGIN / 2.0);
             }
             switch (PanelMode)
             {
@@ -517,7 +517,7 @@ namespace Agilent.AriaMx.Module.Reports.CustomControls
                 case PanelMode.Four:
                     // Two columns either way; with a single page it drops to one column below.
                     m_wrapPanel.Columns = m_wrapPanel.Children.Count < 4 ? 2 : 2;
-                    m_wrapPanel.Rows = (int)Math.Ceiling((double)m_wrapPanel.Children.Count / 2.0);
+                    m_wrapPanel.Rows = (int)System.Math.Ceiling((double)m_wrapPanel.Children.Count / 2.0);
                     switch (m_wrapPanel.Children.Count)
                     {
                         case 1:
@@ -542,7 +542,7 @@ namespace Agilent.AriaMx.Module.Reports.CustomControls
                         if (i * i >= numberOfItems)
                         {
                             m_wrapPanel.Columns = i;
-                            m_wrapPanel.Rows = i - (int)Math.Abs(numberOfItems - i * i) / i;
+                            m_wrapPanel.Rows = i - (int)System.Math.Abs(numberOfItems - i * i) / i;
                             break;
                         }
                     }
@@ -578,10 +578,10 @@ namespace Agilent.AriaMx.Module.Reports.CustomControls
             double xRatio = containerSize.Width / contentSize.Width;
             double yRatio = containerSize.Height / contentSize.Height;
 
-            double ratio = Math.Min(xRatio, yRatio);
+            double ratio = System.Math.Min(xRatio, yRatio);
 
-            return new Size((int)Math.Round(contentSize.Width * ratio),
-                            (int)Math.Round(contentSize.Height * ratio));
+            return new Size((int)System.Math.Round(contentSize.Width * ratio),
+                            (int)System.Math.Round(contentSize.Height * ratio));
         }
         #endregion
     }
@@ -623,8 +623,8 @@ namespace Agilent.AriaMx.Module.Reports.CustomControls
                 {
                     child.Arrange(new Rect(x, y, finalSize.Width, finalSize.Height));
                     // Each page moves 3 right and 3 down; the angles run -3, 0, 3, 6 degrees.
-                    x += Math.Abs(ANGLE);
-                    y += Math.Abs(ANGLE);
+                    x += System.Math.Abs(ANGLE);
+                    y += System.Math.Abs(ANGLE);
                     // Rotations are clockwise, with a rotation center 
                     // in the center of each child
                     TransformGroup tg = new TransformGroup();
@@ -635,7 +635,7 @@ namespace Agilent.AriaMx.Module.Reports.CustomControls
                       finalSize.Height / 2.0));
                     child.RenderTransform = tg;
                 }
-                angle = angle + Math.Abs(ANGLE);
+                angle = angle + System.Math.Abs(ANGLE);
                 idx++;
             }
 

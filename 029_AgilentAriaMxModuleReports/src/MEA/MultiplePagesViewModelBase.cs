@@ -6,7 +6,6 @@ using System.Windows.Input;
 using Microsoft.Practices.Prism.Events;
 
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.Infrastructure.AnalysisServices;
 using Agilent.AriaMx.Infrastructure.ReportServices;
 using Agilent.AriaMx.Module.Reports.ViewModels;
 using Agilent.AriaMx.Module.Reports.CustomControls;

@@ -14,7 +14,6 @@ using Agilent.AriaMx.Module.Reports.Interfaces;
 using Agilent.AriaMx.Module.Reports.Events;
 using Agilent.AriaMx.Module.Reports.Enum;
 using Agilent.AriaMx.Infrastructure.ReportServices;
-using Agilent.AriaMx.Infrastructure.AnalysisServices;
 
 using Microsoft.Practices.ServiceLocation;
 using Microsoft.Practices.Prism.Events;
@@ -128,7 +127,7 @@ namespace Agilent.AriaMx.Module.Reports.MEA
             {
                 ImageData imageLegend = new ImageData()
                 {
-                    Image = ImageHelper.GenerateImage(ViewModel.LegendImage, ImageType.Standard),
+                    Image = ImageHelper.GenerateImage(ViewModel.LegendImage, ImageType.Bmp),
                     Tag = "LegendImage",
                     IsLegend = true
                 };
@@ -153,7 +152,7 @@ namespace Agilent.AriaMx.Module.Reports.MEA
             // whatever value is present.
             ImageData plotTextBlock = new ImageData()
             {
-                Image = ImageHelper.GenerateImage(ViewModel.PlotImage, ImageType.Standard),
+                Image = ImageHelper.GenerateImage(ViewModel.PlotImage, ImageType.Bmp),
                 Tag = "PlotImage"
             };
             result.ReportDataCollection.Add(plotTextBlock);

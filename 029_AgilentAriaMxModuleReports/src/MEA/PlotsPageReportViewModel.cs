@@ -4,7 +4,6 @@ using System.Windows.Media.Imaging;
 using Microsoft.Practices.Prism.Events;
 
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.Infrastructure.AnalysisServices;
 using Agilent.AriaMx.Infrastructure.ReportServices;
 using Agilent.AriaMx.Module.Reports.ViewModels;
 

@@ -26,7 +26,7 @@ namespace Agilent.AriaMx.Module.Reports.Models
         /// </summary>
         public ColumnConfigInfo()
         {
-            this.FieldType = ColumnFieldType.WellNumber;
+            this.FieldType = ColumnFieldType.Well;
             m_columnIndex = -1;
             m_isChecked = false;
         }

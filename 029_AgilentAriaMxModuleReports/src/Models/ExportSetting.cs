@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Xml.Serialization;
 using Agilent.AriaMx.Configuration;
-using Agilent.AriaMx.Module.Reports.Services;
 using Agilent.AriaMx.Module.Reports.Enum;
 using System.ComponentModel;
 using System;

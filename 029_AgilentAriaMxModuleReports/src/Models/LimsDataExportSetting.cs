@@ -24,7 +24,7 @@ namespace Agilent.AriaMx.Module.Reports.Models
         /// </summary>
         private ExportFileNameFieldType m_fileNameField1 = ExportFileNameFieldType.AriaMx;
         private ExportFileNameFieldType m_fileNameField2 = ExportFileNameFieldType.ProjectName;
-        private ExportFileNameFieldType m_fileNameField3 = ExportFileNameFieldType.PlateRunName;
+        private ExportFileNameFieldType m_fileNameField3 = ExportFileNameFieldType.None;
         private ExportFileNameFieldType m_fileNameField4 = ExportFileNameFieldType.RunCompletionDateTime;
         private string m_fileNameCustomizedField1 = String.Empty;
         private string m_fileNameCustomizedField2 = String.Empty;
@@ -121,7 +121,7 @@ namespace Agilent.AriaMx.Module.Reports.Models
                 char val = ',';
                 switch (this.DelimiterType)
                 {
-                    case DataFieldDelimiterType.SemiColon:
+                    case DataFieldDelimiterType.Semicolon:
                         val = ';';
                         break;
 

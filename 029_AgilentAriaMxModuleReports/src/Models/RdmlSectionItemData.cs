@@ -4,7 +4,6 @@ using Agilent.AriaMx.Module.Reports.Enum;
 using Agilent.AriaMx.Localization;
 using System.Xml.Serialization;
 using System.Windows;
-using Agilent.AriaMx.Module.Reports.Constants;
 
 namespace Agilent.AriaMx.Module.Reports.Models
 {

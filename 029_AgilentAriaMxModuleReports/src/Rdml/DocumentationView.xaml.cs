@@ -93,8 +93,7 @@ namespace Agilent.AriaMx.Module.Reports.Rdml
                 string.Format(LocalizationManager.DeleteDocumentationConfirmation, documentationId),
                 LocalizationManager.DeleteDocumentationTitle,
                 MessageBoxCustomButton.YesNo,
-                MessageBoxCustomIcon.Question,
-                WindowStartupLocation.CenterOwner);
+                MessageBoxCustomIcon.Question);
             return result == MessageBoxCustomResult.Yes;
         }
         #endregion

@@ -45,6 +45,14 @@ namespace Agilent.AriaMx.Module.Reports.Rdml
                 return this.DataContext as RdmlExportPreviewViewModel;
             }
 
+            set
+            {
+                this.DataContext = value;
+                if (value != null)
+                {
+                    value.GetFileNameFunc = this.GetFileName;
+                }
+            }
         }
         #endregion
 

@@ -2,7 +2,6 @@ using System.ComponentModel.Composition;
 using System.Windows.Controls;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Module.Reports.ViewModels;
-using Agilent.AriaMx.Module.Reports.Properties;
 
 namespace Agilent.AriaMx.Module.Reports.Rdml
 {

@@ -119,7 +119,7 @@ namespace Agilent.AriaMx.Module.Reports.Report
             }
             // This captures the live visual tree, unlike the other pages that render from view
             // model images, so visibility changes above must take effect first.
-            ImageData coverPageImageData = new ImageData { Image = ImageHelper.GenerateImage(this.reportingContent, ImageType.Bitmap), Tag = "CoverPageBackgroundImage" };
+            ImageData coverPageImageData = new ImageData { Image = ImageHelper.GenerateImage(this.reportingContent, ImageType.Bmp), Tag = "CoverPageBackgroundImage" };
             if(isCoverPageESEnabled)
             {
                 ViewModel.ResetESignature();

@@ -145,6 +145,17 @@ namespace Agilent.AriaMx.Module.Reports.Report
             m_isSorted = false;
         }
 
+        /// <summary>
+        /// Opens the column options of this page; the grid is built again when they are applied.
+        /// </summary>
+        private void OpenColumnOptionDialog()
+        {
+            if (ViewModel != null && ColumnOptionWindow.ShowColumnOptions(ColumnOptionViewModel, ViewModel.ColumnHeaderDataItems, PageType, ViewModel.SelectedExportOutputType))
+            {
+                GenerateGridView();
+            }
+        }
+
         private void GenerateGridView()
         {
             DataGrid dataGrid = this.ExperimentNotesDataGrid;

@@ -90,7 +90,7 @@ namespace Agilent.AriaMx.Module.Reports.Report
         {
             // The title and text both come from the view model, so it must be set before export or
             // this line throws.
-            TextData textData = new TextData { Title = this.ViewModel.Title, Tag = "ExperimentNotes", TextValue = this.ViewModel.ExperimentNotes, FontSize = 8f };
+            TextData textData = new TextData { Title = this.ViewModel.Title, Tag = "ExperimentNotes", TextValue = this.ViewModel.ExperimentNotes, FontSize = 8 };
            
             // Create report page data from custom control
             ReportPageData data = new ReportPageData();

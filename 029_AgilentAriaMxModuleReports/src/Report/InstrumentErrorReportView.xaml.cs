@@ -81,7 +81,7 @@ namespace Agilent.AriaMx.Module.Reports.Report
         {
             // The page always goes out as a single text block with a fixed 8-point font, matching
             // GetPageCount returning 1 regardless of how long the error text is.
-            TextData textData = new TextData { Title = LocalizationManager.InstrumentError, Tag = "InstrumentErrors", TextValue = ViewModel.InstrumentError, FontSize = 8f };
+            TextData textData = new TextData { Title = LocalizationManager.InstrumentError, Tag = "InstrumentErrors", TextValue = ViewModel.InstrumentError, FontSize = 8 };
 
             // Create report page data from custom control
             ReportPageData data = new ReportPageData();

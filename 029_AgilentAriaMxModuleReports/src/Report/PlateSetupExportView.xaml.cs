@@ -160,6 +160,17 @@ namespace Agilent.AriaMx.Module.Reports.Report
         }
 
         /// <summary>
+        /// Opens the column options of this page; the grid is built again when they are applied.
+        /// </summary>
+        private void OpenColumnOptionDialog()
+        {
+            if (ViewModel != null && ColumnOptionWindow.ShowColumnOptions(ColumnOptionViewModel, ViewModel.ColumnHeaderDataItems, PageType, ViewModel.SelectedExportOutputType))
+            {
+                GenerateGridView();
+            }
+        }
+
+        /// <summary>
         /// Generate Grid View.
         /// </summary>
         private void GenerateGridView()

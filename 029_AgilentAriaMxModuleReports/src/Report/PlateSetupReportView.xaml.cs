@@ -139,12 +139,12 @@ namespace Agilent.AriaMx.Module.Reports.Report
             // in the collection.
             if (ViewModel != null && ViewModel.LegendImage != null)
             {
-                ImageData imageData = new ImageData { Image = ImageHelper.GenerateImage(ViewModel.LegendImage, ImageType.Bitmap), Tag = "LegendImage", IsLegend = true };
+                ImageData imageData = new ImageData { Image = ImageHelper.GenerateImage(ViewModel.LegendImage, ImageType.Bmp), Tag = "LegendImage", IsLegend = true };
                 data.ReportDataCollection.Add(imageData);
             }
 
             // Unlike the legend, the plot image has no null check and the view model must be set.
-            ImageData plotImageData = new ImageData { Image = ImageHelper.GenerateImage(this.ViewModel.PlotImage, ImageType.Bitmap), Tag = "PlotImage" };
+            ImageData plotImageData = new ImageData { Image = ImageHelper.GenerateImage(this.ViewModel.PlotImage, ImageType.Bmp), Tag = "PlotImage" };
             data.ReportDataCollection.Add(plotImageData);
 
             m_eventAggregator.GetEvent<ReturnReportImageEvent>().Publish(

@@ -85,7 +85,7 @@ namespace Agilent.AriaMx.Module.Reports.Report
 
             // The plot is rendered from the view model's PlotImage, not from the on-screen Image
             // control, so export does not depend on this view being laid out.
-            ImageData imageData = new ImageData {Image = ImageHelper.GenerateImage(this.ViewModel.PlotImage, ImageType.Bitmap), Tag = "PlotImage"};
+            ImageData imageData = new ImageData {Image = ImageHelper.GenerateImage(this.ViewModel.PlotImage, ImageType.Bmp), Tag = "PlotImage"};
 
             data.ReportDataCollection.Add(imageData);
 

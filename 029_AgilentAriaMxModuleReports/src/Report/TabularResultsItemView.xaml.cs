@@ -9,7 +9,6 @@ using Agilent.AriaMx.Module.Reports.Enum;
 using Agilent.AriaMx.Module.Reports.ViewModels;
 using Agilent.AriaMx.Infrastructure.ReportServices;
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.Analysis;
 using Agilent.AriaMx.Module.Reports.Events;
 using Agilent.AriaMx.Module.Reports.CustomControls;
 using Agilent.AriaMx.Module.Reports.Interfaces;

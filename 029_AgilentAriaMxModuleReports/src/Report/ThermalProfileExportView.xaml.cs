@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using Agilent.AriaMx.Infrastructure;
 using System.Windows.Data;
 using Agilent.AriaMx.Module.Reports.Enum;
-using Agilent.AriaMx.Infrastructure.StorageServices;
 
 namespace Agilent.AriaMx.Module.Reports.Report
 {
@@ -132,6 +131,17 @@ namespace Agilent.AriaMx.Module.Reports.Report
 
             ViewModel.ThermalProfileDataCollection = new ObservableCollection<ThermalProfileExportData>(ThermalProfileDataGrid.Items.Cast<ThermalProfileExportData>().ToList());
             m_isSorted = false;
+        }
+
+        /// <summary>
+        /// Opens the column options of this page; the grid is built again when they are applied.
+        /// </summary>
+        private void OpenColumnOptionDialog()
+        {
+            if (ViewModel != null && ColumnOptionWindow.ShowColumnOptions(ColumnOptionViewModel, ViewModel.ColumnHeaderDataItems, PageType, ViewModel.SelectedExportOutputType))
+            {
+                GenerateGridView();
+            }
         }
 
         private void GenerateGridView()

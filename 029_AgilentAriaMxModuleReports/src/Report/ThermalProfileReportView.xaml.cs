@@ -70,7 +70,7 @@ namespace Agilent.AriaMx.Module.Reports.Report
             };
             ImageData imageData = new ImageData
             {
-                Image = ImageHelper.GenerateImage(ViewModel.PlotImage, ImageType.ThermalProfile),
+                Image = ImageHelper.GenerateImage(ViewModel.PlotImage, ImageType.Bmp),
                 Tag = "PlotImage"
             };
 

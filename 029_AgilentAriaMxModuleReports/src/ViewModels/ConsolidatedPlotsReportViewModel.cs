@@ -10,7 +10,6 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
     using Agilent.AriaMx.Infrastructure;
     using Agilent.AriaMx.Infrastructure.ReportServices;
     using Agilent.AriaMx.Module.Reports.Events;
-    using Agilent.AriaMx.Infrastructure.StorageServices;
     using Agilent.AriaMx.Storage;
 
     /// <summary>

@@ -4,7 +4,6 @@ using System.Windows.Input;
 using System.ComponentModel.Composition;
 using Agilent.AriaMx.Infrastructure;
 using Microsoft.Practices.Prism.Events;
-using Agilent.AriaMx.Configurations;
 using Agilent.AriaMx.Module.Reports.Models;
 
 namespace Agilent.AriaMx.Module.Reports.ViewModels

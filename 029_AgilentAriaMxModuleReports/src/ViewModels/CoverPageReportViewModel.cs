@@ -503,14 +503,14 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
             m_originalExperimentName = m_experimentService.SelectedExperimentName;
             // time stamp added to the experiment name in Cover Page
             if (ApplicationConfigurations.InComplianceMode
-                && m_experimentService.SelectedExperimentInfo != null)
+                && ((IExtendedExperimentService)m_experimentService).SelectedExperimentInfo != null)
             {
-                var date = m_experimentService.SelectedExperimentInfo.Date;
+                var date = ((IExtendedExperimentService)m_experimentService).SelectedExperimentInfo.Date;
                 // DateTime.MinValue marks an unset date, so no timestamp is appended in that case.
                 if (!date.Equals(DateTime.MinValue))
                 {
                     m_originalExperimentName = m_originalExperimentName + " " +
-                        m_experimentService.SelectedExperimentInfo.Date.ToString("dd MMM yyyy  HH:mm:ss", LocalizationManager.EnUSCulture);
+                        ((IExtendedExperimentService)m_experimentService).SelectedExperimentInfo.Date.ToString("dd MMM yyyy  HH:mm:ss", LocalizationManager.EnUSCulture);
                 }
             }
 
@@ -557,7 +557,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
             if (ApplicationConfigurations.InComplianceMode)
             {
                 // In compliance mode.
-                var complianceExperimentInfo = m_experimentContainer.GetComplianceExperiment(Key)
+                var complianceExperimentInfo = ((IExtendedExperimentContainer)m_experimentContainer).GetComplianceExperiment(Key)
                     as Agilent.AriaMx.Infrastructure.ComplianceExperimentInfo;
                 if (complianceExperimentInfo != null)
                 {

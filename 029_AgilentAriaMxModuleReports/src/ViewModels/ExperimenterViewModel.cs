@@ -5,7 +5,6 @@ using System.Linq.Expressions;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Module.Reports.Enum;
-using Agilent.AriaMx.ExperimentServices.Infrastructure;
 using Agilent.AriaMx.Infrastructure.ReportServices;
 using Agilent.AriaMx.Module.Reports.Events;
 using Microsoft.Practices.Prism.Events;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.Infrastructure.ExperimentServices;
 using Agilent.AriaMx.Infrastructure.ReportServices;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Module.Reports.CustomControls;
@@ -13,11 +12,8 @@ using Agilent.AriaMx.Module.Reports.Events;
 using Agilent.AriaMx.Module.Reports.MEA;
 using Agilent.AriaMx.Module.Reports.Models;
 using Agilent.AriaMx.Module.Reports.Report;
-using Agilent.AriaMx.Module.Reports.Util;
 using Agilent.AriaMx.Util;
-using Agilent.AriaMx.Util.UndoRedoServices;
 using Microsoft.Practices.Prism.Events;
-using Agilent.AriaMx.Infrastructure.DTS;
 using Agilent.AriaMx.CommonControls;
 
 namespace Agilent.AriaMx.Module.Reports.ViewModels

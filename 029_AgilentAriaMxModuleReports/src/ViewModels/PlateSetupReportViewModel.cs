@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq.Expressions;
 using System.Windows.Media.Imaging;
-using Agilent.AriaMx.Analysis.RunData;
-using Agilent.AriaMx.Generic;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.ReportServices;
 using Agilent.AriaMx.Model.Analysis;
-using Agilent.AriaMx.PlateRunData.Data;
 using Agilent.AriaMx.Util;
 using Microsoft.Practices.Prism.Events;
 

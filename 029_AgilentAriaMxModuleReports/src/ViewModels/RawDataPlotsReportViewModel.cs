@@ -1,16 +1,11 @@
 using System;
 using Agilent.AriaMx.Infrastructure.ReportServices;
-using Agilent.AriaMx.Configurations;
 using Agilent.AriaMx.PlateSetup;
-using Agilent.AriaMx.ThermalProfileSetup;
 using Agilent.AriaMx.Module.Analysis;
 using Agilent.AriaMx.Infrastructure;
 using Microsoft.Practices.Prism.Events;
 using System.ComponentModel.Composition;
-using Agilent.AriaMx.PlateRun;
-using Agilent.AriaMx.PlateRunData;
 using System.Windows.Media.Imaging;
-using Agilent.AriaMx.Data;
 
 namespace Agilent.AriaMx.Module.Reports.ViewModels
 {

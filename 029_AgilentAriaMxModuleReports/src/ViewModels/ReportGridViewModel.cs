@@ -721,7 +721,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                 }
 
             }, ThreadOption.PublisherThread, true,
-                n => n.Key == Key && n.Value == MajorScreen.Reports);
+                n => n.Key == Key && n.Value == MajorScreen.GenerateReport);
 
             #endregion
 
@@ -768,7 +768,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                         reportPage.GetImageData(m_reportSaveType);
                     }
                 }, ThreadOption.PublisherThread, true,
-                    n => n.Key == Key && n.Value == MajorScreen.Reports);
+                    n => n.Key == Key && n.Value == MajorScreen.GenerateReport);
 
             #endregion
 

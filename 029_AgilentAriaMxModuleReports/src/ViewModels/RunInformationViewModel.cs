@@ -10,9 +10,6 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
     using Agilent.AriaMx.Localization;
     using Agilent.AriaMx.Module.Reports.Events;
     using Agilent.AriaMx.Storage;
-    using Agilent.AriaMx.Infrastructure.StorageServices;
-    using Agilent.AriaMx.PlateRunData;
-    using Agilent.AriaMx.PlateRunData.Models;
     using Agilent.AriaMx.Module.Reports.Models;
     using Agilent.AriaMx.Module.Communication;
 using System.Collections.Generic;

@@ -649,9 +649,9 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                 a_Sample.TemplateDNAQuality = new TemplateQualityType();
                 // Quantities default to the copies unit, so the unit selector never starts out
                 // empty.
-                a_Sample.TemplateDNAQuantity = new QuantityType { Unit = QuantityUnitType.copies };
+                a_Sample.TemplateDNAQuantity = new QuantityType { Unit = QuantityUnitType.Cop };
                 a_Sample.TemplateRNAQuality = new TemplateQualityType();
-                a_Sample.TemplateRNAQuantity = new QuantityType { Unit = QuantityUnitType.copies };
+                a_Sample.TemplateRNAQuantity = new QuantityType { Unit = QuantityUnitType.Cop };
             }
 
             // Callers ensure the list is non-empty before calling, so index 0 exists.

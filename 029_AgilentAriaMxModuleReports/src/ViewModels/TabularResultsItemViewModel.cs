@@ -19,7 +19,6 @@ using Agilent.AriaMx.Module.Reports.Report;
 using Agilent.AriaMx.Infrastructure.ReportServices;
 
 using Agilent.AriaMx.Module.Reports.Models;
-using DataUnit = Agilent.AriaMx.ModelNew.Configuration.ApplicationPreferencesModel.DataUnit;
 using ChartSetting = Agilent.AriaMx.ModelNew.Generic.ChartSetting;
 using Agilent.AriaMx.Localization;
 
@@ -1236,7 +1235,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                             // example, 12.345678 is measured as "12.346".
                             if (Double.TryParse(text.ToString(), out temp))
                             {
-                                text = Math.Round(temp, 3).ToString();
+                                text = System.Math.Round(temp, 3).ToString();
                             }
 
                             double colWidth = MeasureTextSize(text, view.FontFamily, view.FontStyle, view.FontWeight, view.FontStretch, view.FontSize).Width;

@@ -89,6 +89,23 @@ namespace Agilent.AriaMx.Infrastructure.ReportServices
         CompositePresentationEvent<KeyValuePair<string, DocumentationDetails>>
     {
     }
+
+    /// <summary>
+    /// Shows the progress bar of a results module (report, export) of the experiment (key) with a text.
+    /// </summary>
+    public class ShowProgressBarEvent : CompositePresentationEvent<KeyValuePair<string, ReprtingProgressData>>
+    {
+    }
+
+    /// <summary>
+    /// Which results module shows its progress bar, and the text shown.
+    /// </summary>
+    public class ReprtingProgressData
+    {
+        public ResultsModule ResultModule { get; set; }
+
+        public string Text { get; set; }
+    }
 }
 
 namespace Agilent.AriaMx.Module.Reports.Events

@@ -81,11 +81,11 @@ namespace Agilent.AriaMx.Module.Analysis.ViewModels.ChartView
             {
                 // Stays empty for any mode other than well or target analysis.
                 string targetId = string.Empty;
-                if (AnalysisMode == AnalysisMode.WellAnalysis)
+                if (AnalysisMode == AnalysisMode.Experiment)
                 {
                     targetId = this.PlateIndex.ToString();
                 }
-                else if (AnalysisMode == AnalysisMode.TargetAnalysis)
+                else if (AnalysisMode == AnalysisMode.Target)
                 {
                     targetId = this.TargetName;
                 }
@@ -693,11 +693,11 @@ namespace Agilent.AriaMx.Module.Analysis.ViewModels.ChartView
             // first plate. Any other segment type keeps the title set by the defaults.
             if (this.CurrentChartSetting.ChartKey.Equals(ChartSettingKey.RawDataPlot) && this.m_multiPlateRunScreenSetModel != null)
             {
-                if (this.m_multiPlateRunScreenSetModel[0].ThermalProfileSetupScreenModel.RawDataPlotsSetupModel.RawDataSegmentElementType == ModelNew.ThermalProfileSetup.SegmentElement.Amplification)
+                if (this.m_multiPlateRunScreenSetModel[0].ThermalProfileSetupScreenModel.RawDataPlotsSetupModel.RawDataSegmentElementType == ModelNew.ThermalProfileSetup.SegmentElement.Plateau)
                 {
                     this.CurrentChartSetting.GraphTitle = LocalizationManager.GetLocalizedString("AmplificationData");
                 }
-                else if (this.m_multiPlateRunScreenSetModel[0].ThermalProfileSetupScreenModel.RawDataPlotsSetupModel.RawDataSegmentElementType == ModelNew.ThermalProfileSetup.SegmentElement.Melt)
+                else if (this.m_multiPlateRunScreenSetModel[0].ThermalProfileSetupScreenModel.RawDataPlotsSetupModel.RawDataSegmentElementType == ModelNew.ThermalProfileSetup.SegmentElement.Ramp)
                 {
                     this.CurrentChartSetting.GraphTitle = LocalizationManager.GetLocalizedString("MeltData");
                 }
@@ -861,7 +861,7 @@ namespace Agilent.AriaMx.Module.Analysis.ViewModels.ChartView
             {
                 case ChartSettingKey.AmplificationPlot:
                     this.IsEnabledXLog = false;
-                    this.PlotType = Plots.AmplificationPlot;
+                    this.PlotType = Plots.AmpPlots;
                     // In multi-experiment view the title is a fixed localized name rather than the
                     // stored title.
                     this.m_graphTitle = this.ShowMEAOptions ? LocalizationManager.AmplificationPlots : this.CurrentChartSetting.GraphTitle;
@@ -870,30 +870,30 @@ namespace Agilent.AriaMx.Module.Analysis.ViewModels.ChartView
                     this.IsEnabledYLog = !CurrentChartSetting.IsAnalysisSettingLocked;
                     this.IsEnabledYLinear = !CurrentChartSetting.IsAnalysisSettingLocked;
                     break;
-                case ChartSettingKey.RelativeQuantitationPlot:
+                case ChartSettingKey.RelativeChart:
                     this.IsEnabledXLog = false;
                     this.IsEnabledYLog = false;
                     this.IsEnabledBothRadioButton = false;
                     this.IsEnabledXAxisRadioButton = false;
-                    this.PlotType = Plots.RelativeQuantitationPlot;
+                    this.PlotType = Plots.RelativeQuantity;
                     this.m_graphTitle = this.ShowMEAOptions ? LocalizationManager.GetLocalizedString("RelativeQuantity") : this.CurrentChartSetting.GraphTitle;
                     break;
-                case ChartSettingKey.StandardCurvePlot:
+                case ChartSettingKey.StandardCurve:
                     this.IsEnabledYLog = false;
                     this.PlotType = Plots.StandardCurve;
                     this.m_graphTitle = this.ShowMEAOptions ? LocalizationManager.StandardCurve : this.CurrentChartSetting.GraphTitle;
                     break;
-                case ChartSettingKey.MeltAnalysisPlot:
+                case ChartSettingKey.MeltCurve:
                     this.IsEnabledXLog = false;
-                    this.PlotType = Plots.MeltAnalysis;
+                    this.PlotType = Plots.Melt_DerivativeCurve;
                     this.m_graphTitle = this.ShowMEAOptions ? LocalizationManager.GetLocalizedString("MeltCurveRawDerivative") : this.CurrentChartSetting.GraphTitle;
                     break;
-                case ChartSettingKey.DifferentialPlot:
+                case ChartSettingKey.DifferencePlot:
                     this.IsEnabledXLog = false;
-                    this.PlotType = Plots.DifferentialPlot;
+                    this.PlotType = Plots.Melt_DifferencePlots;
                     this.m_graphTitle = this.ShowMEAOptions ? LocalizationManager.MeltCurveDifferentPlots : this.CurrentChartSetting.GraphTitle;
                     break;
-                case ChartSettingKey.AlleleDeterminationPlot:
+                case ChartSettingKey.DualScatterPlot:
                     this.IsEnabledXLog = false;
                     this.PlotType = Plots.AlleleDetermination;
                     this.m_graphTitle = this.ShowMEAOptions ? LocalizationManager.AlleleDetermination : this.CurrentChartSetting.GraphTitle;
@@ -903,12 +903,12 @@ namespace Agilent.AriaMx.Module.Analysis.ViewModels.ChartView
                     this.IsEnabledYLog = false;
                     this.IsEnabledGraphTitle = false;
                     this.IsRawDataPlot = true;
-                    this.PlotType = Plots.RawData;
+                    this.PlotType = Plots.RDP;
                     this.m_graphTitle = this.CurrentChartSetting.GraphTitle;
                     break;
-                case ChartSettingKey.MeltCurveAlleleX:
+                case ChartSettingKey.ZygosityChart:
                     this.IsEnabledXLog = false;
-                    this.PlotType = Plots.MeltCurveProPlot;
+                    this.PlotType = Plots.HRM;
                     this.m_graphTitle = this.CurrentChartSetting.GraphTitle;
                     break;
                 default:

@@ -8,20 +8,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Agilent.AriaMx.AnalysisService.EventArguments;
-using Agilent.AriaMx.Application;
-using Agilent.AriaMx.CommonControls.CustomControls;
-using Agilent.AriaMx.CommonControls.EventArguments;
 using Agilent.AriaMx.Configuration;
-using Agilent.AriaMx.Generic.ThermalProfile.Settings;
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.Infrastructure.Services;
 using Agilent.AriaMx.Localization;
-using Agilent.AriaMx.Math.Analysis;
 using Agilent.AriaMx.Model.Analysis;
 using Agilent.AriaMx.Model.Analysis.Results;
-using Agilent.AriaMx.Model.PlateSetup;
-using Agilent.AriaMx.Model.PlateSetup.Data.Plate;
 using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.Module.Analysis.ViewModels;
@@ -91,13 +82,13 @@ namespace Agilent.AriaMx.Module.Analysis.Views.ChartView
             // restrictions are already in place when SetSetting fills the controls.
             switch (currentChartSetting.ChartKey)
             {   
-                case ChartSettingKey.FRET:
+                case ChartSettingKey.RawDataPlot:
                     ReverseYOn.IsEnabled = false;
                     ReverseYOff.IsEnabled = false;
                     XAxisManual.IsEnabled = false;
                     XAxisAutoScale.IsEnabled = false;
                     break;            
-                case ChartSettingKey.ThermalMelt:
+                case ChartSettingKey.MeltCurve:
                     ReverseYOn.IsEnabled = false;
                     ReverseYOff.IsEnabled = false;
                     break;
@@ -105,8 +96,7 @@ namespace Agilent.AriaMx.Module.Analysis.Views.ChartView
             this.ViewModel = vm;
 
             //Reside content by removing 5th row when ever Plot type is not an amplification
-            if (ViewModel.PlotType != Plots.AmpDeltaRnBN && ViewModel.PlotType != Plots.AMpDeltaRnBaseline
-                && ViewModel.PlotType != Plots.DeltaRnBN)
+            if (ViewModel.PlotType != Plots.AmpPlots && ViewModel.PlotType != Plots.Amplification_Baseline_Corrected)
             {
                 LegendOptionPanelContent.RowDefinitions.RemoveAt(4); //These rows are not displaying in the view, but resided the conent , hence removed 5th row.
                 LegendOptionPanelContent.RowDefinitions[4].Height = new GridLength(250);
@@ -209,7 +199,7 @@ namespace Agilent.AriaMx.Module.Analysis.Views.ChartView
                     {
                         // Multi-Plate Mode, Add item to the list, if it does not exist yet
                         // Single-Plate Mode, Special treatment if Apply Color to ALL experiments, we only need to work on the current experiment
-                        if (ViewModel.AnalysisMode == AnalysisMode.Multiplate || (ViewModel.AnalysisMode == AnalysisMode.Singleplate || ViewModel.AnalysisMode == AnalysisMode.Quickstart) && !ViewModel.IsApplySameColorsToExperiment)
+                        if (ViewModel.AnalysisMode == AnalysisMode.Consolidated || (ViewModel.AnalysisMode == AnalysisMode.Experiment) && !ViewModel.IsApplySameColorsToExperiment)
                         {
                             if (legendList.Any(n => n.SeriesInfo.Target == list.SeriesInfo.Target))
                             {
@@ -218,7 +208,7 @@ namespace Agilent.AriaMx.Module.Analysis.Views.ChartView
                         }
 
                         // Single-Plate Mode, with Opt, "Apply To ALL",  skip the item that already exist
-                        else if ((ViewModel.AnalysisMode == AnalysisMode.Singleplate || ViewModel.AnalysisMode == AnalysisMode.Quickstart)
+                        else if ((ViewModel.AnalysisMode == AnalysisMode.Experiment)
                              && ViewModel.IsApplySameColorsToExperiment)
                         {
                             if (legendList.Any(n => n.SeriesInfo.Target == list.SeriesInfo.Target && n.SeriesInfo.PlateIndex == list.SeriesInfo.PlateIndex))
@@ -733,7 +723,7 @@ namespace Agilent.AriaMx.Module.Analysis.Views.ChartView
                     this.SetErrorStyle(XMin, ErrorMessageX, LocalizationManager.GetLocalizedString("MinSmallerThanMax"));
                     m_xminError = true;
                 }
-                else if (minValue < System.Math.Round(this.ViewModel.CurrentChartSetting.DefaultXmin, 3) && (this.ViewModel.CurrentChartSetting.ChartKey == ChartSettingKey.MeltDerivative))
+                else if (minValue < System.Math.Round(this.ViewModel.CurrentChartSetting.DefaultXmin, 3) && (this.ViewModel.CurrentChartSetting.ChartKey == ChartSettingKey.MeltCurve))
                 {
                     this.SetErrorStyle(XMin, ErrorMessageX, LocalizationManager.GetLocalizedString("MinCannotSmallerThan") + this.ViewModel.CurrentChartSetting.DefaultXmin.ToString("0.###") + ".");
                     m_xminError = true;
@@ -789,7 +779,7 @@ namespace Agilent.AriaMx.Module.Analysis.Views.ChartView
                     this.SetErrorStyle(XMax, ErrorMessageX, LocalizationManager.GetLocalizedString("MaxGreaterThanMin"));
                     m_xmaxError = true;
                 }
-                else if (maxValue > System.Math.Round(this.ViewModel.CurrentChartSetting.DefaultXmax, 3) && (this.ViewModel.CurrentChartSetting.ChartKey == ChartSettingKey.MeltDerivative))
+                else if (maxValue > System.Math.Round(this.ViewModel.CurrentChartSetting.DefaultXmax, 3) && (this.ViewModel.CurrentChartSetting.ChartKey == ChartSettingKey.MeltCurve))
                 {
                     this.SetErrorStyle(XMax, ErrorMessageX, LocalizationManager.GetLocalizedString("MaxCannotGreaterThan") + this.ViewModel.CurrentChartSetting.DefaultXmax.ToString("0.###") + ".");
                     m_xmaxError = true;

@@ -5,17 +5,17 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
-using Agilent.DalbeLix.Configuration;
-using Agilent.DalbeLix.Infrastructure;
-using Agilent.DalbeLix.Infrastructure.ReportServices;
-using Agilent.DalbeLix.Localization;
-using Agilent.DalbeLix.Model.Analysis;
-using Agilent.DalbeLix.Model.Analysis.Results;
-using Agilent.DalbeLix.Module.Analysis.Models;
-using Agilent.DalbeLix.ModelNew.Generic.ChartSetting;
+using Agilent.AriaMx.Configuration;
+using Agilent.AriaMx.Infrastructure;
+using Agilent.AriaMx.Infrastructure.ReportServices;
+using Agilent.AriaMx.Localization;
+using Agilent.AriaMx.Model.Analysis;
+using Agilent.AriaMx.Model.Analysis.Results;
+using Agilent.AriaMx.Module.Analysis.Models;
+using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
 using Microsoft.Practices.Prism.Events;
 
-namespace Agilent.DalbeLix.Module.Analysis
+namespace Agilent.AriaMx.Module.Analysis
 {
     [PartCreationPolicy(CreationPolicy.NonShared)]
     [Export]
@@ -141,7 +141,7 @@ namespace Agilent.DalbeLix.Module.Analysis
 
                     HasError = !(ChartMessage.Length == 0),
                     ErrorMessage = ChartMessage,
-                    PlotType = ChartSetting.Plots.PopulationDistribution
+                    PlotType = Plots.PopulationDistribution
                 };
 
                 if (EventAggregator != null)
@@ -217,7 +217,7 @@ namespace Agilent.DalbeLix.Module.Analysis
             m_generateImageEventToken =
               m_eventAggregator.GetEvent<GeneratePlotImageEvent>().Subscribe((n) =>
               {
-                  if (n.PlotType == ChartSetting.Plots.PopulationDistribution)
+                  if (n.PlotType == Plots.PopulationDistribution)
                   {
                       if (SendImage != null) SendImage(true);
                   }
@@ -255,7 +255,7 @@ namespace Agilent.DalbeLix.Module.Analysis
 
                 PlotLocationInfo info;
                 PlotWindowLocationData window = n.Value;
-                if (window.child.PlotType == ChartSetting.Plots.PopulationDistribution)
+                if (window.child.PlotType == Plots.PopulationDistribution)
                 {
                     info = new PlotLocationInfo()
                     {
@@ -337,14 +337,14 @@ namespace Agilent.DalbeLix.Module.Analysis
             var results = m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults;
             if (results != null)
             {
-                if (results.ContainsKey(AnalysisResultType.StandardCurveAnalysis))
+                if (results.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult))
                 {
                     // Outside internal mode, every well on the plate is selected before the
                     // standard curve analysis is read.
                     if (!ApplicationConfigurations.IsInternalMode)
                         PlateRunScreenSetModel.PlateSetupScreenModel.ShallowPlateSelection.SelectAll(true);
 
-                    StandardCurveAnalysis = (StandardCurveAnalysisResult)results[AnalysisResultType.StandardCurveAnalysis];
+                    StandardCurveAnalysis = (StandardCurveAnalysisResult)results[AnalysisResultType.StandardCurveAnalysisResult];
                     // Rebuilds the graph whenever the analysis result changes. Uninitialize must
                     // detach this handler before Initialize attaches it again, or the graph would
                     // be rebuilt twice for each change.
@@ -380,11 +380,11 @@ namespace Agilent.DalbeLix.Module.Analysis
 
             // The plate index is refreshed before the quantity lookups and the distinct
             // calculation, because both take it as input.
-            m_plateIndex = m_multiPlateRunScreenSetModel.IndexOf(PlateRunScreenSetModel);
+            m_plateIndex = m_multiPlateRunScreenSetModel.IndexOf(PlateRunScreenSetModel as ModelNew.PlateRun.SinglePlateRunScreenSetModel);
 
             int counter = 0;
             IEnumerable<StandardCurveData> calculatedQuantityList = StandardCurveAnalysis.StandardPlotData
-                .Where(p => p.ThresholdType == AnalysisTerm.SignalToNoise_CT
+                .Where(p => p.ThresholdType == AnalysisTerm.dR
                     && p.PlateIndex == PlateIndex
                     && ((AnalysisResultDataWithDye)p).AssignedDyeName == "SYBR"
                     && !Double.IsNaN(p.Value.X)
@@ -401,7 +401,7 @@ namespace Agilent.DalbeLix.Module.Analysis
                     // Well indices 0 to 11 form the first plotted row; each later block of 12
                     // consecutive well indices forms the next row. Values are rounded to two
                     // decimals before plotting.
-                    quantity[well] = Math.Round(StandardCurveAnalysis.GetPopulationDistributionQuantity(m_plateIndex, well, "SYBR"), 2);
+                    quantity[well] = System.Math.Round(StandardCurveAnalysis.GetPopulationDistributionQuantity(m_plateIndex, well, "SYBR"), 2);
                 }
                 CreateNewDataSeries(quantity, ref newDataSeries);
 
@@ -409,7 +409,7 @@ namespace Agilent.DalbeLix.Module.Analysis
                 counter = 0;
                 for (int well = 12; well < 24; well++)
                 {
-                    quantity2[counter] = Math.Round(StandardCurveAnalysis.GetPopulationDistributionQuantity(m_plateIndex, well, "SYBR"), 2);
+                    quantity2[counter] = System.Math.Round(StandardCurveAnalysis.GetPopulationDistributionQuantity(m_plateIndex, well, "SYBR"), 2);
                     counter += 1;
                 }
                 CreateNewDataSeries(quantity2, ref newDataSeries);
@@ -418,7 +418,7 @@ namespace Agilent.DalbeLix.Module.Analysis
                 counter = 0;
                 for (int well = 24; well < 36; well++)
                 {
-                    quantity3[counter] = Math.Round(StandardCurveAnalysis.GetPopulationDistributionQuantity(m_plateIndex, well, "SYBR"), 2);
+                    quantity3[counter] = System.Math.Round(StandardCurveAnalysis.GetPopulationDistributionQuantity(m_plateIndex, well, "SYBR"), 2);
                     counter += 1;
                 }
                 CreateNewDataSeries(quantity3, ref newDataSeries);
@@ -429,7 +429,7 @@ namespace Agilent.DalbeLix.Module.Analysis
                 // out in the order that GetWellName labels A, B, C, F, G and H.
                 for (int well = 60; well < 72; well++)
                 {
-                    quantity5[counter] = Math.Round(StandardCurveAnalysis.GetPopulationDistributionQuantity(m_plateIndex, well, "SYBR"), 2);
+                    quantity5[counter] = System.Math.Round(StandardCurveAnalysis.GetPopulationDistributionQuantity(m_plateIndex, well, "SYBR"), 2);
                     counter += 1;
                 }
                 CreateNewDataSeries(quantity5, ref newDataSeries);
@@ -438,7 +438,7 @@ namespace Agilent.DalbeLix.Module.Analysis
                 counter = 0;
                 for (int well = 72; well < 84; well++)
                 {
-                    quantity6[counter] = Math.Round(StandardCurveAnalysis.GetPopulationDistributionQuantity(m_plateIndex, well, "SYBR"), 2);
+                    quantity6[counter] = System.Math.Round(StandardCurveAnalysis.GetPopulationDistributionQuantity(m_plateIndex, well, "SYBR"), 2);
                     counter += 1;
                 }
                 CreateNewDataSeries(quantity6, ref newDataSeries);
@@ -447,7 +447,7 @@ namespace Agilent.DalbeLix.Module.Analysis
                 counter = 0;
                 for (int well = 84; well < 96; well++)
                 {
-                    quantity7[counter] = Math.Round(StandardCurveAnalysis.GetPopulationDistributionQuantity(m_plateIndex, well, "SYBR"), 2);
+                    quantity7[counter] = System.Math.Round(StandardCurveAnalysis.GetPopulationDistributionQuantity(m_plateIndex, well, "SYBR"), 2);
                     counter += 1;
                 }
                 CreateNewDataSeries(quantity7, ref newDataSeries);
@@ -581,7 +581,7 @@ namespace Agilent.DalbeLix.Module.Analysis
             PopulationDistributionResultData data = new PopulationDistributionResultData()
             {
                 Result = m_distinctResult >= 0.985 ? LocalizationManager.GetLocalizedString("Pass") : LocalizationManager.GetLocalizedString("Check"),
-                DistinctPercentage = Math.Round(m_distinctResult * 100, 2),
+                DistinctPercentage = System.Math.Round(m_distinctResult * 100, 2),
             };
 
             if (m_eventAggregator != null)
@@ -869,10 +869,10 @@ namespace Agilent.DalbeLix.Module.Analysis
 
             switch(AnalysisMode)
             {
-                case AnalysisMode.Consolidate:
+                case AnalysisMode.Consolidated:
                     data.Title = string.Format("{0} {1}", LocalizationManager.Consolidated, LocalizationManager.GetLocalizedString(data.PageType.ToString()));
                     break;
-                case AnalysisMode.Plate:
+                case AnalysisMode.Experiment:
                     // A plate index beyond the plate count falls back to a title made only from
                     // the page type.
                     if (m_multiPlateRunScreenSetModel != null && m_multiPlateRunScreenSetModel.PlateCount >= PlateIndex)

@@ -2,10 +2,10 @@ using System;
 using System.Drawing;
 using Telerik.Reporting;
 using Telerik.Reporting.Drawing;
-using Agilent.DalbeLix.Infrastructure;
+using Agilent.AriaMx.Infrastructure;
 
 
-namespace Agilent.DalbeLix.Module.Reports.CustomControls
+namespace Agilent.AriaMx.Module.Reports.CustomControls
 {
     /// <summary>
     /// Landscape report page with experiment and instrument header and page number footer.

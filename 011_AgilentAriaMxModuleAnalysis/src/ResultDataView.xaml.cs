@@ -1,0 +1,63 @@
+using System.ComponentModel;
+using System.ComponentModel.Composition;
+using System.Linq;
+using System.Windows.Controls;
+using System.Windows.Data;
+
+using Agilent.AriaMx.Infrastructure;
+
+namespace Agilent.AriaMx.Module.Analysis
+{
+    /// <summary>
+    /// Interaction logic for ResultDataView.xaml: the result data table, one column per visible
+    /// column header of the view model, bound to the row item property the header names.
+    /// </summary>
+    [PartCreationPolicy(CreationPolicy.NonShared)]
+    [Export]
+    public partial class ResultDataView : UserControl
+    {
+        public ResultDataView()
+        {
+            InitializeComponent();
+        }
+
+        [Import]
+        public ResultDataViewModel ViewModel
+        {
+            get { return DataContext as ResultDataViewModel; }
+            set
+            {
+                DataContext = value;
+                value.PropertyChanged += ViewModel_PropertyChanged;
+            }
+        }
+
+        /// <summary>
+        /// Screen type of the table, handed to the view model.
+        /// </summary>
+        public ResultDataDisplayMode DisplayMode
+        {
+            get { return ViewModel.DisplayMode; }
+            set { ViewModel.DisplayMode = value; }
+        }
+
+        private void ViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName != "ColumnHeaderDataItems" || ViewModel.ColumnHeaderDataItems == null)
+            {
+                return;
+            }
+            resultDataGrid.Columns.Clear();
+            foreach (ColumnHeaderDataItem item in ViewModel.ColumnHeaderDataItems.Where(c => c.IsVisible))
+            {
+                resultDataGrid.Columns.Add(new DataGridTextColumn { Header = item.Name, Binding = new Binding(item.PropertyField) });
+            }
+        }
+
+        private void ResultDataGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ViewModel.SelectedResultDataRowItems = resultDataGrid.SelectedItems.Cast<IResultDataRowItem>().ToList();
+            ViewModel.SelectionChangedCommand.Execute(null);
+        }
+    }
+}
