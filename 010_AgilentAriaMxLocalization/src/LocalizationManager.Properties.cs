@@ -140,6 +140,7 @@ namespace Agilent.AriaMx.Localization
         public static string DenyWrite { get { return GetLocalizedString("DenyWrite"); } }
         public static string Description { get { return GetLocalizedString("Description"); } }
         public static string DialogCloseConfirmationMessage { get { return GetLocalizedString("DialogCloseConfirmationMessage"); } }
+        public static string DifferencePlots { get { return GetLocalizedString("DifferencePlots"); } }
         public static string DifferentFilterSet { get { return GetLocalizedString("DifferentFilterSet"); } }
         public static string DisableAddExperimentReachLimitTooltip { get { return GetLocalizedString("DisableAddExperimentReachLimitTooltip"); } }
         public static string Disabled { get { return GetLocalizedString("Disabled"); } }
@@ -257,6 +258,7 @@ namespace Agilent.AriaMx.Localization
         public static string Manual { get { return GetLocalizedString("Manual"); } }
         public static string MaxLengthOfExperimentFilenameMessage { get { return GetLocalizedString("MaxLengthOfExperimentFilenameMessage"); } }
         public static string Melt { get { return GetLocalizedString("Melt"); } }
+        public static string MeltCurve { get { return GetLocalizedString("MeltCurve"); } }
         public static string MeltCurveDifferentPlots { get { return GetLocalizedString("MeltCurveDifferentPlots"); } }
         public static string MeltCurveRawDerivative { get { return GetLocalizedString("MeltCurveRawDerivative"); } }
         public static string Mode { get { return GetLocalizedString("Mode"); } }

@@ -60,6 +60,8 @@ namespace Agilent.AriaMx.Module.Analysis
                 },
                 ThreadOption.BackgroundThread, true, (n) => n.Key == Key);
             m_resetGraphToken = m_eventAggregator.GetEvent<ResetGraphEvent>().Subscribe((n) => OnResetGraphNotification(), ThreadOption.UIThread, true, (n) => n.Key == Key);
+            // A plot's saved window location changed (for example by undo): the plots take the saved locations again.
+            m_plotWindowLocationDataChangedToken = m_eventAggregator.GetEvent<PlotWindowLocationDataChangedEvent>().Subscribe((n) => RetrievePlotWindowLocationData(), ThreadOption.UIThread, true, (n) => n.Key == Key);
             // Only Analysis screen requests are handled here. The image list is created lazily
             // because ReturnPlotImageEvent reads it, and the plot counter restarts at 1 for each
             // new report.
@@ -488,7 +490,7 @@ namespace Agilent.AriaMx.Module.Analysis
 		        // reply.
 		        if (SelectedChild != null)
 		        {
-			        m_eventAggregator.GetEvent<SetActivePlotVisibilityEvent>().Publish(new KeyValuePair<string, Plots>(Key, SelectedChild.PlotType));
+			        m_eventAggregator.GetEvent<PlotActiveChanged>().Publish(new KeyValuePair<string, Plots>(Key, SelectedChild.PlotType));
 		        }
 	        }, ThreadOption.UIThread, true, (n) => n == Key);
         }

@@ -739,7 +739,8 @@ namespace Agilent.AriaMx.Module.Analysis
 
         public void OnResetGraphNotification()
         {
-            OnDataChanged();
+            if (ResetGraphNotification != null)
+                ResetGraphNotification(this, new Infrastructure.EventArgs<bool>(true));
         }
 
         public void ReceiveImage(System.Drawing.Image image)

@@ -275,7 +275,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 SetPlotsSettingVisibility(n.Value.Item2);
             }, ThreadOption.UIThread, true, n => { return n.Key == Key; });
 
-            m_setActivePlotVisibilityEventToken = m_eventAggregator.GetEvent<SetActivePlotVisibilityEvent>().Subscribe(n => {
+            m_setActivePlotVisibilityEventToken = m_eventAggregator.GetEvent<PlotActiveChanged>().Subscribe(n => {
                 SetPlotsSettingVisibility(n.Value);
             }, ThreadOption.UIThread, true, n => { return n.Key == Key; });
 
@@ -366,7 +366,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             if (m_setActivePlotVisibilityEventToken != null)
             {
-                var ev = m_eventAggregator.GetEvent<SetActivePlotVisibilityEvent>();
+                var ev = m_eventAggregator.GetEvent<PlotActiveChanged>();
                 ev.Unsubscribe(m_setActivePlotVisibilityEventToken);
                 m_setActivePlotVisibilityEventToken = null;
             }

@@ -998,8 +998,8 @@ namespace Agilent.AriaMx.Module.Analysis
                 UnsubscribeEvents();
             }, ThreadOption.PublisherThread, true, (n) => { return (n == this.Key); });
 
-            // SetActivePlotVisibilityEvent
-            m_setActivePlotVisibilityEventToken = m_eventAggregator.GetEvent<SetActivePlotVisibilityEvent>().Subscribe((n) =>
+            // PlotActiveChanged
+            m_setActivePlotVisibilityEventToken = m_eventAggregator.GetEvent<PlotActiveChanged>().Subscribe((n) =>
                 {
                     SetActivePlots(n.Value, true);
                 }, ThreadOption.UIThread, true, (n) => { return (n.Key == this.Key); });
@@ -1286,7 +1286,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
                 if (m_setActivePlotVisibilityEventToken != null)
                 {
-                    m_eventAggregator.GetEvent<SetActivePlotVisibilityEvent>().Unsubscribe(m_setActivePlotVisibilityEventToken);
+                    m_eventAggregator.GetEvent<PlotActiveChanged>().Unsubscribe(m_setActivePlotVisibilityEventToken);
                     m_setActivePlotVisibilityEventToken = null;
                 }
 

@@ -91,7 +91,7 @@ namespace Agilent.AriaMx.Module.Reports
                     {
                         // Always deletes the last sheet, so the lower indexes stay in place while
                         // the loop runs.
-                        m_workBook.Worksheets[m_workBook.Worksheets.Count].Delete();
+                        ((Excel.Worksheet)m_workBook.Worksheets[m_workBook.Worksheets.Count]).Delete();
                     }
                 }
                 else if (numOfWorksheets < m_workSheetsCount)
@@ -144,7 +144,7 @@ namespace Agilent.AriaMx.Module.Reports
                     {
                         // The "@" text format must be set before the values are written. Cells are
                         // 1-based, so list index 0 maps to column A.
-                        col[1, index+1].EntireColumn.NumberFormat = "@";
+                        ((Excel.Range)col[1, index+1]).EntireColumn.NumberFormat = "@";
                     }
                 }
 
@@ -185,7 +185,7 @@ namespace Agilent.AriaMx.Module.Reports
                                         decimalsToFormat += "0";
                                     }
                                     decimalsToFormat = "0." + decimalsToFormat;
-                                    currentWorkSheet.Cells[i + 1, j + 1].NumberFormat = decimalsToFormat;
+                                    ((Excel.Range)currentWorkSheet.Cells[i + 1, j + 1]).NumberFormat = decimalsToFormat;
                                 }
                             }
                         }

@@ -245,6 +245,16 @@ namespace Agilent.AriaMx.Module.Reports
                         break;
                     case ExportDestinationProgram.Notepad:
                         break;
+                    case ExportDestinationProgram.CSV:
+                        // One comma-separated file of the first plate's readings, opened with the
+                        // program the system gives to .csv files.
+                        m_exportDataElements = GetDataToExport(0, multiPlateRunScreenSetModel);
+                        WriteInstrumentData(ExportDestinationProgram.MicrosoftExcel, exportDataGrouping, m_exportDataElements, fileFullPathName, out errorMessage);
+                        if (string.IsNullOrEmpty(errorMessage))
+                        {
+                            Process.Start(fileFullPathName);
+                        }
+                        break;
                 }
             }
             catch (Exception ex)
@@ -406,6 +416,7 @@ namespace Agilent.AriaMx.Module.Reports
                 switch (grouping)
                 {
                     case ExportDataGrouping.ByPlate:
+                    case ExportDataGrouping.ByColumns:
                         //PB1296: Export Functional Changes
                         streamWriter.WriteLine(GetDefaultHeader(separator));
                         dataRowCount++;
@@ -435,6 +446,7 @@ namespace Agilent.AriaMx.Module.Reports
                         }
                         break;
                     case ExportDataGrouping.ByWellByElement:
+                    case ExportDataGrouping.ByWells:
 
                         var segmentGroupByWellAndSegmentElementType = elements.GroupByMany(p => p.WellIndex, p => p.SegmentElementType, p => p.SegmentNumber);
 
@@ -502,6 +514,7 @@ namespace Agilent.AriaMx.Module.Reports
 
                     //PB1296: Export Functional Changes
                     case ExportDataGrouping.ByWellByDye:
+                    case ExportDataGrouping.ByTarget:
                         var allGroup = elements.GroupByMany(p => p.WellIndex, p => p.SegmentElementType, p => p.SegmentNumber);
                         if (allGroup != null)
                         {

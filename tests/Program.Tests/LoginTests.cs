@@ -1,15 +1,22 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Text.RegularExpressions;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Module.Login;
 using Agilent.AriaMx.Storage;
+using Microsoft.Practices.Prism.Events;
 using Xunit;
 
 namespace Program.Tests
 {
     /// <summary>
     /// Log in and database connections (part 007). The login and change password screens and the lock need WPF and
-    /// compliance mode needs SQL Server, so only the password rule and the host list of the access control run here.
+    /// compliance mode needs SQL Server, so the password rule, the host list of the access control and the
+    /// login on a stand-in primary database run here.
     /// </summary>
     public class LoginTests
     {
@@ -33,6 +40,74 @@ namespace Program.Tests
             Assert.Same(host, Assert.Single(service.FetchDatabaseHosts()));
             Assert.Equal(new[] { "AriaDb" }, service.FetchPrimaryDatabase(host).Select(d => d.DatabaseName));
             Assert.Equal(new[] { "AriaArchive" }, service.FetchArchiveDatabase(host).Select(d => d.DatabaseName));
+        }
+
+        [Fact]
+        public void LoginWithTheRightPasswordMakesTheUserTheSessionUserAndAnnouncesIt()
+        {
+            var user = new UserDetails("jdoe", "J. Doe", true, Role.Admin, "1.0");
+            var storage = (IStorage)new StandIn(user, "pw1234").GetTransparentProxy();
+            var experimentService = (IExperimentService)new StandIn(null, null).GetTransparentProxy();
+            var access = new AccessControlService(new DatabaseHostConfiguration(new PGPPackage()), storage, experimentService);
+            var host = new DatabaseHost("10.0.0.5\\SQLEXPRESS", "sa", "secret");
+            var database = new DatabaseInfo(host.Host, "AriaDb", false);
+            var events = new EventAggregator();
+            UserDetails announced = null;
+            events.GetEvent<UserLoginEvent>().Subscribe(n => announced = n);
+            var viewModel = new LoginViewModel(access, new LoginOperations(storage), events, experimentService) { UserName = "jdoe", SelectedHost = host, SelectedDatabase = database };
+
+            Assert.True(viewModel.Login("pw1234"));
+            Assert.True(viewModel.AccessCleared);
+            Assert.Same(user, announced);
+            Assert.Same(user, access.CurrentUserDetails);
+            Assert.Same(database, access.DatabaseInfo);
+            Assert.True(access.EnableAdminFeatures);
+        }
+
+        /// <summary>
+        /// The primary database and the experiment service as the login reaches them: every connection opens, one
+        /// user with one password; properties keep what is set.
+        /// </summary>
+        private class StandIn : RealProxy, IRemotingTypeInfo
+        {
+            private readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
+            private readonly UserDetails m_user;
+            private readonly string m_password;
+
+            public StandIn(UserDetails user, string password) : base(typeof(IStorage))
+            {
+                m_user = user;
+                m_password = password;
+            }
+
+            public string TypeName { get; set; }
+
+            public bool CanCastTo(Type fromType, object o)
+            {
+                return fromType.IsInterface;
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                string name = call.MethodName;
+                object result = null;
+                if (name.StartsWith("set_"))
+                {
+                    m_values[name.Substring(4)] = call.Args[0];
+                }
+                else if (name.StartsWith("get_"))
+                {
+                    m_values.TryGetValue(name.Substring(4), out result);
+                }
+                else
+                {
+                    result = name == "GetUser" ? (object)(call.Args[0] as string == m_user.UserName ? m_user : null)
+                        : name == "ValidatePassword" ? (object)(call.Args[0] == m_user && call.Args[1] as string == m_password)
+                        : name == "EstablishPrimaryDatabaseConnection" ? (object)true : null;
+                }
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
         }
     }
 }

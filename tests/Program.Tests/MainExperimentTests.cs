@@ -27,8 +27,8 @@ namespace Program.Tests
             IThermalProfileProtocolSegment cycling = dye.GetSegment(1);
             IThermalProfileProtocolSegment melt = dye.GetSegment(2);
             Assert.Equal(SegmentType.Plateau, hold.SegmentType);
-            Assert.Equal(180, ((IThermalProfileProtocolPlateau)hold[0]).DurationInSeconds);
-            Assert.Equal(95.0, ((IThermalProfileProtocolPlateau)hold[0]).LeftTemperature);
+            Assert.Equal(180, ((IThermalProfileProtocolPlateau)hold[1]).DurationInSeconds);
+            Assert.Equal(95.0, ((IThermalProfileProtocolPlateau)hold[1]).LeftTemperature);
             Assert.Equal(SegmentType.Amplification, cycling.SegmentType);
             Assert.Equal(40, cycling.NumberOfCyclesRequested);
             Assert.Equal(SegmentType.Dissociation, melt.SegmentType);
@@ -39,7 +39,7 @@ namespace Program.Tests
 
             ThermalProfileProtocolModel absolute = ModelGenerator.DefaultThermalProfileScreenModel(ProtocolType.AbsoluteQuantification);
             Assert.Equal(1, absolute.SegmentCount);
-            Assert.Equal(25.0, ((IThermalProfileProtocolPlateau)absolute.GetSegment(0)[0]).LeftTemperature);
+            Assert.Equal(25.0, ((IThermalProfileProtocolPlateau)absolute.GetSegment(0)[1]).LeftTemperature);
         }
     }
 }

@@ -72,7 +72,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
         /// <returns>true when the file was written</returns>
         public bool ExportToRdml(RdmlType rdmlData, string fileName)
         {
-            if (rdmlData == null || RdmlService == null)
+            if (rdmlData == null)
             {
                 return false;
             }
@@ -88,6 +88,10 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                 m_eventAggregator.GetEvent<GetSampleDetailsEvent>().Publish(Key);
                 m_eventAggregator.GetEvent<GetTargetDetailsEvent>().Publish(Key);
                 m_eventAggregator.GetEvent<GetRunDetailsEvent>().Publish(Key);
+                if (RdmlService == null)
+                {
+                    return false;
+                }
                 RdmlService.ExportToRdml(m_rdmlData, fileName);
                 return true;
             }

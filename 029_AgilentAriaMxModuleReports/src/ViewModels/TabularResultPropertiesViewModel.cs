@@ -28,7 +28,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
         #region Fields
         private ObservableCollection<ColumnOption> m_columnOptions = new ObservableCollection<ColumnOption>();
         private ObservableCollection<IResultDataRowItem> m_resultDataRowItems = new ObservableCollection<IResultDataRowItem>();
-        private ObservableCollection<TargetInfoRowItem> m_targetInformation = new ObservableCollection<TargetInfoRowItem>();
+        private ObservableCollection<Analysis.TargetInfoRowItem> m_targetInformation = new ObservableCollection<Analysis.TargetInfoRowItem>();
         private bool m_isTargetInformationIncluded;
         private int m_frozenColumnCount;
         private int m_selectedColumnIndex;
@@ -273,7 +273,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
             }
         }
 
-        public ObservableCollection<TargetInfoRowItem> TargetInformation
+        public ObservableCollection<Analysis.TargetInfoRowItem> TargetInformation
         {
             get
             {

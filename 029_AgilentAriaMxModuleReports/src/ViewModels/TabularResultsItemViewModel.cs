@@ -58,7 +58,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
         private string m_titleInstrumentTypeHeader;
         private string m_titleExperimentHeader;
         private string m_titleRunDateHeader;
-        private ObservableCollection<TargetInfoRowItem> m_targetInformation = new ObservableCollection<TargetInfoRowItem>();
+        private ObservableCollection<Analysis.TargetInfoRowItem> m_targetInformation = new ObservableCollection<Analysis.TargetInfoRowItem>();
         private ObservableCollection<IResultDataRowItem> m_resultDataRowItems = new ObservableCollection<IResultDataRowItem>();
         private ObservableCollection<ColumnOption> m_columnOptions = new ObservableCollection<ColumnOption>();
         private int m_frozenColumnCount;
@@ -565,7 +565,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
         /// <summary>
         /// Gets and sets collection of TargetInfoData object
         /// </summary>
-        public ObservableCollection<TargetInfoRowItem> TargetInformation
+        public ObservableCollection<Analysis.TargetInfoRowItem> TargetInformation
         {
             get
             {

@@ -40,8 +40,8 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
         /// Collections start empty rather than null, so bindings work before any data arrives; only
         /// Cleanup sets them to null.
         /// </summary>
-        private ObservableCollection<TargetInfoRowItem> m_targetInformation =
-                                                   new ObservableCollection<TargetInfoRowItem>();
+        private ObservableCollection<Analysis.TargetInfoRowItem> m_targetInformation =
+                                                   new ObservableCollection<Analysis.TargetInfoRowItem>();
         private ObservableCollection<IResultDataRowItem> m_resultDataRowItems =
                                                    new ObservableCollection<IResultDataRowItem>();
         /// <summary>
@@ -72,7 +72,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
         /// Replacing the whole collection raises a change for this property; changes to its
         /// contents raise the collection's own events instead.
         /// </summary>
-        public ObservableCollection<TargetInfoRowItem> TargetInformation
+        public ObservableCollection<Analysis.TargetInfoRowItem> TargetInformation
         {
             get
             {

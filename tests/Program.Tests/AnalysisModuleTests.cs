@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Agilent.AriaMx.Configuration;
+using Agilent.AriaMx.Infrastructure;
+using Agilent.AriaMx.Model.Analysis;
+using Agilent.AriaMx.Model.Analysis.QuickstartAnalysis;
+using Agilent.AriaMx.Model.Analysis.Results;
+using Agilent.AriaMx.ModelNew.PlateRun;
+using Agilent.AriaMx.ModelNew.PlateSetup;
+using Agilent.AriaMx.Module.Analysis;
+using Microsoft.Practices.ServiceLocation;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// The result table of part 011: its rows (AnalysisResultDataRowItem, as ResultDataViewModel makes them) over
+    /// the analysis of parts 027/023. The table's view and view model load WPF, so the rows are made here directly;
+    /// the plate, the run data and the analysis are made by the helpers of AnalysisTests (reached by reflection),
+    /// whose constructor also sets the service locator.
+    /// </summary>
+    public class AnalysisModuleTests
+    {
+        private const string FAM = "FAM";
+
+        public AnalysisModuleTests()
+        {
+            new AnalysisTests();
+        }
+
+        private static object Call(string name, params object[] args)
+        {
+            return typeof(AnalysisTests).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
+        }
+
+        /// <summary>
+        /// One plate of one FAM well of the given type whose curve rises at cycle 18, analysed as a fluorescent
+        /// probe experiment with the user's dR threshold for FAM at 100.
+        /// </summary>
+        private static MultiPlateRunScreenSetModel AnalysedRun(QpcrWellType type)
+        {
+            var wells = new List<IPlateProtocolWell> { (IPlateProtocolWell)Call("Well", type, double.NaN, new[] { FAM }) };
+            var run = (MultiPlateRunScreenSetModel)Call("Run", ProtocolType.ComparativeQuantitation, wells, new[] { new[] { (Func<int, double>)Call("Rising", 18) } });
+            Call("FixBaseline", run, 1);
+            typeof(AnalysisTests).GetMethod("Analyse", BindingFlags.NonPublic | BindingFlags.Static).MakeGenericMethod(typeof(ThresholdAnalysisResult))
+                .Invoke(null, new object[] { run, (Func<MultiPlateRunScreenSetModel, IPlateAnalysis>)(r => new FluorescentProbeAnalysis(r)), AnalysisResultType.ThresholdAnalysisResult });
+            return run;
+        }
+
+        [Fact]
+        public void TheTableShowsTheCtOfTheThresholdAndTheNewCtAfterTheThresholdChanges()
+        {
+            MultiPlateRunScreenSetModel run = AnalysedRun(QpcrWellType.UNKNOWN);
+            var row = new AnalysisResultDataRowItem(run, 0, 0, 0, AnalysisMode.Experiment, AnalysisTerm.dR, false);
+
+            // dR doubles each cycle from 18 and passes 100 between 64 and 128; the table counts cycles from 1.
+            Assert.Equal(18 + 6 + Math.Log(100.0 / 64, 2) + 1, row.Ct, 6);
+
+            run[0].AnalysisScreenModel.ThresholdFluorescenceDataCollection.Clear();
+            run[0].AnalysisScreenModel.ThresholdFluorescenceDataCollection.Add(new ThresholdFluorescenceControlData(AnalysisTerm.dR, FAM) { ThresholdValue = 200, IsLocked = true });
+            typeof(WellAnalysisResult).GetMethod("ComputeFluorescenceResults", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(run.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.WellAnalysisResult], null);
+
+            Assert.Equal(18 + 7 + Math.Log(200.0 / 128, 2) + 1, row.Ct, 6);
+        }
+
+        [Fact]
+        public void AManualCallIsKeptOnTheUnknownWellAndMarksTheAnalysisSettingsChanged()
+        {
+            MultiPlateRunScreenSetModel run = AnalysedRun(QpcrWellType.UNKNOWN);
+            var row = new AnalysisResultDataRowItem(run, 0, 0, 0, AnalysisMode.Experiment, AnalysisTerm.dR, false);
+
+            row.HRMManualCall = "Allele A";
+
+            Assert.Equal("Allele A", run[0].PlateSetupScreenModel.PlateProtocol[0][0].HRMManualCall);
+            var service = ServiceLocator.Current.GetInstance<IExperimentService>();
+            Assert.True(service.GetUndoRedoManager(service.SelectedExperimentKey, "AnalysisSettings").IsChanged);
+            // Without HRM calibration offsets (and the licensed HRM feature) the table shows no call label.
+            Assert.Equal(string.Empty, row.HRMManualCall);
+
+            MultiPlateRunScreenSetModel standards = AnalysedRun(QpcrWellType.STANDARD);
+            new AnalysisResultDataRowItem(standards, 0, 0, 0, AnalysisMode.Experiment, AnalysisTerm.dR, false).HRMManualCall = "Allele A";
+            Assert.NotEqual("Allele A", standards[0].PlateSetupScreenModel.PlateProtocol[0][0].HRMManualCall);
+        }
+    }
+}

@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Agilent.AriaMx.Infrastructure;
+using Agilent.AriaMx.Infrastructure.ReportServices;
+using Agilent.AriaMx.Module.Reports;
+using Agilent.AriaMx.Module.Reports.Events;
+using Agilent.AriaMx.Module.Reports.ViewModels;
+using Microsoft.Practices.Prism.Events;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 029 (reports and export). The CSV and text export of a results table through the export
+    /// manager, and the RDML export through the preview's model with the sections answering on the
+    /// event aggregator as their view models do. The LIMS export, the RDML data of an experiment
+    /// (RdmlConverter.GetRdmlData) and the report pages read texts through LocalizationManager, whose
+    /// class needs WPF and does not load under Mono.
+    /// </summary>
+    public class ReportsTests
+    {
+        [Fact]
+        public void CsvAndTextExportOfAResultsTableGiveOneRowPerWell()
+        {
+            var data = new ExportData
+            {
+                PageType = PageType.PlateSetupExportView,
+                ColumnHeaderDataCollection = new ObservableCollection<IColumnHeaderDataItem>
+                {
+                    new ColumnOption { Name = "Well", PropertyField = "Well", IsVisible = true },
+                    new ColumnOption { Name = "Sample", PropertyField = "SampleName", IsVisible = true },
+                    new ColumnOption { Name = "Dye", PropertyField = "Dye", IsVisible = true },
+                    new ColumnOption { Name = "Target", PropertyField = "Target", IsVisible = false },
+                },
+                ResultDataRowCollection = new ObservableCollection<IResultDataRowItem>
+                {
+                    new PlateSetupData { Well = "A1", SampleName = "Liver", Dye = "FAM", Target = "GAPDH" },
+                    new PlateSetupData { Well = "A2", SampleName = "Kidney 2", Dye = "HEX", Target = "ACTB" },
+                },
+            };
+            var manager = new ExportManager();
+
+            string[] csv = manager.GetExportDataAsString(data, ",", true).Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            string[] text = manager.GetExportDataAsString(data, "\t", false).Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+
+            Assert.Equal(new[] { "Well,Sample,Dye,", "A1,Liver,FAM,", "A2,Kidney 2,HEX," }, csv);
+            // The text export pads each column to its widest value.
+            Assert.Equal(new[] { "Well\tSample  \tDye\t", "A1  \tLiver   \tFAM\t", "A2  \tKidney 2\tHEX\t" }, text);
+        }
+
+        [Fact]
+        public void RdmlExportThroughThePreviewFillsTheDetailsTheSectionsGive()
+        {
+            var aggregator = new EventAggregator();
+            // The RDML writer (RdmlExportManager) implements IRdml, whose validation result is a WPF
+            // type: without it the preview fills the data and writes nothing.
+            var preview = new RdmlExportPreviewViewModel(aggregator, null, null);
+            // The sections answer on the publisher thread, as their view models do.
+            aggregator.GetEvent<GetExperimenterDetailsEvent>().Subscribe(key => aggregator.GetEvent<ExperimenterDetailsAvailableEvent>()
+                .Publish(new KeyValuePair<string, ExperimenterType>(key, new ExperimenterType { Id = "Experimenter1", FirstName = "Ada", LastName = "Byron" })));
+            aggregator.GetEvent<GetPublisherDetailsEvent>().Subscribe(key => aggregator.GetEvent<PublisherDetailsAvailableEvent>()
+                .Publish(new KeyValuePair<string, RdmlIdType>(key, new RdmlIdType { Publisher = "Lab", SerialNumber = "SN-1" })));
+            aggregator.GetEvent<GetDyeDetailsEvent>().Subscribe(key => aggregator.GetEvent<ModifiedDyeDetailsAvailableEvent>()
+                .Publish(new KeyValuePair<string, List<DyeType>>(key, new List<DyeType> { new DyeType { Id = "FAM", Description = "Reporter" } })));
+            var rdml = new RdmlType
+            {
+                Experimenter = new List<ExperimenterType>(),
+                Dye = new List<DyeType> { new DyeType { Id = "FAM" } },
+            };
+
+            Assert.False(preview.ExportToRdml(rdml, "run.rdml"));
+
+            Assert.Equal("Byron", rdml.Experimenter.Single().LastName);
+            Assert.Equal("SN-1", rdml.Id.Single().SerialNumber);
+            Assert.Equal("Reporter", rdml.Dye.Single().Description);
+        }
+    }
+}
