@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 
@@ -9,7 +10,7 @@ namespace Agilent.AriaMx.Module.Analysis
 {
     /// <summary>
     /// Interaction logic for PopulationDistributionView.xaml: draws the series of a PopulationDistributionViewModel and gives
-    /// its image for reports.
+    /// its image to reports and to PowerPoint.
     /// </summary>
     public partial class PopulationDistributionView
     {
@@ -31,6 +32,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 m_viewModel.DisposeAction = CleanUp;
                 m_viewModel.GetPlotsReportData = GetPlotsReportData;
+                m_viewModel.SendImage = toPowerPoint => SendImage(toPowerPoint, ResultsModule.ResultPlots, PageType.PopulationDistribution);
                 m_viewModel.PropertyChanged += ViewModel_PropertyChanged;
                 ShowDataSeries();
             }
@@ -80,13 +82,7 @@ namespace Agilent.AriaMx.Module.Analysis
             plotsReportData.PageType = pageType;
             plotsReportData.Title = m_viewModel.Title;
             plotsReportData.ResultDataKey = m_viewModel.ResultDataKey;
-            plotsReportData.PlotImage = new ImageData
-            {
-                Image = ImageHelper.GenerateImageAfterResizing(ChartGrid, false),
-                Title = m_viewModel.Title,
-                PageType = PageType.BodyTopContent,
-                Tag = m_viewModel.PlotType.ToString()
-            };
+            plotsReportData.PlotImage = GetPlotImage(PageType.BodyTopContent);
             if (resultsModule == ResultsModule.ReportGeneration)
             {
                 plotsReportData.LegendImage = new ImageData
@@ -98,6 +94,37 @@ namespace Agilent.AriaMx.Module.Analysis
                 };
             }
             return plotsReportData;
+        }
+
+        /// <summary>
+        /// Image of the chart, tagged with the plot type.
+        /// </summary>
+        private ImageData GetPlotImage(PageType pageType)
+        {
+            return new ImageData
+            {
+                Image = ImageHelper.GenerateImageAfterResizing(ChartGrid, false),
+                Title = m_viewModel.Title,
+                PageType = pageType,
+                Tag = m_viewModel.PlotType.ToString()
+            };
+        }
+
+        /// <summary>
+        /// Sends the chart image to PowerPoint (through the plots area) or to the report module that asked for it.
+        /// </summary>
+        private void SendImage(bool toPowerPoint, ResultsModule resultsModule, PageType pageType)
+        {
+            ImageData imageData = GetPlotImage(pageType);
+            if (toPowerPoint)
+            {
+                m_viewModel.EventAggregator.GetEvent<ReturnPlotImageEvent>().Publish(new KeyValuePair<string, ImageData>(m_viewModel.Key, imageData));
+            }
+            else
+            {
+                m_viewModel.EventAggregator.GetEvent<PlotImageAvailableEvent>().Publish(
+                    new KeyValuePair<string, KeyValuePair<ResultsModule, ImageData>>(m_viewModel.Key, new KeyValuePair<ResultsModule, ImageData>(resultsModule, imageData)));
+            }
         }
 
         /// <summary>
@@ -116,6 +143,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 m_viewModel.PropertyChanged -= ViewModel_PropertyChanged;
                 m_viewModel.DisposeAction = null;
                 m_viewModel.GetPlotsReportData = null;
+                m_viewModel.SendImage = null;
                 m_viewModel = null;
             }
         }

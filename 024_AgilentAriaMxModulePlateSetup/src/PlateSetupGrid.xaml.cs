@@ -117,6 +117,12 @@ namespace Agilent.AriaMx.Module.PlateSetup
             {
                 return DataContext as PlateSetupGridViewModel;
             }
+            set
+            {
+                DataContext = value;
+                value.PropertyChanged += ViewModel_PropertyChanged;
+                value.ShowMessageBoxFunc = ShowYesNoMessage;
+            }
         }
 
         [Import]

@@ -22,6 +22,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
         /// <summary>
         /// Makes a grid view model for the given services; the callers set the plate models after.
         /// </summary>
+        [System.ComponentModel.Composition.ImportingConstructor]
         public PlateSetupGridViewModel(IEventAggregator eventAggregator, IExperimentService service, IExperimentsContainer container, IPowerPoint powerPoint)
             : base(eventAggregator, service, container)
         {

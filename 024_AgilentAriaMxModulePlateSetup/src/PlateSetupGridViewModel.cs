@@ -23,6 +23,8 @@ namespace Agilent.AriaMx.Module.PlateSetup
     using System.IO.IsolatedStorage;
     using Microsoft.Practices.Prism;
 
+    [Export]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
     public partial class PlateSetupGridViewModel : PlateSetupGridBase, IAddPowerPointSlide, INotifyAction
     {
         #region Member Variables
