@@ -348,7 +348,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 case ProtocolType.UserDefined:
                     generator = new UserDefinedModelGenerator(ProtocolType.UserDefined);
                     break;
-                case ProtocolType.Qualification_Test:
+                case ProtocolType.QualificationTestResults:
                     generator = new QualificationTestModelGenerator();
                     break;
                 // Unknown protocol types leave the generator null, which ends in the exception
@@ -399,7 +399,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
                     // Qualification tests turn off replicate use, and only when the analysis
                     // criteria exist.
-                    if (type == ProtocolType.Qualification_Test && m_multiPlateRunSreenSetModel[0].AnalysisScreenModel != null && m_multiPlateRunSreenSetModel[0].AnalysisScreenModel.AnalysisCriteria != null)
+                    if (type == ProtocolType.QualificationTestResults && m_multiPlateRunSreenSetModel[0].AnalysisScreenModel != null && m_multiPlateRunSreenSetModel[0].AnalysisScreenModel.AnalysisCriteria != null)
                     {
                         m_multiPlateRunSreenSetModel[0].AnalysisScreenModel.AnalysisCriteria.UseReplicates = false;
                     }
@@ -411,7 +411,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 }
 
                 // Qualification tests skip this analysis setup step.
-                if (type != ProtocolType.Qualification_Test)
+                if (type != ProtocolType.QualificationTestResults)
                 {
                     this.CheckAndInstanceIAnalysis(m_multiPlateRunSreenSetModel);
                 }
@@ -422,7 +422,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
                 // Only qualification and user-defined experiments switch to the plate run screen.
                 // The other protocol types stay on the current view.
-                if (type == ProtocolType.Qualification_Test || type == ProtocolType.UserDefined)
+                if (type == ProtocolType.QualificationTestResults || type == ProtocolType.UserDefined)
                 {
                     this.EventAggregator.GetEvent<BodyViewSelectionChangedEvent>().Publish(new KeyValuePair<string, Tuple<MajorScreen, bool>>(Key, Tuple.Create(MajorScreen.Run, false)));
                 }
@@ -494,7 +494,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 case ProtocolType.UserDefined:
                     thermalProfileModel = ModelGenerator.GetThermalProfileProtocolModelStatic(ProtocolType.UserDefined);
                     break;
-                case ProtocolType.Qualification_Test:
+                case ProtocolType.QualificationTestResults:
                     thermalProfileModel = ModelGenerator.GetThermalProfileProtocolModelStatic(Protocol);
                     break;
                 case ProtocolType.Allele_Fluorescent_Probe:

@@ -185,7 +185,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
         {
             // This indexes plate 0 without checking PlateCount, so the model must hold at least
             // one plate.
-            if (multiPlateRunSreenSetModel[0] != null && multiPlateRunSreenSetModel[0].CurrentProtocolType != ProtocolType.Qualification)
+            if (multiPlateRunSreenSetModel[0] != null && multiPlateRunSreenSetModel[0].CurrentProtocolType != ProtocolType.QualificationTestResults)
             {
                 if (m_analysisTermSettingManager == null)
                 {
@@ -623,7 +623,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
         {
             var multiPlateRunScreenSetModel = this.ExperimentsContainers.GetExperiment(this.ExperimentService.SelectedExperimentKey) as MultiPlateRunScreenSetModel;
             // A qualification experiment counts only before it has run data.
-            return multiPlateRunScreenSetModel != null && multiPlateRunScreenSetModel.PlateCount > 0 && multiPlateRunScreenSetModel[0].CurrentProtocolType == ProtocolType.Qualification && multiPlateRunScreenSetModel[0].PlateRunInstrumentData.HaveData == false;                
+            return multiPlateRunScreenSetModel != null && multiPlateRunScreenSetModel.PlateCount > 0 && multiPlateRunScreenSetModel[0].CurrentProtocolType == ProtocolType.QualificationTestResults && multiPlateRunScreenSetModel[0].PlateRunInstrumentData.HaveData == false;                
         }
     }
 }

@@ -699,7 +699,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                           SaveCurrentExperiment();
                       }
                       else if ((experimentState.Value == PlateRunState.Completed) &&
-                               (!ExperimentService.GetUndoRedoManager(Key, "PlateSetup").IsChanged))
+                               (!m_multiPlateRunSreenSetModel[0].PlateRunInstrumentData.SaveData))
                       {
                           if (ShowMessageBox(LocalizationManager.AutoSaveFail, LocalizationManager.AutoSaveFailCap,
                               MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error, MessageBoxCustomResult.OK) ==
@@ -710,7 +710,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                           }
                       }
 
-                  }, ThreadOption.PublisherThread, true, experimentState =>
+                  }, ThreadOption.UIThread, true, experimentState =>
                   {
                       return this.Key == experimentState.Key;
                   });

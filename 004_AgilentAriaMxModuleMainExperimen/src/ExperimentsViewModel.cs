@@ -9,6 +9,7 @@ using System.Windows.Input;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.ServiceLocation;
+using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.AuditTrailServices;
 using Agilent.AriaMx.Infrastructure.Events;
@@ -71,6 +72,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
             m_eventAggregator.GetEvent<ImportThermalProfileSetupEvent>().Subscribe(n => ImportSetup(n, string.Empty, false), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<ImportPlateSetupEvent>().Subscribe(n => ImportSetup(n.Item1, n.Item2, true), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<CloseTillSingleExperimentEvent>().Subscribe(CloseTillSingleExperiment, ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<CreateQualificationTestExperimentFileEvent>().Subscribe(n => Application.Current.Dispatcher.Invoke(new Action(() => CreateQualificationTestExperimentFile(n.Key, n.Value))), ThreadOption.PublisherThread, true);
         }
 
         #region Properties
@@ -303,6 +305,20 @@ namespace Agilent.AriaMx.Module.MainExperiment
             {
                 experiment.CloseWithoutSaving();
             }
+        }
+
+        /// <summary>
+        /// Writes the qualification test experiment of the given name to the given file; the test waits
+        /// on its worker thread until the file is written.
+        /// </summary>
+        private void CreateQualificationTestExperimentFile(string name, string filePath)
+        {
+            var generator = new QualificationTestModelGenerator();
+            generator.Initialize();
+            var model = generator.GetModel();
+            model[0].Name = name;
+            model.AnalysisModel.PlateAnalysis = PlateAnalysisGenerator.GetPlateAnalysis(ProtocolType.QualificationTestResults, model);
+            ServiceLocator.Current.GetInstance<IStorage>().Save(model, filePath, StorageOption.Experiment, 0, false);
         }
 
         private ExperimentViewModel GetExperiment(string key)

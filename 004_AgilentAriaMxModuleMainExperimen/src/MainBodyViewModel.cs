@@ -2628,7 +2628,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     return Tuple.Create<string, string>(LocalizationManager.GetLocalizedString("AlleleDiscrimination"), LocalizationManager.GetLocalizedString("PlateRead"));
                 case ProtocolType.UserDefined:
                     return Tuple.Create<string, string>(LocalizationManager.GetLocalizedString("UserDefined"), string.Empty);
-                case ProtocolType.QualificationTest:
+                case ProtocolType.QualificationTestResults:
                     return Tuple.Create<string, string>(LocalizationManager.GetLocalizedString("QualificationTest"), string.Empty);
                 case ProtocolType.CNVFluorescenceProbe:
                     return Tuple.Create<string,string>(LocalizationManager.GetLocalizedString("AlleleDiscrimination"), LocalizationManager.GetLocalizedString("FluorescenceProbe"));

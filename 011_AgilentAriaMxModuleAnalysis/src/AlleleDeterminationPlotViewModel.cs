@@ -568,7 +568,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     }
                 }, ThreadOption.UIThread, true, n => n.Key == Key);
 
-            m_generateImageEventToken = m_eventAggregator.GetEvent<GeneratePlotImageEvent>().Subscribe(
+            m_generateImageEventToken = m_eventAggregator.GetEvent<GenerateImageEvent>().Subscribe(
                 (n) =>
                 {
                     if (VMCurrentChartSetting != null && n.PlotType == Plots.AlleleDetermination)
@@ -686,7 +686,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             if (m_generateImageEventToken != null)
             {
-                m_eventAggregator.GetEvent<GeneratePlotImageEvent>().Unsubscribe(m_generateImageEventToken);
+                m_eventAggregator.GetEvent<GenerateImageEvent>().Unsubscribe(m_generateImageEventToken);
                 m_generateImageEventToken = null;
             }
 

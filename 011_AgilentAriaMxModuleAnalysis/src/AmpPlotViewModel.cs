@@ -619,7 +619,7 @@ namespace Agilent.AriaMx.Module.Analysis
                            (e) => e.Key == this.Key && e.Value.ActivePlots == Plots.AmpPlots
                            );
 
-            m_generateImageEventToken = m_eventAggregator.GetEvent<GeneratePlotImageEvent>()
+            m_generateImageEventToken = m_eventAggregator.GetEvent<GenerateImageEvent>()
                 .Subscribe(
                            (e) =>
                            {
@@ -916,7 +916,7 @@ namespace Agilent.AriaMx.Module.Analysis
             }
             if (m_generateImageEventToken != null)
             {
-                m_eventAggregator.GetEvent<GeneratePlotImageEvent>().Unsubscribe(m_generateImageEventToken);
+                m_eventAggregator.GetEvent<GenerateImageEvent>().Unsubscribe(m_generateImageEventToken);
                 m_generateImageEventToken = null;
             }
             if (m_updateAnalysisSettingToken != null)

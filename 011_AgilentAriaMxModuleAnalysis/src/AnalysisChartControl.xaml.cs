@@ -189,7 +189,7 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             // Subscriptions keep a strong reference (the true argument), so they stay alive until
             // UnsubscribeEventAggregatorEvents runs; CleanUp does not release them.
-            m_generatePlotImageToken = EventAggregator.GetEvent<GeneratePlotImageEvent>().Subscribe(n =>
+            m_generatePlotImageToken = EventAggregator.GetEvent<GenerateImageEvent>().Subscribe(n =>
             {
                 // m_generateImage records that this event, not the caller, switched image mode on,
                 // so only then does FinishImportEvent switch it back off.
@@ -230,7 +230,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 if (m_generatePlotImageToken != null)
                 {
-                    EventAggregator.GetEvent<GeneratePlotImageEvent>().Unsubscribe(m_generatePlotImageToken);
+                    EventAggregator.GetEvent<GenerateImageEvent>().Unsubscribe(m_generatePlotImageToken);
                     m_generatePlotImageToken = null;
                 }
 

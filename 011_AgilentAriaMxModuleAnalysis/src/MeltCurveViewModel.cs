@@ -643,7 +643,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 Subscribe(n => SetGraphDataVisibility(n.Value.SelectedResultDataList), ThreadOption.UIThread, true, n => n.Key == Key);
 
             // Both branches send PageType.Difference. Only the plot type check differs.
-            m_generateImageEventToken = m_eventAggregator.GetEvent<GeneratePlotImageEvent>().Subscribe(n => 
+            m_generateImageEventToken = m_eventAggregator.GetEvent<GenerateImageEvent>().Subscribe(n => 
             {
                 if (this.SendImage != null)
                 {
@@ -934,7 +934,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             if (m_generateImageEventToken != null)
             {
-                EventAggregator.GetEvent<GeneratePlotImageEvent>().Unsubscribe(m_generateImageEventToken);
+                EventAggregator.GetEvent<GenerateImageEvent>().Unsubscribe(m_generateImageEventToken);
                 m_generateImageEventToken = null;
             }
 

@@ -822,7 +822,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             //Save Individual Screen + Print >> Generate Image >> & Save Individual Screen >> Export to Powerpoint
             m_generatePlotImageToken = EventAggregator
-                .GetEvent<GeneratePlotImageEvent>()
+                .GetEvent<GenerateImageEvent>()
                 .Subscribe(n =>
                 {
                     // ImageMode is switched on only if it was off. m_generateImage records that
@@ -1398,7 +1398,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             if (m_generatePlotImageToken != null)
             {
-                EventAggregator.GetEvent<GeneratePlotImageEvent>().Unsubscribe(m_generatePlotImageToken);
+                EventAggregator.GetEvent<GenerateImageEvent>().Unsubscribe(m_generatePlotImageToken);
                 m_generatePlotImageToken = null;
             }
 

@@ -1,10 +1,13 @@
 using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.Linq;
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 
 using Agilent.AriaMx.Infrastructure;
+using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.ServiceLocation;
 
 namespace Agilent.AriaMx.Module.Analysis
 {
@@ -29,6 +32,8 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 DataContext = value;
                 value.PropertyChanged += ViewModel_PropertyChanged;
+                ServiceLocator.Current.GetInstance<IEventAggregator>().GetEvent<OpenEditManualCallDialogEvent>().Subscribe(
+                    OpenEditManualCallDialog, ThreadOption.UIThread, false, k => IsVisible && k == ViewModel.Key);
             }
         }
 
@@ -52,6 +57,18 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 resultDataGrid.Columns.Add(new DataGridTextColumn { Header = item.Name, Binding = new Binding(item.PropertyField) });
             }
+        }
+
+        /// <summary>
+        /// Opens the manual call settings dialog for the HRM manual call data of the experiment.
+        /// </summary>
+        private void OpenEditManualCallDialog(string key)
+        {
+            new ManualCallSettingsDialog
+            {
+                Owner = Window.GetWindow(this),
+                ViewModel = new ManualCallSettingDialogViewModel(ViewModel.PlateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.HRMManualCallData)
+            }.ShowDialog();
         }
 
         private void ResultDataGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -369,7 +369,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // Subscriptions here keep the subscriber alive, with keepSubscriberReferenceAlive set
             // to true. Each one holds this view until UnsubscribeStdCurveEventAggregatorEvents
             // removes it.
-            m_generatePlotImageToken = EventAggregator.GetEvent<GeneratePlotImageEvent>().Subscribe(
+            m_generatePlotImageToken = EventAggregator.GetEvent<GenerateImageEvent>().Subscribe(
                 n =>
                 {
                     // ImageMode is switched on before rendering. m_generateImage records that this
@@ -931,7 +931,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             if (m_generatePlotImageToken != null)
             {
-                EventAggregator.GetEvent<GeneratePlotImageEvent>().Unsubscribe(m_generatePlotImageToken);
+                EventAggregator.GetEvent<GenerateImageEvent>().Unsubscribe(m_generatePlotImageToken);
                 m_generatePlotImageToken = null;
             }
 

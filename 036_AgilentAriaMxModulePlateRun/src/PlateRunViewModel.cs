@@ -1852,7 +1852,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                             {
                                 errorMessage = LocalizationManager.GetLocalizedString("FilterSetIsNotUpdated");
                             }
-                            else if (PlateRunScreenSetModel.CurrentProtocolType != ProtocolType.QualificationTest)
+                            else if (PlateRunScreenSetModel.CurrentProtocolType != ProtocolType.QualificationTestResults)
                             {
                                 if (string.IsNullOrEmpty(m_plateRunDisplayInfo.DuplicateFilterSet))
                                 {

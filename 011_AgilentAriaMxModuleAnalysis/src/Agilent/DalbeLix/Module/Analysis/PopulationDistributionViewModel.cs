@@ -215,7 +215,7 @@ namespace Agilent.AriaMx.Module.Analysis
                   (n) => n.Key == Key);
 
             m_generateImageEventToken =
-              m_eventAggregator.GetEvent<GeneratePlotImageEvent>().Subscribe((n) =>
+              m_eventAggregator.GetEvent<GenerateImageEvent>().Subscribe((n) =>
               {
                   if (n.PlotType == Plots.PopulationDistribution)
                   {
@@ -306,7 +306,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             if (m_generateImageEventToken != null)
             {
-                m_eventAggregator.GetEvent<GeneratePlotImageEvent>().Unsubscribe(m_generateImageEventToken);
+                m_eventAggregator.GetEvent<GenerateImageEvent>().Unsubscribe(m_generateImageEventToken);
                 m_generateImageEventToken = null;
             }
 
