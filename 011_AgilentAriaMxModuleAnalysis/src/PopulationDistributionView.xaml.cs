@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
 
-using Abt.Controls.SciChart;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.ReportServices;
 
@@ -14,138 +11,25 @@ namespace Agilent.AriaMx.Module.Analysis
     /// </summary>
     public partial class PopulationDistributionView
     {
-        private PopulationDistributionViewModel m_viewModel;
-
-        public PopulationDistributionView()
+        /// <summary>
+        /// Series of the population distribution view model.
+        /// </summary>
+        protected override IEnumerable<DataSeriesInfo> GetDataSeriesList(PlotsControlViewModelBase viewModel)
         {
-            InitializeComponent();
+            return ((PopulationDistributionViewModel)viewModel).DataSeriesList;
         }
 
         /// <summary>
-        /// Shows the series of the new view model and hands it the report and clean-up callbacks.
+        /// The data context as a PopulationDistributionViewModel (else null), given (hook true) or rid of its image callback.
         /// </summary>
-        private void View_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        protected override PlotsControlViewModelBase HookViewModel(object dataContext, bool hook)
         {
-            ReleaseViewModel();
-            m_viewModel = DataContext as PopulationDistributionViewModel;
-            if (m_viewModel != null)
+            var viewModel = dataContext as PopulationDistributionViewModel;
+            if (viewModel != null)
             {
-                m_viewModel.DisposeAction = CleanUp;
-                m_viewModel.GetPlotsReportData = GetPlotsReportData;
-                m_viewModel.SendImage = toPowerPoint => SendImage(toPowerPoint, ResultsModule.ResultPlots, PageType.PopulationDistribution);
-                m_viewModel.PropertyChanged += ViewModel_PropertyChanged;
-                ShowDataSeries();
+                viewModel.SendImage = hook ? toPowerPoint => SendImage(toPowerPoint, ResultsModule.ResultPlots, PageType.PopulationDistribution) : (System.Action<bool>)null;
             }
-        }
-
-        private void ViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            if (e.PropertyName == "DataSeriesList")
-            {
-                ShowDataSeries();
-            }
-        }
-
-        /// <summary>
-        /// Puts one line on the chart for each series of the view model.
-        /// </summary>
-        private void ShowDataSeries()
-        {
-            chart.RenderableSeries.Clear();
-            var dataSeriesSet = new DataSeriesSet<double, double>();
-            if (m_viewModel.DataSeriesList != null)
-            {
-                foreach (DataSeriesInfo info in m_viewModel.DataSeriesList)
-                {
-                    var dataSeries = new XyDataSeries<double, double>();
-                    dataSeries.Append(info.XValues, new[] { info.Values });
-                    dataSeries.SeriesName = info.Label;
-                    dataSeriesSet.Add(dataSeries);
-                    chart.RenderableSeries.Add(new FastLineRenderableSeries
-                    {
-                        Tag = info,
-                        DataSeries = dataSeries,
-                        SeriesColor = ShareResources.GetColor(info.DataSeriesColor)
-                    });
-                }
-            }
-            chart.DataSet = dataSeriesSet;
-        }
-
-        /// <summary>
-        /// Images of the chart (and of the legend for a report) with the plot's title and key.
-        /// </summary>
-        public PlotsReportData GetPlotsReportData(ResultsModule resultsModule, PageType pageType)
-        {
-            var plotsReportData = new PlotsReportData();
-            plotsReportData.PlateIndex = m_viewModel.PlateIndex;
-            plotsReportData.PageType = pageType;
-            plotsReportData.Title = m_viewModel.Title;
-            plotsReportData.ResultDataKey = m_viewModel.ResultDataKey;
-            plotsReportData.PlotImage = GetPlotImage(PageType.BodyTopContent);
-            if (resultsModule == ResultsModule.ReportGeneration)
-            {
-                plotsReportData.LegendImage = new ImageData
-                {
-                    Image = ImageHelper.GenerateImageAfterResizing(Legend, false),
-                    PageType = PageType.BodyTopContent,
-                    Tag = m_viewModel.PlotType.ToString(),
-                    IsLegend = true
-                };
-            }
-            return plotsReportData;
-        }
-
-        /// <summary>
-        /// Image of the chart, tagged with the plot type.
-        /// </summary>
-        private ImageData GetPlotImage(PageType pageType)
-        {
-            return new ImageData
-            {
-                Image = ImageHelper.GenerateImageAfterResizing(ChartGrid, false),
-                Title = m_viewModel.Title,
-                PageType = pageType,
-                Tag = m_viewModel.PlotType.ToString()
-            };
-        }
-
-        /// <summary>
-        /// Sends the chart image to PowerPoint (through the plots area) or to the report module that asked for it.
-        /// </summary>
-        private void SendImage(bool toPowerPoint, ResultsModule resultsModule, PageType pageType)
-        {
-            ImageData imageData = GetPlotImage(pageType);
-            if (toPowerPoint)
-            {
-                m_viewModel.EventAggregator.GetEvent<ReturnPlotImageEvent>().Publish(new KeyValuePair<string, ImageData>(m_viewModel.Key, imageData));
-            }
-            else
-            {
-                m_viewModel.EventAggregator.GetEvent<PlotImageAvailableEvent>().Publish(
-                    new KeyValuePair<string, KeyValuePair<ResultsModule, ImageData>>(m_viewModel.Key, new KeyValuePair<ResultsModule, ImageData>(resultsModule, imageData)));
-            }
-        }
-
-        /// <summary>
-        /// Lets the view go of its view model and clears the chart.
-        /// </summary>
-        public void CleanUp()
-        {
-            ReleaseViewModel();
-            chart.RenderableSeries.Clear();
-        }
-
-        private void ReleaseViewModel()
-        {
-            if (m_viewModel != null)
-            {
-                m_viewModel.PropertyChanged -= ViewModel_PropertyChanged;
-                m_viewModel.DisposeAction = null;
-                m_viewModel.GetPlotsReportData = null;
-                m_viewModel.SendImage = null;
-                m_viewModel = null;
-            }
+            return viewModel;
         }
     }
 }
