@@ -753,7 +753,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                                     // the saved event, so listeners see the experiment as saved.
                                     ExperimentService.GetUndoRedoManager(Key, "PlateSetup").IsChanged = false;
                                     // Send an event after Experiment Save.
-                                    m_eventAggregator.GetEvent<ExperimentSavedEvent>().Publish(new KeyValuePair<string, bool>(Key, IsConverted));
+                                    m_eventAggregator.GetEvent<SaveExperimentSucccessEvent>().Publish(new KeyValuePair<string, bool>(Key, IsConverted));
                                     RaisePropertyChanged(() => IsConverted);
 
                                     RaisePropertyChanged(() => IsAddSelectTemplateButtonVisible);

@@ -57,7 +57,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
             m_eventAggregator.GetEvent<AddRemoveExperimentEvent>().Subscribe(OnAddRemoveExperiment, ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<CreateNewExperimentEvent>().Subscribe(n => CreateNewExperiment(GetExperiment(n.Key), n.Value), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<OpenRecentExperimentEvent>().Subscribe(n => OpenExperiment(GetExperiment(n.Key), n.Value), ThreadOption.UIThread, true);
-            m_eventAggregator.GetEvent<SaveExperimentEvent>().Subscribe(n => SaveExperiment(GetExperiment(n.Key), n.Value, false), ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<SaveExperimentEvent>().Subscribe(n => SaveExperiment(GetExperiment(n.Key), n.Value, false), ThreadOption.PublisherThread, true);
             m_eventAggregator.GetEvent<SaveTemplateEvent>().Subscribe(n => SaveExperiment(GetExperiment(n.Key), n.Value, true), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<OpenInstrumentConnectionEvent>().Subscribe(n => OpenInstrumentExplorerAction(n), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<OpenOpticsConfigurationEvent>().Subscribe(n => OpenOpticsConfigurationAction(), ThreadOption.UIThread, true);
@@ -73,6 +73,11 @@ namespace Agilent.AriaMx.Module.MainExperiment
             m_eventAggregator.GetEvent<ImportPlateSetupEvent>().Subscribe(n => ImportSetup(n.Item1, n.Item2, true), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<CloseTillSingleExperimentEvent>().Subscribe(CloseTillSingleExperiment, ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<CreateQualificationTestExperimentFileEvent>().Subscribe(n => Application.Current.Dispatcher.Invoke(new Action(() => CreateQualificationTestExperimentFile(n.Key, n.Value))), ThreadOption.PublisherThread, true);
+            m_eventAggregator.GetEvent<CreateQualificationTestEvent>().Subscribe(n => CreateNewExperiment(AddExperiment(), new NewExperimentOptions { ExperimentType = ProtocolType.QualificationTestResults }), ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<AddNewExperimentsEvent>().Subscribe(n => GetExperiment(n.Key).AddNewExperimentsInMEA(n.Value), ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<RunPostRunExperimentEvent>().Subscribe(n => GetExperiment(n).SavePostRunExperimentAsNewExperiment(), ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Subscribe(n => Experiments.Where(e => e.Key == n.Key).ToList().ForEach(e => e.WaitingMode = n.Value), ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<UndoRedoEvent>().Subscribe(n => UndoRedo(n.Key, n.Value), ThreadOption.UIThread, true);
         }
 
         #region Properties
@@ -308,6 +313,25 @@ namespace Agilent.AriaMx.Module.MainExperiment
         }
 
         /// <summary>
+        /// Undoes (isUndo true) or redoes the last plate setup action of the experiment (key); the plate
+        /// setup views are told through UndoRedoTriggeredEvent while the action is replayed.
+        /// </summary>
+        private void UndoRedo(string key, bool isUndo)
+        {
+            var manager = ExperimentService.GetUndoRedoManager(key, "PlateSetup");
+            m_eventAggregator.GetEvent<UndoRedoTriggeredEvent>().Publish(new KeyValuePair<string, bool>(key, true));
+            if (isUndo)
+            {
+                manager.ExecuteUndo();
+            }
+            else
+            {
+                manager.ExecuteRedo();
+            }
+            m_eventAggregator.GetEvent<UndoRedoTriggeredEvent>().Publish(new KeyValuePair<string, bool>(key, false));
+        }
+
+        /// <summary>
         /// Writes the qualification test experiment of the given name to the given file; the test waits
         /// on its worker thread until the file is written.
         /// </summary>
@@ -382,25 +406,23 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 return;
             }
 
+            bool saved;
             var complianceInfo = fileInfo as ComplianceExperimentInfo;
             if (complianceInfo != null)
             {
-                if (isTemplate)
-                {
-                    experiment.SaveTemplateInDatabase(complianceInfo, experiment.Key);
-                }
-                else
-                {
-                    experiment.SaveExperimentInDatabase(complianceInfo, experiment.Key);
-                }
-            }
-            else if (isTemplate)
-            {
-                experiment.SaveTemplate(fileInfo.FullPath);
+                saved = isTemplate ? experiment.SaveTemplateInDatabase(complianceInfo, experiment.Key) : experiment.SaveExperimentInDatabase(complianceInfo, experiment.Key);
             }
             else
             {
-                experiment.SaveExperiment(fileInfo.FullPath);
+                saved = isTemplate ? experiment.SaveTemplate(fileInfo.FullPath) : experiment.SaveExperiment(fileInfo.FullPath);
+            }
+
+            if (!isTemplate)
+            {
+                // The menu and the shell read the flag right after publishing the save, and the
+                // plate run waits for the success event before it lets the instrument go.
+                ExperimentService.IsExperimentSuccesfullySaved = saved;
+                m_eventAggregator.GetEvent<SaveExperimentSucccessEvent>().Publish(new KeyValuePair<string, bool>(experiment.Key, saved));
             }
         }
 

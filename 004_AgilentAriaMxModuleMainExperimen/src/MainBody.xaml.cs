@@ -122,7 +122,22 @@ namespace Agilent.AriaMx.Module.MainExperiment
         /// unset or of another type.
         /// </summary>
         [Import]
-        public MainBodyViewModel ViewModel { get { return DataContext as MainBodyViewModel; } }
+        public MainBodyViewModel ViewModel
+        {
+            get { return DataContext as MainBodyViewModel; }
+            set
+            {
+                DataContext = value;
+                value.OpenExperimentsSelectionDialogFunc = OpenExperimentsSelectionDialog;
+                value.ShowMessageBoxFunc = this.ShowMessageBox;
+                value.ShowErrorMessageAction = this.ShowErrorMessageBox;
+                value.LoadRegionComponent = LoadRegionComponent;
+                value.RevertFocusToExperimentNotes = SetFocusToExperimentNote;
+                value.UpdateTrianglePointerState = MoveTriangleToSelectedSection;
+                value.Experiments.CollectionChanged += Experiments_CollectionChanged;
+                value.PropertyChanged += ViewModel_PropertyChanged;
+            }
+        }
 
         /// <summary>
         /// Each experiment view gets group names suffixed with the selected experiment key. Radio

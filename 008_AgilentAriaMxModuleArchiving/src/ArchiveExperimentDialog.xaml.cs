@@ -33,6 +33,7 @@ namespace Agilent.AriaMx.Module.Archiving {
         [Import]
         public ArchiveExperimentViewModel ViewModel {
             get { return ( ArchiveExperimentViewModel ) DataContext; }
+            set { DataContext = value; }
         }
         #endregion
 

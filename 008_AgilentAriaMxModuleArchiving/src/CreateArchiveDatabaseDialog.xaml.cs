@@ -29,7 +29,7 @@ namespace Agilent.AriaMx.Module.Archiving
         /// ViewModel instance for this dialog
         /// </summary>
         [Import(typeof(CreateArchiveDatabaseViewModel))]
-        public CreateArchiveDatabaseViewModel ViewModel { get { return (CreateArchiveDatabaseViewModel)DataContext; } }
+        public CreateArchiveDatabaseViewModel ViewModel { get { return (CreateArchiveDatabaseViewModel)DataContext; } set { DataContext = value; } }
 
         /// <summary>
         /// Close the dialog

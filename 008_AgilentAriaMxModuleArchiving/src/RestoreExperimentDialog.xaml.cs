@@ -34,9 +34,8 @@ namespace Agilent.AriaMx.Module.Archiving
         [Import]
         public RestoreExperimentViewModel ViewModel
         {
-            // The property has no setter, so MEF cannot assign through it; the view model is only
-            // ever whatever DataContext currently holds.
             get { return DataContext as RestoreExperimentViewModel; }
+            set { DataContext = value; }
         }
 
         /// <summary>

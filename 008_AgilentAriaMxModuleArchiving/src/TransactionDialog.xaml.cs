@@ -28,9 +28,8 @@ namespace Agilent.AriaMx.Module.Archiving
         [Import(typeof(TransactionViewModel))]
         public TransactionViewModel ViewModel
         {
-            // The property has no setter, so MEF cannot assign through it; it returns null until a
-            // TransactionViewModel becomes the DataContext.
             get { return DataContext as TransactionViewModel; }
+            set { DataContext = value; }
         }
 
         /// <summary>

@@ -700,6 +700,10 @@ namespace Agilent.AriaMx.Module.Communication
                 // be pending at a time.
                 m_updateMonitorRunStatusToken = m_eventAggregator.GetEvent<UpdateMonitorRunStatusEvent>().Subscribe(
                     n => UpdateMonitorRunStatus(n.Value), ThreadOption.UIThread, true, a => true);
+
+                // The pending post-run files found on an instrument (key: its IP address) show in its row.
+                m_pendingFileToken = m_eventAggregator.GetEvent<InstrumentPendingFileEvent>().Subscribe(
+                    n => InstrumentList.Where(a => a.IPAddress == n.Key).ToList().ForEach(a => a.PendingFilesCount = n.Value), ThreadOption.UIThread, true);
             }
         }
 

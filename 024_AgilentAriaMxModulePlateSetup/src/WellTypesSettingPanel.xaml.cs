@@ -104,6 +104,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
         public WellTypesSettingPanelViewModel ViewModel
         {
             get { return this.DataContext as WellTypesSettingPanelViewModel; }
+            set { DataContext = value; }
         }
 
         private IEventAggregator m_eventAggregator;

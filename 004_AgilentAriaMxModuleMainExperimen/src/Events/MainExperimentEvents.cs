@@ -27,10 +27,4 @@ namespace Agilent.AriaMx.Module.MainExperiment
     {
     }
 
-    /// <summary>
-    /// Published with the experiment key and whether it was converted, after the experiment is saved.
-    /// </summary>
-    public class ExperimentSavedEvent : CompositePresentationEvent<KeyValuePair<string, bool>>
-    {
-    }
 }
