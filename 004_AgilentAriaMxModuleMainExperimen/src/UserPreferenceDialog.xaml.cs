@@ -30,7 +30,14 @@ namespace Agilent.AriaMx.Module.MainExperiment
         {
             // Returns null if DataContext holds anything other than the view model.
             get { return DataContext as UserPreferenceViewModel; }
-            set { DataContext = value; }
+            set
+            {
+                DataContext = value;
+                value.RefreshComboBoxItem = RefreshComboBoxItem;
+                value.CloseDialog = CloseForm;
+                value.ShowMessageBoxFunc = ShowDialogMessage;
+                value.ShowErrorMessageAction = this.ShowErrorMessageBox;
+            }
         }
 
         private void OKButton_Click(object sender, RoutedEventArgs e)
