@@ -34,7 +34,32 @@ namespace Agilent.AriaMx.Module.Login
             }
             set
             {
+                // Set before the bindings read the close command, which captures CloseDialogAction.
+                value.ShowMessageAction = this.ShowMessageBox;
+                value.CloseDialogAction = Close;
+                // The view model empties the password when the server changes; the box follows.
+                value.PropertyChanged += (s, e) => { if (e.PropertyName == "Password" && string.IsNullOrEmpty(value.Password)) userPasswordBox.Clear(); };
                 DataContext = value;
+            }
+        }
+
+        /// <summary>
+        /// A password box cannot be bound, so each change is handed to the view model.
+        /// </summary>
+        private void UserPasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ViewModel.Password = userPasswordBox.Password;
+        }
+
+        /// <summary>
+        /// Shows the primary or the archive databases of the server; the first check, while the
+        /// XAML loads, finds no view model yet.
+        /// </summary>
+        private void DatabaseTypeRadioButton_Checked(object sender, RoutedEventArgs e)
+        {
+            if (ViewModel != null)
+            {
+                ViewModel.DatabaseType = sender == archiveDatabaseRadioButton ? DatabaseType.Archive : DatabaseType.Primary;
             }
         }
     }

@@ -33,7 +33,15 @@ namespace Agilent.AriaMx.Module.Archiving {
         [Import]
         public ArchiveExperimentViewModel ViewModel {
             get { return ( ArchiveExperimentViewModel ) DataContext; }
-            set { DataContext = value; }
+            set {
+                // The hooks are set before the bindings take the view model, since the close
+                // command captures CloseDialogAction when it is first read.
+                value.ShowMessageAction = this.ShowMessageBox;
+                value.ShowArchiveOperationItemsStatusAction = ShowArchiveOperationItemsStatus;
+                value.OpenCreateArchiveDatabaseDialog = OpenCreateArchiveDatabase;
+                value.CloseDialogAction = Close;
+                DataContext = value;
+            }
         }
         #endregion
 

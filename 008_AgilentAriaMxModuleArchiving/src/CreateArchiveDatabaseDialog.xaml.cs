@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using System.Windows;
 using System.ComponentModel.Composition;
+using Agilent.AriaMx.CommonControls;
 
 namespace Agilent.AriaMx.Module.Archiving
 {
@@ -29,7 +30,19 @@ namespace Agilent.AriaMx.Module.Archiving
         /// ViewModel instance for this dialog
         /// </summary>
         [Import(typeof(CreateArchiveDatabaseViewModel))]
-        public CreateArchiveDatabaseViewModel ViewModel { get { return (CreateArchiveDatabaseViewModel)DataContext; } set { DataContext = value; } }
+        public CreateArchiveDatabaseViewModel ViewModel
+        {
+            get { return (CreateArchiveDatabaseViewModel)DataContext; }
+            set
+            {
+                // Set before the bindings read the close command, which captures CloseDialogAction.
+                value.ShowMessageAction = this.ShowMessageBox;
+                value.CloseDialogAction = CloseDialog;
+                // The view model empties the password when the server changes; the box follows.
+                value.PropertyChanged += (s, e) => { if (e.PropertyName == "Password" && string.IsNullOrEmpty(value.Password)) usernamePasswordBox.Clear(); };
+                DataContext = value;
+            }
+        }
 
         /// <summary>
         /// Close the dialog
@@ -39,6 +52,14 @@ namespace Agilent.AriaMx.Module.Archiving
             // Close raises the Closing event, and a handler there can cancel it, so the window may
             // stay open after this call.
             Close();
+        }
+
+        /// <summary>
+        /// A password box cannot be bound, so each change is handed to the view model.
+        /// </summary>
+        private void UsernamePasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ViewModel.Password = usernamePasswordBox.Password;
         }
     }
 }

@@ -35,7 +35,15 @@ namespace Agilent.AriaMx.Module.Archiving
         public RestoreExperimentViewModel ViewModel
         {
             get { return DataContext as RestoreExperimentViewModel; }
-            set { DataContext = value; }
+            set
+            {
+                // The hooks are set before the bindings take the view model, since the close
+                // command captures CloseDialogAction when it is first read.
+                value.ShowMessageAction = this.ShowMessageBox;
+                value.ShowRestoreOperationItemsStatusAction = ShowRestoreOperationItemsStatus;
+                value.CloseDialogAction = Close;
+                DataContext = value;
+            }
         }
 
         /// <summary>

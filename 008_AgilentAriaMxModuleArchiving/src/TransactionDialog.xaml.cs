@@ -29,7 +29,26 @@ namespace Agilent.AriaMx.Module.Archiving
         public TransactionViewModel ViewModel
         {
             get { return DataContext as TransactionViewModel; }
-            set { DataContext = value; }
+            set
+            {
+                value.ShowMessageAction = this.ShowMessageBox;
+                value.UpdateTransactionLogColumnsAction = UpdateTransactionLogColumns;
+                DataContext = value;
+                // The view model calls the hook only on a change, so the opening columns are set here.
+                UpdateTransactionLogColumns();
+            }
+        }
+
+        /// <summary>
+        /// Shows the logs of the primary or the archive databases; the first check, while the
+        /// XAML loads, finds no view model yet.
+        /// </summary>
+        private void DatabaseTypeRadioButton_Checked(object sender, RoutedEventArgs e)
+        {
+            if (ViewModel != null)
+            {
+                ViewModel.DatabaseType = sender == archiveDatabaseRadioButton ? Agilent.AriaMx.Infrastructure.DatabaseType.Archive : Agilent.AriaMx.Infrastructure.DatabaseType.Primary;
+            }
         }
 
         /// <summary>

@@ -40,6 +40,62 @@ using System.Windows.Markup;
             private set
             {
                 this.DataContext = value;
+                // The view model calls these without a null check.
+                value.Print = this.Print;
+                value.SetFocusOnPasswordTextBox = this.SetFocusOnPasswordChangeBox;
+                value.ShowErrorMessageAction = this.ShowErrorMessageBox;
+                value.PropertyChanged += (s, e) =>
+                {
+                    // The view model empties the retyped password after a save, a cancel or a new
+                    // selection; the password boxes follow. A new user starts as a plain user.
+                    if (e.PropertyName == "ReTypePassword" && string.IsNullOrEmpty(value.ReTypePassword))
+                    {
+                        userPasswordEditBox.Clear();
+                        RetypePasswordEditBox.Clear();
+                        userPasswordBox.Clear();
+                        retypePasswordBox.Clear();
+                    }
+                    else if (e.PropertyName == "NewUser")
+                    {
+                        userNewRadioButton.IsChecked = true;
+                    }
+                };
+            }
+        }
+
+        /// <summary>
+        /// A password box cannot be bound, so typed text is handed to the view model; a box that
+        /// the view model empties has no focus and writes nothing back.
+        /// </summary>
+        private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            PasswordBox passwordBox = (PasswordBox)sender;
+            if (!passwordBox.IsKeyboardFocusWithin)
+            {
+                return;
+            }
+            if (passwordBox == userPasswordEditBox)
+            {
+                ViewModel.SelectedUser.PasswordHash = passwordBox.Password;
+            }
+            else if (passwordBox == userPasswordBox)
+            {
+                ViewModel.NewUser.PasswordHash = passwordBox.Password;
+            }
+            else
+            {
+                ViewModel.ReTypePassword = passwordBox.Password;
+            }
+        }
+
+        /// <summary>
+        /// The new user takes the role of the checked button.
+        /// </summary>
+        private void NewUserTypeRadioButton_Checked(object sender, RoutedEventArgs e)
+        {
+            if (ViewModel != null && ViewModel.NewUser != null)
+            {
+                ViewModel.NewUser.Role = sender == adminNewRadioButton ? Infrastructure.Role.Admin : Infrastructure.Role.User;
             }
         }
 
