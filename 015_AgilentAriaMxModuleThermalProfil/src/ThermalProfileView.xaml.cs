@@ -36,6 +36,8 @@ namespace Agilent.AriaMx.Module.ThermalProfile
             set
             {
                 DataContext = value;
+                value.ShowErrorMessageAction = this.ShowErrorMessageBox;
+                value.ShowWarningMessageAction = message => !IsQuestionAnsweredNo(message);
             }
         }
 

@@ -72,7 +72,22 @@ namespace Agilent.AriaMx.Module.Communication
         public InstrumentExplorerViewModel ViewModel
         {
             get { return m_instrumentExplorerViewModel; }
-            set { m_instrumentExplorerViewModel = value; }
+            set
+            {
+                m_instrumentExplorerViewModel = value;
+                DataContext = value;
+                if (value != null)
+                {
+                    value.ShowMessageBox = ShowMessageDialog;
+                    value.CloseDialog = CloseDialog;
+                    value.EnableWindowCloseButton = EnableCloseWindowButton;
+                    value.OpenAddInstrumentDialog = OpenAddInstrumentDialog;
+                    value.OpenInstrumentInformationDialog = OpenInstrumentInformationDialog;
+                    value.OpenUserLoginDialog = OpenUserLoginDialog;
+                    value.OpenFileExplorerDialog = OpenFileExplorerDialog;
+                    value.OpenDiscoveryPortDialog = OpenDiscoveryPortDialog;
+                }
+            }
         }
 
         /// <summary>

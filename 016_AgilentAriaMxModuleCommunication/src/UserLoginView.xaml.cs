@@ -1,5 +1,7 @@
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
+using Agilent.AriaMx.CommonControls;
 
 
 namespace Agilent.AriaMx.Module.Communication
@@ -9,6 +11,18 @@ namespace Agilent.AriaMx.Module.Communication
     /// </summary>
     public partial class UserLoginView : Window
     {
+        /// <summary>
+        /// Builds the dialog with its own view model, which gets the message box and the close
+        /// callback it calls.
+        /// </summary>
+        public UserLoginView()
+        {
+            InitializeComponent();
+            ViewModel = new UserLoginViewModel();
+            ViewModel.ShowMessageBox = (message, caption, button, icon) => this.ShowMessageBox(message, caption, button, icon);
+            ViewModel.CloseUserLogin = CloseDialog;
+        }
+
         #region Properties
 
         public UserLoginViewModel ViewModel
@@ -52,6 +66,14 @@ namespace Agilent.AriaMx.Module.Communication
                 // Focus then moves to the Login button, taking it away from the password box.
                 loginBtn.Focus();
             }
+        }
+
+        /// <summary>
+        /// The password box cannot be bound, so each change is handed to the view model.
+        /// </summary>
+        private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ViewModel.Password = ((PasswordBox)sender).Password;
         }
 
         #endregion

@@ -104,7 +104,14 @@ namespace Agilent.AriaMx.Module.PlateSetup
         public WellTypesSettingPanelViewModel ViewModel
         {
             get { return this.DataContext as WellTypesSettingPanelViewModel; }
-            set { DataContext = value; }
+            set
+            {
+                DataContext = value;
+                value.ShowErrorMessageAction = this.ShowErrorMessageBox;
+                value.ShowInformationMessageAction = ShowMessageSync;
+                value.OverwriteTargetConfirmation = ShowOverwriteQuestion;
+                value.OpenWellNameFileFunction = ShowOpenWellNameFile;
+            }
         }
 
         private IEventAggregator m_eventAggregator;

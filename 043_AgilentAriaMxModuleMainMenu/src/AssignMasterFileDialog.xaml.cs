@@ -13,6 +13,7 @@ namespace Agilent.AriaMx.Module.MainMenu
         {
             InitializeComponent();
             ViewModel = new AssignMasterFileViewModel();
+            ViewModel.OpenBrowseFolderDialog = MainMenuView.ShowBrowseFolderDialog;
         }
 
         public AssignMasterFileViewModel ViewModel
