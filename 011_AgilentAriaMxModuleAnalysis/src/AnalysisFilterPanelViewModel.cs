@@ -150,6 +150,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
 
                 m_analysisFilterPanelType = value;
+                RaisePropertyChanged (() => IsDisplayCqBtnVisibility);
             }
         }
 

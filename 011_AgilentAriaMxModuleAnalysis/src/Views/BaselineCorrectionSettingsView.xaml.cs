@@ -144,6 +144,14 @@ namespace Agilent.AriaMx.Module.Analysis.Views
             e.Handled = true;
         }
 
+        /// <summary>
+        /// Hands the grid's selected rows to the view model, which the baseline cycle spinners edit.
+        /// </summary>
+        private void CycleDataGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ViewModel.CycleDataGridSelectionChanged.Execute(cycleDataGrid.SelectedItems);
+        }
+
         private void SelectAllCycleDataGridRowButton_Click(object sender, RoutedEventArgs e)
         {
             cycleDataGrid.SelectAll();

@@ -1,4 +1,5 @@
 using Microsoft.Practices.Prism.Events;
+using Agilent.AriaMx.CommonControls;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
@@ -114,7 +115,14 @@ namespace Agilent.AriaMx.Module.Analysis.Views.ChartView
         public GraphPropertiesDialogViewModel ViewModel
         {
             get { return this.DataContext as GraphPropertiesDialogViewModel; }
-            private set { this.DataContext = value; }
+            private set
+            {
+                this.DataContext = value;
+                value.SetViewSettings = this.SetSetting;
+                value.SetViewAutoScaleOn = this.SetAutoScaleOn;
+                value.PopulateLegendList = this.PopulateLegendList;
+                value.ShowMessageBoxFunc = this.ShowMessageBox;
+            }
         }
 
         #region Dependency properties
