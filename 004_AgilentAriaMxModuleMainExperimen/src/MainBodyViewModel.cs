@@ -880,7 +880,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     // ContextIdle, which lets the bar render before the report section starts its
                     // work.
                     m_eventAggregator.GetEvent<ShowProgressBarEvent>().Publish(new KeyValuePair<string, ReprtingProgressData>(Key,
-                        new ReprtingProgressData { ResultModule = ResultsModule.GenerateReport, Text = LocalizationManager.LoadingReportMessage }));
+                        new ReprtingProgressData { ResultModule = ResultsModule.ReportGeneration, Text = LocalizationManager.LoadingReportMessage }));
 
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
@@ -927,7 +927,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 if (IsExportDataSelected)
                 {
                     m_eventAggregator.GetEvent<ShowProgressBarEvent>().Publish(new KeyValuePair<string, ReprtingProgressData>(Key,
-                        new ReprtingProgressData { ResultModule = ResultsModule.ExportData, Text = LocalizationManager.LoadingExportMessage }));
+                        new ReprtingProgressData { ResultModule = ResultsModule.Export, Text = LocalizationManager.LoadingExportMessage }));
 
                     // Queued at ContextIdle for the same reason as the report load: the progress
                     // bar must paint first.
@@ -2020,7 +2020,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 {
                     if (n.Key == Key)
                     {
-                        if (n.Value.Key == ResultsModule.GenerateReport)
+                        if (n.Value.Key == ResultsModule.ReportGeneration)
                         {
                             // The note button is checked only for note pages requested from the
                             // report module.

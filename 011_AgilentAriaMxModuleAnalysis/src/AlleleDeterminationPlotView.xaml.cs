@@ -1068,7 +1068,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             // The legend image is sent before the plot image, and only when the legend is visible
             // and the module is AmpliFlex.
-            if ((this.Legend.Visibility == System.Windows.Visibility.Visible) && resultsModule == ResultsModule.AmpliFlex)
+            if ((this.Legend.Visibility == System.Windows.Visibility.Visible) && resultsModule == ResultsModule.ReportGeneration)
             {
                 // Send legend image
                 ImageData legendImage = this.GetLegendImage();
@@ -1133,7 +1133,7 @@ namespace Agilent.AriaMx.Module.Analysis
             FrameworkElement chartToConvert = null;
             // For AmpliFlex, a clone of the chart grid carrying the chart message is exported
             // instead. If cloning yields null, the plain grid is used.
-            if (resultsModule == ResultsModule.AmpliFlex)
+            if (resultsModule == ResultsModule.ReportGeneration)
             {
                 // Create a clone of the chart with message and use that to generate image
                 chartToConvert = CloneHelper.GetChartWithMessageClone(this.ChartGrid, this.ViewModel.ChartMessage);
@@ -1218,7 +1218,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // included only for a visible AmpliFlex legend.
             this.customModifier.IsEnabled = false;
 
-            if ((this.Legend.Visibility == System.Windows.Visibility.Visible) && resultsModule == ResultsModule.AmpliFlex)
+            if ((this.Legend.Visibility == System.Windows.Visibility.Visible) && resultsModule == ResultsModule.ReportGeneration)
             {
                 // Send legend image
                 plotsReportData.LegendImage = this.GetLegendImage();
@@ -1231,7 +1231,7 @@ namespace Agilent.AriaMx.Module.Analysis
             plotsReportData.Title = this.ViewModel.Title;
             plotsReportData.ResultDataKey = this.ViewModel.ResultDataKey;
 
-            if (resultsModule == ResultsModule.AmpliFlex)
+            if (resultsModule == ResultsModule.ReportGeneration)
             {
                 plotsReportData.AnalysisText = new TextData { TextValue = this.ViewModel.GetAnalysisText() };
             }

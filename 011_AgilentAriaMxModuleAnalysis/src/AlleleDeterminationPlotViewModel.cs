@@ -573,7 +573,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 {
                     if (VMCurrentChartSetting != null && n.PlotType == Plots.AlleleDetermination)
                     {
-                        SendImage(true, Infrastructure.ReportServices.ResultsModule.Screen);
+                        SendImage(true, Infrastructure.ReportServices.ResultsModule.ReportGeneration);
                     }
                 }, ThreadOption.UIThread, true, n => n.Key == Key && n.PlotKey == ResultDataKey);
 

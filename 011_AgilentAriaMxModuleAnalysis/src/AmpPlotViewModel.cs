@@ -625,7 +625,7 @@ namespace Agilent.AriaMx.Module.Analysis
                            {
                                if (SendImage != null)
                                {
-                                   SendImage(true, ResultsModule.AmplificationPlot);
+                                   SendImage(true, ResultsModule.ReportGeneration);
                                }
                            },
                              ThreadOption.UIThread,

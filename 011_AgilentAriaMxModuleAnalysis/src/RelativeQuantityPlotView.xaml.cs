@@ -833,7 +833,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         m_relativeQuantityPlotViewModel.ImageMode = true;
                     }
 
-                    GenerateImage(true, ResultsModule.Analysis);
+                    GenerateImage(true, ResultsModule.ReportGeneration);
                 }, ThreadOption.UIThread, true,
                 n => n.Key == Key && n.PlotType == Plots.RelativeQuantity && n.PlotKey == ViewModel.ResultDataKey);
 
@@ -880,7 +880,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // The legend image is published before the plot image, and only for the Analysis
             // module while the legend is shown. For PowerPoint the legend goes out under
             // ViewModel.Key and the plot under Key.
-            if (Legend.Visibility == Visibility.Visible && resultsModule == ResultsModule.Analysis)
+            if (Legend.Visibility == Visibility.Visible && resultsModule == ResultsModule.ReportGeneration)
             {
                 ImageData legendImg = GetLegendImage();
 
@@ -939,7 +939,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             #region Get Chart Image
             FrameworkElement obj = null;
-            if (resultsModule == ResultsModule.Analysis)
+            if (resultsModule == ResultsModule.ReportGeneration)
             {
                 // For the Analysis module, a copy carrying ChartMessage is rendered. In any other
                 // module, or if no copy is made, the live chart is captured.
@@ -2157,14 +2157,14 @@ namespace Agilent.AriaMx.Module.Analysis
             data.PageType = pageType;
             // As in GenerateImage, the legend image is taken only for the Analysis module and a
             // visible legend. The plot is rendered at the fixed off-screen size.
-            if (Legend.Visibility == Visibility.Visible && resultsModule == ResultsModule.Analysis)
+            if (Legend.Visibility == Visibility.Visible && resultsModule == ResultsModule.ReportGeneration)
             {
                 data.LegendImage = GetLegendImage();
             }
             data.PlotImage = GetPlotImage(resultsModule);
             data.Title = ViewModel.Title;
             data.ResultDataKey = ViewModel.ResultDataKey;
-            if (resultsModule == ResultsModule.Analysis)
+            if (resultsModule == ResultsModule.ReportGeneration)
             {
                 data.AnalysisText = new TextData() { TextValue = ViewModel.GetAnalysisText() };
             }

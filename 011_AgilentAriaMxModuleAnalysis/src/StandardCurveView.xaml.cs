@@ -381,7 +381,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     }
 
                     // The PowerPoint path always renders as a thermal cycling image.
-                    GenerateImage(true, ResultsModule.ThermalCyclingExperiment);
+                    GenerateImage(true, ResultsModule.ReportGeneration);
                 }, ThreadOption.PublisherThread, true, n => n.Key == m_key && n.PlotType == Plots.StandardCurve && n.PlotKey == ViewModel.ResultDataKey);
 
             m_getPlotImageEventToken = EventAggregator.GetEvent<GetPlotImageEvent>().Subscribe(
@@ -1071,7 +1071,7 @@ namespace Agilent.AriaMx.Module.Analysis
         /// </summary>
         private void GenerateImage(bool toPowerPoint, ResultsModule resultsModule)
         {
-            if (Legend.Visibility == Visibility.Visible && (resultsModule == ResultsModule.ThermalCyclingExperiment))
+            if (Legend.Visibility == Visibility.Visible && (resultsModule == ResultsModule.ReportGeneration))
             {
                 ImageData legendData = GetLegendImage();
 
@@ -1121,7 +1121,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             FrameworkElement control = null;
 
-            if (resultsModule == ResultsModule.ThermalCyclingExperiment)
+            if (resultsModule == ResultsModule.ReportGeneration)
             {
                 // Thermal cycling images use a copy of the chart that carries the view model's
                 // chart message. If no copy is produced, the live chart is rendered instead.
@@ -1197,7 +1197,7 @@ namespace Agilent.AriaMx.Module.Analysis
             plotImageData.PlateIndex = ViewModel.PlateIndex;
             plotImageData.PageType = pageType;
 
-            if (Legend.Visibility == Visibility.Visible && (resultsModule == ResultsModule.ThermalCyclingExperiment))
+            if (Legend.Visibility == Visibility.Visible && (resultsModule == ResultsModule.ReportGeneration))
             {
                 plotImageData.LegendImage = GetLegendImage();
             }
@@ -1205,7 +1205,7 @@ namespace Agilent.AriaMx.Module.Analysis
             plotImageData.Title = ViewModel.Title;
             plotImageData.ResultDataKey = ViewModel.ResultDataKey;
 
-            if (resultsModule == ResultsModule.ThermalCyclingExperiment)
+            if (resultsModule == ResultsModule.ReportGeneration)
             {
                 plotImageData.AnalysisText = new TextData() { TextValue = ViewModel.GetAnalysisText() };
             }

@@ -1099,7 +1099,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
 
         public void AddToPowerPoint(int imageIndex, FrameworkElement element)
         {
-            SendImage(imageIndex, element, PageType.ConsolidatedSlide, ResultsModule.Post);
+            SendImage(imageIndex, element, PageType.ConsolidatedSlide, ResultsModule.None);
         }
 
         public void SendImageToReport(FrameworkElement element, PageType pageType, ResultsModule resultsModule)

@@ -287,7 +287,7 @@ namespace Agilent.AriaMx.Module.Reports
                           n.Value.Value.OnColumnSettingChanged();
                       }
                   }
-              }, ThreadOption.UIThread, true, n => (n.Key == Key && n.Value.Key == ResultsModule.Experiment && n.Value.Value.PageType == PageType));
+              }, ThreadOption.UIThread, true, n => (n.Key == Key && n.Value.Key == ResultsModule.Export && n.Value.Value.PageType == PageType));
 
             m_exportSaveTypeChangedEventToken = m_eventAggregator.GetEvent<ExportSaveTypeChangedEvent>().Subscribe((n) =>
             {

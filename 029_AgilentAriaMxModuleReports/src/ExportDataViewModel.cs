@@ -105,7 +105,7 @@ namespace Agilent.AriaMx.Module.Reports
             {
                 ShowProgress(n.Value.Text);
             }, ThreadOption.PublisherThread, true,
-             n => n.Key == this.Key && n.Value.ResultModule == ResultsModule.ExportData);
+             n => n.Key == this.Key && n.Value.ResultModule == ResultsModule.Export);
         }
 
         protected override void UnsubscribeEventAggregatorEvents()

@@ -77,7 +77,7 @@ namespace Agilent.AriaMx.Module.Reports
             {
                 ShowProgress(n.Value.Text);
             }, ThreadOption.PublisherThread, true,
-             n => n.Key == this.Key && n.Value.ResultModule == ResultsModule.GenerateReport);
+             n => n.Key == this.Key && n.Value.ResultModule == ResultsModule.ReportGeneration);
         }
 
         protected override void UnsubscribeEventAggregatorEvents()

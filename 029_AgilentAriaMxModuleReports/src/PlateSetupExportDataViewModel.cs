@@ -329,7 +329,7 @@ namespace Agilent.AriaMx.Module.Reports
                 if (n.Key == Key)
                 {
                     var key = n.Value;
-                    if (key.Key == ResultsModule.Table)
+                    if (key.Key == ResultsModule.Export)
                     {
                         // Only dialogs for the Table module of this Key on the AmplificationData
                         // page are handled.

@@ -1063,8 +1063,8 @@ namespace Agilent.AriaMx.Module.Reports
                     {
                         // The column settings are published before the dialog is opened so the
                         // dialog has the page data when it appears.
-                        m_eventAggregator.GetEvent<OutputColumnSettingDialogEvent>().Publish(new KeyValuePair<string, KeyValuePair<ResultsModule, PageData>>(Key, new KeyValuePair<ResultsModule, PageData>(ResultsModule.Results, pageData)));
-                        m_eventAggregator.GetEvent<OpenEditDialogEvent>().Publish(new KeyValuePair<string, KeyValuePair<ResultsModule, PageType>>(Key, new KeyValuePair<ResultsModule, PageType>(ResultsModule.Results, pageType)));
+                        m_eventAggregator.GetEvent<OutputColumnSettingDialogEvent>().Publish(new KeyValuePair<string, KeyValuePair<ResultsModule, PageData>>(Key, new KeyValuePair<ResultsModule, PageData>(ResultsModule.ReportGeneration, pageData)));
+                        m_eventAggregator.GetEvent<OpenEditDialogEvent>().Publish(new KeyValuePair<string, KeyValuePair<ResultsModule, PageType>>(Key, new KeyValuePair<ResultsModule, PageType>(ResultsModule.ReportGeneration, pageType)));
                     }
                     
                 });
@@ -1408,7 +1408,7 @@ namespace Agilent.AriaMx.Module.Reports
 
             m_eventAggregator.GetEvent<ShowProgressBarEvent>().Publish(new KeyValuePair<string, ReprtingProgressData>(Key, new ReprtingProgressData
             {
-                ResultModule = ResultsModule.Results,
+                ResultModule = ResultsModule.ReportGeneration,
                 Text = LocalizationManager.GenerateProgress
             }));
             

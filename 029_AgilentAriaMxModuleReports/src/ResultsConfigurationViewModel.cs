@@ -44,9 +44,9 @@ namespace Agilent.AriaMx.Module.Reports
                 // gives an empty title.
                 switch (m_resultsModule)
                 {
-                    case ResultsModule.ReportGenerator:
+                    case ResultsModule.ReportGeneration:
                         return LocalizationManager.GetLocalizedString("Report");
-                    case ResultsModule.ExportData:
+                    case ResultsModule.Export:
                         return LocalizationManager.GetLocalizedString("Export");
                     default:
                         return string.Empty;

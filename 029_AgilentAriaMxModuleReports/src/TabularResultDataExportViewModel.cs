@@ -306,7 +306,7 @@ namespace Agilent.AriaMx.Module.Reports
                     // The dialog event is handled only for this page's key, the tabular-data
                     // module key and the tabular result page type; any other combination is
                     // filtered out.
-                    if (item.Value.Key == ResultsModule.TabularData)
+                    if (item.Value.Key == ResultsModule.Export)
                     {
                         return item.Value.Value.PageType == PageType.TabularResultData;
                     }

@@ -247,7 +247,7 @@ namespace Agilent.AriaMx.Module.Reports
                 {
                     var col = n.Value;
 
-                    if (col.Key == ResultsModule.ThermalProfile)
+                    if (col.Key == ResultsModule.Export)
                     {
                         return n.Value.Value.PageType == PageType.ThermalProfileData;
                     }

@@ -80,7 +80,7 @@ namespace Agilent.AriaMx.Module.Reports.MEA
       {
         // The report-section event refreshes only the Data module and the export-section event
         // only the Export module.
-        if (ResultsModule == ResultsModule.Data)
+        if (ResultsModule == ResultsModule.ReportGeneration)
         {
           Refresh();
         }
@@ -132,7 +132,7 @@ namespace Agilent.AriaMx.Module.Reports.MEA
         if (rp == null)
         {
           // If ResultsModule is neither Data nor Export, rp stays null and the next line throws.
-          if (ResultsModule == ResultsModule.Data)
+          if (ResultsModule == ResultsModule.ReportGeneration)
           {            
             rp = GetPlotsReportPage();
           }

@@ -270,7 +270,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
             m_openCoverPageEditDialogEventToken = m_eventAggregator.GetEvent<OpenEditDialogEvent>().Subscribe(n =>
             {
                 this.EditCoverPageOptions();
-            }, ThreadOption.UIThread, true, n => (n.Key == Key) && n.Value.Key == ResultsModule.ResultPages && n.Value.Value == PageType.CoverPage);
+            }, ThreadOption.UIThread, true, n => (n.Key == Key) && n.Value.Key == ResultsModule.ReportGeneration && n.Value.Value == PageType.CoverPage);
         }
         
         /// <summary>

@@ -503,7 +503,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                 {
                     HandleReportPagesCollectionModified(n.PageType, n.AddInUI);
                 }, ThreadOption.PublisherThread, true, 
-                n => n.Key == Key && n.ResultsModule == ResultsModule.Reports);
+                n => n.Key == Key && n.ResultsModule == ResultsModule.ReportGeneration);
 
             #endregion
 
@@ -886,7 +886,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                 ExperimentNotesReportPages.IsEditButtonVisible = false;
                 ExperimentNotesReportPages.AllowDrop = true;
                 ExperimentNotesReportPages.ViewModel.ItemName = LocalizationManager.GetLocalizedString(PageType.ExperimentNotes.ToString());
-                ExperimentNotesReportPages.ViewModel.ResultsModule = ResultsModule.Reports;
+                ExperimentNotesReportPages.ViewModel.ResultsModule = ResultsModule.ReportGeneration;
             }
 
             // Cleared on each new model so images are not built until
@@ -1576,7 +1576,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                         ProjectNotesReportPages.IsEditButtonVisible = false;
                         ProjectNotesReportPages.AllowDrop = true;
                         ProjectNotesReportPages.ViewModel.ItemName = LocalizationManager.GetLocalizedString(PageType.ProjectNotes.ToString());
-                        ProjectNotesReportPages.ViewModel.ResultsModule = ResultsModule.Reports;
+                        ProjectNotesReportPages.ViewModel.ResultsModule = ResultsModule.ReportGeneration;
                     }
 
                     if (ProjectNotesReportPages != null)
@@ -1602,7 +1602,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                         ExperimentNotesReportPages.IsEditButtonVisible = false;
                         ExperimentNotesReportPages.AllowDrop = true;
                         ExperimentNotesReportPages.ViewModel.ItemName = LocalizationManager.GetLocalizedString(PageType.ExperimentNotes.ToString());
-                        ExperimentNotesReportPages.ViewModel.ResultsModule = ResultsModule.Reports;
+                        ExperimentNotesReportPages.ViewModel.ResultsModule = ResultsModule.ReportGeneration;
                     }
 
                     if (ExperimentNotesReportPages != null)
@@ -1798,7 +1798,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
             pageView.ViewModel = this.GetInstanceWithSameKey<PlotsPagesViewModel>(m_experimentService);
             pageView.ViewModel.PageType = pageType;
             pageView.ViewModel.ItemName = LocalizationManager.GetLocalizedString(pageType.ToString());
-            pageView.ViewModel.ResultsModule = ResultsModule.Reports;
+            pageView.ViewModel.ResultsModule = ResultsModule.ReportGeneration;
             // For the plot types that call this, the condition is false, so plot containers start
             // without an edit button.
             pageView.IsEditButtonVisible = pageType == PageType.ExperimentNotes && !IsMultipleExperimentsType ||

@@ -99,7 +99,7 @@ namespace Agilent.AriaMx.Module.Reports.Views
                 // can set this property to null without failing.
                 if (this.m_reportConfigurationPanel != null && this.m_reportConfigurationPanel.ViewModel != null)
                 {
-                    this.m_reportConfigurationPanel.ViewModel.SetConfigurationTitle(ResultsModule.Report);
+                    this.m_reportConfigurationPanel.ViewModel.SetConfigurationTitle(ResultsModule.ReportGeneration);
                 }
             }
         }
