@@ -38,6 +38,13 @@ namespace Program.Tests
             if (Type.GetType("Mono.Runtime") != null)
             {
                 Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + Path.Combine(Path.GetTempPath(), "AriaMxEventLog"));
+
+                // On Windows the installer makes the program's event source; Mono's file log refuses the
+                // overflow policy that Logger sets when it makes the source itself, so it is made here.
+                if (!System.Diagnostics.EventLog.SourceExists("AriaMx"))
+                {
+                    System.Diagnostics.EventLog.CreateEventSource("AriaMx", "AriaMx Logs");
+                }
             }
 
             AppDomain.CurrentDomain.AssemblyResolve += (sender, args) =>
