@@ -12,8 +12,10 @@ namespace Agilent.AriaMx.Localization
         /// property name.
         /// </summary>
         public static string AbortExperimentMessage { get { return GetLocalizedString("AbortExperimentMessage"); } }
+        public static string About { get { return GetLocalizedString("About"); } }
         public static string AcquireDatabaseLockFailed { get { return GetLocalizedString("AcquireDatabaseLockFailed"); } }
         public static string Adaptive { get { return GetLocalizedString("Adaptive"); } }
+        public static string Add { get { return GetLocalizedString("Add"); } }
         public static string AddDatabaseTitle { get { return GetLocalizedString("AddDatabaseTitle"); } }
         public static string AddedNewUser { get { return GetLocalizedString("AddedNewUser"); } }
         public static string AddLeft { get { return GetLocalizedString("AddLeft"); } }
@@ -39,6 +41,8 @@ namespace Agilent.AriaMx.Localization
         public static string And { get { return GetLocalizedString("And"); } }
         public static string ApplicationName { get { return GetLocalizedString("ApplicationName"); } }
         public static string ApplyHRMCalibrationOffset { get { return GetLocalizedString("ApplyHRMCalibrationOffset"); } }
+        public static string ApplySetOnNewExperiments { get { return GetLocalizedString("ApplySetOnNewExperiments"); } }
+        public static string ApplySetOnOpenedExperiments { get { return GetLocalizedString("ApplySetOnOpenedExperiments"); } }
         public static string ApprovedBy { get { return GetLocalizedString("ApprovedBy"); } }
         public static string ArchivalCompleteMessage { get { return GetLocalizedString("ArchivalCompleteMessage"); } }
         public static string ArchivalFailedCaption { get { return GetLocalizedString("ArchivalFailedCaption"); } }
@@ -97,6 +101,7 @@ namespace Agilent.AriaMx.Localization
         public static string ConnectivityTestFirmwareVersion { get { return GetLocalizedString("ConnectivityTestFirmwareVersion"); } }
         public static string ConnectToServer { get { return GetLocalizedString("ConnectToServer"); } }
         public static string Consolidated { get { return GetLocalizedString("Consolidated"); } }
+        public static string ContactSupport { get { return GetLocalizedString("ContactSupport"); } }
         public static string ContainMultipleTargets { get { return GetLocalizedString("ContainMultipleTargets"); } }
         public static string ContainsInstrumentError { get { return GetLocalizedString("ContainsInstrumentError"); } }
         public static string Converted { get { return GetLocalizedString("Converted"); } }
@@ -108,6 +113,7 @@ namespace Agilent.AriaMx.Localization
         public static string CreateArchiveDatabaseTitle { get { return GetLocalizedString("CreateArchiveDatabaseTitle"); } }
         public static string CreatedOn { get { return GetLocalizedString("CreatedOn"); } }
         public static string CreateNew { get { return GetLocalizedString("CreateNew"); } }
+        public static string Custom { get { return GetLocalizedString("Custom"); } }
         public static string Cycles { get { return GetLocalizedString("Cycles"); } }
         public static string DatabaseButton { get { return GetLocalizedString("DatabaseButton"); } }
         public static string DatabaseConnectionFailed { get { return GetLocalizedString("DatabaseConnectionFailed"); } }
@@ -125,8 +131,12 @@ namespace Agilent.AriaMx.Localization
         public static string DateTime { get { return GetLocalizedString("DateTime"); } }
         public static string DateTimeWithColon { get { return GetLocalizedString("DateTimeWithColon"); } }
         public static string DateWithColon { get { return GetLocalizedString("DateWithColon"); } }
+        public static string DdMmYyyy { get { return GetLocalizedString("DdMmYyyy"); } }
+        public static string DecimalComma { get { return GetLocalizedString("DecimalComma"); } }
+        public static string DecimalPoint { get { return GetLocalizedString("DecimalPoint"); } }
         public static string Default { get { return GetLocalizedString("Default"); } }
         public static string DefaultReportPath { get { return GetLocalizedString("DefaultReportPath"); } }
+        public static string Delete { get { return GetLocalizedString("Delete"); } }
         public static string DeleteConfirmation { get { return GetLocalizedString("DeleteConfirmation"); } }
         public static string DeleteDefinition { get { return GetLocalizedString("DeleteDefinition"); } }
         public static string DeleteDocumentationConfirmation { get { return GetLocalizedString("DeleteDocumentationConfirmation"); } }
@@ -139,7 +149,9 @@ namespace Agilent.AriaMx.Localization
         public static string DenyRead { get { return GetLocalizedString("DenyRead"); } }
         public static string DenyWrite { get { return GetLocalizedString("DenyWrite"); } }
         public static string Description { get { return GetLocalizedString("Description"); } }
+        public static string DialogCancel { get { return GetLocalizedString("DialogCancel"); } }
         public static string DialogCloseConfirmationMessage { get { return GetLocalizedString("DialogCloseConfirmationMessage"); } }
+        public static string DialogOk { get { return GetLocalizedString("DialogOk"); } }
         public static string DifferencePlots { get { return GetLocalizedString("DifferencePlots"); } }
         public static string DifferentFilterSet { get { return GetLocalizedString("DifferentFilterSet"); } }
         public static string DisableAddExperimentReachLimitTooltip { get { return GetLocalizedString("DisableAddExperimentReachLimitTooltip"); } }
@@ -204,6 +216,7 @@ namespace Agilent.AriaMx.Localization
         public static string HcpDifferencePlotsNeedHrmLicense { get { return GetLocalizedString("HcpDifferencePlotsNeedHrmLicense"); } }
         public static string HCPFileNotExists { get { return GetLocalizedString("HCPFileNotExists"); } }
         public static string Hetero { get { return GetLocalizedString("Hetero"); } }
+        public static string Home { get { return GetLocalizedString("Home"); } }
         public static string HomoA { get { return GetLocalizedString("HomoA"); } }
         public static string HomoAlleleA { get { return GetLocalizedString("HomoAlleleA"); } }
         public static string HomoAlleleB { get { return GetLocalizedString("HomoAlleleB"); } }
@@ -241,6 +254,7 @@ namespace Agilent.AriaMx.Localization
         public static string InvalidTypeErrorMessage { get { return GetLocalizedString("InvalidTypeErrorMessage"); } }
         public static string InvalidWellId { get { return GetLocalizedString("InvalidWellId"); } }
         public static string InvalidWorksheetCount { get { return GetLocalizedString("InvalidWorksheetCount"); } }
+        public static string License { get { return GetLocalizedString("License"); } }
         public static string LicenseHtmlFile { get { return GetLocalizedString("LicenseHtmlFile"); } }
         public static string LicensingFeatureActivatedET { get { return GetLocalizedString("LicensingFeatureActivatedET"); } }
         public static string LicensingFeatureActivatedETandHRM { get { return GetLocalizedString("LicensingFeatureActivatedETandHRM"); } }
@@ -261,6 +275,7 @@ namespace Agilent.AriaMx.Localization
         public static string MeltCurve { get { return GetLocalizedString("MeltCurve"); } }
         public static string MeltCurveDifferentPlots { get { return GetLocalizedString("MeltCurveDifferentPlots"); } }
         public static string MeltCurveRawDerivative { get { return GetLocalizedString("MeltCurveRawDerivative"); } }
+        public static string MmDdYyyy { get { return GetLocalizedString("MmDdYyyy"); } }
         public static string Mode { get { return GetLocalizedString("Mode"); } }
         public static string MonitorRun { get { return GetLocalizedString("MonitorRun"); } }
         public static string Mx { get { return GetLocalizedString("Mx"); } }
@@ -480,6 +495,7 @@ namespace Agilent.AriaMx.Localization
         public static string ThermalProfileCycles { get { return GetLocalizedString("ThermalProfileCycles"); } }
         public static string ThermalProfileCyclesWithNumber { get { return GetLocalizedString("ThermalProfileCyclesWithNumber"); } }
         public static string ThreeDash { get { return GetLocalizedString("ThreeDash"); } }
+        public static string Time { get { return GetLocalizedString("Time"); } }
         public static string TimeStamp { get { return GetLocalizedString("TimeStamp"); } }
         public static string Title { get { return GetLocalizedString("Title"); } }
         public static string TotalItems { get { return GetLocalizedString("TotalItems"); } }
@@ -518,6 +534,7 @@ namespace Agilent.AriaMx.Localization
         public static string WellNameTruncated { get { return GetLocalizedString("WellNameTruncated"); } }
         public static string WellType { get { return GetLocalizedString("WellType"); } }
         public static string YQBio { get { return GetLocalizedString("YQBio"); } }
+        public static string YyyyMmDd { get { return GetLocalizedString("YyyyMmDd"); } }
         public static string ZeroSearchResultMessage { get { return GetLocalizedString("ZeroSearchResultMessage"); } }
     }
 }
