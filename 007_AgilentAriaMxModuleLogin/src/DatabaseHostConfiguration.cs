@@ -5,13 +5,15 @@ using System.Configuration;
 using System.IO;
 using System.Text;
 using System.Xml.Serialization;
+using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Storage;
 
 namespace Agilent.AriaMx.Module.Login
 {
     /// <summary>
-    /// Holds the database hosts of the appSettings entry "DatabaseHosts" (encrypted, Base64 XML).
+    /// Holds the database hosts of the appSettings entry "DatabaseHosts" (encrypted, Base64 XML), read and
+    /// written through the program's one <see cref="AriaMxConfigurationManager.Current"/>.
     /// </summary>
     [Export]
     [PartCreationPolicy(CreationPolicy.Shared)]
@@ -46,7 +48,7 @@ namespace Agilent.AriaMx.Module.Login
         }
 
         /// <summary>
-        /// Writes the database hosts back to the configuration file.
+        /// Writes the database hosts back to the program's settings.
         /// </summary>
         /// <returns><c>true</c> if saved, <c>false</c> otherwise.</returns>
         public bool Save()
@@ -61,18 +63,8 @@ namespace Agilent.AriaMx.Module.Login
                 input.Dispose();
                 output.Dispose();
 
-                System.Configuration.Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
-                if (config.AppSettings.Settings[DATABASE_HOSTS] == null)
-                {
-                    config.AppSettings.Settings.Add(DATABASE_HOSTS, value);
-                }
-                else
-                {
-                    config.AppSettings.Settings[DATABASE_HOSTS].Value = value;
-                }
-                config.Save(ConfigurationSaveMode.Modified);
-                ConfigurationManager.RefreshSection("appSettings");
-                return true;
+                return AriaMxConfigurationManager.Current.SetAppSetting(DATABASE_HOSTS, value) &&
+                    AriaMxConfigurationManager.Current.Save(ConfigurationSaveMode.Modified);
             }
             catch (Exception)
             {
@@ -83,7 +75,7 @@ namespace Agilent.AriaMx.Module.Login
         private List<DatabaseHost> Load()
         {
             List<DatabaseHost> hosts = new List<DatabaseHost>();
-            string value = ConfigurationManager.AppSettings[DATABASE_HOSTS];
+            string value = AriaMxConfigurationManager.Current.GetAppSetting(DATABASE_HOSTS);
             if (string.IsNullOrEmpty(value))
             {
                 return hosts;

@@ -5,18 +5,22 @@ using System.IO;
 namespace Agilent.AriaMx.Configuration
 {
     /// <summary>
-    /// Reads and writes the application settings (appSettings) of the program's own .config file.
-    /// One instance serves the whole process through <see cref="Current"/>.
+    /// Reads and writes the application settings (appSettings) of the program: those of the production
+    /// configuration file that the installer's configuration tool edits when it exists, else those of the
+    /// program's own .config file. One instance serves the whole process through <see cref="Current"/>.
     /// </summary>
     public class AriaMxConfigurationManager : IAriaMxConfigurationService
     {
         private static readonly object s_lock = new object();
         private static AriaMxConfigurationManager s_current;
+        private static string s_productionConfigFilePath = Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Agilent", "Agilent Aria", "Agilent.AriaMx.exe.Config");
 
         private readonly System.Configuration.Configuration m_configuration;
 
         /// <summary>
-        /// Opens the .config file of the running program.
+        /// Opens the production configuration file when it exists, else the .config file of the running
+        /// program.
         /// </summary>
         public AriaMxConfigurationManager()
             : this(null)
@@ -24,7 +28,8 @@ namespace Agilent.AriaMx.Configuration
         }
 
         /// <summary>
-        /// Opens the given .config file, or the running program's one when the path is null.
+        /// Opens the given .config file; a null path opens the production configuration file when it
+        /// exists, else the running program's one.
         /// </summary>
         /// <param name="configFilePath">The path of the .config file.</param>
         public AriaMxConfigurationManager(string configFilePath)
@@ -33,7 +38,7 @@ namespace Agilent.AriaMx.Configuration
             {
                 if (configFilePath == null)
                 {
-                    configFilePath = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+                    configFilePath = File.Exists(ProductionConfigFilePath) ? ProductionConfigFilePath : AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
                 }
 
                 if (File.Exists(configFilePath))
@@ -47,6 +52,17 @@ namespace Agilent.AriaMx.Configuration
             {
                 m_configuration = null;
             }
+        }
+
+        /// <summary>
+        /// Gets or sets the path of the production configuration file, which the installer's configuration
+        /// tool edits: Agilent.AriaMx.exe.Config in Agilent\Agilent Aria under the common application-data
+        /// folder.
+        /// </summary>
+        public static string ProductionConfigFilePath
+        {
+            get { return s_productionConfigFilePath; }
+            set { s_productionConfigFilePath = value; }
         }
 
         /// <summary>
