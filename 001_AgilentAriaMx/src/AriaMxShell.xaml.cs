@@ -100,7 +100,8 @@ namespace Agilent.AriaMx
 		/// </summary>
 		private void CloseApplication(object sender, ExecutedRoutedEventArgs e)
 		{
-			System.Windows.Application.Current.Shutdown();
+			// Closing the window (ShutdownMode is OnMainWindowClose) lets Window_Closing cancel the exit.
+			Close();
 		}
 
 		/// <summary>
@@ -248,6 +249,8 @@ namespace Agilent.AriaMx
 								}
 								else
 								{
+									// Cleared first, so a save that is cancelled or fails keeps the window open.
+									ExperimentService.IsExperimentSuccesfullySaved = false;
 									// The published flag is true only when the stored file's base
 									// name equals the current experiment name. For example,
 									// "D:\runs\Run1" with the name "Run1" gives true.

@@ -65,14 +65,10 @@ namespace Agilent.AriaMx
             
             Title = LocalizationManager.Title;
 
+            // The main window is closed rather than the application shut down, so that its closing
+            // prompts (unsaved experiments, instrument monitoring) can still cancel the exit.
             eventAggregator.GetEvent<CloseApplicationEvent>().Subscribe(
-                tag =>
-                {
-                    if (tag == 0)
-                        Application.Current.Shutdown(0);
-                    else
-                        Application.Current.Shutdown();
-                });
+                tag => Application.Current.MainWindow.Close());
 
             // True means indeterminate, so the determinate bar and its percentage are hidden;
             // false restores both.

@@ -448,7 +448,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         result = ShowMessageBoxFunc.Invoke(LocalizationManager.GetLocalizedString("CannotSaveEmptyProjectMessage"),
                             LocalizationManager.Title, MessageBoxCustomButton.OKCancel, MessageBoxCustomIcon.Question);
                         
-                        if (result == MessageBoxCustomResult.No)
+                        if (result == MessageBoxCustomResult.Cancel)
                         {
                             return;
                         }
@@ -469,10 +469,11 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
                     if (result == MessageBoxCustomResult.Yes)
                     {
-                        // After a Yes, the close happens only after saving finishes; this method
-                        // returns here and does not call CloseExperiment.
+                        // After a Yes, the close happens only after saving succeeds: the save runs
+                        // inside the publish below and sets the saved flag, cleared here first.
                         m_closeAfterSaved = true;
                         WaitingMode = WaitingMode.WaitSaving;
+                        ExperimentService.IsExperimentSuccesfullySaved = false;
 
                         if (ApplicationConfigurations.InComplianceMode)
                         {
@@ -495,7 +496,12 @@ namespace Agilent.AriaMx.Module.MainExperiment
                                                                                                    false));
                             }
                         }
-                        return;
+
+                        m_closeAfterSaved = ExperimentService.IsExperimentSuccesfullySaved;
+                        if (!m_closeAfterSaved)
+                        {
+                            return;
+                        }
                     }
                     else if (result == MessageBoxCustomResult.Cancel)
                     {

@@ -51,7 +51,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
         private bool m_isRunning;
         private bool m_isWarmingUp;
         private bool m_isPause;
-        private bool m_closeBtn;
+        private bool m_closeBtn = true;
         private bool m_isConverted = false;
         private bool m_isSavePostRunExperiment;
         private WaitingMode m_waitingInstrument;
@@ -626,7 +626,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 if (m_closeCommand == null)
                 {
                     // The close command is created lazily once and can execute only while
-                    // CloseButtonStatus is true.
+                    // CloseButtonStatus is true, which it is from the start.
                     m_closeCommand = new RelayCommand(
                                       param => OnRequestClose(), param => this.CloseButtonStatus);
                 }
