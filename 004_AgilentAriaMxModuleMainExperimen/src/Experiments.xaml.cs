@@ -59,6 +59,12 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 value.CloseExperimentAction = CloseExperiment;
                 value.SelectExperimentFileFunc = SelectExperimentFile;
                 homePageContentControl.Content = ServiceLocator.Current.GetInstance<AutoPopulateExportedViewsBehavior>().GetRegisteredView("HomePageRegion");
+                // The home page opens at start when its configuration asks for it.
+                var homePage = homePageContentControl.Content as HomePage;
+                if (homePage != null && homePage.ViewModel.IsHomePageShowOnStartUp)
+                {
+                    value.OpenHomePageCommand.Execute(null);
+                }
             }
         }
 
@@ -169,7 +175,9 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
         private void OpenPreferenceDialog()
         {
-            var curExpType = ViewModel.SelectedExperiment.CurrentExperimentType(ViewModel.SelectedExperiment.Protocol, false);
+            // With no experiment open (as at start) the naming example has no experiment type.
+            var experiment = ViewModel.SelectedExperiment;
+            var curExpType = experiment == null ? string.Empty : experiment.CurrentExperimentType(experiment.Protocol, false);
             var dialog = new UserPreferenceDialog(curExpType);
             dialog.Owner = System.Windows.Application.Current.MainWindow;
             dialog.ShowDialog();
@@ -505,6 +513,11 @@ namespace Agilent.AriaMx.Module.MainExperiment
             // The popup bindings are OneWay, so when the system closes the popup the view model
             // has to be updated here, or the next click would find it still marked visible.
             ViewModel.IsNotificationDialogVisible = false;
+        }
+
+        private void PopUpNotificationCloseButton_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModel.IsNewNotification = false;
         }
 
         private void HelpButton_Click(object sender, RoutedEventArgs e)

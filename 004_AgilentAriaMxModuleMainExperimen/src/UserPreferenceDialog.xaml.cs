@@ -37,6 +37,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 value.CloseDialog = CloseForm;
                 value.ShowMessageBoxFunc = ShowDialogMessage;
                 value.ShowErrorMessageAction = this.ShowErrorMessageBox;
+                value.ShowLoadingErrors();
             }
         }
 

@@ -110,6 +110,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
         private List<KeyValuePair<string, PreSetAnalysisTermSettings>> m_listAnalysisTemplate;
         private List<string> m_listFileNameForTemplate = new List<string>();
+        private readonly List<string> m_loadingErrors = new List<string>();
 
 
         /// <summary>
@@ -124,11 +125,12 @@ namespace Agilent.AriaMx.Module.MainExperiment
             m_eventAggregator = ServiceLocator.Current.GetInstance<IEventAggregator>();
 
             m_analysisTermSettingManager = ServiceLocator.Current.GetInstance<IAnalysisTermSettingManager>();
-            // Errors the settings manager collected while loading are shown once, then the list is
-            // cleared and dropped so later dialogs do not repeat them.
+            // Errors the settings manager collected while loading are shown once (by ShowLoadingErrors,
+            // when the dialog has set ShowMessageBoxFunc), then the list is cleared and dropped so
+            // later dialogs do not repeat them.
             if (m_analysisTermSettingManager.ExceptionString != null && m_analysisTermSettingManager.ExceptionString.Count > 0)
             {
-                ShowMessageBoxFunc(m_analysisTermSettingManager.ExceptionString[0], MessageBoxCustomButton.OK, MessageBoxCustomIcon.Warning);
+                m_loadingErrors.Add(m_analysisTermSettingManager.ExceptionString[0]);
                 m_analysisTermSettingManager.ExceptionString.Clear();
                 m_analysisTermSettingManager.ExceptionString = null;
             }
@@ -156,7 +158,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                        catch (Exception ex)
                        {
                            Logger.Log(string.Format("\r\nMessage: {0} \r\n StackTrace: {1} \r\n", ex.Message, ex.StackTrace.ToString()));
-                           ShowMessageBoxFunc(m_analysisTermSettingManager.ExceptionString[0], MessageBoxCustomButton.OK, MessageBoxCustomIcon.Warning);
+                           m_loadingErrors.Add(string.Format(LocalizationManager.ExceptionDeserializeTemplateOnUpdate, item.FileName));
                        }
                     }
                 }
@@ -175,6 +177,19 @@ namespace Agilent.AriaMx.Module.MainExperiment
             Initialize();
         }
 
+
+        /// <summary>
+        /// Shows the errors met while the presets were read; the dialog calls it once it has set
+        /// <see cref="ShowMessageBoxFunc"/>.
+        /// </summary>
+        public void ShowLoadingErrors()
+        {
+            foreach (string error in m_loadingErrors)
+            {
+                ShowMessageBoxFunc(error, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Warning);
+            }
+            m_loadingErrors.Clear();
+        }
 
         public Action RefreshComboBoxItem { get; set; }
 
@@ -629,9 +644,9 @@ namespace Agilent.AriaMx.Module.MainExperiment
         {
             string defaultprojectName = string.Format("<{0}>", LocalizationManager.GetLocalizedString("SelectOption"));
             string projectName = string.Empty;
-            // With no experiment service the key falls back to "1" so the preview still shows a
-            // number.
-            string experimentKey = m_experimentService != null ? m_experimentService.SelectedExperimentKey.Trim() : "1";
+            // With no experiment service, or no experiment opened yet, the key falls back to "1" so
+            // the preview still shows a number.
+            string experimentKey = m_experimentService != null && m_experimentService.SelectedExperimentKey != null ? m_experimentService.SelectedExperimentKey.Trim() : "1";
             if (IsDefaultExperimentProjectName)
             {
                 projectName = DefaultExperimentProjectName;
