@@ -117,7 +117,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         // Adding the plateau creates the ramp in front of it, so this line can
                         // only run after AddPlateauAndRamp.
                         plat.PreviousRamp.CollectionType = CollectionType.Zero;
-                        segment3.SegmentType = SegmentType.Dissociation;
+                        segment3.SegmentType = SegmentType.Melt;
                         model.Add(segment3);
                     }
 
@@ -184,7 +184,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                             var plat = new ThermalProfileProtocolPlateau(30, 95.0, CollectionType.One);
                             segment3.AddPlateauAndRamp(plat);
                             plat.PreviousRamp.CollectionType = CollectionType.Zero;
-                            segment3.SegmentType = SegmentType.Dissociation;
+                            segment3.SegmentType = SegmentType.Melt;
                             model.Add(segment3);
                         }
                     }
@@ -252,7 +252,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         var plat = new ThermalProfileProtocolPlateau(30, 95.0, CollectionType.One);
                         segment3.AddPlateauAndRamp(plat);
                         plat.PreviousRamp.CollectionType = CollectionType.Zero;
-                        segment3.SegmentType = SegmentType.Dissociation;
+                        segment3.SegmentType = SegmentType.Melt;
                         model.Add(segment3);
                     }
 

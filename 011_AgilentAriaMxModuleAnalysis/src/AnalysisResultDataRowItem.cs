@@ -538,6 +538,9 @@ namespace Agilent.AriaMx.Module.Analysis
     [IncludeOnly(ProtocolType.StdCurve)]
     [IncludeOnly(ProtocolType.QualitativeEndPointQuant)]
     [IncludeOnly(ProtocolType.ComparativeQuantitation)]
+    [IncludeOnly(ProtocolType.QPCRFluorescentProbe)]
+    [IncludeOnly(ProtocolType.QPCRdsDNABindingDye)]
+    [IncludeOnly(ProtocolType.UserDefined)]
     [IncludeOnly(ProtocolType.GeneExpressionContinuous)]
     [IncludeOnly(ProtocolType.SampleQuantitation)]
     public new double Quantity
@@ -549,7 +552,7 @@ namespace Agilent.AriaMx.Module.Analysis
     }
     /// <summary>
     /// The IncludeOnly attribute that shares a bracket with Display counts the same as one on its
-    /// own line. Quantity, Avg and SD all cover the same five types.
+    /// own line. Quantity, Avg and SD all cover the same eight types.
     /// </summary>
     [ReportColumnType(ColumnFieldType.QuantityAverage)]
     [Display("Quantity Avg. (<unit>)", 52, Width = 100), 
@@ -557,6 +560,9 @@ namespace Agilent.AriaMx.Module.Analysis
     [IncludeOnly(ProtocolType.SampleQuantitation)]
     [IncludeOnly(ProtocolType.QualitativeEndPointQuant)]
     [IncludeOnly(ProtocolType.ComparativeQuantitation)]
+    [IncludeOnly(ProtocolType.QPCRFluorescentProbe)]
+    [IncludeOnly(ProtocolType.QPCRdsDNABindingDye)]
+    [IncludeOnly(ProtocolType.UserDefined)]
     [IncludeOnly(ProtocolType.GeneExpressionContinuous)]
     public new double QuantityAverage
     {
@@ -569,6 +575,9 @@ namespace Agilent.AriaMx.Module.Analysis
     [IncludeOnly(ProtocolType.SampleQuantitation)]
     [IncludeOnly(ProtocolType.QualitativeEndPointQuant)]
     [IncludeOnly(ProtocolType.ComparativeQuantitation)]
+    [IncludeOnly(ProtocolType.QPCRFluorescentProbe)]
+    [IncludeOnly(ProtocolType.QPCRdsDNABindingDye)]
+    [IncludeOnly(ProtocolType.UserDefined)]
     [IncludeOnly(ProtocolType.GeneExpressionContinuous)]
     public new double QuantitySD
     {
@@ -608,6 +617,9 @@ namespace Agilent.AriaMx.Module.Analysis
     [IncludeOnly(ProtocolType.StdCurve)]
     [IncludeOnly(ProtocolType.QualitativeEndPointQuant)]
     [IncludeOnly(ProtocolType.ComparativeQuantitation)]
+    [IncludeOnly(ProtocolType.QPCRFluorescentProbe)]
+    [IncludeOnly(ProtocolType.QPCRdsDNABindingDye)]
+    [IncludeOnly(ProtocolType.UserDefined)]
     [IncludeOnly(ProtocolType.GeneExpressionContinuous)]
     public new double RSq
     {
@@ -622,6 +634,9 @@ namespace Agilent.AriaMx.Module.Analysis
     [IncludeOnly(ProtocolType.StdCurve)]
     [IncludeOnly(ProtocolType.QualitativeEndPointQuant)]
     [IncludeOnly(ProtocolType.ComparativeQuantitation)]
+    [IncludeOnly(ProtocolType.QPCRFluorescentProbe)]
+    [IncludeOnly(ProtocolType.QPCRdsDNABindingDye)]
+    [IncludeOnly(ProtocolType.UserDefined)]
     [IncludeOnly(ProtocolType.GeneExpressionContinuous)]
     public new double Slope
     {
@@ -645,6 +660,9 @@ namespace Agilent.AriaMx.Module.Analysis
     [IncludeOnly(ProtocolType.StdCurve)]
     [IncludeOnly(ProtocolType.QualitativeEndPointQuant)]
     [IncludeOnly(ProtocolType.ComparativeQuantitation)]
+    [IncludeOnly(ProtocolType.QPCRFluorescentProbe)]
+    [IncludeOnly(ProtocolType.QPCRdsDNABindingDye)]
+    [IncludeOnly(ProtocolType.UserDefined)]
     [IncludeOnly(ProtocolType.GeneExpressionContinuous)]
     public new double Efficiency
     {

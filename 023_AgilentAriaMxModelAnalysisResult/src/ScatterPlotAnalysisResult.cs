@@ -94,7 +94,10 @@ namespace Agilent.AriaMx.Model.Analysis.Results
             
             m_maxPointValue = 0.0;
 
-            m_protocolType = protocolType;
+            // The allele protocols stand for the scatter modes: a plate read is an end-point
+            // scatter, every other allele protocol a real-time one.
+            m_protocolType = protocolType == ProtocolType.AlleleDiscriminationPlateRead ? ProtocolType.EndPoint
+                : protocolType == ProtocolType.EndPoint || protocolType == ProtocolType.RealTimeMelt ? protocolType : ProtocolType.RealTimePCR;
 
             m_multiPlateRunScreenSetModel.PlateAdded += new EventHandler(MultiPlateRunScreenSetModel_PlateAdded);
             m_multiPlateRunScreenSetModel.PlateRemoved += new EventHandler(MultiPlateRunScreenSetModel_PlateRemoved);
@@ -135,7 +138,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                 if (thresholdResult != null)
                 {
                     thresholdResult.AnalysisResultChanged += new EventHandler<AnalysisResultEventArgs>(this.ThresholdResult_AnalysisResultChanged);
-                    m_scatterPointType = AnalysisTerm.NrcnPlusScatterPoint;
+                    m_scatterPointType = AnalysisTerm.RLastFluoroscence;
                 }
             }
 
@@ -799,8 +802,8 @@ namespace Agilent.AriaMx.Model.Analysis.Results
             switch(m_scatterPointType)
             {
                 case AnalysisTerm.dRn:
-                case AnalysisTerm.NrcnMinusScatterPoint:
-                case AnalysisTerm.DrcnMinusScatterPoint:
+                case AnalysisTerm.RnLastFluoroscence:
+                case AnalysisTerm.dRnLastFluoroscence:
                 case AnalysisTerm.EndpointNormRFU:
                 case AnalysisTerm.BackgroundNormRFU:
                 case AnalysisTerm.BackgroundSubtractedNormalizedRFU:
@@ -1097,15 +1100,15 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                     switch (analysisTermType)
                     {
                         case AnalysisTerm.dR:
-                        case AnalysisTerm.NrcnPlusScatterPoint:
-                        case AnalysisTerm.DrcnPlusScatterPoint:
-                        case AnalysisTerm.RatioOfRatiosScatterPoint:
+                        case AnalysisTerm.RLastFluoroscence:
+                        case AnalysisTerm.dRLastFluoroscence:
+                        case AnalysisTerm.RLastByRFirstFluoroscence:
                             value = m_thresholdResult.ThresholdCycleResults[AnalysisTerm.dR][plateIndex, wellIndex, pathIndex];
                             break;
 
                         case AnalysisTerm.dRn:
-                        case AnalysisTerm.NrcnMinusScatterPoint:
-                        case AnalysisTerm.DrcnMinusScatterPoint:
+                        case AnalysisTerm.RnLastFluoroscence:
+                        case AnalysisTerm.dRnLastFluoroscence:
                             value = m_thresholdResult.ThresholdCycleResults[AnalysisTerm.dRn][plateIndex, wellIndex, pathIndex];
                             break;
                     }
@@ -1543,7 +1546,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                             result = double.IsNaN(result) ? m_maxPointValue : result + 1;
                             break;
 
-                        case AnalysisTerm.NrcnPlusScatterPoint:
+                        case AnalysisTerm.RLastFluoroscence:
                             if (m_wellResult.RValues != null &&
                                 m_wellResult.RValues.HasData &&
                                 m_wellResult.RValues[plateIndex, wellNo, pathNo] != null &&
@@ -1556,7 +1559,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
                             break;
 
-                        case AnalysisTerm.DrcnPlusScatterPoint:
+                        case AnalysisTerm.dRLastFluoroscence:
                             if (m_wellResult.DRValues != null &&
                                 m_wellResult.DRValues.HasData &&
                                 m_wellResult.DRValues[plateIndex, wellNo, pathNo] != null &&
@@ -1569,7 +1572,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
                             break;
 
-                        case AnalysisTerm.NrcnMinusScatterPoint:
+                        case AnalysisTerm.RnLastFluoroscence:
                             if (m_wellResult.RnValues != null &&
                                 m_wellResult.RnValues.HasData &&
                                 m_wellResult.RnValues[plateIndex, wellNo, pathNo] != null &&
@@ -1582,7 +1585,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
                             break;
 
-                        case AnalysisTerm.DrcnMinusScatterPoint:
+                        case AnalysisTerm.dRnLastFluoroscence:
                             if (m_wellResult.DRnValues != null &&
                                 m_wellResult.DRnValues.HasData &&
                                 m_wellResult.DRnValues[plateIndex, wellNo, pathNo] != null &&
@@ -1595,7 +1598,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
                             break;
 
-                        case AnalysisTerm.RatioOfRatiosScatterPoint:
+                        case AnalysisTerm.RLastByRFirstFluoroscence:
                             if (m_wellResult.RValues != null &&
                                 m_wellResult.RValues.HasData &&
                                 m_wellResult.RValues[plateIndex, wellNo, pathNo] != null &&

@@ -228,9 +228,15 @@ namespace Agilent.AriaMx.Model.Analysis.Results
         public StandardCurveResults GetResult(AnalysisMode analysisMode, AnalysisTerm thresholdType, int plateIndex,  string targetName)
         {
             //Analysis Mode other than Standard Relative Quant is not supported
-            if (analysisMode == AnalysisMode.AbsoluteQuantitation)
+            if (analysisMode == AnalysisMode.Experiment)
             {
-                // Absolute quantitation reads the combined cross-plate fit.
+                // The per-run mode of the table and the plots reads each plate's own fit, as
+                // their rows do.
+                analysisMode = AnalysisMode.SingleStandardRelativeQuantitation;
+            }
+            else if (analysisMode != AnalysisMode.SingleStandardRelativeQuantitation)
+            {
+                // Absolute quantitation and every other mode read the combined cross-plate fit.
                 analysisMode = AnalysisMode.StandardCurveRelativeQuantitation ;
             }
             if (analysisMode == AnalysisMode.StandardCurveRelativeQuantitation)
@@ -239,7 +245,6 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                 // ignored for this mode.
                 plateIndex = 0;
             }
-            // Throws if the mode is neither of the two keys created in ComputeAndStoreResults.
             var selectedResult = StandardCurveResults[analysisMode].Where(p => p.ThresholdType == thresholdType && p.PlateIndex == plateIndex && p.AssignedDyeName == targetName);
             if (selectedResult.Count() > 0)
             {

@@ -61,9 +61,10 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                 }
             }
 
-            // Dye efficiencies are tracked only for quantitative protocols, judged by the first
-            // plate; this assumes the set holds at least one plate.
-            if (m_multiPlateRunScreenSetModel[0].CurrentProtocolType == ProtocolType.QuantitativePCR)
+            // Dye efficiencies are tracked only for comparative quantitation, whose relative
+            // quantities use them, judged by the first plate; this assumes the set holds at least
+            // one plate.
+            if (m_multiPlateRunScreenSetModel[0].CurrentProtocolType == ProtocolType.ComparativeQuantitation)
             {
                 ComputeDyeEfficiency();
                 foreach (SinglePlateRunScreenSetModel plateRun in multiPlateRunScreenSetModel)

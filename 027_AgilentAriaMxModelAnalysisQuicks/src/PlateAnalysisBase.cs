@@ -118,14 +118,20 @@ namespace Agilent.AriaMx.Model.Analysis.QuickstartAnalysis
         }
 
         /// <summary>
-        /// The SelfTest protocol is set up the same way as allele discrimination, and protocols not
-        /// listed add nothing.
+        /// Every allele discrimination protocol gets the scatter plot, and the SelfTest protocol is
+        /// set up the same way; protocols not listed add nothing.
         /// </summary>
         public void AddAnalysisResults(ProtocolType protocolType)
         {
             switch (protocolType)
             {
                 case ProtocolType.AlleleDiscrimination:
+                case ProtocolType.AlleleDiscriminationRealTime:
+                case ProtocolType.AlleleDiscriminationPlateRead:
+                case ProtocolType.AlleleDiscriminationFluorescenceProbe:
+                case ProtocolType.Allele_Fluorescent_Probe:
+                case ProtocolType.AlleleDiscriminationAndQuantitation:
+                case ProtocolType.AlleleDiscriminationAndQuantitationFAM:
                 case ProtocolType.SelfTest:
                     {
                         // Melt curve should be done separately due to its different way of handling the plate

@@ -31,7 +31,7 @@ namespace Program.Tests
             Assert.Equal(95.0, ((IThermalProfileProtocolPlateau)hold[1]).LeftTemperature);
             Assert.Equal(SegmentType.Amplification, cycling.SegmentType);
             Assert.Equal(40, cycling.NumberOfCyclesRequested);
-            Assert.Equal(SegmentType.Dissociation, melt.SegmentType);
+            Assert.Equal(SegmentType.Melt, melt.SegmentType);
             Assert.Equal(0.5, melt.Resolution);
 
             Assert.Equal(2, ModelGenerator.DefaultThermalProfileScreenModel(ProtocolType.CellCycleAssay).SegmentCount);

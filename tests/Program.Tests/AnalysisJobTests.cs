@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using Agilent.AriaMx.Configuration;
+using Agilent.AriaMx.Infrastructure;
+using Agilent.AriaMx.Model.Analysis;
+using Agilent.AriaMx.Model.Analysis.QuickstartAnalysis;
+using Agilent.AriaMx.Model.Analysis.Results;
+using Agilent.AriaMx.Model.PlateRunData;
+using Agilent.AriaMx.ModelNew.PlateRun;
+using Agilent.AriaMx.ModelNew.PlateSetup;
+using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
+using Agilent.AriaMx.Module.Analysis;
+using Agilent.AriaMx.Module.MainExperiment;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// The analysis jobs on a new or converted experiment: the analysis the program makes for a protocol (part 025)
+    /// with its results (parts 027/023), and a result table row (part 011). The plate, its run data and the analysis
+    /// run are made by the helpers of AnalysisTests (reached by reflection), whose constructor sets the service locator.
+    /// </summary>
+    public class AnalysisJobTests
+    {
+        private const string FAM = "FAM";
+        private const string HEX = "HEX";
+
+        /// <summary>
+        /// The plate layout of AnalysisTests, also answering which well types it holds (as the program asks on a new analysis).
+        /// </summary>
+        private class WellTypes : RealProxy
+        {
+            private readonly IPlateProtocolModel m_layout;
+            private readonly List<IPlateProtocolWell> m_wells;
+
+            public WellTypes(List<IPlateProtocolWell> wells) : base(typeof(IPlateProtocolModel))
+            {
+                m_wells = wells;
+                m_layout = (IPlateProtocolModel)Call("Layout", wells);
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                object result = call.MethodName == "GetUniqueWellTypes" ? new HashSet<IWellType>(m_wells.Select(w => w.WellType))
+                    : call.MethodBase.Invoke(m_layout, call.Args);
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        public AnalysisJobTests()
+        {
+            new AnalysisTests();
+        }
+
+        private static object Call(string name, params object[] args)
+        {
+            return typeof(AnalysisTests).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
+        }
+
+        private static IPlateProtocolWell Well(QpcrWellType type, double quantity, params string[] targets)
+        {
+            return (IPlateProtocolWell)Call("Well", type, quantity, targets);
+        }
+
+        private static Func<int, double> Rising(int rise)
+        {
+            return (Func<int, double>)Call("Rising", rise);
+        }
+
+        /// <summary>
+        /// A plate of the given wells with 40 cycles of data (curves[well][path]), analysed with the analysis made by create.
+        /// </summary>
+        private static T Analyse<T>(ProtocolType protocol, List<IPlateProtocolWell> wells, Func<MultiPlateRunScreenSetModel, IPlateAnalysis> create,
+            AnalysisResultType type, Func<int, double>[][] curves, Action<MultiPlateRunScreenSetModel> setUp)
+        {
+            var run = (MultiPlateRunScreenSetModel)Call("Run", protocol, wells, curves);
+            Call("FixBaseline", run, wells.Count);
+            setUp(run);
+            return (T)typeof(AnalysisTests).GetMethod("Analyse", BindingFlags.NonPublic | BindingFlags.Static).MakeGenericMethod(typeof(T))
+                .Invoke(null, new object[] { run, create, type });
+        }
+
+        [Fact]
+        public void ANewDnaBindingDyeExperimentKeepsItsMeltResults()
+        {
+            var layout = (IPlateProtocolModel)new WellTypes(new List<IPlateProtocolWell> { Well(QpcrWellType.UNKNOWN, double.NaN, FAM) }).GetTransparentProxy();
+            var plate = new SinglePlateRunScreenSetModel(new PlateSetupScreenModel(layout),
+                new ThermalProfileSetupScreenModel(ModelGenerator.DefaultThermalProfileScreenModel(ProtocolType.QPCRdsDNABindingDye)),
+                new PlateRunInstrumentData(), new AnalysisSettings(), null) { CurrentProtocolType = ProtocolType.QPCRdsDNABindingDye };
+
+            IPlateAnalysis analysis = PlateAnalysisGenerator.GetPlateAnalysis(ProtocolType.QPCRdsDNABindingDye, new MultiPlateRunScreenSetModel(plate));
+
+            Assert.True(analysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurveAnalysisResult));
+        }
+
+        [Fact]
+        public void ComparativeQuantitationTakesTheDyeEfficienciesOfItsTargets()
+        {
+            // No efficiency is set by hand: each target gets the default 100 % when the analysis is made. The unknown
+            // rises two cycles before the calibrator at the same normalizer Ct, so it holds 2^2 times as much.
+            const string REF = "REF";
+            var calibrator = Well(QpcrWellType.CALIBRATOR, double.NaN, FAM, REF);
+            var unknown = Well(QpcrWellType.UNKNOWN, double.NaN, FAM, REF);
+            calibrator.NormalizerDyesIndexes[1] = 1;
+            unknown.NormalizerDyesIndexes[1] = 1;
+
+            var quantities = Analyse<RelativeQuantityAnalysisResult>(ProtocolType.ComparativeQuantitation, new List<IPlateProtocolWell> { calibrator, unknown },
+                r => new ComparativeQuantitationAnalysis(r), AnalysisResultType.RelativeQuantityAnalysisResult,
+                new[] { new[] { Rising(20), Rising(17) }, new[] { Rising(18), Rising(17) } },
+                r => r[0].AnalysisScreenModel.ThresholdFluorescenceDataCollection.Add(new ThresholdFluorescenceControlData(AnalysisTerm.dR, REF) { ThresholdValue = 100, IsLocked = true }));
+
+            Assert.Equal(4.0, quantities.RelativeQuantityResults[AnalysisTerm.dR][ResultType.RQC][0, 1, 0].RQC, 9);
+        }
+
+        [Fact]
+        public void TheAlleleScatterPlotOfARealTimeAlleleExperimentHasAPointPerWell()
+        {
+            // Allele A on FAM, allele B on HEX, both in each well: one point per well at the last cycle's readings.
+            var wells = new List<IPlateProtocolWell> { Well(QpcrWellType.UNKNOWN, double.NaN, FAM, HEX), Well(QpcrWellType.UNKNOWN, double.NaN, FAM, HEX) };
+
+            var scatter = Analyse<ScatterPlotAnalysisResult>(ProtocolType.AlleleDiscriminationRealTime, wells,
+                r => new AlleleDiscriminationAnalysis(r), AnalysisResultType.ScatterPlotAnalysisResult,
+                new[] { new[] { Rising(18), Rising(40) }, new[] { Rising(40), Rising(19) } },
+                r =>
+                {
+                    r[0].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleADye = FAM;
+                    r[0].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleBDye = HEX;
+                });
+
+            Assert.Equal(2, scatter.ScatterPlotResults[0].Count);
+            Assert.True(scatter.ScatterPlotResults[0][0].XValue > scatter.ScatterPlotResults[0][0].YValue);
+            Assert.True(scatter.ScatterPlotResults[0][1].XValue < scatter.ScatterPlotResults[0][1].YValue);
+        }
+
+        [Fact]
+        public void TheResultTableGivesAnUnknownItsQuantityFromTheStandardCurve()
+        {
+            // Standards of 8000 and 125 rising at cycles 16 and 22 (doubling per cycle); the unknown rises at 19.
+            var wells = new List<IPlateProtocolWell> { Well(QpcrWellType.STANDARD, 8000, FAM), Well(QpcrWellType.STANDARD, 125, FAM), Well(QpcrWellType.UNKNOWN, double.NaN, FAM) };
+            MultiPlateRunScreenSetModel run = null;
+            Analyse<StandardCurveAnalysisResult>(ProtocolType.QPCRFluorescentProbe, wells, r => new FluorescentProbeAnalysis(r), AnalysisResultType.StandardCurveAnalysisResult,
+                new[] { new[] { Rising(16) }, new[] { Rising(22) }, new[] { Rising(19) } }, r => run = r);
+
+            var row = new AnalysisResultDataRowItem(run, 0, 2, 0, AnalysisMode.Experiment, AnalysisTerm.dR, false);
+
+            Assert.Equal(1000, row.Quantity, 6);
+        }
+    }
+}
