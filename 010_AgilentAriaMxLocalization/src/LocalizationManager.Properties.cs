@@ -38,7 +38,9 @@ namespace Agilent.AriaMx.Localization
         public static string AnalysisTermSettings { get { return GetLocalizedString("AnalysisTermSettings"); } }
         public static string And { get { return GetLocalizedString("And"); } }
         public static string ApplicationName { get { return GetLocalizedString("ApplicationName"); } }
+        public static string Apply { get { return GetLocalizedString("Apply"); } }
         public static string ApplyHRMCalibrationOffset { get { return GetLocalizedString("ApplyHRMCalibrationOffset"); } }
+        public static string ApplyToAllExperiments { get { return GetLocalizedString("ApplyToAllExperiments"); } }
         public static string ApprovedBy { get { return GetLocalizedString("ApprovedBy"); } }
         public static string ArchivalCompleteMessage { get { return GetLocalizedString("ArchivalCompleteMessage"); } }
         public static string ArchivalFailedCaption { get { return GetLocalizedString("ArchivalFailedCaption"); } }
@@ -66,6 +68,7 @@ namespace Agilent.AriaMx.Localization
         public static string AuditTrailSummary { get { return GetLocalizedString("AuditTrailSummary"); } }
         public static string AuditUnchecked { get { return GetLocalizedString("AuditUnchecked"); } }
         public static string AuditVertical { get { return GetLocalizedString("AuditVertical"); } }
+        public static string Auto { get { return GetLocalizedString("Auto"); } }
         public static string autoSave { get { return GetLocalizedString("autoSave"); } }
         public static string AutoSaveFail { get { return GetLocalizedString("AutoSaveFail"); } }
         public static string AutoSaveFailCap { get { return GetLocalizedString("AutoSaveFailCap"); } }
@@ -75,16 +78,20 @@ namespace Agilent.AriaMx.Localization
         public static string BaseExperimentWithColon { get { return GetLocalizedString("BaseExperimentWithColon"); } }
         public static string BiologicalReplicateID { get { return GetLocalizedString("BiologicalReplicateID"); } }
         public static string BrowseDatabaseTitle { get { return GetLocalizedString("BrowseDatabaseTitle"); } }
+        public static string CallCheckedWells { get { return GetLocalizedString("CallCheckedWells"); } }
         public static string CannotConnectServer { get { return GetLocalizedString("CannotConnectServer"); } }
         public static string ChangeAmp2Step { get { return GetLocalizedString("ChangeAmp2Step"); } }
         public static string ChangeAmp3Step { get { return GetLocalizedString("ChangeAmp3Step"); } }
         public static string ChangeMeltSegment { get { return GetLocalizedString("ChangeMeltSegment"); } }
         public static string ChangeMeltSegmentWarningMessage { get { return GetLocalizedString("ChangeMeltSegmentWarningMessage"); } }
         public static string ChangesMadeOnTemplate { get { return GetLocalizedString("ChangesMadeOnTemplate"); } }
+        public static string Check { get { return GetLocalizedString("Check"); } }
         public static string CheckingForTemplateName { get { return GetLocalizedString("CheckingForTemplateName"); } }
         public static string CheckingForTemplateNameLength { get { return GetLocalizedString("CheckingForTemplateNameLength"); } }
         public static string ChooseNewSegmentPlateRun { get { return GetLocalizedString("ChooseNewSegmentPlateRun"); } }
+        public static string ClearCalibrationData { get { return GetLocalizedString("ClearCalibrationData"); } }
         public static string Column { get { return GetLocalizedString("Column"); } }
+        public static string ColumnOptions { get { return GetLocalizedString("ColumnOptions"); } }
         public static string ColumnsToRepeatAtLeft { get { return GetLocalizedString("ColumnsToRepeatAtLeft"); } }
         public static string Comment { get { return GetLocalizedString("Comment"); } }
         public static string ComparativeQuantitation { get { return GetLocalizedString("ComparativeQuantitation"); } }
@@ -139,7 +146,9 @@ namespace Agilent.AriaMx.Localization
         public static string DenyRead { get { return GetLocalizedString("DenyRead"); } }
         public static string DenyWrite { get { return GetLocalizedString("DenyWrite"); } }
         public static string Description { get { return GetLocalizedString("Description"); } }
+        public static string DialogCancel { get { return GetLocalizedString("DialogCancel"); } }
         public static string DialogCloseConfirmationMessage { get { return GetLocalizedString("DialogCloseConfirmationMessage"); } }
+        public static string DialogOk { get { return GetLocalizedString("DialogOk"); } }
         public static string DifferencePlots { get { return GetLocalizedString("DifferencePlots"); } }
         public static string DifferentFilterSet { get { return GetLocalizedString("DifferentFilterSet"); } }
         public static string DisableAddExperimentReachLimitTooltip { get { return GetLocalizedString("DisableAddExperimentReachLimitTooltip"); } }
@@ -147,12 +156,15 @@ namespace Agilent.AriaMx.Localization
         public static string DisabledUser { get { return GetLocalizedString("DisabledUser"); } }
         public static string DiscardExperimentData { get { return GetLocalizedString("DiscardExperimentData"); } }
         public static string DiscoveryPort { get { return GetLocalizedString("DiscoveryPort"); } }
+        public static string DisplayCqValues { get { return GetLocalizedString("DisplayCqValues"); } }
         public static string Documentation { get { return GetLocalizedString("Documentation"); } }
         public static string DragDropMessage { get { return GetLocalizedString("DragDropMessage"); } }
         public static string DuplicatePortNumber { get { return GetLocalizedString("DuplicatePortNumber"); } }
         public static string Duration { get { return GetLocalizedString("Duration"); } }
         public static string Dx { get { return GetLocalizedString("Dx"); } }
         public static string Dye { get { return GetLocalizedString("Dye"); } }
+        public static string EditColor { get { return GetLocalizedString("EditColor"); } }
+        public static string EditManualCallSettings { get { return GetLocalizedString("EditManualCallSettings"); } }
         public static string EmptyFieldsError { get { return GetLocalizedString("EmptyFieldsError"); } }
         public static string EmptyWorksheet { get { return GetLocalizedString("EmptyWorksheet"); } }
         public static string EnabledUser { get { return GetLocalizedString("EnabledUser"); } }
@@ -180,6 +192,7 @@ namespace Agilent.AriaMx.Localization
         public static string ExportFileInfoMessage { get { return GetLocalizedString("ExportFileInfoMessage"); } }
         public static string ExportInstrumentData { get { return GetLocalizedString("ExportInstrumentData"); } }
         public static string ExportProgress { get { return GetLocalizedString("ExportProgress"); } }
+        public static string ExportToPowerPoint { get { return GetLocalizedString("ExportToPowerPoint"); } }
         public static string FailedPermissionCheck { get { return GetLocalizedString("FailedPermissionCheck"); } }
         public static string FailedReason { get { return GetLocalizedString("FailedReason"); } }
         public static string FailedToCreateArchive { get { return GetLocalizedString("FailedToCreateArchive"); } }
@@ -197,6 +210,7 @@ namespace Agilent.AriaMx.Localization
         public static string FirmwareVersion { get { return GetLocalizedString("FirmwareVersion"); } }
         public static string Fluorescence { get { return GetLocalizedString("Fluorescence"); } }
         public static string Fold { get { return GetLocalizedString("Fold"); } }
+        public static string FreezeColumns { get { return GetLocalizedString("FreezeColumns"); } }
         public static string GenerateProgress { get { return GetLocalizedString("GenerateProgress"); } }
         public static string GenericApplicationName { get { return GetLocalizedString("GenericApplicationName"); } }
         public static string GraphicalDisplays { get { return GetLocalizedString("GraphicalDisplays"); } }
@@ -212,6 +226,7 @@ namespace Agilent.AriaMx.Localization
         public static string HRM { get { return GetLocalizedString("HRM"); } }
         public static string HRMCalibrationPlateExperimentType { get { return GetLocalizedString("HRMCalibrationPlateExperimentType"); } }
         public static string HrmDisabledTooltip { get { return GetLocalizedString("HrmDisabledTooltip"); } }
+        public static string HRMManualCall { get { return GetLocalizedString("HRMManualCall"); } }
         public static string HRMResolutionNotAvailable1 { get { return GetLocalizedString("HRMResolutionNotAvailable1"); } }
         public static string ImportedExperimentInDatabase { get { return GetLocalizedString("ImportedExperimentInDatabase"); } }
         public static string ImportedPlateSetup { get { return GetLocalizedString("ImportedPlateSetup"); } }
@@ -245,6 +260,7 @@ namespace Agilent.AriaMx.Localization
         public static string LicensingFeatureActivatedET { get { return GetLocalizedString("LicensingFeatureActivatedET"); } }
         public static string LicensingFeatureActivatedETandHRM { get { return GetLocalizedString("LicensingFeatureActivatedETandHRM"); } }
         public static string LicensingFeatureActivatedHRM { get { return GetLocalizedString("LicensingFeatureActivatedHRM"); } }
+        public static string Linear { get { return GetLocalizedString("Linear"); } }
         public static string ListOfArchiveFailedLogMessage { get { return GetLocalizedString("ListOfArchiveFailedLogMessage"); } }
         public static string ListOfRestoreFailedLogMessage { get { return GetLocalizedString("ListOfRestoreFailedLogMessage"); } }
         public static string LoadConfigFailedMessage { get { return GetLocalizedString("LoadConfigFailedMessage"); } }
@@ -252,6 +268,7 @@ namespace Agilent.AriaMx.Localization
         public static string LoadingExportMessage { get { return GetLocalizedString("LoadingExportMessage"); } }
         public static string LoadingReportMessage { get { return GetLocalizedString("LoadingReportMessage"); } }
         public static string Lock { get { return GetLocalizedString("Lock"); } }
+        public static string Log { get { return GetLocalizedString("Log"); } }
         public static string Log2 { get { return GetLocalizedString("Log2"); } }
         public static string LoginToAccessApplication { get { return GetLocalizedString("LoginToAccessApplication"); } }
         public static string LowerErrorBars { get { return GetLocalizedString("LowerErrorBars"); } }
@@ -261,6 +278,7 @@ namespace Agilent.AriaMx.Localization
         public static string MeltCurve { get { return GetLocalizedString("MeltCurve"); } }
         public static string MeltCurveDifferentPlots { get { return GetLocalizedString("MeltCurveDifferentPlots"); } }
         public static string MeltCurveRawDerivative { get { return GetLocalizedString("MeltCurveRawDerivative"); } }
+        public static string MinMax { get { return GetLocalizedString("MinMax"); } }
         public static string Mode { get { return GetLocalizedString("Mode"); } }
         public static string MonitorRun { get { return GetLocalizedString("MonitorRun"); } }
         public static string Mx { get { return GetLocalizedString("Mx"); } }
@@ -276,6 +294,7 @@ namespace Agilent.AriaMx.Localization
         public static string NoMeltAnalysisOnHRMSegmentsInNoneHRMExperimentType { get { return GetLocalizedString("NoMeltAnalysisOnHRMSegmentsInNoneHRMExperimentType"); } }
         public static string NoMeltAnalysisWhenConvertFromHRMtoOtherExperimentType { get { return GetLocalizedString("NoMeltAnalysisWhenConvertFromHRMtoOtherExperimentType"); } }
         public static string NoMeltCurveDataAvailable { get { return GetLocalizedString("NoMeltCurveDataAvailable"); } }
+        public static string None { get { return GetLocalizedString("None"); } }
         public static string NoneWithoutBracket { get { return GetLocalizedString("NoneWithoutBracket"); } }
         public static string NonZeroErrorMessage { get { return GetLocalizedString("NonZeroErrorMessage"); } }
         public static string NoProjectNotesMessage { get { return GetLocalizedString("NoProjectNotesMessage"); } }
@@ -367,6 +386,7 @@ namespace Agilent.AriaMx.Localization
         public static string ReachMaxFileSizeExperiments { get { return GetLocalizedString("ReachMaxFileSizeExperiments"); } }
         public static string Rearrange { get { return GetLocalizedString("Rearrange"); } }
         public static string RearrangeButtonTooltip { get { return GetLocalizedString("RearrangeButtonTooltip"); } }
+        public static string RecentlyUsedCalibrationFiles { get { return GetLocalizedString("RecentlyUsedCalibrationFiles"); } }
         public static string ReferenceDye { get { return GetLocalizedString("ReferenceDye"); } }
         public static string RelativeQuantity { get { return GetLocalizedString("RelativeQuantity"); } }
         public static string Replicate { get { return GetLocalizedString("Replicate"); } }
@@ -414,11 +434,13 @@ namespace Agilent.AriaMx.Localization
         public static string SaveTime { get { return GetLocalizedString("SaveTime"); } }
         public static string Saving { get { return GetLocalizedString("Saving"); } }
         public static string Segment { get { return GetLocalizedString("Segment"); } }
+        public static string SelectAll { get { return GetLocalizedString("SelectAll"); } }
         public static string Selected { get { return GetLocalizedString("Selected"); } }
         public static string SelectedTemplateMsg { get { return GetLocalizedString("SelectedTemplateMsg"); } }
         public static string SelectItemsToIncludeInReport { get { return GetLocalizedString("SelectItemsToIncludeInReport"); } }
         public static string SelvoTec { get { return GetLocalizedString("SelvoTec"); } }
         public static string SendConfig { get { return GetLocalizedString("SendConfig"); } }
+        public static string SendToExcel { get { return GetLocalizedString("SendToExcel"); } }
         public static string SerialNumber { get { return GetLocalizedString("SerialNumber"); } }
         public static string SetAnalysisCriteria { get { return GetLocalizedString("SetAnalysisCriteria"); } }
         public static string SetRampMode { get { return GetLocalizedString("SetRampMode"); } }
@@ -480,18 +502,22 @@ namespace Agilent.AriaMx.Localization
         public static string ThermalProfileCycles { get { return GetLocalizedString("ThermalProfileCycles"); } }
         public static string ThermalProfileCyclesWithNumber { get { return GetLocalizedString("ThermalProfileCyclesWithNumber"); } }
         public static string ThreeDash { get { return GetLocalizedString("ThreeDash"); } }
+        public static string ThresholdCycleTerm { get { return GetLocalizedString("ThresholdCycleTerm"); } }
         public static string TimeStamp { get { return GetLocalizedString("TimeStamp"); } }
         public static string Title { get { return GetLocalizedString("Title"); } }
         public static string TotalItems { get { return GetLocalizedString("TotalItems"); } }
         public static string TotalPages { get { return GetLocalizedString("TotalPages"); } }
         public static string Touchdown { get { return GetLocalizedString("Touchdown"); } }
+        public static string TreatCollectively { get { return GetLocalizedString("TreatCollectively"); } }
         public static string UDG { get { return GetLocalizedString("UDG"); } }
         public static string UnableToImportSetup { get { return GetLocalizedString("UnableToImportSetup"); } }
         public static string UnableToLocateFolderMessage { get { return GetLocalizedString("UnableToLocateFolderMessage"); } }
         public static string UnableToLocateFolderTitle { get { return GetLocalizedString("UnableToLocateFolderTitle"); } }
         public static string UnableToUpdateExperimentStatus { get { return GetLocalizedString("UnableToUpdateExperimentStatus"); } }
         public static string UnassignedExperimentType { get { return GetLocalizedString("UnassignedExperimentType"); } }
+        public static string UncheckAll { get { return GetLocalizedString("UncheckAll"); } }
         public static string UnexpectedErrorOnPermissionCheck { get { return GetLocalizedString("UnexpectedErrorOnPermissionCheck"); } }
+        public static string UnfreezeColumns { get { return GetLocalizedString("UnfreezeColumns"); } }
         public static string Unlock { get { return GetLocalizedString("Unlock"); } }
         public static string UnrecognizeErrorMessage { get { return GetLocalizedString("UnrecognizeErrorMessage"); } }
         public static string UpperErrorBars { get { return GetLocalizedString("UpperErrorBars"); } }
