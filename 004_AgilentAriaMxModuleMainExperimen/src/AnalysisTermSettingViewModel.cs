@@ -123,8 +123,9 @@ namespace Agilent.AriaMx.Module.MainExperiment
             m_analysisTermSettingManager = ServiceLocator.Current.GetInstance<IAnalysisTermSettingManager>();
             m_analysisTermSettingCollectionList = m_analysisTermSettingManager.AnalysisCollectionList;
 
-            // Get the latest loaded analysis term setting template
-            m_masterCopyAnalysisTermSetting = m_analysisTermSettingManager.SelectedAnalysisCriteriaTemplate;
+            // Get the latest loaded analysis term setting template; with none chosen the screen
+            // starts from the default settings.
+            m_masterCopyAnalysisTermSetting = m_analysisTermSettingManager.SelectedAnalysisCriteriaTemplate ?? new PreSetAnalysisTermSettings();
             // Here, we don't use the reference directly, instead we work on a copy of it.
             m_analysisTermSetting = m_masterCopyAnalysisTermSetting.DeepCopy();
             // The header text combines the localized screen title with the selected template's

@@ -6,6 +6,7 @@ namespace Agilent.AriaMx.Module.Analysis
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
+    using System.Windows.Media;
     using Microsoft.Windows.Controls;
 
 
@@ -112,9 +113,12 @@ namespace Agilent.AriaMx.Module.Analysis
         private void FilterElementColorPicker_SelectedColorChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<System.Windows.Media.Color> e)
         {
             ColorPicker colorPicker = (ColorPicker)sender;
-            // Colour changes that come from the binding rather than a click are ignored here.
+            // Colour changes that come from the binding rather than a click are ignored here. A
+            // picked colour becomes the element's brush, which the view model hands to its dye or
+            // target.
             if (m_isColorPickerClick)
             {
+                ((FilterElementData)colorPicker.DataContext).ElementColorBrush = new SolidColorBrush(e.NewValue);
                 this.ViewModel.SelectColorPanelOpen(true);
                 this.m_isColorPickerClick = false;
             }

@@ -32,6 +32,9 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 DataContext = value;
                 value.PropertyChanged += ViewModel_PropertyChanged;
+                // Freezing keeps the columns up to the current one in place while the rest scroll.
+                value.FreezeColumnAction = index => resultDataGrid.FrozenColumnCount = index + 1;
+                value.UnfreezeColumnAction = () => resultDataGrid.FrozenColumnCount = 0;
                 ServiceLocator.Current.GetInstance<IEventAggregator>().GetEvent<OpenEditManualCallDialogEvent>().Subscribe(
                     OpenEditManualCallDialog, ThreadOption.UIThread, false, k => IsVisible && k == ViewModel.Key);
             }
@@ -74,7 +77,18 @@ namespace Agilent.AriaMx.Module.Analysis
         private void ResultDataGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             ViewModel.SelectedResultDataRowItems = resultDataGrid.SelectedItems.Cast<IResultDataRowItem>().ToList();
+            // The row a manual call is assigned to, and whether the check item shows it checked.
+            ViewModel.CurrentSelectedRowItem = resultDataGrid.SelectedItem as IResultDataRowItem;
+            ViewModel.IsItemChecked = ViewModel.CurrentSelectedRowItem != null && ViewModel.CurrentSelectedRowItem.IsChecked;
             ViewModel.SelectionChangedCommand.Execute(null);
+        }
+
+        private void ResultDataGrid_CurrentCellChanged(object sender, System.EventArgs e)
+        {
+            if (resultDataGrid.CurrentColumn != null)
+            {
+                ViewModel.SelectedColumnIndex = resultDataGrid.CurrentColumn.DisplayIndex;
+            }
         }
     }
 }

@@ -775,9 +775,11 @@ namespace Agilent.AriaMx.Module.Analysis
                 {
                     PlateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.ReplicateUsageChanged += AnalysisCriteria_ReplicateUsageChanged;
 
-                    if (PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.AlleleDiscrimination
+                    // The table offers the manual call items for such a plate only.
+                    ShowHRMManualCall = PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.AlleleDiscrimination
                         && PlateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.HRMManualCallData != null
-                        && ApplicationConfigurations.EnableHRMFeature)
+                        && ApplicationConfigurations.EnableHRMFeature;
+                    if (ShowHRMManualCall)
                     {
                         PlateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.HRMManualCallData.HRMManualDataChanged += HRMManualDataChanged;
                         InitializeHRMManualCallLabels();

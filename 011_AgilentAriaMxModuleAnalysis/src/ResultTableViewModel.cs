@@ -110,6 +110,8 @@ namespace Agilent.AriaMx.Module.Analysis
             // IsAllResultDataSelected changes later, when the table reports its selection state
             // back.
             this.SelectAllCommand = new RelayCommand(p => { m_eventAggregator.GetEvent<SelectAllResultDataItemsCommandEvent>().Publish(new KeyValuePair<string,bool>(Key, true)); });
+            // The table of this screen (ResultDataViewModel) sends its shown columns and rows.
+            this.SendToExcelCommand = new RelayCommand(p => m_eventAggregator.GetEvent<SendToExcelEvent>().Publish(Tuple.Create(Key, false, true, (string)null, false)));
         }
 
         protected override void PostUpdateForNewMultiPlateRunScreenSetModel()

@@ -149,6 +149,10 @@ namespace Program.Tests
             var row = new AnalysisResultDataRowItem(run, 0, 2, 0, AnalysisMode.Experiment, AnalysisTerm.dR, false);
 
             Assert.Equal(1000, row.Quantity, 6);
+            // The table of a probe plate offers the quantity and the curve's slope and efficiency.
+            IEnumerable<string> columns = new ColumnHeaderDataProvider(run, 0).GetMainReportColumnHeaderList(ProtocolType.QPCRFluorescentProbe,
+                ProtocolType.QPCRFluorescentProbe, AnalysisTerm.dR, false, typeof(AnalysisResultDataRowItem)).Select(c => c.PropertyField);
+            Assert.Subset(new HashSet<string>(columns), new HashSet<string> { "Quantity", "Slope", "Efficiency" });
         }
     }
 }
