@@ -39,6 +39,7 @@ namespace Agilent.AriaMx.Localization
         public static string And { get { return GetLocalizedString("And"); } }
         public static string ApplicationName { get { return GetLocalizedString("ApplicationName"); } }
         public static string ApplyHRMCalibrationOffset { get { return GetLocalizedString("ApplyHRMCalibrationOffset"); } }
+        public static string ApplyWellSelectionToAllExperiments { get { return GetLocalizedString("ApplyWellSelectionToAllExperiments"); } }
         public static string ApprovedBy { get { return GetLocalizedString("ApprovedBy"); } }
         public static string ArchivalCompleteMessage { get { return GetLocalizedString("ArchivalCompleteMessage"); } }
         public static string ArchivalFailedCaption { get { return GetLocalizedString("ArchivalFailedCaption"); } }
@@ -51,7 +52,9 @@ namespace Agilent.AriaMx.Localization
         public static string AssignDyeOverwriteName { get { return GetLocalizedString("AssignDyeOverwriteName"); } }
         public static string AuditAutoEnabled { get { return GetLocalizedString("AuditAutoEnabled"); } }
         public static string AuditChecked { get { return GetLocalizedString("AuditChecked"); } }
+        public static string AuditClearReplicate { get { return GetLocalizedString("AuditClearReplicate"); } }
         public static string AuditCq { get { return GetLocalizedString("AuditCq"); } }
+        public static string AuditCrosstalkCorrection { get { return GetLocalizedString("AuditCrosstalkCorrection"); } }
         public static string AuditDisabled { get { return GetLocalizedString("AuditDisabled"); } }
         public static string AuditEnabled { get { return GetLocalizedString("AuditEnabled"); } }
         public static string AuditFluorescence { get { return GetLocalizedString("AuditFluorescence"); } }
@@ -84,6 +87,10 @@ namespace Agilent.AriaMx.Localization
         public static string CheckingForTemplateName { get { return GetLocalizedString("CheckingForTemplateName"); } }
         public static string CheckingForTemplateNameLength { get { return GetLocalizedString("CheckingForTemplateNameLength"); } }
         public static string ChooseNewSegmentPlateRun { get { return GetLocalizedString("ChooseNewSegmentPlateRun"); } }
+        public static string ClearAssignment { get { return GetLocalizedString("ClearAssignment"); } }
+        public static string ClearPlate { get { return GetLocalizedString("ClearPlate"); } }
+        public static string ClearQuadrant { get { return GetLocalizedString("ClearQuadrant"); } }
+        public static string ClearSelectedWells { get { return GetLocalizedString("ClearSelectedWells"); } }
         public static string Column { get { return GetLocalizedString("Column"); } }
         public static string ColumnsToRepeatAtLeft { get { return GetLocalizedString("ColumnsToRepeatAtLeft"); } }
         public static string Comment { get { return GetLocalizedString("Comment"); } }
@@ -103,6 +110,7 @@ namespace Agilent.AriaMx.Localization
         public static string ConvertedMessage { get { return GetLocalizedString("ConvertedMessage"); } }
         public static string ConvertedTo { get { return GetLocalizedString("ConvertedTo"); } }
         public static string ConvertExperimentForHRMAnalysis { get { return GetLocalizedString("ConvertExperimentForHRMAnalysis"); } }
+        public static string Copy { get { return GetLocalizedString("Copy"); } }
         public static string CoverPage { get { return GetLocalizedString("CoverPage"); } }
         public static string CreateArchiveDatabaseSuccess { get { return GetLocalizedString("CreateArchiveDatabaseSuccess"); } }
         public static string CreateArchiveDatabaseTitle { get { return GetLocalizedString("CreateArchiveDatabaseTitle"); } }
@@ -139,7 +147,9 @@ namespace Agilent.AriaMx.Localization
         public static string DenyRead { get { return GetLocalizedString("DenyRead"); } }
         public static string DenyWrite { get { return GetLocalizedString("DenyWrite"); } }
         public static string Description { get { return GetLocalizedString("Description"); } }
+        public static string DialogCancel { get { return GetLocalizedString("DialogCancel"); } }
         public static string DialogCloseConfirmationMessage { get { return GetLocalizedString("DialogCloseConfirmationMessage"); } }
+        public static string DialogOk { get { return GetLocalizedString("DialogOk"); } }
         public static string DifferencePlots { get { return GetLocalizedString("DifferencePlots"); } }
         public static string DifferentFilterSet { get { return GetLocalizedString("DifferentFilterSet"); } }
         public static string DisableAddExperimentReachLimitTooltip { get { return GetLocalizedString("DisableAddExperimentReachLimitTooltip"); } }
@@ -148,6 +158,7 @@ namespace Agilent.AriaMx.Localization
         public static string DiscardExperimentData { get { return GetLocalizedString("DiscardExperimentData"); } }
         public static string DiscoveryPort { get { return GetLocalizedString("DiscoveryPort"); } }
         public static string Documentation { get { return GetLocalizedString("Documentation"); } }
+        public static string Done { get { return GetLocalizedString("Done"); } }
         public static string DragDropMessage { get { return GetLocalizedString("DragDropMessage"); } }
         public static string DuplicatePortNumber { get { return GetLocalizedString("DuplicatePortNumber"); } }
         public static string Duration { get { return GetLocalizedString("Duration"); } }
@@ -180,6 +191,7 @@ namespace Agilent.AriaMx.Localization
         public static string ExportFileInfoMessage { get { return GetLocalizedString("ExportFileInfoMessage"); } }
         public static string ExportInstrumentData { get { return GetLocalizedString("ExportInstrumentData"); } }
         public static string ExportProgress { get { return GetLocalizedString("ExportProgress"); } }
+        public static string ExportToPowerPoint { get { return GetLocalizedString("ExportToPowerPoint"); } }
         public static string FailedPermissionCheck { get { return GetLocalizedString("FailedPermissionCheck"); } }
         public static string FailedReason { get { return GetLocalizedString("FailedReason"); } }
         public static string FailedToCreateArchive { get { return GetLocalizedString("FailedToCreateArchive"); } }
@@ -213,12 +225,14 @@ namespace Agilent.AriaMx.Localization
         public static string HRMCalibrationPlateExperimentType { get { return GetLocalizedString("HRMCalibrationPlateExperimentType"); } }
         public static string HrmDisabledTooltip { get { return GetLocalizedString("HrmDisabledTooltip"); } }
         public static string HRMResolutionNotAvailable1 { get { return GetLocalizedString("HRMResolutionNotAvailable1"); } }
+        public static string Import { get { return GetLocalizedString("Import"); } }
         public static string ImportedExperimentInDatabase { get { return GetLocalizedString("ImportedExperimentInDatabase"); } }
         public static string ImportedPlateSetup { get { return GetLocalizedString("ImportedPlateSetup"); } }
         public static string ImportHCPFileMessage { get { return GetLocalizedString("ImportHCPFileMessage"); } }
         public static string Importing { get { return GetLocalizedString("Importing"); } }
         public static string ImportWellName { get { return GetLocalizedString("ImportWellName"); } }
         public static string Include { get { return GetLocalizedString("Include"); } }
+        public static string InputSampleNamesInBatchMode { get { return GetLocalizedString("InputSampleNamesInBatchMode"); } }
         public static string InstrumentError { get { return GetLocalizedString("InstrumentError"); } }
         public static string InstrumentErrorMessage { get { return GetLocalizedString("InstrumentErrorMessage"); } }
         public static string InstrumentName { get { return GetLocalizedString("InstrumentName"); } }
@@ -299,6 +313,7 @@ namespace Agilent.AriaMx.Localization
         public static string Page { get { return GetLocalizedString("Page"); } }
         public static string PasswordChangedForUser { get { return GetLocalizedString("PasswordChangedForUser"); } }
         public static string PasswordRequirement { get { return GetLocalizedString("PasswordRequirement"); } }
+        public static string Paste { get { return GetLocalizedString("Paste"); } }
         public static string Pause { get { return GetLocalizedString("Pause"); } }
         public static string PerformingPermissionCheck { get { return GetLocalizedString("PerformingPermissionCheck"); } }
         public static string PermissionsTest { get { return GetLocalizedString("PermissionsTest"); } }
@@ -367,6 +382,7 @@ namespace Agilent.AriaMx.Localization
         public static string ReachMaxFileSizeExperiments { get { return GetLocalizedString("ReachMaxFileSizeExperiments"); } }
         public static string Rearrange { get { return GetLocalizedString("Rearrange"); } }
         public static string RearrangeButtonTooltip { get { return GetLocalizedString("RearrangeButtonTooltip"); } }
+        public static string Redo { get { return GetLocalizedString("Redo"); } }
         public static string ReferenceDye { get { return GetLocalizedString("ReferenceDye"); } }
         public static string RelativeQuantity { get { return GetLocalizedString("RelativeQuantity"); } }
         public static string Replicate { get { return GetLocalizedString("Replicate"); } }
@@ -392,6 +408,7 @@ namespace Agilent.AriaMx.Localization
         public static string Resetting { get { return GetLocalizedString("Resetting"); } }
         public static string RestoreCompleteLogMessage { get { return GetLocalizedString("RestoreCompleteLogMessage"); } }
         public static string RestoreCompleteMessage { get { return GetLocalizedString("RestoreCompleteMessage"); } }
+        public static string RestoreDefault { get { return GetLocalizedString("RestoreDefault"); } }
         public static string RestoreFailed { get { return GetLocalizedString("RestoreFailed"); } }
         public static string RestoreFailedCaption { get { return GetLocalizedString("RestoreFailedCaption"); } }
         public static string RestoreFailedConnectionLost { get { return GetLocalizedString("RestoreFailedConnectionLost"); } }
@@ -456,6 +473,7 @@ namespace Agilent.AriaMx.Localization
         public static string StandardsRsq { get { return GetLocalizedString("StandardsRsq"); } }
         public static string StartingAmount { get { return GetLocalizedString("StartingAmount"); } }
         public static string StartingCopies { get { return GetLocalizedString("StartingCopies"); } }
+        public static string StartOver { get { return GetLocalizedString("StartOver"); } }
         public static string Status { get { return GetLocalizedString("Status"); } }
         public static string StopMonitoring { get { return GetLocalizedString("StopMonitoring"); } }
         public static string SuccessImportInformationMessage { get { return GetLocalizedString("SuccessImportInformationMessage"); } }
@@ -485,15 +503,18 @@ namespace Agilent.AriaMx.Localization
         public static string TotalItems { get { return GetLocalizedString("TotalItems"); } }
         public static string TotalPages { get { return GetLocalizedString("TotalPages"); } }
         public static string Touchdown { get { return GetLocalizedString("Touchdown"); } }
+        public static string TurnOnAutoIncrement { get { return GetLocalizedString("TurnOnAutoIncrement"); } }
         public static string UDG { get { return GetLocalizedString("UDG"); } }
         public static string UnableToImportSetup { get { return GetLocalizedString("UnableToImportSetup"); } }
         public static string UnableToLocateFolderMessage { get { return GetLocalizedString("UnableToLocateFolderMessage"); } }
         public static string UnableToLocateFolderTitle { get { return GetLocalizedString("UnableToLocateFolderTitle"); } }
         public static string UnableToUpdateExperimentStatus { get { return GetLocalizedString("UnableToUpdateExperimentStatus"); } }
         public static string UnassignedExperimentType { get { return GetLocalizedString("UnassignedExperimentType"); } }
+        public static string Undo { get { return GetLocalizedString("Undo"); } }
         public static string UnexpectedErrorOnPermissionCheck { get { return GetLocalizedString("UnexpectedErrorOnPermissionCheck"); } }
         public static string Unlock { get { return GetLocalizedString("Unlock"); } }
         public static string UnrecognizeErrorMessage { get { return GetLocalizedString("UnrecognizeErrorMessage"); } }
+        public static string UpdateOpticalModule { get { return GetLocalizedString("UpdateOpticalModule"); } }
         public static string UpperErrorBars { get { return GetLocalizedString("UpperErrorBars"); } }
         public static string Usage { get { return GetLocalizedString("Usage"); } }
         public static string UsedPortWarning { get { return GetLocalizedString("UsedPortWarning"); } }
@@ -519,5 +540,7 @@ namespace Agilent.AriaMx.Localization
         public static string WellType { get { return GetLocalizedString("WellType"); } }
         public static string YQBio { get { return GetLocalizedString("YQBio"); } }
         public static string ZeroSearchResultMessage { get { return GetLocalizedString("ZeroSearchResultMessage"); } }
+        public static string ZoomIn { get { return GetLocalizedString("ZoomIn"); } }
+        public static string ZoomOut { get { return GetLocalizedString("ZoomOut"); } }
     }
 }
