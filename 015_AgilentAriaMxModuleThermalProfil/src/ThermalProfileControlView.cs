@@ -51,6 +51,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                         ViewModel.ScrollThermalProfileAction = null;
                         ViewModel.WheelScrollThermalProfileAction = null;
                         ViewModel.OpenRampModeDialogBox = null;
+                        ViewModel.OpenTouchdownSettingsDialogBox = null;
                         ViewModel.ShowAddRemoveMeltSegmentWarningMessage = null;
                         ViewModel.ShowChangeMeltSegmentWarningMessage = null;
                     }
@@ -66,7 +67,21 @@ namespace Agilent.AriaMx.Module.ThermalProfile
         public ThermalProfileControlViewModel ViewModel
         {
             get { return DataContext as ThermalProfileControlViewModel; }
-            set { DataContext = value; }
+            set
+            {
+                DataContext = value;
+                // The view model calls back into this view to scroll, open its dialogs and show
+                // its messages; the handler of UnsubscribeEventAggregatorEvents clears these.
+                value.ScrollThermalProfileAction = AutoScrollThermalProfile;
+                value.ScrollThermalProfileViewAction = ScrollThermalProfileListAtIndex;
+                value.WheelScrollThermalProfileAction = OnWheelScrollThermalProfile;
+                value.OpenRampModeDialogBox = OpenRampModeDialogBox;
+                value.OpenTouchdownSettingsDialogBox = OpenTouchdownSettingsDialogBox;
+                value.ShowErrorMessageAction = this.ShowErrorMessageBox;
+                value.ShowMessageBoxAction = ShowMessageBox;
+                value.ShowAddRemoveMeltSegmentWarningMessage = (message, caption, button, icon) => ExtensionsMethod.ShowMessageBox(this, message, caption, button, icon);
+                value.ShowChangeMeltSegmentWarningMessage = value.ShowAddRemoveMeltSegmentWarningMessage;
+            }
         }
 
         public IExperimentService ExperimentService { get; set; }

@@ -351,6 +351,11 @@ namespace Agilent.AriaMx.Module.ThermalProfile
         public ICommand InsertPlateauCommand { get; private set; }
 
         /// <summary>
+        /// Gets the add left segment command.
+        /// </summary>
+        public ICommand AddLeftSegmentCommand { get; private set; }
+
+        /// <summary>
         /// Gets or sets the add right segment.
         /// </summary>
         public ICommand AddRightSegmentCommand { get; private set; }
@@ -2784,6 +2789,13 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                       && NewSegmentPreviewIndex <= -1
                       && (m_lastSelectedPlateau == null ? true : m_lastSelectedPlateau.ParentSegment.Plateaus.Count < MAX_PLATEAU_PER_SEGMENT)
                       && ContextMenuSegment.Plateaus.Count < MAX_PLATEAU_PER_SEGMENT;
+                });
+
+            this.AddLeftSegmentCommand = new RelayCommand(
+                n => {
+                    this.AddSegmentPreview(ContextMenuSegment, AddSegmentDirection.Left);
+                }, n => {
+                    return (NewSegmentPreviewIndex <= -1 && Segments.Count < MAX_SEGMENT_PER_THERMALPROFILE);
                 });
 
             this.AddRightSegmentCommand = new RelayCommand(

@@ -47,6 +47,13 @@ namespace Agilent.AriaMx.Module.ThermalProfile
 
 		public ICommand ChangeAmplificationStep3Command { get; private set; }
 
+		/// <summary>
+		/// Commands to move the context-menu segment one place to the left or to the right.
+		/// </summary>
+		public ICommand PlaceSegmentLeftCommand { get; private set; }
+
+		public ICommand PlaceSegmentRightCommand { get; private set; }
+
 		#endregion Commands
 
 		#region Private members
@@ -330,6 +337,20 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                 n => ContextMenuSegment != null && NewSegmentPreviewIndex <= -1 && ContextMenuSegment.Plateaus.Count != 2);
             ChangeAmplificationStep3Command = new RelayCommand(n => ChangeAmplificationStep3(ContextMenuSegment),
                 n => ContextMenuSegment != null && NewSegmentPreviewIndex <= -1 && ContextMenuSegment.Plateaus.Count != 3);
+            // A segment is placed as a drag and drop of it places it, through the screen model.
+            PlaceSegmentLeftCommand = new RelayCommand(n => PlaceSegment(ContextMenuSegment, -1),
+                n => ContextMenuSegment != null && NewSegmentPreviewIndex <= -1 && Segments.IndexOf(ContextMenuSegment) > 0);
+            PlaceSegmentRightCommand = new RelayCommand(n => PlaceSegment(ContextMenuSegment, 1),
+                n => ContextMenuSegment != null && NewSegmentPreviewIndex <= -1 && Segments.IndexOf(ContextMenuSegment) < Segments.Count - 1);
+		}
+
+		/// <summary>
+		/// Moves the segment by the given number of places.
+		/// </summary>
+		private void PlaceSegment(SegmentViewModel segment, int places)
+		{
+			int index = Segments.IndexOf(segment);
+			m_thermalProfileSetupScreenModel.MoveSegment(index, index + places);
 		}
 
 		/// <summary>
