@@ -195,7 +195,8 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
 
         #region File Section
 
-        private PlateRunState m_currentPlateRunState;
+        // A new plate has not been run.
+        private PlateRunState m_currentPlateRunState = PlateRunState.NotStarted;
 
         private string m_name;
         private string m_note;

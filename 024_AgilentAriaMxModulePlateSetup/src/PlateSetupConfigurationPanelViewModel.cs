@@ -364,7 +364,9 @@ namespace Agilent.AriaMx.Module.PlateSetup
                                                  || m_multiPlateRunScreenSetModel[0].CurrentPlateRunState ==
                                                  PlateRunState.Completed
                                                  || m_multiPlateRunScreenSetModel[0].CurrentPlateRunState ==
-                                                 PlateRunState.NotStarted));
+                                                 PlateRunState.NotStarted
+                                                 || m_multiPlateRunScreenSetModel[0].CurrentPlateRunState ==
+                                                 PlateRunState.Idle));
 
             UndoCommand = new RelayCommand(n =>
             {

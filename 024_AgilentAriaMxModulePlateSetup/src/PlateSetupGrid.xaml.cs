@@ -120,6 +120,9 @@ namespace Agilent.AriaMx.Module.PlateSetup
             set
             {
                 DataContext = value;
+                // Only the grid of the plate setup page is imported; the run and analysis screens
+                // bind their own grids, on which the editing commands stay disabled.
+                value.IsPlateSetupPageSelected = true;
                 value.PropertyChanged += ViewModel_PropertyChanged;
                 value.ShowMessageBoxFunc = ShowYesNoMessage;
             }

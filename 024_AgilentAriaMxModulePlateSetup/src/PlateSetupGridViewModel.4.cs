@@ -167,6 +167,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                     string.Format(LocalizationManager.GetLocalizedString("SelectRowTooltip"), i.ToString());
             }
             RowHeaderButtonsInfo = rowHeadInfo;
+            RaisePropertyChanged(() => RowHeaderButtonsInfo);
         }
 
         private void RefreshColumnHeaderButtons()
@@ -182,6 +183,9 @@ namespace Agilent.AriaMx.Module.PlateSetup
                     string.Format(LocalizationManager.GetLocalizedString("SelectColumnTooltip"), i.ToString());
             }
             ColumnHeaderButtonsInfo = colHeadInfo;
+            // The grid lays the wells out in as many columns as the headers.
+            RaisePropertyChanged(() => Columns);
+            RaisePropertyChanged(() => ColumnHeaderButtonsInfo);
         }
 
         private void UpdateWells()

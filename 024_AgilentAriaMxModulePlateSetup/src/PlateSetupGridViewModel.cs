@@ -307,6 +307,8 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 EndRowBoundIndex = this.ShallowPlateSelectionModel.Height - 1
             };
             this.m_shallowPlateSelectionModel.Boundaries = this.m_boundary;
+            this.RefreshRowHeaderButtons();
+            this.RefreshColumnHeaderButtons();
 
             // The header buttons and displayed wells are refreshed before the active well is
             // chosen, so that the active well is picked from the new layout.

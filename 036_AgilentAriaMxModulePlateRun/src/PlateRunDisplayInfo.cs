@@ -44,7 +44,8 @@ namespace Agilent.AriaMx.Module.PlateRun
         private bool m_isRunAbortd = false;
         private int m_timeRemaining;
         private int m_elapsedTime;
-        private PlateRunState m_plateRunState;
+        // Without an instrument the plate stays as it was made: not started.
+        private PlateRunState m_plateRunState = PlateRunState.NotStarted;
         private BackgroundWorker m_workerThread;
         private string m_experimentKey;
         private IExperimentsContainer m_experimentContainer;
