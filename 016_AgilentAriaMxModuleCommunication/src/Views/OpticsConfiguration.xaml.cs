@@ -54,6 +54,9 @@ namespace Agilent.AriaMx.Module.Communication.Views
 
         private void DyeColorPicker_SelectedColorChanged(object sender, RoutedPropertyChangedEventArgs<Color> e)
         {
+            // The picker tells of the change before its binding writes the colour back, so the
+            // dye's colour text is set here first.
+            ((Model.FilterSetElementsData)((FrameworkElement)sender).DataContext).DyeBrushString = e.NewValue.ToString();
             ViewModel.UpdateDyeColor();
         }
         /// <summary>
