@@ -2100,9 +2100,20 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         IsEnableAnalysisModule = true;
                     }
                 }
-                else if (!m_isGraphicalDisplaysEnabledFirstTime)
+                else
                 {
-                    IsAnalysisPlotsSelected = true;
+                    // The analysis screen is made now if the plate had no data yet, so that what
+                    // is published for it next (an import of instrument data) reaches it.
+                    if (n.Item2 == MajorScreen.Analysis)
+                    {
+                        m_experimentService.LoadComponentsExperimentKey = Key;
+                        OnLoadRegionComponent("AnalysisRegion", true);
+                        m_experimentService.LoadComponentsExperimentKey = null;
+                    }
+                    if (!m_isGraphicalDisplaysEnabledFirstTime)
+                    {
+                        IsAnalysisPlotsSelected = true;
+                    }
                 }
                     
             },
