@@ -66,6 +66,7 @@ namespace Agilent.AriaMx.Localization
         public static string AuditTrailSummary { get { return GetLocalizedString("AuditTrailSummary"); } }
         public static string AuditUnchecked { get { return GetLocalizedString("AuditUnchecked"); } }
         public static string AuditVertical { get { return GetLocalizedString("AuditVertical"); } }
+        public static string AutoLockoutSetting { get { return GetLocalizedString("AutoLockoutSetting"); } }
         public static string autoSave { get { return GetLocalizedString("autoSave"); } }
         public static string AutoSaveFail { get { return GetLocalizedString("AutoSaveFail"); } }
         public static string AutoSaveFailCap { get { return GetLocalizedString("AutoSaveFailCap"); } }
@@ -139,6 +140,7 @@ namespace Agilent.AriaMx.Localization
         public static string DenyRead { get { return GetLocalizedString("DenyRead"); } }
         public static string DenyWrite { get { return GetLocalizedString("DenyWrite"); } }
         public static string Description { get { return GetLocalizedString("Description"); } }
+        public static string DialogCancel { get { return GetLocalizedString("DialogCancel"); } }
         public static string DialogCloseConfirmationMessage { get { return GetLocalizedString("DialogCloseConfirmationMessage"); } }
         public static string DifferencePlots { get { return GetLocalizedString("DifferencePlots"); } }
         public static string DifferentFilterSet { get { return GetLocalizedString("DifferentFilterSet"); } }
@@ -153,6 +155,7 @@ namespace Agilent.AriaMx.Localization
         public static string Duration { get { return GetLocalizedString("Duration"); } }
         public static string Dx { get { return GetLocalizedString("Dx"); } }
         public static string Dye { get { return GetLocalizedString("Dye"); } }
+        public static string ElectronicSignatureSetting { get { return GetLocalizedString("ElectronicSignatureSetting"); } }
         public static string EmptyFieldsError { get { return GetLocalizedString("EmptyFieldsError"); } }
         public static string EmptyWorksheet { get { return GetLocalizedString("EmptyWorksheet"); } }
         public static string EnabledUser { get { return GetLocalizedString("EnabledUser"); } }
@@ -298,6 +301,8 @@ namespace Agilent.AriaMx.Localization
         public static string OpticalModuleChanged { get { return GetLocalizedString("OpticalModuleChanged"); } }
         public static string Page { get { return GetLocalizedString("Page"); } }
         public static string PasswordChangedForUser { get { return GetLocalizedString("PasswordChangedForUser"); } }
+        public static string PasswordChangeSetting { get { return GetLocalizedString("PasswordChangeSetting"); } }
+        public static string PasswordExpired { get { return GetLocalizedString("PasswordExpired"); } }
         public static string PasswordRequirement { get { return GetLocalizedString("PasswordRequirement"); } }
         public static string Pause { get { return GetLocalizedString("Pause"); } }
         public static string PerformingPermissionCheck { get { return GetLocalizedString("PerformingPermissionCheck"); } }
@@ -390,6 +395,7 @@ namespace Agilent.AriaMx.Localization
         public static string ResetThresholdFluorescenceErrorMessage { get { return GetLocalizedString("ResetThresholdFluorescenceErrorMessage"); } }
         public static string ResetThresholdFluorescenceErrorPlotsMessage { get { return GetLocalizedString("ResetThresholdFluorescenceErrorPlotsMessage"); } }
         public static string Resetting { get { return GetLocalizedString("Resetting"); } }
+        public static string RestoreAutoRenameSetting { get { return GetLocalizedString("RestoreAutoRenameSetting"); } }
         public static string RestoreCompleteLogMessage { get { return GetLocalizedString("RestoreCompleteLogMessage"); } }
         public static string RestoreCompleteMessage { get { return GetLocalizedString("RestoreCompleteMessage"); } }
         public static string RestoreFailed { get { return GetLocalizedString("RestoreFailed"); } }
