@@ -9,6 +9,7 @@ namespace Agilent.AriaMx.Module.Login
         Failed = 0,
         Success = 1,
         UserDisabled = 2,
-        DatabaseConnectionFailed = 3
+        DatabaseConnectionFailed = 3,
+        PasswordExpired = 4
     }
 }

@@ -58,6 +58,7 @@ namespace Agilent.AriaMx.Module.Login
             }
             set
             {
+                value.ShowChangePasswordAction = ShowChangePasswordScreen;
                 DataContext = value;
             }
         }
@@ -71,6 +72,26 @@ namespace Agilent.AriaMx.Module.Login
             if (LoginViewModel.Login(passwordBox.Password))
             {
                 Close();
+            }
+        }
+
+        /// <summary>
+        /// Shows the change password screen for the typed user name.
+        /// </summary>
+        private void ChangePasswordButton_Click(object sender, RoutedEventArgs e)
+        {
+            LoginViewModel.ChangePassword();
+        }
+
+        /// <summary>
+        /// Shows the change password screen over this dialog; the password box is emptied for the new password.
+        /// </summary>
+        private void ShowChangePasswordScreen(ChangePasswordViewModel viewModel)
+        {
+            var screen = new ChangePasswordScreen { Owner = this, ViewModel = viewModel };
+            if (screen.ShowDialog() == true)
+            {
+                passwordBox.Clear();
             }
         }
 

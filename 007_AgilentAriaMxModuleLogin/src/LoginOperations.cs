@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.ComponentModel.Composition;
+using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Storage;
 
@@ -14,6 +17,11 @@ namespace Agilent.AriaMx.Module.Login
         private readonly IDatabaseStorage m_databaseStorage;
 
         /// <summary>
+        /// Wrong passwords given in a row per user name since the program started.
+        /// </summary>
+        private readonly Dictionary<string, int> m_failedAttempts = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="LoginOperations"/> class.
         /// </summary>
         [ImportingConstructor]
@@ -23,7 +31,9 @@ namespace Agilent.AriaMx.Module.Login
         }
 
         /// <summary>
-        /// Connects to the chosen database, then checks the user's password and whether the user is enabled.
+        /// Connects to the chosen database, then checks the user's password, whether the user is enabled and,
+        /// with EnablePromptPasswordChange on, whether the password is older than PasswordChangeDays. With
+        /// EnableUserAttempts on, the user is disabled at the DisableUserAttempts-th wrong password in a row.
         /// </summary>
         public AuthenticationResult ValidateUserCredentials(string userId, string password, DatabaseHost dbHost, DatabaseInfo dbInfo)
         {
@@ -32,11 +42,17 @@ namespace Agilent.AriaMx.Module.Login
                 return AuthenticationResult.DatabaseConnectionFailed;
             }
             UserDetails user = GetUser(userId);
-            if (user == null || !ValidatePassword(user, password))
+            if (user == null)
             {
                 return AuthenticationResult.Failed;
             }
-            return user.IsEnabled ? AuthenticationResult.Success : AuthenticationResult.UserDisabled;
+            if (!ValidatePassword(user, password))
+            {
+                return CountFailedAttempt(user.UserName) ? AuthenticationResult.UserDisabled : AuthenticationResult.Failed;
+            }
+            m_failedAttempts.Remove(user.UserName);
+            return !user.IsEnabled ? AuthenticationResult.UserDisabled
+                : IsPasswordExpired(user) ? AuthenticationResult.PasswordExpired : AuthenticationResult.Success;
         }
 
         /// <summary>
@@ -68,7 +84,15 @@ namespace Agilent.AriaMx.Module.Login
         /// </summary>
         public bool EstablishConnection(DatabaseHost host, DatabaseInfo info)
         {
-            return m_databaseStorage.EstablishPrimaryDatabaseConnection(host.Host, host.Username, host.Password, info.DatabaseName);
+            try
+            {
+                return m_databaseStorage.EstablishPrimaryDatabaseConnection(host.Host, host.Username, host.Password, info.DatabaseName);
+            }
+            catch (Exception)
+            {
+                // The storage has logged it: an unreachable server or a refused login is a failed connection.
+                return false;
+            }
         }
 
         /// <summary>
@@ -77,6 +101,40 @@ namespace Agilent.AriaMx.Module.Login
         public void DisableUser(string userName)
         {
             m_databaseStorage.EnableDisableUser(userName, false);
+        }
+
+        /// <summary>
+        /// With EnablePromptPasswordChange on, a password set PasswordChangeDays days ago or earlier has expired.
+        /// </summary>
+        private static bool IsPasswordExpired(UserDetails user)
+        {
+            bool prompt;
+            int days;
+            bool.TryParse(AriaMxConfigurationManager.Current.GetAppSetting(ApplicationConfigurations.APPKEY_ENABLE_PASSWORD_CHANGE), out prompt);
+            int.TryParse(AriaMxConfigurationManager.Current.GetAppSetting(ApplicationConfigurations.APPKEY_PASSWORD_CHANGE_DAYS), out days);
+            return prompt && user.PasswordSetDate.AddDays(days) <= DateTime.Now;
+        }
+
+        /// <summary>
+        /// Counts a wrong password of the user; disables the user when the count reaches the limit of the settings.
+        /// </summary>
+        /// <returns><c>true</c> if the user was disabled.</returns>
+        private bool CountFailedAttempt(string userName)
+        {
+            bool enabled;
+            int limit;
+            bool.TryParse(AriaMxConfigurationManager.Current.GetAppSetting(ApplicationConfigurations.APPKEY_ENABLE_USER_ATTEMPTS), out enabled);
+            int.TryParse(AriaMxConfigurationManager.Current.GetAppSetting(ApplicationConfigurations.APPKEY_DISABLE_USER_ATTEMPTS), out limit);
+            int count;
+            m_failedAttempts.TryGetValue(userName, out count);
+            m_failedAttempts[userName] = ++count;
+            if (!enabled || limit <= 0 || count < limit)
+            {
+                return false;
+            }
+            m_failedAttempts.Remove(userName);
+            DisableUser(userName);
+            return true;
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using Microsoft.Practices.Prism.Events;
@@ -109,8 +110,13 @@ namespace Agilent.AriaMx.Module.Login
         }
 
         /// <summary>
+        /// Gets or sets the action, set by the view, that shows the change password screen.
+        /// </summary>
+        public Action<ChangePasswordViewModel> ShowChangePasswordAction { get; set; }
+
+        /// <summary>
         /// Checks the credentials on the chosen database; on success the user becomes the session
-        /// user and the login is announced.
+        /// user and the login is announced. An expired password is to be changed first.
         /// </summary>
         /// <returns><c>true</c> if the user was granted access.</returns>
         public bool Login(string password)
@@ -119,6 +125,10 @@ namespace Agilent.AriaMx.Module.Login
             if (result != AuthenticationResult.Success)
             {
                 ShowError(result);
+                if (result == AuthenticationResult.PasswordExpired)
+                {
+                    ChangePassword();
+                }
                 return false;
             }
 
@@ -137,12 +147,29 @@ namespace Agilent.AriaMx.Module.Login
         }
 
         /// <summary>
+        /// Shows the change password screen for the typed user name on the chosen database.
+        /// </summary>
+        public void ChangePassword()
+        {
+            ShowChangePasswordAction(new ChangePasswordViewModel(m_loginOperations, SelectedHost, SelectedDatabase) { UserName = UserName });
+        }
+
+        /// <summary>
+        /// Gives the reason a login or a password check failed.
+        /// </summary>
+        internal static string GetErrorMessage(AuthenticationResult result, string userName)
+        {
+            return result == AuthenticationResult.UserDisabled ? string.Format(LocalizationManager.DisabledUser, userName) :
+                result == AuthenticationResult.PasswordExpired ? LocalizationManager.PasswordExpired :
+                result == AuthenticationResult.DatabaseConnectionFailed ? LocalizationManager.DatabaseConnectionFailed : LocalizationManager.UsernamePasswordIncorrect;
+        }
+
+        /// <summary>
         /// Tells the user why the login failed.
         /// </summary>
         private void ShowError(AuthenticationResult result)
         {
-            ErrorMessage = result == AuthenticationResult.UserDisabled ? LocalizationManager.DisabledUser :
-                result == AuthenticationResult.DatabaseConnectionFailed ? LocalizationManager.DatabaseConnectionFailed : LocalizationManager.UsernamePasswordIncorrect;
+            ErrorMessage = GetErrorMessage(result, UserName);
         }
     }
 }

@@ -44,6 +44,14 @@ namespace Agilent.AriaMx.Module.Login
             Close();
         }
 
+        /// <summary>
+        /// Hands the typed passwords to the view model, which closes the screen once the password is changed.
+        /// </summary>
+        private void OkBtn_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModel.ChangePassword(oldPasswordBox.Password, newPasswordBox.Password, confirmPasswordBox.Password);
+        }
+
         private void CancelBtn_Click(object sender, RoutedEventArgs e)
         {
             DialogResult = false;
