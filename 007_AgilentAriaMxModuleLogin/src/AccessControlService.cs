@@ -1,36 +1,53 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
-using System.Windows;
+using System.Runtime.InteropServices;
+using System.Threading;
+using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.ViewModel;
-using Microsoft.Practices.ServiceLocation;
+using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Storage;
 
 namespace Agilent.AriaMx.Module.Login
 {
     /// <summary>
-    /// Access control of the compliance mode: session user, database hosts, lock and logout.
+    /// Access control of the compliance mode: session user, database hosts, lock, auto-lockout and logout.
     /// </summary>
     [Export(typeof(IAccessControlService))]
     [PartCreationPolicy(CreationPolicy.Shared)]
     public class AccessControlService : NotificationObject, IAccessControlService
     {
+        /// <summary>
+        /// How often the time without input is looked at while auto-lockout is on, in milliseconds.
+        /// </summary>
+        private const int AUTO_LOCKOUT_CHECK_INTERVAL = 5000;
+
         private readonly DatabaseHostConfiguration m_databaseHostConfig;
         private readonly IDatabaseStorage m_databaseStorage;
         private readonly IExtendedExperimentService m_experimentService;
+        private readonly IEventAggregator m_eventAggregator;
+        private readonly Timer m_autoLockoutTimer;
         private bool m_enableAdminFeatures;
         private bool m_isLockEnabled;
+        private int m_autoLockoutMinutes;
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="AccessControlService"/> class.
+        /// Initializes a new instance of the <see cref="AccessControlService"/> class; the lock follows
+        /// UserLockedEvent, and the auto-lockout settings are read again when the general settings change.
         /// </summary>
         [ImportingConstructor]
-        public AccessControlService(DatabaseHostConfiguration databaseHostConfig, IStorage storage, IExperimentService experimentService)
+        public AccessControlService(DatabaseHostConfiguration databaseHostConfig, IStorage storage, IExperimentService experimentService, IEventAggregator eventAggregator)
         {
             m_databaseHostConfig = databaseHostConfig;
             m_databaseStorage = (IDatabaseStorage)storage;
             m_experimentService = experimentService as IExtendedExperimentService;
+            m_eventAggregator = eventAggregator;
+            m_eventAggregator.GetEvent<UserLockedEvent>().Subscribe(n => m_isLockEnabled = n, ThreadOption.PublisherThread, true);
+            m_eventAggregator.GetEvent<GeneralSettingChangedEvent>().Subscribe(n => ReadAutoLockoutSettings(), ThreadOption.PublisherThread, true);
+            m_autoLockoutTimer = new Timer(n => LockWhenIdle());
+            ReadAutoLockoutSettings();
         }
 
         /// <summary>
@@ -103,15 +120,12 @@ namespace Agilent.AriaMx.Module.Login
         }
 
         /// <summary>
-        /// Locks the application until a user logs in again.
+        /// Locks the application until a user logs in again: the lock is announced, and the main menu shows the
+        /// login dialog.
         /// </summary>
         public void LockApplication()
         {
-            m_isLockEnabled = true;
-            Window dialog = (Window)ServiceLocator.Current.GetInstance<ILoginDialog>();
-            dialog.Owner = Application.Current.MainWindow;
-            dialog.ShowDialog();
-            m_isLockEnabled = false;
+            m_eventAggregator.GetEvent<UserLockedEvent>().Publish(true);
         }
 
         /// <summary>
@@ -135,5 +149,41 @@ namespace Agilent.AriaMx.Module.Login
         {
             return m_databaseHostConfig.Save();
         }
+
+        /// <summary>
+        /// Reads EnableAutoLockout and AutoLockoutMinutes; the idle time is looked at only while both are set.
+        /// </summary>
+        private void ReadAutoLockoutSettings()
+        {
+            bool enabled;
+            int minutes;
+            bool.TryParse(AriaMxConfigurationManager.Current.GetAppSetting(ApplicationConfigurations.APPKEY_ENABLE_LOCKOUT_MINUTES), out enabled);
+            int.TryParse(AriaMxConfigurationManager.Current.GetAppSetting(ApplicationConfigurations.APPKEY_AUTO_LOCKOUT_MINUTES), out minutes);
+            m_autoLockoutMinutes = enabled ? minutes : 0;
+            m_autoLockoutTimer.Change(m_autoLockoutMinutes > 0 ? AUTO_LOCKOUT_CHECK_INTERVAL : Timeout.Infinite, AUTO_LOCKOUT_CHECK_INTERVAL);
+        }
+
+        /// <summary>
+        /// Locks the application of a logged-in user after AutoLockoutMinutes without keyboard or mouse input.
+        /// </summary>
+        private void LockWhenIdle()
+        {
+            var lastInput = new LASTINPUTINFO { cbSize = (uint)Marshal.SizeOf(typeof(LASTINPUTINFO)) };
+            if (m_autoLockoutMinutes > 0 && !m_isLockEnabled && CurrentUserDetails != null && GetLastInputInfo(ref lastInput)
+                && unchecked((uint)Environment.TickCount - lastInput.dwTime) >= TimeSpan.FromMinutes(m_autoLockoutMinutes).TotalMilliseconds)
+            {
+                LockApplication();
+            }
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        private struct LASTINPUTINFO
+        {
+            public uint cbSize;
+            public uint dwTime;
+        }
+
+        [DllImport("user32.dll")]
+        private static extern bool GetLastInputInfo(ref LASTINPUTINFO plii);
     }
 }

@@ -1,7 +1,7 @@
 using Microsoft.Practices.Prism.Events;
 using System.Collections.Generic;
 
-namespace Agilent.AriaMx.Module.UserManagement
+namespace Agilent.AriaMx.Infrastructure
 {
     /// <summary>
     /// Published when general settings are saved; the payload lists the names of the appSettings keys that changed.

@@ -31,7 +31,7 @@ namespace Program.Tests
         [Fact]
         public void AccessControlSplitsTheHostDatabasesIntoPrimaryAndArchive()
         {
-            var service = new AccessControlService(new DatabaseHostConfiguration(new PGPPackage()), null, null);
+            var service = new AccessControlService(new DatabaseHostConfiguration(new PGPPackage()), null, null, new EventAggregator());
             var host = new DatabaseHost("10.0.0.5\\SQLEXPRESS", "sa", "secret");
             host.DatabaseList.Add(new DatabaseInfo(host.Host, "AriaDb", false));
             host.DatabaseList.Add(new DatabaseInfo(host.Host, "AriaArchive", true));
@@ -48,10 +48,10 @@ namespace Program.Tests
             var user = new UserDetails("jdoe", "J. Doe", true, Role.Admin, "1.0");
             var storage = (IStorage)new StandIn(user, "pw1234").GetTransparentProxy();
             var experimentService = (IExperimentService)new StandIn(null, null).GetTransparentProxy();
-            var access = new AccessControlService(new DatabaseHostConfiguration(new PGPPackage()), storage, experimentService);
+            var events = new EventAggregator();
+            var access = new AccessControlService(new DatabaseHostConfiguration(new PGPPackage()), storage, experimentService, events);
             var host = new DatabaseHost("10.0.0.5\\SQLEXPRESS", "sa", "secret");
             var database = new DatabaseInfo(host.Host, "AriaDb", false);
-            var events = new EventAggregator();
             UserDetails announced = null;
             events.GetEvent<UserLoginEvent>().Subscribe(n => announced = n);
             var viewModel = new LoginViewModel(access, new LoginOperations(storage), events, experimentService) { UserName = "jdoe", SelectedHost = host, SelectedDatabase = database };
