@@ -146,8 +146,8 @@ namespace Agilent.AriaMx.Module.Login
 
                 // Text typed by hand that matches no discovered server becomes a new
                 // SQLServerInfo, which makes it the selection and clears the database and
-                // password.
-                var text = SqlServerList.Find(var => var.ServerInstance == value);
+                // password. Before the server scan ends there is no list to match.
+                var text = SqlServerList == null ? null : SqlServerList.Find(var => var.ServerInstance == value);
                 if (text == null)
                 {
                     SelectedSQLServer = SQLServerInfo.CreateSQLServerInfo(value);

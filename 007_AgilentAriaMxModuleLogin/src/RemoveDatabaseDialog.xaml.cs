@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Threading;
+using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Localization;
 
@@ -36,7 +37,22 @@ namespace Agilent.AriaMx.Module.Login
             }
             set
             {
+                value.ShowMessageAction = this.ShowMessageBox;
+                value.CloseDialogAction = Close;
                 DataContext = value;
+            }
+        }
+        #endregion
+        #region Private
+        /// <summary>
+        /// Lists the primary or the archive databases; the first check, while the XAML loads, finds no view
+        /// model yet.
+        /// </summary>
+        private void DatabaseTypeRadioButton_Checked(object sender, RoutedEventArgs e)
+        {
+            if (ViewModel != null)
+            {
+                ViewModel.DatabaseType = sender == archiveDatabaseRadioButton ? DatabaseType.Archive : DatabaseType.Primary;
             }
         }
         #endregion
