@@ -57,6 +57,22 @@ namespace Agilent.AriaMx.Module.UserManagement
             }
         }
 
+        /// <summary>
+        /// A days or minutes value the validator refuses keeps the dialog from closing until it is mended.
+        /// </summary>
+        private void NumberTextBox_ValidationError(object sender, ValidationErrorEventArgs e)
+        {
+            bool hasError = Validation.GetHasError((TextBox)sender);
+            if (sender == noOfDaysTextBox)
+            {
+                ViewModel.HasError = hasError;
+            }
+            else
+            {
+                ViewModel.AutoLockValueError = hasError;
+            }
+        }
+
         public bool RestoreDefault
         {
             get { return (bool)GetValue(RestoreDefaultProperty); }

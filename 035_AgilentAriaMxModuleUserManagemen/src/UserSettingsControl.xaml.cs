@@ -59,8 +59,23 @@ using System.Windows.Markup;
                     {
                         userNewRadioButton.IsChecked = true;
                     }
+                    else if (e.PropertyName == "SelectedUser")
+                    {
+                        ShowSelectedUserRole();
+                    }
                 };
+                ShowSelectedUserRole();
             }
+        }
+
+        /// <summary>
+        /// The edit section shows the role of the selected user; a role is given when the user is created.
+        /// </summary>
+        private void ShowSelectedUserRole()
+        {
+            bool isAdmin = ViewModel.SelectedUser != null && ViewModel.SelectedUser.Role == Infrastructure.Role.Admin;
+            adminRadioButton.IsChecked = isAdmin;
+            userRadioButton.IsChecked = ViewModel.SelectedUser != null && !isAdmin;
         }
 
         /// <summary>
