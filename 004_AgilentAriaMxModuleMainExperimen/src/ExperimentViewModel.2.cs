@@ -300,6 +300,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
             }
 
             this.ExperimentsContainers.AddNewExperiment(Key, m_multiPlateRunSreenSetModel);
+            this.CreateExperimentAuditor();
 
             // ModelCreated is published before the view switch, so listeners see the model before
             // the screen changes.
@@ -417,6 +418,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 }
 
                 this.ExperimentsContainers.AddNewExperiment(Key, m_multiPlateRunSreenSetModel);
+                this.CreateExperimentAuditor();
 
                 this.EventAggregator.GetEvent<ExperimentModelCreatedEvent>().Publish(new KeyValuePair<string, bool>(Key, true));
 

@@ -538,6 +538,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 ExperimentsContainers.RemoveExperiment(Key);
             }
             ExperimentsContainers.AddNewExperiment(Key, m_multiPlateRunSreenSetModel);
+            CreateExperimentAuditor();
 
             // The HRM message is shown only for experiments, never for templates, and only when
             // UpdateMultiPlateScreenSetupModel set the flag during this load.

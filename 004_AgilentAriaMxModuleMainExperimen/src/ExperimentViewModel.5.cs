@@ -152,6 +152,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
             }
 
             this.ExperimentsContainers.AddNewComplianceExperiment(this.Key, this.m_complianceExperimentInfo);
+            this.CreateExperimentAuditor();
             this.AllowSaveToDatabase = true;
             this.UpdateExperimentReadWriteStatus();
 
@@ -487,6 +488,10 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     else
                     {
                         experimentInfo.BaseExperimentDataId = complianceExperimentForKey.ExperimentDataId;
+                        if (this.AuditTrailService != null && this.AuditTrailService.ExperimentAuditorExists(key))
+                        {
+                            this.AuditTrailService.GetExperimentAuditor(key).ComposeExperimentAuditTrail(experimentInfo);
+                        }
                     }
                 }
                 else
@@ -502,6 +507,13 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
                 if (this.StorageManager.Save(this.m_multiPlateRunSreenSetModel, this.m_complianceExperimentInfo, this.ExperimentService.CurrentUserDetails, false))
                 {
+                    // The entries are stored with this revision (or left behind by Save As); later edits start a
+                    // new list.
+                    if (this.AuditTrailService != null && this.AuditTrailService.ExperimentAuditorExists(key))
+                    {
+                        this.AuditTrailService.GetExperimentAuditor(key).ClearLogCache();
+                    }
+
                     bool needsToPublishReadOnlyEvent = false;
                     // This looks up this.Key, not the key parameter, so both are expected to refer
                     // to the same experiment.
@@ -562,6 +574,18 @@ namespace Agilent.AriaMx.Module.MainExperiment
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// In compliance mode, gives the experiment of this tab the auditor that the plate setup, analysis and
+        /// notes write to, unless it has one.
+        /// </summary>
+        private void CreateExperimentAuditor()
+        {
+            if (ApplicationConfigurations.InComplianceMode && this.AuditTrailService != null && !this.AuditTrailService.ExperimentAuditorExists(this.Key))
+            {
+                this.AuditTrailService.CreateExperimentAuditor(this.Key);
+            }
         }
 
         /// <summary>
