@@ -76,6 +76,7 @@ namespace Agilent.AriaMx.Localization
         public static string AuditUnchecked { get { return GetLocalizedString("AuditUnchecked"); } }
         public static string AuditVertical { get { return GetLocalizedString("AuditVertical"); } }
         public static string Auto { get { return GetLocalizedString("Auto"); } }
+        public static string AutoLockoutSetting { get { return GetLocalizedString("AutoLockoutSetting"); } }
         public static string autoSave { get { return GetLocalizedString("autoSave"); } }
         public static string AutoSaveFail { get { return GetLocalizedString("AutoSaveFail"); } }
         public static string AutoSaveFailCap { get { return GetLocalizedString("AutoSaveFailCap"); } }
@@ -184,6 +185,7 @@ namespace Agilent.AriaMx.Localization
         public static string Dye { get { return GetLocalizedString("Dye"); } }
         public static string EditColor { get { return GetLocalizedString("EditColor"); } }
         public static string EditManualCallSettings { get { return GetLocalizedString("EditManualCallSettings"); } }
+        public static string ElectronicSignatureSetting { get { return GetLocalizedString("ElectronicSignatureSetting"); } }
         public static string EmptyFieldsError { get { return GetLocalizedString("EmptyFieldsError"); } }
         public static string EmptyWorksheet { get { return GetLocalizedString("EmptyWorksheet"); } }
         public static string EnabledUser { get { return GetLocalizedString("EnabledUser"); } }
@@ -341,6 +343,8 @@ namespace Agilent.AriaMx.Localization
         public static string OpticalModuleChanged { get { return GetLocalizedString("OpticalModuleChanged"); } }
         public static string Page { get { return GetLocalizedString("Page"); } }
         public static string PasswordChangedForUser { get { return GetLocalizedString("PasswordChangedForUser"); } }
+        public static string PasswordChangeSetting { get { return GetLocalizedString("PasswordChangeSetting"); } }
+        public static string PasswordExpired { get { return GetLocalizedString("PasswordExpired"); } }
         public static string PasswordRequirement { get { return GetLocalizedString("PasswordRequirement"); } }
         public static string Paste { get { return GetLocalizedString("Paste"); } }
         public static string Pause { get { return GetLocalizedString("Pause"); } }
@@ -436,6 +440,7 @@ namespace Agilent.AriaMx.Localization
         public static string ResetThresholdFluorescenceErrorMessage { get { return GetLocalizedString("ResetThresholdFluorescenceErrorMessage"); } }
         public static string ResetThresholdFluorescenceErrorPlotsMessage { get { return GetLocalizedString("ResetThresholdFluorescenceErrorPlotsMessage"); } }
         public static string Resetting { get { return GetLocalizedString("Resetting"); } }
+        public static string RestoreAutoRenameSetting { get { return GetLocalizedString("RestoreAutoRenameSetting"); } }
         public static string RestoreCompleteLogMessage { get { return GetLocalizedString("RestoreCompleteLogMessage"); } }
         public static string RestoreCompleteMessage { get { return GetLocalizedString("RestoreCompleteMessage"); } }
         public static string RestoreDefault { get { return GetLocalizedString("RestoreDefault"); } }
