@@ -184,24 +184,22 @@ namespace Agilent.AriaMx.InstrumentCommunicator
 
         /// <summary>
         /// Takes an object so it can be used as a ParameterizedThreadStart; the argument must be a
-        /// boxed ushort or the cast throws.
+        /// boxed ushort or the cast throws. One receive loop serves both kinds of reply on a port,
+        /// so none is started while the port already has one.
         /// </summary>
         public void ListenToInstrumentDiscoveryReply(object portNumber)
         {
             ushort discoveryPort = (ushort)portNumber;
-            if (IsOnline(discoveryPort))
+            if (IsOnline(discoveryPort) && !GetDiscoveryThreadData(discoveryPort).IsRunning)
             {
+                GetDiscoveryThreadData(discoveryPort).IsRunning = true;
                 ListenToInstrument(discoveryPort, null);
             }
         }
 
         public void ListenToPendingFilesReply(object portNumber)
         {
-            ushort discoveryPort = (ushort)portNumber;
-            if (IsOnline(discoveryPort))
-            {
-                ListenToInstrument(discoveryPort, null);
-            }
+            ListenToInstrumentDiscoveryReply(portNumber);
         }
 
         private byte[] GetComposedDiscoveryMessage()
@@ -268,6 +266,7 @@ namespace Agilent.AriaMx.InstrumentCommunicator
             if (isException)
             {
                 DiscoveryThreadData threadData = GetDiscoveryThreadData(discoveryPort);
+                threadData.IsRunning = false;
                 threadData.DiscoverySocket.Close();
             }
         }
@@ -363,7 +362,13 @@ namespace Agilent.AriaMx.InstrumentCommunicator
             {
                 Tracer.WriteLine(ex.Message, new StackFrame().GetMethod().Name);
                 // Closing the socket ends listening on this port.
+                threadData.IsRunning = false;
                 threadData.DiscoverySocket.Close();
+            }
+            catch (ObjectDisposedException)
+            {
+                // The socket was closed before the receive began: listening on this port has ended.
+                threadData.IsRunning = false;
             }
         } 
 

@@ -506,13 +506,14 @@ namespace Agilent.AriaMx.InstrumentCommunicator
 
         public int Discover(ushort discoveryPort)
         {
-            // Unlike DiscoverPendingFiles, no listener is started here. Discovery replies surface
-            // through OnInstrumentDiscovery, which was subscribed when the discovery communicator
-            // was created.
+            // As in DiscoverPendingFiles, the reply listener is started before the broadcast (one per
+            // port); discovery replies surface through OnInstrumentDiscovery, which was subscribed
+            // when the discovery communicator was created.
             m_discoveryCommunicator.InsertIntoDiscoveryDictionary(discoveryPort);
             try
             {
                m_discoveryCommunicator.InitializeUDPSocket(discoveryPort);
+               m_discoveryCommunicator.ListenToInstrumentDiscoveryReply(discoveryPort);
                m_discoveryCommunicator.BroadcastDiscoveryMessage(discoveryPort);
             }
             catch (Exception ex)

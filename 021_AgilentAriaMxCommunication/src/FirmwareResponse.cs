@@ -12,15 +12,14 @@ namespace Agilent.AriaMx.Communication {
         private string _dayRev;
 
         /// <summary>
-        /// The argument names and their target fields must be kept in the existing pairing. The
-        /// getters return the fields as stored.
+        /// The getters return the fields as stored.
         /// </summary>
         public FirmwareResponse(string serverIPAddress, string majorVersion, string minorVersion, string YearMonth, string DayRev) {
             _serverIPAddress = serverIPAddress;
             _majorVersion = majorVersion;
             _minorVersion = minorVersion;
-            _dayRev = YearMonth;
-            _yearMonth = DayRev;
+            _yearMonth = YearMonth;
+            _dayRev = DayRev;
         }
 
         public string ServerIPAddress {

@@ -861,9 +861,9 @@ namespace Agilent.AriaMx.Communication
             // Check to see if current PC App compatibility Version is higher or equal to received instrument representing Minimum PC Version
             // Targeted version should be from PC, not the FW responded from instrument
             Version PCAppVersion = System.Reflection.Assembly.GetEntryAssembly().GetName().Version;
-            // isCompatVersion starts false and no branch here sets it true; only the firmware
-            // check for MinFW_AriaMx_Final can do that.
-            bool isCompatVersion = false;
+            // As in the identification handler, the instrument is compatible unless a check below
+            // says otherwise.
+            bool isCompatVersion = true;
             Version fwVer = new Version(e.FWMajorVersion, e.FwMinorVersion, e.FWYearMonthRelease, e.FWDateRevision);
             Version minPCVer = new Version(e.MinPCMajorVersion, e.MinPCMinorVersion, e.MinPCYearMonthRelease, e.MinPCDateRevision);
             

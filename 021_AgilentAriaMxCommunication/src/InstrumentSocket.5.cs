@@ -907,8 +907,8 @@ namespace Agilent.AriaMx.Communication
             CommunicatorService.ICommunicatorService communicatorService = GetCommunicatorService(this.ActiveInstrumentConnection);
             if (communicatorService == null) return InstrumentState.No;
 
-            // The key is cleared up front and is only set again after a confirmed run start, so
-            // every early return leaves it empty.
+            // The key is cleared up front and is set again just before the start command, so the
+            // first data packet of the run is kept; every failed return leaves it empty.
             this.CurrentRunningExperimentKey = string.Empty;
             InstrumentConnection instConnection = this.m_listInstrumentConnections[this.ActiveInstrumentConnection];
             // In mock mode, capture and connection are forced to Yes, so the capture request below
@@ -928,13 +928,13 @@ namespace Agilent.AriaMx.Communication
                     if (instConnection.InstrumentAvailable != InstrumentState.Yes)
                         return InstrumentState.Unavailable;
 
-                    this.CaptureMonitorRelease(true, true, false, this.ActiveInstrumentConnection);
-                    // If the capture response does not arrive within TimeOut * 10 ms, the start is
-                    // abandoned as TimedOut.
-                    if (m_waitCaptureReleaseResponse.WaitOne(TimeOut * 10, false))
+                    // CaptureMonitorRelease waits for the capture response itself; a capture that
+                    // is refused or not answered abandons the start with the state it gives.
+                    InstrumentState captureState = this.CaptureMonitorRelease(true, true, false, this.ActiveInstrumentConnection);
+                    if (captureState == InstrumentState.Yes)
                         capturePerformed = true;
                     else
-                        return InstrumentState.TimedOut;
+                        return captureState;
                 }
 
                 if ((this.HasCapture == InstrumentState.Yes) || capturePerformed)
@@ -1014,6 +1014,10 @@ namespace Agilent.AriaMx.Communication
                         // independent of the definition phase.
                         postStatus = -1;
                         attemptsCount = 0;
+                        //only runs in this method are considered amplification as far as experiment data is concerned
+                        //all other calls simply set it to a new default
+                        this.CurrentRunningExperimentKey = runExperimentKey;
+                        this.CurrentExperimentPlateBlockType = currentRunPlateBlockType;
                         //4B: start the experiment on the instrument console
                         while (postStatus != (long)GeneralResponse.NoError && attemptsCount < 5)
                         {
@@ -1026,6 +1030,7 @@ namespace Agilent.AriaMx.Communication
 
                         if (attemptsCount >= 5)
                         {
+                            this.CurrentRunningExperimentKey = string.Empty;
                             return InstrumentState.TimedOut;
                         }
 
@@ -1035,11 +1040,6 @@ namespace Agilent.AriaMx.Communication
                             RunTimeResponseRate = 0;
                             m_isRunAbortedFromPC = false;
 
-                            //only runs in this method are considered amplification as far as experiment data is concerned
-                            //all other calls simply set it to a new default
-                            this.CurrentRunningExperimentKey = runExperimentKey;
-                            this.CurrentExperimentPlateBlockType = currentRunPlateBlockType;
-
                             RunExperimentEventArgs notificationEventArgs = new RunExperimentEventArgs(this.CurrentRunningExperimentKey);
                             OnStartRunExperimentNotification(notificationEventArgs);
 
@@ -1047,6 +1047,7 @@ namespace Agilent.AriaMx.Communication
                         }
                         else
                         {
+                            this.CurrentRunningExperimentKey = string.Empty;
                             return InstrumentState.TimedOut;
                         }
                     }

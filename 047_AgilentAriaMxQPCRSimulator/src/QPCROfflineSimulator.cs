@@ -1207,25 +1207,32 @@ namespace Agilent.AriaMx.QPCRSimulator
             }
         }
 
+        /// <summary>
+        /// The reply names the program's own application (its ApplicationVersion setting), as an
+        /// instrument's discovery reply does.
+        /// </summary>
         private void FireDiscoverEvent(Communication.IDiscoveryMessage msg)
         {
             CommunicatorService.SocketDiscoverEventArgs args 
-                = new CommunicatorService.SocketDiscoverEventArgs(
-                    msg.InstrumentName,
-                    msg.InstrumentSerialNumber,
-                    msg.InstrumentIPAddress,
-                    msg.InstrumentSubnetMask,
-                    msg.InstrumentGatewayMask,
-                    msg.InstrumentMACAddress,
-                    msg.InstrumentCommunicationPort,
-                    msg.FWMajorVersion,
-                    msg.FwMinorVersion,
-                    msg.FWYearMonthRelease,
-                    msg.FWDateRevision,
-                    msg.MinPCMajorVersion,
-                    msg.MinPCMinorVersion,
-                    msg.MinPCYearMonthRelease,
-                    msg.MinPCDateRevision);
+                = new CommunicatorService.SocketDiscoverEventArgs(new CommunicatorService.DiscoveryBroadcastReplyData
+                {
+                    InstrumentIdentificationString = msg.InstrumentName,
+                    InstrumentSerialNumber = msg.InstrumentSerialNumber,
+                    InstrumentIPAddress = msg.InstrumentIPAddress,
+                    InstrumentSubnetMask = msg.InstrumentSubnetMask,
+                    InstrumentGatewayMask = msg.InstrumentGatewayMask,
+                    InstrumentMACAddress = msg.InstrumentMACAddress,
+                    InstrumentCommunicationPort = msg.InstrumentCommunicationPort,
+                    FWMajorVersion = msg.FWMajorVersion,
+                    FWMinorVersion = msg.FwMinorVersion,
+                    FWYearMonthRelease = msg.FWYearMonthRelease,
+                    FWDateRevision = msg.FWDateRevision,
+                    MinPCMajorVersion = msg.MinPCMajorVersion,
+                    MinPCMinorVersion = msg.MinPCMinorVersion,
+                    MinPCYearMonthRelease = msg.MinPCYearMonthRelease,
+                    MinPCDateRevision = msg.MinPCDateRevision,
+                    ApplicationVersion = Agilent.AriaMx.Configuration.AriaMxConfigurationManager.Current.GetAppSetting("ApplicationVersion")
+                });
             if (this.SocketDiscoverStatusChanged != null)
             {
                 this.SocketDiscoverStatusChanged(this, args);

@@ -1,6 +1,6 @@
 // A stand-in for the instrument (the device), written for this project: it listens on 127.0.0.1 and answers
-// identification, CFR login and equipment status, and sends a discovery reply, through the program's own
-// message encoder/decoder. Only what the tests of the instrument communicator ask.
+// identification, firmware, dye configuration, user and CFR login and equipment status, and sends a discovery
+// reply, through the program's own message encoder/decoder. Only what the program's instrument jobs ask.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,6 +24,13 @@ namespace Agilent.AriaMx.InstrumentStandIn
         private static readonly byte[] s_subnetMask = { 255, 0, 0, 0 };
         private static readonly byte[] s_macAddress = { 0x02, 0x00, 0x00, 0x00, 0x00, 0x01 };
 
+        /// <summary>
+        /// Firmware 1.10 of 2024-01-15, revision 1, then the minimum PC version, 1.0 of 2024-01-01, revision 1:
+        /// major, minor, then YYMM and DDRR high byte first, as the program reads them.
+        /// </summary>
+        private static readonly byte[] s_versions = { 1, 10, 0x09, 0x61, 0x05, 0xDD, 1, 0, 0x09, 0x61, 0x00, 0x65 };
+        private static readonly byte[] s_applicationVersion = CommunicationUtility.ConvertStringToByteArray("AriaMx", 6);
+
         private readonly IEncoderDecoder m_encoderDecoder = new AriaMxMessageEncoderDecoder();
         private readonly TcpListener m_listener;
         private readonly List<Socket> m_clients = new List<Socket>();
@@ -41,6 +48,17 @@ namespace Agilent.AriaMx.InstrumentStandIn
         }
 
         public int TcpPort { get; private set; }
+
+        /// <summary>
+        /// The filter module number at each optical path (0: empty).
+        /// </summary>
+        public byte[] Dyes = { 1, 2, 3, 4, 0, 0 };
+
+        /// <summary>
+        /// The instrument's users and their levels (1 administrator, 2 general, 3 guest); a login of any
+        /// other name is refused as an invalid user name.
+        /// </summary>
+        public Dictionary<string, byte> Users = new Dictionary<string, byte>();
 
         /// <summary>
         /// When set, frames are read but neither acknowledged nor answered.
@@ -67,8 +85,8 @@ namespace Agilent.AriaMx.InstrumentStandIn
         }
 
         /// <summary>
-        /// Sends the short (49 byte) discovery reply to 127.0.0.1 at the given port: address
-        /// 127.0.0.1 and the TCP port of this stand-in.
+        /// Sends the discovery reply (66 bytes, with the firmware, minimum PC and application versions) to
+        /// 127.0.0.1 at the given port: address 127.0.0.1 and the TCP port of this stand-in.
         /// </summary>
         public void SendDiscoveryReply(int discoveryPort)
         {
@@ -77,7 +95,7 @@ namespace Agilent.AriaMx.InstrumentStandIn
             reply.AddRange(BitConverter.GetBytes((ushort)TcpPort));
             reply.AddRange(CommunicationUtility.ConvertStringToByteArray(Name, 15));
             reply.AddRange(CommunicationUtility.ConvertStringToByteArray(SerialNumber, 10));
-            reply.Add(0);
+            reply.AddRange(s_versions.Concat(s_applicationVersion));
             using (UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
             {
                 udp.Send(reply.ToArray(), reply.Count, new IPEndPoint(IPAddress.Loopback, discoveryPort));
@@ -175,8 +193,20 @@ namespace Agilent.AriaMx.InstrumentStandIn
                 case CommunicatorConfiguration.REQUEST_INSTRUMENT_IDENTIFICATION:
                     Send(client, CommunicatorConfiguration.RESPONSE_INSTRUMENT_IDENTIFICATION, CommunicationUtility.ConvertStringToByteArray(Name, 15)
                         .Concat(CommunicationUtility.ConvertStringToByteArray(SerialNumber, 10)).Concat(s_macAddress)
-                        .Concat(s_loopback).Concat(s_subnetMask).Concat(s_loopback).Concat(CommunicationUtility.ConvertStringToByteArray("AriaMx", 6))
-                        .Concat(new byte[] { 1, 10, 0x07, 0xE8, 0x00, 0x01, 1, 0, 0x07, 0xE8, 0x00, 0x01 }).ToArray());
+                        .Concat(s_loopback).Concat(s_subnetMask).Concat(s_loopback).Concat(s_applicationVersion).Concat(s_versions).ToArray());
+                    break;
+                case CommunicatorConfiguration.REQUEST_FIRMWARE_STATUS:
+                    Send(client, CommunicatorConfiguration.RESPONSE_FIRMWARE_STATUS, s_versions.Take(6).ToArray());
+                    break;
+                case CommunicatorConfiguration.REQUEST_DYE_CONFIGURATION_STATUS:
+                    Send(client, CommunicatorConfiguration.RESPONSE_DYE_CONFIGURATION_STATUS, Dyes);
+                    break;
+                case CommunicatorConfiguration.MSGID_USER_LOGIN_REQUEST:
+                    // login status (0 accepted, 1 invalid user name), level, then the user name it was sent
+                    byte[] userName = CommunicationUtility.GetPortionOfBytesArray(request.MessageString, 0, 15);
+                    byte level;
+                    bool known = Users.TryGetValue(CommunicationUtility.RemoveStringTerminator(System.Text.Encoding.ASCII.GetString(userName)), out level);
+                    Send(client, CommunicatorConfiguration.MSGID_USER_LOGIN_RESPONSE, new byte[] { (byte)(known ? 0 : 1), level }.Concat(userName).ToArray());
                     break;
                 case CommunicatorConfiguration.MSGID_CFR_USER_LOGIN_REQUEST:
                     // login status 0 (accepted), then the user, level and database it was sent

@@ -131,12 +131,14 @@ namespace Agilent.AriaMx.QPCRSimulator.Communication
 
             String luaMacAdd = CommunicationUtility.GetMACAddressInString();
             ushort luaCommPort = this.CommunicationPort;
+            // The firmware version is the controller's; the minimum PC version is 1.0 of 2024-01-01,
+            // revision 1 (YYMM, DDRR), as the program compares it.
             DiscoveryMessage resultMessage = new DiscoveryMessage(this.InstrumentID, this.InstrumentSerialNumber,
                  this.m_InstIPAdd, subNetMask, gatewayAdd,
-                luaMacAdd, luaCommPort, 1, 0,
-                0, 0,
+                luaMacAdd, luaCommPort, Convert.ToInt32(m_QPCRController.MajorVersion), Convert.ToInt32(m_QPCRController.MinorVersion),
+                Convert.ToInt32(m_QPCRController.YearMonth), Convert.ToInt32(m_QPCRController.DayRev),
                 1, 0,
-                0, 0);
+                2401, 101);
 
             return resultMessage;
         }
@@ -318,14 +320,14 @@ namespace Agilent.AriaMx.QPCRSimulator.Communication
                                     SubnetMask = "255.255.252.0",
                                     Gateway = "203.0.113.1",
                                     MACAddress = CommunicationUtility.GetMACAddressInString(),
-                                    FWMajorVersion = 1,
-                                    FwMinorVersion = 0,
-                                    FWYearMonthRelease = 0,
-                                    FWDateRevision = 0,
+                                    FWMajorVersion = Convert.ToInt32(m_QPCRController.MajorVersion),
+                                    FwMinorVersion = Convert.ToInt32(m_QPCRController.MinorVersion),
+                                    FWYearMonthRelease = Convert.ToInt32(m_QPCRController.YearMonth),
+                                    FWDateRevision = Convert.ToInt32(m_QPCRController.DayRev),
                                     MinPCMajorVersion = 1,
                                     MinPCMinorVersion = 0,
-                                    MinPCYearMonthRelease = 0,
-                                    MinPCDateRevision = 0
+                                    MinPCYearMonthRelease = 2401,
+                                    MinPCDateRevision = 101
                                 };
             return resultMessage;
         }

@@ -138,6 +138,9 @@ namespace Agilent.AriaMx.QPCRSimulator.QPCR
             m_mockDataFileName= mockDataFilePath;
             m_majorVersion = majorVersion;
             m_minorVersion = minorVersion;
+            // The simulated firmware's release (YYMM) and day and revision (DDRR): 2024-01-15, revision 1.
+            m_yearMonth = "2401";
+            m_dayRev = "1501";
 
             m_capturedClient = new CapturedMonitoredClient(true);
             m_monitoredClient = new CapturedMonitoredClient(false);
