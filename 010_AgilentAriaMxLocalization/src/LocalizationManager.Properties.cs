@@ -16,6 +16,7 @@ namespace Agilent.AriaMx.Localization
         public static string Adaptive { get { return GetLocalizedString("Adaptive"); } }
         public static string AddDatabaseTitle { get { return GetLocalizedString("AddDatabaseTitle"); } }
         public static string AddedNewUser { get { return GetLocalizedString("AddedNewUser"); } }
+        public static string AddInstrument { get { return GetLocalizedString("AddInstrument"); } }
         public static string AddLeft { get { return GetLocalizedString("AddLeft"); } }
         public static string AddRight { get { return GetLocalizedString("AddRight"); } }
         public static string AddTemplateQuestion { get { return GetLocalizedString("AddTemplateQuestion"); } }
@@ -191,6 +192,7 @@ namespace Agilent.AriaMx.Localization
         public static string FeaturesHtmlFile { get { return GetLocalizedString("FeaturesHtmlFile"); } }
         public static string FetchingDatabaseServers { get { return GetLocalizedString("FetchingDatabaseServers"); } }
         public static string FileCannotBeFound { get { return GetLocalizedString("FileCannotBeFound"); } }
+        public static string FileExplorer { get { return GetLocalizedString("FileExplorer"); } }
         public static string FileExplorerTooltips { get { return GetLocalizedString("FileExplorerTooltips"); } }
         public static string FileNameFieldAriaMxExport { get { return GetLocalizedString("FileNameFieldAriaMxExport"); } }
         public static string FileSystemButton { get { return GetLocalizedString("FileSystemButton"); } }
@@ -221,6 +223,7 @@ namespace Agilent.AriaMx.Localization
         public static string Include { get { return GetLocalizedString("Include"); } }
         public static string InstrumentError { get { return GetLocalizedString("InstrumentError"); } }
         public static string InstrumentErrorMessage { get { return GetLocalizedString("InstrumentErrorMessage"); } }
+        public static string InstrumentInfo { get { return GetLocalizedString("InstrumentInfo"); } }
         public static string InstrumentName { get { return GetLocalizedString("InstrumentName"); } }
         public static string InstrumentNameColon { get { return GetLocalizedString("InstrumentNameColon"); } }
         public static string InstrumentNameNotAvailable { get { return GetLocalizedString("InstrumentNameNotAvailable"); } }
@@ -241,6 +244,7 @@ namespace Agilent.AriaMx.Localization
         public static string InvalidTypeErrorMessage { get { return GetLocalizedString("InvalidTypeErrorMessage"); } }
         public static string InvalidWellId { get { return GetLocalizedString("InvalidWellId"); } }
         public static string InvalidWorksheetCount { get { return GetLocalizedString("InvalidWorksheetCount"); } }
+        public static string IPAddress { get { return GetLocalizedString("IPAddress"); } }
         public static string LicenseHtmlFile { get { return GetLocalizedString("LicenseHtmlFile"); } }
         public static string LicensingFeatureActivatedET { get { return GetLocalizedString("LicensingFeatureActivatedET"); } }
         public static string LicensingFeatureActivatedETandHRM { get { return GetLocalizedString("LicensingFeatureActivatedETandHRM"); } }
@@ -254,6 +258,7 @@ namespace Agilent.AriaMx.Localization
         public static string Lock { get { return GetLocalizedString("Lock"); } }
         public static string Log2 { get { return GetLocalizedString("Log2"); } }
         public static string LoginToAccessApplication { get { return GetLocalizedString("LoginToAccessApplication"); } }
+        public static string LogOut { get { return GetLocalizedString("LogOut"); } }
         public static string LowerErrorBars { get { return GetLocalizedString("LowerErrorBars"); } }
         public static string Manual { get { return GetLocalizedString("Manual"); } }
         public static string MaxLengthOfExperimentFilenameMessage { get { return GetLocalizedString("MaxLengthOfExperimentFilenameMessage"); } }
@@ -368,7 +373,9 @@ namespace Agilent.AriaMx.Localization
         public static string Rearrange { get { return GetLocalizedString("Rearrange"); } }
         public static string RearrangeButtonTooltip { get { return GetLocalizedString("RearrangeButtonTooltip"); } }
         public static string ReferenceDye { get { return GetLocalizedString("ReferenceDye"); } }
+        public static string Refresh { get { return GetLocalizedString("Refresh"); } }
         public static string RelativeQuantity { get { return GetLocalizedString("RelativeQuantity"); } }
+        public static string RemoveInstrument { get { return GetLocalizedString("RemoveInstrument"); } }
         public static string Replicate { get { return GetLocalizedString("Replicate"); } }
         public static string Report { get { return GetLocalizedString("Report"); } }
         public static string ReportPageSoftwareName { get { return GetLocalizedString("ReportPageSoftwareName"); } }
@@ -480,6 +487,7 @@ namespace Agilent.AriaMx.Localization
         public static string ThermalProfileCycles { get { return GetLocalizedString("ThermalProfileCycles"); } }
         public static string ThermalProfileCyclesWithNumber { get { return GetLocalizedString("ThermalProfileCyclesWithNumber"); } }
         public static string ThreeDash { get { return GetLocalizedString("ThreeDash"); } }
+        public static string TimeRemaining { get { return GetLocalizedString("TimeRemaining"); } }
         public static string TimeStamp { get { return GetLocalizedString("TimeStamp"); } }
         public static string Title { get { return GetLocalizedString("Title"); } }
         public static string TotalItems { get { return GetLocalizedString("TotalItems"); } }
