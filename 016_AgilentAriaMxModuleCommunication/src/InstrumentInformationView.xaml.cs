@@ -16,6 +16,8 @@ namespace Agilent.AriaMx.Module.Communication
         public InstrumentInformationView()
         {
             InitializeComponent();
+            ViewModel = new InstrumentInformationViewModel();
+            ViewModel.ShowMessageBox = (message, caption, button, icon) => this.ShowMessageBox(message, caption, button, icon);
         }
         #endregion
 

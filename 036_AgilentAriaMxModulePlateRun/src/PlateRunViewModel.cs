@@ -2613,6 +2613,11 @@ namespace Agilent.AriaMx.Module.PlateRun
                                                      case InstrumentOptions.StopMonitor:
                                                          ReleaseMonitor(false, false, true);
                                                          break;
+                                                     // View Run brings up the run screen of the
+                                                     // experiment that runs on the instrument.
+                                                     case InstrumentOptions.ViewRun:
+                                                         m_eventAggregator.GetEvent<BodyViewSelectionChangedEvent>().Publish(new KeyValuePair<string, Tuple<MajorScreen, bool>>(this.Key, Tuple.Create(MajorScreen.Run, false)));
+                                                         break;
                                                      case InstrumentOptions.MonitorRun:
                                                      default: break;
                                                  }
