@@ -18,6 +18,7 @@ namespace Agilent.AriaMx.Localization
         public static string Add { get { return GetLocalizedString("Add"); } }
         public static string AddDatabaseTitle { get { return GetLocalizedString("AddDatabaseTitle"); } }
         public static string AddedNewUser { get { return GetLocalizedString("AddedNewUser"); } }
+        public static string AddInstrument { get { return GetLocalizedString("AddInstrument"); } }
         public static string AddLeft { get { return GetLocalizedString("AddLeft"); } }
         public static string AddRight { get { return GetLocalizedString("AddRight"); } }
         public static string AddTemplateQuestion { get { return GetLocalizedString("AddTemplateQuestion"); } }
@@ -225,6 +226,7 @@ namespace Agilent.AriaMx.Localization
         public static string FeaturesHtmlFile { get { return GetLocalizedString("FeaturesHtmlFile"); } }
         public static string FetchingDatabaseServers { get { return GetLocalizedString("FetchingDatabaseServers"); } }
         public static string FileCannotBeFound { get { return GetLocalizedString("FileCannotBeFound"); } }
+        public static string FileExplorer { get { return GetLocalizedString("FileExplorer"); } }
         public static string FileExplorerTooltips { get { return GetLocalizedString("FileExplorerTooltips"); } }
         public static string FileNameFieldAriaMxExport { get { return GetLocalizedString("FileNameFieldAriaMxExport"); } }
         public static string FileSystemButton { get { return GetLocalizedString("FileSystemButton"); } }
@@ -260,6 +262,7 @@ namespace Agilent.AriaMx.Localization
         public static string InputSampleNamesInBatchMode { get { return GetLocalizedString("InputSampleNamesInBatchMode"); } }
         public static string InstrumentError { get { return GetLocalizedString("InstrumentError"); } }
         public static string InstrumentErrorMessage { get { return GetLocalizedString("InstrumentErrorMessage"); } }
+        public static string InstrumentInfo { get { return GetLocalizedString("InstrumentInfo"); } }
         public static string InstrumentName { get { return GetLocalizedString("InstrumentName"); } }
         public static string InstrumentNameColon { get { return GetLocalizedString("InstrumentNameColon"); } }
         public static string InstrumentNameNotAvailable { get { return GetLocalizedString("InstrumentNameNotAvailable"); } }
@@ -281,6 +284,7 @@ namespace Agilent.AriaMx.Localization
         public static string InvalidWellId { get { return GetLocalizedString("InvalidWellId"); } }
         public static string InvalidWorksheetCount { get { return GetLocalizedString("InvalidWorksheetCount"); } }
         public static string License { get { return GetLocalizedString("License"); } }
+        public static string IPAddress { get { return GetLocalizedString("IPAddress"); } }
         public static string LicenseHtmlFile { get { return GetLocalizedString("LicenseHtmlFile"); } }
         public static string LicensingFeatureActivatedET { get { return GetLocalizedString("LicensingFeatureActivatedET"); } }
         public static string LicensingFeatureActivatedETandHRM { get { return GetLocalizedString("LicensingFeatureActivatedETandHRM"); } }
@@ -296,6 +300,7 @@ namespace Agilent.AriaMx.Localization
         public static string Log { get { return GetLocalizedString("Log"); } }
         public static string Log2 { get { return GetLocalizedString("Log2"); } }
         public static string LoginToAccessApplication { get { return GetLocalizedString("LoginToAccessApplication"); } }
+        public static string LogOut { get { return GetLocalizedString("LogOut"); } }
         public static string LowerErrorBars { get { return GetLocalizedString("LowerErrorBars"); } }
         public static string Manual { get { return GetLocalizedString("Manual"); } }
         public static string MaxLengthOfExperimentFilenameMessage { get { return GetLocalizedString("MaxLengthOfExperimentFilenameMessage"); } }
@@ -418,7 +423,9 @@ namespace Agilent.AriaMx.Localization
         public static string RecentlyUsedCalibrationFiles { get { return GetLocalizedString("RecentlyUsedCalibrationFiles"); } }
         public static string Redo { get { return GetLocalizedString("Redo"); } }
         public static string ReferenceDye { get { return GetLocalizedString("ReferenceDye"); } }
+        public static string Refresh { get { return GetLocalizedString("Refresh"); } }
         public static string RelativeQuantity { get { return GetLocalizedString("RelativeQuantity"); } }
+        public static string RemoveInstrument { get { return GetLocalizedString("RemoveInstrument"); } }
         public static string Replicate { get { return GetLocalizedString("Replicate"); } }
         public static string Report { get { return GetLocalizedString("Report"); } }
         public static string ReportPageSoftwareName { get { return GetLocalizedString("ReportPageSoftwareName"); } }
@@ -537,6 +544,7 @@ namespace Agilent.AriaMx.Localization
         public static string ThreeDash { get { return GetLocalizedString("ThreeDash"); } }
         public static string Time { get { return GetLocalizedString("Time"); } }
         public static string ThresholdCycleTerm { get { return GetLocalizedString("ThresholdCycleTerm"); } }
+        public static string TimeRemaining { get { return GetLocalizedString("TimeRemaining"); } }
         public static string TimeStamp { get { return GetLocalizedString("TimeStamp"); } }
         public static string Title { get { return GetLocalizedString("Title"); } }
         public static string TotalItems { get { return GetLocalizedString("TotalItems"); } }
