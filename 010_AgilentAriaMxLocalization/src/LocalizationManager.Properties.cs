@@ -14,6 +14,7 @@ namespace Agilent.AriaMx.Localization
         public static string AbortExperimentMessage { get { return GetLocalizedString("AbortExperimentMessage"); } }
         public static string AcquireDatabaseLockFailed { get { return GetLocalizedString("AcquireDatabaseLockFailed"); } }
         public static string Adaptive { get { return GetLocalizedString("Adaptive"); } }
+        public static string AddDefinition { get { return GetLocalizedString("AddDefinition"); } }
         public static string AddDatabaseTitle { get { return GetLocalizedString("AddDatabaseTitle"); } }
         public static string AddedNewUser { get { return GetLocalizedString("AddedNewUser"); } }
         public static string AddLeft { get { return GetLocalizedString("AddLeft"); } }
@@ -108,6 +109,7 @@ namespace Agilent.AriaMx.Localization
         public static string CreateArchiveDatabaseTitle { get { return GetLocalizedString("CreateArchiveDatabaseTitle"); } }
         public static string CreatedOn { get { return GetLocalizedString("CreatedOn"); } }
         public static string CreateNew { get { return GetLocalizedString("CreateNew"); } }
+        public static string Csv { get { return GetLocalizedString("Csv"); } }
         public static string Cycles { get { return GetLocalizedString("Cycles"); } }
         public static string DatabaseButton { get { return GetLocalizedString("DatabaseButton"); } }
         public static string DatabaseConnectionFailed { get { return GetLocalizedString("DatabaseConnectionFailed"); } }
@@ -407,6 +409,8 @@ namespace Agilent.AriaMx.Localization
         public static string runStop { get { return GetLocalizedString("runStop"); } }
         public static string Sample { get { return GetLocalizedString("Sample"); } }
         public static string SampleName { get { return GetLocalizedString("SampleName"); } }
+        public static string Save { get { return GetLocalizedString("Save"); } }
+        public static string SaveAs { get { return GetLocalizedString("SaveAs"); } }
         public static string SaveCurrentDefinitionMessage { get { return GetLocalizedString("SaveCurrentDefinitionMessage"); } }
         public static string SaveCurrentDefinitionTitle { get { return GetLocalizedString("SaveCurrentDefinitionTitle"); } }
         public static string SaveDate { get { return GetLocalizedString("SaveDate"); } }
