@@ -156,13 +156,13 @@ namespace Agilent.AriaMx.Module.Reports
             m_userConfigManager = userConfigStorage;
 
             //Add the plot details
-            m_plotVisibilityState.Add(new PlotVisibilityState { PageType = PageType.MeltCurvePage });
-            m_plotVisibilityState.Add(new PlotVisibilityState { PageType = PageType.AffinityData });
-            m_plotVisibilityState.Add(new PlotVisibilityState { PageType = PageType.BarChart });
-            m_plotVisibilityState.Add(new PlotVisibilityState { PageType = PageType.DifferentialVsCycle });
-            m_plotVisibilityState.Add(new PlotVisibilityState { PageType = PageType.RFUVsCycle });
-            m_plotVisibilityState.Add(new PlotVisibilityState { PageType = PageType.RawDataVsCycle });
-            m_plotVisibilityState.Add(new PlotVisibilityState { PageType = PageType.RFUVsTemperature });
+            m_plotVisibilityState.Add(new PlotVisibilityState { PageType = PageType.AmplificationPlots });
+            m_plotVisibilityState.Add(new PlotVisibilityState { PageType = PageType.MeltDifferentialPlots });
+            m_plotVisibilityState.Add(new PlotVisibilityState { PageType = PageType.MeltRawDerivativePlots });
+            m_plotVisibilityState.Add(new PlotVisibilityState { PageType = PageType.EndpointPlots });
+            m_plotVisibilityState.Add(new PlotVisibilityState { PageType = PageType.RelativeQuantityPlots });
+            m_plotVisibilityState.Add(new PlotVisibilityState { PageType = PageType.AllelePlots });
+            m_plotVisibilityState.Add(new PlotVisibilityState { PageType = PageType.PopulationDistribution });
         }
 
         #endregion
@@ -1131,8 +1131,8 @@ namespace Agilent.AriaMx.Module.Reports
                 },
                 (param) =>
                 {
-                    // A report needs at least one checked page other than PlateSetup.
-                    bool result = (SelectedReportSetting != null && PageDataCollection.Any(pageSetting => pageSetting.IsChecked && pageSetting.PageType != PageType.PlateSetup));
+                    // A report needs at least one checked page other than the cover page.
+                    bool result = (SelectedReportSetting != null && PageDataCollection.Any(pageSetting => pageSetting.IsChecked && pageSetting.PageType != PageType.CoverPage));
                     return result;
                 });
         }
@@ -1293,9 +1293,9 @@ namespace Agilent.AriaMx.Module.Reports
                     var ExperimentModel = multiPlateRunModel[0] as SinglePlateRunScreenSetModel;
                     //Create a list of pages which need to be skipped.
                     List<int> ListOfPagesWithoutHeaderFooter = new List<int>();
-                    // If PlateSetup is checked, the first page (index 0) is printed without header
-                    // and footer.
-                    if (SelectedReportSetting.PageDataCollection.Any(pageData => pageData.PageType == PageType.PlateSetup && pageData.IsChecked))
+                    // If the cover page is checked, the first page (index 0) is printed without
+                    // header and footer.
+                    if (SelectedReportSetting.PageDataCollection.Any(pageData => pageData.PageType == PageType.CoverPage && pageData.IsChecked))
                     {
                         ListOfPagesWithoutHeaderFooter.Add(0);
                     }
@@ -1342,6 +1342,9 @@ namespace Agilent.AriaMx.Module.Reports
                         Pdf.IsShowExperimentType = SelectedReportSetting.HasExperimentType && !IsMultipleExperimentsType;
                         Pdf.IsShowInstrumentName = SelectedReportSetting.HasInstrumentName;
                         Pdf.IsShowInstrumentType = SelectedReportSetting.HasInstrumentType;
+                        // The user has passed the e-signature validation of GenerateReportCommand.
+                        Pdf.IsShowESignature = IsESignatureEnabled();
+                        Pdf.ESignature = Pdf.IsShowESignature ? ApplicationConfigurations.GetESignature() : string.Empty;
                         
                         m_eventAggregator.GetEvent<ImageAmountInReportEvent>().Publish(new KeyValuePair<string, MajorScreen>(Key, MajorScreen.GenerateReport));
 
@@ -1435,7 +1438,7 @@ namespace Agilent.AriaMx.Module.Reports
                     var ExperimentModel = multiPlateRunModel[0] as SinglePlateRunScreenSetModel;
                     //Create a list of pages which need to be skipped.
                     List<int> ListOfSlidesWithoutHeaderFooter = new List<int>();
-                    if (SelectedReportSetting.PageDataCollection.Any(pageData => pageData.PageType == PageType.PlateSetup && pageData.IsChecked))
+                    if (SelectedReportSetting.PageDataCollection.Any(pageData => pageData.PageType == PageType.CoverPage && pageData.IsChecked))
                     {
                         ListOfSlidesWithoutHeaderFooter.Add(0);
                     }
@@ -1535,6 +1538,7 @@ namespace Agilent.AriaMx.Module.Reports
                         }
                         
                         Pdf.ShowPageNumber = SelectedReportSetting.HasPageNumber;
+                        Pdf.ESignature = EsignEnabled ? ApplicationConfigurations.GetESignature() : string.Empty;
                         m_eventAggregator.GetEvent<ImageAmountInReportEvent>().Publish(new KeyValuePair<string, MajorScreen>(Key, MajorScreen.GenerateReport));
 
                         Pdf.CreateNewInstance();
@@ -1699,13 +1703,13 @@ namespace Agilent.AriaMx.Module.Reports
             //Check the visibility based on the received plot details
             switch (pageType)
             {
-                case PageType.DifferentialVsCycle:
-                case PageType.BarChart:
-                case PageType.RawDataVsCycle:
-                case PageType.RFUVsCycle:
-                case PageType.RFUVsTemperature:
-                case PageType.AffinityData:
-                case PageType.MeltCurvePage:
+                case PageType.AmplificationPlots:
+                case PageType.MeltDifferentialPlots:
+                case PageType.MeltRawDerivativePlots:
+                case PageType.EndpointPlots:
+                case PageType.RelativeQuantityPlots:
+                case PageType.AllelePlots:
+                case PageType.PopulationDistribution:
                     // Plot pages follow the visibility reported for them. A plot type without an
                     // entry, and every non-plot page, counts as supported.
                     var pagestate = m_plotVisibilityState.Where(p => p.PageType == pageType).FirstOrDefault();
@@ -1751,35 +1755,33 @@ namespace Agilent.AriaMx.Module.Reports
             ObservableCollection<PageData> pageDataCollection = new ObservableCollection<PageData>();
 
             //Creating PageData instance for every pages. 
-            pageDataCollection.Add(new PageData { PageType = PageType.PlateSetup, IsEditable = true });
+            pageDataCollection.Add(new PageData { PageType = PageType.CoverPage, IsEditable = true });
             if (!IsMultipleExperimentsType)
-                pageDataCollection.Add(new PageData { PageType = PageType.CycleSetup });
-            if (!IsMultipleExperimentsType)
-                pageDataCollection.Add(new PageData { PageType = PageType.MeltSetup });
-            if (!IsMultipleExperimentsType)
-                pageDataCollection.Add(new PageData { PageType = PageType.ResultSummary });
+                pageDataCollection.Add(new PageData { PageType = PageType.PlateSetup });
             if (!IsMultipleExperimentsType && IsPageSupported(PageType.ThermalProfile))
                 pageDataCollection.Add(new PageData { PageType = PageType.ThermalProfile });
-            if (IsPageSupported(PageType.AffinityData))
-                pageDataCollection.Add(new PageData { PageType = PageType.AffinityData });
-            if (IsPageSupported(PageType.MeltCurvePage))
-                pageDataCollection.Add(new PageData { PageType = PageType.MeltCurvePage });
-            if (IsPageSupported(PageType.RawDataVsCycle))
-                pageDataCollection.Add(new PageData { PageType = PageType.RawDataVsCycle });
-            if (IsPageSupported(PageType.RFUVsCycle))
-                pageDataCollection.Add(new PageData { PageType = PageType.RFUVsCycle });
-            if (IsPageSupported(PageType.BarChart))
-                pageDataCollection.Add(new PageData { PageType = PageType.BarChart });
-            if (IsPageSupported(PageType.DifferentialVsCycle))
-                pageDataCollection.Add(new PageData { PageType = PageType.DifferentialVsCycle });
-            if (IsPageSupported(PageType.RFUVsTemperature))
-                pageDataCollection.Add(new PageData { PageType = PageType.RFUVsTemperature });
             if (!IsMultipleExperimentsType)
-                pageDataCollection.Add(new PageData { PageType = PageType.OutputSummary });
-            pageDataCollection.Add(new PageData { PageType = PageType.FilterResults, IsEditable = true });
+                pageDataCollection.Add(new PageData { PageType = PageType.RawDataPlots });
+            if (!IsMultipleExperimentsType)
+                pageDataCollection.Add(new PageData { PageType = PageType.AnalysisCriteria });
+            if (IsPageSupported(PageType.AmplificationPlots))
+                pageDataCollection.Add(new PageData { PageType = PageType.AmplificationPlots });
+            if (IsPageSupported(PageType.MeltDifferentialPlots))
+                pageDataCollection.Add(new PageData { PageType = PageType.MeltDifferentialPlots });
+            if (IsPageSupported(PageType.MeltRawDerivativePlots))
+                pageDataCollection.Add(new PageData { PageType = PageType.MeltRawDerivativePlots });
+            if (IsPageSupported(PageType.EndpointPlots))
+                pageDataCollection.Add(new PageData { PageType = PageType.EndpointPlots });
+            if (IsPageSupported(PageType.RelativeQuantityPlots))
+                pageDataCollection.Add(new PageData { PageType = PageType.RelativeQuantityPlots });
+            if (IsPageSupported(PageType.AllelePlots))
+                pageDataCollection.Add(new PageData { PageType = PageType.AllelePlots });
+            if (IsPageSupported(PageType.PopulationDistribution))
+                pageDataCollection.Add(new PageData { PageType = PageType.PopulationDistribution });
+            pageDataCollection.Add(new PageData { PageType = PageType.TabularResults, IsEditable = true });
             if (IsMultipleExperimentsType)
-                pageDataCollection.Add(new PageData { PageType = PageType.CycleQuantification, IsEditable = true });
-            pageDataCollection.Add(new PageData { PageType = PageType.AnalysisSetting, IsEditable = !IsMultipleExperimentsType });
+                pageDataCollection.Add(new PageData { PageType = PageType.ProjectNotes, IsEditable = true });
+            pageDataCollection.Add(new PageData { PageType = PageType.ExperimentNotes, IsEditable = !IsMultipleExperimentsType });
 
             //Intial configuration where all the check boxes enabled in the page configuration.
             int count = 0;

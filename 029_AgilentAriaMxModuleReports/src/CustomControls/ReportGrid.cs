@@ -445,7 +445,7 @@ namespace Agilent.AriaMx.Module.Reports.CustomControls
                                         LocalizationManager.Of + " " + (m_wrapPanel.Children.Count+ tabularResultNumber);
                 }
                 pageNumber++;
-                if(page.PageType == PageType.TabularResult)
+                if(page.PageType == PageType.TabularResults)
                 {
                     // Skips the numbers taken by the extra tabular pages. With three children, the
                     // next page's number moves on by 2.

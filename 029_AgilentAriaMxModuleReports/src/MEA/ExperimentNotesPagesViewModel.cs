@@ -13,7 +13,7 @@ using System.Collections.Generic;
 namespace Agilent.AriaMx.Module.Reports.MEA
 {
   /// <summary>
-  /// Page model for notes pages: one page per unfiltered plate for Notes, or a single page for
+  /// Page model for notes pages: one page per unfiltered plate for ExperimentNotes, or a single page for
   /// ProjectNotes.
   /// </summary>
   [Export]
@@ -32,7 +32,7 @@ namespace Agilent.AriaMx.Module.Reports.MEA
         IExperimentService service, IExperimentsContainer container)
         : base(eventAggregator, service, container)
     {
-      PageType = PageType.Notes;
+      PageType = PageType.ExperimentNotes;
     }
 
     protected override void InitializeAggregateEvents()
@@ -42,14 +42,14 @@ namespace Agilent.AriaMx.Module.Reports.MEA
       m_textDataModifiedEventToken = m_eventAggregator.GetEvent<TextDataModifiedEvent>().
       Subscribe((n) =>
       {
-        if (!(n.Value == PageType.Notes || n.Value == PageType.ProjectNotes))
+        if (!(n.Value == PageType.ExperimentNotes || n.Value == PageType.ProjectNotes))
         {
           return;
         }
 
         // Per-plate notes in a multi-experiment set ignore text edits; they follow filter changes
         // instead.
-        if (PageType == PageType.Notes && IsMultipleExperimentsType == true)
+        if (PageType == PageType.ExperimentNotes && IsMultipleExperimentsType == true)
         {
           return;
         }
@@ -155,7 +155,7 @@ namespace Agilent.AriaMx.Module.Reports.MEA
 
       m_eventAggregator.GetEvent<UpdateResultPages>().Publish(new PageUpdateInfo() { Key = Key, PageType = PageType, ResultsModule = ResultsModule, AddInUI = false });
 
-      if (PageType == PageType.Notes)
+      if (PageType == PageType.ExperimentNotes)
       {
         AddExperimentNotes();
       }

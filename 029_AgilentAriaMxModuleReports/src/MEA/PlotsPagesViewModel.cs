@@ -252,29 +252,26 @@ namespace Agilent.AriaMx.Module.Reports.MEA
     {
       switch (plots)
       {
-        case Plots.SampleRawData:
-          return PageType.SampleRawData;
+        case Plots.AmpPlots:
+          return PageType.AmplificationPlots;
 
-        case Plots.Well:
-          return PageType.Data;
+        case Plots.Melt_DifferencePlots:
+          return PageType.MeltDifferentialPlots;
 
-        case Plots.WellAnalysis:
-          return PageType.SampleGraphs;
+        case Plots.Melt_DerivativeCurve:
+          return PageType.MeltRawDerivativePlots;
 
-        case Plots.AnalyteResutls:
-          return PageType.AnalyteGraphs;
+        case Plots.StandardCurve:
+          return PageType.EndpointPlots;
 
-        case Plots.Curve:
-          return PageType.Curve;
+        case Plots.RelativeQuantity:
+          return PageType.RelativeQuantityPlots;
 
-        case Plots.CycleThreshold:
-          return PageType.CT;
+        case Plots.AlleleDetermination:
+          return PageType.AllelePlots;
 
-        case Plots.GenotypeDiscrimination:
-          return PageType.GenotypeDiscrimination;
-
-        case Plots.DecisionSummary:
-          return PageType.Decision;
+        case Plots.PopulationDistribution:
+          return PageType.PopulationDistribution;
 
         default:
           return PageType.Invalid;

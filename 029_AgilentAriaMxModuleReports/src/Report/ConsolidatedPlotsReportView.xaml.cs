@@ -36,7 +36,7 @@ namespace Agilent.AriaMx.Module.Reports.Report
 
         public override PageType PageType
         {
-            get { return PageType.AllPlots; }
+            get { return PageType.ConsolidatedPlots; }
         }
 
         [Import]

@@ -42,7 +42,7 @@ namespace Agilent.AriaMx.Module.Reports.Report
         /// </summary>
         public override PageType PageType
         {
-            get { return PageType.InstrumentErrors; }
+            get { return PageType.InstrumentError; }
         }
 
         /// <summary>

@@ -49,9 +49,8 @@ namespace Agilent.AriaMx.Module.Reports.Report
         /// </summary>
         public override PageType PageType
         {
-            // This page reports itself as PlateReadout, which also sets its localized title key
-            // and its publish key.
-            get { return PageType.PlateReadout; }
+            // The page type also sets the page's localized title key and its publish key.
+            get { return PageType.PlateSetup; }
         }
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
     [Export]
     public class RawDataPlotsReportViewModel : ResultPageViewModelBase
     {
-        PageType m_pageType = PageType.IntervalPlot;
+        PageType m_pageType = PageType.RawDataPlots;
         private SubscriptionToken m_plotImageAvailableEventToken;
         private SubscriptionToken m_reportSectionLoadedSection;
         private BitmapImage m_plotImage;

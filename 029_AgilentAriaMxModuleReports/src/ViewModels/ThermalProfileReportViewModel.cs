@@ -26,7 +26,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
         private BitmapImage m_legendImage;
         
         private ResultsModule m_resultsModule;
-        private PageType m_pageType = PageType.ThermalProfileEndingGraph;
+        private PageType m_pageType = PageType.ThermalProfile;
 
         private string m_thermalProfileNotes = string.Empty;
         
