@@ -107,13 +107,13 @@ namespace Agilent.AriaMx.Module.Reports
             m_userConfigManager = userConfigStorage;
 
             m_plotVisibilityState = new List<PlotVisibilityState>();
-            m_plotVisibilityState.Add(new PlotVisibilityState() { PageType = PageType.DxPa });
-            m_plotVisibilityState.Add(new PlotVisibilityState() { PageType = PageType.AnalysisSummary });
-            m_plotVisibilityState.Add(new PlotVisibilityState() { PageType = PageType.StanCurveAnalysis });
-            m_plotVisibilityState.Add(new PlotVisibilityState() { PageType = PageType.StanCurveRawData });
-            m_plotVisibilityState.Add(new PlotVisibilityState() { PageType = PageType.Relative });
-            m_plotVisibilityState.Add(new PlotVisibilityState() { PageType = PageType.Standard });
-            m_plotVisibilityState.Add(new PlotVisibilityState() { PageType = PageType.MeltCurve });
+            m_plotVisibilityState.Add(new PlotVisibilityState() { PageType = PageType.AmplificationPlots });
+            m_plotVisibilityState.Add(new PlotVisibilityState() { PageType = PageType.MeltDifferentialPlots });
+            m_plotVisibilityState.Add(new PlotVisibilityState() { PageType = PageType.MeltRawDerivativePlots });
+            m_plotVisibilityState.Add(new PlotVisibilityState() { PageType = PageType.EndpointPlots });
+            m_plotVisibilityState.Add(new PlotVisibilityState() { PageType = PageType.RelativeQuantityPlots });
+            m_plotVisibilityState.Add(new PlotVisibilityState() { PageType = PageType.AllelePlots });
+            m_plotVisibilityState.Add(new PlotVisibilityState() { PageType = PageType.PopulationDistribution });
 
             if (ApplicationConfigurations.ApplicationVersion == LocalizationManager.SelvoTec ||ApplicationConfigurations.InComplianceMode)
             {
@@ -642,6 +642,7 @@ namespace Agilent.AriaMx.Module.Reports
                         ExportDataToReportFolder(string.Empty);
                         break;
                     case ExportSaveType.Text:
+                    case ExportSaveType.CSV:
                         if (OpenFolderSelectionDialog == null)
                         {
                             return;
@@ -715,8 +716,6 @@ namespace Agilent.AriaMx.Module.Reports
                         // RDML export is handed off through the event aggregator with this view's
                         // Key. It does not use the page-collection flow below.
                         m_eventAggregator.GetEvent<ExportToRdmlEvent>().Publish(Key);
-                        break;
-                    case ExportSaveType.CSV:
                         break;
                 }
             },
@@ -918,10 +917,11 @@ namespace Agilent.AriaMx.Module.Reports
         /// <summary>
         /// Works in two passes. If any page cannot be turned into text, the whole export stops
         /// before a file is written. In the write pass a failed file is logged and the other files
-        /// are still written.
+        /// are still written. CSV writes comma separated .csv files, Text tab separated .txt files.
         /// </summary>
         private bool ExportDataToTextFile(List<ExportData> itemsToExport)
         {
+            bool isCsv = SelectedExportSetting.ExportSaveType == ExportSaveType.CSV;
             //1st Round to get all the export string
             List<string> exportData = new List<string>();
             for (int i = 0; i < itemsToExport.Count; i++)
@@ -929,7 +929,7 @@ namespace Agilent.AriaMx.Module.Reports
                 var data = itemsToExport[i];
                 try
                 {
-                    var dataAsString = this.ExportManager.GetExportDataAsString(data, "\t", false);
+                    var dataAsString = this.ExportManager.GetExportDataAsString(data, isCsv ? "," : "\t", isCsv);
                     exportData.Add(dataAsString);
                 }
                 catch (Exception ex)
@@ -960,7 +960,7 @@ namespace Agilent.AriaMx.Module.Reports
                     {
                         sbFilePath.Append(fileName);
                         sbFilePath.Append(counter == 0 ? "" : string.Format(" ({0})", counter));
-                        sbFilePath.Append(".txt");
+                        sbFilePath.Append(isCsv ? ".csv" : ".txt");
                         filePath = sbFilePath.ToString();
 
                         sbFilePath.Clear();
@@ -970,7 +970,7 @@ namespace Agilent.AriaMx.Module.Reports
 
                     // The text at index i comes from the first pass, which added one entry per
                     // item in order, so the indices line up.
-                    ExportManager.ExportToNote(filePath, m_folderPath, exportData[i], false);
+                    ExportManager.ExportToNote(filePath, m_folderPath, exportData[i], isCsv);
 
                     exportSuccessCount += 1;
                 }
@@ -1224,11 +1224,11 @@ namespace Agilent.AriaMx.Module.Reports
             IList<PlotDataSeries> dataSeriesList = null;
             switch (pageToExport.PageType)
             {
-                case PageType.DxPa:
-                case PageType.StanCurveAnalysis:
-                case PageType.StanCurveRawData:
-                case PageType.MeltCurve:
-                case PageType.AnalysisSummary:
+                case PageType.AmplificationPlots:
+                case PageType.MeltDifferentialPlots:
+                case PageType.MeltRawDerivativePlots:
+                case PageType.AllelePlots:
+                case PageType.PopulationDistribution:
                     if (pageToExport.ExportPlotData != null)
                     {
                         dataSeriesList = pageToExport.ExportPlotData.DataSeriesInfo;
@@ -1236,7 +1236,7 @@ namespace Agilent.AriaMx.Module.Reports
                         yLabel = pageToExport.ExportPlotData.YLabel;
                     }
                     break;
-                case PageType.Standard:
+                case PageType.EndpointPlots:
                     if (pageToExport.StandardPlotData != null)
                     {
                         dataSeriesList = pageToExport.StandardPlotData.DataSeries;
@@ -2051,12 +2051,12 @@ namespace Agilent.AriaMx.Module.Reports
 
                         switch (exportData.PageType)
                         {
-                            case PageType.DxPa:
-                            case PageType.Standard:
-                            case PageType.StanCurveAnalysis:
-                            case PageType.StanCurveRawData:
-                            case PageType.MeltCurve:
-                            case PageType.AnalysisSummary:
+                            case PageType.AmplificationPlots:
+                            case PageType.MeltDifferentialPlots:
+                            case PageType.MeltRawDerivativePlots:
+                            case PageType.EndpointPlots:
+                            case PageType.AllelePlots:
+                            case PageType.PopulationDistribution:
                                 {
                                     // For plot pages only the first page of a type writes the
                                     // section header. Later pages of that type add their series
@@ -2071,7 +2071,7 @@ namespace Agilent.AriaMx.Module.Reports
                                     ExportPlotDataAsLimsDataStrings(exportData, out plateName);
                                 }
                                 break;
-                            case PageType.Relative:
+                            case PageType.RelativeQuantityPlots:
                                 {
                                     if (!exportedPageType.Contains(fileName))
                                     {
@@ -2378,13 +2378,13 @@ namespace Agilent.AriaMx.Module.Reports
         {
             switch (pageType)
             {
-                case PageType.DxPa:
-                case PageType.Standard:
-                case PageType.StanCurveAnalysis:
-                case PageType.StanCurveRawData:
-                case PageType.Relative:
-                case PageType.MeltCurve:
-                case PageType.AnalysisSummary:
+                case PageType.AmplificationPlots:
+                case PageType.MeltDifferentialPlots:
+                case PageType.MeltRawDerivativePlots:
+                case PageType.EndpointPlots:
+                case PageType.RelativeQuantityPlots:
+                case PageType.AllelePlots:
+                case PageType.PopulationDistribution:
                     {
                         PlotVisibilityState plotVisibilityState = m_plotVisibilityState.Where(p => p.PageType == pageType).FirstOrDefault();
                         if (plotVisibilityState != null)
@@ -2418,39 +2418,39 @@ namespace Agilent.AriaMx.Module.Reports
             pageDataCollection.Add(new PageData() { PageType = PageType.PlateSetup, IsChecked = true, IsEditable = true });
             pageDataCollection.Add(new PageData() { PageType = PageType.TemperatureProfile, IsChecked = true, IsEditable = true });
 
-            if (IsPageSupported(PageType.AnalysisSummary))
+            if (IsPageSupported(PageType.AmplificationPlots))
             {
-                pageDataCollection.Add(new PageData() { PageType = PageType.AnalysisSummary, IsChecked = true });
+                pageDataCollection.Add(new PageData() { PageType = PageType.AmplificationPlots, IsChecked = true });
             }
 
-            if (IsPageSupported(PageType.StanCurveAnalysis))
+            if (IsPageSupported(PageType.MeltDifferentialPlots))
             {
-                pageDataCollection.Add(new PageData() { PageType = PageType.StanCurveAnalysis, IsChecked = true });
+                pageDataCollection.Add(new PageData() { PageType = PageType.MeltDifferentialPlots, IsChecked = true });
             }
 
-            if (IsPageSupported(PageType.StanCurveRawData))
+            if (IsPageSupported(PageType.MeltRawDerivativePlots))
             {
-                pageDataCollection.Add(new PageData() { PageType = PageType.StanCurveRawData, IsChecked = true });
+                pageDataCollection.Add(new PageData() { PageType = PageType.MeltRawDerivativePlots, IsChecked = true });
             }
 
-            if (IsPageSupported(PageType.Relative))
+            if (IsPageSupported(PageType.EndpointPlots))
             {
-                pageDataCollection.Add(new PageData() { PageType = PageType.Relative, IsChecked = true });
+                pageDataCollection.Add(new PageData() { PageType = PageType.EndpointPlots, IsChecked = true });
             }
 
-            if (IsPageSupported(PageType.DxPa))
+            if (IsPageSupported(PageType.RelativeQuantityPlots))
             {
-                pageDataCollection.Add(new PageData() { PageType = PageType.DxPa, IsChecked = true });
+                pageDataCollection.Add(new PageData() { PageType = PageType.RelativeQuantityPlots, IsChecked = true });
             }
 
-            if (IsPageSupported(PageType.Standard))
+            if (IsPageSupported(PageType.AllelePlots))
             {
-                pageDataCollection.Add(new PageData() { PageType = PageType.Standard, IsChecked = true });
+                pageDataCollection.Add(new PageData() { PageType = PageType.AllelePlots, IsChecked = true });
             }
 
-            if (IsPageSupported(PageType.MeltCurve))
+            if (IsPageSupported(PageType.PopulationDistribution))
             {
-                pageDataCollection.Add(new PageData() { PageType = PageType.MeltCurve, IsChecked = true });
+                pageDataCollection.Add(new PageData() { PageType = PageType.PopulationDistribution, IsChecked = true });
             }
 
             pageDataCollection.Add(new PageData() { PageType = PageType.AnalysisResult, IsChecked = true, IsEditable = true });
@@ -2741,6 +2741,7 @@ namespace Agilent.AriaMx.Module.Reports
                         switch (SelectedExportSetting.ExportSaveType)
                         {
                             case ExportSaveType.Text:
+                            case ExportSaveType.CSV:
                                 ExportDataToTextFile(m_receivedItemList);
                                 break;
                             case ExportSaveType.Excel:

@@ -1005,22 +1005,21 @@ namespace Agilent.AriaMx.Module.Reports
         {
             switch (exportData.PageType)
             {
-                case PageType.ThermalProfile:
+                case PageType.TemperatureProfile:
                     return GetThermalProfileDataAsString(exportData, seperator, isCsvFormat);
-                case PageType.NotebookSetupExperiment:
-                case PageType.NotebookRunExperiment:
+                case PageType.ExperimentNotes:
+                case PageType.ProjectNotes:
                     return GetExperimentNotesDataAsString(exportData, seperator, isCsvFormat);
-                case PageType.MeltPeakPlot:
-                case PageType.RawDataPlot:
-                case PageType.NormalizedRFUDataPlot:
-                case PageType.BaselineCorrectedDataPlot:
-                case PageType.AmplificationRunPage:
+                case PageType.MeltDifferentialPlots:
+                case PageType.MeltRawDerivativePlots:
+                case PageType.PopulationDistribution:
+                case PageType.AmplificationPlots:
                     return GetExportPlotDataAsString(exportData, seperator, isCsvFormat);
-                case PageType.AlleleCallPlot:
+                case PageType.AllelePlots:
                     return GetAllelePlotDataAsString(exportData, seperator, isCsvFormat);
-                case PageType.RelativeQuantitationPlot:
+                case PageType.RelativeQuantityPlots:
                     return GetRelativePlotDataAsString(exportData, seperator, isCsvFormat);
-                case PageType.StandardCurvePlot:
+                case PageType.EndpointPlots:
                     return GetStandardPlotDataAsString(exportData, seperator, isCsvFormat);
                 default:
                     return GetExportDataAsStringForDefault(exportData, seperator, isCsvFormat);
@@ -1690,24 +1689,23 @@ namespace Agilent.AriaMx.Module.Reports
         {
             switch (exportData.PageType)
             {
-                case PageType.ThermalProfile:
+                case PageType.TemperatureProfile:
                     return GetThermalProfileData(exportData);
-                case PageType.AlleleCallPlot:
+                case PageType.AllelePlots:
                     return GetAllelePlotData(exportData);
-                case PageType.RelativeQuantitationPlot:
+                case PageType.RelativeQuantityPlots:
                     return GetRelativePlotData(exportData);
-                case PageType.MeltPeakPlot:
-                case PageType.RawDataPlot:
-                case PageType.NormalizedRFUDataPlot:
-                case PageType.BaselineCorrectedDataPlot:
+                case PageType.MeltDifferentialPlots:
+                case PageType.MeltRawDerivativePlots:
+                case PageType.PopulationDistribution:
                     return exportFormat == ExportFormat.Vertical ? GetExportPlotData(exportData) : GetExportPlotDataHorizontal(exportData);
-                case PageType.AmplificationRunPage:
+                case PageType.AmplificationPlots:
                     return GetExportPlotData(exportData);
-                case PageType.StandardCurvePlot:
+                case PageType.EndpointPlots:
                     return GetStandardPlotData(exportData);
 
-                case PageType.NotebookSetupExperiment:
-                case PageType.NotebookRunExperiment:
+                case PageType.ExperimentNotes:
+                case PageType.ProjectNotes:
                     if (!textFormatColumns.Contains(0))
                     {
                         textFormatColumns.Add(0);

@@ -251,9 +251,9 @@ namespace Agilent.AriaMx.Module.Reports
             },
                 ThreadOption.PublisherThread, true, (n) =>
                 {
-                    // Only export requests for this Key whose page type is AmplificationData are
+                    // Only export requests for this Key whose page type is PlateSetup are
                     // handled. Any other page type is ignored by this view.
-                    return n.Key == Key && n.Value == PageType.AmplificationData;
+                    return n.Key == Key && n.Value == PageType.PlateSetup;
                 });
 
             m_exportDataSectionLoadedSection = m_eventAggregator.GetEvent<ExportDataSectionLoadedEvent>().Subscribe((n) =>
@@ -331,9 +331,9 @@ namespace Agilent.AriaMx.Module.Reports
                     var key = n.Value;
                     if (key.Key == ResultsModule.Export)
                     {
-                        // Only dialogs for the Table module of this Key on the AmplificationData
+                        // Only dialogs for the Table module of this Key on the PlateSetup
                         // page are handled.
-                        return (n.Value.Value.PageType == PageType.AmplificationData);
+                        return (n.Value.Value.PageType == PageType.PlateSetup);
                     }
                 }
                 return false;
@@ -624,7 +624,7 @@ namespace Agilent.AriaMx.Module.Reports
                     // copy of it.
                     exportDatObj.ResultDataRowCollection = this.ResultDataRowItems;
                 }
-                exportDatObj.PageType = PageType.AmplificationData;
+                exportDatObj.PageType = PageType.PlateSetup;
                 // The title has the form "experiment name - localized page name".
                 exportDatObj.Title = string.Format("{0} - {1}", m_experimentService.SelectedExperimentName, LocalizationManager.GetLocalizedString(exportDatObj.PageType.ToString()));
                 m_eventAggregator.GetEvent<ExportDataAvailableEvent>().Publish(new KeyValuePair<string, ExportData>(Key, exportDatObj));

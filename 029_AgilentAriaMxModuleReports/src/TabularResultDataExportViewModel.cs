@@ -218,7 +218,7 @@ namespace Agilent.AriaMx.Module.Reports
                 true,
                 (item) =>
                 {
-                    return (item.Key == base.Key && item.Value == PageType.TabularResultData);
+                    return (item.Key == base.Key && item.Value == PageType.AnalysisResult);
                 });
 
             m_exportDataSectionLoadedSection = m_eventAggregator.GetEvent<ExportDataSectionLoadedEvent>().Subscribe(
@@ -308,7 +308,7 @@ namespace Agilent.AriaMx.Module.Reports
                     // filtered out.
                     if (item.Value.Key == ResultsModule.Export)
                     {
-                        return item.Value.Value.PageType == PageType.TabularResultData;
+                        return item.Value.Value.PageType == PageType.AnalysisResult;
                     }
                 }
 
@@ -547,9 +547,9 @@ namespace Agilent.AriaMx.Module.Reports
                 {
                     exportData.ResultDataRowCollection = ResultDataRowItems;
                 }
-                exportData.PageType = PageType.TabularResultData;
+                exportData.PageType = PageType.AnalysisResult;
                 // The title combines the selected experiment name with the localized name of the
-                // page type; a page type whose name is "TabularResultData" gives "Name - "
+                // page type; a page type whose name is "AnalysisResult" gives "Name - "
                 // followed by that localized string.
                 exportData.Title = string.Format("{0} - {1}", m_experimentService.SelectedExperimentName, LocalizationManager.GetLocalizedString(exportData.PageType.ToString()));
                 m_eventAggregator.GetEvent<ExportDataAvailableEvent>().Publish(new KeyValuePair<string, ExportData>(Key, exportData));

@@ -177,7 +177,7 @@ namespace Agilent.AriaMx.Module.Reports
                 }
                 GetExportDataAsObject();
             }
-            , Microsoft.Practices.Prism.Events.ThreadOption.PublisherThread, true, (n) => { return n.Key == Key && n.Value == PageType.ThermalProfileData; });
+            , Microsoft.Practices.Prism.Events.ThreadOption.PublisherThread, true, (n) => { return n.Key == Key && n.Value == PageType.TemperatureProfile; });
 
             m_exportDataSectionLoadedSection = m_eventAggregator.GetEvent<ExportDataSectionLoadedEvent>().Subscribe((n) => 
             {
@@ -242,14 +242,14 @@ namespace Agilent.AriaMx.Module.Reports
             }, Microsoft.Practices.Prism.Events.ThreadOption.UIThread, true, (n) =>
             {
                 // Only handled for this view's Key, the ThermalProfile module and the
-                // ThermalProfileData page type. Every other combination returns false.
+                // TemperatureProfile page type. Every other combination returns false.
                 if (n.Key == Key)
                 {
                     var col = n.Value;
 
                     if (col.Key == ResultsModule.Export)
                     {
-                        return n.Value.Value.PageType == PageType.ThermalProfileData;
+                        return n.Value.Value.PageType == PageType.TemperatureProfile;
                     }
                 }
 
@@ -433,9 +433,9 @@ namespace Agilent.AriaMx.Module.Reports
                     toExportdata.ThermalProfileDataRowCollection = ThermalProfileDataCollection;
                 }
                 
-                toExportdata.PageType = PageType.ThermalProfileData;
+                toExportdata.PageType = PageType.TemperatureProfile;
                 // The title is the experiment name, a separator, and the localized page type name.
-                // For example, "Run1" gives "Run1 - " followed by the localized ThermalProfileData
+                // For example, "Run1" gives "Run1 - " followed by the localized TemperatureProfile
                 // text.
                 toExportdata.Title = string.Format("{0} - {1}", m_experimentService.SelectedExperimentName, LocalizationManager.GetLocalizedString(toExportdata.PageType.ToString()));
                 m_eventAggregator.GetEvent<ExportDataAvailableEvent>().Publish(new KeyValuePair<string, ExportData>(Key, toExportdata));

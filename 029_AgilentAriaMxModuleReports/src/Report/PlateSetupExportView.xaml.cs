@@ -33,7 +33,7 @@ namespace Agilent.AriaMx.Module.Reports.Report
 
         public override Infrastructure.ReportServices.PageType PageType
         {
-            get { return Infrastructure.ReportServices.PageType.PlateSetupExportView; }
+            get { return Infrastructure.ReportServices.PageType.PlateSetup; }
         }
 
         /// <summary>

@@ -32,7 +32,7 @@ namespace Agilent.AriaMx.Module.Reports.Report
 
         public override PageType PageType
         {
-            get { return PageType.TabularResult; }
+            get { return PageType.AnalysisResult; }
         }
 
         [Import]

@@ -34,7 +34,7 @@ namespace Agilent.AriaMx.Module.Reports.Report
         /// </summary>
         public override PageType PageType
         {
-            get { return PageType.ThermalProfile; }
+            get { return PageType.TemperatureProfile; }
         }
 
         [Import]

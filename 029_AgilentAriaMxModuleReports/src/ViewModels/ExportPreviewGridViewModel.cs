@@ -291,14 +291,14 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
 
             resultDataCollection.Add(new PageData()
             {
-                PageType = PageType.ExportThermalProfile,
+                PageType = PageType.TemperatureProfile,
                 IsChecked = true,
                 PageIndex = 1
             });
 
             resultDataCollection.Add(new PageData()
             {
-                PageType = PageType.TabularResults,
+                PageType = PageType.AnalysisResult,
                 IsChecked = true,
                 PageIndex = 2
             });
@@ -338,7 +338,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                     m_plateSetupExportView.ViewModel.UpdateExportDataColumnSetting(pageData.ColumnConfigInfoCollection);
                     pageView = m_plateSetupExportView;
                     break;
-                case PageType.ExportThermalProfile:
+                case PageType.TemperatureProfile:
                     if (m_thermalProfileExportView == null)
                     {
                         m_thermalProfileExportView = this.GetInstanceWithSameKey<ThermalProfileExportView>(m_experimentService);
@@ -350,7 +350,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                     m_thermalProfileExportView.ViewModel.UpdateExportDataColumnSetting(pageData.ColumnConfigInfoCollection);
                     pageView = m_thermalProfileExportView;
                     break;
-                case PageType.TabularResults:
+                case PageType.AnalysisResult:
                     if (m_tabularResultExportView == null)
                     {
                         m_tabularResultExportView = this.GetInstanceWithSameKey<TabularResultExportView>(m_experimentService);
@@ -362,7 +362,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                     m_tabularResultExportView.ViewModel.UpdateExportDataColumnSetting(pageData.ColumnConfigInfoCollection);
                     pageView = m_tabularResultExportView;
                     break;
-                case PageType.AmplificationPlot:
+                case PageType.AmplificationPlots:
                     if (m_amplificationPlotsExportView == null)
                     {
                         m_amplificationPlotsExportView = this.GetMultipleReportPageView(pageData.PageType);
@@ -382,7 +382,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                     // Passing true asks the grid to scroll to the first page of this plot only.
                     UpdateReportPages(m_amplificationPlotsExportView, true);
                     break;
-                case PageType.RelativeQuantificationPlot:
+                case PageType.RelativeQuantityPlots:
                     if (m_relativeQuantityPlotsExportView == null)
                     {
                         m_relativeQuantityPlotsExportView = this.GetMultipleReportPageView(pageData.PageType);
@@ -395,7 +395,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                     }
                     UpdateReportPages(m_relativeQuantityPlotsExportView, true);
                     break;
-                case PageType.AlleleDeterminationPlot:
+                case PageType.AllelePlots:
                     if (m_alleleDeterminationPlotsExportView == null)
                     {
                         m_alleleDeterminationPlotsExportView = this.GetMultipleReportPageView(pageData.PageType);
@@ -408,7 +408,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                     }
                     UpdateReportPages(m_alleleDeterminationPlotsExportView, true);
                     break;
-                case PageType.StandardCurvePlot:
+                case PageType.EndpointPlots:
                     if (m_standardCurvePlotsExportView == null)
                     {
                         m_standardCurvePlotsExportView = this.GetMultipleReportPageView(pageData.PageType);
@@ -421,7 +421,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                     }
                     UpdateReportPages(m_standardCurvePlotsExportView, true);
                     break;
-                case PageType.MeltCurvePlot:
+                case PageType.MeltDifferentialPlots:
                     if (m_meltDifferentialPlotsExportView == null)
                     {
                         m_meltDifferentialPlotsExportView = this.GetMultipleReportPageView(pageData.PageType);
@@ -434,7 +434,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                     }
                     UpdateReportPages(m_meltDifferentialPlotsExportView, true);
                     break;
-                case PageType.MeltPeakPlot:
+                case PageType.MeltRawDerivativePlots:
                     if (m_meltRawDerivativeCurvePlotsExportView == null)
                     {
                         m_meltRawDerivativeCurvePlotsExportView = this.GetMultipleReportPageView(pageData.PageType);
@@ -447,7 +447,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                     }
                     UpdateReportPages(m_meltRawDerivativeCurvePlotsExportView, true);
                     break;
-                case PageType.PopulationScatterPlot:
+                case PageType.PopulationDistribution:
                     if (m_populationDistributionCurvePlotsExportView == null)
                     {
                         m_populationDistributionCurvePlotsExportView = this.GetMultipleReportPageView(pageData.PageType);
@@ -608,19 +608,19 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
         {
             switch (pageType)
             {
-                case PageType.AmplificationPlot:
+                case PageType.AmplificationPlots:
                     return m_amplificationPlotsExportView;
-                case PageType.MeltCurvePlot:
+                case PageType.MeltDifferentialPlots:
                     return m_meltDifferentialPlotsExportView;
-                case PageType.MeltPeakPlot:
+                case PageType.MeltRawDerivativePlots:
                     return m_meltRawDerivativeCurvePlotsExportView;
-                case PageType.StandardCurvePlot:
+                case PageType.EndpointPlots:
                     return m_standardCurvePlotsExportView;
-                case PageType.RelativeQuantificationPlot:
+                case PageType.RelativeQuantityPlots:
                     return m_relativeQuantityPlotsExportView;
-                case PageType.AlleleDeterminationPlot:
+                case PageType.AllelePlots:
                     return m_alleleDeterminationPlotsExportView;
-                case PageType.PopulationScatterPlot:
+                case PageType.PopulationDistribution:
                     return m_populationDistributionCurvePlotsExportView;
             }
             return null;
