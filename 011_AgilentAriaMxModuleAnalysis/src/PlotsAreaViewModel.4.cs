@@ -133,25 +133,25 @@ namespace Agilent.AriaMx.Module.Analysis
             List<ExportData> exportDatas = null;
             switch (pageType)
             {
-                case PageType.Amplification:
+                case PageType.AmplificationPlots:
                     // Melt, standard curve, relative quantity, allele and population pages each
-                    // have their own builder. Differential and well melt share one builder, which
-                    // gets the page type passed in.
+                    // have their own builder. Differential and raw derivative melt share one
+                    // builder, which gets the page type passed in.
                     exportDatas = GetAmpPlotExportData(pageType);
                     break;
-                case PageType.DifferentialMelt:
+                case PageType.MeltDifferentialPlots:
                     exportDatas = GetMeltPlotExportData(pageType);
                     break;
-                case PageType.WellMelt:
+                case PageType.MeltRawDerivativePlots:
                     exportDatas = GetMeltPlotExportData(pageType);
                     break;
-                case PageType.StandardCurve:
+                case PageType.EndpointPlots:
                     exportDatas = GetStandardPlotExportData(pageType);
                     break;
-                case PageType.RelativeQuantification:
+                case PageType.RelativeQuantityPlots:
                     exportDatas = GetRelativeQuantityPlotExportData(pageType);
                     break;
-                case PageType.AlleleDetermination:
+                case PageType.AllelePlots:
                     exportDatas = GetAllelePlotExportData(pageType);
                     break;
                 case PageType.PopulationDistribution:
@@ -503,22 +503,22 @@ namespace Agilent.AriaMx.Module.Analysis
             List<PlotsReportData> plotsReportDatas = null;
             switch (plotReportInfo.PageType)
             {
-                case PageType.Amplification:
+                case PageType.AmplificationPlots:
                     plotsReportDatas = GetAmpPlotImageData(plotReportInfo);
                     break;
-                case PageType.DifferentialMelt:
+                case PageType.MeltDifferentialPlots:
                     plotsReportDatas = GetMeltPlotImageData(plotReportInfo);
                     break;
-                case PageType.WellMelt:
+                case PageType.MeltRawDerivativePlots:
                     plotsReportDatas = GetMeltPlotImageData(plotReportInfo);
                     break;
-                case PageType.StandardCurve:
+                case PageType.EndpointPlots:
                     plotsReportDatas = GetStandardPlotImageData(plotReportInfo);
                     break;
-                case PageType.RelativeQuantification:
+                case PageType.RelativeQuantityPlots:
                     plotsReportDatas = GetRelativeQuantityPlotImageData(plotReportInfo);
                     break;
-                case PageType.AlleleDetermination:
+                case PageType.AllelePlots:
                     plotsReportDatas = GetAllelePlotImageData(plotReportInfo);
                     break;
                 case PageType.PopulationDistribution:

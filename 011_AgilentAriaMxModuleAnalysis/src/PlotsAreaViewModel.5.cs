@@ -273,19 +273,19 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             switch (pageType)
             {
-                case PageType.Amplification:
+                case PageType.AmplificationPlots:
                     return Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AmpPlots;
-                case PageType.MeltCurveDerivativePlot:
+                case PageType.MeltDifferentialPlots:
                     return Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.Melt_DifferencePlots;
                 case PageType.PopulationDistribution:
                     return Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.PopulationDistribution;
-                case PageType.AlleleDetermination:
+                case PageType.AllelePlots:
                     return Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AlleleDetermination;
-                case PageType.MeltCurvePlot:
+                case PageType.MeltRawDerivativePlots:
                     return Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.Melt_DerivativeCurve;
-                case PageType.StandardCurve:
+                case PageType.EndpointPlots:
                     return Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.StandardCurve;
-                case PageType.RelativeQuantityBinsPlot:
+                case PageType.RelativeQuantityPlots:
                     return Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.RelativeQuantity;
             }
             return

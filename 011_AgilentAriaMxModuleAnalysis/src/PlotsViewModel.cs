@@ -2212,25 +2212,25 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 switch (page.PageType)
                 {
-                    case PageType.Amplification:
+                    case PageType.AmplificationPlots:
                         page.Visibility = this.IsAmpPlotsVisible;
                         break;
-                    case PageType.Difference:
+                    case PageType.MeltDifferentialPlots:
                         page.Visibility = this.IsDifferencePlotVisible;
                         break;
-                    case PageType.RawDerivativeCurve:
+                    case PageType.MeltRawDerivativePlots:
                         page.Visibility = this.IsRawDerivativeCurveVisible;
                         break;
-                    case PageType.StandardCurve:
+                    case PageType.EndpointPlots:
                         page.Visibility = this.IsStandardCurveVisible;
                         break;
-                    case PageType.RelativeQuantityPlot:
+                    case PageType.RelativeQuantityPlots:
                         page.Visibility = this.IsRelativeQuantityPlotVisible;
                         break;
-                    case PageType.AlleleDeterminationPlot:
+                    case PageType.AllelePlots:
                         page.Visibility = this.IsAlleleDeterminationPlotVisible;
                         break;
-                    case PageType.PopulationDistributionPlot:
+                    case PageType.PopulationDistribution:
                         page.Visibility = this.m_isPopulationDistributionVisible;
                         break;
                 }

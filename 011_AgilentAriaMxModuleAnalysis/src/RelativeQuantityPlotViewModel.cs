@@ -1330,9 +1330,6 @@ namespace Agilent.AriaMx.Module.Analysis
                 exportData.RelativePlotData.XLabels.Add(tempLabel.Key.ToString());
             }
 
-            // PageType is always set to RelativeQuantityPlot, replacing the pageType argument
-            // assigned above. The title is looked up from it.
-            exportData.PageType = PageType.RelativeQuantityPlot;                    
             switch (AnalysisMode)
             {
                 case AnalysisMode.Consolidated:

@@ -1518,8 +1518,6 @@ namespace Agilent.AriaMx.Module.Analysis
 
 
             ChartLegendVisibility = CurrentChartSetting.ShowLegend ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
-            // This overrides the pageType argument assigned above.
-            exData.PageType = PageType.STANDARD_CURVE;
             switch (AnalysisMode)
             {
                 case AnalysisMode.Consolidated:
