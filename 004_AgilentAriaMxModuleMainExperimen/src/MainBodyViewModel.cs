@@ -2024,7 +2024,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         {
                             // The note button is checked only for note pages requested from the
                             // report module.
-                            return n.Value.Value == PageType.ResultExperimentNote || n.Value.Value == PageType.ExpNoteSetup;
+                            return n.Value.Value == PageType.ExperimentNotes || n.Value.Value == PageType.ProjectNotes;
                         }
                         return false;
                     }
@@ -2164,17 +2164,17 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 if (IsPlateSetupSelected)
                 {
                     bPrintable = true;
-                    type = PageType.ExpSetupPlateSetup;
+                    type = PageType.PlateSetup;
                 }
                 else if (IsThermalProfileSelected)
                 {
                     bPrintable = true;
-                    type = PageType.ExpSetupThermalProfileSetup;
+                    type = PageType.ThermalProfile;
                 }
                 else if (IsRunRawDataPlotsSelected)
                 {
                     bPrintable = true;
-                    type = PageType.RunRawDataPlots;
+                    type = PageType.RawDataPlots;
                 }
                 else if (IsAnalysisCriteriaSelected)
                 {
@@ -2200,7 +2200,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     else
                     {
                         bPrintable = true;
-                        type = PageType.ResultGraphicalDisplays;
+                        type = PageType.PlotPage;
                     }
                 }
 
@@ -2969,7 +2969,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
             IsExperimentNoteImageButtonChecked = false;
             // The note is marked unsaved, and the report page is told that its note text changed.
             m_experimentService.GetUndoRedoManager(Key, EXPERIMENTNOTE_KEY).IsChanged = true;
-            m_eventAggregator.GetEvent<TextDataModifiedEvent>().Publish(new KeyValuePair<string, PageType>(Key, PageType.ResultExperimentNote));
+            m_eventAggregator.GetEvent<TextDataModifiedEvent>().Publish(new KeyValuePair<string, PageType>(Key, PageType.ExperimentNotes));
         }
 
         public void CheckAndPromptToSaveExperimentNote()

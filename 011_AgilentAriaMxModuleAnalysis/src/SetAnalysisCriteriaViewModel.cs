@@ -594,6 +594,7 @@ namespace Agilent.AriaMx.Module.Analysis
             viewModel.PlateRunScreenSetModel = m_multiPlateRunScreenSetModel[plateIndex];
             viewModel.ShowMEAOptions = ShowMEAOptions;
             viewModel.PlateIndex = plateIndex;
+            viewModel.MajorScreen = PlateRun.MajorScreen.Analysis;
             viewModel.OriginalWellDisplayMode = PlateSetup.WellDisplayMode.HideAll;
             // The replicate and Cq display flags are copied from each plate's own analysis
             // criteria before UpdateDisplayWells runs, so the first render uses them.

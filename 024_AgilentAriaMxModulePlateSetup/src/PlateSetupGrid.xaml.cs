@@ -775,13 +775,13 @@ namespace Agilent.AriaMx.Module.PlateSetup
                     x =>
                     {
                         var pageType = x.Value.Key;
-                        // Summary printing is served only on the Results screen, and dye
-                        // calibration printing only on Plate Setup.
-                        if (pageType == PageType.Summary && this.ViewModel.MajorScreen != MajorScreen.Analysis)
+                        // Analysis criteria printing is served only on the Analysis screen, and
+                        // plate setup printing only on Plate Setup.
+                        if (pageType == PageType.AnalysisCriteria && this.ViewModel.MajorScreen != MajorScreen.Analysis)
                         {
                             return;
                         }
-                        if (pageType == PageType.DyeCalibrationSummary && this.ViewModel.MajorScreen != MajorScreen.PlateSetup)
+                        if (pageType == PageType.PlateSetup && this.ViewModel.MajorScreen != MajorScreen.PlateSetup)
                         {
                             return;
                         }
@@ -791,7 +791,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                     },
                     ThreadOption.PublisherThread,
                     true,
-                    x => x.Key == this.m_key && (x.Value.Key == PageType.DyeCalibrationSummary || x.Value.Key == PageType.Summary));
+                    x => x.Key == this.m_key && (x.Value.Key == PageType.PlateSetup || x.Value.Key == PageType.AnalysisCriteria));
                 m_generateImageToken = EventAggregator.GetEvent<GenerateImageEvent>().Subscribe(
                     x =>
                     {
@@ -822,11 +822,11 @@ namespace Agilent.AriaMx.Module.PlateSetup
                         }
 
                         var pageType = x.Value.Value;
-                        if (pageType == PageType.Summary && this.ViewModel.MajorScreen != MajorScreen.Analysis)
+                        if (pageType == PageType.AnalysisCriteria && this.ViewModel.MajorScreen != MajorScreen.Analysis)
                         {
                             return;
                         }
-                        if (pageType == PageType.DyeCalibrationSummary && this.ViewModel.MajorScreen != MajorScreen.PlateSetup)
+                        if (pageType == PageType.PlateSetup && this.ViewModel.MajorScreen != MajorScreen.PlateSetup)
                         {
                             return;
                         }
@@ -845,7 +845,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                     },
                     ThreadOption.UIThread,
                     true,
-                    x => x.Key == this.m_key && (x.Value.Value == PageType.Summary || x.Value.Value == PageType.DyeCalibrationSummary));
+                    x => x.Key == this.m_key && (x.Value.Value == PageType.PlateSetup || x.Value.Value == PageType.AnalysisCriteria));
 
                 m_changeMouseCursorToken = this.EventAggregator.GetEvent<ChangeMouseCursorEvent>().Subscribe(
                     x =>

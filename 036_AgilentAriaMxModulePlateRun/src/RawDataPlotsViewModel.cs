@@ -569,6 +569,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                 {
                     PlateGridViewModel = new PlateSetupGridViewModel(m_eventAggregator, m_experimentService, m_experimentContainer, ServiceLocator.Current.GetInstance<IPowerPoint>());
                     PlateGridViewModel.OriginalWellDisplayMode = WellDisplayMode.RunData;
+                    PlateGridViewModel.MajorScreen = MajorScreen.Run;
                     PlateGridViewModel.ShowErrorMessageAction = ShowErrorMessageAction;
                 }
                 DisplayTargetTitleLabel = LocalizationManager.GetLocalizedString("DisplayTargets") +": ";
@@ -663,14 +664,14 @@ namespace Agilent.AriaMx.Module.PlateRun
                         
                     }
                 }
-            }, ThreadOption.PublisherThread, false, n => n.Key == Key && n.Value.Key == PageType.RawDataPlotsPage);
+            }, ThreadOption.PublisherThread, false, n => n.Key == Key && n.Value.Key == PageType.RawDataPlots);
 
             // The subscription carries the requested results module, and it sends an image only
             // when the request is for this page.
             m_getPlotImageEvent = m_eventAggregator.GetEvent<GetPlotImageEvent>().Subscribe(n =>
             {
                 KeyValuePair<ResultsModule, PageType> param = n.Value;
-                if (param.Value == PageType.RawDataPlotsPage && SendImage != null)
+                if (param.Value == PageType.RawDataPlots && SendImage != null)
                 {
                     SendImage(n.Value.Key);
                 }
