@@ -15,6 +15,7 @@ namespace Agilent.AriaMx.Localization
         public static string AcquireDatabaseLockFailed { get { return GetLocalizedString("AcquireDatabaseLockFailed"); } }
         public static string Adaptive { get { return GetLocalizedString("Adaptive"); } }
         public static string AddDatabaseTitle { get { return GetLocalizedString("AddDatabaseTitle"); } }
+        public static string AddExperiment { get { return GetLocalizedString("AddExperiment"); } }
         public static string AddedNewUser { get { return GetLocalizedString("AddedNewUser"); } }
         public static string AddLeft { get { return GetLocalizedString("AddLeft"); } }
         public static string AddRight { get { return GetLocalizedString("AddRight"); } }
