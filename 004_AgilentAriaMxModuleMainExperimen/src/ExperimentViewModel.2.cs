@@ -327,16 +327,29 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 this.ExperimentId = experimentInfo.ExperimentId;
             }
 
+            // The start-up list names the types by what the user picks; each is built as the protocol it stands for.
+            bool isFluorescenceProbe = type == ProtocolType.AlleleDiscriminationFluorescenceProbe;
             switch (type)
             {
                 case ProtocolType.QPCRdsDNABindingDye:
+                case ProtocolType.AlleleDiscriminationDyeBased:
                     generator = new DsDnaBindingDyeModelGenerator();
+                    type = ProtocolType.QPCRdsDNABindingDye;
                     break;
                 case ProtocolType.QPCRFluorescentProbe:
+                case ProtocolType.AbsoluteQuantitation:
                     generator = new FluorescentProbeModelGenerator();
+                    type = ProtocolType.QPCRFluorescentProbe;
+                    break;
+                case ProtocolType.GenotypingDyeBased:
+                case ProtocolType.AlleleDiscriminationRealTime:
+                case ProtocolType.AlleleDiscriminationFluorescenceProbe:
+                    type = ProtocolType.AlleleDiscrimination;
+                    generator = new AlleleFluorescentProbeModelGenerator(type);
                     break;
                 case ProtocolType.Classic:
                 case ProtocolType.HRM:
+                case ProtocolType.ComparativeQuantitation:
                     generator = new ClassicModelGenerator(type);
                     break;
                 case ProtocolType.Allele:
@@ -375,6 +388,8 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     m_multiPlateRunSreenSetModel[0].ExperimentKey = Key;
                     m_multiPlateRunSreenSetModel[0].PlateRunInstrumentData.ExperimentKey = Key;
                     m_multiPlateRunSreenSetModel[0].ExperimentInfo = new ModelNew.PlateRun.ExperimentInfo();
+                    m_multiPlateRunSreenSetModel[0].CurrentProtocolInfo.IsAlleleDiscriminationFluorescenceProbe = isFluorescenceProbe;
+                    m_multiPlateRunSreenSetModel[0].OriginalProtocolInfo.IsAlleleDiscriminationFluorescenceProbe = isFluorescenceProbe;
 
                     if (type == ProtocolType.UserDefined)
                     {

@@ -363,7 +363,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
             // The fluorescence term is reset to Raw only when the session has a single plate.
             if (multiPlateRunScreenSetModel.PlateCount == 1)
             {
-                multiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm = AnalysisTerm.Raw;
+                multiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm = AnalysisTerm.R;
             }
         }
 

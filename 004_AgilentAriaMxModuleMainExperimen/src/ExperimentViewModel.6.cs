@@ -365,7 +365,11 @@ namespace Agilent.AriaMx.Module.MainExperiment
             switch (protocolType)
             {
                 case ProtocolType.AlleleDiscriminationGenotyping:
+                case ProtocolType.AlleleDiscriminationRealTime:
                     experimentname = LocalizationManager.AlleleDiscriminationRealTimeExperimentType;
+                    break;
+                case ProtocolType.AlleleDiscrimination:
+                    experimentname = LocalizationManager.AlleleDiscrimination;
                     break;
                 case ProtocolType.QPCRFluorescentProbe:
                     experimentname = LocalizationManager.QPCRFluorescentProbeExperimentType;
@@ -377,11 +381,13 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     experimentname = LocalizationManager.ComparativeQuantitation;
                     break;
                 case ProtocolType.AlleleDiscriminationFluorescenceProbe:
-                // No-probe shares its display name with the fluorescence-probe type.
+                case ProtocolType.AlleleDiscriminationPlateRead:
+                // No-probe and plate read (the menu's fluorescence-probe item) share its display name.
                 case ProtocolType.AlleleDiscriminationNoProbe:
                     experimentname = LocalizationManager.AlleleDiscriminationFluorescenceProbeExperimentType;
                     break;
                 case ProtocolType.AlleleDiscriminationFluorescenceProbeUserDef:
+                case ProtocolType.UserDefined:
                     experimentname = LocalizationManager.UserDefined;
                     break;
                 case ProtocolType.HRMCalibrationPlate:

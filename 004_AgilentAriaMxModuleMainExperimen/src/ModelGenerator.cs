@@ -288,7 +288,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
             InitializeRunScreenModel();
             // Requires plate 0 to have a plate protocol; a reference dye selects normalized
             // fluorescence, otherwise raw.
-            m_model.AnalysisModel.TermSettings.FluorescenceTerm = m_model[0].PlateSetupScreenModel.PlateProtocol.HaveReferenceDye ? AnalysisTerm.Normalized : AnalysisTerm.Raw;
+            m_model.AnalysisModel.TermSettings.FluorescenceTerm = m_model[0].PlateSetupScreenModel.PlateProtocol.HaveReferenceDye ? AnalysisTerm.Rn : AnalysisTerm.R;
         }
 
         /// <summary>

@@ -148,7 +148,7 @@ namespace Agilent.AriaMx.Module.Analysis{
 
         /// <summary>
         /// DRValue and DRnValue carry the same "Quantity" label. RelativeQuantity shows DRn when
-        /// the active term is Normalized and DR otherwise.
+        /// the active (threshold) term is dRn and DR otherwise.
         /// </summary>
         [CustomListView(-1, "Quantity")]
         public double DRValue { get; set; }
@@ -166,7 +166,7 @@ namespace Agilent.AriaMx.Module.Analysis{
         {
             get
             {
-                if (ActiveFluorescenceTerm == AnalysisTerm.Normalized)
+                if (ActiveFluorescenceTerm == AnalysisTerm.dRn)
                 {
                     return DRnValue;
                 }
@@ -184,7 +184,7 @@ namespace Agilent.AriaMx.Module.Analysis{
         {
             get
             {
-                if (ActiveFluorescenceTerm == AnalysisTerm.Normalized)
+                if (ActiveFluorescenceTerm == AnalysisTerm.dRn)
                 {
                     return System.Math.Log(DRnValue, 2.0);
                 }

@@ -26,18 +26,27 @@ namespace Agilent.AriaMx.Infrastructure
 			IPlateAnalysis plateAnalysis = null;
 			switch (currentProtocolType)
 			{
+				// A user-defined experiment is analysed as a new one is made (the default options' probe type);
+				// QPCR, MeltCurve and SQ are the types worked out from the wells and the profile.
 				case ProtocolType.QPCRFluorescentProbe:
+				case ProtocolType.UserDefined:
+				case ProtocolType.QPCR:
 					plateAnalysis = new FluorescentProbeAnalysis(multiPlateRunScreenSetModel);
 					break;
 				// BindingDyeAnalysis shares this analysis class.
 				case ProtocolType.QPCRdsDNABindingDye:
+				case ProtocolType.MeltCurve:
 					plateAnalysis = new DsDnaBindingDyeAnalysis(multiPlateRunScreenSetModel);
 					break;
 				case ProtocolType.ComparativeQuantitation:
+				case ProtocolType.SQ:
 					plateAnalysis = new ComparativeQuantitationAnalysis(multiPlateRunScreenSetModel);
 					break;
-				// All three allele discrimination variants share one analysis class.
+				// All allele discrimination variants share one analysis class.
 				case ProtocolType.AlleleDiscrimination:
+				case ProtocolType.Allele_Fluorescent_Probe:
+				case ProtocolType.AlleleDiscriminationRealTime:
+				case ProtocolType.AlleleDiscriminationPlateRead:
 				case ProtocolType.AlleleDiscriminationAndQuantitation:
 				case ProtocolType.AlleleDiscriminationAndQuantitationFAM:
 					plateAnalysis = new AlleleDiscriminationAnalysis(multiPlateRunScreenSetModel);

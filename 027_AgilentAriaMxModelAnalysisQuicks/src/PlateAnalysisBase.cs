@@ -118,14 +118,17 @@ namespace Agilent.AriaMx.Model.Analysis.QuickstartAnalysis
         }
 
         /// <summary>
-        /// The SelfTest protocol is set up the same way as allele discrimination, and protocols not
-        /// listed add nothing.
+        /// The SelfTest protocol and every allele discrimination variant are set up the same way as
+        /// allele discrimination, and protocols not listed add nothing.
         /// </summary>
         public void AddAnalysisResults(ProtocolType protocolType)
         {
             switch (protocolType)
             {
                 case ProtocolType.AlleleDiscrimination:
+                case ProtocolType.Allele_Fluorescent_Probe:
+                case ProtocolType.AlleleDiscriminationRealTime:
+                case ProtocolType.AlleleDiscriminationPlateRead:
                 case ProtocolType.SelfTest:
                     {
                         // Melt curve should be done separately due to its different way of handling the plate
