@@ -76,9 +76,10 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
                 // Allele dyes are copied to both the plate protocol and the analysis settings so
                 // that setup and analysis agree for these protocol types.
-                if (this.Protocol == ProtocolType.AlleleDiscrimination ||
-                    this.Protocol == ProtocolType.MeltCurveHRM ||
-                    this.Protocol == ProtocolType.MeltCurveAlleleDiscrimination)
+                ProtocolType generatedType = this.MultiPlateRunScreenModel[0].CurrentProtocolType;
+                if (generatedType == ProtocolType.AlleleDiscrimination ||
+                    generatedType == ProtocolType.MeltCurveHRM ||
+                    generatedType == ProtocolType.MeltCurveAlleleDiscrimination)
                 {
                     this.MultiPlateRunScreenModel[0].PlateSetupScreenModel.PlateProtocol.AlleleA = limsImportSetup.PlateAlleleA;
                     this.MultiPlateRunScreenModel[0].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleADye = limsImportSetup.PlateAlleleA;
@@ -357,11 +358,14 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     var tfm = this.MultiPlateRunScreenModel[0].ThermalProfileSetupScreenModel;
 
                     // All existing segments are removed first so the imported profile replaces the
-                    // default one instead of being appended to it.
+                    // default one instead of being appended to it; the removal is unregistered under
+                    // this experiment's key.
+                    ExperimentService.ClosingExperimentKey = Key;
                     while (tfm.ThermalProfileProtocol.SegmentCount > 0)
                     {
                         tfm.RemoveSegment(0); // Remove All
                     }
+                    ExperimentService.ClosingExperimentKey = null;
 
                     LimsImportThermalProfileSetupInfo tpSetupInfo = null;
                     

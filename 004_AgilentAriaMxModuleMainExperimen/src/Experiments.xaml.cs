@@ -58,6 +58,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 value.AddExperimentAction = AddExperiment;
                 value.CloseExperimentAction = CloseExperiment;
                 value.SelectExperimentFileFunc = SelectExperimentFile;
+                value.ShowErrorMessageAction = message => ExtensionsMethod.ShowErrorMessageBox(this, message);
                 homePageContentControl.Content = ServiceLocator.Current.GetInstance<AutoPopulateExportedViewsBehavior>().GetRegisteredView("HomePageRegion");
             }
         }

@@ -56,7 +56,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
             m_eventAggregator.GetEvent<NotificationEvent>().Subscribe(n => { NewNotification = n; IsNewNotification = true; }, ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<AddRemoveExperimentEvent>().Subscribe(OnAddRemoveExperiment, ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<CreateNewExperimentEvent>().Subscribe(n => CreateNewExperiment(GetExperiment(n.Key), n.Value), ThreadOption.UIThread, true);
-            m_eventAggregator.GetEvent<OpenRecentExperimentEvent>().Subscribe(n => OpenExperiment(GetExperiment(n.Key), n.Value), ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<OpenRecentExperimentEvent>().Subscribe(n => OpenExperiment(GetExperiment(n.Key) ?? AddExperiment(), n.Value), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<SaveExperimentEvent>().Subscribe(n => SaveExperiment(GetExperiment(n.Key), n.Value, false), ThreadOption.PublisherThread, true);
             m_eventAggregator.GetEvent<SaveTemplateEvent>().Subscribe(n => SaveExperiment(GetExperiment(n.Key), n.Value, true), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<OpenInstrumentConnectionEvent>().Subscribe(n => OpenInstrumentExplorerAction(n), ThreadOption.UIThread, true);
@@ -66,7 +66,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
             m_eventAggregator.GetEvent<OpenQualificationDialogEvent>().Subscribe(n => OpenQualificationAction(), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<OpenAnalysisTermSetEvent>().Subscribe(n => OpenAnalysisTermSettingAction(), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<ConvertExperimentTypeEvent>().Subscribe(n => GetExperiment(n.Key).ConvertExperimentType(n.Value.NewProtocolType, n.Value.IsTriggerFromMainMenu), ThreadOption.UIThread, true);
-            m_eventAggregator.GetEvent<ImportExperimentFromLimsFileEvent>().Subscribe(n => GetExperiment(n.Key).LoadExperimentFromLimsDataImporting(n.Value), ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<ImportExperimentFromLimsFileEvent>().Subscribe(n => ImportFromLimsFile(GetExperiment(n.Key), n.Value), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<UserLoginEvent>().Subscribe(n => LoadFileAfterLogin(), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<ResetThermalProfileEvent>().Subscribe(n => GetExperiment(n).ResetThermalProfile(), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<ImportThermalProfileSetupEvent>().Subscribe(n => ImportSetup(n, string.Empty, false), ThreadOption.UIThread, true);
@@ -101,6 +101,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 {
                     ExperimentService.SelectedExperimentKey = value.Key;
                     ExperimentService.SelectedExperimentName = value.DisplayName;
+                    ExperimentService.IsSelectedExperimentSupportMEA = value.IsMultipleExperimentsType;
                 }
                 RaisePropertyChanged(() => SelectedExperiment);
             }
@@ -166,6 +167,8 @@ namespace Agilent.AriaMx.Module.MainExperiment
         public Action<string> CloseExperimentAction { get; set; }
 
         public Func<string> SelectExperimentFileFunc { get; set; }
+
+        public Action<string> ShowErrorMessageAction { get; set; }
 
         #endregion
 
@@ -357,12 +360,11 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 return;
             }
 
-            if (!string.IsNullOrEmpty(options.ExperimentName))
-            {
-                experiment.DisplayName = options.ExperimentName;
-            }
+            // The typed name names the tab and, through ExperimentName, the plate the generator makes.
+            NameExperiment(experiment, string.IsNullOrEmpty(options.ExperimentName) ? experiment.DisplayName : options.ExperimentName);
             if (options is NewMultipleExperimentsOptions)
             {
+                experiment.IsMultipleExperimentsType = true;
                 experiment.GenerateNewMultipleExperiment((NewMultipleExperimentsOptions)options);
             }
             else if (options is AdvancedExperimentOptions)
@@ -373,6 +375,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
             {
                 experiment.GenerateNewExperiment(options.ExperimentType);
             }
+            MarkCreated(experiment);
             experiment.HideBody = false;
         }
 
@@ -384,19 +387,102 @@ namespace Agilent.AriaMx.Module.MainExperiment
             }
 
             var complianceInfo = fileInfo as ComplianceExperimentInfo;
+            bool isTemplate = false;
             if (complianceInfo != null && !fileInfo.ComplainceModeOperationsOnFileSystem)
             {
                 experiment.LoadExperimentFromDatabase(complianceInfo);
-            }
-            else
-            {
-                bool isTemplate = string.Compare(Path.GetExtension(fileInfo.FullPath), StorageData.TEMPLATE_EXT, true) == 0;
-                if (!experiment.LoadExperiment(fileInfo.FullPath, isTemplate, false, null, fileInfo.StopPostRunExperimentLoading))
+                if (experiment.ExperimentError != ExperimentError.None)
                 {
                     return;
                 }
+                if (string.IsNullOrEmpty(experiment.TemplateId))
+                {
+                    ExperimentService.SavedExperimentId[experiment.Key] = complianceInfo.ExperimentId;
+                }
             }
+            else
+            {
+                isTemplate = string.Compare(Path.GetExtension(fileInfo.FullPath), StorageData.TEMPLATE_EXT, true) == 0;
+                try
+                {
+                    // A damaged or empty file is refused with the storage's own reason before it is read.
+                    experiment.ValidateExperimentFile(fileInfo.FullPath);
+                    if (!experiment.LoadExperiment(fileInfo.FullPath, false, null, fileInfo.StopPostRunExperimentLoading))
+                    {
+                        return;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Util.Logger.Log(ex);
+                    if (ShowErrorMessageAction != null)
+                    {
+                        ShowErrorMessageAction(ex.Message);
+                    }
+                    return;
+                }
+
+                // A template starts a new experiment under the typed name; an experiment keeps its file.
+                if (!isTemplate)
+                {
+                    ExperimentService.SavedFileName[experiment.Key] = fileInfo.FullPath;
+                }
+            }
+
+            string name = isTemplate && !string.IsNullOrEmpty(fileInfo.Filename) ? fileInfo.Filename : Path.GetFileNameWithoutExtension(fileInfo.FullPath);
+            if (complianceInfo == null || fileInfo.ComplainceModeOperationsOnFileSystem)
+            {
+                NameExperiment(experiment, name);
+                if (isTemplate && experiment.MultiPlateRunScreenModel.PlateCount > 0)
+                {
+                    experiment.MultiPlateRunScreenModel[0].Name = name;
+                }
+            }
+            MarkCreated(experiment);
             experiment.HideBody = false;
+        }
+
+        /// <summary>
+        /// Makes a new experiment from the LIMS file's setup in the experiment (tab) of the import panel.
+        /// </summary>
+        private void ImportFromLimsFile(ExperimentViewModel experiment, List<LimsImportExperimentSetupInfo> setups)
+        {
+            if (experiment == null)
+            {
+                return;
+            }
+
+            experiment.LoadExperimentFromLimsDataImporting(setups);
+            NameExperiment(experiment, experiment.ExperimentName);
+            MarkCreated(experiment);
+        }
+
+        /// <summary>
+        /// Records that the experiment exists (the menu's save, export and import items and the note's
+        /// save ask for it) and shows its type.
+        /// </summary>
+        private void MarkCreated(ExperimentViewModel experiment)
+        {
+            ExperimentService.IsExperimentCreated[experiment.Key] = true;
+            ExperimentService.IsExperimentSupportMEA[experiment.Key] = experiment.IsMultipleExperimentsType;
+            if (experiment == SelectedExperiment)
+            {
+                ExperimentService.IsSelectedExperimentSupportMEA = experiment.IsMultipleExperimentsType;
+            }
+            experiment.UpdateExperimentType();
+        }
+
+        /// <summary>
+        /// Gives the experiment a name: its tab and, when it is the selected one, the service's selected name.
+        /// </summary>
+        private void NameExperiment(ExperimentViewModel experiment, string name)
+        {
+            experiment.ExperimentName = name;
+            experiment.DisplayName = name;
+            if (experiment == SelectedExperiment)
+            {
+                ExperimentService.SelectedExperimentName = name;
+            }
         }
 
         private void SaveExperiment(ExperimentViewModel experiment, ExperimentFileInfo fileInfo, bool isTemplate)
@@ -406,15 +492,29 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 return;
             }
 
+            // Announced first on the publisher thread: the body stores the note being typed in the model
+            // before the file is written.
+            m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(experiment.Key, WaitingMode.WaitSaving));
             bool saved;
             var complianceInfo = fileInfo as ComplianceExperimentInfo;
             if (complianceInfo != null)
             {
                 saved = isTemplate ? experiment.SaveTemplateInDatabase(complianceInfo, experiment.Key) : experiment.SaveExperimentInDatabase(complianceInfo, experiment.Key);
+                if (saved && !isTemplate)
+                {
+                    ExperimentService.SavedExperimentId[experiment.Key] = complianceInfo.ExperimentId;
+                    experiment.ExperimentId = complianceInfo.ExperimentId;
+                }
             }
             else
             {
                 saved = isTemplate ? experiment.SaveTemplate(fileInfo.FullPath) : experiment.SaveExperiment(fileInfo.FullPath);
+                if (saved && !isTemplate)
+                {
+                    // The experiment is now its file: Save writes there again, and the tab takes its name.
+                    ExperimentService.SavedFileName[experiment.Key] = fileInfo.FullPath;
+                    NameExperiment(experiment, Path.GetFileNameWithoutExtension(fileInfo.FullPath));
+                }
             }
 
             if (!isTemplate)
@@ -424,6 +524,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 ExperimentService.IsExperimentSuccesfullySaved = saved;
                 m_eventAggregator.GetEvent<SaveExperimentSucccessEvent>().Publish(new KeyValuePair<string, bool>(experiment.Key, saved));
             }
+            m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(experiment.Key, WaitingMode.NotWaiting));
         }
 
         #endregion

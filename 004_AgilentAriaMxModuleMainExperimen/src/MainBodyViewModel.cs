@@ -1994,12 +1994,12 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 true
             );
 
-            m_saveCurrentExperimentEventToken = m_eventAggregator.GetEvent<SaveExperimentEvent>().Subscribe(n =>
+            m_saveCurrentExperimentEventToken = m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Subscribe(n =>
             {
-                if (Key == n.Key)
+                if (Key == n.Key && n.Value == WaitingMode.WaitSaving)
                 {
-                    // Runs on the publisher thread, so the note is stored in the model before the
-                    // publisher goes on with the save.
+                    // Runs on the publisher thread when a save starts, so the note is stored in the
+                    // model before the experiment is written.
                     SaveExperimentNote();
                 }
             },
@@ -2259,7 +2259,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
             {
                 if (m_saveCurrentExperimentEventToken != null)
                 {
-                    m_eventAggregator.GetEvent<SaveExperimentEvent>().Unsubscribe(m_saveCurrentExperimentEventToken);
+                    m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Unsubscribe(m_saveCurrentExperimentEventToken);
                     m_saveCurrentExperimentEventToken = null;
                 }
                 if (m_openRecentExperimentEventToken != null)

@@ -639,10 +639,9 @@ namespace Agilent.AriaMx.Storage
                     (singleExperimentObjects["Notes.xml"]) != null)
                 {
                     var xDocFile = singleExperimentObjects["Notes.xml"] as XmlDocument;
-                    // Only the first NoteText element is used, and its inner XML is kept as is,
-                    // markup included. The entry must be an XmlDocument with at least one NoteText
-                    // element.
-                    notes = xDocFile.GetElementsByTagName("NoteText")[0].InnerXml;
+                    // Only the first NoteText element is used, read back as the text that was
+                    // written. The entry must be an XmlDocument with at least one NoteText element.
+                    notes = xDocFile.GetElementsByTagName("NoteText")[0].InnerText;
 
                     if (loadStoragePart == StoragePart.Notes)
                     {

@@ -15,7 +15,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
     /// followed by a ShallowSelection element.
     /// </summary>
     [XmlRoot("ApplicationPlate")]
-    public class PlateSetupScreenModel : MajorScreenModel, IPlateSetupScreenModel
+    public class PlateSetupScreenModel : MajorScreenModel, IPlateSetupScreenModel, IXmlSerializable
     {
         #region Members
 

@@ -506,7 +506,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
                     protocolType = ProtocolType.QPCRdsDNABindingDye;
                     break;
                 case ImportSupportedExperimentType.QPCRFluorescentProbe:
-                    protocolType = ProtocolType.QuantitativePCR;
+                    protocolType = ProtocolType.QPCRFluorescentProbe;
                     break;
                 case ImportSupportedExperimentType.ComparativeQuantitation:
                     protocolType = ProtocolType.ComparativeQuantitation;

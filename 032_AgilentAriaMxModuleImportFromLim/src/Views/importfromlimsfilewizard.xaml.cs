@@ -80,7 +80,12 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.Views
             bool? result = fileDialog.ShowDialog();
             if (result == true)
             {
+                // The chosen file is read at once, as the view model's own browse command does.
                 ViewModel.LimsFileName = fileDialog.FileName;
+                if (ViewModel.LoadLimsFileCommand.CanExecute(null))
+                {
+                    ViewModel.LoadLimsFileCommand.Execute(null);
+                }
             }
         }
 
