@@ -39,7 +39,7 @@ namespace Agilent.AriaMx.CommonControls
         /// Intended to let the template hide the subtitle without clearing its text.
         /// </summary>
         public static readonly DependencyProperty SubtitleTextVisibilityProperty =
-            DependencyProperty.Register("SubtitleTextVisibility", typeof(Visibility), typeof(HeaderPanel), new UIPropertyMetadata(null));
+            DependencyProperty.Register("SubtitleTextVisibility", typeof(Visibility), typeof(HeaderPanel), new UIPropertyMetadata(Visibility.Visible));
 
         [Category(COMMON_PROPERTIES)]
         [Description("The subtitle visibility.")]
@@ -95,7 +95,7 @@ namespace Agilent.AriaMx.CommonControls
         }
 
         public static readonly DependencyProperty HeaderTextFontSizeProperty =
-            DependencyProperty.Register("HeaderTextFontSize", typeof(double), typeof(HeaderPanel), new UIPropertyMetadata(null));
+            DependencyProperty.Register("HeaderTextFontSize", typeof(double), typeof(HeaderPanel), new UIPropertyMetadata(12.0));
         [Description("Set the header font size.")]
         [Category(COMMON_PROPERTIES)]
         public double HeaderTextFontSize
@@ -105,7 +105,7 @@ namespace Agilent.AriaMx.CommonControls
         }
 
         public static readonly DependencyProperty HeaderTextFontWeightProperty =
-            DependencyProperty.Register("HeaderTextFontWeight", typeof(FontWeight), typeof(HeaderPanel), new UIPropertyMetadata(null));
+            DependencyProperty.Register("HeaderTextFontWeight", typeof(FontWeight), typeof(HeaderPanel), new UIPropertyMetadata(FontWeights.Normal));
         [Description("Set the header font weight.")]
         [Category(COMMON_PROPERTIES)]
         public FontWeight HeaderTextFontWeight
@@ -118,7 +118,7 @@ namespace Agilent.AriaMx.CommonControls
         /// Spacing around the header element, applied by the template.
         /// </summary>
         public static readonly DependencyProperty HeaderMarginProperty =
-            DependencyProperty.Register("HeaderMargin", typeof(Thickness), typeof(HeaderPanel), new UIPropertyMetadata(null));
+            DependencyProperty.Register("HeaderMargin", typeof(Thickness), typeof(HeaderPanel), new UIPropertyMetadata(new Thickness()));
         [Description("Set the header margin.")]
         [Category(COMMON_PROPERTIES)]
         public Thickness HeaderMargin
@@ -153,7 +153,7 @@ namespace Agilent.AriaMx.CommonControls
         /// Visibility of the separator line above the content.
         /// </summary>
         public static readonly DependencyProperty TopLineVisibilityProperty =
-            DependencyProperty.Register("TopLineVisibility", typeof(Visibility), typeof(HeaderPanel), new UIPropertyMetadata(null));
+            DependencyProperty.Register("TopLineVisibility", typeof(Visibility), typeof(HeaderPanel), new UIPropertyMetadata(Visibility.Visible));
         [Description("Set the visibility of top line.")]
         [Category(COMMON_PROPERTIES)]
         public Visibility TopLineVisibility
@@ -166,7 +166,7 @@ namespace Agilent.AriaMx.CommonControls
         /// Spacing around the top separator line.
         /// </summary>
         public static readonly DependencyProperty TopLineMarginProperty =
-            DependencyProperty.Register("TopLineMargin", typeof(Thickness), typeof(HeaderPanel), new UIPropertyMetadata(null));
+            DependencyProperty.Register("TopLineMargin", typeof(Thickness), typeof(HeaderPanel), new UIPropertyMetadata(new Thickness()));
         [Category(COMMON_PROPERTIES)]
         [Description("Set the top line margin.")]
         public Thickness TopLineMargin
@@ -180,7 +180,7 @@ namespace Agilent.AriaMx.CommonControls
         /// Visibility of the separator line below the content.
         /// </summary>
         public static readonly DependencyProperty BottomLineVisibilityProperty =
-        DependencyProperty.Register("BottomLineVisibility", typeof(Visibility), typeof(HeaderPanel), new UIPropertyMetadata(null));
+        DependencyProperty.Register("BottomLineVisibility", typeof(Visibility), typeof(HeaderPanel), new UIPropertyMetadata(Visibility.Visible));
         [Description("Set the visibility of bottom line.")]
         [Category(COMMON_PROPERTIES)]
         public Visibility BottomLineVisibility
@@ -193,7 +193,7 @@ namespace Agilent.AriaMx.CommonControls
         /// Spacing around the bottom separator line.
         /// </summary>
         public static readonly DependencyProperty BottomLineMarginProperty =
-            DependencyProperty.Register("BottomLineMargin", typeof(Thickness), typeof(HeaderPanel), new UIPropertyMetadata(null));
+            DependencyProperty.Register("BottomLineMargin", typeof(Thickness), typeof(HeaderPanel), new UIPropertyMetadata(new Thickness()));
         [Description("Set the bottom line margin.")]
         [Category(COMMON_PROPERTIES)]
         public Thickness BottomLineMargin
