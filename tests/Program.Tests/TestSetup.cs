@@ -28,8 +28,9 @@ namespace Program.Tests
     {
         /// <summary>
         /// Mono has no WPF: calls of the models to CommandManager.InvalidateRequerySuggested (through the
-        /// undo/redo manager) are served by an empty method of an assembly made here when PresentationCore
-        /// cannot load. On Windows the real assembly loads and this handler never runs.
+        /// undo/redo manager), the dye brushes and the string table's elements are served by empty types of
+        /// assemblies made here when PresentationCore or PresentationFramework cannot load. On Windows the
+        /// real assemblies load and this handler never runs.
         /// </summary>
         [ModuleInitializer]
         internal static void Initialize()
@@ -49,17 +50,91 @@ namespace Program.Tests
 
             AppDomain.CurrentDomain.AssemblyResolve += (sender, args) =>
             {
-                if (!args.Name.StartsWith("PresentationCore,"))
+                if (args.Name.StartsWith("PresentationFramework,"))
                 {
-                    return null;
+                    return s_presentationFramework ?? (s_presentationFramework = DefinePresentationFramework());
+                }
+                if (!args.Name.StartsWith("PresentationCore,") || s_presentationCore != null)
+                {
+                    return s_presentationCore;
                 }
 
                 var assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("PresentationCore"), AssemblyBuilderAccess.Run);
-                var type = assembly.DefineDynamicModule("PresentationCore").DefineType("System.Windows.Input.CommandManager", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
+                ModuleBuilder module = assembly.DefineDynamicModule("PresentationCore");
+                var type = module.DefineType("System.Windows.Input.CommandManager", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
                 type.DefineMethod("InvalidateRequerySuggested", MethodAttributes.Public | MethodAttributes.Static, typeof(void), Type.EmptyTypes).GetILGenerator().Emit(OpCodes.Ret);
                 type.CreateType();
-                return assembly;
+                DefineBrushes(module);
+                return s_presentationCore = assembly;
             };
+        }
+
+        private static Assembly s_presentationCore;
+        private static Assembly s_presentationFramework;
+
+        /// <summary>
+        /// The dye and target colours of part 014 (DyeInfo, TargetInfo) are WPF brushes: under Mono they get empty
+        /// brush types (Brush, SolidColorBrush, Color, ColorConverter, Brushes.Transparent), so that the dye
+        /// configuration and the plates that hold it can be made; the models keep the colour text themselves.
+        /// </summary>
+        private static void DefineBrushes(ModuleBuilder module)
+        {
+            var color = module.DefineType("System.Windows.Media.Color", TypeAttributes.Public | TypeAttributes.Sealed | TypeAttributes.SequentialLayout, typeof(ValueType));
+            color.DefineField("m_argb", typeof(int), FieldAttributes.Private);
+            Type colorType = color.CreateType();
+            var brush = module.DefineType("System.Windows.Media.Brush", TypeAttributes.Public | TypeAttributes.Abstract);
+            ConstructorBuilder brushConstructor = brush.DefineDefaultConstructor(MethodAttributes.Family);
+            brush.CreateType();
+            var solid = module.DefineType("System.Windows.Media.SolidColorBrush", TypeAttributes.Public | TypeAttributes.Sealed, brush);
+            ConstructorBuilder solidConstructor = solid.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, new[] { colorType });
+            ILGenerator il = solidConstructor.GetILGenerator();
+            il.Emit(OpCodes.Ldarg_0);
+            il.Emit(OpCodes.Call, brushConstructor);
+            il.Emit(OpCodes.Ret);
+            Type solidType = solid.CreateType();
+
+            // ColorConverter.ConvertFromString gives a boxed empty colour; Brushes.Transparent a brush of it.
+            var converter = module.DefineType("System.Windows.Media.ColorConverter", TypeAttributes.Public);
+            il = converter.DefineMethod("ConvertFromString", MethodAttributes.Public | MethodAttributes.Static, typeof(object), new[] { typeof(string) }).GetILGenerator();
+            il.Emit(OpCodes.Ldloc, il.DeclareLocal(colorType));
+            il.Emit(OpCodes.Box, colorType);
+            il.Emit(OpCodes.Ret);
+            converter.CreateType();
+            var brushes = module.DefineType("System.Windows.Media.Brushes", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
+            il = brushes.DefineMethod("get_Transparent", MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.SpecialName, solidType, Type.EmptyTypes).GetILGenerator();
+            il.Emit(OpCodes.Ldloc, il.DeclareLocal(colorType));
+            il.Emit(OpCodes.Newobj, solidConstructor);
+            il.Emit(OpCodes.Ret);
+            brushes.CreateType();
+        }
+
+        /// <summary>
+        /// The string table of part 010 (LocalizationManager) is held in WPF elements: under Mono an empty
+        /// FrameworkElement and ResourceDictionary let it load, with no table, so each text is its key. The
+        /// converters of part 025 that the models call (time to text) implement an empty IValueConverter.
+        /// </summary>
+        private static Assembly DefinePresentationFramework()
+        {
+            var assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("PresentationFramework"), AssemblyBuilderAccess.Run);
+            ModuleBuilder module = assembly.DefineDynamicModule("PresentationFramework");
+            var dictionary = module.DefineType("System.Windows.ResourceDictionary", TypeAttributes.Public);
+            ILGenerator il = dictionary.DefineMethod("get_Item", MethodAttributes.Public | MethodAttributes.SpecialName, typeof(object), new[] { typeof(object) }).GetILGenerator();
+            il.Emit(OpCodes.Ldnull);
+            il.Emit(OpCodes.Ret);
+            dictionary.CreateType();
+            var element = module.DefineType("System.Windows.FrameworkElement", TypeAttributes.Public);
+            il = element.DefineMethod("get_Resources", MethodAttributes.Public | MethodAttributes.SpecialName, dictionary, Type.EmptyTypes).GetILGenerator();
+            il.Emit(OpCodes.Ldnull);
+            il.Emit(OpCodes.Ret);
+            element.CreateType();
+            var converter = module.DefineType("System.Windows.Data.IValueConverter", TypeAttributes.Public | TypeAttributes.Interface | TypeAttributes.Abstract);
+            foreach (string name in new[] { "Convert", "ConvertBack" })
+            {
+                converter.DefineMethod(name, MethodAttributes.Public | MethodAttributes.Abstract | MethodAttributes.Virtual | MethodAttributes.NewSlot | MethodAttributes.HideBySig,
+                    typeof(object), new[] { typeof(object), typeof(Type), typeof(object), typeof(System.Globalization.CultureInfo) });
+            }
+            converter.CreateType();
+            return assembly;
         }
         /// <summary>
         /// Sets the service locator to one that serves an experiment service whose every area has the given

@@ -1,0 +1,242 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
+using System.Threading;
+using System.Xml;
+using Agilent.AriaMx.Configuration;
+using Agilent.AriaMx.Infrastructure;
+using Agilent.AriaMx.Model.Analysis;
+using Agilent.AriaMx.Model.Analysis.QuickstartAnalysis;
+using Agilent.AriaMx.Model.Analysis.Results;
+using Agilent.AriaMx.ModelNew.PlateRun;
+using Agilent.AriaMx.ModelNew.PlateSetup;
+using Agilent.AriaMx.Module.ImportFromLimsFile;
+using Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels;
+using Agilent.AriaMx.Module.MainExperiment;
+using Agilent.AriaMx.Storage;
+using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.ServiceLocation;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// The experiment jobs: a new experiment made by the generator the tab uses for its type, saved and opened with the
+    /// program's storage, made from a LIMS file by the import wizard, and converted to another analysis. The tab and the
+    /// shell are WPF; their models run here with the dye configuration the start hands the configuration manager (a
+    /// colourless one: dye colours are WPF brushes) and an entry assembly, as the program has one (a new plate's run
+    /// information reads its version).
+    /// </summary>
+    public class ExperimentJobsTests : IDisposable
+    {
+        private const string Dyes = "<DyeConfiguration><Filtersets>"
+            + "<Filterset name=\"FAM Module\" excitationwavelength=\"492\" emissionwavelength=\"516\" ID=\"95\" PreferredDye=\"FAM\" />"
+            + "<Filterset name=\"HEX-JOE Module\" excitationwavelength=\"535\" emissionwavelength=\"555\" ID=\"115\" PreferredDye=\"HEX\" />"
+            + "</Filtersets><Targets /><Dyes><Dye name=\"FAM\" CustomDye=\"false\" filterset=\"FAM Module\" />"
+            + "<Dye name=\"HEX\" CustomDye=\"false\" filterset=\"HEX-JOE Module\" /></Dyes>"
+            + "<OpticModules><OpticModule name=\"FAM\" /><OpticModule name=\"HEX\" /></OpticModules></DyeConfiguration>";
+
+        private readonly string m_work = Path.Combine(Path.GetTempPath(), "ExperimentJobsTests-" + Path.GetRandomFileName());
+        private readonly AriaMxConfigurationManager m_keptConfiguration = AriaMxConfigurationManager.Current;
+        private readonly ExperimentService m_experimentService;
+
+        /// <summary>
+        /// The communication settings of the start, holding only the dye configuration.
+        /// </summary>
+        private class DyeSettings : ApplicationSettingsBase
+        {
+            private readonly XmlDocument m_dyes = new XmlDocument();
+
+            public DyeSettings()
+            {
+                m_dyes.LoadXml(Dyes);
+            }
+
+            public override object this[string propertyName]
+            {
+                get { return m_dyes; }
+                set { }
+            }
+        }
+
+        private class Locator : IServiceLocator
+        {
+            public readonly Dictionary<Type, object> Services = new Dictionary<Type, object>();
+
+            public TService GetInstance<TService>()
+            {
+                return (TService)Services[typeof(TService)];
+            }
+        }
+
+        public ExperimentJobsTests()
+        {
+            Directory.CreateDirectory(m_work);
+            if (Assembly.GetEntryAssembly() == null)
+            {
+                var entry = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("AriaMxEntry"), AssemblyBuilderAccess.Save, m_work);
+                TypeBuilder program = entry.DefineDynamicModule("AriaMxEntry", "AriaMxEntry.exe").DefineType("Program");
+                MethodBuilder main = program.DefineMethod("Main", MethodAttributes.Public | MethodAttributes.Static, typeof(void), Type.EmptyTypes);
+                main.GetILGenerator().Emit(OpCodes.Ret);
+                program.CreateType();
+                entry.SetEntryPoint(main);
+                entry.Save("AriaMxEntry.exe");
+                AppDomain.CurrentDomain.ExecuteAssembly(Path.Combine(m_work, "AriaMxEntry.exe"));
+            }
+
+            string config = Path.Combine(m_work, "app.config");
+            File.WriteAllText(config, "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><appSettings><add key=\"ApplicationVersion\" value=\"AriaMx\" /></appSettings></configuration>");
+            AriaMxConfigurationManager.Current = new AriaMxConfigurationManager(config) { ComSettings = new DyeSettings() };
+            // The experiment tab that is open (the tab hub selects it when it adds it).
+            m_experimentService = new ExperimentService { SelectedExperimentKey = "1" };
+            var locator = new Locator();
+            locator.Services[typeof(IExperimentService)] = m_experimentService;
+            locator.Services[typeof(IUserConfigStorage)] = new UserConfigurationManager();
+            ServiceLocator.SetLocatorProvider(() => locator);
+        }
+
+        public void Dispose()
+        {
+            AriaMxConfigurationManager.Current = m_keptConfiguration;
+            Directory.Delete(m_work, true);
+        }
+
+        /// <summary>
+        /// A new experiment of the type, made as the tab makes it (ExperimentViewModel.GenerateNewExperiment).
+        /// </summary>
+        private static MultiPlateRunScreenSetModel NewExperiment(ProtocolType type)
+        {
+            ModelGenerator generator = type == ProtocolType.UserDefined ? new UserDefinedModelGenerator(type)
+                : (ModelGenerator)Activator.CreateInstance(typeof(ModelGenerator).Assembly.GetType("Agilent.AriaMx.Module.MainExperiment.ClassicModelGenerator"),
+                    BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { type }, null);
+            generator.Initialize();
+            return generator.GetModel();
+        }
+
+        [Fact]
+        public void ANewExperimentOfEachTypeGetsThePlateProfileAndAnalysisOfItsType()
+        {
+            var types = new Dictionary<ProtocolType, Type>
+            {
+                { ProtocolType.QPCRdsDNABindingDye, typeof(DsDnaBindingDyeAnalysis) },
+                { ProtocolType.QPCRFluorescentProbe, typeof(FluorescentProbeAnalysis) },
+                { ProtocolType.AlleleDiscrimination, typeof(AlleleDiscriminationAnalysis) },
+                { ProtocolType.ComparativeQuantitation, typeof(ComparativeQuantitationAnalysis) },
+                { ProtocolType.UserDefined, typeof(FluorescentProbeAnalysis) },
+            };
+            foreach (KeyValuePair<ProtocolType, Type> type in types)
+            {
+                MultiPlateRunScreenSetModel model = NewExperiment(type.Key);
+
+                Assert.Equal(type.Key, model[0].CurrentProtocolType);
+                Assert.Equal(AnalysisTerm.R, model.AnalysisModel.TermSettings.FluorescenceTerm);
+                Assert.Equal(96, model[0].PlateSetupScreenModel.PlateProtocol.WellCount);
+                Assert.Equal(new[] { "FAM", "HEX" }, model[0].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList.Take(2).Select(d => d.DyeName));
+                Assert.IsType(type.Value, PlateAnalysisGenerator.GetPlateAnalysis(type.Key, model));
+            }
+            Assert.Equal(0, NewExperiment(ProtocolType.UserDefined)[0].ThermalProfileSetupScreenModel.ThermalProfileProtocol.SegmentCount);
+            Assert.Equal(3, NewExperiment(ProtocolType.AlleleDiscrimination)[0].ThermalProfileSetupScreenModel.ThermalProfileProtocol.SegmentCount);
+        }
+
+        [Fact]
+        public void ASavedExperimentOpensWithItsWellsTargetsAndNote()
+        {
+            MultiPlateRunScreenSetModel model = NewExperiment(ProtocolType.QPCRFluorescentProbe);
+            IPlateProtocolModel plate = model[0].PlateSetupScreenModel.PlateProtocol;
+            plate.SetWells(new[] { 0, 13 }, well =>
+            {
+                well.WellType = QpcrWellType.UNKNOWN;
+                well[0].AssignedDyeName = "GAPDH";
+            });
+            plate.AriaMxDyeConfiguration.AddTarget("GAPDH");
+            model[0].Note = "AB & <CD>\r";
+            var storage = new StorageManager { Package = new PGPPackage(), EventAggregator = new EventAggregator(), m_experimentService = m_experimentService };
+            string file = Path.Combine(m_work, "Run.amxd");
+            string template = Path.Combine(m_work, "Layout.amxt");
+
+            storage.Save(model, file, StorageOption.Experiment, -1, false);
+            storage.Save(model, template, StorageOption.Template, -1, false);
+            var opened = (MultiPlateRunScreenSetModel)storage.Load(file, StorageOption.Experiment, false, false);
+            var fromTemplate = (MultiPlateRunScreenSetModel)storage.Load(template, StorageOption.Template, false, false);
+
+            foreach (MultiPlateRunScreenSetModel loaded in new[] { opened, fromTemplate })
+            {
+                IPlateProtocolModel wells = loaded[0].PlateSetupScreenModel.PlateProtocol;
+                Assert.Same(QpcrWellType.UNKNOWN, wells[13].WellType);
+                Assert.Equal("GAPDH", wells[13][0].AssignedDyeName);
+                Assert.Null(wells[14].WellType);
+                Assert.Contains("GAPDH", wells.AriaMxDyeConfiguration.Targets.Select(t => t.TargetName));
+                Assert.Equal(ProtocolType.QPCRFluorescentProbe, loaded[0].CurrentProtocolType);
+            }
+            Assert.Equal("Run", opened[0].Name);
+            Assert.Equal("AB & <CD>\r", opened[0].Note);
+        }
+
+        [Fact]
+        public void ALimsFileImportsAsTheExperimentItNames()
+        {
+            Func<string, string> text = key => EnumToDescriptionConverter.GetDescription(typeof(LimsDataImportMappingField), key);
+            Func<string, string> section = key => "[" + EnumToDescriptionConverter.GetDescription(typeof(ImportMappingArea), key) + "]";
+            string file = Path.Combine(m_work, "Lims.csv");
+            File.WriteAllLines(file, new[]
+            {
+                section("ExperimentSetup"),
+                string.Join(",", text("ExperimentName"), text("ExperimentType"), text("ExperimentNote")),
+                string.Join(",", "Run 7", Agilent.AriaMx.Localization.LocalizationManager.GetLocalizedString("QuantitativePCR") + " "
+                    + Agilent.AriaMx.Localization.LocalizationManager.GetLocalizedString("FluorescenceProbe"), "From LIMS"),
+                section("PlateSetup"),
+                string.Join(",", text("WellId"), text("WellType"), text("DyeName"), text("TargetName")),
+                string.Join(",", "A1", QpcrWellType.UNKNOWN.Abbreviation, "FAM", "GAPDH"),
+                string.Join(",", "A1", QpcrWellType.UNKNOWN.Abbreviation, "HEX", "ACTB"),
+                string.Join(",", "B2", QpcrWellType.NTC.Abbreviation, "FAM", "GAPDH"),
+            });
+            var events = new EventAggregator();
+            var wizard = new ImportFromLimsFileWizardViewModel(events, m_experimentService);
+            var errors = new List<string>();
+            wizard.ShowErrorMessageAction = errors.Add;
+            wizard.ShowMessageBoxFunc = (message, caption, button, icon) => { errors.Add(message); return Agilent.AriaMx.CommonControls.MessageBoxCustomResult.OK; };
+            List<LimsImportExperimentSetupInfo> imported = null;
+            events.GetEvent<ImportExperimentFromLimsFileEvent>().Subscribe(n => imported = n.Value, ThreadOption.PublisherThread, true);
+
+            // The file chosen with "..." is read by the wizard's worker.
+            wizard.LimsFileName = file;
+            wizard.LoadLimsFileCommand.Execute(null);
+            for (int wait = 0; wait < 200 && !wizard.IsReadyToImport; wait++)
+            {
+                Thread.Sleep(50);
+            }
+            Assert.Empty(errors);
+            wizard.DoImport();
+            Assert.True(errors.Count == 0, string.Join("|", errors));
+
+            LimsImportExperimentSetupInfo setup = Assert.Single(imported);
+            Assert.Equal(new object[] { "Run 7", ProtocolType.QPCRFluorescentProbe, "From LIMS" }, new object[] { setup.ExperimentName, setup.ExperimentType, setup.ExperimentNotes });
+            Assert.Equal(new[] { 0, 13 }, setup.PlateSetupInfoCollection.Select(w => w.WellIndex).OrderBy(i => i));
+            LimsImportWellSetupInfo a1 = setup.PlateSetupInfoCollection.Single(w => w.WellIndex == 0);
+            Assert.Equal(QpcrWellType.UNKNOWN.Abbreviation, a1.WellType);
+            Assert.Equal(new[] { "GAPDH", "ACTB" }, new[] { a1.DyeTargetSettingCollection["FAM"].TargetName, a1.DyeTargetSettingCollection["HEX"].TargetName });
+        }
+
+        [Fact]
+        public void AConvertedExperimentGetsTheAnalysisOfItsNewType()
+        {
+            MultiPlateRunScreenSetModel model = NewExperiment(ProtocolType.QPCRdsDNABindingDye);
+            foreach (ProtocolType allele in new[] { ProtocolType.AlleleDiscriminationRealTime, ProtocolType.AlleleDiscriminationPlateRead })
+            {
+                // As the Convert menu does (ExperimentViewModel.ConvertExperimentType, ConvertAnalysisObjects).
+                model[0].CurrentProtocolType = allele;
+                IPlateAnalysis analysis = PlateAnalysisGenerator.GetPlateAnalysis(allele, model);
+
+                Assert.IsType<AlleleDiscriminationAnalysis>(analysis);
+                Assert.True(analysis.AnalysisResults.ContainsKey(AnalysisResultType.ScatterPlotAnalysisResult));
+            }
+
+            model[0].CurrentProtocolType = ProtocolType.UserDefined;
+            Assert.IsType<FluorescentProbeAnalysis>(PlateAnalysisGenerator.GetPlateAnalysis(ProtocolType.UserDefined, model));
+        }
+    }
+}
