@@ -240,6 +240,12 @@ namespace Agilent.AriaMx.Infrastructure
                     case ProtocolType.AlleleDiscriminationRealTime:
                         experimentType = LocalizationManager.AlleleDiscriminationRealTimeExperimentType;
                         break;
+                    // A new allele discrimination experiment tells its chemistry by the probe flag.
+                    case ProtocolType.AlleleDiscrimination:
+                        experimentType = multiPlateRunScreenSetModel[0].OriginalProtocolInfo.IsAlleleDiscriminationFluorescenceProbe
+                            ? LocalizationManager.AlleleDiscriminationFluorescenceProbeExperimentType
+                            : LocalizationManager.AlleleDiscriminationRealTimeExperimentType;
+                        break;
                     case ProtocolType.AlleleDiscriminationFluorescenceProbe:
                         experimentType = LocalizationManager.AlleleDiscriminationFluorescenceProbeExperimentType;
                         break;

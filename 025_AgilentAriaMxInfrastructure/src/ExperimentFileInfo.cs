@@ -119,6 +119,7 @@ namespace Agilent.AriaMx.Infrastructure
                     ExperimentSubtype = string.Empty;
                     break;
                 case ProtocolType.AlleleDiscriminationRealTime:
+                case ProtocolType.AlleleDiscrimination:
                     ExperimentType = LocalizationManager.GetLocalizedString("AlleleDiscrimination");
                     // Reads the flag, so the flag must be set before Protocol for this subtype to
                     // be right.
