@@ -18,6 +18,7 @@ namespace Agilent.AriaMx.Localization
         public static string Add { get { return GetLocalizedString("Add"); } }
         public static string AddDefinition { get { return GetLocalizedString("AddDefinition"); } }
         public static string AddDatabaseTitle { get { return GetLocalizedString("AddDatabaseTitle"); } }
+        public static string AddExperiment { get { return GetLocalizedString("AddExperiment"); } }
         public static string AddedNewUser { get { return GetLocalizedString("AddedNewUser"); } }
         public static string AddInstrument { get { return GetLocalizedString("AddInstrument"); } }
         public static string AddLeft { get { return GetLocalizedString("AddLeft"); } }
