@@ -9,11 +9,14 @@ using System.Windows.Input;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.ServiceLocation;
+using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.AuditTrailServices;
 using Agilent.AriaMx.Infrastructure.Events;
 using Agilent.AriaMx.Infrastructure.Model;
+using Agilent.AriaMx.Localization;
+using Agilent.AriaMx.Module.Communication;
 using Agilent.AriaMx.Module.ImportFromLimsFile;
 using Agilent.AriaMx.Module.MainExperiment.Events;
 using Agilent.AriaMx.Module.MainMenu;
@@ -68,6 +71,10 @@ namespace Agilent.AriaMx.Module.MainExperiment
             m_eventAggregator.GetEvent<ConvertExperimentTypeEvent>().Subscribe(n => GetExperiment(n.Key).ConvertExperimentType(n.Value.NewProtocolType, n.Value.IsTriggerFromMainMenu), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<ImportExperimentFromLimsFileEvent>().Subscribe(n => ImportFromLimsFile(GetExperiment(n.Key), n.Value), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<UserLoginEvent>().Subscribe(n => LoadFileAfterLogin(), ThreadOption.UIThread, true);
+            // In compliance mode the instruments are asked after each login for the post-run files they hold.
+            m_eventAggregator.GetEvent<UserLoginEvent>().Subscribe(n => ServiceLocator.Current.GetInstance<IInstrumentBroadcastService>().DiscoverPendingFiles(), ThreadOption.UIThread, true, n => ApplicationConfigurations.InComplianceMode);
+            m_eventAggregator.GetEvent<RequestMonitorRunEvent>().Subscribe(MonitorRun, ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<ImportExperimentInBackgroundEvent>().Subscribe(ImportExperimentInBackground, ThreadOption.BackgroundThread, true);
             m_eventAggregator.GetEvent<ResetThermalProfileEvent>().Subscribe(n => GetExperiment(n).ResetThermalProfile(), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<ImportThermalProfileSetupEvent>().Subscribe(n => ImportSetup(n, string.Empty, false), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<ImportPlateSetupEvent>().Subscribe(n => ImportSetup(n.Item1, n.Item2, true), ThreadOption.UIThread, true);
@@ -78,6 +85,8 @@ namespace Agilent.AriaMx.Module.MainExperiment
             m_eventAggregator.GetEvent<RunPostRunExperimentEvent>().Subscribe(n => GetExperiment(n).SavePostRunExperimentAsNewExperiment(), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Subscribe(n => Experiments.Where(e => e.Key == n.Key).ToList().ForEach(e => e.WaitingMode = n.Value), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<UndoRedoEvent>().Subscribe(n => UndoRedo(n.Key, n.Value), ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<ImportExperimentsFromFileSystemEvent>().Subscribe(n => TransferExperiments(GetExperiment(n.Key), n.Value, true), ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<ExportExperimentToFileSystemEvent>().Subscribe(n => TransferExperiments(SelectedExperiment, n, false), ThreadOption.UIThread, true);
         }
 
         #region Properties
@@ -346,6 +355,88 @@ namespace Agilent.AriaMx.Module.MainExperiment
             model[0].Name = name;
             model.AnalysisModel.PlateAnalysis = PlateAnalysisGenerator.GetPlateAnalysis(ProtocolType.QualificationTestResults, model);
             ServiceLocator.Current.GetInstance<IStorage>().Save(model, filePath, StorageOption.Experiment, 0, false);
+        }
+
+        /// <summary>
+        /// Imports the experiment files into the database (File > Import; the menu keeps them within
+        /// ImportMaximumLimit) or writes the database experiments to the files chosen (File > Export, within
+        /// ExportMaximumLimit), one by one through the experiment of the tab; the user is told which ones failed.
+        /// </summary>
+        private void TransferExperiments(ExperimentViewModel experiment, Collection<ComplianceExperimentInfo> experimentInfos, bool isImport)
+        {
+            if (experiment == null || experimentInfos == null)
+            {
+                return;
+            }
+
+            var failures = new List<string>();
+            foreach (ComplianceExperimentInfo experimentInfo in experimentInfos)
+            {
+                KeyValuePair<bool, string> result;
+                try
+                {
+                    result = isImport ? experiment.LoadExperimentFromFileSystemForImporting(experimentInfo, ExperimentService.CurrentUserDetails, true, false, false)
+                        : experiment.LoadDatabaseExperimentSaveToFileSystem(experimentInfo);
+                }
+                catch (Exception e)
+                {
+                    result = new KeyValuePair<bool, string>(false, e.Message);
+                }
+                if (!result.Key)
+                {
+                    failures.Add(string.Format("{0}: {1}", experimentInfo.ExperimentName, result.Value));
+                }
+            }
+
+            if (failures.Count > 0)
+            {
+                experiment.ShowErrorMessageAction(string.Join(Environment.NewLine, failures));
+            }
+            else
+            {
+                experiment.ShowMessageBoxFunc(isImport ? LocalizationManager.SuccessImportInformationMessage : LocalizationManager.ExportFileInfoMessage, LocalizationManager.Title, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Information);
+            }
+        }
+
+        /// <summary>
+        /// Opens the run file downloaded from the instrument in a new tab and monitors the run there; the
+        /// instrument explorer is told the outcome (key of the tab it was opened from).
+        /// </summary>
+        private void MonitorRun(MonitorRunData data)
+        {
+            ExperimentViewModel experiment = AddExperiment();
+            data.Success = experiment != null && experiment.LoadExperiment(data.ExperimentFilePath, true, data.InstrumentDataFilePath, false);
+            if (experiment != null)
+            {
+                experiment.HideBody = !data.Success;
+                m_eventAggregator.GetEvent<UpdateMonitorRunStatusInPlateRunEvent>().Publish(new KeyValuePair<string, bool>(experiment.Key, data.Success));
+                if (!data.Success)
+                {
+                    experiment.CloseWithoutSaving();
+                }
+            }
+            m_eventAggregator.GetEvent<UpdateMonitorRunStatusEvent>().Publish(new KeyValuePair<string, MonitorRunData>(data.SelectedExperimentKey, data));
+        }
+
+        /// <summary>
+        /// Imports a post-run file copied from an instrument into the database (compliance mode) and tells its
+        /// publisher the outcome: file, instrument address, path on the instrument, success, reason, then the two
+        /// flags it was published with (delete from the instrument, published by the file explorer).
+        /// </summary>
+        private void ImportExperimentInBackground(KeyValuePair<string, Tuple<ExperimentFileInfo, string, string, bool, bool>> n)
+        {
+            var info = (ComplianceExperimentInfo)n.Value.Item1;
+            KeyValuePair<bool, string> result;
+            try
+            {
+                result = GetExperiment(n.Key).LoadExperimentFromFileSystemForImporting(info, ExperimentService.CurrentUserDetails, false, true, false);
+            }
+            catch (Exception e)
+            {
+                result = new KeyValuePair<bool, string>(false, e.Message);
+            }
+            m_eventAggregator.GetEvent<UploadPostRunFileToDatabaseStatusChangedEvent>().Publish(new KeyValuePair<string, Tuple<ComplianceExperimentInfo, string, string, bool, string, bool, bool>>(
+                n.Key, Tuple.Create(info, n.Value.Item2, n.Value.Item3, result.Key, result.Value, n.Value.Item4, n.Value.Item5)));
         }
 
         private ExperimentViewModel GetExperiment(string key)

@@ -1518,12 +1518,12 @@ namespace Agilent.AriaMx.Module.MainMenu
                 {
                     foreach (var file in exportFiles)
                     {
-                        // Remove the compressed file extension which is ".spm".
+                        // The package unpacks each entry into a folder named as the entry without its
+                        // ".spm" extension (an entry with none: its first 30 characters).
                         var filePath = Path.GetFileNameWithoutExtension(file);
                         if (!string.IsNullOrEmpty(filePath))
                         {
-                            // Remove the extension ? Filename + Extension(.00x)
-                            var unificationFormatFileName = Path.GetFileNameWithoutExtension(filePath);
+                            var unificationFormatFileName = Path.GetExtension(file) == string.Empty ? filePath.Substring(0, System.Math.Min(30, filePath.Length)) : filePath;
 
                             var unificationFormatFolderPath = Path.Combine(savePath, unificationFormatFileName);
                             var unificationFormatFilePath = Path.Combine(unificationFormatFolderPath, "InstrumentData.xml");
