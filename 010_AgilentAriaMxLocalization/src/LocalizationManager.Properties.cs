@@ -187,6 +187,7 @@ namespace Agilent.AriaMx.Localization
         public static string Duration { get { return GetLocalizedString("Duration"); } }
         public static string Dx { get { return GetLocalizedString("Dx"); } }
         public static string Dye { get { return GetLocalizedString("Dye"); } }
+        public static string Edit { get { return GetLocalizedString("Edit"); } }
         public static string EditColor { get { return GetLocalizedString("EditColor"); } }
         public static string EditManualCallSettings { get { return GetLocalizedString("EditManualCallSettings"); } }
         public static string ElectronicSignatureSetting { get { return GetLocalizedString("ElectronicSignatureSetting"); } }
