@@ -75,10 +75,12 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
             base.InitializeAggregateEvents();
 
             // Answers a page-count request for this Key with the number of pages now in
-            // m_exportViewCollection. An empty export reports 0.
+            // m_exportViewCollection that send export data. An empty export reports 0; the blank
+            // report page that a plot page set shows when it has no plots sends nothing, so it is
+            // not counted.
             m_setExportPageCountEventToken = m_eventAggregator.GetEvent<GetExportPageCountEvent>().Subscribe((n) =>
             {
-                this.m_eventAggregator.GetEvent<ExportPageCountAvailableEvent>().Publish(new KeyValuePair<string, int>(Key, m_exportViewCollection.Count));
+                this.m_eventAggregator.GetEvent<ExportPageCountAvailableEvent>().Publish(new KeyValuePair<string, int>(Key, m_exportViewCollection.Count(page => !(page is PlotsPageReportView))));
             }, ThreadOption.PublisherThread, true, (n) =>
             {
                 return n == Key;
