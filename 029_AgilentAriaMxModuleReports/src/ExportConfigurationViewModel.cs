@@ -2626,8 +2626,9 @@ namespace Agilent.AriaMx.Module.Reports
                     };
 
                     // A page missing from the target is inserted at its screen index, so the
-                    // stored order matches the screen.
-                    exportConfiguration.PageDataCollection.Insert(destPageData.PageIndex, destPageData);
+                    // stored order matches the screen; a setting saved with fewer pages takes it
+                    // at its end.
+                    exportConfiguration.PageDataCollection.Insert(System.Math.Min(destPageData.PageIndex, exportConfiguration.PageDataCollection.Count), destPageData);
                 }
                 destPageData.IsChecked = pageData.IsChecked;
                 destPageData.PageIndex = pageData.PageIndex;

@@ -1853,8 +1853,8 @@ namespace Agilent.AriaMx.Module.Reports
                         PageIndex = pageData.PageIndex,
                         PageType = pageData.PageType
                     };
-                    // Insert throws if the page index is beyond the stored preset's page count.
-                    reportConfiguration.PageDataCollection.Insert(item.PageIndex, item);
+                    // A preset saved with fewer pages takes the page at its end.
+                    reportConfiguration.PageDataCollection.Insert(System.Math.Min(item.PageIndex, reportConfiguration.PageDataCollection.Count), item);
                 }
                 item.IsChecked = pageData.IsChecked;
                 item.PageIndex = pageData.PageIndex;
