@@ -4,6 +4,9 @@ using System.Windows.Input;
 using Agilent.AriaMx.Infrastructure.ReportServices;
 using Agilent.AriaMx.Localization;
 
+// The default style of ReportPage stands in this assembly's Themes/Generic.xaml.
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
+
 namespace Agilent.AriaMx.Module.Reports.CustomControls
 {
     /// <summary>

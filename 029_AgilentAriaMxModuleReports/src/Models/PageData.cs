@@ -40,7 +40,8 @@ namespace Agilent.AriaMx.Module.Reports.Models
         }
         
         /// <summary>
-        /// Get or set IsEditable property. FALSE indicates it cannot be removed
+        /// Get or set IsEditable property. TRUE indicates the page has an edit dialog (its column
+        /// settings or properties), which OpenEditDialogCommand opens; every page can be removed.
         /// </summary>
         [XmlIgnore]
         public bool IsEditable 

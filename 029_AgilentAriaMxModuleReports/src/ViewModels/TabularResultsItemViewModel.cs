@@ -1636,7 +1636,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                                                   }
                                               }
                                           }
-                                      }, ThreadOption.UIThread, true, n => n.Key == Key && n.Value.Key == ResultsModule.ReportGeneration && n.Value.Value.PageType == PageType.ChartData);
+                                      }, ThreadOption.UIThread, true, n => n.Key == Key && n.Value.Key == ResultsModule.ReportGeneration && n.Value.Value.PageType == PageType.TabularResults);
 
             m_hrmManualCallCheckStateToken = m_eventAggregator.GetEvent<HRMManualCallCheckStateChangedEvent>().Subscribe(n =>
                 {
