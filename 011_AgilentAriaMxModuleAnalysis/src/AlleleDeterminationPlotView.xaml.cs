@@ -1433,6 +1433,8 @@ namespace Agilent.AriaMx.Module.Analysis
             // Marker templates are cached per allele group and colour in a static dictionary
             // shared by all instances of this view. CleanUp in any instance empties it.
             Color seriesColor = ShareResources.GetColor(this.ViewModel.GetAlleleGroupColor(alleleGroup));
+            // The marker templates draw in the series' border brush.
+            xySeries.BorderBrush = ShareResources.GetBrush(seriesColor);
             try
             {
                 if (!m_controlTemplates.ContainsKey(alleleGroup))
