@@ -948,11 +948,12 @@ namespace Agilent.AriaMx.Module.Analysis
 
     /// <summary>
     /// Writable, unlike almost every other column, so edits in the grid pass straight to the base
-    /// value. It applies only to HRMScreening.
+    /// value. It applies to the HRM plates, whose wells take manual calls.
     /// </summary>
     [Display("Call", 109, Width = 100)]
     [ReportColumnType(ColumnFieldType.HRMManualCall)]
     [IncludeOnly(ProtocolType.HRMScreening)]
+    [IncludeOnly(ProtocolType.HRM)]
     public new string HRMManualCall
     {
       get
@@ -970,6 +971,7 @@ namespace Agilent.AriaMx.Module.Analysis
     /// </summary>
     [Display("Check", 110, Width = 50)]
     [IncludeOnly(ProtocolType.HRMScreening)]
+    [IncludeOnly(ProtocolType.HRM)]
     [ReportColumnType(ColumnFieldType.VerySimpleStringHTML)]
     public new bool IsChecked
     {

@@ -53,6 +53,7 @@ namespace Agilent.AriaMx.Module.Analysis
         private SubscriptionToken m_sendToExcelToken;
         private SubscriptionToken m_meltCurveSettingsChangedToken;
         private SubscriptionToken m_updateHRMManualCallPropertyToken;
+        private SubscriptionToken m_updateHRMManualCallToken;
         private SubscriptionToken m_alleleDiscriminationChangedToken;
         private SubscriptionToken m_analysisModeChangedEventToken;
         private SubscriptionToken m_updateImportedPlateSetupToken;
@@ -98,6 +99,7 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             SelectionChangedCommand = new RelayCommand(resultDataItem =>
                 {
+                    UpdateManualCallItemsEnabled();
                     SelectedResultDataChanged(true);
                 });
 
@@ -145,6 +147,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     }
                     resultRowItems[index].IsChecked = false;
                 }
+                UpdateManualCallItemsEnabled();
                 // Update the melt curves with the updated list.
                 UpdateHRMManualCallOnMeltCurve(resultRowItems);
             });
@@ -161,6 +164,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     }
                 }
 
+                UpdateManualCallItemsEnabled();
                 // Update the melt curves with the updated list.
                 UpdateHRMManualCallOnMeltCurve();
             });
@@ -195,6 +199,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 resultRowItems[index].IsChecked = false;
             }
 
+            UpdateManualCallItemsEnabled();
             // Update the melt curves with the updated list.
             UpdateHRMManualCallOnMeltCurve(resultRowItems);
 
@@ -215,8 +220,21 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
             }
 
+            UpdateManualCallItemsEnabled();
             // Update the melt curves with the updated list.
             UpdateHRMManualCallOnMeltCurve();
+        }
+
+        /// <summary>
+        /// Enables the manual call items for the rows they act on: Check and the call of the
+        /// selection need an unknown well selected (the call also the current row), Uncheck all
+        /// and the call of the checked wells a checked row.
+        /// </summary>
+        private void UpdateManualCallItemsEnabled()
+        {
+            EnableCheckItem = SelectedResultDataRowItems != null && SelectedResultDataRowItems.Any(r => r.WellType == QpcrWellType.UNKNOWN.Abbreviation);
+            EnableHRMManualCall = EnableCheckItem && CurrentSelectedRowItem != null;
+            EnableClearCheckedItems = ResultDataRowItems != null && ResultDataRowItems.Any(r => r.IsChecked);
         }
 
         private void UpdateHRMManualCallOnMeltCurve ()
@@ -466,6 +484,16 @@ namespace Agilent.AriaMx.Module.Analysis
                 RaisePropertyChanged(() => ResultDataRowItems);
             }, ThreadOption.UIThread, true, n => n == Key);
 
+            // A call made from a chart's menu goes to the checked wells of the table.
+            m_updateHRMManualCallToken = m_eventAggregator.GetEvent<UpdateHRMManualCallEvent>().Subscribe(n =>
+            {
+                UpdateManualCallItemsEnabled();
+                if (n.Value.IsApplyToAllCheckedItems && EnableClearCheckedItems)
+                {
+                    SelectHRMManualCall(n.Value.AlleleGroup);
+                }
+            }, ThreadOption.UIThread, true, n => n.Key == Key);
+
             m_alleleDiscriminationChangedToken = m_eventAggregator.GetEvent<AlleleDiscriminationChangedEvent>().Subscribe(n =>
                 {
                     if (n.Value.Item2 == AlleleDiscriminationSettingsProperty.AlleleAGroupName ||
@@ -610,6 +638,12 @@ namespace Agilent.AriaMx.Module.Analysis
                 {
                     m_eventAggregator.GetEvent<UpdateHRMManualCallPropertyChangedEvent>().Unsubscribe(m_updateHRMManualCallPropertyToken);
                     m_updateHRMManualCallPropertyToken = null;
+                }
+
+                if (m_updateHRMManualCallToken != null)
+                {
+                    m_eventAggregator.GetEvent<UpdateHRMManualCallEvent>().Unsubscribe(m_updateHRMManualCallToken);
+                    m_updateHRMManualCallToken = null;
                 }
 
                 if (m_alleleDiscriminationChangedToken != null)
@@ -775,8 +809,8 @@ namespace Agilent.AriaMx.Module.Analysis
                 {
                     PlateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.ReplicateUsageChanged += AnalysisCriteria_ReplicateUsageChanged;
 
-                    // The table offers the manual call items for such a plate only.
-                    ShowHRMManualCall = PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.AlleleDiscrimination
+                    // The table offers the manual call items for an HRM plate only, as the charts' menu does.
+                    ShowHRMManualCall = PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.HRM
                         && PlateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.HRMManualCallData != null
                         && ApplicationConfigurations.EnableHRMFeature;
                     if (ShowHRMManualCall)

@@ -244,9 +244,7 @@ namespace Agilent.AriaMx.Module.Analysis.ViewModels
                 }
             });
 
-            this.SelectAlleleCommand = new RelayCommand(n =>
-            {
-            });
+            this.SelectAlleleCommand = new RelayCommand(n => this.SetAlleleCommand(n.ToString()));
         }
 
         private void ResetThresholdControlSettings(ResetMode mode)
@@ -301,8 +299,17 @@ namespace Agilent.AriaMx.Module.Analysis.ViewModels
             }
         }
 
+        /// <summary>
+        /// Calls the checked wells of the selected experiment's result table with the allele
+        /// group given.
+        /// </summary>
         private void SetAlleleCommand(string commandParameter)
         {
+            if (this.m_eventAggregator != null && this.m_experimentService != null)
+            {
+                this.m_eventAggregator.GetEvent<UpdateHRMManualCallEvent>().Publish(new KeyValuePair<string, HRMManualCallingData>(
+                    this.m_experimentService.SelectedExperimentKey, new HRMManualCallingData { IsApplyToAllCheckedItems = true, AlleleGroup = commandParameter }));
+            }
         }
     }
 }

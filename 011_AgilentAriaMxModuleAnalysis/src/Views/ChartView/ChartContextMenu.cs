@@ -33,6 +33,15 @@ namespace Agilent.AriaMx.Module.Analysis.Views.ChartView
             m_resetCurrentThresholdItem = AddItem("ResetCurrentExperimentThreshold", "ResetCurrentExperimentThresholdFluorescenceCommand");
             m_resetAllThresholdItem = AddItem("ResetAllExperimentsThreshold", "ResetAllExperimentsThresholdFluorescenceCommand");
             ThresholdSettings = null;
+
+            // The HRM manual call of the checked wells, shown for an HRM experiment.
+            MenuItem callCheckedWellsItem = new MenuItem { Header = LocalizationManager.CallCheckedWells };
+            callCheckedWellsItem.SetBinding(VisibilityProperty, new Binding("ShowHRMManualCall") { Converter = new BooleanToVisibilityConverter() });
+            AddCallItem(callCheckedWellsItem, "AlleleALabel", "Allele A");
+            AddCallItem(callCheckedWellsItem, "AlleleBLabel", "Allele B");
+            AddCallItem(callCheckedWellsItem, "HeteroLabel", "Hetero");
+            Items.Add(callCheckedWellsItem);
+            Opened += ChartContextMenu_Opened;
         }
 
         #endregion
@@ -105,6 +114,23 @@ namespace Agilent.AriaMx.Module.Analysis.Views.ChartView
             item.SetBinding(MenuItem.CommandProperty, new Binding(commandPath));
             Items.Add(item);
             return item;
+        }
+
+        private static void AddCallItem(MenuItem parent, string labelPath, string alleleGroup)
+        {
+            MenuItem item = new MenuItem { CommandParameter = alleleGroup };
+            item.SetBinding(HeaderedItemsControl.HeaderProperty, new Binding(labelPath));
+            item.SetBinding(MenuItem.CommandProperty, new Binding("SelectAlleleCommand"));
+            parent.Items.Add(item);
+        }
+
+        private void ChartContextMenu_Opened(object sender, RoutedEventArgs e)
+        {
+            ChartContextMenuViewModel viewModel = DataContext as ChartContextMenuViewModel;
+            if (viewModel != null)
+            {
+                viewModel.InitializeHRMManualCallLabels();
+            }
         }
 
         #endregion
