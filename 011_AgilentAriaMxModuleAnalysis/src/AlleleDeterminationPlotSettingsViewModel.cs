@@ -915,8 +915,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             // Only allele discrimination protocols are shown; other protocols return before any
             // handlers are attached.
-            if (PlateRunScreenSetModel == null || (PlateRunScreenSetModel.CurrentProtocolType != ProtocolType.AlleleDiscrimination &&
-                PlateRunScreenSetModel.CurrentProtocolType != ProtocolType.AlleleDiscriminationFluorescenceProbe)) return;
+            if (PlateRunScreenSetModel == null || !AlleleDeterminationPlotViewModel.IsAlleleDiscrimination(PlateRunScreenSetModel.CurrentProtocolType)) return;
 
             IDictionary<AnalysisResultType, IAnalysisResult> results = MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults;
             if (results.ContainsKey(AnalysisResultType.ScatterPlotAnalysisResult))

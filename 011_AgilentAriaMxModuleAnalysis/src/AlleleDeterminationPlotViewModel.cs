@@ -439,11 +439,32 @@ namespace Agilent.AriaMx.Module.Analysis
             Initialize();
         }
 
+        /// <summary>
+        /// Whether a plate of the protocol is an allele discrimination plate: the protocols the
+        /// program analyses as allele discrimination and gives the scatter plot result.
+        /// </summary>
+        public static bool IsAlleleDiscrimination(ProtocolType protocolType)
+        {
+            switch (protocolType)
+            {
+                case ProtocolType.AlleleDiscrimination:
+                case ProtocolType.AlleleDiscriminationRealTime:
+                case ProtocolType.AlleleDiscriminationPlateRead:
+                case ProtocolType.AlleleDiscriminationFluorescenceProbe:
+                case ProtocolType.Allele_Fluorescent_Probe:
+                case ProtocolType.AlleleDiscriminationAndQuantitation:
+                case ProtocolType.AlleleDiscriminationAndQuantitationFAM:
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
         private void Initialize()
         {
             if (m_multiPlateRunScreenSetModel != null &&
                 m_multiPlateRunScreenSetModel.PlateCount > 0
-                && (PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.AlleleDiscrimination || PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.Melt
+                && (IsAlleleDiscrimination(PlateRunScreenSetModel.CurrentProtocolType) || PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.Melt
                         || PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.MeltCurveAlleleDiscrimination))
             {
                 InitializeCurrentScreen();
@@ -473,7 +494,7 @@ namespace Agilent.AriaMx.Module.Analysis
                        m_multiPlateRunScreenSetModel.PlateCount > 0 &&
                        m_multiPlateRunScreenSetModel[PlateIndex] != null)
             {
-                if (m_multiPlateRunScreenSetModel[PlateIndex].CurrentProtocolType == ProtocolType.AlleleDiscrimination ||
+                if (IsAlleleDiscrimination(m_multiPlateRunScreenSetModel[PlateIndex].CurrentProtocolType) ||
                     m_multiPlateRunScreenSetModel[PlateIndex].CurrentProtocolType == ProtocolType.Melt ||
                     m_multiPlateRunScreenSetModel[PlateIndex].CurrentProtocolType == ProtocolType.MeltCurveAlleleDiscrimination)
                 {

@@ -349,6 +349,12 @@ namespace Agilent.AriaMx.Module.Analysis
                     }
                     break;
                 case Configuration.ProtocolType.AlleleDiscrimination:
+                case Configuration.ProtocolType.AlleleDiscriminationRealTime:
+                case Configuration.ProtocolType.AlleleDiscriminationPlateRead:
+                case Configuration.ProtocolType.AlleleDiscriminationFluorescenceProbe:
+                case Configuration.ProtocolType.Allele_Fluorescent_Probe:
+                case Configuration.ProtocolType.AlleleDiscriminationAndQuantitation:
+                case Configuration.ProtocolType.AlleleDiscriminationAndQuantitationFAM:
                     relativeQuantity = false;
                     multiDyeQuickStart = true;
                     break;
@@ -514,7 +520,7 @@ namespace Agilent.AriaMx.Module.Analysis
                
                 foreach (var item in listloviewItem)
                 {
-                    if (m_plateRunScreenSetModel != null && m_plateRunScreenSetModel.CurrentProtocolType == Agilent.AriaMx.Configuration.ProtocolType.AlleleDiscrimination)
+                    if (m_plateRunScreenSetModel != null && AlleleDeterminationPlotViewModel.IsAlleleDiscrimination(m_plateRunScreenSetModel.CurrentProtocolType))
                     {
                         if (item.SelectedPlots == Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AlleleDetermination)
                         {
@@ -581,7 +587,7 @@ namespace Agilent.AriaMx.Module.Analysis
         /// </summary>
         private void SetCurrentSelectedChild(List<PlotsSelectionData> selectionData)
         {
-            if (m_plateRunScreenSetModel != null && m_plateRunScreenSetModel.CurrentProtocolType == Agilent.AriaMx.Configuration.ProtocolType.AlleleDiscrimination)
+            if (m_plateRunScreenSetModel != null && AlleleDeterminationPlotViewModel.IsAlleleDiscrimination(m_plateRunScreenSetModel.CurrentProtocolType))
             {
                 if (selectionData.Exists(p => p.SelectedPlots == Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AlleleDetermination && p.IsEnabled))
                 {

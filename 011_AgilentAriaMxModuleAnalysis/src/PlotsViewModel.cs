@@ -1550,10 +1550,15 @@ namespace Agilent.AriaMx.Module.Analysis
                     }
                     break;
                 case ProtocolType.AlleleDiscrimination:
+                case ProtocolType.AlleleDiscriminationRealTime:
+                case ProtocolType.AlleleDiscriminationPlateRead:
+                case ProtocolType.AlleleDiscriminationAndQuantitation:
+                case ProtocolType.AlleleDiscriminationAndQuantitationFAM:
                     m_isEnableStandardCurve = false;
                     m_isEnableAlleleDeterminationPlot = true;
                     break;
                 case ProtocolType.AlleleDiscriminationFluorescenceProbe:
+                case ProtocolType.Allele_Fluorescent_Probe:
                     m_isEnableStandardCurve = false;
                     m_isEnableRawDerivativeCurve = false;
                     m_isEnableAlleleDeterminationPlot = true;
@@ -1848,7 +1853,7 @@ namespace Agilent.AriaMx.Module.Analysis
                             }
                             else
                             {
-                                if ((m_plateRunScreenSetModel != null) && (m_plateRunScreenSetModel.CurrentProtocolType == ProtocolType.AlleleDiscrimination))
+                                if ((m_plateRunScreenSetModel != null) && AlleleDeterminationPlotViewModel.IsAlleleDiscrimination(m_plateRunScreenSetModel.CurrentProtocolType))
                                 {
                                     if (item != Plots.AlleleDetermination)
                                     {

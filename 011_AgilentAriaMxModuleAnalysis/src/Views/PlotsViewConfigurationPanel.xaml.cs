@@ -227,6 +227,10 @@ namespace Agilent.AriaMx.Module.Analysis.Views
                     break;
 
                 case Agilent.AriaMx.Configuration.ProtocolType.AlleleDiscrimination:
+                case Agilent.AriaMx.Configuration.ProtocolType.AlleleDiscriminationRealTime:
+                case Agilent.AriaMx.Configuration.ProtocolType.AlleleDiscriminationPlateRead:
+                case Agilent.AriaMx.Configuration.ProtocolType.AlleleDiscriminationAndQuantitation:
+                case Agilent.AriaMx.Configuration.ProtocolType.AlleleDiscriminationAndQuantitationFAM:
                     bEndpointGenotyping = true;
                     break;
 
@@ -246,6 +250,7 @@ namespace Agilent.AriaMx.Module.Analysis.Views
                     break;
 
                 case Agilent.AriaMx.Configuration.ProtocolType.AlleleDiscriminationFluorescenceProbe:
+                case Agilent.AriaMx.Configuration.ProtocolType.Allele_Fluorescent_Probe:
                     bStandardCurve = false;
                     bRawCurve = false;
                     bEndpointGenotyping = true;
@@ -301,7 +306,7 @@ namespace Agilent.AriaMx.Module.Analysis.Views
                 // over the chain below and opens the Amplification settings rather than
                 // DendrogramOrScatter.
                 if ((ViewModel.MultiPlateRunScreenSetModel[0].CurrentProtocolType == Agilent.AriaMx.Configuration.ProtocolType.HRM ||
-                     ViewModel.MultiPlateRunScreenSetModel[0].CurrentProtocolType == Agilent.AriaMx.Configuration.ProtocolType.AlleleDiscrimination))
+                     AlleleDeterminationPlotViewModel.IsAlleleDiscrimination(ViewModel.MultiPlateRunScreenSetModel[0].CurrentProtocolType)))
                 {
                     if (bEndpointGenotypingResult)
                     {
