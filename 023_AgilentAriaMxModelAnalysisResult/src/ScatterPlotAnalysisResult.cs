@@ -129,7 +129,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                 this.PValues = new PlateDataSet<double>();
                 this.Increase = new PlateDataSet<bool>();
                 wellResult.AnalysisResultChanged += new EventHandler<AnalysisResultEventArgs>(this.WellResult_AnalysisResultChanged);
-                m_scatterPointType = AnalysisTerm.EndpointRFU;
+                m_scatterPointType = AnalysisTerm.RPre;
             }
             else if (m_protocolType == ProtocolType.RealTimePCR || m_protocolType == ProtocolType.RealTimeMelt)
             {
@@ -804,9 +804,9 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                 case AnalysisTerm.dRn:
                 case AnalysisTerm.RnLastFluoroscence:
                 case AnalysisTerm.dRnLastFluoroscence:
-                case AnalysisTerm.EndpointNormRFU:
-                case AnalysisTerm.BackgroundNormRFU:
-                case AnalysisTerm.BackgroundSubtractedNormalizedRFU:
+                case AnalysisTerm.RnPre:
+                case AnalysisTerm.RnPost:
+                case AnalysisTerm.RnPostMinusRnPre:
                     isRequired = true;
                     break;
                 default:
@@ -1388,14 +1388,14 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                 // P-values therefore change when the plotted term changes.
                 switch (m_scatterPointType)
                 {
-                    case AnalysisTerm.EndpointRFU:
+                    case AnalysisTerm.RPre:
                         if (rValues != null &&
                                         rValues.HasData &&
                                         rValues[plateIndex, wellIndex, pathIndex] != null &&
                                         rValues[plateIndex, wellIndex, pathIndex].Data != null &&
                                         rValues[plateIndex, wellIndex, pathIndex].Data.Length > 0)
                         {
-                            // Data[0] is the end-point reading and Data[1] the background reading.
+                            // Data[0] is the pre read and Data[1] the post read.
                             // Only the terms below read these. A well that lacks the needed
                             // element is skipped and adds no value.
                             dataValue.Add(
@@ -1404,7 +1404,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
                         break;
 
-                    case AnalysisTerm.BackgroundRFU:
+                    case AnalysisTerm.RPost:
                         if (rValues != null &&
                                         rValues.HasData &&
                                         rValues[plateIndex, wellIndex, pathIndex] != null &&
@@ -1417,7 +1417,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
                         break;
 
-                    case AnalysisTerm.EndpointNormRFU:
+                    case AnalysisTerm.RnPre:
                         if (rnValues != null &&
                                         rnValues.HasData &&
                                         rnValues[plateIndex, wellIndex, pathIndex] != null &&
@@ -1430,7 +1430,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
                         break;
 
-                    case AnalysisTerm.BackgroundNormRFU:
+                    case AnalysisTerm.RnPost:
                         if (rnValues != null &&
                                         rnValues.HasData &&
                                         rnValues[plateIndex, wellIndex, pathIndex] != null &&
@@ -1443,7 +1443,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
                         break;
 
-                    case AnalysisTerm.BackgroundSubtractedRFU:
+                    case AnalysisTerm.RPostMinusRPre:
                         // The subtracted and normalized terms always add a value, using 0.0 when
                         // data is missing. That means every listed well counts toward the length
                         // checks.
@@ -1463,7 +1463,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
                         break;
 
-                    case AnalysisTerm.BackgroundSubtractedNormalizedRFU:
+                    case AnalysisTerm.RnPostMinusRnPre:
                         sum = 0.0;
                         if (rnValues != null &&
                                         rnValues.HasData &&
@@ -1480,7 +1480,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
                         break;
 
-                    case AnalysisTerm.BackgroundNormalizedRFU:
+                    case AnalysisTerm.RPostByRPre:
                         sum = 0.0;
                         if (rValues != null &&
                                         rValues.HasData &&
@@ -1622,7 +1622,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                 case ProtocolType.EndPoint:                    
                     switch (term)
                     {
-                        case AnalysisTerm.EndpointRFU:
+                        case AnalysisTerm.RPre:
                             if (m_wellResult.RValues != null &&
                                 m_wellResult.RValues.HasData &&
                                 m_wellResult.RValues[plateIndex, wellNo, pathNo] != null &&
@@ -1634,7 +1634,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
                             break;
 
-                        case AnalysisTerm.BackgroundRFU:
+                        case AnalysisTerm.RPost:
                             if (m_wellResult.RValues != null &&
                                 m_wellResult.RValues.HasData &&
                                 m_wellResult.RValues[plateIndex, wellNo, pathNo] != null &&
@@ -1646,7 +1646,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
                             break;
 
-                        case AnalysisTerm.EndpointNormRFU:
+                        case AnalysisTerm.RnPre:
                             if (m_wellResult.RnValues != null &&
                                 m_wellResult.RnValues.HasData &&
                                 m_wellResult.RnValues[plateIndex, wellNo, pathNo] != null &&
@@ -1658,7 +1658,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
                             break;
 
-                        case AnalysisTerm.BackgroundNormRFU:
+                        case AnalysisTerm.RnPost:
                             if (m_wellResult.RnValues != null &&
                                 m_wellResult.RnValues.HasData &&
                                 m_wellResult.RnValues[plateIndex, wellNo, pathNo] != null &&
@@ -1670,7 +1670,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
                             break;
 
-                        case AnalysisTerm.BackgroundSubtractedRFU:
+                        case AnalysisTerm.RPostMinusRPre:
                             if (m_wellResult.RValues != null &&
                                 m_wellResult.RValues.HasData &&
                                 m_wellResult.RValues[plateIndex, wellNo, pathNo] != null &&
@@ -1684,7 +1684,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
                             break;
 
-                        case AnalysisTerm.BackgroundSubtractedNormalizedRFU:
+                        case AnalysisTerm.RnPostMinusRnPre:
                             if (m_wellResult.RnValues != null &&
                                 m_wellResult.RnValues.HasData &&
                                 m_wellResult.RnValues[plateIndex, wellNo, pathNo] != null &&
@@ -1698,7 +1698,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
                             break;
 
-                        case AnalysisTerm.BackgroundNormalizedRFU:
+                        case AnalysisTerm.RPostByRPre:
                             if (m_wellResult.RValues != null &&
                                 m_wellResult.RValues.HasData &&
                                 m_wellResult.RValues[plateIndex, wellNo, pathNo] != null &&
