@@ -30,18 +30,16 @@ namespace Program.Tests
         }
 
         /// <summary>
-        /// The simulator joins the instrument socket only with /internal on the process command line, so the
-        /// discovery runs in a process of its own (tests/InstrumentJobs) started so, whose version has the program's
-        /// form; it prints "name compatible" for each instrument found.
+        /// The simulator joins the instrument socket only with /internal on the process command line, so its jobs run in
+        /// a process of their own (tests/InstrumentJobs) started so, whose version has the program's form; gives the lines
+        /// it prints.
         /// </summary>
-        [Fact]
-        public void DiscoveryFindsTheStandInAndTheSimulatorAsCompatible()
+        private static string[] RunJobs(string arguments)
         {
             string folder = AppDomain.CurrentDomain.BaseDirectory;
             string exe = Path.Combine(folder, "InstrumentJobs.exe");
-            string arguments = string.Format("/internal discover {0} {1}", FreePort(SocketType.Dgram, ProtocolType.Udp), FreePort(SocketType.Stream, ProtocolType.Tcp));
             bool mono = Type.GetType("Mono.Runtime") != null;
-            var start = new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\" " + arguments : arguments)
+            var start = new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\" /internal " + arguments : "/internal " + arguments)
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
@@ -51,11 +49,32 @@ namespace Program.Tests
             using (Process process = Process.Start(start))
             {
                 string output = process.StandardOutput.ReadToEnd();
-                Assert.True(process.WaitForExit(30000));
-
-                Assert.Equal(new[] { "Simulator True", InstrumentStandIn.Name + " True" },
-                    output.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).OrderBy(n => n));
+                Assert.True(process.WaitForExit(60000));
+                return output.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
             }
+        }
+
+        /// <summary>
+        /// The discovery prints "name compatible" for each instrument found.
+        /// </summary>
+        [Fact]
+        public void DiscoveryFindsTheStandInAndTheSimulatorAsCompatible()
+        {
+            string[] found = RunJobs(string.Format("discover {0} {1}", FreePort(SocketType.Dgram, ProtocolType.Udp), FreePort(SocketType.Stream, ProtocolType.Tcp)));
+
+            Assert.Equal(new[] { "Simulator True", InstrumentStandIn.Name + " True" }, found.OrderBy(n => n));
+        }
+
+        /// <summary>
+        /// A run of three collecting cycles started through the instrument socket on the simulator: the run data of the
+        /// experiment keeps the reading of every cycle, the first included (the simulator's data file reads 1000 there).
+        /// </summary>
+        [Fact]
+        public void ASimulatorRunKeepsEveryCycle()
+        {
+            string[] output = RunJobs("run " + FreePort(SocketType.Stream, ProtocolType.Tcp));
+
+            Assert.Equal(new[] { "Yes", "0:1000", "1:1000", "2:1000" }, output);
         }
 
         /// <summary>
