@@ -574,6 +574,9 @@ namespace Agilent.AriaMx.Communication
                             sw.Dispose();
                         }
 
+                        // As over FTP, the instrument's file is deleted only by a copy and delete.
+                        if (!isDeleteFile)
+                            return retVal;
                         ICommunicatorService serv = GetCommunicatorService(instrumentIPAddress);
                         if (serv == null)
                             return InstrumentState.No;

@@ -1,11 +1,15 @@
 // A stand-in for the instrument (the device), written for this project: it listens on 127.0.0.1 and answers
-// identification, firmware, dye configuration, user and CFR login and equipment status, and sends a discovery
-// reply, through the program's own message encoder/decoder. Only what the program's instrument jobs ask.
+// identification, firmware, dye configuration, user and CFR login and equipment status, serves the TCP transfer of its
+// user list and of the files of a folder that stands for its disk, and sends a discovery reply, through the program's
+// own message encoder/decoder. Only what the program's instrument jobs ask.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using Agilent.AriaMx.Communication.CommunicatorService;
 
@@ -30,6 +34,12 @@ namespace Agilent.AriaMx.InstrumentStandIn
         /// </summary>
         private static readonly byte[] s_versions = { 1, 10, 0x09, 0x61, 0x05, 0xDD, 1, 0, 0x09, 0x61, 0x00, 0x65 };
         private static readonly byte[] s_applicationVersion = CommunicationUtility.ConvertStringToByteArray("AriaMx", 6);
+
+        /// <summary>
+        /// The program's TCP transfer request types (TCPRequestType) served here, and the size of a transfer block.
+        /// </summary>
+        private const int UserFolder = 2, UserList = 3, Delete = 7;
+        private const int BlockSize = 4096;
 
         private readonly IEncoderDecoder m_encoderDecoder = new AriaMxMessageEncoderDecoder();
         private readonly TcpListener m_listener;
@@ -59,6 +69,12 @@ namespace Agilent.AriaMx.InstrumentStandIn
         /// other name is refused as an invalid user name.
         /// </summary>
         public Dictionary<string, byte> Users = new Dictionary<string, byte>();
+
+        /// <summary>
+        /// The folder that stands for the instrument's file system: it holds "Hard Disk" and what the instrument keeps
+        /// there (user folders under "Hard Disk/Program File", templates under "Hard Disk/Template").
+        /// </summary>
+        public string Root { get; set; }
 
         /// <summary>
         /// When set, frames are read but neither acknowledged nor answered.
@@ -146,6 +162,7 @@ namespace Agilent.AriaMx.InstrumentStandIn
             Socket client = (Socket)state;
             byte[] buffer = new byte[5120];
             int length = 0;
+            byte[] transfer = null;
             try
             {
                 int count;
@@ -157,7 +174,7 @@ namespace Agilent.AriaMx.InstrumentStandIn
                     foreach (AriaMxData request in m_encoderDecoder.DecodeRawMessage(buffer, length, out decoded))
                     {
                         int size = request.MessageSize > 0 ? request.MessageSize : 1;
-                        Answer(client, request, CommunicationUtility.GetPortionOfBytesArray(buffer, offset, size));
+                        Answer(client, request, CommunicationUtility.GetPortionOfBytesArray(buffer, offset, size), ref transfer);
                         offset += size;
                     }
                     length -= decoded;
@@ -171,7 +188,7 @@ namespace Agilent.AriaMx.InstrumentStandIn
             client.Close();
         }
 
-        private void Answer(Socket client, AriaMxData request, byte[] frame)
+        private void Answer(Socket client, AriaMxData request, byte[] frame, ref byte[] transfer)
         {
             lock (m_received)
             {
@@ -212,11 +229,107 @@ namespace Agilent.AriaMx.InstrumentStandIn
                     // login status 0 (accepted), then the user, level and database it was sent
                     Send(client, CommunicatorConfiguration.MSGID_CFR_USER_LOGIN_RESPONSE, new byte[] { 0 }.Concat(request.MessageString).ToArray());
                     break;
+                case CommunicatorConfiguration.MSGID_TCP_REQUEST:
+                    Send(client, CommunicatorConfiguration.MSGID_TCP_RESPONSE, Transfer(request.MessageString, ref transfer));
+                    break;
                 case CommunicatorConfiguration.REQUEST_EQUIPMENT_STATUS:
                     // access door closed, instrument available, two CFR files pending
                     Send(client, CommunicatorConfiguration.MSGID_MOP_EQUIPMENT_STATUS, new byte[] { 0x04, 0x01, 0, 0, 0, 0, 0, 0, 0, 2, 0, 0 });
                     break;
             }
+        }
+
+        /// <summary>
+        /// Serves a TCP transfer request (its type in the low four bits of the first byte, then packed parameters) and
+        /// gives the answer: the type, with bit 8 set on success, then packed parameters (on failure, the reason). A
+        /// delete removes the file named. A download starts with code 0 and a path, which readies the user list
+        /// ("name@level" lines), a folder's listing or (other types) a file, and is answered with this address, the
+        /// path, the size and the block size; code 1 with a number gives that block (its data fourth), code 2 ends it.
+        /// </summary>
+        private byte[] Transfer(byte[] message, ref byte[] transfer)
+        {
+            int type = message[0] & 0x0F;
+            List<byte[]> parameters = Unpack(message);
+            var answer = new List<byte[]> { Encoding.ASCII.GetBytes(new IPAddress(s_loopback).ToString()) };
+            try
+            {
+                if (type == Delete)
+                {
+                    File.Delete(Local(parameters[0]));
+                }
+                else if (parameters[0][0] == 0)
+                {
+                    transfer = type == UserList ? Encoding.ASCII.GetBytes(string.Concat(Users.Select(u => u.Key + "@" + u.Value + Environment.NewLine)))
+                        : type == UserFolder ? Listing(Local(parameters[1])) : File.ReadAllBytes(Local(parameters[1]));
+                    answer.AddRange(new[] { parameters[1], BitConverter.GetBytes(transfer.Length), BitConverter.GetBytes(BlockSize) });
+                }
+                else if (parameters[0][0] == 1)
+                {
+                    int block = BitConverter.ToInt32(parameters[1], 0);
+                    answer.AddRange(new[] { new byte[0], parameters[1], transfer.Skip(block * BlockSize).Take(BlockSize).ToArray() });
+                }
+                else
+                {
+                    transfer = null;
+                }
+            }
+            catch (Exception e)
+            {
+                return new[] { (byte)type }.Concat(Pack(new List<byte[]> { Encoding.ASCII.GetBytes(e.Message) })).ToArray();
+            }
+            return new[] { (byte)(type | 0x80) }.Concat(Pack(answer)).ToArray();
+        }
+
+        /// <summary>
+        /// The file or folder of the disk that an instrument path names ("/Hard Disk/Template/A.amxt", split at '/' or '\').
+        /// </summary>
+        private string Local(byte[] path)
+        {
+            return Path.Combine(new[] { Root }.Concat(Encoding.ASCII.GetString(path).Split(new[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries)).ToArray());
+        }
+
+        /// <summary>
+        /// A folder's listing, a line for each entry: its date ("MM-dd-yy  HH:mm"), then "<DIR>" and the name for a folder,
+        /// or the size and the name from column 37 for a file. A folder that is not there lists nothing.
+        /// </summary>
+        private static byte[] Listing(string folder)
+        {
+            var lines = new StringBuilder();
+            if (Directory.Exists(folder))
+            {
+                foreach (string entry in Directory.GetDirectories(folder))
+                {
+                    lines.AppendFormat(CultureInfo.InvariantCulture, "{0:MM-dd-yy  HH:mm}       <DIR>          {1}{2}", Directory.GetLastWriteTime(entry), Path.GetFileName(entry), Environment.NewLine);
+                }
+                foreach (FileInfo file in new DirectoryInfo(folder).GetFiles())
+                {
+                    lines.AppendFormat(CultureInfo.InvariantCulture, "{0:MM-dd-yy  HH:mm}{1,21} {2}{3}", file.LastWriteTime, file.Length, file.Name, Environment.NewLine);
+                }
+            }
+            return Encoding.ASCII.GetBytes(lines.ToString());
+        }
+
+        /// <summary>
+        /// Packs parameters as the program does: their count, then each one's length and bytes (Int32 little-endian).
+        /// </summary>
+        private static byte[] Pack(List<byte[]> parameters)
+        {
+            return BitConverter.GetBytes(parameters.Count).Concat(parameters.SelectMany(p => BitConverter.GetBytes(p.Length).Concat(p))).ToArray();
+        }
+
+        /// <summary>
+        /// The parameters packed after the first byte of a message.
+        /// </summary>
+        private static List<byte[]> Unpack(byte[] message)
+        {
+            var parameters = new List<byte[]>();
+            for (int count = BitConverter.ToInt32(message, 1), offset = 5; count > 0; count--)
+            {
+                int size = BitConverter.ToInt32(message, offset);
+                parameters.Add(CommunicationUtility.GetPortionOfBytesArray(message, offset + 4, size));
+                offset += 4 + size;
+            }
+            return parameters;
         }
 
         private void Send(Socket client, byte id, byte[] message)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -115,6 +116,72 @@ namespace Program.Tests
                     socket.ConnectStatusChanged -= onConnect;
                     socket.FirmwareResponse -= onFirmware;
                     socket.DisconnectFromSocket(Loopback, port, false, true);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The login dialog and the file explorer against the stand-in (firmware of the TCP transfer): the user list is
+        /// read, the explorer's refresh lists, by that list, each user's experiments, the templates and the calibration plates from the stand-in's disk; a copy
+        /// brings a file over in blocks and leaves it on the instrument, a copy and delete removes it there.
+        /// </summary>
+        [Fact]
+        public void TheFileExplorerListsAndCopiesTheInstrumentsFiles()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            string disk = Path.Combine(path, "Hard Disk");
+            Directory.CreateDirectory(Path.Combine(disk, "Program File", "analyst"));
+            Directory.CreateDirectory(Path.Combine(disk, "Template"));
+            byte[] run = Enumerable.Range(0, 10000).Select(n => (byte)n).ToArray();
+            File.WriteAllBytes(Path.Combine(disk, "Program File", "analyst", "Run 1.amxd"), run);
+            File.WriteAllText(Path.Combine(disk, "Program File", "analyst", "notes.txt"), "not listed");
+            File.WriteAllText(Path.Combine(disk, "Template", "Plate.amxt"), "template");
+            File.WriteAllText(path + ".config", "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><appSettings>" +
+                "<add key=\"TimeOut\" value=\"300\" /><add key=\"ApplicationVersion\" value=\"AriaMx\" /></appSettings></configuration>");
+            AriaMxConfigurationManager.Current = new AriaMxConfigurationManager(path + ".config");
+            InstrumentSocket socket = InstrumentSocket.GetInstrumentSocket();
+            ushort port = FreePort(SocketType.Stream, ProtocolType.Tcp);
+            using (var standIn = new InstrumentStandIn(port) { Root = path })
+            {
+                standIn.Users.Add("analyst", 2);
+                standIn.Users.Add("boss", 1);
+                var connected = new ManualResetEventSlim();
+                EventHandler<ConnectStatusEventArgs> onConnect = (sender, e) => connected.Set();
+                socket.ConnectStatusChanged += onConnect;
+                try
+                {
+                    socket.ConnectToSocket(Loopback, port, false);
+                    Assert.True(connected.Wait(10000));
+                    // The login dialog offers the instrument's users, then logs in.
+                    List<UserInfo> users;
+                    Assert.Equal(InstrumentState.Yes, socket.RequestInstrumentUserList(Loopback, out users));
+                    Assert.Equal(new[] { "analyst User", "boss Administrator" }, users.Select(u => u.UserName + " " + u.UserLevel));
+                    Assert.Equal(InstrumentState.Yes, socket.RequestUserLogin(Loopback, "analyst", "secret"));
+
+                    List<FileData> files;
+                    Assert.Equal(InstrumentState.Yes, socket.GetInstrumentExperimentAndTemplateFiles(Loopback, out files));
+                    // A general user sees their own folder and the guest's, not the administrator's.
+                    Assert.Equal(new[] { "analyst", "Guest", "Template", "Calibration Plate" }, files.Single().SubFiles.Select(f => f.Name));
+                    FileData runFile = files[0].SubFiles[0].SubFiles.Single();
+                    FileData template = files[0].SubFiles[2].SubFiles.Single();
+                    Assert.Equal(new[] { "Run 1.amxd", "Plate.amxt" }, new[] { runFile.Name, template.Name });
+                    Assert.Empty(files[0].SubFiles[1].SubFiles);
+
+                    string name = template.Name;
+                    Assert.Equal(InstrumentState.Yes, socket.CopyDeleteFile(Loopback, template.FullName, path, template.Name, ref name, false));
+                    Assert.Equal("template", File.ReadAllText(Path.Combine(path, "Plate.amxt")));
+                    Assert.True(File.Exists(Path.Combine(disk, "Template", "Plate.amxt")));
+                    name = runFile.Name;
+                    Assert.Equal(InstrumentState.Yes, socket.CopyDeleteFile(Loopback, runFile.FullName, path, runFile.Name, ref name, true));
+                    Assert.Equal(run, File.ReadAllBytes(Path.Combine(path, "Run 1.amxd")));
+                    Assert.False(File.Exists(Path.Combine(disk, "Program File", "analyst", "Run 1.amxd")));
+                }
+                finally
+                {
+                    socket.ConnectStatusChanged -= onConnect;
+                    socket.DisconnectFromSocket(Loopback, port, false, true);
+                    Directory.Delete(path, true);
+                    File.Delete(path + ".config");
                 }
             }
         }
