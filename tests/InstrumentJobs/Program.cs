@@ -106,11 +106,12 @@ namespace InstrumentJobs
             data.PlateausThatCollectData.Add(1, new List<int> { 1 });
 
             var ended = new ManualResetEvent(false);
-            var connected = new ManualResetEvent(false);
+            var status = new ManualResetEvent(false);
             socket.RunCompleteStatusChanged += (sender, e) => ended.Set();
-            socket.ConnectStatusChanged += (sender, e) => connected.Set();
+            socket.EquipmentStatusChanged += (sender, e) => status.Set();
             socket.ConnectToSocket(socket.PC_IPAddress, port, true);
-            connected.WaitOne(10000);
+            // The start reads the door and block positions of the status the instrument reports once connected.
+            status.WaitOne(10000);
             socket.Initialize(profile, false);
             Console.WriteLine(socket.StartRun("Run", PlateBlockType.Block_96Wells));
             ended.WaitOne(30000);
