@@ -81,9 +81,9 @@ namespace InstrumentJobs
         }
 
         /// <summary>
-        /// Runs a hold, then three cycles of two plateaus that collect at the second, on the simulator as the run screen
-        /// does: the run data's collection plan and key first, then Initialize and StartRun. Prints the start's answer,
-        /// then "cycle:value" for each cycle the run data kept (segment 1, plateau 1, well 1, first dye).
+        /// Runs a hold that collects at once, then three cycles of two plateaus that collect at the second, on the
+        /// simulator as the run screen does: the run data's collection plan and key first, then Initialize and StartRun.
+        /// Prints the start's answer, then "segment.cycle:value" for each reading the run data kept (well 1, first dye).
         /// </summary>
         private static void Run(InstrumentSocket socket, ushort port)
         {
@@ -91,7 +91,7 @@ namespace InstrumentJobs
             ServiceLocator.SetLocatorProvider(() => services);
             var profile = new ThermalProfileProtocolModel();
             var hold = new ThermalProfileProtocolSegment("Hold", 1) { SegmentType = SegmentType.HotStart };
-            hold.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(1, 25.0, CollectionType.None));
+            hold.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(1, 25.0, CollectionType.End));
             var cycles = new ThermalProfileProtocolSegment("Amplification", 3) { SegmentType = SegmentType.Amplification };
             cycles.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(1, 26.0, CollectionType.None));
             cycles.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(1, 25.0, CollectionType.End));
@@ -100,9 +100,10 @@ namespace InstrumentJobs
 
             var data = new PlateRunInstrumentData { ExperimentKey = "Run" };
             data.ResetForMonitorRun(0);
-            data.NumberOfCyclesRequested.Add(0, -1);
+            data.NumberOfCyclesRequested.Add(0, 1);
             data.NumberOfCyclesRequested.Add(1, 3);
-            data.SegmentsThatCollectData.Add(1);
+            data.SegmentsThatCollectData.AddRange(new[] { 0, 1 });
+            data.PlateausThatCollectData.Add(0, new List<int> { 0 });
             data.PlateausThatCollectData.Add(1, new List<int> { 1 });
 
             var ended = new ManualResetEvent(false);
@@ -117,9 +118,12 @@ namespace InstrumentJobs
             ended.WaitOne(30000);
             // Each packet is handed on by a worker of its own.
             Thread.Sleep(500);
-            foreach (var reading in data.SegmentDataList[1].SegmentElementData[1].WellData[0].PathData[0].PlateauStepData[0].FluorescentStepData)
+            foreach (var segment in data.SegmentDataList)
             {
-                Console.WriteLine(reading.Key + ":" + reading.Value.FluorescentValue);
+                foreach (var reading in segment.Value.SegmentElementData[segment.Key].WellData[0].PathData[0].PlateauStepData[0].FluorescentStepData)
+                {
+                    Console.WriteLine(segment.Key + "." + reading.Key + ":" + reading.Value.FluorescentValue);
+                }
             }
         }
 

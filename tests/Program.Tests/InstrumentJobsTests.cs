@@ -67,15 +67,16 @@ namespace Program.Tests
         }
 
         /// <summary>
-        /// A run of three collecting cycles started through the instrument socket on the simulator: the run data of the
-        /// experiment keeps the reading of every cycle, the first included (the simulator's data file reads 1000 there).
+        /// A run started through the instrument socket on the simulator: the run data of the experiment keeps every
+        /// reading, the hold's, taken as the run starts, and each of the three cycles' (the simulator's data file reads
+        /// 1000 there, and has no data for the hold).
         /// </summary>
         [Fact]
         public void ASimulatorRunKeepsEveryCycle()
         {
             string[] output = RunJobs("run " + FreePort(SocketType.Stream, ProtocolType.Tcp));
 
-            Assert.Equal(new[] { "Yes", "0:1000", "1:1000", "2:1000" }, output);
+            Assert.Equal(new[] { "Yes", "0.0:0", "1.0:1000", "1.1:1000", "1.2:1000" }, output);
         }
 
         /// <summary>
