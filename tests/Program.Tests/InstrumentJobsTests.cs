@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -30,18 +31,16 @@ namespace Program.Tests
         }
 
         /// <summary>
-        /// The simulator joins the instrument socket only with /internal on the process command line, so the
-        /// discovery runs in a process of its own (tests/InstrumentJobs) started so, whose version has the program's
-        /// form; it prints "name compatible" for each instrument found.
+        /// The simulator joins the instrument socket only with /internal on the process command line, so its jobs run in
+        /// a process of their own (tests/InstrumentJobs) started so, whose version has the program's form; gives the lines
+        /// it prints.
         /// </summary>
-        [Fact]
-        public void DiscoveryFindsTheStandInAndTheSimulatorAsCompatible()
+        private static string[] RunJobs(string arguments)
         {
             string folder = AppDomain.CurrentDomain.BaseDirectory;
             string exe = Path.Combine(folder, "InstrumentJobs.exe");
-            string arguments = string.Format("/internal discover {0} {1}", FreePort(SocketType.Dgram, ProtocolType.Udp), FreePort(SocketType.Stream, ProtocolType.Tcp));
             bool mono = Type.GetType("Mono.Runtime") != null;
-            var start = new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\" " + arguments : arguments)
+            var start = new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\" /internal " + arguments : "/internal " + arguments)
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
@@ -51,11 +50,33 @@ namespace Program.Tests
             using (Process process = Process.Start(start))
             {
                 string output = process.StandardOutput.ReadToEnd();
-                Assert.True(process.WaitForExit(30000));
-
-                Assert.Equal(new[] { "Simulator True", InstrumentStandIn.Name + " True" },
-                    output.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).OrderBy(n => n));
+                Assert.True(process.WaitForExit(60000));
+                return output.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
             }
+        }
+
+        /// <summary>
+        /// The discovery prints "name compatible" for each instrument found.
+        /// </summary>
+        [Fact]
+        public void DiscoveryFindsTheStandInAndTheSimulatorAsCompatible()
+        {
+            string[] found = RunJobs(string.Format("discover {0} {1}", FreePort(SocketType.Dgram, ProtocolType.Udp), FreePort(SocketType.Stream, ProtocolType.Tcp)));
+
+            Assert.Equal(new[] { "Simulator True", InstrumentStandIn.Name + " True" }, found.OrderBy(n => n));
+        }
+
+        /// <summary>
+        /// A run started through the instrument socket on the simulator: the run data of the experiment keeps every
+        /// reading, the hold's, taken as the run starts, and each of the three cycles' (the simulator's data file reads
+        /// 1000 there, and has no data for the hold).
+        /// </summary>
+        [Fact]
+        public void ASimulatorRunKeepsEveryCycle()
+        {
+            string[] output = RunJobs("run " + FreePort(SocketType.Stream, ProtocolType.Tcp));
+
+            Assert.Equal(new[] { "Yes", "0.0:0", "1.0:1000", "1.1:1000", "1.2:1000" }, output);
         }
 
         /// <summary>
@@ -96,6 +117,72 @@ namespace Program.Tests
                     socket.ConnectStatusChanged -= onConnect;
                     socket.FirmwareResponse -= onFirmware;
                     socket.DisconnectFromSocket(Loopback, port, false, true);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The login dialog and the file explorer against the stand-in (firmware of the TCP transfer): the user list is
+        /// read, the explorer's refresh lists, by that list, each user's experiments, the templates and the calibration plates from the stand-in's disk; a copy
+        /// brings a file over in blocks and leaves it on the instrument, a copy and delete removes it there.
+        /// </summary>
+        [Fact]
+        public void TheFileExplorerListsAndCopiesTheInstrumentsFiles()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            string disk = Path.Combine(path, "Hard Disk");
+            Directory.CreateDirectory(Path.Combine(disk, "Program File", "analyst"));
+            Directory.CreateDirectory(Path.Combine(disk, "Template"));
+            byte[] run = Enumerable.Range(0, 10000).Select(n => (byte)n).ToArray();
+            File.WriteAllBytes(Path.Combine(disk, "Program File", "analyst", "Run 1.amxd"), run);
+            File.WriteAllText(Path.Combine(disk, "Program File", "analyst", "notes.txt"), "not listed");
+            File.WriteAllText(Path.Combine(disk, "Template", "Plate.amxt"), "template");
+            File.WriteAllText(path + ".config", "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><appSettings>" +
+                "<add key=\"TimeOut\" value=\"300\" /><add key=\"ApplicationVersion\" value=\"AriaMx\" /></appSettings></configuration>");
+            AriaMxConfigurationManager.Current = new AriaMxConfigurationManager(path + ".config");
+            InstrumentSocket socket = InstrumentSocket.GetInstrumentSocket();
+            ushort port = FreePort(SocketType.Stream, ProtocolType.Tcp);
+            using (var standIn = new InstrumentStandIn(port) { Root = path })
+            {
+                standIn.Users.Add("analyst", 2);
+                standIn.Users.Add("boss", 1);
+                var connected = new ManualResetEventSlim();
+                EventHandler<ConnectStatusEventArgs> onConnect = (sender, e) => connected.Set();
+                socket.ConnectStatusChanged += onConnect;
+                try
+                {
+                    socket.ConnectToSocket(Loopback, port, false);
+                    Assert.True(connected.Wait(10000));
+                    // The login dialog offers the instrument's users, then logs in.
+                    List<UserInfo> users;
+                    Assert.Equal(InstrumentState.Yes, socket.RequestInstrumentUserList(Loopback, out users));
+                    Assert.Equal(new[] { "analyst User", "boss Administrator" }, users.Select(u => u.UserName + " " + u.UserLevel));
+                    Assert.Equal(InstrumentState.Yes, socket.RequestUserLogin(Loopback, "analyst", "secret"));
+
+                    List<FileData> files;
+                    Assert.Equal(InstrumentState.Yes, socket.GetInstrumentExperimentAndTemplateFiles(Loopback, out files));
+                    // A general user sees their own folder and the guest's, not the administrator's.
+                    Assert.Equal(new[] { "analyst", "Guest", "Template", "Calibration Plate" }, files.Single().SubFiles.Select(f => f.Name));
+                    FileData runFile = files[0].SubFiles[0].SubFiles.Single();
+                    FileData template = files[0].SubFiles[2].SubFiles.Single();
+                    Assert.Equal(new[] { "Run 1.amxd", "Plate.amxt" }, new[] { runFile.Name, template.Name });
+                    Assert.Empty(files[0].SubFiles[1].SubFiles);
+
+                    string name = template.Name;
+                    Assert.Equal(InstrumentState.Yes, socket.CopyDeleteFile(Loopback, template.FullName, path, template.Name, ref name, false));
+                    Assert.Equal("template", File.ReadAllText(Path.Combine(path, "Plate.amxt")));
+                    Assert.True(File.Exists(Path.Combine(disk, "Template", "Plate.amxt")));
+                    name = runFile.Name;
+                    Assert.Equal(InstrumentState.Yes, socket.CopyDeleteFile(Loopback, runFile.FullName, path, runFile.Name, ref name, true));
+                    Assert.Equal(run, File.ReadAllBytes(Path.Combine(path, "Run 1.amxd")));
+                    Assert.False(File.Exists(Path.Combine(disk, "Program File", "analyst", "Run 1.amxd")));
+                }
+                finally
+                {
+                    socket.ConnectStatusChanged -= onConnect;
+                    socket.DisconnectFromSocket(Loopback, port, false, true);
+                    Directory.Delete(path, true);
+                    File.Delete(path + ".config");
                 }
             }
         }
