@@ -57,7 +57,10 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
             m_eventAggregator.GetEvent<CloseHomePageEvent>().Subscribe(n => IsHomePageVisible = false, ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<NotificationEvent>().Subscribe(n => { NewNotification = n; IsNewNotification = true; }, ThreadOption.UIThread, true);
-            m_eventAggregator.GetEvent<AddRemoveExperimentEvent>().Subscribe(OnAddRemoveExperiment, ThreadOption.UIThread, true);
+            // File > Import from LIMS is taken by the selected tab while it shows its getting-started page (its page
+            // receives the request), else a tab is added for it.
+            m_eventAggregator.GetEvent<AddRemoveExperimentEvent>().Subscribe(OnAddRemoveExperiment, ThreadOption.UIThread, true,
+                n => n != ExperimentAction.ImportFromLimsDataFile || SelectedExperiment == null || !SelectedExperiment.HideBody);
             m_eventAggregator.GetEvent<CreateNewExperimentEvent>().Subscribe(n => CreateNewExperiment(GetExperiment(n.Key), n.Value), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<OpenRecentExperimentEvent>().Subscribe(n => OpenExperiment(GetExperiment(n.Key) ?? AddExperiment(), n.Value), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<SaveExperimentEvent>().Subscribe(n => SaveExperiment(GetExperiment(n.Key), n.Value, false), ThreadOption.PublisherThread, true);
@@ -69,7 +72,8 @@ namespace Agilent.AriaMx.Module.MainExperiment
             m_eventAggregator.GetEvent<OpenQualificationDialogEvent>().Subscribe(n => OpenQualificationAction(), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<OpenAnalysisTermSetEvent>().Subscribe(n => OpenAnalysisTermSettingAction(), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<ConvertExperimentTypeEvent>().Subscribe(n => GetExperiment(n.Key).ConvertExperimentType(n.Value.NewProtocolType, n.Value.IsTriggerFromMainMenu), ThreadOption.UIThread, true);
-            m_eventAggregator.GetEvent<ImportExperimentFromLimsFileEvent>().Subscribe(n => ImportFromLimsFile(GetExperiment(n.Key), n.Value), ThreadOption.UIThread, true);
+            // On the publisher thread: an import that fails is reported by the wizard that published it.
+            m_eventAggregator.GetEvent<ImportExperimentFromLimsFileEvent>().Subscribe(n => ImportFromLimsFile(GetExperiment(n.Key), n.Value), ThreadOption.PublisherThread, true);
             m_eventAggregator.GetEvent<UserLoginEvent>().Subscribe(n => LoadFileAfterLogin(), ThreadOption.UIThread, true);
             // In compliance mode the instruments are asked after each login for the post-run files they hold.
             m_eventAggregator.GetEvent<UserLoginEvent>().Subscribe(n => ServiceLocator.Current.GetInstance<IInstrumentBroadcastService>().DiscoverPendingFiles(), ThreadOption.UIThread, true, n => ApplicationConfigurations.InComplianceMode);
@@ -106,12 +110,10 @@ namespace Agilent.AriaMx.Module.MainExperiment
             set
             {
                 m_selectedExperiment = value;
-                if (value != null)
-                {
-                    ExperimentService.SelectedExperimentKey = value.Key;
-                    ExperimentService.SelectedExperimentName = value.DisplayName;
-                    ExperimentService.IsSelectedExperimentSupportMEA = value.IsMultipleExperimentsType;
-                }
+                // With the last tab closed no experiment is selected.
+                ExperimentService.SelectedExperimentKey = value == null ? null : value.Key;
+                ExperimentService.SelectedExperimentName = value == null ? null : value.DisplayName;
+                ExperimentService.IsSelectedExperimentSupportMEA = value != null && value.IsMultipleExperimentsType;
                 RaisePropertyChanged(() => SelectedExperiment);
             }
         }
@@ -281,9 +283,10 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     SelectedExperiment.CloseCommand.Execute(null);
                 }
             }
-            else
+            else if (AddExperiment() != null && action == ExperimentAction.ImportFromLimsDataFile)
             {
-                AddExperiment();
+                // The new tab's getting-started page is made with the tab: it is sent the request now.
+                m_eventAggregator.GetEvent<AddRemoveExperimentEvent>().Publish(action);
             }
         }
 

@@ -477,21 +477,20 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     },
                     ThreadOption.UIThread, true, n => n == Key);
 
-            //this is the event that triggers on new project experiment creation
+            // File > Import from LIMS, taken by the page of the selected tab (the tab hub selects the tab it adds
+            // for it before it sends the request on).
             m_addRemoveExperimentEventToken =
              m_eventAggregator.GetEvent<AddRemoveExperimentEvent>().Subscribe(
                  action =>
                  {
-                     //on New Project experiment creation
-                     if (action == ExperimentAction.AddExperiment_CreateNewProject)
+                     if (action == ExperimentAction.ImportFromLimsDataFile)
                      {
-                         // Creating a new project switches the page to the LIMS import sub item.
-                         // That also selects the New Experiment header and records LIMS import as
-                         // the last sub page.
+                         // The page switches to the LIMS import sub item. That also selects the
+                         // New Experiment header and records LIMS import as the last sub page.
                          IsImportFromLimsFileSelected = true;
                      }
                  },
-            ThreadOption.UIThread, true);
+            ThreadOption.UIThread, true, n => Key == m_experimentService.SelectedExperimentKey);
         }
 
         protected override void UnsubscribeEventAggregatorEvents()
