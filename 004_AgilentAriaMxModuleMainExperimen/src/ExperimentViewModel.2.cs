@@ -490,20 +490,37 @@ namespace Agilent.AriaMx.Module.MainExperiment
             ThermalProfileProtocolModel thermalProfileModel = null;
             int index = 0;
 
-            // Picks the template thermal profile for the current protocol. Classic and HRM share
-            // one branch, and UserDefined and Allele_Fluorescent_Probe each name their template
-            // type directly instead of passing Protocol.
+            // Picks the template thermal profile of the generator the current protocol stands for (as a new
+            // experiment and its analysis map them).
             switch (Protocol)
             {
                 case ProtocolType.QPCRdsDNABindingDye:
-                    thermalProfileModel = ModelGenerator.GetThermalProfileProtocolModelStatic(Protocol);
+                case ProtocolType.AlleleDiscriminationDyeBased:
+                case ProtocolType.MeltCurve:
+                case ProtocolType.BindingDyeAnalysis:
+                    thermalProfileModel = ModelGenerator.GetThermalProfileProtocolModelStatic(ProtocolType.QPCRdsDNABindingDye);
                     break;
                 case ProtocolType.QPCRFluorescentProbe:
-                    thermalProfileModel = ModelGenerator.GetThermalProfileProtocolModelStatic(Protocol);
+                case ProtocolType.AbsoluteQuantitation:
+                case ProtocolType.QPCR:
+                    thermalProfileModel = ModelGenerator.GetThermalProfileProtocolModelStatic(ProtocolType.QPCRFluorescentProbe);
                     break;
                 case ProtocolType.Classic:
                 case ProtocolType.HRM:
                     thermalProfileModel = ModelGenerator.GetThermalProfileProtocolModelStatic(Protocol);
+                    break;
+                case ProtocolType.ComparativeQuantitation:
+                case ProtocolType.SQ:
+                    thermalProfileModel = ModelGenerator.GetThermalProfileProtocolModelStatic(ProtocolType.ComparativeQuantitation);
+                    break;
+                case ProtocolType.AlleleDiscrimination:
+                case ProtocolType.AlleleDiscriminationRealTime:
+                case ProtocolType.AlleleDiscriminationPlateRead:
+                case ProtocolType.AlleleDiscriminationFluorescenceProbe:
+                case ProtocolType.AlleleDiscriminationAndQuantitation:
+                case ProtocolType.AlleleDiscriminationAndQuantitationFAM:
+                case ProtocolType.GenotypingDyeBased:
+                    thermalProfileModel = AlleleFluorescentProbeModelGenerator.GetThermalProfileProtocolModelStatic(ProtocolType.AlleleDiscrimination);
                     break;
                 case ProtocolType.Allele:
                     thermalProfileModel = AlleleFluorescentProbeModelGenerator.GetThermalProfileProtocolModelStatic(ProtocolType.HRM);

@@ -478,8 +478,9 @@ namespace Agilent.AriaMx.Module.MainExperiment
         }
 
         /// <summary>
-        /// Gives the display text for a protocol; isMessage selects the longer type-plus-chemistry
-        /// wording, for example AD_FMProbe becomes the generic allele discrimination name or the
+        /// Gives the display text for a protocol, by the names ApplicationConfigurations.GetExperimentType
+        /// uses; isMessage selects the longer type-plus-chemistry wording, for example
+        /// AlleleDiscriminationFluorescenceProbe becomes the generic allele discrimination name or the
         /// fluorescence-probe variant.
         /// </summary>
         public string CurrentExperimentType(ProtocolType protocolType, bool isMessage)
@@ -488,7 +489,18 @@ namespace Agilent.AriaMx.Module.MainExperiment
             string currentExpType = string.Empty;
             switch (protocolType)
             {
-                case ProtocolType.BinDyeWithHRM:
+                // A new allele discrimination experiment tells its chemistry by the probe flag of its plate.
+                case ProtocolType.AlleleDiscrimination:
+                    if (!isMessage)
+                    {
+                        currentExpType = LocalizationManager.AlleleDiscrimination;
+                    }
+                    else
+                    {
+                        currentExpType = ApplicationConfigurations.GetExperimentType(m_multiPlateRunSreenSetModel);
+                    }
+                    break;
+                case ProtocolType.AlleleDiscriminationRealTime:
                     if (!isMessage)
                     {
                         currentExpType = LocalizationManager.AlleleDiscrimination;
@@ -498,7 +510,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         currentExpType = LocalizationManager.AlleleDiscriminationRealTimeExperimentType;
                     }
                     break;
-                case Configuration.ProtocolType.AD_FMProbe:
+                case ProtocolType.AlleleDiscriminationFluorescenceProbe:
                     if (!isMessage)
                     {
                         currentExpType = LocalizationManager.AlleleDiscrimination;
@@ -518,7 +530,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         currentExpType = LocalizationManager.QPCRdsDNABindingDyeExperimentType;
                     }
                     break;
-                case ProtocolType.FMProbe:
+                case ProtocolType.QPCRFluorescentProbe:
                     if (!isMessage)
                     {
                         currentExpType = LocalizationManager.QuantitativePCR;
@@ -528,14 +540,17 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         currentExpType = LocalizationManager.QPCRFluorescentProbeExperimentType;
                     }
                     break;
-                case ProtocolType.StdCurve:
+                case ProtocolType.ComparativeQuantitation:
                     currentExpType = LocalizationManager.ComparativeQuantitation;
                     break;
                 case ProtocolType.UserDefined:
                     currentExpType = LocalizationManager.UserDefined;
                     break;
-                case ProtocolType.AllelePlate:
+                case ProtocolType.HRMCalibrationPlate:
                     currentExpType = LocalizationManager.HRMCalibrationPlateExperimentType;
+                    break;
+                case ProtocolType.QualificationTestResults:
+                    currentExpType = LocalizationManager.QualificationTestResultsExperimentType;
                     break;
                 // Any protocol without a case, including Unassigned, is shown as the unassigned
                 // label wrapped in angle brackets.
