@@ -226,6 +226,20 @@ namespace Agilent.AriaMx.Module.ThermalProfile
         #region User Control Events
 
         /// <summary>
+        /// Hands the view's size to the view model, which lays the ramp and the plateau out on it.
+        /// </summary>
+        /// <param name="sender">object</param>
+        /// <param name="e">SizeChangedEventArgs</param>
+        private void PlateauControl_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            if (ViewModel != null)
+            {
+                ViewModel.ActualWidth = ActualWidth;
+                ViewModel.ActualHeight = ActualHeight;
+            }
+        }
+
+        /// <summary>
         /// PlateauControl Mouse Leave event handler
         /// </summary>
         /// <param name="sender">object</param>
