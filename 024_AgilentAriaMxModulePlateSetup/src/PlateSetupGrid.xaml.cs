@@ -1030,11 +1030,12 @@ namespace Agilent.AriaMx.Module.PlateSetup
             if (m_isColumnSelected)
             {
                 m_headerFinalMouseDownPoint = e.GetPosition(columnHeaderButtonsGrid);
-                // A press and release at the same point counts as a click. The header button
-                // handles that case, and no block is selected here.
+                // A press and release at the same point counts as a click: the clicked header's
+                // command selects or clears its whole column, and no block is selected here.
                 if (m_headerFinalMouseDownPoint.Equals(m_headerInitialMouseDownPoint))
                 {
                     ViewModel.IsHeaderMouseClicked = true;
+                    ExecuteHeaderCommand(columnHeaderButtonsGrid, ViewModel.SelectColumnCommand);
                     return;
                 }
                 // Column drags end at the bottom row of wells, so the block covers whole columns.
@@ -1049,6 +1050,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 if (m_headerFinalMouseDownPoint.Equals(m_headerInitialMouseDownPoint))
                 {
                     ViewModel.IsHeaderMouseClicked = true;
+                    ExecuteHeaderCommand(rowHeaderButtonsGrid, ViewModel.SelectRowCommand);
                     return;
                 }
                 adjustedPoint = new Point(
@@ -1112,6 +1114,20 @@ namespace Agilent.AriaMx.Module.PlateSetup
             // Re-applies the active well so that it follows the new selection.
             ViewModel.SetActiveWellOnShallowSelectionChange(ViewModel.PlateSetupScreenModel.PlateProtocol.ActiveWellIndex);
             ViewModel.CheckSelectedWells();
+        }
+
+        /// <summary>
+        /// Runs a header command for the header cell under the click, whose data is the
+        /// <see cref="GenericPlateHeaderButtonInfo"/> the command expects.
+        /// </summary>
+        private void ExecuteHeaderCommand(Grid headerButtonsGrid, ICommand command)
+        {
+            var element = headerButtonsGrid.InputHitTest(m_headerFinalMouseDownPoint) as FrameworkElement;
+            var header = element == null ? null : element.DataContext as GenericPlateHeaderButtonInfo;
+            if (header != null && command.CanExecute(header))
+            {
+                command.Execute(header);
+            }
         }
 
         private void HeaderButtonsGrid_MouseMove(object sender, MouseEventArgs e)

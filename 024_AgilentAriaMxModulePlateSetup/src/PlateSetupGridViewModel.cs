@@ -294,6 +294,8 @@ namespace Agilent.AriaMx.Module.PlateSetup
             // boundary below reads the selection model size.
             this.Rows = this.m_plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.RowCount;
             this.Columns = this.m_plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.ColumnCount;
+            // The whole plate shows, which is the zoom mode of the plate's own size.
+            this.PlateDisplayZoomMode = ZoomModes.Maximum;
             this.CurrentProtocolType = this.m_plateRunScreenSetModel.CurrentProtocolType;
             this.UpdateWells();
 
