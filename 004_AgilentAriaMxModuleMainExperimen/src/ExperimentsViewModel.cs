@@ -89,8 +89,8 @@ namespace Agilent.AriaMx.Module.MainExperiment
             m_eventAggregator.GetEvent<RunPostRunExperimentEvent>().Subscribe(n => GetExperiment(n).SavePostRunExperimentAsNewExperiment(), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Subscribe(n => Experiments.Where(e => e.Key == n.Key).ToList().ForEach(e => e.WaitingMode = n.Value), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<UndoRedoEvent>().Subscribe(n => UndoRedo(n.Key, n.Value), ThreadOption.UIThread, true);
-            m_eventAggregator.GetEvent<ImportExperimentsFromFileSystemEvent>().Subscribe(n => TransferExperiments(GetExperiment(n.Key), n.Value, true), ThreadOption.UIThread, true);
-            m_eventAggregator.GetEvent<ExportExperimentToFileSystemEvent>().Subscribe(n => TransferExperiments(SelectedExperiment, n, false), ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<ImportExperimentsFromFileSystemEvent>().Subscribe(n => TransferExperiments(GetExperiment(n.Key) ?? AddExperiment(), n.Value, true), ThreadOption.UIThread, true);
+            m_eventAggregator.GetEvent<ExportExperimentToFileSystemEvent>().Subscribe(n => TransferExperiments(SelectedExperiment ?? AddExperiment(), n, false), ThreadOption.UIThread, true);
         }
 
         #region Properties

@@ -762,11 +762,11 @@ namespace Agilent.AriaMx.Module.MainMenu
                 {
                     // In compliance mode only administrators (m_canSaveAsTemplate) may save
                     // templates.
-                    isEnabled = m_canSaveAsTemplate && m_experimentService.IsExperimentCreated.ContainsKey(m_experimentService.SelectedExperimentKey) && m_experimentService.IsExperimentCreated[m_experimentService.SelectedExperimentKey];
+                    isEnabled = m_canSaveAsTemplate && m_experimentService.IsExperimentCreated.ContainsKey(m_experimentService.SelectedExperimentKey ?? string.Empty) && m_experimentService.IsExperimentCreated[m_experimentService.SelectedExperimentKey];
                 }
                 else
                 {
-                    isEnabled = m_experimentService.IsExperimentCreated.ContainsKey(m_experimentService.SelectedExperimentKey) && m_experimentService.IsExperimentCreated[m_experimentService.SelectedExperimentKey];
+                    isEnabled = m_experimentService.IsExperimentCreated.ContainsKey(m_experimentService.SelectedExperimentKey ?? string.Empty) && m_experimentService.IsExperimentCreated[m_experimentService.SelectedExperimentKey];
                 }
 
                 if (isEnabled && m_experimentService.IsSelectedExperimentSupportMEA)
@@ -850,7 +850,7 @@ namespace Agilent.AriaMx.Module.MainMenu
             
             // The parent export menu requires a loaded first plate whose experiment is not missing
             // data. HCP experiments are allowed only in internal mode.
-            ExportInstrumentDataCommand = new RelayCommand(n => { }, n => m_experimentService.IsExperimentCreated.ContainsKey(m_experimentService.SelectedExperimentKey) && m_experimentService.IsExperimentCreated[m_experimentService.SelectedExperimentKey] && IsSelectedExperimentNotRunning() && IsSelectedExperimentHaveInstrumentData() && MultiPlateRunScreenSetModel.PlateCount > 0 && !MultiPlateRunScreenSetModel[0].ExperimentInfo.Experiment.IsMissingData && (!IsSelectedExperimentIsHCPExperiment() || (IsSelectedExperimentIsHCPExperiment() && IsInternal)));
+            ExportInstrumentDataCommand = new RelayCommand(n => { }, n => m_experimentService.IsExperimentCreated.ContainsKey(m_experimentService.SelectedExperimentKey ?? string.Empty) && m_experimentService.IsExperimentCreated[m_experimentService.SelectedExperimentKey] && IsSelectedExperimentNotRunning() && IsSelectedExperimentHaveInstrumentData() && MultiPlateRunScreenSetModel.PlateCount > 0 && !MultiPlateRunScreenSetModel[0].ExperimentInfo.Experiment.IsMissingData && (!IsSelectedExperimentIsHCPExperiment() || (IsSelectedExperimentIsHCPExperiment() && IsInternal)));
             
             ExportInstrumentDataByColumnsCommand = new RelayCommand(n =>
                 {
@@ -864,7 +864,7 @@ namespace Agilent.AriaMx.Module.MainMenu
                     // dispatcher.
                     new Thread(() =>  ExportInstrumentDataAsCsvFile(filename, ExportDataGrouping.ByColumns)).Start();
                 },
-                n => m_experimentService.IsExperimentCreated.ContainsKey(m_experimentService.SelectedExperimentKey) && m_experimentService.IsExperimentCreated[m_experimentService.SelectedExperimentKey] && IsSelectedExperimentNotRunning() && IsSelectedExperimentHaveInstrumentData());
+                n => m_experimentService.IsExperimentCreated.ContainsKey(m_experimentService.SelectedExperimentKey ?? string.Empty) && m_experimentService.IsExperimentCreated[m_experimentService.SelectedExperimentKey] && IsSelectedExperimentNotRunning() && IsSelectedExperimentHaveInstrumentData());
 
             ExportInstrumentDataByTargetCommand = new RelayCommand(n =>
                 {
@@ -872,7 +872,7 @@ namespace Agilent.AriaMx.Module.MainMenu
                     this.ShowProgressBar(true, true);
                     new Thread(() => ExportInstrumentDataAsCsvFile(filename, ExportDataGrouping.ByTarget)).Start();
                 },
-                n => m_experimentService.IsExperimentCreated.ContainsKey(m_experimentService.SelectedExperimentKey) &&  m_experimentService.IsExperimentCreated[m_experimentService.SelectedExperimentKey] && IsSelectedExperimentNotRunning() && IsSelectedExperimentHaveInstrumentData());
+                n => m_experimentService.IsExperimentCreated.ContainsKey(m_experimentService.SelectedExperimentKey ?? string.Empty) &&  m_experimentService.IsExperimentCreated[m_experimentService.SelectedExperimentKey] && IsSelectedExperimentNotRunning() && IsSelectedExperimentHaveInstrumentData());
 
             ExportInstrumentDataByWellsCommand = new RelayCommand(n =>
                 {
@@ -880,7 +880,7 @@ namespace Agilent.AriaMx.Module.MainMenu
                     this.ShowProgressBar(true, true);
                     new Thread(() => ExportInstrumentDataAsCsvFile(filename, ExportDataGrouping.ByWell)).Start();
                 },
-                n => m_experimentService.IsExperimentCreated.ContainsKey(m_experimentService.SelectedExperimentKey) && m_experimentService.IsExperimentCreated[m_experimentService.SelectedExperimentKey] && IsSelectedExperimentNotRunning() && IsSelectedExperimentHaveInstrumentData());
+                n => m_experimentService.IsExperimentCreated.ContainsKey(m_experimentService.SelectedExperimentKey ?? string.Empty) && m_experimentService.IsExperimentCreated[m_experimentService.SelectedExperimentKey] && IsSelectedExperimentNotRunning() && IsSelectedExperimentHaveInstrumentData());
 
             ImportInstrumentDataCommand = new RelayCommand(n =>
             {
@@ -899,7 +899,7 @@ namespace Agilent.AriaMx.Module.MainMenu
                     m_eventAggregator.GetEvent<ActivateMainAnalysisEvent>().Publish(new Tuple<string, MajorScreen>(m_experimentService.SelectedExperimentKey, MajorScreen.Analysis));
                     m_eventAggregator.GetEvent<LoadImportInstrumentDataChangedEvent>().Publish(new KeyValuePair<string, string>(m_experimentService.SelectedExperimentKey, m_selectedFileName));
                 }
-            }, n => m_experimentService.IsExperimentCreated.ContainsKey(m_experimentService.SelectedExperimentKey) && m_experimentService.IsExperimentCreated[m_experimentService.SelectedExperimentKey] && IsSelectedExperimentNotRunning() && IsInternal && MultiPlateRunScreenSetModel.PlateCount > 0);
+            }, n => m_experimentService.IsExperimentCreated.ContainsKey(m_experimentService.SelectedExperimentKey ?? string.Empty) && m_experimentService.IsExperimentCreated[m_experimentService.SelectedExperimentKey] && IsSelectedExperimentNotRunning() && IsInternal && MultiPlateRunScreenSetModel.PlateCount > 0);
 
             QualificationTestCommand = new RelayCommand(n =>
             {
@@ -1108,11 +1108,11 @@ namespace Agilent.AriaMx.Module.MainMenu
                                    {
                                        if (ApplicationConfigurations.InComplianceMode)
                                        {
-                                           m_eventAggregator.GetEvent<SaveCurrentExperimentEvent>().Publish(new KeyValuePair<string, bool>(m_experimentService.SelectedExperimentKey, m_extendedExperimentService.SavedExperimentId.ContainsKey(m_experimentService.SelectedExperimentKey)));
+                                           m_eventAggregator.GetEvent<SaveCurrentExperimentEvent>().Publish(new KeyValuePair<string, bool>(m_experimentService.SelectedExperimentKey, m_extendedExperimentService.SavedExperimentId.ContainsKey(m_experimentService.SelectedExperimentKey ?? string.Empty)));
                                        }
                                        else
                                        {
-                                           if (m_experimentService.SavedFileName.ContainsKey(m_experimentService.SelectedExperimentKey))
+                                           if (m_experimentService.SavedFileName.ContainsKey(m_experimentService.SelectedExperimentKey ?? string.Empty))
                                            {
                                                // The file name is read with base.Key while
                                                // existence was checked with SelectedExperimentKey.
@@ -1245,7 +1245,7 @@ namespace Agilent.AriaMx.Module.MainMenu
         {
             // True only when the selected key is absent or maps to false, so an unknown experiment
             // counts as not running.
-            return (m_experimentService.IsExperimentCanClose.ContainsKey(m_experimentService.SelectedExperimentKey) && m_experimentService.IsExperimentCanClose[m_experimentService.SelectedExperimentKey]) == true ? false : true;
+            return (m_experimentService.IsExperimentCanClose.ContainsKey(m_experimentService.SelectedExperimentKey ?? string.Empty) && m_experimentService.IsExperimentCanClose[m_experimentService.SelectedExperimentKey]) == true ? false : true;
         }
 
         private bool IsSelectedExperimentHaveInstrumentData()
@@ -1391,7 +1391,7 @@ namespace Agilent.AriaMx.Module.MainMenu
             {
                 // Save current needs a saved database id that matches the selected info's
                 // ExperimentId, a writable record, and a non-HCP experiment that is not running.
-                return (this.m_extendedExperimentService.SavedExperimentId.ContainsKey(this.m_extendedExperimentService.SelectedExperimentKey))
+                return (this.m_extendedExperimentService.SavedExperimentId.ContainsKey(this.m_extendedExperimentService.SelectedExperimentKey ?? string.Empty))
                     && IsSelectedExperimentNotRunning() 
                     && !IsSelectedExperimentIsHCPExperiment()
                     && this.m_extendedExperimentService.SelectedExperimentInfo != null
@@ -1439,7 +1439,7 @@ namespace Agilent.AriaMx.Module.MainMenu
             {
                 // The compliance-database branch skips the qualification test exclusion that the
                 // file branch applies.
-                bool canSaveAs = (m_experimentService.IsExperimentCreated.ContainsKey(m_experimentService.SelectedExperimentKey) 
+                bool canSaveAs = (m_experimentService.IsExperimentCreated.ContainsKey(m_experimentService.SelectedExperimentKey ?? string.Empty) 
                     && m_experimentService.IsExperimentCreated[m_experimentService.SelectedExperimentKey]
                     && IsSelectedExperimentNotRunning()
                     && !IsSelectedExperimentIsHCPExperiment());
@@ -1454,7 +1454,7 @@ namespace Agilent.AriaMx.Module.MainMenu
             }
             else
             {
-                bool canSaveAs = m_experimentService.IsExperimentCreated.ContainsKey(m_experimentService.SelectedExperimentKey) &&
+                bool canSaveAs = m_experimentService.IsExperimentCreated.ContainsKey(m_experimentService.SelectedExperimentKey ?? string.Empty) &&
                         m_experimentService.IsExperimentCreated[m_experimentService.SelectedExperimentKey] &&
                         IsSelectedExperimentNotRunning() &&
                         !IsSelectedExperimentIsHCPExperiment() &&
