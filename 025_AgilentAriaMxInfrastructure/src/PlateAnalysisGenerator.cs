@@ -45,6 +45,7 @@ namespace Agilent.AriaMx.Infrastructure
 				// All allele discrimination variants share one analysis class.
 				case ProtocolType.AlleleDiscrimination:
 				case ProtocolType.Allele_Fluorescent_Probe:
+				case ProtocolType.AlleleDiscriminationFluorescenceProbe:
 				case ProtocolType.AlleleDiscriminationRealTime:
 				case ProtocolType.AlleleDiscriminationPlateRead:
 				case ProtocolType.AlleleDiscriminationAndQuantitation:
