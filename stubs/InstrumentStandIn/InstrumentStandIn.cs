@@ -1,7 +1,8 @@
 // A stand-in for the instrument (the device), written for this project: it listens on 127.0.0.1 and answers
 // identification, firmware, dye configuration, user and CFR login and equipment status, serves the TCP transfer of its
 // user list and of the files of a folder that stands for its disk, and sends a discovery reply, through the program's
-// own message encoder/decoder. Only what the program's instrument jobs ask.
+// own message encoder/decoder. Set to a firmware release below 1703, it answers the FTP enable and file status requests
+// instead, and instrument_ftp.py beside it serves the disk over FTP. Only what the program's instrument jobs ask.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -60,6 +61,11 @@ namespace Agilent.AriaMx.InstrumentStandIn
         public int TcpPort { get; private set; }
 
         /// <summary>
+        /// The firmware release (YYMM) reported; below 1703 the program moves files over FTP.
+        /// </summary>
+        public int FirmwareRelease = 2401;
+
+        /// <summary>
         /// The filter module number at each optical path (0: empty).
         /// </summary>
         public byte[] Dyes = { 1, 2, 3, 4, 0, 0 };
@@ -101,6 +107,28 @@ namespace Agilent.AriaMx.InstrumentStandIn
         }
 
         /// <summary>
+        /// The versions, with the firmware release set.
+        /// </summary>
+        private byte[] Versions
+        {
+            get
+            {
+                byte[] versions = (byte[])s_versions.Clone();
+                versions[2] = (byte)(FirmwareRelease >> 8);
+                versions[3] = (byte)FirmwareRelease;
+                return versions;
+            }
+        }
+
+        /// <summary>
+        /// The user list as the instrument gives it: a "name@level" line for each user.
+        /// </summary>
+        private string UserListText
+        {
+            get { return string.Concat(Users.Select(u => u.Key + "@" + u.Value + Environment.NewLine)); }
+        }
+
+        /// <summary>
         /// Sends the discovery reply (66 bytes, with the firmware, minimum PC and application versions) to
         /// 127.0.0.1 at the given port: address 127.0.0.1 and the TCP port of this stand-in.
         /// </summary>
@@ -111,7 +139,7 @@ namespace Agilent.AriaMx.InstrumentStandIn
             reply.AddRange(BitConverter.GetBytes((ushort)TcpPort));
             reply.AddRange(CommunicationUtility.ConvertStringToByteArray(Name, 15));
             reply.AddRange(CommunicationUtility.ConvertStringToByteArray(SerialNumber, 10));
-            reply.AddRange(s_versions.Concat(s_applicationVersion));
+            reply.AddRange(Versions.Concat(s_applicationVersion));
             using (UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
             {
                 udp.Send(reply.ToArray(), reply.Count, new IPEndPoint(IPAddress.Loopback, discoveryPort));
@@ -210,10 +238,10 @@ namespace Agilent.AriaMx.InstrumentStandIn
                 case CommunicatorConfiguration.REQUEST_INSTRUMENT_IDENTIFICATION:
                     Send(client, CommunicatorConfiguration.RESPONSE_INSTRUMENT_IDENTIFICATION, CommunicationUtility.ConvertStringToByteArray(Name, 15)
                         .Concat(CommunicationUtility.ConvertStringToByteArray(SerialNumber, 10)).Concat(s_macAddress)
-                        .Concat(s_loopback).Concat(s_subnetMask).Concat(s_loopback).Concat(s_applicationVersion).Concat(s_versions).ToArray());
+                        .Concat(s_loopback).Concat(s_subnetMask).Concat(s_loopback).Concat(s_applicationVersion).Concat(Versions).ToArray());
                     break;
                 case CommunicatorConfiguration.REQUEST_FIRMWARE_STATUS:
-                    Send(client, CommunicatorConfiguration.RESPONSE_FIRMWARE_STATUS, s_versions.Take(6).ToArray());
+                    Send(client, CommunicatorConfiguration.RESPONSE_FIRMWARE_STATUS, Versions.Take(6).ToArray());
                     break;
                 case CommunicatorConfiguration.REQUEST_DYE_CONFIGURATION_STATUS:
                     Send(client, CommunicatorConfiguration.RESPONSE_DYE_CONFIGURATION_STATUS, Dyes);
@@ -228,6 +256,22 @@ namespace Agilent.AriaMx.InstrumentStandIn
                 case CommunicatorConfiguration.MSGID_CFR_USER_LOGIN_REQUEST:
                     // login status 0 (accepted), then the user, level and database it was sent
                     Send(client, CommunicatorConfiguration.MSGID_CFR_USER_LOGIN_RESPONSE, new byte[] { 0 }.Concat(request.MessageString).ToArray());
+                    break;
+                case CommunicatorConfiguration.MSGID_FTP_ENABLED_REQUEST:
+                    // accepted (bit 8), with the request type and the FTP user name it was sent; the user list is kept
+                    // for FTP in "Hard Disk/Ftp File"
+                    if (Root != null)
+                    {
+                        string ftpFolder = Path.Combine(Root, "Hard Disk", "Ftp File");
+                        Directory.CreateDirectory(ftpFolder);
+                        File.WriteAllText(Path.Combine(ftpFolder, "UserList.txt"), UserListText);
+                    }
+                    Send(client, CommunicatorConfiguration.MSGID_FTP_ENABLED_RESPONSE, new[] { (byte)(request.MessageString[0] | 0x80) }.Concat(request.MessageString.Skip(1)).ToArray());
+                    break;
+                case CommunicatorConfiguration.REQUEST_FTP_FILE:
+                    // the request type and the path it was sent, then the status: 0 the file is there, 4 it is not
+                    bool exists = Root != null && File.Exists(Local(request.MessageString.Skip(1).ToArray()));
+                    Send(client, CommunicatorConfiguration.RESPONSE_FTP_FILE, request.MessageString.Concat(new[] { (byte)(exists ? 0 : 4) }).ToArray());
                     break;
                 case CommunicatorConfiguration.MSGID_TCP_REQUEST:
                     Send(client, CommunicatorConfiguration.MSGID_TCP_RESPONSE, Transfer(request.MessageString, ref transfer));
@@ -259,7 +303,7 @@ namespace Agilent.AriaMx.InstrumentStandIn
                 }
                 else if (parameters[0][0] == 0)
                 {
-                    transfer = type == UserList ? Encoding.ASCII.GetBytes(string.Concat(Users.Select(u => u.Key + "@" + u.Value + Environment.NewLine)))
+                    transfer = type == UserList ? Encoding.ASCII.GetBytes(UserListText)
                         : type == UserFolder ? Listing(Local(parameters[1])) : File.ReadAllBytes(Local(parameters[1]));
                     answer.AddRange(new[] { parameters[1], BitConverter.GetBytes(transfer.Length), BitConverter.GetBytes(BlockSize) });
                 }
