@@ -129,6 +129,47 @@ namespace Program.Tests
         [Fact]
         public void TheFileExplorerListsAndCopiesTheInstrumentsFiles()
         {
+            ListAndCopyInstrumentFiles(null, path => null);
+        }
+
+        /// <summary>
+        /// The same jobs against an instrument of a firmware release below 1703, whose files the program moves over FTP:
+        /// the stand-in set to such a release, and its disk served by instrument_ftp.py (pyftpdlib) on 127.0.0.1:21. The
+        /// program logs in over FTP as Guest1 for the login dialog's user list, as the logged-in user for the explorer.
+        /// </summary>
+        [Fact]
+        public void TheFileExplorerListsAndCopiesTheInstrumentsFilesOverFtp()
+        {
+            ListAndCopyInstrumentFiles(1611, path =>
+            {
+                // The FTP server logs its start once it listens; its log is read to the end so that it never blocks.
+                var start = new ProcessStartInfo("/usr/bin/python3", string.Format("\"{0}\" \"{1}\" Guest1 analyst",
+                    Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "instrument_ftp.py"), path))
+                {
+                    UseShellExecute = false,
+                    RedirectStandardError = true
+                };
+                var listening = new ManualResetEventSlim();
+                Process ftp = Process.Start(start);
+                ftp.ErrorDataReceived += (sender, e) =>
+                {
+                    if (e.Data != null && e.Data.Contains("starting FTP server"))
+                    {
+                        listening.Set();
+                    }
+                };
+                ftp.BeginErrorReadLine();
+                Assert.True(listening.Wait(10000));
+                return ftp;
+            });
+        }
+
+        /// <summary>
+        /// Runs the file jobs against the stand-in, of the given firmware release or else its own, whose disk is served,
+        /// where that release needs it, by the process that serveDisk starts for the folder (stopped at the end).
+        /// </summary>
+        private static void ListAndCopyInstrumentFiles(int? firmwareRelease, Func<string, Process> serveDisk)
+        {
             string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             string disk = Path.Combine(path, "Hard Disk");
             Directory.CreateDirectory(Path.Combine(disk, "Program File", "analyst"));
@@ -142,8 +183,10 @@ namespace Program.Tests
             AriaMxConfigurationManager.Current = new AriaMxConfigurationManager(path + ".config");
             InstrumentSocket socket = InstrumentSocket.GetInstrumentSocket();
             ushort port = FreePort(SocketType.Stream, ProtocolType.Tcp);
+            Process server = null;
             using (var standIn = new InstrumentStandIn(port) { Root = path })
             {
+                standIn.FirmwareRelease = firmwareRelease ?? standIn.FirmwareRelease;
                 standIn.Users.Add("analyst", 2);
                 standIn.Users.Add("boss", 1);
                 var connected = new ManualResetEventSlim();
@@ -151,6 +194,7 @@ namespace Program.Tests
                 socket.ConnectStatusChanged += onConnect;
                 try
                 {
+                    server = serveDisk(path);
                     socket.ConnectToSocket(Loopback, port, false);
                     Assert.True(connected.Wait(10000));
                     // The login dialog offers the instrument's users, then logs in.
@@ -181,6 +225,15 @@ namespace Program.Tests
                 {
                     socket.ConnectStatusChanged -= onConnect;
                     socket.DisconnectFromSocket(Loopback, port, false, true);
+                    if (server != null)
+                    {
+                        if (!server.HasExited)
+                        {
+                            server.Kill();
+                        }
+                        server.WaitForExit();
+                        server.Dispose();
+                    }
                     Directory.Delete(path, true);
                     File.Delete(path + ".config");
                 }
