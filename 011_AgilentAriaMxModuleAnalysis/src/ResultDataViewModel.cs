@@ -69,7 +69,6 @@ namespace Agilent.AriaMx.Module.Analysis
         private string m_alleleBLabel;
         private string m_heteroLabel;
         private HRMManualCallData m_hrmManualCallData;
-        private Plots m_activePlot;
         private AnalysisResultsHelper m_analysisResultsHelper;
         private AnalysisTerm m_currentResultTableTerm;
         private AnalysisMode m_analysisMode;
@@ -296,14 +295,14 @@ namespace Agilent.AriaMx.Module.Analysis
                 {
                     // Both branches store the new plot, so the active plot is always updated
                     // whatever the previous value was.
-                    if (m_activePlot != Plots.TabularResult)
+                    if (m_currentActivePlots != Plots.TabularResult)
                     {
-                        m_activePlot = n.Value.Item2;
+                        m_currentActivePlots = n.Value.Item2;
                         return;
                     }
                     else
                     {
-                        m_activePlot = n.Value.Item2;
+                        m_currentActivePlots = n.Value.Item2;
                     }
             
                 }, ThreadOption.UIThread, true, n => n.Key == Key);
@@ -1263,15 +1262,15 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             get
             {
-                return m_activePlot;
+                return m_currentActivePlots;
             }
             set
             {
-                if (m_activePlot == value)
+                if (m_currentActivePlots == value)
                 {
                     return;
                 }
-                m_activePlot = value;
+                m_currentActivePlots = value;
             }
         }
 

@@ -14,6 +14,7 @@ using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.PlateSetup;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
 using Agilent.AriaMx.Module.Analysis;
+using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
 using Agilent.AriaMx.Module.MainExperiment;
 using Xunit;
 
@@ -153,6 +154,24 @@ namespace Program.Tests
             IEnumerable<string> columns = new ColumnHeaderDataProvider(run, 0).GetMainReportColumnHeaderList(ProtocolType.QPCRFluorescentProbe,
                 ProtocolType.QPCRFluorescentProbe, AnalysisTerm.dR, false, typeof(AnalysisResultDataRowItem)).Select(c => c.PropertyField);
             Assert.Subset(new HashSet<string>(columns), new HashSet<string> { "Quantity", "Slope", "Efficiency" });
+        }
+
+        [Fact]
+        public void TheResultTableOfTheAmplificationPlotShowsTheCqOfANewExperimentsDefaultTerms()
+        {
+            // A new experiment views R on the amplification plot (the plot the analysis screen opens on) and keeps its
+            // Cq under dR: the table of that plot reads the Cq, one above the threshold's cycle index.
+            var wells = new List<IPlateProtocolWell> { Well(QpcrWellType.UNKNOWN, double.NaN, FAM) };
+            MultiPlateRunScreenSetModel run = null;
+            var threshold = Analyse<ThresholdAnalysisResult>(ProtocolType.QPCRFluorescentProbe, wells, r => new FluorescentProbeAnalysis(r),
+                AnalysisResultType.ThresholdAnalysisResult, new[] { new[] { Rising(18) } }, r => run = r);
+            Assert.Equal(AnalysisTerm.R, run.AnalysisModel.TermSettings.FluorescenceTerm);
+
+            AnalysisTerm term = new Agilent.AriaMx.Module.Analysis.Services.AnalysisResultsHelper(run, 0, AnalysisMode.Experiment)
+                .GetCurrentTermSetting(ResultDataDisplayMode.AnaysisResult, Plots.AmpPlots);
+            var row = new AnalysisResultDataRowItem(run, 0, 0, 0, AnalysisMode.Experiment, term, false);
+
+            Assert.Equal(threshold.ThresholdCycleResults[AnalysisTerm.dR][0, 0, 0] + 1, row.Ct, 9);
         }
     }
 }

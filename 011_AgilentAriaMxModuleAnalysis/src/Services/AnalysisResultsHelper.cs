@@ -434,9 +434,6 @@ namespace Agilent.AriaMx.Module.Analysis.Services
 
                     switch (plotType)
                     {
-                        case Plots.AmpPlots:
-                            analysisTerm = m_model.AnalysisModel.TermSettings.FluorescenceTerm;
-                            break;
                         case Plots.Melt_DerivativeCurve:
                         case Plots.Melt_DifferencePlots:
                             analysisTerm = m_model.AnalysisModel.TermSettings.DissociationTerm;
@@ -448,6 +445,7 @@ namespace Agilent.AriaMx.Module.Analysis.Services
                             analysisTerm = m_model.AnalysisModel.TermSettings.ThresholdTerm;
                             break;
                         case Plots.Amplification_Baseline_Corrected:
+                        case Plots.AmpPlots:
                             analysisTerm = m_model.AnalysisModel.TermSettings.ThresholdTerm;
                             break;
                     }
