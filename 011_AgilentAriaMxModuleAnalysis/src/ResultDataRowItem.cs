@@ -342,10 +342,10 @@ namespace Agilent.AriaMx.Module.Analysis
 				double result = double.NaN;
 				var scatterPlotResult = GetCurrentScatterPlotAnalysisResult();
 				if (scatterPlotResult != null
-					&& scatterPlotResult.ThresholdFluoroscenceValues.ContainsKey(AnalysisTerm.Rn)
-					&& scatterPlotResult.ThresholdFluoroscenceValues[AnalysisTerm.Rn].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
+					&& scatterPlotResult.ThresholdFluoroscenceValues.ContainsKey(AnalysisTerm.RPost)
+					&& scatterPlotResult.ThresholdFluoroscenceValues[AnalysisTerm.RPost].HasValue(r_plateIndex, r_wellIndex, r_pathIndex))
 				{
-					result = scatterPlotResult.ThresholdFluoroscenceValues[AnalysisTerm.Rn][r_plateIndex, r_wellIndex, r_pathIndex];
+					result = scatterPlotResult.ThresholdFluoroscenceValues[AnalysisTerm.RPost][r_plateIndex, r_wellIndex, r_pathIndex];
 				}
 				return result;
 			}

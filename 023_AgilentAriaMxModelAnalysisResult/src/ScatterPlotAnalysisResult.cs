@@ -1395,7 +1395,8 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                                         rValues[plateIndex, wellIndex, pathIndex].Data != null &&
                                         rValues[plateIndex, wellIndex, pathIndex].Data.Length > 0)
                         {
-                            // Data[0] is the pre read and Data[1] the post read.
+                            // Data[0] is the pre read and the last reading the post read (Data[1] of
+                            // two-reading data, the last cycle of a converted run).
                             // Only the terms below read these. A well that lacks the needed
                             // element is skipped and adds no value.
                             dataValue.Add(
@@ -1412,7 +1413,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                                         rValues[plateIndex, wellIndex, pathIndex].Data.Length > 1)
                         {
                             dataValue.Add(
-                                rValues[plateIndex, wellIndex, pathIndex].Data[1]);
+                                rValues[plateIndex, wellIndex, pathIndex].Data[rValues[plateIndex, wellIndex, pathIndex].Data.Length - 1]);
                         }
 
                         break;
@@ -1438,7 +1439,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                                         rnValues[plateIndex, wellIndex, pathIndex].Data.Length > 1)
                         {
                             dataValue.Add(
-                                rnValues[plateIndex, wellIndex, pathIndex].Data[1]);
+                                rnValues[plateIndex, wellIndex, pathIndex].Data[rnValues[plateIndex, wellIndex, pathIndex].Data.Length - 1]);
                         }
 
                         break;
@@ -1455,7 +1456,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                                         rValues[plateIndex, wellIndex, pathIndex].Data.Length > 1)
                         {
                             sum =
-                                rValues[plateIndex, wellIndex, pathIndex].Data[1] -
+                                rValues[plateIndex, wellIndex, pathIndex].Data[rValues[plateIndex, wellIndex, pathIndex].Data.Length - 1] -
                                     rValues[plateIndex, wellIndex, pathIndex].Data[0];
                         }
 
@@ -1472,7 +1473,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                                         rnValues[plateIndex, wellIndex, pathIndex].Data.Length > 1)
                         {
                             sum =
-                                rnValues[plateIndex, wellIndex, pathIndex].Data[1] -
+                                rnValues[plateIndex, wellIndex, pathIndex].Data[rnValues[plateIndex, wellIndex, pathIndex].Data.Length - 1] -
                                     rnValues[plateIndex, wellIndex, pathIndex].Data[0];
                         }
 
@@ -1488,10 +1489,10 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                                         rValues[plateIndex, wellIndex, pathIndex].Data != null &&
                                         rValues[plateIndex, wellIndex, pathIndex].Data.Length > 1)
                         {
-                            // Data[1] divided by Data[0]. If Data[0] is zero, double division
+                            // The post read divided by Data[0]. If Data[0] is zero, double division
                             // gives infinity or NaN rather than throwing.
                             sum =
-                                rValues[plateIndex, wellIndex, pathIndex].Data[1] /
+                                rValues[plateIndex, wellIndex, pathIndex].Data[rValues[plateIndex, wellIndex, pathIndex].Data.Length - 1] /
                                     rValues[plateIndex, wellIndex, pathIndex].Data[0];
                         }
 
@@ -1641,7 +1642,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                                 m_wellResult.RValues[plateIndex, wellNo, pathNo].Data != null &&
                                 m_wellResult.RValues[plateIndex, wellNo, pathNo].Data.Length > 1)
                             {
-                                result = m_wellResult.RValues[plateIndex, wellNo, pathNo].Data[1];
+                                result = m_wellResult.RValues[plateIndex, wellNo, pathNo].Data[m_wellResult.RValues[plateIndex, wellNo, pathNo].Data.Length - 1];
                             }
 
                             break;
@@ -1665,7 +1666,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                                 m_wellResult.RnValues[plateIndex, wellNo, pathNo].Data != null &&
                                 m_wellResult.RnValues[plateIndex, wellNo, pathNo].Data.Length > 1)
                             {
-                                result = m_wellResult.RnValues[plateIndex, wellNo, pathNo].Data[1];
+                                result = m_wellResult.RnValues[plateIndex, wellNo, pathNo].Data[m_wellResult.RnValues[plateIndex, wellNo, pathNo].Data.Length - 1];
                             }
 
                             break;
@@ -1678,7 +1679,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                                 m_wellResult.RValues[plateIndex, wellNo, pathNo].Data.Length > 1)
                             {
                                 result =
-                                    m_wellResult.RValues[plateIndex, wellNo, pathNo].Data[1] -
+                                    m_wellResult.RValues[plateIndex, wellNo, pathNo].Data[m_wellResult.RValues[plateIndex, wellNo, pathNo].Data.Length - 1] -
                                         m_wellResult.RValues[plateIndex, wellNo, pathNo].Data[0];
                             }
 
@@ -1692,7 +1693,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                                 m_wellResult.RnValues[plateIndex, wellNo, pathNo].Data.Length > 1)
                             {
                                 result =
-                                    m_wellResult.RnValues[plateIndex, wellNo, pathNo].Data[1] -
+                                    m_wellResult.RnValues[plateIndex, wellNo, pathNo].Data[m_wellResult.RnValues[plateIndex, wellNo, pathNo].Data.Length - 1] -
                                         m_wellResult.RnValues[plateIndex, wellNo, pathNo].Data[0];
                             }
 
@@ -1705,10 +1706,10 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                                 m_wellResult.RValues[plateIndex, wellNo, pathNo].Data != null &&
                                 m_wellResult.RValues[plateIndex, wellNo, pathNo].Data.Length > 1)
                             {
-                                // Data[1] divided by Data[0]. If Data[0] is zero, double division
+                                // The post read divided by Data[0]. If Data[0] is zero, double division
                                 // yields infinity or NaN, not an exception.
                                 result =
-                                    m_wellResult.RValues[plateIndex, wellNo, pathNo].Data[1] /
+                                    m_wellResult.RValues[plateIndex, wellNo, pathNo].Data[m_wellResult.RValues[plateIndex, wellNo, pathNo].Data.Length - 1] /
                                         m_wellResult.RValues[plateIndex, wellNo, pathNo].Data[0];
                             }
 

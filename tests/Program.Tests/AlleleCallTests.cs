@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
@@ -125,6 +126,65 @@ namespace Program.Tests
             Assert.Equal(5000, scatter.ScatterPlotResults[0][0].XValue);
             Assert.Equal(1200, scatter.ScatterPlotResults[0][0].YValue);
             Assert.Equal(4000, scatter.ScatterPlotResults[0][1].YValue);
+        }
+
+        /// <summary>
+        /// The plate layout of AnalysisTests answering which path holds a dye (FAM on path 0, HEX on path 1).
+        /// </summary>
+        private class DyePaths : RealProxy
+        {
+            private readonly IPlateProtocolModel m_layout;
+
+            public DyePaths(IPlateProtocolModel layout) : base(typeof(IPlateProtocolModel))
+            {
+                m_layout = layout;
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                object result = call.MethodName == "GetPathForAssignedDye" ? (object)((string)call.InArgs[0] == FAM ? 0 : 1)
+                    : call.MethodBase.Invoke(m_layout, call.Args);
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        [Fact]
+        public void APlateReadConvertedFromARunCallsItsAlleleControlsOnThePostRead()
+        {
+            // A run's 40 readings a well, converted to plate read: the pre read is the first reading, the post read
+            // the last. Replicates of three NTCs and of each allele's control (a control of one allele is a negative
+            // of the other) give each dye its controls.
+            var rising = (Func<int, double>)Call("Rising", 18);
+            var types = new[] { QpcrWellType.NTC, QpcrWellType.NTC, QpcrWellType.NTC, QpcrWellType.ALLELE_A_POSITIVE_CONTROL,
+                QpcrWellType.ALLELE_A_POSITIVE_CONTROL, QpcrWellType.ALLELE_B_POSITIVE_CONTROL, QpcrWellType.ALLELE_B_POSITIVE_CONTROL };
+            var wells = new List<IPlateProtocolWell>();
+            var curves = new List<Func<int, double>[]>();
+            for (int w = 0; w < types.Length; w++)
+            {
+                IPlateProtocolWell well = (IPlateProtocolWell)Call("Well", types[w], double.NaN, new[] { FAM, HEX });
+                well.ReplicateIndex = w < 3 ? 1 : w < 5 ? 2 : 3;
+                wells.Add(well);
+                int level = 1000 + 3 * w;
+                curves.Add(new Func<int, double>[] { well.ReplicateIndex == 2 ? rising : c => level, well.ReplicateIndex == 3 ? rising : c => level - 7 });
+            }
+            var run = (MultiPlateRunScreenSetModel)Call("Run", ProtocolType.AlleleDiscriminationPlateRead, wells, curves.ToArray());
+            typeof(PlateSetupScreenModel).GetField("m_plateProtocolModel", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(run[0].PlateSetupScreenModel,
+                new DyePaths(run[0].PlateSetupScreenModel.PlateProtocol).GetTransparentProxy());
+            run[0].AnalysisScreenModel.AnalysisCriteria.UseReplicates = true;
+            run[0].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleADye = FAM;
+            run[0].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleBDye = HEX;
+            run.AnalysisModel.TermSettings.AllelePlateReadTerm = AnalysisTerm.RPost;
+
+            var scatter = (ScatterPlotAnalysisResult)typeof(AnalysisTests).GetMethod("Analyse", BindingFlags.NonPublic | BindingFlags.Static)
+                .MakeGenericMethod(typeof(ScatterPlotAnalysisResult))
+                .Invoke(null, new object[] { run, (Func<MultiPlateRunScreenSetModel, IPlateAnalysis>)(r => new AlleleDiscriminationAnalysis(r)), AnalysisResultType.ScatterPlotAnalysisResult });
+
+            Assert.Equal(new[] { AlleleGroup.AlleleNone, AlleleGroup.AlleleNone, AlleleGroup.AlleleNone, AlleleGroup.AlleleA, AlleleGroup.AlleleA,
+                AlleleGroup.AlleleB, AlleleGroup.AlleleB },
+                scatter.ScatterPlotResults[0].Select(p => p.AlleleGroup).ToArray());
+            // The result table's Rpost column shows the same post read.
+            Assert.Equal(61000, new AnalysisResultDataRowItem(run, 0, 3, 0, AnalysisMode.Experiment, AnalysisTerm.RPost, false).RPost);
         }
 
         [Fact]
