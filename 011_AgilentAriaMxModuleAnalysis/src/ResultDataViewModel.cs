@@ -1448,14 +1448,22 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 return;
             }
-            ExcelService.ResetWorkSheetAmount();
-            ExcelService.ReportWorkSheetQuantity(1);
-            ExcelService.CreateNewInstance(string.IsNullOrEmpty(fileName));
-            ExcelService.SendToWorkSheet(new WorkSheetData { Title = LocalizationManager.TabularResults, WorkSheetIndex = 1, Data = data }, false, new List<int>());
-            if (!string.IsNullOrEmpty(fileName))
+            try
             {
-                ExcelService.Save(fileName, Microsoft.Office.Interop.Excel.XlFileFormat.xlCSV);
-                ExcelService.ReleaseInstance();
+                ExcelService.ResetWorkSheetAmount();
+                ExcelService.ReportWorkSheetQuantity(1);
+                ExcelService.CreateNewInstance(string.IsNullOrEmpty(fileName));
+                ExcelService.SendToWorkSheet(new WorkSheetData { Title = LocalizationManager.TabularResults, WorkSheetIndex = 1, Data = data }, false, new List<int>());
+                if (!string.IsNullOrEmpty(fileName))
+                {
+                    ExcelService.Save(fileName, Microsoft.Office.Interop.Excel.XlFileFormat.xlCSV);
+                    ExcelService.ReleaseInstance();
+                }
+            }
+            catch (Exception ex)
+            {
+                // No Excel installed (or Excel failing) is shown to the user.
+                OnShowErrorMessage(ex.Message);
             }
         }
 

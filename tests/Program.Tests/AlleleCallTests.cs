@@ -45,7 +45,7 @@ namespace Program.Tests
         /// <summary>
         /// The experiment service of one open experiment, "E1", whose every area has one undo/redo manager.
         /// </summary>
-        private class Service : RealProxy
+        internal class Service : RealProxy
         {
             private readonly IActionManager m_manager = new ActionManager<INotifyActionModel>();
 
@@ -64,9 +64,9 @@ namespace Program.Tests
         }
 
         /// <summary>
-        /// The plate layout of AnalysisTests with the dye list a table row reads (one FAM path).
+        /// The plate layout of AnalysisTests with the dye list a table row reads (one FAM path) and its wells in turn.
         /// </summary>
-        private class DyeList : RealProxy
+        internal class DyeList : RealProxy
         {
             private readonly IPlateProtocolModel m_layout;
 
@@ -79,12 +79,13 @@ namespace Program.Tests
             {
                 var call = (IMethodCallMessage)msg;
                 object result = call.MethodName == "get_DefaultOpticalPathList" ? new List<DyeInfo> { new DyeInfo { DyeName = FAM } }
+                    : call.MethodName == "GetEnumerator" ? Enumerable.Range(0, m_layout.WellCount).Select(w => m_layout[w]).GetEnumerator()
                     : call.MethodBase.Invoke(m_layout, call.Args);
                 return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
             }
         }
 
-        private class Locator : IServiceLocator
+        internal class Locator : IServiceLocator
         {
             public readonly Dictionary<Type, object> Services = new Dictionary<Type, object>();
 

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
+using System.Threading;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Model.Analysis;
@@ -9,6 +11,8 @@ using Agilent.AriaMx.Model.Analysis.Results;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.PlateSetup;
 using Agilent.AriaMx.Module.Analysis;
+using Agilent.AriaMx.Module.Reports;
+using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
 using Xunit;
 
@@ -16,8 +20,8 @@ namespace Program.Tests
 {
     /// <summary>
     /// The result table of part 011: its rows (AnalysisResultDataRowItem, as ResultDataViewModel makes them) over
-    /// the analysis of parts 027/023. The table's view and view model load WPF, so the rows are made here directly;
-    /// the plate, the run data and the analysis are made by the helpers of AnalysisTests (reached by reflection),
+    /// the analysis of parts 027/023, and its view model's export to Excel. The table's view loads WPF, so the rows
+    /// are made here directly; the plate, the run data and the analysis are made by the helpers of AnalysisTests (reached by reflection),
     /// whose constructor also sets the service locator.
     /// </summary>
     public class AnalysisModuleTests
@@ -82,6 +86,38 @@ namespace Program.Tests
             MultiPlateRunScreenSetModel standards = AnalysedRun(QpcrWellType.STANDARD);
             new AnalysisResultDataRowItem(standards, 0, 0, 0, AnalysisMode.Experiment, AnalysisTerm.dR, false).HRMManualCall = "Allele A";
             Assert.NotEqual("Allele A", standards[0].PlateSetupScreenModel.PlateProtocol[0][0].HRMManualCall);
+        }
+
+        [Fact]
+        public void SendToExcelWithNoExcelTellsTheUser()
+        {
+            MultiPlateRunScreenSetModel run = AnalysedRun(QpcrWellType.UNKNOWN);
+            typeof(PlateSetupScreenModel).GetField("m_plateProtocolModel", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(run[0].PlateSetupScreenModel,
+                new AlleleCallTests.DyeList(run[0].PlateSetupScreenModel.PlateProtocol).GetTransparentProxy());
+
+            // The table of experiment "E1" as the analysis screen has it, its events delivered on the publishing thread.
+            SynchronizationContext context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            var events = new EventAggregator();
+            SynchronizationContext.SetSynchronizationContext(context);
+            var locator = new AlleleCallTests.Locator();
+            locator.Services.Add(typeof(IEventAggregator), events);
+            locator.Services.Add(typeof(IExperimentService), new AlleleCallTests.Service().GetTransparentProxy());
+            locator.Services.Add(typeof(IExperimentsContainer), new ExperimentsContainer());
+            ServiceLocator.SetLocatorProvider(() => locator);
+            locator.GetInstance<IExperimentsContainer>().AddNewExperiment("E1", run);
+            var table = new ResultDataViewModel(events, locator.GetInstance<IExperimentService>(), locator.GetInstance<IExperimentsContainer>())
+            {
+                ExcelService = new ExcelManager()
+            };
+            var errors = new List<string>();
+            table.ShowErrorMessageAction = errors.Add;
+            table.MultiPlateRunScreenSetModel = run;
+
+            // File > Export Experiment File and Results sends the table to Excel through this event.
+            events.GetEvent<SendToExcelEvent>().Publish(Tuple.Create("E1", true, false, Path.Combine(Path.GetTempPath(), "E1.csv"), true));
+
+            Assert.Equal(new[] { "NoExcelError" }, errors);
         }
     }
 }
