@@ -1367,59 +1367,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
         private void ExportToPowerPoint()
         {
-            try
-            {
-                if (PowerPointService != null && EventAggregator != null)
-                {
-                    PowerPointService.ResetImageAmount();
-                    PowerPointService.AddConsolidatedSlide = false;
-                    // The title uses the saved file name when there is one, otherwise the
-                    // experiment name.
-                    PowerPointService.Title = string.Format("{0}: {1}", LocalizationManager.GetLocalizedString("ExperimentName"), ExperimentService.SavedFileName.ContainsKey(ExperimentService.SelectedExperimentKey) ? Path.GetFileName(ExperimentService.SavedFileName[ExperimentService.SelectedExperimentKey]) : ExperimentService.SelectedExperimentName);
-                    StringBuilder sbDate = new StringBuilder();
-                    DateTime creationDate = this.m_plateRunScreenSetModel.PlateRunInstrumentData.ExperimentRunTime;
-                    DateTime runChangedDate = (m_plateRunScreenSetModel as ModelNew.PlateRun.SinglePlateRunScreenSetModel).ExperimentInfo.Experiment.GetStartTime();
-                    // A run start time on the experiment wins over the recorded run time.
-                    // DateTime.MinValue means no start time is set.
-                    if (runChangedDate != DateTime.MinValue)
-                    {
-                        creationDate = runChangedDate;
-                    }
-
-                    if (creationDate != default(DateTime))
-                    {
-                        sbDate.Append(LocalizationManager.GetLocalizedString("RunDate"));
-                        sbDate.Append(": ");
-                        // The date is written in a fixed en-US format, whatever the user's
-                        // culture.
-                        sbDate.Append(creationDate.ToString("dd MMM yyyy  HH:mm:ss", LocalizationManager.EnUSCulture));
-                    }
-
-                    PowerPointService.Date = sbDate.ToString();
-                    PowerPointService.SlideTemplate = TemplateOption.OneBlankImageOneTable;
-                    // The image count is sent before the PowerPoint instance is made, and the
-                    // generate event after it, so the slide knows how many images to expect.
-                    EventAggregator.GetEvent<ReportImageAmountEvent>().Publish(new PlotInfo { Key = ExperimentService.SelectedExperimentKey, MajorScreen = MajorScreen.Analysis, PlotType = PlotType, PlotKey = ResultDataKey });
-
-                    PowerPointService.CreateNewInstance();
-
-                    EventAggregator.GetEvent<GenerateImageEvent>().Publish(new PlotInfo { Key = ExperimentService.SelectedExperimentKey, MajorScreen = MajorScreen.Analysis, PlotType = PlotType, PlotKey = ResultDataKey });
-                }
-            }
-            catch (System.Runtime.InteropServices.COMException)
-            {
-                if (ShowErrorMessageAction != null)
-                {
-                    ShowErrorMessageAction(LocalizationManager.GetLocalizedString("UnableToGeneratePowerPointReport"));
-                }
-            }
-            catch (Exception exp)
-            {
-                if (ShowErrorMessageAction != null)
-                {
-                    ShowErrorMessageAction(exp.Message);
-                }
-            }
+            ExportToPowerPoint(PowerPointService, TemplateOption.OneBlankImageOneTable);
         }
 
         #region Rectangle Zone methods

@@ -207,6 +207,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 m_ignoreDataSeriesCreation = true;
                 ViewModel = vm;
                 vm.DisposeAction = CleanUp;
+                vm.SendImage = SendImage;
                 m_ignoreDataSeriesCreation = false;
                 Initialize();
                 InitializeEventAggregator();

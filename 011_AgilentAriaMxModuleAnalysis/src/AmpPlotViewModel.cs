@@ -315,6 +315,14 @@ namespace Agilent.AriaMx.Module.Analysis
         [Import]
         private IPowerPoint PowerPointService { get; set; }
 
+        /// <summary>
+        /// Command: ExportToPowerPointCommand, the chart menu's Export to PowerPoint.
+        /// </summary>
+        public System.Windows.Input.ICommand ExportToPowerPointCommand
+        {
+            get { return new RelayCommand(p => ExportToPowerPoint(PowerPointService, TemplateOption.Image)); }
+        }
+
         public string XAxisMajorValueFormat
         {
             get { return m_xAxisMajorValueFormat; }

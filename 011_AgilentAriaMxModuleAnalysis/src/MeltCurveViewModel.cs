@@ -2120,75 +2120,7 @@ namespace Agilent.AriaMx.Module.Analysis
         /// </summary>
         private void ExportToPowerPoint()
         {
-            try
-            {
-                if (this.PowerPointService != null && this.EventAggregator != null)
-                {
-                    this.PowerPointService.ResetImageAmount();
-
-                    PowerPointService.AddConsolidatedSlide = false;
-
-                    this.PowerPointService.Title = string.Format("{0}: {1}", LocalizationManager.GetLocalizedString("ExperimentName"), ExperimentService.SavedFileName.ContainsKey(ExperimentService.SelectedExperimentKey) ? Path.GetFileName(ExperimentService.SavedFileName[ExperimentService.SelectedExperimentKey]) : ExperimentService.SelectedExperimentName);
-
-                    var sbDate = new StringBuilder();
-
-                    DateTime date = this.m_plateRunScreenSetModel.PlateRunInstrumentData.ExperimentRunTime;
-
-                    // The cast assumes a single-plate screen set model. A different type throws
-                    // and is reported through the general exception handler below.
-                    DateTime startTime = (this.m_plateRunScreenSetModel as SinglePlateRunScreenSetModel).ExperimentInfo.Experiment.GetStartTime();
-
-                    // The experiment start time takes precedence over the recorded run time when
-                    // it is set.
-                    if (startTime != DateTime.MinValue)
-                        date = startTime;
-
-                    if (date != default(DateTime))
-                    {
-                        sbDate.Append(LocalizationManager.GetLocalizedString("RunDate"));
-                        sbDate.Append(": ");
-                        sbDate.Append(date.ToString("dd MMM yyyy  HH:mm:ss", LocalizationManager.EnUSCulture));
-                    }
-
-                    this.PowerPointService.Date = sbDate.ToString();
-                    this.PowerPointService.SlideTemplate = TemplateOption.Image;
-
-                    // The expected image count is published before the new PowerPoint instance is
-                    // created. The generate event is published afterwards so that the images land
-                    // in that instance.
-                    this.EventAggregator.GetEvent<ReportImageAmountEvent>().
-                        Publish(new PlotInfo()
-                        {
-                            Key = ExperimentService.SelectedExperimentKey,
-                            MajorScreen = MajorScreen.Analysis,
-                            PlotType = this.PlotType, PlotKey = this.ResultDataKey
-                        });
-
-                    this.PowerPointService.CreateNewInstance();
-
-                    this.EventAggregator.GetEvent<GenerateImageEvent>().
-                        Publish(new PlotInfo()
-                        {
-                            Key = ExperimentService.SelectedExperimentKey,
-                            MajorScreen = MajorScreen.Analysis,
-                            PlotType = this.PlotType, PlotKey = this.ResultDataKey
-                        });
-                }
-            }
-            catch (COMException)
-            {
-                if (this.ShowErrorMessageAction != null)
-                {
-                    this.ShowErrorMessageAction(LocalizationManager.GetLocalizedString("UnableToGeneratePowerPointReport"));
-                }
-            }
-            catch (Exception ex)
-            {
-                if (this.ShowErrorMessageAction != null)
-                {
-                    this.ShowErrorMessageAction(ex.Message);
-                }
-            }
+            ExportToPowerPoint(PowerPointService, TemplateOption.Image);
         }
 
 

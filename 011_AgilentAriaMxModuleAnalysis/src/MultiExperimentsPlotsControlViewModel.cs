@@ -2,14 +2,19 @@ using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.AuditTrailServices;
+using Agilent.AriaMx.Infrastructure.ReportServices;
 using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Model.Analysis;
+using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.PlateSetup;
 using Agilent.AriaMx.Storage;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
 using System;
+using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text;
 using System.Windows.Input;
 
 namespace Agilent.AriaMx.Module.Analysis
@@ -182,6 +187,55 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
             }
             return true;
+        }
+
+        /// <summary>
+        /// Sends the plot to a new PowerPoint presentation (the charts' Export to PowerPoint): the plots
+        /// area is told how many images to expect, PowerPoint is started, then the plot's view renders its image.
+        /// </summary>
+        /// <param name="powerPointService">The PowerPoint service.</param>
+        /// <param name="slideTemplate">The slide template of the plot.</param>
+        protected void ExportToPowerPoint(IPowerPoint powerPointService, TemplateOption slideTemplate)
+        {
+            try
+            {
+                if (powerPointService != null && EventAggregator != null)
+                {
+                    powerPointService.ResetImageAmount();
+                    powerPointService.AddConsolidatedSlide = false;
+                    powerPointService.Title = string.Format("{0}: {1}", LocalizationManager.GetLocalizedString("ExperimentName"), ExperimentService.SavedFileName.ContainsKey(ExperimentService.SelectedExperimentKey) ? Path.GetFileName(ExperimentService.SavedFileName[ExperimentService.SelectedExperimentKey]) : ExperimentService.SelectedExperimentName);
+
+                    // The experiment start time takes precedence over the recorded run time when it is set.
+                    var sbDate = new StringBuilder();
+                    DateTime date = m_plateRunScreenSetModel.PlateRunInstrumentData.ExperimentRunTime;
+                    DateTime startTime = (m_plateRunScreenSetModel as SinglePlateRunScreenSetModel).ExperimentInfo.Experiment.GetStartTime();
+                    if (startTime != DateTime.MinValue)
+                    {
+                        date = startTime;
+                    }
+                    if (date != default(DateTime))
+                    {
+                        sbDate.Append(LocalizationManager.GetLocalizedString("RunDate"));
+                        sbDate.Append(": ");
+                        sbDate.Append(date.ToString("dd MMM yyyy  HH:mm:ss", LocalizationManager.EnUSCulture));
+                    }
+                    powerPointService.Date = sbDate.ToString();
+                    powerPointService.SlideTemplate = slideTemplate;
+
+                    var plotInfo = new PlotInfo { Key = ExperimentService.SelectedExperimentKey, MajorScreen = MajorScreen.Analysis, PlotType = PlotType, PlotKey = ResultDataKey };
+                    EventAggregator.GetEvent<ReportImageAmountEvent>().Publish(plotInfo);
+                    powerPointService.CreateNewInstance();
+                    EventAggregator.GetEvent<GenerateImageEvent>().Publish(plotInfo);
+                }
+            }
+            catch (COMException)
+            {
+                OnShowErrorMessage(LocalizationManager.GetLocalizedString("UnableToGeneratePowerPointReport"));
+            }
+            catch (Exception ex)
+            {
+                OnShowErrorMessage(ex.Message);
+            }
         }
     }
 }

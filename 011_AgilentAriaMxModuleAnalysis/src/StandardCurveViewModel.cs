@@ -96,6 +96,14 @@ namespace Agilent.AriaMx.Module.Analysis
 
         #region Properties
 
+        /// <summary>
+        /// Command: ExportToPowerPointCommand, the chart menu's Export to PowerPoint.
+        /// </summary>
+        public System.Windows.Input.ICommand ExportToPowerPointCommand
+        {
+            get { return new RelayCommand(p => ExportToPowerPoint(Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<IPowerPoint>(), TemplateOption.Image)); }
+        }
+
         public Boolean AllowManualXAxisRange { get; set; }
 
         public String CurrentMouseOverTarget { get; set; }
