@@ -1826,8 +1826,11 @@ namespace Agilent.AriaMx.Module.MainMenu
         private string GetReportFileName()
         {
             // Reports go to CommonDocuments under the localized default report folder, named after
-            // the experiment.
-            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), LocalizationManager.GetLocalizedString("DefaultReportPath"), this.m_experimentService.SelectedExperimentName + ".pdf");
+            // the experiment; the folder is made when missing (a new install), as the report and
+            // export dialogs make it.
+            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), LocalizationManager.GetLocalizedString("DefaultReportPath"));
+            Directory.CreateDirectory(folder);
+            return Path.Combine(folder, this.m_experimentService.SelectedExperimentName + ".pdf");
         }
 
         #endregion
