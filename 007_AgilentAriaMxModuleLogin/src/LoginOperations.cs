@@ -104,7 +104,8 @@ namespace Agilent.AriaMx.Module.Login
         }
 
         /// <summary>
-        /// With EnablePromptPasswordChange on, a password set PasswordChangeDays days ago or earlier has expired.
+        /// With EnablePromptPasswordChange on, a password set PasswordChangeDays days ago or earlier has expired;
+        /// 0 days (or none) lets no password expire, as 0 minutes turns the auto-lockout off.
         /// </summary>
         private static bool IsPasswordExpired(UserDetails user)
         {
@@ -112,7 +113,7 @@ namespace Agilent.AriaMx.Module.Login
             int days;
             bool.TryParse(AriaMxConfigurationManager.Current.GetAppSetting(ApplicationConfigurations.APPKEY_ENABLE_PASSWORD_CHANGE), out prompt);
             int.TryParse(AriaMxConfigurationManager.Current.GetAppSetting(ApplicationConfigurations.APPKEY_PASSWORD_CHANGE_DAYS), out days);
-            return prompt && user.PasswordSetDate.AddDays(days) <= DateTime.Now;
+            return prompt && days > 0 && user.PasswordSetDate.AddDays(days) <= DateTime.Now;
         }
 
         /// <summary>

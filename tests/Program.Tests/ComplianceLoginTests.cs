@@ -80,6 +80,15 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void APasswordChangePromptOfZeroDaysLetsTheUserIn()
+        {
+            // As the general settings save the prompt ticked with no days typed: no password expires.
+            LoginOperations operations = MakeOperations("<add key=\"EnablePromptPasswordChange\" value=\"True\" /><add key=\"PasswordChangeDays\" value=\"0\" />", () => true);
+
+            Assert.Equal(AuthenticationResult.Success, Login(operations, "pw1234"));
+        }
+
+        [Fact]
         public void TheThirdWrongPasswordInARowDisablesTheUserAndARightOneStartsTheCountAgain()
         {
             LoginOperations operations = MakeOperations("<add key=\"EnableUserAttempts\" value=\"True\" /><add key=\"DisableUserAttempts\" value=\"3\" />", () => true);
