@@ -176,9 +176,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
         private void OpenPreferenceDialog()
         {
-            // With no experiment open (as at start) the naming example has no experiment type.
-            var experiment = ViewModel.SelectedExperiment;
-            var curExpType = experiment == null ? string.Empty : experiment.CurrentExperimentType(experiment.Protocol, false);
+            var curExpType = ViewModel.SelectedExperiment.CurrentExperimentType(ViewModel.SelectedExperiment.Protocol, false);
             var dialog = new UserPreferenceDialog(curExpType);
             dialog.Owner = System.Windows.Application.Current.MainWindow;
             dialog.ShowDialog();

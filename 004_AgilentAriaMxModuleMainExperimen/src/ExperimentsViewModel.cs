@@ -91,6 +91,9 @@ namespace Agilent.AriaMx.Module.MainExperiment
             m_eventAggregator.GetEvent<UndoRedoEvent>().Subscribe(n => UndoRedo(n.Key, n.Value), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<ImportExperimentsFromFileSystemEvent>().Subscribe(n => TransferExperiments(GetExperiment(n.Key) ?? AddExperiment(), n.Value, true), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<ExportExperimentToFileSystemEvent>().Subscribe(n => TransferExperiments(SelectedExperiment ?? AddExperiment(), n, false), ThreadOption.UIThread, true);
+
+            // A tab is selected at all times: the program starts with an empty one (its getting-started page).
+            AddExperiment();
         }
 
         #region Properties
@@ -110,7 +113,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
             set
             {
                 m_selectedExperiment = value;
-                // With the last tab closed no experiment is selected.
+                // The service holds the selected tab's key, name and type for the menu and the other parts.
                 ExperimentService.SelectedExperimentKey = value == null ? null : value.Key;
                 ExperimentService.SelectedExperimentName = value == null ? null : value.DisplayName;
                 ExperimentService.IsSelectedExperimentSupportMEA = value != null && value.IsMultipleExperimentsType;
@@ -267,8 +270,9 @@ namespace Agilent.AriaMx.Module.MainExperiment
             {
                 CloseExperimentAction(experiment.Key);
             }
-            SelectedExperiment = Experiments.LastOrDefault();
-            if (SelectedExperimentChangedAction != null && SelectedExperiment != null)
+            // With the last tab closed a fresh empty one takes its place.
+            SelectedExperiment = Experiments.LastOrDefault() ?? AddExperiment();
+            if (SelectedExperimentChangedAction != null)
             {
                 SelectedExperimentChangedAction(Experiments.Count - 1);
             }

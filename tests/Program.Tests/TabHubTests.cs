@@ -1,0 +1,88 @@
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.Threading;
+using Agilent.AriaMx.Configuration;
+using Agilent.AriaMx.Infrastructure;
+using Agilent.AriaMx.Infrastructure.AuditTrailServices;
+using Agilent.AriaMx.Module.AuditTrail;
+using Agilent.AriaMx.Module.MainExperiment;
+using Agilent.AriaMx.Module.MainMenu;
+using Agilent.AriaMx.Storage;
+using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.ServiceLocation;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// The tab hub of part 004 (ExperimentsViewModel) composed as the program composes it: the MEF parts of the hub, its
+    /// tabs, the menu and their services, with the service locator over the container. The views are WPF and are not
+    /// made. New experiments run on the settings of the experiment jobs (a dye configuration and an entry assembly, see
+    /// ExperimentJobsTests).
+    /// </summary>
+    public class TabHubTests
+    {
+        private readonly IEventAggregator m_events;
+        private CompositionContainer m_container;
+
+        private class Locator : IServiceLocator
+        {
+            public CompositionContainer Container;
+
+            public TService GetInstance<TService>()
+            {
+                return Container.GetExportedValue<TService>();
+            }
+        }
+
+        public TabHubTests()
+        {
+            // Made with no UI thread, the aggregator delivers UI-thread subscriptions on the publisher's thread.
+            SynchronizationContext kept = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            m_events = new EventAggregator();
+            SynchronizationContext.SetSynchronizationContext(kept);
+        }
+
+        /// <summary>
+        /// Composes the hub as the start does and returns it (with its first tab).
+        /// </summary>
+        private ExperimentsViewModel ComposeHub()
+        {
+            m_container = new CompositionContainer(new TypeCatalog(typeof(ExperimentsViewModel), typeof(ExperimentViewModel), typeof(MainMenuViewModel),
+                typeof(ExperimentService), typeof(ExperimentsContainer), typeof(StorageManager), typeof(PGPPackage), typeof(MostRecentlyUsedFilesManager),
+                typeof(UserConfigurationManager), typeof(AuditTrailService)));
+            var batch = new CompositionBatch();
+            batch.AddExportedValue(m_events);
+            batch.AddExportedValue<IAccessControlService>(null);
+            batch.AddExportedValue<ISystemAuditor>(null);
+            m_container.Compose(batch);
+            ServiceLocator.SetLocatorProvider(() => new Locator { Container = m_container });
+            return m_container.GetExportedValue<ExperimentsViewModel>();
+        }
+
+        [Fact]
+        public void TheHubHoldsASelectedTabFromTheStartAndAfterItsLastTabCloses()
+        {
+            ExperimentsViewModel hub = ComposeHub();
+            IExperimentService service = m_container.GetExportedValue<IExperimentService>();
+            ExperimentViewModel first = Assert.Single(hub.Experiments);
+            Assert.Same(first, hub.SelectedExperiment);
+            Assert.Equal(first.Key, service.SelectedExperimentKey);
+            Assert.True(first.HideBody);
+
+            first.CloseCommand.Execute(null);
+            ExperimentViewModel fresh = Assert.Single(hub.Experiments);
+            Assert.NotEqual(first.Key, fresh.Key);
+            Assert.Equal(fresh.Key, service.SelectedExperimentKey);
+
+            // File > Open asks the selected tab for its changes, then shows its dialog (here cancelled).
+            var menu = m_container.GetExportedValue<MainMenuViewModel>();
+            bool asked = false;
+            menu.OpenExperimentFunction = () => { asked = true; return null; };
+            menu.OpenExperimentCommand.Execute(null);
+            Assert.True(asked);
+        }
+    }
+}
