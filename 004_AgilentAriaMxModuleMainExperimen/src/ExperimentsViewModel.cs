@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using System.Windows.Threading;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.ServiceLocation;
@@ -416,7 +417,10 @@ namespace Agilent.AriaMx.Module.MainExperiment
             if (experiment != null)
             {
                 experiment.HideBody = !data.Success;
-                m_eventAggregator.GetEvent<UpdateMonitorRunStatusInPlateRunEvent>().Publish(new KeyValuePair<string, bool>(experiment.Key, data.Success));
+                // The tab's run screen is made with its body, which the tab builds through the dispatcher: the run
+                // screen is told once it is there.
+                var status = new KeyValuePair<string, bool>(experiment.Key, data.Success);
+                Application.Current.Dispatcher.BeginInvoke(new Action(() => m_eventAggregator.GetEvent<UpdateMonitorRunStatusInPlateRunEvent>().Publish(status)), DispatcherPriority.ContextIdle);
                 if (!data.Success)
                 {
                     experiment.CloseWithoutSaving();
