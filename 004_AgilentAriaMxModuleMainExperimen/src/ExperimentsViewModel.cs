@@ -467,6 +467,8 @@ namespace Agilent.AriaMx.Module.MainExperiment
             if (options is NewMultipleExperimentsOptions)
             {
                 experiment.IsMultipleExperimentsType = true;
+                // The project's experiments load in the background: its body is shown once they are loaded.
+                experiment.MultipleExperimentsLoaded += (sender, e) => experiment.HideBody = false;
                 experiment.GenerateNewMultipleExperiment((NewMultipleExperimentsOptions)options);
             }
             else if (options is AdvancedExperimentOptions)
@@ -478,7 +480,10 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 experiment.GenerateNewExperiment(options.ExperimentType);
             }
             MarkCreated(experiment);
-            experiment.HideBody = false;
+            if (!(options is NewMultipleExperimentsOptions))
+            {
+                experiment.HideBody = false;
+            }
         }
 
         private void OpenExperiment(ExperimentViewModel experiment, ExperimentFileInfo fileInfo)
