@@ -285,7 +285,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     ExperimentsContainers.RemoveExperiment(Key);
                 }
                 ExperimentsContainers.AddNewExperiment(Key, m_multiPlateRunSreenSetModel);
-                CreateExperimentAuditor();
+                CreateExperimentAuditor(!addNewExperiment);
             }
         }
 

@@ -578,12 +578,17 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
         /// <summary>
         /// In compliance mode, gives the experiment of this tab the auditor that the plate setup, analysis and
-        /// notes write to, unless it has one.
+        /// notes write to: a new experiment in the tab starts a new audit log (the entries of the one before it
+        /// go with it); experiments added to the tab's project keep its log.
         /// </summary>
-        private void CreateExperimentAuditor()
+        private void CreateExperimentAuditor(bool isNewExperiment = true)
         {
-            if (ApplicationConfigurations.InComplianceMode && this.AuditTrailService != null && !this.AuditTrailService.ExperimentAuditorExists(this.Key))
+            if (ApplicationConfigurations.InComplianceMode && this.AuditTrailService != null && (isNewExperiment || !this.AuditTrailService.ExperimentAuditorExists(this.Key)))
             {
+                if (this.AuditTrailService.ExperimentAuditorExists(this.Key))
+                {
+                    this.AuditTrailService.RemoveExperimentAuditor(this.Key);
+                }
                 this.AuditTrailService.CreateExperimentAuditor(this.Key);
             }
         }

@@ -84,5 +84,37 @@ namespace Program.Tests
             menu.OpenExperimentCommand.Execute(null);
             Assert.True(asked);
         }
+
+        [Fact]
+        public void ASecondExperimentInATabHasOnlyItsOwnAuditEntries()
+        {
+            using (new ExperimentJobsTests())
+            {
+                ApplicationConfigurations.InComplianceMode = true;
+                try
+                {
+                    ExperimentsViewModel hub = ComposeHub();
+                    IAuditTrailService audit = m_container.GetExportedValue<IAuditTrailService>();
+                    string key = hub.SelectedExperiment.Key;
+                    var newExperiment = new AdvancedExperimentOptions { ExperimentType = ProtocolType.QPCRFluorescentProbe };
+
+                    // The plate setup writes to the auditor of its tab; File > Open or a new experiment then fills the tab again.
+                    m_events.GetEvent<CreateNewExperimentEvent>().Publish(new KeyValuePair<string, NewExperimentOptions>(key, newExperiment));
+                    audit.GetExperimentAuditor(key).Write("Well B2 of experiment A set to NTC");
+                    m_events.GetEvent<CreateNewExperimentEvent>().Publish(new KeyValuePair<string, NewExperimentOptions>(key, newExperiment));
+                    audit.GetExperimentAuditor(key).Write("Well C3 of experiment B set to NTC");
+
+                    var info = new ComplianceExperimentInfo();
+                    audit.GetExperimentAuditor(key).ComposeExperimentAuditTrail(info);
+                    string records = string.Concat(info.AuditRecords);
+                    Assert.Contains("experiment B", records);
+                    Assert.DoesNotContain("experiment A", records);
+                }
+                finally
+                {
+                    ApplicationConfigurations.InComplianceMode = false;
+                }
+            }
+        }
     }
 }
