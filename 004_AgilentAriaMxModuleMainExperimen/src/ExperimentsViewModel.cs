@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using System.Windows.Threading;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.ServiceLocation;
@@ -91,6 +92,9 @@ namespace Agilent.AriaMx.Module.MainExperiment
             m_eventAggregator.GetEvent<UndoRedoEvent>().Subscribe(n => UndoRedo(n.Key, n.Value), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<ImportExperimentsFromFileSystemEvent>().Subscribe(n => TransferExperiments(GetExperiment(n.Key) ?? AddExperiment(), n.Value, true), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<ExportExperimentToFileSystemEvent>().Subscribe(n => TransferExperiments(SelectedExperiment ?? AddExperiment(), n, false), ThreadOption.UIThread, true);
+
+            // A tab is selected at all times: the program starts with an empty one (its getting-started page).
+            AddExperiment();
         }
 
         #region Properties
@@ -110,7 +114,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
             set
             {
                 m_selectedExperiment = value;
-                // With the last tab closed no experiment is selected.
+                // The service holds the selected tab's key, name and type for the menu and the other parts.
                 ExperimentService.SelectedExperimentKey = value == null ? null : value.Key;
                 ExperimentService.SelectedExperimentName = value == null ? null : value.DisplayName;
                 ExperimentService.IsSelectedExperimentSupportMEA = value != null && value.IsMultipleExperimentsType;
@@ -267,8 +271,9 @@ namespace Agilent.AriaMx.Module.MainExperiment
             {
                 CloseExperimentAction(experiment.Key);
             }
-            SelectedExperiment = Experiments.LastOrDefault();
-            if (SelectedExperimentChangedAction != null && SelectedExperiment != null)
+            // With the last tab closed a fresh empty one takes its place.
+            SelectedExperiment = Experiments.LastOrDefault() ?? AddExperiment();
+            if (SelectedExperimentChangedAction != null)
             {
                 SelectedExperimentChangedAction(Experiments.Count - 1);
             }
@@ -412,7 +417,10 @@ namespace Agilent.AriaMx.Module.MainExperiment
             if (experiment != null)
             {
                 experiment.HideBody = !data.Success;
-                m_eventAggregator.GetEvent<UpdateMonitorRunStatusInPlateRunEvent>().Publish(new KeyValuePair<string, bool>(experiment.Key, data.Success));
+                // The tab's run screen is made with its body, which the tab builds through the dispatcher: the run
+                // screen is told once it is there.
+                var status = new KeyValuePair<string, bool>(experiment.Key, data.Success);
+                Application.Current.Dispatcher.BeginInvoke(new Action(() => m_eventAggregator.GetEvent<UpdateMonitorRunStatusInPlateRunEvent>().Publish(status)), DispatcherPriority.ContextIdle);
                 if (!data.Success)
                 {
                     experiment.CloseWithoutSaving();
@@ -459,6 +467,8 @@ namespace Agilent.AriaMx.Module.MainExperiment
             if (options is NewMultipleExperimentsOptions)
             {
                 experiment.IsMultipleExperimentsType = true;
+                // The project's experiments load in the background: its body is shown once they are loaded.
+                experiment.MultipleExperimentsLoaded += (sender, e) => experiment.HideBody = false;
                 experiment.GenerateNewMultipleExperiment((NewMultipleExperimentsOptions)options);
             }
             else if (options is AdvancedExperimentOptions)
@@ -470,7 +480,10 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 experiment.GenerateNewExperiment(options.ExperimentType);
             }
             MarkCreated(experiment);
-            experiment.HideBody = false;
+            if (!(options is NewMultipleExperimentsOptions))
+            {
+                experiment.HideBody = false;
+            }
         }
 
         private void OpenExperiment(ExperimentViewModel experiment, ExperimentFileInfo fileInfo)
