@@ -110,9 +110,9 @@ namespace Agilent.AriaMx.Module.MainExperiment
                             segment3.Resolution = 0.5;
                             segment3.SoakTime = 5;
                         }
-                        segment3.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(30, 95.0, CollectionType.One));
-                        segment3.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(30, 65, CollectionType.One));
-                        var plat = new ThermalProfileProtocolPlateau(30, 95.0, CollectionType.One);
+                        segment3.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(30, 95.0, CollectionType.None));
+                        segment3.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(30, 65, CollectionType.None));
+                        var plat = new ThermalProfileProtocolPlateau(30, 95.0, CollectionType.None);
                         segment3.AddPlateauAndRamp(plat);
                         // Adding the plateau creates the ramp in front of it, so this line can
                         // only run after AddPlateauAndRamp.
@@ -179,9 +179,9 @@ namespace Agilent.AriaMx.Module.MainExperiment
                                 segment3.Resolution = 0.5;
                                 segment3.SoakTime = 5;
                             }
-                            segment3.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(30, 95.0, CollectionType.One));
-                            segment3.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(30, 65, CollectionType.One));
-                            var plat = new ThermalProfileProtocolPlateau(30, 95.0, CollectionType.One);
+                            segment3.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(30, 95.0, CollectionType.None));
+                            segment3.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(30, 65, CollectionType.None));
+                            var plat = new ThermalProfileProtocolPlateau(30, 95.0, CollectionType.None);
                             segment3.AddPlateauAndRamp(plat);
                             plat.PreviousRamp.CollectionType = CollectionType.Zero;
                             segment3.SegmentType = SegmentType.Melt;
@@ -247,9 +247,9 @@ namespace Agilent.AriaMx.Module.MainExperiment
                             segment3.SoakTime = 5;
                         }
 
-                        segment3.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(30, 95.0, CollectionType.One));
-                        segment3.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(30, 65, CollectionType.One));
-                        var plat = new ThermalProfileProtocolPlateau(30, 95.0, CollectionType.One);
+                        segment3.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(30, 95.0, CollectionType.None));
+                        segment3.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(30, 65, CollectionType.None));
+                        var plat = new ThermalProfileProtocolPlateau(30, 95.0, CollectionType.None);
                         segment3.AddPlateauAndRamp(plat);
                         plat.PreviousRamp.CollectionType = CollectionType.Zero;
                         segment3.SegmentType = SegmentType.Melt;

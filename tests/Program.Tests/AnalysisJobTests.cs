@@ -86,16 +86,44 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void ANewDnaBindingDyeExperimentKeepsItsMeltResults()
+        public void ANewDnaBindingDyeOrHrmExperimentGivesTheTmOfItsMeltRamp()
         {
-            var layout = (IPlateProtocolModel)new WellTypes(new List<IPlateProtocolWell> { Well(QpcrWellType.UNKNOWN, double.NaN, FAM) }).GetTransparentProxy();
-            var plate = new SinglePlateRunScreenSetModel(new PlateSetupScreenModel(layout),
-                new ThermalProfileSetupScreenModel(ModelGenerator.DefaultThermalProfileScreenModel(ProtocolType.QPCRdsDNABindingDye)),
-                new PlateRunInstrumentData(), new AnalysisSettings(), null) { CurrentProtocolType = ProtocolType.QPCRdsDNABindingDye };
+            foreach (ProtocolType type in new[] { ProtocolType.QPCRdsDNABindingDye, ProtocolType.HRM })
+            {
+                var layout = (IPlateProtocolModel)new WellTypes(new List<IPlateProtocolWell> { Well(QpcrWellType.UNKNOWN, double.NaN, FAM) }).GetTransparentProxy();
+                var plate = new SinglePlateRunScreenSetModel(new PlateSetupScreenModel(layout),
+                    new ThermalProfileSetupScreenModel(ModelGenerator.DefaultThermalProfileScreenModel(type)),
+                    new PlateRunInstrumentData(), new AnalysisSettings(), null) { CurrentProtocolType = type };
 
-            IPlateAnalysis analysis = PlateAnalysisGenerator.GetPlateAnalysis(ProtocolType.QPCRdsDNABindingDye, new MultiPlateRunScreenSetModel(plate));
+                // The melt marker as the analysis screen sets it (MainAnalysis.UpdateSelectedDataMarker): the ramp into
+                // the melt's last plateau.
+                var marker = Agilent.AriaMx.Module.ThermalProfile.MiniThermalProfileDataMarkerUtil.GetFirstDataMarker(
+                    plate.ThermalProfileSetupScreenModel.ThermalProfileProtocol, Agilent.AriaMx.Module.ThermalProfile.DataMarkerSelectionType.First, true);
+                Assert.Equal(new object[] { 2, 2, SegmentElement.Ramp }, new object[] { marker.SegmentNumber, marker.SegmentElementIndex, marker.SegmentElementType });
+                plate.AnalysisScreenModel.AnalysisCriteria.SetMeltSegmentData(marker.SegmentNumber, marker.SegmentElementIndex, marker.SegmentElementType);
 
-            Assert.True(analysis.AnalysisResults.ContainsKey(AnalysisResultType.MeltCurveAnalysisResult));
+                // The run files the ramp's readings under its element, one step each 0.5 degrees from 65 to 95: the
+                // fluorescence falls along a logistic centred at 80.25, steepest between 80.0 and 80.5.
+                var path = new OpticPathData();
+                for (int step = 0; step <= 60; step++)
+                {
+                    double temperature = 65 + 0.5 * step;
+                    path.RampMeltStepData[step] = new StepData();
+                    path.RampMeltStepData[step].FluorescentStepData[0] = new FluorescentData { Temperature = temperature, FluorescentValue = (ushort)Math.Round(1000 + 20000 / (1 + Math.Exp(temperature - 80.25))) };
+                }
+                var element = new SegmentElementData();
+                element.WellData[0] = new WellData();
+                element.WellData[0].PathData[0] = path;
+                plate.PlateRunInstrumentData.SegmentDataList[2] = new SegmentData();
+                plate.PlateRunInstrumentData.SegmentDataList[2].SegmentElementData[2] = element;
+
+                IPlateAnalysis analysis = PlateAnalysisGenerator.GetPlateAnalysis(type, new MultiPlateRunScreenSetModel(plate));
+                var melt = (MeltCurveAnalysisResult)analysis.AnalysisResults[AnalysisResultType.MeltCurveAnalysisResult];
+                melt.ApplySmoothing = false;
+                melt.ComputeAnalysisResult(false);
+
+                Assert.Equal(80.5, melt.RDash.GetTmProducts(0, 0, 0)[0]);
+            }
         }
 
         [Fact]

@@ -137,6 +137,9 @@ namespace Program.Tests
                 Assert.Equal(96, model[0].PlateSetupScreenModel.PlateProtocol.WellCount);
                 Assert.Equal(new[] { "FAM", "HEX" }, model[0].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList.Take(2).Select(d => d.DyeName));
                 Assert.IsType(type.Value, PlateAnalysisGenerator.GetPlateAnalysis(type.Key, model));
+                // The thermal profile screen's count on its data-collection update: 40 amplification readings, and
+                // the melt segment's collecting ramp from 65 to 95 degrees in 0.5 degree steps.
+                Assert.Equal(type.Key == ProtocolType.UserDefined ? 0 : 40 + 61, model[0].ThermalProfileSetupScreenModel.CalculateTotalDataCollectionPoint());
             }
             Assert.Equal(0, NewExperiment(ProtocolType.UserDefined)[0].ThermalProfileSetupScreenModel.ThermalProfileProtocol.SegmentCount);
             Assert.Equal(3, NewExperiment(ProtocolType.AlleleDiscrimination)[0].ThermalProfileSetupScreenModel.ThermalProfileProtocol.SegmentCount);
