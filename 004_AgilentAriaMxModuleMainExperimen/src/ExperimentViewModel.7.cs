@@ -473,8 +473,6 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     int timeStep;
                     double tempStep;
 
-                    bool lastAcquisitionPlateau = false;
-
                     for (int i = 0; i < thermalProfileSetup.ThermalProfileProtocol.SegmentCount; i++)
                     {
                         protocolSegment = thermalProfileSetup.ThermalProfileProtocol[i];
@@ -492,11 +490,9 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         for (int j = 0; j < thermalProfileSetup.ThermalProfileProtocol[i].IntervalCount; j++)
                         {
                             interval = protocolSegment[j];
-                            plateau = new ThermalProfileProtocolPlateau();
                             // Only intervals whose exact runtime type is
-                            // ThermalProfileProtocolPlateau are copied; any other interval is
-                            // skipped, and the empty plateau created above is what the melt check
-                            // below then works on.
+                            // ThermalProfileProtocolPlateau are copied, each with the ramp in front
+                            // of it; the ramps themselves are skipped.
                             if (interval.GetType() == typeof(ThermalProfileProtocolPlateau))
                             {
                                 // These property keys must match the columnar keys the plateau
@@ -509,21 +505,9 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
                                 plateau = new ThermalProfileProtocolPlateau(duration, leftTemp, timeStep, tempStep, interval.CollectionType);
                                 segment.AddPlateauAndRamp(plateau);
-                            }
-
-                            // A melt plateau that follows a data-collecting interval gets
-                            // CollectionType.None on its preceding ramp, so acquisition is not
-                            // also set on the ramp leading into it. The flag is reset after one
-                            // use and set only by melt intervals.
-                            if (lastAcquisitionPlateau && protocolSegment.SegmentType == SegmentType.Melt)
-                            {
-                                plateau.PreviousRamp.CollectionType = CollectionType.None;
-                                lastAcquisitionPlateau = false;
-                            }
-                            if (interval.IsCollectDataEnabled &&
-                                        protocolSegment.SegmentType == SegmentType.Melt)
-                            {
-                                lastAcquisitionPlateau = true;
+                                // The new ramp keeps the data collection of the file's ramp in
+                                // front of the plateau (a melt segment collects on its ramp).
+                                plateau.PreviousRamp.CollectionType = protocolSegment[j - 1].CollectionType;
                             }
                         }
 

@@ -195,6 +195,7 @@ namespace Program.Tests
             var screen = HoldAndAmplification();
             screen.ThermalProfileProtocol[1].Resolution = 0.2;
             screen.RawDataPlotsSetupModel.UpdateRawDataPlotsModel(1, 1, SegmentElement.Plateau);
+            screen.AddSegment(2, Melt());
             var serializer = new XmlSerializer(typeof(ThermalProfileSetupScreenModel));
             var text = new StringWriter();
             serializer.Serialize(text, screen);
@@ -204,7 +205,7 @@ namespace Program.Tests
             var loaded = (ThermalProfileSetupScreenModel)serializer.Deserialize(new StringReader(xml));
             var protocol = loaded.ThermalProfileProtocol;
             Assert.Equal(screen.ThermalProfileProtocol.ThermalProfileSetupID, protocol.ThermalProfileSetupID);
-            Assert.Equal(2, protocol.SegmentCount);
+            Assert.Equal(3, protocol.SegmentCount);
             Assert.Equal(SegmentType.HotStart, protocol[0].SegmentType);
             Assert.Equal("Amplification", protocol[1].Name);
             Assert.Equal(40, protocol[1].NumberOfCyclesRequested);
@@ -212,6 +213,8 @@ namespace Program.Tests
             var anneal = (IThermalProfileProtocolPlateau)protocol[1][3];
             Assert.Equal(new object[] { 10, 60.0, CollectionType.End }, new object[] { anneal.DurationInSeconds, anneal.LeftTemperature, anneal.CollectionType });
             Assert.IsAssignableFrom<IThermalProfileProtocolRamp>(protocol[1][2]);
+            // File > Import copies the profile from this file: the melt's ramp into its last plateau keeps its collection.
+            Assert.Equal(new[] { CollectionType.None, CollectionType.All, CollectionType.None }, new[] { protocol[2][3].CollectionType, protocol[2][4].CollectionType, protocol[2][5].CollectionType });
             Assert.Equal(SegmentElement.Plateau, loaded.RawDataPlotsSetupModel.RawDataSegmentElementType);
         }
     }
