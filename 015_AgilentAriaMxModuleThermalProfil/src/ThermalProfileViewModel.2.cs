@@ -751,13 +751,13 @@ namespace Agilent.AriaMx.Module.ThermalProfile
         }
 
         /// <summary>
-        /// The state test reduces to Complete, PostRun or Stop. The Resume and Run exclusions add
-        /// nothing to it.
+        /// The state test reduces to Completed, PostRun or Idle (ready to run). The Resume and Run
+        /// exclusions add nothing to it.
         /// </summary>
         private bool IsRunButtonEnabled()
         {
             bool tpIntervalNonZero = ThermalProfileCtrlViewModel.TotalIntervalsInThermalProfileModel > 0;
-            bool currentPlateRunState = (CurrentPlateRunState == PlateRunState.Completed || CurrentPlateRunState == PlateRunState.PostRun || CurrentPlateRunState == PlateRunState.Stopped) && CurrentPlateRunState != PlateRunState.Holding && !(CurrentPlateRunState == PlateRunState.Started);
+            bool currentPlateRunState = (CurrentPlateRunState == PlateRunState.Completed || CurrentPlateRunState == PlateRunState.PostRun || CurrentPlateRunState == PlateRunState.Idle) && CurrentPlateRunState != PlateRunState.Holding && !(CurrentPlateRunState == PlateRunState.Started);
             bool readyToRun = ThermalProfileCtrlViewModel.IsReadyToRun;
             // Run is disabled when the current protocol type is Cycle, and for multi-experiment
             // (MEA) selections.
@@ -1023,7 +1023,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
         {
             bool tpIntervalNonZero = ThermalProfileCtrlViewModel.TotalIntervalsInThermalProfileModel > 0;
             bool hasAnalysisData = CurrentPlateRunState == PlateRunState.PostRun && ThermalProfileCtrlViewModel.HasAnalysisData;
-            bool currentPlateRunState = (CurrentPlateRunState == PlateRunState.Completed || CurrentPlateRunState == PlateRunState.PostRun || CurrentPlateRunState == PlateRunState.Stopped
+            bool currentPlateRunState = (CurrentPlateRunState == PlateRunState.Completed || CurrentPlateRunState == PlateRunState.PostRun || CurrentPlateRunState == PlateRunState.Idle
                 || hasAnalysisData == false) && CurrentPlateRunState != PlateRunState.Holding && !(CurrentPlateRunState == PlateRunState.Started);
             bool protocol = m_plateRunScreenSetModel != null && m_plateRunScreenSetModel.CurrentProtocolType == ProtocolType.PostRun &&
                             ThermalProfileCtrlViewModel.HasAnalysisData;

@@ -79,7 +79,7 @@ namespace Agilent.AriaMx.Module.PlateRun
         /// Subscribes to the socket events before working out the state. If the instrument is
         /// already running this experiment's key, the object starts in Started, with warm-up taken
         /// from the socket. If it is running another key, the object starts Disabled. If the
-        /// instrument is Not_Ready, it starts Connected.
+        /// instrument is Not_Ready, it starts Idle (ready to run).
         /// </summary>
         public PlateRunDisplayInfo(SinglePlateRunScreenSetModel currentModel, 
             string experimentKey,
@@ -344,7 +344,7 @@ namespace Agilent.AriaMx.Module.PlateRun
         /// Runs on a temporary BackgroundWorker when the instrument reports run complete. The order
         /// of steps is: tell the UI the run stopped, stop runtime status handling, download the
         /// experiment info if needed, auto-save, delete the experiment on the instrument and
-        /// disconnect, raise RunStatusChanged, then reset to Connected.
+        /// disconnect, raise RunStatusChanged, then reset to Idle.
         /// </summary>
         private void WorkerThreadRunComplete_DoWork(object sender, DoWorkEventArgs arg)
         {
@@ -520,7 +520,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                     RuntimeStatusEventArgs currentRunningInstrumentRuntimeStatus = m_instrumentRuntimeStatusEventQueue.Dequeue();
                     if (m_instSocketService == null)
                         return;
-                    // A status event received while still in Connected or Download, and not yet
+                    // A status event received while still in Idle or Download, and not yet
                     // reporting Running, moves the state to Started. The estimate is then
                     // refreshed, because it depends on the Started state.
                     if ((CurrentPlateRunState == PlateRunState.Idle || CurrentPlateRunState == PlateRunState.QueuedForRun)
@@ -567,7 +567,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                             else
                             {
                                 // On resume, the state goes back to Started if the instrument does
-                                // not report Running, and to Connected if it does.
+                                // not report Running, and to Idle if it does.
                                 CurrentPlateRunState = PlateRunState.Idle;
                             }
                         }
@@ -773,7 +773,7 @@ namespace Agilent.AriaMx.Module.PlateRun
         /// <returns>bool - True if the run was initialized</returns>
         public bool InitializeRun()
         {
-            // A run can be set up only from Connected. Previous run data is reset before the
+            // A run can be set up only from Idle. Previous run data is reset before the
             // protocol is sent to the connector.
             if (m_plateRunState == PlateRunState.Idle)
             {

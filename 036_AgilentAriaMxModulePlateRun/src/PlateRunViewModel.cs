@@ -607,7 +607,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                 }
 
                 // Each state sets the button captions, the tooltips and whether the experiment
-                // counts as connected. Aborted also clears the temperature. It shows elapsed time
+                // counts as connected. Idle also clears the temperature. It shows elapsed time
                 // only when instrument data exists.
                 if (CurrentPlateRunState == PlateRunState.Started)
                 {
@@ -622,7 +622,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                     PauseResumeButtonToolTip = LocalizationManager.GetLocalizedString("PauseButtonTooltip");
                     this.UpdateExperimentRunningStatus(true);
                 }
-                else if (CurrentPlateRunState == PlateRunState.Aborted)
+                else if (CurrentPlateRunState == PlateRunState.Idle)
                 {
                     this.CurrentTemperature = 0;
 
@@ -665,12 +665,12 @@ namespace Agilent.AriaMx.Module.PlateRun
                 //Broadcast plate state
                 if (m_eventAggregator != null)
                 {
-                    // The state is broadcast under this key. On Aborted it is broadcast again
+                    // The state is broadcast under this key. On Idle it is broadcast again
                     // under the running key so that the status bar for the running experiment
                     // clears.
                     m_eventAggregator.GetEvent<ExperimentRunStatusChangedEvent>().Publish(new KeyValuePair<string, PlateRunState>(this.Key, CurrentPlateRunState));
                     //published for running experiemnt state info in bottom right status bar
-                    if (CurrentPlateRunState == PlateRunState.Aborted)
+                    if (CurrentPlateRunState == PlateRunState.Idle)
                     {
                         m_eventAggregator.GetEvent<ExperimentRunStatusChangedEvent>().Publish(new KeyValuePair<string, PlateRunState>(m_experimentService.RunningExperimentKey, CurrentPlateRunState));
                     }
@@ -1233,7 +1233,7 @@ namespace Agilent.AriaMx.Module.PlateRun
             bool isPostRunExperiment = false;
 
             // A post-run experiment is one that was stopped without any data. Every earlier branch
-            // returns false, so only an aborted experiment with a usable profile and no data
+            // returns false, so only an idle experiment with a usable profile and no data
             // returns true.
             if (this.m_plateRunScreenSetModel == null || this.m_plateRunScreenSetModel.InstrumentConnector == null)
             {
@@ -1254,12 +1254,12 @@ namespace Agilent.AriaMx.Module.PlateRun
                 // run completed, has data, is post-run experiment until user saves data with analysis marker / set, then it may not be post run experiment
                 isPostRunExperiment = false;
             }
-            else if (CurrentPlateRunState == PlateRunState.Aborted && m_plateRunScreenSetModel.PlateRunInstrumentData.HaveData)
+            else if (CurrentPlateRunState == PlateRunState.Idle && m_plateRunScreenSetModel.PlateRunInstrumentData.HaveData)
             {
                 // run stopped, has data, is post-run experiment until user clicks run button, then the experiment is treated as normal experiment
                 isPostRunExperiment = false;
             }
-            else if (CurrentPlateRunState == PlateRunState.Aborted)
+            else if (CurrentPlateRunState == PlateRunState.Idle)
             {
                 isPostRunExperiment = true;
             }
@@ -1443,7 +1443,7 @@ namespace Agilent.AriaMx.Module.PlateRun
             // request is handed over as a post-run run and nothing else happens here.
             if (!IsPostRunExperiment()) // run a normal experiment
             {
-                if (CurrentPlateRunState == PlateRunState.Aborted
+                if (CurrentPlateRunState == PlateRunState.Idle
                 || CurrentPlateRunState == PlateRunState.Completed)
                 {
                     m_eventAggregator.GetEvent<RunPostRunExperimentEvent>().Publish(this.Key);
@@ -1451,9 +1451,9 @@ namespace Agilent.AriaMx.Module.PlateRun
                 }
             }
 
-            // Aborted is the idle state from which a new run can be started. The checks below run
-            // in order, and the first failure ends the attempt.
-            if (CurrentPlateRunState == PlateRunState.Aborted)// run a normal experiment
+            // Idle is the state from which a new run can be started. The checks below run in
+            // order, and the first failure ends the attempt.
+            if (CurrentPlateRunState == PlateRunState.Idle)// run a normal experiment
             {
                 // A preview segment is still shown on the thermal profile. It must be removed
                 // before the run, and cancelling keeps the run from starting.
@@ -2656,7 +2656,7 @@ namespace Agilent.AriaMx.Module.PlateRun
 
             // This listens only to other experiments. Another run being active marks this one as
             // QualificationTest, meaning the instrument is in use. That run ending returns this
-            // one to Aborted.
+            // one to Idle.
             m_updateCurrentRunStateToken = m_eventAggregator.GetEvent<ExperimentRunStatusChangedEvent>().
                                      Subscribe(n =>
                                      {
@@ -2665,9 +2665,9 @@ namespace Agilent.AriaMx.Module.PlateRun
                                              return;
                                          }
 
-                                         if (n.Value == PlateRunState.Aborted && CurrentPlateRunState == PlateRunState.QualificationTest)
+                                         if (n.Value == PlateRunState.Idle && CurrentPlateRunState == PlateRunState.QualificationTest)
                                          {
-                                             m_plateRunDisplayInfo.SetCurrentPlateRunState(PlateRunState.Aborted);
+                                             m_plateRunDisplayInfo.SetCurrentPlateRunState(PlateRunState.Idle);
                                          }
                                          else if (n.Value == PlateRunState.Holding || n.Value == PlateRunState.Started || n.Value == PlateRunState.Paused)
                                          {
@@ -3203,7 +3203,7 @@ namespace Agilent.AriaMx.Module.PlateRun
 
         private void UpdateDisplayTitle()
         {
-            if (CurrentPlateRunState == PlateRunState.Aborted || CurrentPlateRunState == PlateRunState.QualificationTest)
+            if (CurrentPlateRunState == PlateRunState.Idle || CurrentPlateRunState == PlateRunState.QualificationTest)
             {
                 if (m_hasAnalysisResult)
                 {
