@@ -640,7 +640,9 @@ namespace Agilent.AriaMx.Communication
                             return retVal;
                         }
 
-                        FTPRequestStatus req = FTPHelper.DownloadFile(instrumentIPAddress, sourceFilePath, userName, "12345678", ref fileName, destinationFilePath, false);
+                        // The destination is a file path: the file is fetched into its folder under its name.
+                        string destinationFileName = Path.GetFileName(destinationFilePath);
+                        FTPRequestStatus req = FTPHelper.DownloadFileWithNewFileName(instrumentIPAddress, sourceFilePath, userName, "12345678", fileName, ref destinationFileName, Path.GetDirectoryName(destinationFilePath), false);
                         if (req != FTPRequestStatus.Success)
                         {
                             retVal = req == FTPRequestStatus.FileNotExists ? InstrumentState.DownloadFileNotExists : InstrumentState.FailedToDownloadFile;
