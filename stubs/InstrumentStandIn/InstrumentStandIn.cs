@@ -1,6 +1,7 @@
 // A stand-in for the instrument (the device), written for this project: it listens on 127.0.0.1 and answers
 // identification, firmware, dye configuration, user and CFR login and equipment status, serves the TCP transfer of its
-// user list and of the files of a folder that stands for its disk, and sends a discovery reply, through the program's
+// user list and of the files of a folder that stands for its disk, takes an experiment file uploaded there, the
+// capture, the well count and the configuration that set up a run, and sends a discovery reply, through the program's
 // own message encoder/decoder. Set to a firmware release below 1703, it answers the FTP enable and file status requests
 // instead, and instrument_ftp.py beside it serves the disk over FTP. Only what the program's instrument jobs ask.
 using System;
@@ -39,13 +40,15 @@ namespace Agilent.AriaMx.InstrumentStandIn
         /// <summary>
         /// The program's TCP transfer request types (TCPRequestType) served here, and the size of a transfer block.
         /// </summary>
-        private const int UserFolder = 2, UserList = 3, Delete = 7;
+        private const int UploadExperiment = 0, UserFolder = 2, UserList = 3, Delete = 7;
         private const int BlockSize = 4096;
 
         private readonly IEncoderDecoder m_encoderDecoder = new AriaMxMessageEncoderDecoder();
         private readonly TcpListener m_listener;
         private readonly List<Socket> m_clients = new List<Socket>();
         private readonly List<byte> m_received = new List<byte>();
+        private string m_uploadPath;
+        private int m_uploadBlockSize;
 
         /// <summary>
         /// Starts listening on 127.0.0.1 at the given TCP port.
@@ -66,9 +69,10 @@ namespace Agilent.AriaMx.InstrumentStandIn
         public int FirmwareRelease = 2401;
 
         /// <summary>
-        /// The filter module number at each optical path (0: empty).
+        /// The filter module number at each optical path (0: empty): the optic modules of the program's dye
+        /// configuration (FAM, ROX, HEX-JOE, CY5, CY3 and ATTO425), in its order.
         /// </summary>
-        public byte[] Dyes = { 1, 2, 3, 4, 0, 0 };
+        public byte[] Dyes = { 95, 155, 115, 165, 135, 85 };
 
         /// <summary>
         /// The instrument's users and their levels (1 administrator, 2 general, 3 guest); a login of any
@@ -277,10 +281,37 @@ namespace Agilent.AriaMx.InstrumentStandIn
                     Send(client, CommunicatorConfiguration.MSGID_TCP_RESPONSE, Transfer(request.MessageString, ref transfer));
                     break;
                 case CommunicatorConfiguration.REQUEST_EQUIPMENT_STATUS:
-                    // access door closed, instrument available, two CFR files pending
-                    Send(client, CommunicatorConfiguration.MSGID_MOP_EQUIPMENT_STATUS, new byte[] { 0x04, 0x01, 0, 0, 0, 0, 0, 0, 0, 2, 0, 0 });
+                    Send(client, CommunicatorConfiguration.MSGID_MOP_EQUIPMENT_STATUS, EquipmentStatus(false));
+                    break;
+                case CommunicatorConfiguration.REQUEST_WELLS_TYPE:
+                    // a 96-well block, high byte first
+                    Send(client, CommunicatorConfiguration.RESPONSE_WELLS_TYPE, new byte[] { 0, 96 });
+                    break;
+                case CommunicatorConfiguration.MSGID_INSTRUMENT_CAPTURE:
+                    // the mode it was sent (bit 1 capture, 2 monitor, 3 release) with what it asked done (bit 7 capture,
+                    // 8 monitor), the address, process id and MAC address it was sent, then the block's well count and
+                    // the number of optical paths
+                    byte mode = request.MessageString[0];
+                    mode |= (byte)(((mode & 0x01) << 6) | ((mode & 0x02) << 6));
+                    Send(client, CommunicatorConfiguration.MSGID_INSTRUMENT_CAPTURE_RELEASE_CONFIRMATION, new[] { mode }
+                        .Concat(request.MessageString.Skip(1).Take(12)).Concat(new byte[] { 96, (byte)Dyes.Length }).ToArray());
+                    break;
+                case CommunicatorConfiguration.MSGID_SEND_CONFIGURATION:
+                    // the estimated run time (4 bytes), then the name of the experiment file uploaded to "Hard Disk/Ftp
+                    // File": the status then tells whether that file defines the run
+                    string experiment = CommunicationUtility.RemoveStringTerminator(Encoding.ASCII.GetString(request.MessageString, 4, request.MessageString.Length - 4));
+                    Send(client, CommunicatorConfiguration.MSGID_MOP_EQUIPMENT_STATUS, EquipmentStatus(Root != null && File.Exists(Path.Combine(Root, "Hard Disk", "Ftp File", experiment))));
                     break;
             }
+        }
+
+        /// <summary>
+        /// The equipment status: access door closed, instrument available (and the run's assay defined, where asked),
+        /// two CFR files pending.
+        /// </summary>
+        private static byte[] EquipmentStatus(bool assayDefined)
+        {
+            return new byte[] { 0x04, (byte)(assayDefined ? 0x41 : 0x01), 0, 0, 0, 0, 0, 0, 0, 2, 0, 0 };
         }
 
         /// <summary>
@@ -288,7 +319,9 @@ namespace Agilent.AriaMx.InstrumentStandIn
         /// gives the answer: the type, with bit 8 set on success, then packed parameters (on failure, the reason). A
         /// delete removes the file named. A download starts with code 0 and a path, which readies the user list
         /// ("name@level" lines), a folder's listing or (other types) a file, and is answered with this address, the
-        /// path, the size and the block size; code 1 with a number gives that block (its data fourth), code 2 ends it.
+        /// path, the size and the block size; code 1 with a number gives that block (its data fourth), code 2 ends it. An
+        /// upload starts with code 0, a path, the size and the block size, code 1 with a number, a size and data puts that
+        /// block in, and code 2 writes the file there.
         /// </summary>
         private byte[] Transfer(byte[] message, ref byte[] transfer)
         {
@@ -300,6 +333,21 @@ namespace Agilent.AriaMx.InstrumentStandIn
                 if (type == Delete)
                 {
                     File.Delete(Local(parameters[0]));
+                }
+                else if (type == UploadExperiment && parameters[0][0] == 0)
+                {
+                    m_uploadPath = Local(parameters[1]);
+                    m_uploadBlockSize = BitConverter.ToInt32(parameters[3], 0);
+                    transfer = new byte[BitConverter.ToInt32(parameters[2], 0)];
+                }
+                else if (type == UploadExperiment && parameters[0][0] == 1)
+                {
+                    Buffer.BlockCopy(parameters[3], 0, transfer, BitConverter.ToInt32(parameters[1], 0) * m_uploadBlockSize, parameters[3].Length);
+                }
+                else if (type == UploadExperiment)
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(m_uploadPath));
+                    File.WriteAllBytes(m_uploadPath, transfer);
                 }
                 else if (parameters[0][0] == 0)
                 {

@@ -1,14 +1,24 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Threading;
+using System.Xml;
+using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Communication;
 using AriaMxConfigurationManager = Agilent.AriaMx.Configuration.AriaMxConfigurationManager;
+using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.InstrumentStandIn;
+using Agilent.AriaMx.ModelNew.PlateRun;
+using Agilent.AriaMx.Module.PlateRun;
+using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.ServiceLocation;
 using Xunit;
 
 namespace Program.Tests
@@ -80,6 +90,111 @@ namespace Program.Tests
         }
 
         /// <summary>
+        /// The dye configuration that the start hands the configuration manager (part 001's ComSettings): its filter
+        /// modules and optic modules, colourless (dye colours are WPF brushes).
+        /// </summary>
+        private class ProgramDyes : ApplicationSettingsBase
+        {
+            private readonly XmlDocument m_dyes = new XmlDocument();
+
+            public ProgramDyes()
+            {
+                var modules = new[] { "FAM 95", "ROX 155", "HEX-JOE 115", "CY5 165", "CY3 135", "ATTO425 85" }.Select(m => m.Split(' '));
+                m_dyes.LoadXml("<DyeConfiguration><Filtersets>"
+                    + string.Concat(modules.Select(m => string.Format("<Filterset name=\"{0} Module\" ID=\"{1}\" PreferredDye=\"{0}\" />", m[0], m[1])))
+                    + "</Filtersets><Targets /><Dyes>"
+                    + string.Concat(modules.Select(m => string.Format("<Dye name=\"{0}\" CustomDye=\"false\" filterset=\"{0} Module\" />", m[0])))
+                    + "</Dyes><OpticModules>"
+                    + string.Concat(modules.Select(m => string.Format("<OpticModule name=\"{0}\" />", m[0])))
+                    + "</OpticModules></DyeConfiguration>");
+            }
+
+            public override object this[string propertyName]
+            {
+                get { return m_dyes; }
+                set { }
+            }
+        }
+
+        /// <summary>
+        /// Run on the run screen of a new experiment (general purpose: a hold and cycles), saved, on the stand-in: the
+        /// screen takes the state of its display info (the instrument runs nothing), and Run, with the plate set up as
+        /// offered, asks for the instrument to send the configuration to. Then, as PlateRunViewModel.RunExperiment and its
+        /// worker do (they reach the views), the instrument's filter modules are found in the program's dye
+        /// configuration, the run is set up, and the experiment goes to the instrument with the configuration that
+        /// defines its run.
+        /// </summary>
+        [Fact]
+        public void RunOnANewExperimentSendsItsConfigurationToTheStandIn()
+        {
+            // The configuration, services and entry assembly that a new experiment is made with.
+            var experiments = new ExperimentJobsTests();
+            var service = (ExperimentService)ServiceLocator.Current.GetInstance<IExperimentService>();
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(path);
+            File.WriteAllText(path + ".config", "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><appSettings><add key=\"TimeOut\" value=\"300\" />" +
+                "<add key=\"ApplicationVersion\" value=\"AriaMx\" /><add key=\"DataCollectionPointLimit\" value=\"1000\" /></appSettings></configuration>");
+            AriaMxConfigurationManager.Current = new AriaMxConfigurationManager(path + ".config") { ComSettings = new ProgramDyes() };
+            var model = (MultiPlateRunScreenSetModel)typeof(ExperimentJobsTests).GetMethod("NewExperiment", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { Agilent.AriaMx.Configuration.ProtocolType.GeneralPurpose });
+            byte[] saved = { 1, 2, 3 };
+            File.WriteAllBytes(Path.Combine(path, "Run.amxd"), saved);
+            service.SavedFileName[service.SelectedExperimentKey] = path + "\\Run.amxd";
+            // Made with no UI thread, the aggregator delivers UI-thread subscriptions on the publisher's thread.
+            SynchronizationContext kept = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            var events = new EventAggregator();
+            SynchronizationContext.SetSynchronizationContext(kept);
+            var asked = new List<InstrumentExplorerMode>();
+            events.GetEvent<OpenInstrumentConnectionEvent>().Subscribe(asked.Add, ThreadOption.PublisherThread, true);
+
+            InstrumentSocket socket = InstrumentSocket.GetInstrumentSocket();
+            ushort port = FreePort(SocketType.Stream, ProtocolType.Tcp);
+            PlateRunDisplayInfo display = null;
+            using (var standIn = new InstrumentStandIn(port) { Root = path })
+            {
+                var connected = new ManualResetEventSlim();
+                EventHandler<ConnectStatusEventArgs> onConnect = (sender, e) => connected.Set();
+                socket.ConnectStatusChanged += onConnect;
+                try
+                {
+                    socket.ConnectToSocket(Loopback, port, false);
+                    Assert.True(connected.Wait(10000));
+                    display = new PlateRunDisplayInfo(model[0], service.SelectedExperimentKey, null, events, service);
+                    // The run screen (its constructor reaches the views): its state and plate from the display info.
+                    var screen = (PlateRunViewModel)FormatterServices.GetUninitializedObject(typeof(PlateRunViewModel));
+                    foreach (var field in new Dictionary<string, object> { { "m_key", service.SelectedExperimentKey }, { "m_eventAggregator", events },
+                        { "m_experimentService", service }, { "m_plateRunScreenSetModel", model[0] }, { "m_plateRunState", display.CurrentPlateRunState } })
+                    {
+                        typeof(PlateRunViewModel).GetField(field.Key, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(screen, field.Value);
+                    }
+                    screen.ShowMessageBox = (text, title, buttons, icon) => MessageBoxCustomResult.Yes;
+                    typeof(PlateRunViewModel).GetMethod("StartStopExperiment", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, null);
+                    Assert.Equal(InstrumentExplorerMode.SendConfiguration, Assert.Single(asked));
+
+                    Assert.Equal(InstrumentState.Yes, display.SyncDyeConfiguration(Loopback));
+                    Assert.True(display.InitializeRun());
+                    Assert.Equal(InstrumentState.Loading, display.StartRun(Loopback, false));
+                    Assert.Equal(saved, File.ReadAllBytes(Path.Combine(path, "Hard Disk", "Ftp File", "Run.amxd")));
+                    Assert.Equal(PlateRunState.QueuedForRun, display.CurrentPlateRunState);
+                }
+                finally
+                {
+                    if (display != null)
+                    {
+                        display.ReleaseCaptureAndMonitor(Loopback, false);
+                        display.CleanUp();
+                    }
+                    socket.ConnectStatusChanged -= onConnect;
+                    socket.DisconnectFromSocket(Loopback, port, false, true);
+                    experiments.Dispose();
+                    Directory.Delete(path, true);
+                    File.Delete(path + ".config");
+                }
+            }
+        }
+
+        /// <summary>
         /// What the instrument information dialog reads (dye configuration, firmware) and the user login the file
         /// jobs ask first, from the stand-in.
         /// </summary>
@@ -106,7 +221,7 @@ namespace Program.Tests
                     socket.ConnectToSocket(Loopback, port, false);
                     Assert.True(connected.Wait(10000));
 
-                    Assert.Equal(new[] { 1, 2, 3, 4, 0, 0 }, socket.RequestDyeConfigurationStatus(Loopback).Dyes);
+                    Assert.Equal(new[] { 95, 155, 115, 165, 135, 85 }, socket.RequestDyeConfigurationStatus(Loopback).Dyes);
                     Assert.Equal(InstrumentState.Yes, socket.RequestFirmware(Loopback, port));
                     Assert.Equal(new[] { "1", "10", "2401", "1501" }, new[] { firmware.MajorVersion, firmware.MinorVersion, firmware.YearMonth, firmware.DayRev });
                     Assert.Equal(InstrumentState.Yes, socket.RequestUserLogin(Loopback, "analyst", "secret"));
@@ -123,8 +238,9 @@ namespace Program.Tests
 
         /// <summary>
         /// The login dialog and the file explorer against the stand-in (firmware of the TCP transfer): the user list is
-        /// read, the explorer's refresh lists, by that list, each user's experiments, the templates and the calibration plates from the stand-in's disk; a copy
-        /// brings a file over in blocks and leaves it on the instrument, a copy and delete removes it there.
+        /// read, the explorer's refresh lists, by that list, each user's experiments, the templates and the calibration plates from the stand-in's disk; a
+        /// pending post-run file comes to the download folder; a copy brings a file over in blocks and leaves it on the
+        /// instrument, a copy and delete removes it there.
         /// </summary>
         [Fact]
         public void TheFileExplorerListsAndCopiesTheInstrumentsFiles()
@@ -211,6 +327,12 @@ namespace Program.Tests
                     FileData template = files[0].SubFiles[2].SubFiles.Single();
                     Assert.Equal(new[] { "Run 1.amxd", "Plate.amxt" }, new[] { runFile.Name, template.Name });
                     Assert.Empty(files[0].SubFiles[1].SubFiles);
+
+                    // A pending post-run file (compliance mode) comes to the download folder under its own name.
+                    string pending = Path.Combine(path, "pending");
+                    Directory.CreateDirectory(pending);
+                    socket.TransferSinglePostRunPendingFile(Loopback, pending, "Hard Disk\\Program File\\analyst\\" + runFile.Name, new UserInfo());
+                    Assert.Equal(run, File.ReadAllBytes(Path.Combine(pending, runFile.Name)));
 
                     string name = template.Name;
                     Assert.Equal(InstrumentState.Yes, socket.CopyDeleteFile(Loopback, template.FullName, path, template.Name, ref name, false));

@@ -212,7 +212,7 @@ namespace Program.Tests
                     Segment("Amplification", 2, SegmentType.Amplification, new ThermalProfileProtocolPlateau(1, 25.0, CollectionType.End)));
 
                 simulator.RequestDyeConfigurationStatus(PcAddress);
-                Assert.Equal(new[] { 1, 2, 3, 4, 0, 0 }, reports.Dyes);
+                Assert.Equal(new[] { 95, 155, 115, 165, 135, 85 }, reports.Dyes);
 
                 Start(simulator, reports, profile);
                 // The estimate counts the ramp from the 25-degree start to the set point with its fluid offset
