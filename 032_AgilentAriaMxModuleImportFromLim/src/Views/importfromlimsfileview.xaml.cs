@@ -23,7 +23,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.Views
         /// The imported view model becomes the DataContext; the getter reads it back from there.
         /// </summary>
         [Import]
-        public ImportFromLimsFileViewModel ViewModel { get { return DataContext as ImportFromLimsFileViewModel; } set { DataContext = value; value.ShowMessageBoxFunc = (m, c, b, i) => this.ShowMessageBox(m, c, b, i); } }
+        public ImportFromLimsFileViewModel ViewModel { get { return DataContext as ImportFromLimsFileViewModel; } set { DataContext = value; value.ShowMessageBoxFunc = (m, c, b, i) => this.ShowMessageBox(m, c, b, i); value.ShowErrorMessageAction = this.ShowErrorMessageBox; } }
         #endregion Properties
     }
 }

@@ -132,8 +132,6 @@ namespace Agilent.AriaMx.Module.NewExperiment.ViewModels
                                               ? LocalizationManager.QualificationUICloseTabsMessage
                                               : LocalizationManager.GetLocalizedString(
                                                   "CloseTabsAndReleaseMonitorMessage");
-                            // Throws if ShowMessageBoxFunc was never assigned and more than one
-                            // experiment is open.
                             var result = ShowMessageBoxFunc(
                                 message,
                                 LocalizationManager.QualificationUICloseTabsTitle, MessageBoxCustomButton.OKCancel,

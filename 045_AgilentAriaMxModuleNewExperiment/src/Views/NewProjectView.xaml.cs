@@ -16,7 +16,8 @@ namespace Agilent.AriaMx.Module.NewExperiment.Views
     public partial class NewProjectView : UserControl
     {
         /// <summary>
-        /// Only the getter is private; the view model arrives as DataContext through the import.
+        /// Only the getter is private; the view model arrives as DataContext through the import, and
+        /// the setter hands it the message boxes of this view.
         /// </summary>
         [Import]
         public NewProjectViewModel ViewModel
@@ -28,6 +29,8 @@ namespace Agilent.AriaMx.Module.NewExperiment.Views
             set
             {
                 DataContext = value;
+                value.ShowMessageBoxFunc = (message, caption, button, icon) => this.ShowMessageBox(message, caption, button, icon);
+                value.ShowErrorMessageAction = this.ShowErrorMessageBox;
             }
         }
 
