@@ -222,6 +222,28 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ABadLimsFileReportsItsErrorAndIsNotImported()
+        {
+            string file = Path.Combine(m_work, "NoPlate.csv");
+            File.WriteAllText(file, "[" + EnumToDescriptionConverter.GetDescription(typeof(ImportMappingArea), "ExperimentSetup") + "]\r\nRun 7\r\n");
+            var wizard = new ImportFromLimsFileWizardViewModel(new EventAggregator(), m_experimentService);
+            var errors = new List<string>();
+            // As the wizard's view hands it its message boxes.
+            wizard.ShowErrorMessageAction = errors.Add;
+            wizard.ShowMessageBoxFunc = (message, caption, button, icon) => { errors.Add(message); return Agilent.AriaMx.CommonControls.MessageBoxCustomResult.OK; };
+
+            wizard.LimsFileName = file;
+            wizard.LoadLimsFileCommand.Execute(null);
+            for (int wait = 0; wait < 200 && errors.Count == 0; wait++)
+            {
+                Thread.Sleep(50);
+            }
+
+            Assert.Single(errors);
+            Assert.False(wizard.IsReadyToImport);
+        }
+
+        [Fact]
         public void AConvertedExperimentGetsTheAnalysisOfItsNewType()
         {
             MultiPlateRunScreenSetModel model = NewExperiment(ProtocolType.QPCRdsDNABindingDye);

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;
+using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Module.Reports.ViewModels;
 using Agilent.AriaMx.Localization;
@@ -51,6 +52,7 @@ namespace Agilent.AriaMx.Module.Reports.Rdml
                 if (value != null)
                 {
                     value.GetFileNameFunc = this.GetFileName;
+                    value.ShowErrorMessageAction = this.ShowErrorMessageBox;
                 }
             }
         }

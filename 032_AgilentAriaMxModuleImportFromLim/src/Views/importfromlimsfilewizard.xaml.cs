@@ -51,7 +51,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.Views
         }
 
         [Import]
-        public ImportFromLimsFileWizardViewModel ViewModel { get { return DataContext as ImportFromLimsFileWizardViewModel; } set { DataContext = value; value.ShowMessageBoxFunc = (m, c, b, i) => this.ShowMessageBox(m, c, b, i); } }
+        public ImportFromLimsFileWizardViewModel ViewModel { get { return DataContext as ImportFromLimsFileWizardViewModel; } set { DataContext = value; value.ShowMessageBoxFunc = (m, c, b, i) => this.ShowMessageBox(m, c, b, i); value.ShowErrorMessageAction = this.ShowErrorMessageBox; } }
         #endregion Properties
 
         private void Wizard_Finished(object sender, RoutedEventArgs e)
