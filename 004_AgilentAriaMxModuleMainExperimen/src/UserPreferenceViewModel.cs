@@ -1013,20 +1013,28 @@ namespace Agilent.AriaMx.Module.MainExperiment
         {
             base.InitializeCommands();
 
-            // OK saves and publishes the change only when CanClose holds; either way the view
-            // model is then disposed, so an invalid choice is reported and discarded.
+            // OK saves and publishes the change only when CanClose holds; an invalid choice is
+            // reported and the dialog stays open with the view model in use (the dialog disposes it
+            // when it closes).
             OkCloseCommand = new RelayCommand((n) =>
             {
                 if (CanClose)
                 {
                     SavePreference();
-                    m_eventAggregator.GetEvent<UpdateUserPreferenceChangedEvent>().Publish(Key);
+                    // The open getting-started pages suggest their names anew: the templates page
+                    // from the preferences, the types page from the name's parts (the type it
+                    // shows leads when ticked), the project pages from the project name.
+                    UserPreferenceConfiguration preference = UserPreferenceConfiguration;
+                    m_eventAggregator.GetEvent<UpdateUserPreferenceChangedEvent>().Publish(new KeyValuePair<string, UserPreferenceConfiguration>(Key, preference));
+                    m_eventAggregator.GetEvent<UpdateExperimentNameChangedEvent>().Publish(new KeyValuePair<string, Tuple<string, bool>>(Key,
+                        Tuple.Create(preference.GetSuggestedName(null, LocalizationManager.Experiment), preference.IsCustomExperimentProjectNameType)));
+                    m_eventAggregator.GetEvent<UpdateProjectNameChangedEvent>().Publish(new KeyValuePair<string, string>(Key,
+                        preference.GetSuggestedName(LocalizationManager.Project, LocalizationManager.Project)));
                 }
                 else if (ShowErrorMessageAction != null)
                 {
                     ShowErrorMessageAction(LocalizationManager.GetLocalizedString("ValidateOptionErrorMsg"));
                 }
-                Dispose();
             });
             
             CancelCloseCommand = new RelayCommand((n) =>

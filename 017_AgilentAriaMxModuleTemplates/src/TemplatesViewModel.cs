@@ -362,7 +362,7 @@ namespace Agilent.AriaMx.Module.Templates
 
             // A change in preferences rebuilds the suggested name, but only if the user has not
             // typed a name of their own.
-            m_getUserPreferenceChangedToken = m_eventAggregator.GetEvent<GetUserPreferenceChangedEvent>().Subscribe(n =>
+            m_getUserPreferenceChangedToken = m_eventAggregator.GetEvent<UpdateUserPreferenceChangedEvent>().Subscribe(n =>
             {
                 m_isCustomExperimentName = n.Value.IsCustomExperimentProjectName;
                 m_isPoint = n.Value.IsExportDecimalPoint;
@@ -387,7 +387,7 @@ namespace Agilent.AriaMx.Module.Templates
 
             if (m_getUserPreferenceChangedToken != null)
             {
-                m_eventAggregator.GetEvent<GetUserPreferenceChangedEvent>().Unsubscribe(m_getUserPreferenceChangedToken);
+                m_eventAggregator.GetEvent<UpdateUserPreferenceChangedEvent>().Unsubscribe(m_getUserPreferenceChangedToken);
                 m_getUserPreferenceChangedToken = null;
             }
 

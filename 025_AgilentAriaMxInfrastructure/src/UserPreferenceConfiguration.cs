@@ -1,4 +1,6 @@
+using System;
 using System.Configuration;
+using System.Linq;
 using Agilent.AriaMx.Configuration;
 
 namespace Agilent.AriaMx.Infrastructure
@@ -25,6 +27,26 @@ namespace Agilent.AriaMx.Infrastructure
         public string CustomExperimentProjectNameDateFormat { get; set; }
 
         public bool IsCustomExperimentProjectNameTime { get; set; }
+
+        /// <summary>
+        /// The suggested name of a new experiment or project before its tab number, as these
+        /// preferences ask for it: the type given (when ticked), today's date and the time, for
+        /// example "Project 01-31-2024 14h05m"; with the default name chosen, the default word.
+        /// </summary>
+        public string GetSuggestedName(string type, string defaultWord)
+        {
+            if (!IsCustomExperimentProjectName)
+            {
+                return defaultWord;
+            }
+            DateTime now = DateTime.Now;
+            return string.Join(" ", new[]
+            {
+                IsCustomExperimentProjectNameType ? type : null,
+                IsCustomExperimentProjectDate ? now.ToString(CustomExperimentProjectNameDateFormat) : null,
+                IsCustomExperimentProjectNameTime ? string.Format("{0:HH}h{0:mm}m", now) : null
+            }.Where(part => !string.IsNullOrEmpty(part)));
+        }
 
         public bool Save()
         {

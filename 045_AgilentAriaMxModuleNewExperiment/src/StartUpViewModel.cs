@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Input;
 using Microsoft.Practices.Prism.Events;
 using Agilent.AriaMx.Infrastructure;
+using Agilent.AriaMx.Localization;
 
 namespace Agilent.AriaMx.Module.NewExperiment
 {
@@ -41,10 +42,10 @@ namespace Agilent.AriaMx.Module.NewExperiment
         {
             m_startUpModel = new StartUpExperiment();
             m_experiments = new ObservableCollection<ExperimentType>(m_startUpModel.AvalailbleTypes);
-            // Assigning through the property marks the first type as selected and publishes the
-            // type change; it throws if no types are available.
-            SelectedExperiment = Experiments.First();
             m_startUpModel.Name = experimentService.DefaultName;
+            // Assigning through the property marks the first type as selected and publishes the
+            // name it suggests; it throws if no types are available.
+            SelectedExperiment = Experiments.First();
         }
 
         #endregion
@@ -89,8 +90,10 @@ namespace Agilent.AriaMx.Module.NewExperiment
                 RaisePropertyChanged(() => Experiments);
                 RaisePropertyChanged(() => SelectedExperiment);
 
-                m_eventAggregator.GetEvent<SelectedNewExperimentTypeChangedEvent>()
-                    .Publish(new KeyValuePair<string, NewExperimentOptions>(Key, new NewExperimentOptions { ExperimentType = SelectedExperiment.Protocol }));
+                // The suggested name follows the type as the user preferences ask.
+                var preference = new UserPreferenceConfiguration();
+                m_eventAggregator.GetEvent<UpdateExperimentNameChangedEvent>().Publish(new KeyValuePair<string, Tuple<string, bool>>(Key,
+                    Tuple.Create(preference.GetSuggestedName(null, LocalizationManager.Experiment), preference.IsCustomExperimentProjectNameType)));
             }
         }
 
