@@ -616,12 +616,17 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 return false;
             }
             
+            // Fitting the loaded plates to their layout is no change of the user's: the experiment's
+            // analysis settings keep the saved state they had.
+            var analysisSettings = ExperimentService.GetUndoRedoManager(Key, AnalysisSettings.ANALYSIS_SETTINGS_KEY);
+            bool isChanged = analysisSettings.IsChanged;
             for (int plateIndex = 0; plateIndex < multiPlateRunScreenSetModel.PlateCount; plateIndex++)
             {
                 SinglePlateRunScreenSetModel singlePlateRunScreenSetModel = multiPlateRunScreenSetModel[plateIndex];
                 singlePlateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.UseReplicates = false;
                 singlePlateRunScreenSetModel.IsThresholdUpdatedOnLoad = true;
             }
+            analysisSettings.IsChanged = isChanged;
             return true;
         }
     }
