@@ -246,7 +246,9 @@ namespace Agilent.AriaMx.Infrastructure
                             ? LocalizationManager.AlleleDiscriminationFluorescenceProbeExperimentType
                             : LocalizationManager.AlleleDiscriminationRealTimeExperimentType;
                         break;
+                    // Plate read (Convert > Allele Fluorescence Probe) shares the fluorescence-probe name.
                     case ProtocolType.AlleleDiscriminationFluorescenceProbe:
+                    case ProtocolType.AlleleDiscriminationPlateRead:
                         experimentType = LocalizationManager.AlleleDiscriminationFluorescenceProbeExperimentType;
                         break;
                     case ProtocolType.QualificationTestResults:
