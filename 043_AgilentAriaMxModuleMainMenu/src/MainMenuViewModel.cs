@@ -899,7 +899,7 @@ namespace Agilent.AriaMx.Module.MainMenu
                     m_eventAggregator.GetEvent<ActivateMainAnalysisEvent>().Publish(new Tuple<string, MajorScreen>(m_experimentService.SelectedExperimentKey, MajorScreen.Analysis));
                     m_eventAggregator.GetEvent<LoadImportInstrumentDataChangedEvent>().Publish(new KeyValuePair<string, string>(m_experimentService.SelectedExperimentKey, m_selectedFileName));
                 }
-            }, n => m_experimentService.IsExperimentCreated.ContainsKey(m_experimentService.SelectedExperimentKey ?? string.Empty) && m_experimentService.IsExperimentCreated[m_experimentService.SelectedExperimentKey] && IsSelectedExperimentNotRunning() && IsInternal && MultiPlateRunScreenSetModel.PlateCount > 0);
+            }, n => m_experimentService.IsExperimentCreated.ContainsKey(m_experimentService.SelectedExperimentKey ?? string.Empty) && m_experimentService.IsExperimentCreated[m_experimentService.SelectedExperimentKey] && IsSelectedExperimentNotRunning() && IsInternal && m_experimentContainer.GetExperiment(m_experimentService.SelectedExperimentKey) is MultiPlateRunScreenSetModel screenset && screenset.PlateCount > 0);
 
             QualificationTestCommand = new RelayCommand(n =>
             {
@@ -1038,7 +1038,7 @@ namespace Agilent.AriaMx.Module.MainMenu
                             }
                         }
                     }
-                });
+                }, n => NonCFRIsInternal);
 
             // Enabled when no experiment is tracked or at least one is not running.
             this.OpenQualificationDialogCommand = new RelayCommand(n => this.m_eventAggregator.GetEvent<OpenQualificationDialogEvent>().Publish(null), n => m_experimentService.IsExperimentCanClose.Count <= 0 || m_experimentService.IsExperimentCanClose.ContainsValue(false));
@@ -1573,7 +1573,7 @@ namespace Agilent.AriaMx.Module.MainMenu
             string filename = Path.GetFileNameWithoutExtension(m_filename);
             string[] dirPaths = Directory.GetDirectories(m_selectedPath);
 
-            var dirList = dirPaths.Select(x => Path.GetFileNameWithoutExtension(x)).ToArray();
+            var dirList = dirPaths.Select(x => Path.GetFileName(x)).ToArray();
             // Matches any folder whose name starts with the base name, including unrelated ones,
             // for example "Run" also matches "Run2".
             var filterList = dirList.Where(x => x.StartsWith(filename));

@@ -28,7 +28,8 @@ namespace Program.Tests
     {
         /// <summary>
         /// Mono has no WPF: calls of the models to CommandManager.InvalidateRequerySuggested (through the
-        /// undo/redo manager), the dye brushes and the string table's elements are served by empty types of
+        /// undo/redo manager), the dye brushes, the string table's elements and the WPF types that the tab hub, its
+        /// tabs and the menu hold in fields (Visibility, DragEventArgs, MessageBoxResult) are served by empty types of
         /// assemblies made here when PresentationCore or PresentationFramework cannot load. On Windows the
         /// real assemblies load and this handler never runs.
         /// </summary>
@@ -64,6 +65,8 @@ namespace Program.Tests
                 var type = module.DefineType("System.Windows.Input.CommandManager", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
                 type.DefineMethod("InvalidateRequerySuggested", MethodAttributes.Public | MethodAttributes.Static, typeof(void), Type.EmptyTypes).GetILGenerator().Emit(OpCodes.Ret);
                 type.CreateType();
+                module.DefineEnum("System.Windows.Visibility", TypeAttributes.Public, typeof(int)).CreateType();
+                module.DefineType("System.Windows.DragEventArgs", TypeAttributes.Public).CreateType();
                 DefineBrushes(module);
                 return s_presentationCore = assembly;
             };
@@ -122,6 +125,7 @@ namespace Program.Tests
             il.Emit(OpCodes.Ldnull);
             il.Emit(OpCodes.Ret);
             dictionary.CreateType();
+            module.DefineEnum("System.Windows.MessageBoxResult", TypeAttributes.Public, typeof(int)).CreateType();
             var element = module.DefineType("System.Windows.FrameworkElement", TypeAttributes.Public);
             il = element.DefineMethod("get_Resources", MethodAttributes.Public | MethodAttributes.SpecialName, dictionary, Type.EmptyTypes).GetILGenerator();
             il.Emit(OpCodes.Ldnull);
