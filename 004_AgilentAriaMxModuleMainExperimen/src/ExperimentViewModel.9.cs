@@ -389,9 +389,9 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         for (int p = 0; p < tpSetupInfo.PlateauSetupDataCollection.Count; p++)
                         {
                             tpPpSetupInfo = tpSetupInfo.PlateauSetupDataCollection[p];
-                            // Each plateau is created collecting on both; a collection marker then
-                            // narrows it below.
-                            ThermalProfileProtocolPlateau tpPpNew = new ThermalProfileProtocolPlateau(tpPpSetupInfo.Duration, tpPpSetupInfo.Temperature, CollectionType.Both);
+                            // Each plateau is created collecting nothing; a collection marker then
+                            // sets the collection below.
+                            ThermalProfileProtocolPlateau tpPpNew = new ThermalProfileProtocolPlateau(tpPpSetupInfo.Duration, tpPpSetupInfo.Temperature, CollectionType.None);
                             tfNew.AddPlateauAndRamp(tpPpNew);
                             if (tpPpSetupInfo.HasCollectionMarker)
                             {
