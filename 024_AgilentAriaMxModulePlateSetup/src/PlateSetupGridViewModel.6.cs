@@ -62,7 +62,8 @@ namespace Agilent.AriaMx.Module.PlateSetup
                     // The "as" cast yields null for a non-threshold result, and the null check
                     // inside the dye loop then turns every Cq into "No Cq".
                     ThresholdAnalysisResult result = m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult] as ThresholdAnalysisResult;
-                    var fluorescenceTerm = m_multiPlateRunScreenSetModel.AnalysisModel.TermSettings.FluorescenceTerm;
+                    // The analysis keeps Cq under the threshold term (dR or dRn) of the fluorescence term in view.
+                    var fluorescenceTerm = m_multiPlateRunScreenSetModel.AnalysisModel.TermSettings.ThresholdTerm;
                     //adding the below flags to check if user has configured reference dye and if some dyes in plate setup are mapped to actual reference dye to enable or disable display of Cq on the fly.
                     var plateRunReferenceDyeFlag = fluorescenceTerm == AnalysisTerm.dRn && m_plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.ReferenceDyeIndex < 0;
 
