@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel.Design;
 using Microsoft.Practices.ServiceLocation;
+using Agilent.AriaMx.CommonControls;
 
 namespace Agilent.AriaMx.Module.AuditTrail
 {
@@ -10,13 +11,15 @@ namespace Agilent.AriaMx.Module.AuditTrail
         private AuditLogViewModel m_viewModel;
 
         /// <summary>
-        /// Takes its view model from the service locator and lets it show or hide the date column.
+        /// Takes its view model from the service locator and lets it show or hide the date column and
+        /// show its errors.
         /// </summary>
         public AuditLogControl()
         {
             InitializeComponent();
             m_viewModel = ServiceLocator.Current.GetInstance<AuditLogViewModel>();
             m_viewModel.DateColumnVisiblityAction = ShowDateColumn;
+            m_viewModel.ShowErrorMessageAction = this.ShowErrorMessageBox;
             DataContext = m_viewModel;
         }
 
