@@ -643,9 +643,10 @@ namespace Agilent.AriaMx.Model.Analysis.Results
         public bool IsPlateReadCycleValid(int plateIndex, int cycleNumber)
         {
             bool isValid = false;
-            // Only segment 0, element 0 is inspected. The cycle counts as valid if any well, path
-            // or plateau step holds fluorescence for it.
-            SegmentElementData data = m_multiPlateRunScreenSetModel[plateIndex].PlateRunInstrumentData.SegmentDataList[0].SegmentElementData[0];
+            // The segment element the analysis reads (its amplification marker) is inspected. The
+            // cycle counts as valid if any well, path or plateau step holds fluorescence for it.
+            IAnalysisCriteria criteria = m_multiPlateRunScreenSetModel[plateIndex].AnalysisScreenModel.AnalysisCriteria;
+            SegmentElementData data = m_multiPlateRunScreenSetModel[plateIndex].PlateRunInstrumentData.SegmentDataList[criteria.AmpSegmentNumber].SegmentElementData[criteria.AmpSegmentElementNumber];
             foreach (KeyValuePair<int, WellData> wellRD in data.WellData)
             {
                 WellData wellData = wellRD.Value;

@@ -185,7 +185,11 @@ namespace Program.Tests
                 AlleleGroup.AlleleB, AlleleGroup.AlleleB },
                 scatter.ScatterPlotResults[0].Select(p => p.AlleleGroup).ToArray());
             // The result table's Rpost column shows the same post read.
-            Assert.Equal(61000, new AnalysisResultDataRowItem(run, 0, 3, 0, AnalysisMode.Experiment, AnalysisTerm.RPost, false).RPost);
+            var row = new AnalysisResultDataRowItem(run, 0, 3, 0, AnalysisMode.Experiment, AnalysisTerm.RPost, false);
+            Assert.Equal(61000, row.RPost);
+            string shown;
+            row.GetDisplayValue("RPost", out shown);
+            Assert.Equal("61000", shown);
         }
 
         [Fact]
