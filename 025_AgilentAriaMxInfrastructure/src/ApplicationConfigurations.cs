@@ -24,6 +24,8 @@ namespace Agilent.AriaMx.Infrastructure
 
         private const string POINT = ".";
 
+        private const string COMMA = ",";
+
         /// <summary>
         /// Max Rows in XLSX Excel Sheet
         /// </summary>
@@ -206,9 +208,7 @@ namespace Agilent.AriaMx.Infrastructure
 
         public static string ExportDecimalSeparator
         {
-            // A fixed point is used whatever the user's culture, so exported numbers read the same
-            // on every locale.
-            get { return POINT; }
+            get { return new UserPreferenceConfiguration().IsExportDecimalPoint ? POINT : COMMA; }
         }
 
         /// <summary>

@@ -95,9 +95,14 @@ namespace Agilent.AriaMx.Infrastructure
             bool isCustomExperimentProjectDate = false;
             bool isCustomExperimentProjectNameTime = false;
 
-            // TryParse leaves false for a missing or unreadable value. Save writes "True" or
-            // "False" through bool.ToString, and TryParse reads those back regardless of case.
-            bool.TryParse(AriaMxConfigurationManager.Current.GetAppSetting("IsExportDecimalPoint"), out isExportDecimalPoint);
+            // TryParse leaves false for a missing or unreadable value; the export decimal
+            // separator then reads as the point, which exports wrote before it was ever saved.
+            // Save writes "True" or "False" through bool.ToString, and TryParse reads those back
+            // regardless of case.
+            if (!bool.TryParse(AriaMxConfigurationManager.Current.GetAppSetting("IsExportDecimalPoint"), out isExportDecimalPoint))
+            {
+                isExportDecimalPoint = true;
+            }
 
             bool.TryParse(AriaMxConfigurationManager.Current.GetAppSetting("IsCustomExperimentProjectName"), out isCustomExperimentProjectName);
 

@@ -382,7 +382,9 @@ namespace Agilent.AriaMx.Module.Reports
         {
             get
             {
-                return LIMSDataExportSettings.DelimiterChar;
+                // Numbers written with a decimal comma keep their fields apart by a semicolon.
+                char delimiter = LIMSDataExportSettings.DelimiterChar;
+                return delimiter.ToString() == ApplicationConfigurations.ExportDecimalSeparator ? ExportManager.DELIMITER_SEMICOLON : delimiter;
             }
         }
 

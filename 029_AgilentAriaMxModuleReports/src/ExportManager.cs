@@ -1003,6 +1003,11 @@ namespace Agilent.AriaMx.Module.Reports
         /// <param name="isCsvFormat">Is CSV Format</param>
         public string GetExportDataAsString(ExportData exportData, string seperator, bool isCsvFormat)
         {
+            // Numbers written with a decimal comma keep their fields apart by a semicolon.
+            if (seperator == ApplicationConfigurations.ExportDecimalSeparator)
+            {
+                seperator = DELIMITER_SEMICOLON.ToString();
+            }
             switch (exportData.PageType)
             {
                 case PageType.TemperatureProfile:
@@ -1161,8 +1166,8 @@ namespace Agilent.AriaMx.Module.Reports
                     if (!isCsvFormat)
                     {
                         exportString.Append(string.Empty.PadRight(labelMaxLength));
-                        exportString.Append(seperator);
                     }
+                    exportString.Append(seperator);
 
                     var xString = GetStringToExport(data.XValues[index], exportDecimalSeparator);//PB1296: Export Functional Changes
                     exportString.Append(xString);
@@ -1278,8 +1283,8 @@ namespace Agilent.AriaMx.Module.Reports
                     if (!isCsvFormat)
                     {
                         exportString.Append(string.Empty.PadRight(seriesLabelMaxLength));
-                        exportString.Append(seperator);
                     }
+                    exportString.Append(seperator);
 
                     var strXValue = exportData.RelativePlotData.XLabels[index];
                     exportString.Append(strXValue);
@@ -1414,8 +1419,8 @@ namespace Agilent.AriaMx.Module.Reports
                         if (!isCsvFormat)
                         {
                             exportString.Append(string.Empty.PadRight(targetLabelMaxLength));
-                            exportString.Append(seperator);
                         }
+                        exportString.Append(seperator);
 
                         var strXValue = GetStringToExport(data.XValues[valueIndex], exportDecimalSeparator);//PB1296: Export Functional Changes
                         exportString.Append(strXValue);
@@ -1527,8 +1532,8 @@ namespace Agilent.AriaMx.Module.Reports
                     if (!isCsvFormat)
                     {
                         exportString.Append(string.Empty.PadRight(labelMaxLength));
-                        exportString.Append(seperator);
                     }
+                    exportString.Append(seperator);
 
                     //PB1296: Export Functional Changes
                     var xString = GetStringToExport(dataSeries[index].XValues[valueIndex], exportDecimalSeparator);

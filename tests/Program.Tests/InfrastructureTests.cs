@@ -53,17 +53,17 @@ namespace Program.Tests
             string path = MakeConfig(string.Empty);
             AriaMxConfigurationManager.Current = new AriaMxConfigurationManager(path);
             var preferences = new UserPreferenceConfiguration();
-            Assert.False(preferences.IsExportDecimalPoint);
+            Assert.True(preferences.IsExportDecimalPoint);
             Assert.Equal("MM-dd-yyyy", preferences.CustomExperimentProjectNameDateFormat);
 
-            preferences.IsExportDecimalPoint = true;
+            preferences.IsExportDecimalPoint = false;
             preferences.IsCustomExperimentProjectDate = true;
             preferences.CustomExperimentProjectNameDateFormat = "yyyy-MM-dd";
             Assert.True(preferences.Save());
 
             AriaMxConfigurationManager.Current = new AriaMxConfigurationManager(path);
             var reread = new UserPreferenceConfiguration();
-            Assert.True(reread.IsExportDecimalPoint);
+            Assert.False(reread.IsExportDecimalPoint);
             Assert.True(reread.IsCustomExperimentProjectDate);
             Assert.False(reread.IsCustomExperimentProjectName);
             Assert.Equal("yyyy-MM-dd", reread.CustomExperimentProjectNameDateFormat);

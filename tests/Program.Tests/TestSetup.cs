@@ -30,7 +30,8 @@ namespace Program.Tests
         /// Mono has no WPF: calls of the models to CommandManager.InvalidateRequerySuggested (through the
         /// undo/redo manager), the dye brushes, the string table's elements and the WPF types that the tab hub, its
         /// tabs and the menu hold in fields (Visibility, DragEventArgs, MessageBoxResult) are served by empty types of
-        /// assemblies made here when PresentationCore or PresentationFramework cannot load. On Windows the
+        /// assemblies made here when PresentationCore or PresentationFramework cannot load (the exported plot series'
+        /// DoubleCollection is a list of doubles). On Windows the
         /// real assemblies load and this handler never runs.
         /// </summary>
         [ModuleInitializer]
@@ -67,6 +68,7 @@ namespace Program.Tests
                 type.CreateType();
                 module.DefineEnum("System.Windows.Visibility", TypeAttributes.Public, typeof(int)).CreateType();
                 module.DefineType("System.Windows.DragEventArgs", TypeAttributes.Public).CreateType();
+                module.DefineType("System.Windows.Media.DoubleCollection", TypeAttributes.Public, typeof(System.Collections.Generic.List<double>)).CreateType();
                 DefineBrushes(module);
                 return s_presentationCore = assembly;
             };

@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Windows.Media;
+using Agilent.AriaMx.Configuration;
+using Agilent.AriaMx.Infrastructure;
+using Agilent.AriaMx.Infrastructure.ReportServices;
+using Agilent.AriaMx.Module.Reports;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Export > CSV of the plot pages and the export decimal separator of File > Preferences (part 029's export
+    /// manager, part 025's preference). The preference is kept in a .config of the test, where it starts unsaved
+    /// (decimal point).
+    /// </summary>
+    public class ExportFormatTests : IDisposable
+    {
+        private readonly string m_config = Path.Combine(Path.GetTempPath(), "ExportFormatTests-" + Path.GetRandomFileName() + ".config");
+        private readonly AriaMxConfigurationManager m_keptConfiguration = AriaMxConfigurationManager.Current;
+
+        public ExportFormatTests()
+        {
+            File.WriteAllText(m_config, "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><appSettings></appSettings></configuration>");
+            AriaMxConfigurationManager.Current = new AriaMxConfigurationManager(m_config);
+        }
+
+        public void Dispose()
+        {
+            AriaMxConfigurationManager.Current = m_keptConfiguration;
+            File.Delete(m_config);
+        }
+
+        [Fact]
+        public void EachCsvPlotPageWritesItsRowsUnderTheirHeader()
+        {
+            var series = new ObservableCollection<PlotDataSeries>
+            {
+                new PlotDataSeries { Label = "A1", Target = "GAPDH", XValues = new DoubleCollection { 1, 2 }, Values = new DoubleCollection { 0.5, 1.25 } },
+            };
+            var pages = new Dictionary<ExportData, string>
+            {
+                { new ExportData { PageType = PageType.AmplificationPlots, ExportPlotData = new ExportPlotData { XLabel = "Cycle", YLabel = "dR", DataSeriesInfo = series } }, "A1" },
+                { new ExportData { PageType = PageType.AllelePlots, ExportPlotData = new ExportPlotData { XLabel = "Cycle", YLabel = "dR", DataSeriesInfo = series } }, "GAPDH" },
+                { new ExportData { PageType = PageType.EndpointPlots, StandardPlotData = new StandardPlotData { XLabel = "Cycle", YLabel = "dR", DataSeries = series } }, "A1" },
+            };
+            var manager = new ExportManager();
+
+            foreach (var page in pages)
+            {
+                Assert.Equal(new[] { page.Value + ",Cycle,dR,", ",1,0.5,", ",2,1.25," }, Lines(manager.GetExportDataAsString(page.Key, ",", true)));
+            }
+            var relative = new ExportData
+            {
+                PageType = PageType.RelativeQuantityPlots,
+                RelativePlotData = new RelativePlotData { XLabel = "Sample", YLabel = "RQ", XLabels = new List<string> { "Liver", "Kidney" }, DataSeries = series },
+            };
+            Assert.Equal(new[] { "A1,Sample,RQ,", ",Liver,0.5,", ",Kidney,1.25," }, Lines(manager.GetExportDataAsString(relative, ",", true)));
+        }
+
+        [Fact]
+        public void ACommaPreferenceGivesCommaDecimalsInFieldsKeptApartBySemicolons()
+        {
+            // Preferences > Decimal comma, then OK.
+            var preferences = new UserPreferenceConfiguration { IsExportDecimalPoint = false };
+            Assert.True(preferences.Save());
+            var profile = new ExportData
+            {
+                PageType = PageType.TemperatureProfile,
+                ColumnHeaderDataCollection = new ObservableCollection<IColumnHeaderDataItem>(new[] { "Segment", "Temperature" }
+                    .Select(field => new ColumnOption { Name = field, PropertyField = field, IsVisible = true })),
+                ThermalProfileDataRowCollection = new ObservableCollection<ThermalProfileExportData> { new ThermalProfileExportData { Segment = "1", Temperature = "95.5" } },
+            };
+            var manager = new ExportManager();
+
+            Assert.Equal(new[] { "Segment;Temperature;", "1;95,5;" }, Lines(manager.GetExportDataAsString(profile, ",", true)));
+        }
+
+        private static string[] Lines(string text)
+        {
+            return text.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+        }
+    }
+}
