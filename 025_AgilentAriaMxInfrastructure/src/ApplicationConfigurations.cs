@@ -278,7 +278,8 @@ namespace Agilent.AriaMx.Infrastructure
 
         /// <summary>
         /// Only a numeric IP literal or "localhost" is accepted; any other name returns false. On
-        /// success, hostName holds the reverse-lookup name up to its first dot.
+        /// success, hostName holds the reverse-lookup name up to its first dot, or the whole
+        /// address where the lookup answers with it.
         /// </summary>
         public static bool TryResolveIpAddress(string inputIpAddress, out string hostName)
         {
@@ -310,9 +311,14 @@ namespace Agilent.AriaMx.Infrastructure
 
                 if (ipHostEntry != null && ipHostEntry.AddressList.Length > 0)
                 {
-                    // Only the first label is kept, so "name.domain.tld" becomes "name".
+                    // Only the first label of a name is kept, so "name.domain.tld" becomes "name";
+                    // a lookup that answers with the address itself keeps it whole.
                     string[] hostNameWithDomain = ipHostEntry.HostName.Split('.');
-                    if (hostNameWithDomain.Length > 0)
+                    if (IPAddress.TryParse(ipHostEntry.HostName, out ipAddress))
+                    {
+                        hostName = ipHostEntry.HostName;
+                    }
+                    else if (hostNameWithDomain.Length > 0)
                     {
                         hostName = hostNameWithDomain[0];
                     }
