@@ -197,9 +197,8 @@ namespace Agilent.AriaMx.ComplianceConfiguration
             }
             if (s_arguments.Parameters.ContainsKey(HRM_PARM) && !String.IsNullOrWhiteSpace(s_arguments.Parameters[HRM_PARM]))
             {
-                // Any non-blank value, including "false", sets the feature to "True". Omitting the
-                // switch leaves the file's current value in place.
-                s_enableHRMFeatures = "True";
+                // Omitting the switch leaves the file's current value in place.
+                s_enableHRMFeatures = s_arguments.Parameters[HRM_PARM];
             }
             if (s_arguments.Parameters.ContainsKey(APPLICATION_MODE_PARM) && !String.IsNullOrWhiteSpace(s_arguments.Parameters[APPLICATION_MODE_PARM]))
             {

@@ -32,7 +32,7 @@ namespace Program.Tests
             var values = XDocument.Load(config).Descendants("add").ToDictionary(e => (string)e.Attribute("key"), e => (string)e.Attribute("value"));
             Assert.Equal(4, values.Count);
             Assert.Equal("True", values["EnableComplianceMode"]);
-            Assert.Equal("True", values["EnableHRMFeature"]);
+            Assert.Equal("false", values["EnableHRMFeature"]);
             Assert.Equal("AriaDx", values["ApplicationVersion"]);
             Stream input = new MemoryStream(Convert.FromBase64String(values["DatabaseHosts"]));
             Stream output = new MemoryStream();

@@ -41,7 +41,7 @@ namespace Program.Tests
         [Fact]
         public void TheProgramReadsTheSettingsTheInstallerToolWroteToTheProductionFile()
         {
-            MainProgram.Main(new[] { "/s", "127.0.0.1", "/u", "sa", "/p", "pw1", "/d", "AriaDb", "/compliance", "True", "/isenablehrm", "true", "/applicationmode", "AriaDx" });
+            MainProgram.Main(new[] { "/s", "127.0.0.1", "/u", "sa", "/p", "pw1", "/d", "AriaDb", "/compliance", "True", "/isenablehrm", "True", "/applicationmode", "AriaDx" });
             MainProgram.UpdateConfigurationFile(m_config);
 
             Assert.Equal("True", AriaMxConfigurationManager.Current.GetAppSetting("EnableComplianceMode"));
