@@ -24,6 +24,8 @@ namespace Agilent.AriaMx.Infrastructure
 
         private const string POINT = ".";
 
+        private const string COMMA = ",";
+
         /// <summary>
         /// Max Rows in XLSX Excel Sheet
         /// </summary>
@@ -206,9 +208,7 @@ namespace Agilent.AriaMx.Infrastructure
 
         public static string ExportDecimalSeparator
         {
-            // A fixed point is used whatever the user's culture, so exported numbers read the same
-            // on every locale.
-            get { return POINT; }
+            get { return new UserPreferenceConfiguration().IsExportDecimalPoint ? POINT : COMMA; }
         }
 
         /// <summary>
@@ -278,7 +278,8 @@ namespace Agilent.AriaMx.Infrastructure
 
         /// <summary>
         /// Only a numeric IP literal or "localhost" is accepted; any other name returns false. On
-        /// success, hostName holds the reverse-lookup name up to its first dot.
+        /// success, hostName holds the reverse-lookup name up to its first dot, or the whole
+        /// address where the lookup answers with it.
         /// </summary>
         public static bool TryResolveIpAddress(string inputIpAddress, out string hostName)
         {
@@ -310,9 +311,14 @@ namespace Agilent.AriaMx.Infrastructure
 
                 if (ipHostEntry != null && ipHostEntry.AddressList.Length > 0)
                 {
-                    // Only the first label is kept, so "name.domain.tld" becomes "name".
+                    // Only the first label of a name is kept, so "name.domain.tld" becomes "name";
+                    // a lookup that answers with the address itself keeps it whole.
                     string[] hostNameWithDomain = ipHostEntry.HostName.Split('.');
-                    if (hostNameWithDomain.Length > 0)
+                    if (IPAddress.TryParse(ipHostEntry.HostName, out ipAddress))
+                    {
+                        hostName = ipHostEntry.HostName;
+                    }
+                    else if (hostNameWithDomain.Length > 0)
                     {
                         hostName = hostNameWithDomain[0];
                     }
