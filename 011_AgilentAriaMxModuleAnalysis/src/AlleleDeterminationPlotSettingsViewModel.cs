@@ -92,6 +92,14 @@ namespace Agilent.AriaMx.Module.Analysis
 
         public AlleleDiscriminationAnalysisSettingData AlleleDeterminationSettingData { get; set; }
 
+        /// <summary>
+        /// Whether the plate is a plate read, whose scatter plots the plate-read term.
+        /// </summary>
+        private bool IsPlateRead
+        {
+            get { return PlateRunScreenSetModel != null && PlateRunScreenSetModel.CurrentProtocolType == ProtocolType.AlleleDiscriminationPlateRead; }
+        }
+
         public ObservableCollection<AnalysisTermData> FluorescenceTermDataCollection
         {
             get { return m_fluorescenceTermDataCollection; }
@@ -496,7 +504,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         (sender as AnalysisTermData).IsChecked = false;
 
                         // When the rejected box holds the term currently in use, the first other
-                        // checked term becomes the selected allele real-time term so the selection
+                        // checked term becomes the selected allele term so the selection
                         // never points at an unchecked entry.
                         if ((sender as AnalysisTermData).AnalysisTerm == m_selectedFluorescenceTerm)
                         {
@@ -505,8 +513,16 @@ namespace Agilent.AriaMx.Module.Analysis
                             if (checkedTermDatas.Count() > 0)
                             {
                                 m_selectedFluorescenceTerm = checkedTermDatas.ElementAt(0).AnalysisTerm;
-                                MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.AlleleRealTimeTerm =
-                                    m_selectedFluorescenceTerm;
+                                if (IsPlateRead)
+                                {
+                                    MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.AllelePlateReadTerm =
+                                        m_selectedFluorescenceTerm;
+                                }
+                                else
+                                {
+                                    MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.AlleleRealTimeTerm =
+                                        m_selectedFluorescenceTerm;
+                                }
                             }
                         }
                         // This return leaves m_ignoreAuditTrail set to true, so later setter calls
@@ -549,10 +565,16 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
 
                         m_selectedFluorescenceTerm = termData.AnalysisTerm;
-                        // Ct mode stores the choice as ThresholdTerm, other modes as
-                        // AlleleRealTimeTerm, and TermSettings_PropertyChanged reads the same
-                        // property back for the current mode.
-                        if (IsCt)
+                        // A plate read stores the choice as AllelePlateReadTerm, Ct mode as
+                        // ThresholdTerm, other modes as AlleleRealTimeTerm, and
+                        // TermSettings_PropertyChanged reads the same property back for the
+                        // current mode.
+                        if (IsPlateRead)
+                        {
+                            MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.AllelePlateReadTerm =
+                                termData.AnalysisTerm;
+                        }
+                        else if (IsCt)
                         {
                             MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.ThresholdTerm =
                             termData.AnalysisTerm;
@@ -578,7 +600,7 @@ namespace Agilent.AriaMx.Module.Analysis
         /// </summary>
         private void TermSettings_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            if (IsCt)
+            if (IsCt && !IsPlateRead)
             {
                 if (e.PropertyName.EndsWith("ThresholdTerm") || e.PropertyName.EndsWith("FluorescenceTerm"))
                 {
@@ -607,17 +629,13 @@ namespace Agilent.AriaMx.Module.Analysis
             }
             else
             {
-                if (e.PropertyName.EndsWith("AlleleRealTimeTerm") || e.PropertyName.EndsWith("FluorescenceTerm"))
+                AnalysisTerm term = IsPlateRead ? MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.AllelePlateReadTerm
+                    : MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.AlleleRealTimeTerm;
+                if (e.PropertyName.EndsWith(IsPlateRead ? "AllelePlateReadTerm" : "AlleleRealTimeTerm") || e.PropertyName.EndsWith("FluorescenceTerm"))
                 {
-                    if (m_selectedFluorescenceTerm ==
-                        MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.AlleleRealTimeTerm) return;
-                    m_selectedFluorescenceTerm =
-                        MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.AlleleRealTimeTerm;
-                    var termDatas =
-                        FluorescenceTermDataCollection.Where(
-                            d =>
-                            d.AnalysisTerm ==
-                            MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.AlleleRealTimeTerm);
+                    if (m_selectedFluorescenceTerm == term) return;
+                    m_selectedFluorescenceTerm = term;
+                    var termDatas = FluorescenceTermDataCollection.Where(d => d.AnalysisTerm == term);
                     if (termDatas.Count() > 0)
                     {
                         var termData = termDatas.ElementAt(0);
@@ -991,7 +1009,11 @@ namespace Agilent.AriaMx.Module.Analysis
             FluorescenceTermDataCollection = new ObservableCollection<AnalysisTermData>();
 
             List<AnalysisTerm> terms = new List<AnalysisTerm>();
-            if (IsCt)
+            if (IsPlateRead)
+            {
+                terms.AddRange(AnalysisTermSettings.AlleleDiscriminationPlateReadCollection);
+            }
+            else if (IsCt)
             {
                 // In Ct mode the first two entries of AlleleDiscriminationRealTimeCollection are
                 // offered, otherwise entries 2 to 6 (five terms); the collection must hold at
@@ -1019,7 +1041,11 @@ namespace Agilent.AriaMx.Module.Analysis
                 // change notification, so the view keeps whatever it last bound to.
                 if (MultiPlateRunScreenSetModel == null) return;
 
-                if (IsCt)
+                if (IsPlateRead)
+                {
+                    termData.IsChecked = t == MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.AllelePlateReadTerm;
+                }
+                else if (IsCt)
                 {
                     //DOC: default is threshold term for Ct assay
                     termData.IsChecked = t == MultiPlateRunScreenSetModel.AnalysisModel.TermSettings.ThresholdTerm;

@@ -1327,9 +1327,20 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                                                 wells,
                                                 dyeName);
 
-                                double probabilityResult = Agilent.AriaMx.Math.Math.ProbabilityCalculator.GetProbability(
+                                double probabilityResult;
+                                try
+                                {
+                                    probabilityResult = Agilent.AriaMx.Math.Math.ProbabilityCalculator.GetProbability(
                                                     baselineValue,
                                                     wellFluorescenceValue);
+                                }
+                                catch (Exception ex)
+                                {
+                                    // A well with no reading, or a single one, has no P-value:
+                                    // its error is recorded and the other wells go on.
+                                    ErrorManager.ReportError(new ExceptionError(ex));
+                                    continue;
+                                }
                                 
                                 // Stored as the complement of the probability returned for
                                 // baseline versus well, so a larger value means the well stands

@@ -6,6 +6,7 @@ using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Threading;
 using Agilent.AriaMx.Configuration;
+using Agilent.AriaMx.ExceptionHandling;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Model.Analysis;
 using Agilent.AriaMx.Model.Analysis.QuickstartAnalysis;
@@ -150,12 +151,13 @@ namespace Program.Tests
             }
         }
 
-        [Fact]
-        public void APlateReadConvertedFromARunCallsItsAlleleControlsOnThePostRead()
+        /// <summary>
+        /// A run's 40 readings a well, converted to plate read: the pre read is the first reading, the post read the last.
+        /// Replicates of three NTCs and of each allele's control (a control of one allele is a negative of the other) give
+        /// each dye its controls; the last well is an empty well of the plate, selected as a new experiment selects all wells.
+        /// </summary>
+        private static MultiPlateRunScreenSetModel PlateReadOfControls()
         {
-            // A run's 40 readings a well, converted to plate read: the pre read is the first reading, the post read
-            // the last. Replicates of three NTCs and of each allele's control (a control of one allele is a negative
-            // of the other) give each dye its controls.
             var rising = (Func<int, double>)Call("Rising", 18);
             var types = new[] { QpcrWellType.NTC, QpcrWellType.NTC, QpcrWellType.NTC, QpcrWellType.ALLELE_A_POSITIVE_CONTROL,
                 QpcrWellType.ALLELE_A_POSITIVE_CONTROL, QpcrWellType.ALLELE_B_POSITIVE_CONTROL, QpcrWellType.ALLELE_B_POSITIVE_CONTROL };
@@ -169,27 +171,66 @@ namespace Program.Tests
                 int level = 1000 + 3 * w;
                 curves.Add(new Func<int, double>[] { well.ReplicateIndex == 2 ? rising : c => level, well.ReplicateIndex == 3 ? rising : c => level - 7 });
             }
+            wells.Add(PlateProtocolWell.DefaultGenerateAction());
+            curves.Add(new Func<int, double>[0]);
             var run = (MultiPlateRunScreenSetModel)Call("Run", ProtocolType.AlleleDiscriminationPlateRead, wells, curves.ToArray());
             typeof(PlateSetupScreenModel).GetField("m_plateProtocolModel", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(run[0].PlateSetupScreenModel,
                 new DyePaths(run[0].PlateSetupScreenModel.PlateProtocol).GetTransparentProxy());
             run[0].AnalysisScreenModel.AnalysisCriteria.UseReplicates = true;
             run[0].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleADye = FAM;
             run[0].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleBDye = HEX;
-            run.AnalysisModel.TermSettings.AllelePlateReadTerm = AnalysisTerm.RPost;
+            return run;
+        }
 
-            var scatter = (ScatterPlotAnalysisResult)typeof(AnalysisTests).GetMethod("Analyse", BindingFlags.NonPublic | BindingFlags.Static)
+        private static ScatterPlotAnalysisResult AnalysePlateRead(MultiPlateRunScreenSetModel run)
+        {
+            return (ScatterPlotAnalysisResult)typeof(AnalysisTests).GetMethod("Analyse", BindingFlags.NonPublic | BindingFlags.Static)
                 .MakeGenericMethod(typeof(ScatterPlotAnalysisResult))
                 .Invoke(null, new object[] { run, (Func<MultiPlateRunScreenSetModel, IPlateAnalysis>)(r => new AlleleDiscriminationAnalysis(r)), AnalysisResultType.ScatterPlotAnalysisResult });
+        }
 
-            Assert.Equal(new[] { AlleleGroup.AlleleNone, AlleleGroup.AlleleNone, AlleleGroup.AlleleNone, AlleleGroup.AlleleA, AlleleGroup.AlleleA,
-                AlleleGroup.AlleleB, AlleleGroup.AlleleB },
-                scatter.ScatterPlotResults[0].Select(p => p.AlleleGroup).ToArray());
+        private static readonly AlleleGroup[] s_controlCalls = { AlleleGroup.AlleleNone, AlleleGroup.AlleleNone, AlleleGroup.AlleleNone,
+            AlleleGroup.AlleleA, AlleleGroup.AlleleA, AlleleGroup.AlleleB, AlleleGroup.AlleleB };
+
+        [Fact]
+        public void APlateReadWithAnEmptyWellSelectedCallsItsAlleleControlsOnThePostRead()
+        {
+            MultiPlateRunScreenSetModel run = PlateReadOfControls();
+            run.AnalysisModel.TermSettings.AllelePlateReadTerm = AnalysisTerm.RPost;
+
+            ScatterPlotAnalysisResult scatter = AnalysePlateRead(run);
+
+            Assert.Equal(s_controlCalls, scatter.ScatterPlotResults[0].Select(p => p.AlleleGroup).ToArray());
+            // The empty well, which has no reading to test against the controls, keeps its P-value error.
+            Assert.True(run.AnalysisModel.PlateAnalysis.AnalysisErrors[ErrorType.PValueError].ContainsError(new WellPathErrorParam(0, 7, 0)));
             // The result table's Rpost column shows the same post read.
             var row = new AnalysisResultDataRowItem(run, 0, 3, 0, AnalysisMode.Experiment, AnalysisTerm.RPost, false);
             Assert.Equal(61000, row.RPost);
             string shown;
             row.GetDisplayValue("RPost", out shown);
             Assert.Equal("61000", shown);
+        }
+
+        [Fact]
+        public void ChoosingRpostInTheAllelePlotSettingsOfAPlateReadCallsItsControls()
+        {
+            MultiPlateRunScreenSetModel run = PlateReadOfControls();
+            ScatterPlotAnalysisResult scatter = AnalysePlateRead(run);
+            SynchronizationContext context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            var events = new EventAggregator();
+            SynchronizationContext.SetSynchronizationContext(context);
+            var container = new ExperimentsContainer();
+            container.AddNewExperiment("E1", run);
+            var settings = new AlleleDeterminationPlotSettingsViewModel(events, (IExperimentService)new Service().GetTransparentProxy(), container);
+
+            // The settings offer the plate-read terms, the stored one (Rpre, where no well is called) ticked.
+            Assert.Equal(AnalysisTermSettings.AlleleDiscriminationPlateReadCollection, settings.FluorescenceTermDataCollection.Select(d => d.AnalysisTerm));
+            Assert.Equal(AnalysisTerm.RPre, settings.FluorescenceTermDataCollection.Single(d => d.IsChecked).AnalysisTerm);
+            settings.FluorescenceTermDataCollection.Single(d => d.AnalysisTerm == AnalysisTerm.RPost).IsChecked = true;
+
+            Assert.Equal(AnalysisTerm.RPost, run.AnalysisModel.TermSettings.AllelePlateReadTerm);
+            Assert.Equal(s_controlCalls, scatter.ScatterPlotResults[0].Select(p => p.AlleleGroup).ToArray());
         }
 
         [Fact]
