@@ -479,9 +479,11 @@ namespace Agilent.AriaMx.Module.Analysis
 				{
 					var ctResult = r_model.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult] as ThresholdAnalysisResult;
 
-					if (ctResult != null && ctResult.ThresholdCycleResults.ContainsKey(r_fluorescenceType))
+					// Cq is kept under the threshold term, whichever plot's term the row has.
+					AnalysisTerm thresholdTerm = r_model.AnalysisModel.TermSettings.ThresholdTerm;
+					if (ctResult != null && ctResult.ThresholdCycleResults.ContainsKey(thresholdTerm))
 					{
-						result = ctResult.ThresholdCycleResults[r_fluorescenceType][r_plateIndex, r_wellIndex, r_pathIndex];
+						result = ctResult.ThresholdCycleResults[thresholdTerm][r_plateIndex, r_wellIndex, r_pathIndex];
 						// Stored cycle indexes are zero-based; one is added for display. A stored
 						// 0 is kept as 0 rather than shown as cycle 1, and NaN stays NaN.
 						result = (result == 0) ? result : result + 1;
@@ -1826,16 +1828,16 @@ namespace Agilent.AriaMx.Module.Analysis
 				if (meltCurveResult != null)
 				{
 					IDoubleVector list=new DoubleVector();
-					// The melt curve is picked by fluorescence term, with plain and p-prefixed
-					// forms sharing a curve. Any other term leaves the list empty, so every Tm is
-					// NaN.
-					if ((this.r_fluorescenceType == AnalysisTerm.MinusR) || (this.r_fluorescenceType == AnalysisTerm.MinusR))
+					// The melt curve is picked by the dissociation term, under which the analysis
+					// keeps the melt results, whichever plot's term the row has.
+					AnalysisTerm meltTerm = r_model.AnalysisModel.TermSettings.DissociationTerm;
+					if (meltTerm == AnalysisTerm.MinusR)
 						list = meltCurveResult.RDash.GetTmProducts(r_plateIndex, r_wellIndex, r_pathIndex);
-					else if (this.r_fluorescenceType == AnalysisTerm.R)
+					else if (meltTerm == AnalysisTerm.R)
 						list = meltCurveResult.RValues.GetTmProducts(r_plateIndex, r_wellIndex, r_pathIndex);
-					else if (this.r_fluorescenceType == AnalysisTerm.Rn)
+					else if (meltTerm == AnalysisTerm.Rn)
 						list = meltCurveResult.RNValues.GetTmProducts(r_plateIndex, r_wellIndex, r_pathIndex);
-					else if ((this.r_fluorescenceType == AnalysisTerm.MinusRn) || (this.r_fluorescenceType == AnalysisTerm.MinusRn))
+					else if (meltTerm == AnalysisTerm.MinusRn)
 						list = meltCurveResult.RNDash.GetTmProducts(r_plateIndex, r_wellIndex, r_pathIndex);
 					if (list != null && list.Length > index)
 					{

@@ -128,6 +128,47 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TheAmplificationTableOfADnaDyeRunShowsTheMeltTmAndTheMeltTableTheCq()
+        {
+            // One well rising at cycle 18, then its melt ramp (segment 1): the fluorescence falls along a logistic centred
+            // at 80.25, read each 0.5 degrees from 65 to 95.
+            var wells = new List<IPlateProtocolWell> { Well(QpcrWellType.UNKNOWN, double.NaN, FAM) };
+            MultiPlateRunScreenSetModel run = null;
+            var melt = Analyse<MeltCurveAnalysisResult>(ProtocolType.QPCRdsDNABindingDye, wells, r => new DsDnaBindingDyeAnalysis(r),
+                AnalysisResultType.MeltCurveAnalysisResult, new[] { new[] { Rising(18) } }, r =>
+                {
+                    run = r;
+                    var path = new OpticPathData();
+                    for (int step = 0; step <= 60; step++)
+                    {
+                        double temperature = 65 + 0.5 * step;
+                        path.RampMeltStepData[step] = new StepData();
+                        path.RampMeltStepData[step].FluorescentStepData[0] = new FluorescentData { Temperature = temperature, FluorescentValue = (ushort)Math.Round(1000 + 20000 / (1 + Math.Exp(temperature - 80.25))) };
+                    }
+                    var element = new SegmentElementData();
+                    element.WellData[0] = new WellData();
+                    element.WellData[0].PathData[0] = path;
+                    r[0].PlateRunInstrumentData.SegmentDataList[1] = new SegmentData();
+                    r[0].PlateRunInstrumentData.SegmentDataList[1].SegmentElementData[0] = element;
+                    r[0].AnalysisScreenModel.AnalysisCriteria.SetMeltSegmentData(1, 0, SegmentElement.Ramp);
+                });
+            melt.ApplySmoothing = false;
+            melt.ComputeAnalysisResult(false);
+
+            // Each table's rows take the term of its plot, as the analysis screen makes them.
+            var helper = new Agilent.AriaMx.Module.Analysis.Services.AnalysisResultsHelper(run, 0, AnalysisMode.Experiment);
+            var amplification = new AnalysisResultDataRowItem(run, 0, 0, 0, AnalysisMode.Experiment,
+                helper.GetCurrentTermSetting(ResultDataDisplayMode.AnaysisResult, Plots.AmpPlots), false);
+            var meltRow = new AnalysisResultDataRowItem(run, 0, 0, 0, AnalysisMode.Experiment,
+                helper.GetCurrentTermSetting(ResultDataDisplayMode.AnaysisResult, Plots.Melt_DerivativeCurve), false);
+
+            Assert.Equal(80.5, amplification.Tm1);
+            var threshold = (ThresholdAnalysisResult)run.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult];
+            Assert.Equal(threshold.ThresholdCycleResults[AnalysisTerm.dR][0, 0, 0] + 1, meltRow.Ct, 9);
+            Assert.False(double.IsNaN(meltRow.Ct));
+        }
+
+        [Fact]
         public void ComparativeQuantitationTakesTheDyeEfficienciesOfItsTargets()
         {
             // No efficiency is set by hand: each target gets the default 100 % when the analysis is made. The unknown
