@@ -302,6 +302,8 @@ namespace Agilent.AriaMx.Module.Analysis
                 ViewModel = viewModel;
                 // The view model calls CleanUp through DisposeAction when it is disposed.
                 this.ViewModel.DisposeAction = this.CleanUp;
+                this.ViewModel.SendImage = this.SendImage;
+                this.ViewModel.ShowErrorMessageAction = message => this.ShowMessageBox(message, LocalizationManager.GetLocalizedString("Error"), MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
                 this.ViewModel.Refresh();
 
                 this.Initialize();

@@ -3,6 +3,7 @@ using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.ReportServices;
+using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
 using Agilent.AriaMx.ModelNew.Generic.GeneralNew;
 using Agilent.AriaMx.Module.Analysis.Events;
@@ -208,6 +209,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 ViewModel = vm;
                 vm.DisposeAction = CleanUp;
                 vm.SendImage = SendImage;
+                vm.ShowErrorMessageAction = message => this.ShowMessageBox(message, LocalizationManager.GetLocalizedString("Error"), MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
                 m_ignoreDataSeriesCreation = false;
                 Initialize();
                 InitializeEventAggregator();

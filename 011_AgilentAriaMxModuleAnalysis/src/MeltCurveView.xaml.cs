@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 
+using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.ReportServices;
+using Agilent.AriaMx.Localization;
 
 namespace Agilent.AriaMx.Module.Analysis
 {
@@ -12,7 +14,7 @@ namespace Agilent.AriaMx.Module.Analysis
     public partial class MeltCurveView
     {
         /// <summary>
-        /// The data context as a MeltCurveViewModel (else null), given (hook true) or rid of its image callback.
+        /// The data context as a MeltCurveViewModel (else null), given (hook true) or rid of its image and error callbacks.
         /// </summary>
         protected override PlotsControlViewModelBase HookViewModel(object dataContext, bool hook)
         {
@@ -20,6 +22,7 @@ namespace Agilent.AriaMx.Module.Analysis
             if (viewModel != null)
             {
                 viewModel.SendImage = hook ? (pageType, resultsModule) => SendImage(resultsModule == ResultsModule.AmpliPlex, resultsModule, pageType) : (System.Action<PageType, ResultsModule>)null;
+                viewModel.ShowErrorMessageAction = hook ? message => this.ShowMessageBox(message, LocalizationManager.GetLocalizedString("Error"), MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error) : (System.Action<string>)null;
             }
             return viewModel;
         }

@@ -174,6 +174,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     value.ResetZoomAction = ResetZoom;
                     value.DisposeAction = CleanUp;
                     value.GetPlotsReportData = GetPlotsReportData;
+                    value.ShowErrorMessageAction = message => this.ShowMessageBox(message, LocalizationManager.GetLocalizedString("Error"), MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
                     // Re-measures the current Y-axis title for the new view model.
                     FixYAxisTitleOverflow(null);
                 }
@@ -1545,6 +1546,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 ViewModel.ResetZoomAction = null;
                 ViewModel.DisposeAction = null;
                 ViewModel.GetPlotsReportData = null;
+                ViewModel.ShowErrorMessageAction = null;
             }
 
             if (ViewModel != null && ViewModel.VMCurrentChartSetting != null)

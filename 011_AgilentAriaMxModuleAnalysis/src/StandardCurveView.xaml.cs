@@ -13,6 +13,7 @@ using System.Windows.Threading;
 using C1.WPF.C1Chart;
 using C1.WPF.C1Chart.Extended;
 using Microsoft.Practices.ServiceLocation;
+using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.ReportServices;
@@ -312,6 +313,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 value.DisposeAction = CleanUp;
                 value.ResetZoomAction = ResetZoom;
                 value.GetPlotsReportData = GetPlotsReportData;
+                value.ShowErrorMessageAction = message => this.ShowMessageBox(message, LocalizationManager.GetLocalizedString("Error"), MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
                 value.UpdateLayoutAction = () =>
                 {
                     standardCurveChart.UpdateLayout();
@@ -1368,6 +1370,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 ViewModel.DisposeAction = null;
                 ViewModel.ResetZoomAction = null;
                 ViewModel.GetPlotsReportData = null;
+                ViewModel.ShowErrorMessageAction = null;
                 ViewModel.UpdateLayoutAction = null;
             }
         }
