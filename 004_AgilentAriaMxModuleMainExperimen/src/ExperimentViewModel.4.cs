@@ -501,6 +501,16 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
                 // file conversion fix: dispose object AFTER changing the experiment key!
                 m_multiPlateRunSreenSetModel.Dispose();
+
+                // The changes of the old model go with it: the loaded file starts unchanged.
+                var managers = ExperimentService.GetUndoRedoManagers(Key);
+                if (managers != null)
+                {
+                    foreach (var actionManager in managers)
+                    {
+                        actionManager.Value.Clear();
+                    }
+                }
             }
             
             m_multiPlateRunSreenSetModel = experiment as MultiPlateRunScreenSetModel;

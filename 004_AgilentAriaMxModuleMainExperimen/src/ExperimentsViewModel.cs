@@ -52,16 +52,17 @@ namespace Agilent.AriaMx.Module.MainExperiment
             ExperimentsContainer = experimentsContainer as IExtendedExperimentContainer;
             Experiments = new ObservableCollection<ExperimentViewModel>();
 
-            AddExperimentCommand = new RelayCommand(n => AddExperiment(), n => ExperimentService.Count < ExperimentService.MaxExperiments);
+            // The '+' button, as File > New Experiment, keeps the selected tab while it is empty.
+            AddExperimentCommand = new RelayCommand(n => { if (!IsSelectedExperimentEmpty()) { AddExperiment(); } }, n => ExperimentService.Count < ExperimentService.MaxExperiments);
             OpenHomePageCommand = new RelayCommand(n => IsHomePageVisible = true);
             CloseHomePageCommand = new RelayCommand(n => IsHomePageVisible = false);
 
             m_eventAggregator.GetEvent<CloseHomePageEvent>().Subscribe(n => IsHomePageVisible = false, ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<NotificationEvent>().Subscribe(n => { NewNotification = n; IsNewNotification = true; }, ThreadOption.UIThread, true);
-            // File > Import from LIMS is taken by the selected tab while it shows its getting-started page (its page
-            // receives the request), else a tab is added for it.
+            // File > New Experiment and Import from LIMS are taken by the selected tab while it is empty (its
+            // getting-started page receives the request), else a tab is added for them.
             m_eventAggregator.GetEvent<AddRemoveExperimentEvent>().Subscribe(OnAddRemoveExperiment, ThreadOption.UIThread, true,
-                n => n != ExperimentAction.ImportFromLimsDataFile || SelectedExperiment == null || !SelectedExperiment.HideBody);
+                n => n == ExperimentAction.Remove || !IsSelectedExperimentEmpty());
             m_eventAggregator.GetEvent<CreateNewExperimentEvent>().Subscribe(n => CreateNewExperiment(GetExperiment(n.Key), n.Value), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<OpenRecentExperimentEvent>().Subscribe(n => OpenExperiment(GetExperiment(n.Key) ?? AddExperiment(), n.Value), ThreadOption.UIThread, true);
             m_eventAggregator.GetEvent<SaveExperimentEvent>().Subscribe(n => SaveExperiment(GetExperiment(n.Key), n.Value, false), ThreadOption.PublisherThread, true);
@@ -221,6 +222,16 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 m_fileToImportAfterLogin = null;
                 LoadExperimentFile(filename);
             }
+        }
+
+        /// <summary>
+        /// True while the selected tab shows its getting-started page and nothing has been created in it.
+        /// </summary>
+        private bool IsSelectedExperimentEmpty()
+        {
+            bool created;
+            return SelectedExperiment != null && SelectedExperiment.HideBody
+                && !(ExperimentService.IsExperimentCreated.TryGetValue(SelectedExperiment.Key, out created) && created);
         }
 
         /// <summary>
@@ -543,6 +554,13 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 if (isTemplate && experiment.MultiPlateRunScreenModel.PlateCount > 0)
                 {
                     experiment.MultiPlateRunScreenModel[0].Name = name;
+                }
+                if (isTemplate)
+                {
+                    // A template's new experiment is unsaved, as a new experiment of a type is.
+                    ExperimentService.GetUndoRedoManager(experiment.Key, "ExperimentNote").IsChanged = true;
+                    ExperimentService.GetUndoRedoManager(experiment.Key, "PlateSetup").IsChanged = true;
+                    ExperimentService.GetUndoRedoManager(experiment.Key, "ThermalProfile").IsChanged = true;
                 }
             }
             MarkCreated(experiment);

@@ -606,10 +606,7 @@ namespace Agilent.AriaMx.Module.MainMenu
 
                         if (result == MessageBoxCustomResult.OK)
                         {
-                            // The discard goes to base.Key. The status events use
-                            // m_saveExperimentKey, and the two can differ when the save was
-                            // triggered for another tab.
-                            m_eventAggregator.GetEvent<DiscardInstrumentDataEvent>().Publish(base.Key);
+                            m_eventAggregator.GetEvent<DiscardInstrumentDataEvent>().Publish(m_saveExperimentKey);
                         }
                         else
                         {
@@ -671,7 +668,7 @@ namespace Agilent.AriaMx.Module.MainMenu
 
                         if (result == MessageBoxCustomResult.OK)
                         {
-                            m_eventAggregator.GetEvent<DiscardInstrumentDataEvent>().Publish(base.Key);
+                            m_eventAggregator.GetEvent<DiscardInstrumentDataEvent>().Publish(m_saveExperimentKey);
                         }
                         else
                         {

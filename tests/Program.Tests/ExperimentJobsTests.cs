@@ -179,27 +179,34 @@ namespace Program.Tests
             Assert.Equal("AB & <CD>\r", opened[0].Note);
         }
 
-        [Fact]
-        public void ALimsFileImportsAsTheExperimentItNames()
+        private static string Text(string field)
         {
-            Func<string, string> text = key => EnumToDescriptionConverter.GetDescription(typeof(LimsDataImportMappingField), key);
+            return EnumToDescriptionConverter.GetDescription(typeof(LimsDataImportMappingField), field);
+        }
+
+        /// <summary>
+        /// Writes a LIMS file of a fluorescence-probe experiment of three wells and the lines given, and imports it as the
+        /// wizard's page does (its file read by the wizard's worker, then Import); gives the setups the import published
+        /// (null for none) and adds the messages shown to the errors.
+        /// </summary>
+        private List<LimsImportExperimentSetupInfo> ImportLimsFile(List<string> errors, params string[] moreLines)
+        {
             Func<string, string> section = key => "[" + EnumToDescriptionConverter.GetDescription(typeof(ImportMappingArea), key) + "]";
             string file = Path.Combine(m_work, "Lims.csv");
             File.WriteAllLines(file, new[]
             {
                 section("ExperimentSetup"),
-                string.Join(",", text("ExperimentName"), text("ExperimentType"), text("ExperimentNote")),
+                string.Join(",", Text("ExperimentName"), Text("ExperimentType"), Text("ExperimentNote")),
                 string.Join(",", "Run 7", Agilent.AriaMx.Localization.LocalizationManager.GetLocalizedString("QuantitativePCR") + " "
                     + Agilent.AriaMx.Localization.LocalizationManager.GetLocalizedString("FluorescenceProbe"), "From LIMS"),
                 section("PlateSetup"),
-                string.Join(",", text("WellId"), text("WellType"), text("DyeName"), text("TargetName")),
+                string.Join(",", Text("WellId"), Text("WellType"), Text("DyeName"), Text("TargetName")),
                 string.Join(",", "A1", QpcrWellType.UNKNOWN.Abbreviation, "FAM", "GAPDH"),
                 string.Join(",", "A1", QpcrWellType.UNKNOWN.Abbreviation, "HEX", "ACTB"),
                 string.Join(",", "B2", QpcrWellType.NTC.Abbreviation, "FAM", "GAPDH"),
-            });
+            }.Concat(moreLines.Length == 0 ? moreLines : new[] { section("ThermalProfileSetup") }.Concat(moreLines)));
             var events = new EventAggregator();
             var wizard = new ImportFromLimsFileWizardViewModel(events, m_experimentService);
-            var errors = new List<string>();
             wizard.ShowErrorMessageAction = errors.Add;
             wizard.ShowMessageBoxFunc = (message, caption, button, icon) => { errors.Add(message); return Agilent.AriaMx.CommonControls.MessageBoxCustomResult.OK; };
             List<LimsImportExperimentSetupInfo> imported = null;
@@ -214,6 +221,14 @@ namespace Program.Tests
             }
             Assert.Empty(errors);
             wizard.DoImport();
+            return imported;
+        }
+
+        [Fact]
+        public void ALimsFileImportsAsTheExperimentItNames()
+        {
+            var errors = new List<string>();
+            List<LimsImportExperimentSetupInfo> imported = ImportLimsFile(errors);
             Assert.True(errors.Count == 0, string.Join("|", errors));
 
             LimsImportExperimentSetupInfo setup = Assert.Single(imported);
@@ -222,6 +237,24 @@ namespace Program.Tests
             LimsImportWellSetupInfo a1 = setup.PlateSetupInfoCollection.Single(w => w.WellIndex == 0);
             Assert.Equal(QpcrWellType.UNKNOWN.Abbreviation, a1.WellType);
             Assert.Equal(new[] { "GAPDH", "ACTB" }, new[] { a1.DyeTargetSettingCollection["FAM"].TargetName, a1.DyeTargetSettingCollection["HEX"].TargetName });
+        }
+
+        [Fact]
+        public void ALimsMeltMarkerIsTakenOnlyOnARisingRampAfterTheMeltsFirstPlateau()
+        {
+            string melt = Agilent.AriaMx.Localization.LocalizationManager.Melt, ramp = Agilent.AriaMx.Localization.LocalizationManager.Ramp;
+            string header = string.Join(",", Text("SegmentType"), Text("PlateauNum"), Text("Temperature"), Text("PlateauDuration"), Text("DataCollectionMarker"));
+            // On the first plateau (no ramp before it in the segment) and on a falling ramp the file is refused.
+            foreach (string[] plateaus in new[] { new[] { "1,65,30," + ramp, "2,95,30," }, new[] { "1,95,30,", "2,65,30," + ramp } })
+            {
+                var errors = new List<string>();
+                Assert.Null(ImportLimsFile(errors, header, melt + "," + plateaus[0], melt + "," + plateaus[1]));
+                Assert.Single(errors);
+            }
+
+            var accepted = new List<string>();
+            LimsImportExperimentSetupInfo setup = Assert.Single(ImportLimsFile(accepted, header, melt + ",1,65,30,", melt + ",2,95,30," + ramp));
+            Assert.Equal(new[] { false, true }, Assert.Single(setup.ThermalProfileSetupInfoCollection).PlateauSetupDataCollection.Select(p => p.HasCollectionMarker));
         }
 
         [Fact]

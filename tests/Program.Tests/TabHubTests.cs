@@ -86,6 +86,31 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void NewOnTheStartsEmptyTabFillsThatTab()
+        {
+            using (new ExperimentJobsTests())
+            {
+                ExperimentsViewModel hub = ComposeHub();
+                ExperimentViewModel first = hub.SelectedExperiment;
+                var menu = m_container.GetExportedValue<MainMenuViewModel>();
+
+                // File > New Experiment and the '+' button keep the empty tab; its page then makes the experiment there.
+                menu.AddNewExperimentCommand.Execute(null);
+                hub.AddExperimentCommand.Execute(null);
+                Assert.Same(first, Assert.Single(hub.Experiments));
+                m_events.GetEvent<CreateNewExperimentEvent>().Publish(new KeyValuePair<string, NewExperimentOptions>(first.Key,
+                    new AdvancedExperimentOptions { ExperimentType = ProtocolType.QPCRFluorescentProbe }));
+                Assert.Same(first, Assert.Single(hub.Experiments));
+                Assert.False(first.HideBody);
+
+                // With its experiment made, New adds a tab.
+                menu.AddNewExperimentCommand.Execute(null);
+                Assert.Equal(2, hub.Experiments.Count);
+                Assert.NotSame(first, hub.SelectedExperiment);
+            }
+        }
+
+        [Fact]
         public void ASecondExperimentInATabHasOnlyItsOwnAuditEntries()
         {
             using (new ExperimentJobsTests())

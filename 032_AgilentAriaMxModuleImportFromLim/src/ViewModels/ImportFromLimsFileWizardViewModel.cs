@@ -1203,13 +1203,16 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
                         plateauSetupInfo.Number = tpSetupInfo.PlateauSetupDataCollection.Count + 1;
                         plateauSetupInfo.Duration = duration;
                         plateauSetupInfo.Temperature = temp;
-                        // A melt segment accepts only the Ramp marker, other segments only the
-                        // Plateau marker. Empty or NoValue means no data collection.
+                        // A melt segment accepts only the Ramp marker, on the rising ramp into a
+                        // plateau after its first (where the thermal profile screen offers it),
+                        // other segments only the Plateau marker. Empty or NoValue means no data
+                        // collection.
                         if (string.IsNullOrEmpty(markerString) || markerString == LocalizationManager.NoValue)
                         {
                             plateauSetupInfo.HasCollectionMarker = false;
                         }
-                        else if ((tpSetupInfo.SegmentType == SegmentType.Melt && markerString == LocalizationManager.Ramp) ||
+                        else if ((tpSetupInfo.SegmentType == SegmentType.Melt && markerString == LocalizationManager.Ramp &&
+                                  plateauSetupInfo.Number > 1 && temp >= tpSetupInfo.PlateauSetupDataCollection.Last().Temperature) ||
                                  (tpSetupInfo.SegmentType != SegmentType.Melt && markerString == LocalizationManager.Plateau))
                         {
                             plateauSetupInfo.HasCollectionMarker = true;
