@@ -1762,6 +1762,8 @@ namespace Agilent.AriaMx.Module.MainMenu
             //- added for cases when a no printer is selected, save pdf and predetermined folder does not exist
             try
             {
+                // The folder is made when missing (a new install); where it cannot be made the error is shown.
+                Directory.CreateDirectory(Path.GetDirectoryName(reportManager.FileSavePath));
                 //This function sends the info to the pdf buffer
                 reportManager.SendToPdfPage(printData);
             }
@@ -1771,9 +1773,7 @@ namespace Agilent.AriaMx.Module.MainMenu
             }
             catch (DirectoryNotFoundException dnfE)
             {
-                // InnerException is dereferenced here, so a DirectoryNotFoundException without one
-                // throws from the handler.
-                this.ShowMessageBoxFunc(dnfE.InnerException.Message, LocalizationManager.GetLocalizedString("PrintFileSaveError"), MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
+                this.ShowMessageBoxFunc((dnfE.InnerException ?? dnfE).Message, LocalizationManager.GetLocalizedString("PrintFileSaveError"), MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
             }
             catch (Exception ex)
             {
@@ -1823,11 +1823,8 @@ namespace Agilent.AriaMx.Module.MainMenu
         private string GetReportFileName()
         {
             // Reports go to CommonDocuments under the localized default report folder, named after
-            // the experiment; the folder is made when missing (a new install), as the report and
-            // export dialogs make it.
-            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), LocalizationManager.GetLocalizedString("DefaultReportPath"));
-            Directory.CreateDirectory(folder);
-            return Path.Combine(folder, this.m_experimentService.SelectedExperimentName + ".pdf");
+            // the experiment.
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), LocalizationManager.GetLocalizedString("DefaultReportPath"), this.m_experimentService.SelectedExperimentName + ".pdf");
         }
 
         #endregion

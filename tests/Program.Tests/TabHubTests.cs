@@ -1,10 +1,17 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Threading;
+using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.AuditTrailServices;
+using Agilent.AriaMx.Infrastructure.ReportServices;
 using Agilent.AriaMx.Module.AuditTrail;
 using Agilent.AriaMx.Module.MainExperiment;
 using Agilent.AriaMx.Module.MainMenu;
@@ -33,6 +40,23 @@ namespace Program.Tests
             public TService GetInstance<TService>()
             {
                 return Container.GetExportedValue<TService>();
+            }
+        }
+
+        /// <summary>
+        /// The report engine (part 029 draws with WPF) in the print's place: each call does nothing.
+        /// </summary>
+        private class NoPdf : RealProxy
+        {
+            public NoPdf() : base(typeof(IPdf))
+            {
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                Type type = ((MethodInfo)call.MethodBase).ReturnType;
+                return new ReturnMessage(type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null, null, 0, call.LogicalCallContext, call);
             }
         }
 
@@ -108,6 +132,38 @@ namespace Program.Tests
                 Assert.Equal(2, hub.Experiments.Count);
                 Assert.NotSame(first, hub.SelectedExperiment);
             }
+        }
+
+        [Fact]
+        public void PrintWhereTheReportFolderCannotBeMadeReportsItsError()
+        {
+            ComposeHub();
+            var batch = new CompositionBatch();
+            batch.AddExportedValue((IPdf)new NoPdf().GetTransparentProxy());
+            m_container.Compose(batch);
+            var menu = m_container.GetExportedValue<MainMenuViewModel>();
+            // The selected screen answers that it prints and with what, as the screens do.
+            m_events.GetEvent<GetPrintPageAvailabilityEvent>().Subscribe(n => n.Value(false, true, PageType.ExperimentNotesPage), ThreadOption.PublisherThread, true);
+            m_events.GetEvent<GetPrintDataEvent>().Subscribe(n => n.Value.Value(new ReportPageData { PageType = n.Value.Key }), ThreadOption.PublisherThread, true);
+            var captions = new List<string>();
+            menu.ShowMessageBoxFunc = (message, caption, button, icon) => { captions.Add(caption); return MessageBoxCustomResult.OK; };
+
+            // A file stands where the report folder goes (under Mono the public Documents folder is the working folder).
+            string kept = Environment.CurrentDirectory;
+            string work = Path.Combine(Path.GetTempPath(), "PrintTests-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(work);
+            Environment.CurrentDirectory = work;
+            try
+            {
+                File.WriteAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), Agilent.AriaMx.Localization.LocalizationManager.GetLocalizedString("DefaultReportPath")), "");
+                menu.PrintCommand.Execute(null);
+            }
+            finally
+            {
+                Environment.CurrentDirectory = kept;
+                Directory.Delete(work, true);
+            }
+            Assert.Equal("PrintFileSaveError", Assert.Single(captions));
         }
 
         [Fact]
