@@ -316,7 +316,8 @@ namespace Agilent.AriaMx.Communication
                         break;
 
                     case (int)DownloadFTPFileStatus.NotExisted:
-                        m_FTPfileStatus = InstrumentState.DownloadFileNotExists;
+                        // An existence check reads "not there" as No, as the run screen's check does.
+                        m_FTPfileStatus = mode == FTPFileStatusRequestMode.FileExistanceCheck ? InstrumentState.No : InstrumentState.DownloadFileNotExists;
                         break;
                 }
             }

@@ -838,6 +838,8 @@ namespace Agilent.AriaMx.Module.PlateRun
                 {
                     m_plateRunScreenSetModel.InstrumentConnector.StartRun(m_experimentKey, GetPlateBlockType(m_plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.ElementCount));
                     m_isSimulation = true;
+                    // The simulator reports RunInProgress from its first status, which never moves the state to Started.
+                    SetCurrentPlateRunState(PlateRunState.Started);
                 }
                 else
                 {

@@ -2,8 +2,9 @@
 // identification, firmware, dye configuration, user and CFR login and equipment status, serves the TCP transfer of its
 // user list and of the files of a folder that stands for its disk, takes an experiment file uploaded there, the
 // capture, the well count and the configuration that set up a run, and sends a discovery reply, through the program's
-// own message encoder/decoder. Set to a firmware release below 1703, it answers the FTP enable and file status requests
-// instead, and instrument_ftp.py beside it serves the disk over FTP. Only what the program's instrument jobs ask.
+// own message encoder/decoder, and answers the file status request from its disk. Set to a firmware release below 1703,
+// it answers the FTP enable request instead, and instrument_ftp.py beside it serves the disk over FTP. Only what the
+// program's instrument jobs ask.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

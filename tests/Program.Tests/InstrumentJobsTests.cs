@@ -90,6 +90,19 @@ namespace Program.Tests
         }
 
         /// <summary>
+        /// A run started from the run screen on the simulator, which reports the run in progress from its first status, is
+        /// Started after it, so the run screen's Pause reaches the simulator: no reading is kept while paused, and readings
+        /// come again once resumed.
+        /// </summary>
+        [Fact]
+        public void ASimulatorRunFromTheRunScreenIsStartedAndPauses()
+        {
+            string[] output = RunJobs("pause " + FreePort(SocketType.Stream, ProtocolType.Tcp));
+
+            Assert.Equal(new[] { "Yes Started", "0", "True" }, output);
+        }
+
+        /// <summary>
         /// The dye configuration that the start hands the configuration manager (part 001's ComSettings): its filter
         /// modules and optic modules, colourless (dye colours are WPF brushes).
         /// </summary>
@@ -121,8 +134,8 @@ namespace Program.Tests
         /// screen takes the state of its display info (the instrument runs nothing), and Run, with the plate set up as
         /// offered, asks for the instrument to send the configuration to. Then, as PlateRunViewModel.RunExperiment and its
         /// worker do (they reach the views), the instrument's filter modules are found in the program's dye
-        /// configuration, the run is set up, and the experiment goes to the instrument with the configuration that
-        /// defines its run.
+        /// configuration, the experiment's name is checked on the instrument's disk (a name there asks for another), the
+        /// run is set up, and the experiment goes to the instrument with the configuration that defines its run.
         /// </summary>
         [Fact]
         public void RunOnANewExperimentSendsItsConfigurationToTheStandIn()
@@ -164,7 +177,8 @@ namespace Program.Tests
                     // The run screen (its constructor reaches the views): its state and plate from the display info.
                     var screen = (PlateRunViewModel)FormatterServices.GetUninitializedObject(typeof(PlateRunViewModel));
                     foreach (var field in new Dictionary<string, object> { { "m_key", service.SelectedExperimentKey }, { "m_eventAggregator", events },
-                        { "m_experimentService", service }, { "m_plateRunScreenSetModel", model[0] }, { "m_plateRunState", display.CurrentPlateRunState } })
+                        { "m_experimentService", service }, { "m_plateRunScreenSetModel", model[0] }, { "m_plateRunState", display.CurrentPlateRunState },
+                        { "m_plateRunDisplayInfo", display }, { "m_currentRunInstrumentIPAddress", Loopback } })
                     {
                         typeof(PlateRunViewModel).GetField(field.Key, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(screen, field.Value);
                     }
@@ -173,6 +187,21 @@ namespace Program.Tests
                     Assert.Equal(InstrumentExplorerMode.SendConfiguration, Assert.Single(asked));
 
                     Assert.Equal(InstrumentState.Yes, display.SyncDyeConfiguration(Loopback));
+                    var messages = new List<string>();
+                    screen.ShowMessageBoxFunc = (text, title, buttons, icon) => { messages.Add(text); return MessageBoxCustomResult.Yes; };
+                    screen.SaveAsExperimentFunction = () => null;
+                    service.GetUndoRedoManager(service.SelectedExperimentKey, "PlateSetup");
+                    MethodInfo saveBeforeRun = typeof(PlateRunViewModel).GetMethod("SaveExperimentBeforeRun", BindingFlags.NonPublic | BindingFlags.Instance);
+                    // The name is looked for in the logged-in instrument user's folder.
+                    standIn.Users.Add("analyst", 2);
+                    Assert.Equal(InstrumentState.Yes, socket.RequestUserLogin(Loopback, "analyst", "secret"));
+                    string folder = Path.Combine(path, "Hard Disk", "Program File", "analyst");
+                    Directory.CreateDirectory(folder);
+                    File.WriteAllBytes(Path.Combine(folder, "Run.amxd"), saved);
+                    Assert.False((bool)saveBeforeRun.Invoke(screen, null));
+                    Assert.Equal("ExperimentFileExistsAtInstrument", messages.Last());
+                    File.Delete(Path.Combine(folder, "Run.amxd"));
+                    Assert.True((bool)saveBeforeRun.Invoke(screen, null));
                     Assert.True(display.InitializeRun());
                     Assert.Equal(InstrumentState.Loading, display.StartRun(Loopback, false));
                     Assert.Equal(saved, File.ReadAllBytes(Path.Combine(path, "Hard Disk", "Ftp File", "Run.amxd")));
