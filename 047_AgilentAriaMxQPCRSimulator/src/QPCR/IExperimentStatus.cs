@@ -1,14 +1,15 @@
 namespace Agilent.AriaMx.QPCRSimulator.QPCR
 {
    /// <summary>
-   /// Numeric values are explicit so they stay stable if exchanged as integers.
+   /// Numeric values are explicit so they stay stable if exchanged as integers: they are the run codes the
+   /// program's instrument socket reads (2 paused, 3 waiting before the run).
    /// </summary>
    public enum ExperimentRunStatus
    {
       Idle = 0,
       RunInProgress = 1,
-      WarmingUp = 2,
-      RunPaused = 3,
+      WarmingUp = 3,
+      RunPaused = 2,
       Incubate = 4,
       Storage = 5
    };
