@@ -159,7 +159,8 @@ namespace Agilent.AriaMx.Model.Analysis
 
             for (int i = 0; i < m_defaultOpticalPathList.Count; i++)
             {
-                if (this.CrosstalkCorrectionInfoDictionary.ContainsKey(m_defaultOpticalPathList[i].FilterSet.DisplayFilterName))
+                // A configuration of fewer than six optic modules leaves empty slots, which are skipped.
+                if (m_defaultOpticalPathList[i] != null && this.CrosstalkCorrectionInfoDictionary.ContainsKey(m_defaultOpticalPathList[i].FilterSet.DisplayFilterName))
                 {
                     // Add throws if this is reached twice for the same index, which only happens
                     // if the method runs concurrently with itself.
@@ -203,7 +204,7 @@ namespace Agilent.AriaMx.Model.Analysis
         {
             for (int i = 0; i < m_defaultOpticalPathList.Count; i++)
             {
-                if (m_defaultOpticalPathList[i].FilterSet.DisplayFilterName == filterName)
+                if (m_defaultOpticalPathList[i] != null && m_defaultOpticalPathList[i].FilterSet.DisplayFilterName == filterName)
                 {
                     return i;
                 }

@@ -198,6 +198,11 @@ namespace Agilent.AriaMx.Module.PlateSetup
             // A, then the rest.
             for (int i = 0; i < PlateProtocolModel.DefaultOpticalPathList.Count; i++)
             {
+                // A configuration of fewer than six optic modules leaves empty slots, which are skipped.
+                if (PlateProtocolModel.DefaultOpticalPathList[i] == null)
+                {
+                    continue;
+                }
                 m_recentSelectedDyeList.Remove(PlateProtocolModel.DefaultOpticalPathList[i]);
                 m_recentSelectedDyeList.Insert(0, PlateProtocolModel.DefaultOpticalPathList[i]);
             }
@@ -209,7 +214,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 m_recentSelectedDyeList.Remove(emptyNameDyesSelected[x]);
             }
             emptyNameDyesSelected.Clear();
-            emptyNameDyesSelected = PlateProtocolModel.DefaultOpticalPathList.Where(n => string.IsNullOrEmpty(n.DyeName)).ToList();
+            emptyNameDyesSelected = PlateProtocolModel.DefaultOpticalPathList.Where(n => n != null && string.IsNullOrEmpty(n.DyeName)).ToList();
             for (int z = 0; z < emptyNameDyesSelected.Count; z++)
             {
                 m_recentSelectedDyeList.Insert(m_recentSelectedDyeList.Count, emptyNameDyesSelected[z]);
@@ -219,6 +224,10 @@ namespace Agilent.AriaMx.Module.PlateSetup
             // Put the dye of this path at the top and drop the dyes assigned to the other paths
             for (int definedDyeOpticalIndex = 0; definedDyeOpticalIndex < PlateProtocolModel.DefaultOpticalPathList.Count; definedDyeOpticalIndex++)
             {
+                if (PlateProtocolModel.DefaultOpticalPathList[definedDyeOpticalIndex] == null)
+                {
+                    continue;
+                }
                 if (definedDyeOpticalIndex == index)
                 {
                     for (int explicitDyeOpticalIndex = 0; explicitDyeOpticalIndex < explicitDyes.Count; explicitDyeOpticalIndex++)
@@ -287,13 +296,14 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 }
             }
             m_normalizerDyes2 = new ObservableCollection<NormalizerDyeData>(
+                // An empty optical-path slot (fewer than six optic modules) keeps its place, disabled.
                 PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList.Select(p =>
                     new NormalizerDyeData()
                     {
                         IsNormalizerDye = false,
-                        Target = p.DyeName,
-                        Display = p.DyeName,
-                        IsEnabled = !string.IsNullOrEmpty(p.DyeName)
+                        Target = p == null ? null : p.DyeName,
+                        Display = p == null ? null : p.DyeName,
+                        IsEnabled = p != null && !string.IsNullOrEmpty(p.DyeName)
                     }
                 ));
             int referenceDyeIndex = PlateSetupScreenModel.PlateProtocol.ReferenceDyeIndex;

@@ -427,6 +427,11 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
                         for (int pathIndex = 0; pathIndex < PlateProtocolModel.DefaultOpticalPathList.Count; pathIndex++)
                         {
+                            // An empty optical-path slot (fewer than six optic modules) shows nothing.
+                            if (PlateProtocolModel.DefaultOpticalPathList[pathIndex] == null)
+                            {
+                                continue;
+                            }
                             DyeSettings[pathIndex].PropertyChanged -= this.DyeSettingInfo_PropertyChanged;
                             bool IsUsed = !string.IsNullOrEmpty(activeWell[pathIndex].AssignedDyeName);
                             DyeSettings[pathIndex].IsUsed = IsUsed;
@@ -517,7 +522,8 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
             for (int i = 0; i < PlateProtocolModel.DefaultOpticalPathList.Count; i++)
             {
-                if (DyeSettings != null)
+                // An empty optical-path slot (fewer than six optic modules) has no setting to reset.
+                if (DyeSettings != null && DyeSettings[i].Dye != null)
                 {
                     // With no active well, only the reference dye path is shown as used.
                     DyeSettings[i].IsUsed = PlateProtocolModel.ReferenceDyeIndex == i;

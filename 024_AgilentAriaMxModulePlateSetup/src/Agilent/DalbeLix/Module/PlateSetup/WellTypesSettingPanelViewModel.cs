@@ -386,7 +386,8 @@ namespace Agilent.AriaMx.Module.PlateSetup
             int pathLength = opticPathList.Count;
             for (int optIndex = 0; optIndex < pathLength; optIndex++)
             {
-                if (!string.IsNullOrEmpty(opticPathList[optIndex].DyeName))
+                // Empty slots (fewer than six optic modules) are skipped.
+                if (opticPathList[optIndex] != null && !string.IsNullOrEmpty(opticPathList[optIndex].DyeName))
                 {
                     if (DyeConfiguration.AriaMxDyeConfiguration.Dyes.Any(d => d.DyeName == opticPathList[optIndex].DyeName) == false)
                     {
@@ -491,7 +492,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
             ReferenceDyes.Add(Localization.LocalizationManager.GetLocalizedString("None"));
             for (int i = 0; i < PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList.Count; i++)
             {
-                if (!string.IsNullOrEmpty(PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeName))
+                if (PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i] != null && !string.IsNullOrEmpty(PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeName))
                 {
                     ReferenceDyes.Add(PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeName);
                 }
@@ -526,7 +527,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
                 // "None", empty, or a dye on no default path all mean "no reference dye".
                 if ((string.IsNullOrEmpty(dyeName) || (dyeName.Equals(Localization.LocalizationManager.GetLocalizedString("None")) || 
-                    PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList.Where(p => p.DyeName == dyeName).Count() == 0)))
+                    PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList.Where(p => p != null && p.DyeName == dyeName).Count() == 0)))
                 {
                     dyeName = null;
                 }
