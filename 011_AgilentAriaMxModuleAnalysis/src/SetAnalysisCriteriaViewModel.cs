@@ -589,13 +589,15 @@ namespace Agilent.AriaMx.Module.Analysis
                 m_experimentService,
                 m_experimentContainer,
                 ServiceLocator.Current.GetInstance<IPowerPoint>());
+            // The mode is set before the models, so the wells, the filter and the plate
+            // (e-plate) inclusion are made for analysis data.
+            viewModel.OriginalWellDisplayMode = PlateSetup.WellDisplayMode.AnalysisData;
             viewModel.MultiPlateRunScreenSetModel = m_multiPlateRunScreenSetModel;
             // The model indexer must accept plateIndex, which ranges from 0 to PlateCount - 1.
             viewModel.PlateRunScreenSetModel = m_multiPlateRunScreenSetModel[plateIndex];
             viewModel.ShowMEAOptions = ShowMEAOptions;
             viewModel.PlateIndex = plateIndex;
             viewModel.MajorScreen = PlateRun.MajorScreen.Analysis;
-            viewModel.OriginalWellDisplayMode = PlateSetup.WellDisplayMode.HideAll;
             // The replicate and Cq display flags are copied from each plate's own analysis
             // criteria before UpdateDisplayWells runs, so the first render uses them.
             viewModel.IsReplicatesTreatCollectively = m_multiPlateRunScreenSetModel[plateIndex].AnalysisScreenModel.AnalysisCriteria.UseReplicates;

@@ -275,7 +275,10 @@ namespace Agilent.AriaMx.Module.PlateSetup
 					// Cq display follows the event only when the grid shows analysis data. Other
 					// modes keep their current value.
 					if (OriginalWellDisplayMode == WellDisplayMode.AnalysisData)
+					{
 						IsShowCq = p.Value;
+						UpdateDisplayWells();
+					}
 				},
 				ThreadOption.UIThread,
 				true,

@@ -32,7 +32,5 @@ namespace Agilent.AriaMx.Module.PlateSetup
         Default,
 
         PlateRunAuditTrail,
-
-        HideAll,
     }
 }

@@ -77,7 +77,7 @@ namespace Program.Tests
 
         /// <summary>
         /// The dye and target colours of part 014 (DyeInfo, TargetInfo) are WPF brushes: under Mono they get empty
-        /// brush types (Brush, SolidColorBrush, Color, ColorConverter, Brushes.Transparent), so that the dye
+        /// brush types (Brush, SolidColorBrush, Color, ColorConverter, Brushes.Transparent and LightBlue), so that the dye
         /// configuration and the plates that hold it can be made; the models keep the colour text themselves.
         /// </summary>
         private static void DefineBrushes(ModuleBuilder module)
@@ -104,10 +104,13 @@ namespace Program.Tests
             il.Emit(OpCodes.Ret);
             converter.CreateType();
             var brushes = module.DefineType("System.Windows.Media.Brushes", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
-            il = brushes.DefineMethod("get_Transparent", MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.SpecialName, solidType, Type.EmptyTypes).GetILGenerator();
-            il.Emit(OpCodes.Ldloc, il.DeclareLocal(colorType));
-            il.Emit(OpCodes.Newobj, solidConstructor);
-            il.Emit(OpCodes.Ret);
+            foreach (string name in new[] { "get_Transparent", "get_LightBlue" })
+            {
+                il = brushes.DefineMethod(name, MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.SpecialName, solidType, Type.EmptyTypes).GetILGenerator();
+                il.Emit(OpCodes.Ldloc, il.DeclareLocal(colorType));
+                il.Emit(OpCodes.Newobj, solidConstructor);
+                il.Emit(OpCodes.Ret);
+            }
             brushes.CreateType();
         }
 
@@ -126,6 +129,7 @@ namespace Program.Tests
             il.Emit(OpCodes.Ret);
             dictionary.CreateType();
             module.DefineEnum("System.Windows.MessageBoxResult", TypeAttributes.Public, typeof(int)).CreateType();
+            module.DefineEnum("System.Windows.Controls.ScrollBarVisibility", TypeAttributes.Public, typeof(int)).CreateType();
             var element = module.DefineType("System.Windows.FrameworkElement", TypeAttributes.Public);
             il = element.DefineMethod("get_Resources", MethodAttributes.Public | MethodAttributes.SpecialName, dictionary, Type.EmptyTypes).GetILGenerator();
             il.Emit(OpCodes.Ldnull);
