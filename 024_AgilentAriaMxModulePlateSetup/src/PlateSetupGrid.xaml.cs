@@ -834,14 +834,13 @@ namespace Agilent.AriaMx.Module.PlateSetup
                             return;
                         }
 
+                        // The legend goes with the plot, so the report page gets both and the
+                        // grid's plot/legend turns stay in pairs.
                         this.ViewModel.SendImageToReport(this, x.Value.Value, x.Value.Key);
-                        if (x.Value.Key == ResultsModule.PlateSetupViewer)
-                        {
-                            LegendPanel.Opacity = 1;
-                            LegendPanel.UpdateLayout();
-                            this.ViewModel.SendImageToReport(this.LegendPanel, x.Value.Value, x.Value.Key);
-                            LegendPanel.Opacity = 0;
-                        }
+                        LegendPanel.Opacity = 1;
+                        LegendPanel.UpdateLayout();
+                        this.ViewModel.SendImageToReport(this.LegendPanel, x.Value.Value, x.Value.Key);
+                        LegendPanel.Opacity = 0;
                         // Cleared only after the image has been sent. An early return leaves the
                         // flag set so a later request renders the image.
                         this.ViewModel.IsModified_Report = false;

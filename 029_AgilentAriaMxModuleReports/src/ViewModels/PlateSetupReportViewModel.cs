@@ -163,8 +163,8 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
         #region Private method
 
         /// <summary>
-        /// A legend image, if any, is expected before its plot image: the plot branch clears a
-        /// legend only when none arrived since the last plot.
+        /// The plate grid sends the plot, then its legend; the plot branch clears a legend only
+        /// when none arrived since the last plot.
         /// </summary>
         private void UpdatePlotImage(ImageData imageData)
         {
