@@ -704,7 +704,8 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 // Only empty slots beyond the first beforeEmptyDyes are refilled.
                 int beforeEmptyDyes = m_plateProtocolModel.AriaMxDyeConfiguration.OpticSet.Where(n => string.IsNullOrEmpty(n.DyeName)).Count();
 
-                int afterEmptyDyes = m_plateProtocolModel.DefaultOpticalPathList.Where(n => string.IsNullOrEmpty(n.DyeName)).Count();
+                // Empty optical-path slots (fewer than six optic modules) are skipped here and below.
+                int afterEmptyDyes = m_plateProtocolModel.DefaultOpticalPathList.Where(n => n != null && string.IsNullOrEmpty(n.DyeName)).Count();
 
                 // With fewer than 6 saved paths, slots are refilled from the end backwards.
                 // Otherwise the list is walked forwards and each changed slot is restored.
@@ -718,7 +719,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                         for (int index = m_plateProtocolModel.DefaultOpticalPathList.Count - 1; index >= 0; index--)
                         {
                             dyeInfo = m_plateProtocolModel.DefaultOpticalPathList[index];
-                            if (string.IsNullOrEmpty(dyeInfo.DyeName))
+                            if (dyeInfo != null && string.IsNullOrEmpty(dyeInfo.DyeName))
                             {
                                 counter++;
 
@@ -736,7 +737,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                         for (int index = 0; index < m_plateProtocolModel.DefaultOpticalPathList.Count; index++)
                         {
                             dyeInfo = m_plateProtocolModel.DefaultOpticalPathList[index];
-                            if (string.IsNullOrEmpty(dyeInfo.DyeName))
+                            if (dyeInfo != null && string.IsNullOrEmpty(dyeInfo.DyeName))
                             {
                                 counter++;
 
@@ -746,7 +747,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                                     ChangeDefaultOpticalPathData(index, (int)dye.FilterSet.ModuleNumber);
                                 }
                             }
-                            else if (m_defaultOpticPathBeforeSync.Count >= index 
+                            else if (dyeInfo != null && m_defaultOpticPathBeforeSync.Count >= index 
                                 && m_plateProtocolModel.DefaultOpticalPathList[index].DyeName != m_defaultOpticPathBeforeSync[index].DyeName)
                             {
                                 if (string.IsNullOrEmpty(m_defaultOpticPathBeforeSync[index].DyeName))

@@ -83,8 +83,12 @@ namespace Program.Tests
             using (new ExperimentJobsTests())
             {
                 MultiPlateRunScreenSetModel run = FiveModuleExperiment();
-                var panel = new WellTypesSettingPanelViewModel(new EventAggregator(), ServiceLocator.Current.GetInstance<IExperimentService>(), null);
+                var events = new EventAggregator();
+                var panel = new WellTypesSettingPanelViewModel(events, ServiceLocator.Current.GetInstance<IExperimentService>(), null);
                 panel.MultiPlateRunScreenSetModel = run;
+                // A run starts and ends: the panel checks its dyes against the plate's modules.
+                events.GetEvent<ExperimentRunStatusChangedEvent>().Publish(new KeyValuePair<string, PlateRunState>(panel.Key, PlateRunState.Started));
+                events.GetEvent<ExperimentRunStatusChangedEvent>().Publish(new KeyValuePair<string, PlateRunState>(panel.Key, PlateRunState.Idle));
 
                 Assert.Equal(new[] { "FAM", "HEX", "ROX", "Cy5", "ATTO425", null }, panel.DyeSettings.Select(setting => setting.Dye == null ? null : setting.Dye.DyeName));
                 // Well A1 made an unknown with FAM, then ROX chosen as the reference dye.

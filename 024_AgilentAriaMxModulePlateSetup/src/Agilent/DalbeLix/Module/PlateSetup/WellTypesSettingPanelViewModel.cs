@@ -413,6 +413,11 @@ namespace Agilent.AriaMx.Module.PlateSetup
             bool isDirty = false;
             foreach (var dyeSetting in DyeSettings)
             {
+                // The setting of an empty slot (fewer than six optic modules) has no dye to check.
+                if (dyeSetting.Dye == null)
+                {
+                    continue;
+                }
                 foreach (var dye in dyeSetting.Dyes)
                 {
                     if (dye != null)
@@ -443,6 +448,10 @@ namespace Agilent.AriaMx.Module.PlateSetup
             decimal defaultModuleNumber;
             foreach (var dyeSetting in DyeSettings)
             {
+                if (dyeSetting.Dye == null)
+                {
+                    continue;
+                }
                 defaultModuleNumber = dyeSetting.Dye.FilterSet.ModuleNumber;
                 // Iterates over a copy because dyes are removed from the list inside the loop.
                 foreach (var dye in dyeSetting.Dyes.ToList())
