@@ -386,7 +386,8 @@ namespace Agilent.AriaMx.Module.PlateSetup
             int pathLength = opticPathList.Count;
             for (int optIndex = 0; optIndex < pathLength; optIndex++)
             {
-                if (!string.IsNullOrEmpty(opticPathList[optIndex].DyeName))
+                // Empty slots (fewer than six optic modules) are skipped.
+                if (opticPathList[optIndex] != null && !string.IsNullOrEmpty(opticPathList[optIndex].DyeName))
                 {
                     if (DyeConfiguration.AriaMxDyeConfiguration.Dyes.Any(d => d.DyeName == opticPathList[optIndex].DyeName) == false)
                     {
@@ -412,6 +413,11 @@ namespace Agilent.AriaMx.Module.PlateSetup
             bool isDirty = false;
             foreach (var dyeSetting in DyeSettings)
             {
+                // The setting of an empty slot (fewer than six optic modules) has no dye to check.
+                if (dyeSetting.Dye == null)
+                {
+                    continue;
+                }
                 foreach (var dye in dyeSetting.Dyes)
                 {
                     if (dye != null)
@@ -442,6 +448,10 @@ namespace Agilent.AriaMx.Module.PlateSetup
             decimal defaultModuleNumber;
             foreach (var dyeSetting in DyeSettings)
             {
+                if (dyeSetting.Dye == null)
+                {
+                    continue;
+                }
                 defaultModuleNumber = dyeSetting.Dye.FilterSet.ModuleNumber;
                 // Iterates over a copy because dyes are removed from the list inside the loop.
                 foreach (var dye in dyeSetting.Dyes.ToList())
@@ -491,7 +501,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
             ReferenceDyes.Add(Localization.LocalizationManager.GetLocalizedString("None"));
             for (int i = 0; i < PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList.Count; i++)
             {
-                if (!string.IsNullOrEmpty(PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeName))
+                if (PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i] != null && !string.IsNullOrEmpty(PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeName))
                 {
                     ReferenceDyes.Add(PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeName);
                 }
@@ -526,7 +536,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
                 // "None", empty, or a dye on no default path all mean "no reference dye".
                 if ((string.IsNullOrEmpty(dyeName) || (dyeName.Equals(Localization.LocalizationManager.GetLocalizedString("None")) || 
-                    PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList.Where(p => p.DyeName == dyeName).Count() == 0)))
+                    PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList.Where(p => p != null && p.DyeName == dyeName).Count() == 0)))
                 {
                     dyeName = null;
                 }
