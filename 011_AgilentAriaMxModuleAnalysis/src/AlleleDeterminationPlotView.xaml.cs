@@ -303,6 +303,10 @@ namespace Agilent.AriaMx.Module.Analysis
                 // The view model calls CleanUp through DisposeAction when it is disposed.
                 this.ViewModel.DisposeAction = this.CleanUp;
                 this.ViewModel.SendImage = this.SendImage;
+                this.ViewModel.GetPlotsReportData = this.GetPlotsReportData;
+                this.ViewModel.UpdateDataSeriesAction = this.UpdateDataSeries;
+                this.ViewModel.UpdateAllSeriesAction = this.UpdateAllSeries;
+                this.ViewModel.ResetZoomAction = this.ResetZoom;
                 this.ViewModel.ShowErrorMessageAction = message => this.ShowMessageBox(message, LocalizationManager.GetLocalizedString("Error"), MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
                 this.ViewModel.Refresh();
 

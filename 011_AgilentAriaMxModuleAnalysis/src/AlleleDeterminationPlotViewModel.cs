@@ -1577,7 +1577,6 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
 
                 // This tells the view to reassign the points that were inside the removed zone.
-                // UpdateDataSeriesAction must be set first, or this call throws.
                 UpdateDataSeriesAction(adorner, false);
 
             }

@@ -209,6 +209,10 @@ namespace Agilent.AriaMx.Module.Analysis
                 ViewModel = vm;
                 vm.DisposeAction = CleanUp;
                 vm.SendImage = SendImage;
+                vm.AddRemoveDataSeriesAction = AddRemoveDataSeries;
+                vm.ResetZoomAction = ResetZoom;
+                vm.DispatcherResetZoomAction = DispatcherResetZoom;
+                vm.GetPlotsReportData = GetPlotsReportData;
                 vm.ShowErrorMessageAction = message => this.ShowMessageBox(message, LocalizationManager.GetLocalizedString("Error"), MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
                 m_ignoreDataSeriesCreation = false;
                 Initialize();
