@@ -1,15 +1,14 @@
 namespace Agilent.AriaMx.QPCRSimulator.QPCR
 {
    /// <summary>
-   /// Numeric values are explicit so they stay stable if exchanged as integers: they are the run codes the
-   /// program's instrument socket reads (2 paused, 3 waiting before the run).
+   /// Numeric values are explicit so they stay stable if exchanged as integers.
    /// </summary>
    public enum ExperimentRunStatus
    {
       Idle = 0,
       RunInProgress = 1,
-      WarmingUp = 3,
-      RunPaused = 2,
+      WarmingUp = 2,
+      RunPaused = 3,
       Incubate = 4,
       Storage = 5
    };
