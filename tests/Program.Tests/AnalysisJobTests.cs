@@ -74,6 +74,25 @@ namespace Program.Tests
         }
 
         /// <summary>
+        /// A melt ramp's readings in well A1, path 0, as the run files them: one step each 0.5 degrees from 65 to 95, the
+        /// fluorescence falling along a logistic centred at 80.25, steepest between 80.0 and 80.5.
+        /// </summary>
+        private static SegmentElementData MeltRamp()
+        {
+            var path = new OpticPathData();
+            for (int step = 0; step <= 60; step++)
+            {
+                double temperature = 65 + 0.5 * step;
+                path.RampMeltStepData[step] = new StepData();
+                path.RampMeltStepData[step].FluorescentStepData[0] = new FluorescentData { Temperature = temperature, FluorescentValue = (ushort)Math.Round(1000 + 20000 / (1 + Math.Exp(temperature - 80.25))) };
+            }
+            var element = new SegmentElementData();
+            element.WellData[0] = new WellData();
+            element.WellData[0].PathData[0] = path;
+            return element;
+        }
+
+        /// <summary>
         /// A plate of the given wells with 40 cycles of data (curves[well][path]), analysed with the analysis made by create.
         /// </summary>
         private static T Analyse<T>(ProtocolType protocol, List<IPlateProtocolWell> wells, Func<MultiPlateRunScreenSetModel, IPlateAnalysis> create,
@@ -105,18 +124,8 @@ namespace Program.Tests
 
                 // The run files the ramp's readings under its element, one step each 0.5 degrees from 65 to 95: the
                 // fluorescence falls along a logistic centred at 80.25, steepest between 80.0 and 80.5.
-                var path = new OpticPathData();
-                for (int step = 0; step <= 60; step++)
-                {
-                    double temperature = 65 + 0.5 * step;
-                    path.RampMeltStepData[step] = new StepData();
-                    path.RampMeltStepData[step].FluorescentStepData[0] = new FluorescentData { Temperature = temperature, FluorescentValue = (ushort)Math.Round(1000 + 20000 / (1 + Math.Exp(temperature - 80.25))) };
-                }
-                var element = new SegmentElementData();
-                element.WellData[0] = new WellData();
-                element.WellData[0].PathData[0] = path;
                 plate.PlateRunInstrumentData.SegmentDataList[2] = new SegmentData();
-                plate.PlateRunInstrumentData.SegmentDataList[2].SegmentElementData[2] = element;
+                plate.PlateRunInstrumentData.SegmentDataList[2].SegmentElementData[2] = MeltRamp();
 
                 IPlateAnalysis analysis = PlateAnalysisGenerator.GetPlateAnalysis(type, new MultiPlateRunScreenSetModel(plate));
                 var melt = (MeltCurveAnalysisResult)analysis.AnalysisResults[AnalysisResultType.MeltCurveAnalysisResult];
@@ -138,18 +147,8 @@ namespace Program.Tests
                 AnalysisResultType.MeltCurveAnalysisResult, new[] { new[] { Rising(18) } }, r =>
                 {
                     run = r;
-                    var path = new OpticPathData();
-                    for (int step = 0; step <= 60; step++)
-                    {
-                        double temperature = 65 + 0.5 * step;
-                        path.RampMeltStepData[step] = new StepData();
-                        path.RampMeltStepData[step].FluorescentStepData[0] = new FluorescentData { Temperature = temperature, FluorescentValue = (ushort)Math.Round(1000 + 20000 / (1 + Math.Exp(temperature - 80.25))) };
-                    }
-                    var element = new SegmentElementData();
-                    element.WellData[0] = new WellData();
-                    element.WellData[0].PathData[0] = path;
                     r[0].PlateRunInstrumentData.SegmentDataList[1] = new SegmentData();
-                    r[0].PlateRunInstrumentData.SegmentDataList[1].SegmentElementData[0] = element;
+                    r[0].PlateRunInstrumentData.SegmentDataList[1].SegmentElementData[0] = MeltRamp();
                     r[0].AnalysisScreenModel.AnalysisCriteria.SetMeltSegmentData(1, 0, SegmentElement.Ramp);
                 });
             melt.ApplySmoothing = false;
