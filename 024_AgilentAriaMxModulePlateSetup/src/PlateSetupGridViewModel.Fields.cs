@@ -5,11 +5,13 @@ namespace Agilent.AriaMx.Module.PlateSetup
     using System.Collections.ObjectModel;
     using System.ComponentModel;
     using System.Threading;
+    using Agilent.AriaMx.Configuration;
     using Agilent.AriaMx.Infrastructure;
     using Agilent.AriaMx.Math;
     using Agilent.AriaMx.Model.PlateRunData;
     using Agilent.AriaMx.ModelNew.Generic.Plate;
     using Agilent.AriaMx.ModelNew.PlateRun;
+    using Agilent.AriaMx.ModelNew.PlateSetup;
     using Agilent.AriaMx.UndoRedo;
     using Agilent.AriaMx.Util;
     using Microsoft.Practices.Prism.Events;
@@ -28,6 +30,8 @@ namespace Agilent.AriaMx.Module.PlateSetup
         private IntegerVector m_selectedWells;
         private FilterPanelInfo m_plateRunFilterPanel;
         private System.Windows.Media.Brush m_experimentBorderBrush;
+        private ObservableCollection<DyeInfo> m_displayDyes;
+        private ObservableCollection<IWellType> m_displayWell;
         private ShallowPlateBoundary m_boundary;
         private IAccessControlService m_accessControlService;
         private EventHandler<NotifyActionEventArgs> da;

@@ -276,12 +276,34 @@ namespace Agilent.AriaMx.Module.PlateSetup
         /// <summary>
         /// The dyes shown.
         /// </summary>
-        public ObservableCollection<DyeInfo> DisplayDyes { get; set; }
+        public ObservableCollection<DyeInfo> DisplayDyes
+        {
+            get
+            {
+                return m_displayDyes;
+            }
+            set
+            {
+                m_displayDyes = value;
+                RaisePropertyChanged(() => DisplayDyes);
+            }
+        }
 
         /// <summary>
         /// The well types shown.
         /// </summary>
-        public ObservableCollection<IWellType> DisplayWell { get; set; }
+        public ObservableCollection<IWellType> DisplayWell
+        {
+            get
+            {
+                return m_displayWell;
+            }
+            set
+            {
+                m_displayWell = value;
+                RaisePropertyChanged(() => DisplayWell);
+            }
+        }
 
         /// <summary>
         /// Set by the view: asks the user a yes/no question.
