@@ -1262,6 +1262,7 @@ namespace Agilent.AriaMx.Module.Reports
 
             StringBuilder sbData = new StringBuilder();
             StringBuilder sbHeader = new StringBuilder();
+            string exportSeparator = ApplicationConfigurations.ExportDecimalSeparator;
 
             try
             {
@@ -1271,7 +1272,7 @@ namespace Agilent.AriaMx.Module.Reports
                     sbHeader.Clear();
 
                     // i.e. Well F06 (Pa):
-                    m_streamWriter.WriteLine(string.Format("[{0}, {1}:{2}]", dataSeries.Label, LocalizationManager.TFdRThresholdValue, dataSeries.TFdRValue));   // Threshold:xx
+                    m_streamWriter.WriteLine(string.Format("[{0}, {1}:{2}]", dataSeries.Label, LocalizationManager.TFdRThresholdValue, GetStringToExport(dataSeries.TFdRValue, exportSeparator)));   // Threshold:xx
 
 
                     // Vertical Format or Horizontal Format
@@ -1284,7 +1285,7 @@ namespace Agilent.AriaMx.Module.Reports
                             for (int i = 0; i < dataSeries.XValues.Count; i++)
                             {
                                 sbData.Clear();
-                                sbData.Append(string.Format("{0}{1}{2}", dataSeries.XValues[i], SelectedLimsFileDelimiter, dataSeries.Values[i].ToString()));
+                                sbData.Append(string.Format("{0}{1}{2}", GetStringToExport(dataSeries.XValues[i], exportSeparator), SelectedLimsFileDelimiter, GetStringToExport(dataSeries.Values[i], exportSeparator)));
 
                                 m_streamWriter.WriteLine(sbData.ToString());
                             }
@@ -1297,7 +1298,7 @@ namespace Agilent.AriaMx.Module.Reports
 
                             for (int i = 0; i < dataSeries.XValues.Count; i++)
                             {
-                                sbHeader.Append(string.Format("{0}_{1}_{2}", xLabel, dataSeries.XValues[i], yLabel));
+                                sbHeader.Append(string.Format("{0}_{1}_{2}", xLabel, GetStringToExport(dataSeries.XValues[i], exportSeparator), yLabel));
                                 if (i < dataSeries.XValues.Count - 1)
                                 {
                                     sbHeader.Append(SelectedLimsFileDelimiter);
@@ -1307,7 +1308,7 @@ namespace Agilent.AriaMx.Module.Reports
 
                             for (int i = 0; i < dataSeries.XValues.Count; i++)
                             {
-                                sbData.Append(string.Format("{0}", dataSeries.Values[i]));
+                                sbData.Append(GetStringToExport(dataSeries.Values[i], exportSeparator));
                                 if (i < dataSeries.XValues.Count - 1)
                                 {
                                     sbData.Append(SelectedLimsFileDelimiter);

@@ -3,17 +3,22 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
+using System.Text;
 using System.Windows.Media;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.ReportServices;
+using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Module.Reports;
+using Microsoft.Practices.Prism.Events;
 using Xunit;
 
 namespace Program.Tests
 {
     /// <summary>
-    /// Export > CSV of the plot pages and the export decimal separator of File > Preferences (part 029's export
+    /// Export > CSV and LIMS of the plot pages and the export decimal separator of File > Preferences (part 029's export
     /// manager, part 025's preference). The preference is kept in a .config of the test, where it starts unsaved
     /// (decimal point).
     /// </summary>
@@ -21,6 +26,19 @@ namespace Program.Tests
     {
         private readonly string m_config = Path.Combine(Path.GetTempPath(), "ExportFormatTests-" + Path.GetRandomFileName() + ".config");
         private readonly AriaMxConfigurationManager m_keptConfiguration = AriaMxConfigurationManager.Current;
+
+        /// <summary>
+        /// The export's view model (LIMS files) holds an ItemsControl in a field: under Mono the PresentationFramework
+        /// that the test set-up serves gets an empty one, so that the view model loads. On Windows the real one loads.
+        /// </summary>
+        static ExportFormatTests()
+        {
+            var framework = Type.GetType("System.Windows.FrameworkElement, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35").Assembly as AssemblyBuilder;
+            if (framework != null && framework.GetType("System.Windows.Controls.ItemsControl") == null)
+            {
+                framework.GetDynamicModule("PresentationFramework").DefineType("System.Windows.Controls.ItemsControl", TypeAttributes.Public).CreateType();
+            }
+        }
 
         public ExportFormatTests()
         {
@@ -77,6 +95,26 @@ namespace Program.Tests
             var manager = new ExportManager();
 
             Assert.Equal(new[] { "Segment;Temperature;", "1;95,5;" }, Lines(manager.GetExportDataAsString(profile, ",", true)));
+        }
+
+        [Fact]
+        public void ALimsAmplificationPageWithTheCommaPreferenceWritesCommaDecimals()
+        {
+            Assert.True(new UserPreferenceConfiguration { IsExportDecimalPoint = false }.Save());
+            var series = new ObservableCollection<PlotDataSeries>
+            {
+                new PlotDataSeries { Label = "A1", TFdRValue = 0.25, XValues = new DoubleCollection { 1, 2 }, Values = new DoubleCollection { 0.5, 1234.25 } },
+            };
+            var page = new ExportData { PageType = PageType.AmplificationPlots, ExportPlotData = new ExportPlotData { XLabel = "Cycle", YLabel = "dR", DataSeriesInfo = series } };
+            var export = new ExportConfigurationViewModel(new EventAggregator(), null, null, null);
+            var file = new MemoryStream();
+            var writer = new StreamWriter(file);
+            // The LIMS export opens the file's writer, then has each amplification page written into it.
+            typeof(ExportConfigurationViewModel).GetField("m_streamWriter", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(export, writer);
+            typeof(ExportConfigurationViewModel).GetMethod("ExportPlotDataAsLimsDataStrings", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(export, new object[] { page, null });
+            writer.Flush();
+
+            Assert.Equal(new[] { "[A1, " + LocalizationManager.TFdRThresholdValue + ":0,25]", "Cycle;dR", "1;0,5", "2;1234,25" }, Lines(Encoding.UTF8.GetString(file.ToArray())));
         }
 
         private static string[] Lines(string text)
