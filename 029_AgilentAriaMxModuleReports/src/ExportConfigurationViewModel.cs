@@ -1372,7 +1372,7 @@ namespace Agilent.AriaMx.Module.Reports
                     sbHeader.Clear();
                     if (this.LIMSDataExportSettings.PlotTabularFormatV)
                     {
-                            m_streamWriter.WriteLine(string.Format("[{0}, {1}:{2}]", dataSeries.Label, LocalizationManager.TFdRThresholdValue, dataSeries.TFdRValue));   // Threshold:xx
+                            m_streamWriter.WriteLine(string.Format("[{0}, {1}:{2}]", dataSeries.Label, LocalizationManager.TFdRThresholdValue, GetStringToExport(dataSeries.TFdRValue, exportSeparator)));   // Threshold:xx
 
                         sbHeader.Append(string.Format("{0}{1}{2}", xLabel, SelectedLimsFileDelimiter, yLabel));
 
@@ -1422,7 +1422,7 @@ namespace Agilent.AriaMx.Module.Reports
                     }
                     else
                     {
-                            m_streamWriter.WriteLine(string.Format("[{0}, {1}:{2}]", dataSeries.Label, LocalizationManager.TFdRThresholdValue, dataSeries.TFdRValue));   // Threshold:xx
+                            m_streamWriter.WriteLine(string.Format("[{0}, {1}:{2}]", dataSeries.Label, LocalizationManager.TFdRThresholdValue, GetStringToExport(dataSeries.TFdRValue, exportSeparator)));   // Threshold:xx
 
                         // Horizontal Format
                         {

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Reflection.Emit;
 using System.Text;
 using System.Windows.Media;
 using Agilent.AriaMx.Configuration;
@@ -26,19 +25,6 @@ namespace Program.Tests
     {
         private readonly string m_config = Path.Combine(Path.GetTempPath(), "ExportFormatTests-" + Path.GetRandomFileName() + ".config");
         private readonly AriaMxConfigurationManager m_keptConfiguration = AriaMxConfigurationManager.Current;
-
-        /// <summary>
-        /// The export's view model (LIMS files) holds an ItemsControl in a field: under Mono the PresentationFramework
-        /// that the test set-up serves gets an empty one, so that the view model loads. On Windows the real one loads.
-        /// </summary>
-        static ExportFormatTests()
-        {
-            var framework = Type.GetType("System.Windows.FrameworkElement, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35").Assembly as AssemblyBuilder;
-            if (framework != null && framework.GetType("System.Windows.Controls.ItemsControl") == null)
-            {
-                framework.GetDynamicModule("PresentationFramework").DefineType("System.Windows.Controls.ItemsControl", TypeAttributes.Public).CreateType();
-            }
-        }
 
         public ExportFormatTests()
         {

@@ -132,6 +132,7 @@ namespace Program.Tests
             dictionary.CreateType();
             module.DefineEnum("System.Windows.MessageBoxResult", TypeAttributes.Public, typeof(int)).CreateType();
             module.DefineEnum("System.Windows.Controls.ScrollBarVisibility", TypeAttributes.Public, typeof(int)).CreateType();
+            module.DefineType("System.Windows.Controls.ItemsControl", TypeAttributes.Public).CreateType();
             var element = module.DefineType("System.Windows.FrameworkElement", TypeAttributes.Public);
             il = element.DefineMethod("get_Resources", MethodAttributes.Public | MethodAttributes.SpecialName, dictionary, Type.EmptyTypes).GetILGenerator();
             il.Emit(OpCodes.Ldnull);
