@@ -50,6 +50,16 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 Application.Current.Dispatcher.Invoke(new Action(() => { this.m_eventAggregator.GetEvent<UnsubscribeEventHandlersEvent>().Publish(this.Key); }));
                 this.m_multiPlateRunSreenSetModel.Dispose();
 
+                // The changes of the old model go with it: the loaded experiment starts unchanged.
+                var managers = this.ExperimentService.GetUndoRedoManagers(this.Key);
+                if (managers != null)
+                {
+                    foreach (var actionManager in managers)
+                    {
+                        actionManager.Value.Clear();
+                    }
+                }
+
                 if (m_complianceExperimentInfo != null && !m_complianceExperimentInfo.IsExperimentReadonly)
                 {
                     this.StorageManager.UpdateExperimentStatus(m_complianceExperimentInfo.ExperimentId, ExperimentStatus.NoStatus, this.ExperimentService.CurrentUserDetails);

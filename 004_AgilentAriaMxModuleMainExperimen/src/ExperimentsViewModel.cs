@@ -52,8 +52,8 @@ namespace Agilent.AriaMx.Module.MainExperiment
             ExperimentsContainer = experimentsContainer as IExtendedExperimentContainer;
             Experiments = new ObservableCollection<ExperimentViewModel>();
 
-            // The '+' button, as File > New Experiment, keeps the selected tab while it is empty.
-            AddExperimentCommand = new RelayCommand(n => { if (!IsSelectedExperimentEmpty()) { AddExperiment(); } }, n => ExperimentService.Count < ExperimentService.MaxExperiments);
+            // The '+' button does what File > New Experiment does (it keeps the selected tab while it is empty).
+            AddExperimentCommand = new RelayCommand(n => m_eventAggregator.GetEvent<AddRemoveExperimentEvent>().Publish(ExperimentAction.Add), n => ExperimentService.Count < ExperimentService.MaxExperiments);
             OpenHomePageCommand = new RelayCommand(n => IsHomePageVisible = true);
             CloseHomePageCommand = new RelayCommand(n => IsHomePageVisible = false);
 

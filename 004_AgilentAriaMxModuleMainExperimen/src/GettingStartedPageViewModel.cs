@@ -477,7 +477,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     },
                     ThreadOption.UIThread, true, n => n == Key);
 
-            // File > Import from LIMS, taken by the page of the selected tab (the tab hub selects the tab it adds
+            // File > New Experiment and Import from LIMS, taken by the page of the selected tab (the tab hub selects the tab it adds
             // for it before it sends the request on).
             m_addRemoveExperimentEventToken =
              m_eventAggregator.GetEvent<AddRemoveExperimentEvent>().Subscribe(
@@ -488,6 +488,10 @@ namespace Agilent.AriaMx.Module.MainExperiment
                          // The page switches to the LIMS import sub item. That also selects the
                          // New Experiment header and records LIMS import as the last sub page.
                          IsImportFromLimsFileSelected = true;
+                     }
+                     else if (action == ExperimentAction.Add)
+                     {
+                         IsExperimentTypesSelected = true;
                      }
                  },
             ThreadOption.UIThread, true, n => Key == m_experimentService.SelectedExperimentKey);

@@ -19,12 +19,12 @@ namespace Agilent.AriaMx.Module.MainExperiment
             var inCompliance = ApplicationConfigurations.InComplianceMode;
             var opt = ApplicationConfigurations.EnableHRMFeature;
 
-            // Every other combination, including both on or both off, falls through to the ET and
-            // HRM text.
             if (inCompliance && !opt)
                 return LocalizationManager.LicensingFeatureActivatedET;
             else if (!inCompliance && opt)
                 return LocalizationManager.LicensingFeatureActivatedHRM;
+            else if (!inCompliance && !opt)
+                return LocalizationManager.GetLocalizedString("QualificationStandardLicense");
             else
 
                 return LocalizationManager.LicensingFeatureActivatedETandHRM;

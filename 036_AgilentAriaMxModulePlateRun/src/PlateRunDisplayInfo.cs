@@ -1333,8 +1333,8 @@ namespace Agilent.AriaMx.Module.PlateRun
         }
 
         /// <summary>
-        /// Only Disabled produces a message. It names the plate of the other run when that run is a
-        /// known multi-plate experiment.
+        /// Only NotReadyToRun and QualificationTest (another run active) produce a message. It names the
+        /// plate of the other run when that run is a known multi-plate experiment.
         /// </summary>
         private void SetPlateRunStateMessage()
         {
@@ -1343,7 +1343,7 @@ namespace Agilent.AriaMx.Module.PlateRun
             if (m_instSocketService == null)
                 return;
 
-            if (m_plateRunState == PlateRunState.NotReadyToRun)
+            if (m_plateRunState == PlateRunState.NotReadyToRun || m_plateRunState == PlateRunState.QualificationTest)
             {
                 if (String.IsNullOrEmpty(m_instSocketService.CurrentRunningExperimentKey))
                 {

@@ -1,4 +1,5 @@
 using Agilent.AriaMx.Configuration;
+using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Module.MainExperiment;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
 using Agilent.AriaMx.UndoRedo;
@@ -40,6 +41,15 @@ namespace Program.Tests
             ThermalProfileProtocolModel absolute = ModelGenerator.DefaultThermalProfileScreenModel(ProtocolType.AbsoluteQuantification);
             Assert.Equal(1, absolute.SegmentCount);
             Assert.Equal(25.0, ((IThermalProfileProtocolPlateau)absolute.GetSegment(0)[1]).LeftTemperature);
+        }
+
+        [Fact]
+        public void TheLicenceTextWithNeitherComplianceNorHrmIsTheStandardLicence()
+        {
+            ApplicationConfigurations.InComplianceMode = false;
+            ApplicationConfigurations.EnableHRMFeature = false;
+            // Under Mono the string table is empty and each text is its key.
+            Assert.Equal("QualificationStandardLicense", new LicenseStatusConverter().Convert(null, typeof(string), null, null));
         }
     }
 }

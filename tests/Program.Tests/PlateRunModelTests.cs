@@ -4,7 +4,10 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
+using System.Runtime.Serialization;
+using System.Threading;
 using System.Xml.Serialization;
+using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Model.Analysis;
@@ -13,7 +16,9 @@ using Agilent.AriaMx.ModelNew.Generic.GeneralNew;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.PlateSetup;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
+using Agilent.AriaMx.Module.PlateRun;
 using Agilent.AriaMx.UndoRedo;
+using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
 using Xunit;
 
@@ -195,6 +200,53 @@ namespace Program.Tests
             plate.OriginalProtocolType = ProtocolType.QuantitativePCR;
             plate.OriginalProtocolInfo = null;
             Assert.Equal(ProtocolType.StandardCurveAlleleExperimental, plate.OriginalProtocolType);
+        }
+
+        /// <summary>
+        /// Run on the run screen of part 036 while another tab's experiment runs on the instrument. The screen (its
+        /// constructor and state setter reach the views) is made without its constructor and given the fields it holds.
+        /// </summary>
+        [Fact]
+        public void RunWhileAnotherTabRunsShowsTheRunningExperimentsMessage()
+        {
+            // Made with no UI thread, the aggregator delivers UI-thread subscriptions on the publisher's thread.
+            SynchronizationContext kept = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            var events = new EventAggregator();
+            SynchronizationContext.SetSynchronizationContext(kept);
+            // The run's display info reads the plate's experiment info: the plates are new experiments (see ExperimentJobsTests).
+            var jobs = new ExperimentJobsTests();
+            MethodInfo newExperiment = typeof(ExperimentJobsTests).GetMethod("NewExperiment", BindingFlags.NonPublic | BindingFlags.Static);
+            var experiments = new ExperimentsContainer();
+            experiments.AddNewExperiment("2", newExperiment.Invoke(null, new object[] { ProtocolType.GeneralPurpose }));
+            SinglePlateRunScreenSetModel plate = ((MultiPlateRunScreenSetModel)newExperiment.Invoke(null, new object[] { ProtocolType.GeneralPurpose }))[0];
+            var display = new PlateRunDisplayInfo(plate, "1", experiments, events, null);
+            var screen = (PlateRunViewModel)FormatterServices.GetUninitializedObject(typeof(PlateRunViewModel));
+            foreach (var field in new Dictionary<string, object> { { "m_key", "1" }, { "m_eventAggregator", events },
+                { "m_plateRunScreenSetModel", plate }, { "m_plateRunState", display.CurrentPlateRunState }, { "m_plateRunDisplayInfo", display } })
+            {
+                typeof(PlateRunViewModel).GetField(field.Key, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(screen, field.Value);
+            }
+            typeof(PlateRunViewModel).GetMethod("InitializeAggregateEvents", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, null);
+            var messages = new List<string>();
+            screen.ShowMessageBoxFunc = (text, title, buttons, icon) => { messages.Add(text); return MessageBoxCustomResult.OK; };
+
+            // Tab 2's run starts on the instrument; the screen takes its display info's state.
+            plate.InstrumentConnector.CurrentRunningExperimentKey = "2";
+            try
+            {
+                events.GetEvent<ExperimentRunStatusChangedEvent>().Publish(new KeyValuePair<string, PlateRunState>("2", PlateRunState.Started));
+                typeof(PlateRunViewModel).GetField("m_plateRunState", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(screen, display.CurrentPlateRunState);
+                typeof(PlateRunViewModel).GetMethod("StartStopExperiment", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, null);
+            }
+            finally
+            {
+                plate.InstrumentConnector.CurrentRunningExperimentKey = string.Empty;
+                display.CleanUp();
+                jobs.Dispose();
+            }
+            // Under Mono the string table is empty and each text is its key (the running plate's name fills its {0}).
+            Assert.Equal("RestrictedOnlyOneRunPerAppMessage", Assert.Single(messages));
         }
 
         [Fact]

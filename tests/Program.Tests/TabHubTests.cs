@@ -135,6 +135,28 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void NewOnTheStartTabShowingRecentlyOpenedShowsItsExperimentTypes()
+        {
+            ExperimentsViewModel hub = ComposeHub();
+            var menu = m_container.GetExportedValue<MainMenuViewModel>();
+            // The start tab's page, as its view makes it; the user picks Recently Opened (the view's radio groups clear
+            // Experiment Types and the New Experiment header).
+            var page = new GettingStartedPageViewModel(m_events, m_container.GetExportedValue<IExperimentService>(), null, new UserConfigurationManager());
+            page.IsExperimentTypesSelected = page.IsNewExperimentSelected = false;
+            page.IsRecentExperimentsSelected = true;
+
+            menu.AddNewExperimentCommand.Execute(null);
+            Assert.True(page.IsExperimentTypesSelected);
+            Assert.True(page.IsNewExperimentSelected);
+
+            // '+' does the same.
+            page.IsExperimentTypesSelected = false;
+            hub.AddExperimentCommand.Execute(null);
+            Assert.True(page.IsExperimentTypesSelected);
+            Assert.Equal(page.Key, Assert.Single(hub.Experiments).Key);
+        }
+
+        [Fact]
         public void PrintWhereTheReportFolderCannotBeMadeReportsItsError()
         {
             ComposeHub();
