@@ -1099,8 +1099,8 @@ namespace Agilent.AriaMx.Module.Analysis
                     // Filtering out ramps and melts which are greater than total segments.
                     IEnumerable<ImportInstrumentData> dataListFiltered = dataList.Where(x => x.SegmentNumber < totalSegments);
 
-                    // Grab the unique dyes.
-                    IEnumerable<string> defaultOpticalPathListDyes = defaultOpticalPathList.Select(x => x.DyeName);
+                    // Grab the unique dyes; empty slots (fewer than six optic modules) are skipped.
+                    IEnumerable<string> defaultOpticalPathListDyes = defaultOpticalPathList.Where(x => x != null).Select(x => x.DyeName);
                     // uniqueDyes counts every dye in the file, uniqueDyes1 only those also in the
                     // default optical path list; they are equal exactly when every file dye is
                     // already in that list.

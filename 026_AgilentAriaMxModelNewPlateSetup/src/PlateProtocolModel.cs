@@ -1442,6 +1442,13 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
                     }
                 }
 
+                // Empty slots (fewer than six optic modules) are not written; they come back at the
+                // end of the list, as ResizeDefaultOpticalPathList fills them.
+                while (defaultOpticalPathList.Count < this.opticalPathCount)
+                {
+                    defaultOpticalPathList.Add(null);
+                }
+
                 reader.Read();
                 if (reader.MoveToContent() == XmlNodeType.Element && reader.LocalName == "WellFilterSets")
                 {
@@ -1485,8 +1492,6 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
             writer.WriteAttributeString("ActiveWellIndex", this.ActiveWellIndex.ToString());
             writer.WriteStartElement("DefaultOpticalPathList");
 
-            // Null slots are skipped, so a saved list can be shorter than OpticalPathCount.
-            // ReadXml rebuilds the list only from the entries that were written.
             foreach (DyeInfo info in this.DefaultOpticalPathList)
             {
                 if (info != null)

@@ -70,7 +70,7 @@ namespace Program.Tests
             }
         }
 
-        private static MultiPlateRunScreenSetModel FiveModuleExperiment()
+        internal static MultiPlateRunScreenSetModel FiveModuleExperiment()
         {
             AriaMxConfigurationManager.Current.ComSettings = new FiveModules();
             return (MultiPlateRunScreenSetModel)typeof(ExperimentJobsTests).GetMethod("NewExperiment", BindingFlags.NonPublic | BindingFlags.Static)

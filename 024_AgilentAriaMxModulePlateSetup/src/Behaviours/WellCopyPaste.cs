@@ -80,10 +80,10 @@ namespace Agilent.AriaMx.Module.PlateSetup.Behaviours
 
             ClipboardWells wells = new ClipboardWells();
 
-            // Store dye name list
+            // Store dye name list; an empty slot (fewer than six optic modules) keeps its place.
             foreach (var item in model.PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList)
             {
-                wells.DefaultOpticalPathDyeNameList.Add(item.DyeName);
+                wells.DefaultOpticalPathDyeNameList.Add(item == null ? null : item.DyeName);
             }
 
             // Store well data for the wells to be copied; map well location to well number
@@ -178,11 +178,11 @@ namespace Agilent.AriaMx.Module.PlateSetup.Behaviours
                 throw new Exception(LocalizationManager.GetLocalizedString("CopyPasteNotSupportedWellTypeMessage"));
             }
 
-            // Collecting dye name list for the plate protocol (target).
+            // Collecting dye name list for the plate protocol (target); an empty slot keeps its place.
             ObservableCollection<string> dyeNameCollection = new ObservableCollection<string>();
             foreach (var item in model.PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList)
             {
-                dyeNameCollection.Add(item.DyeName);
+                dyeNameCollection.Add(item == null ? null : item.DyeName);
             }
 
             var copiedDyeNameList = wells.DefaultOpticalPathDyeNameList;

@@ -35,7 +35,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
             for (int i = 0; i < m_plateProtocolModel.AriaMxDyeConfiguration.OpticSet.Count; i++)
             {
                 //No dye found with preferred whose filterset has no matching optic path
-                if (!m_plateProtocolModel.DefaultOpticalPathList.Any(n => n.FilterSet.PreferredDye.Equals(m_plateProtocolModel.AriaMxDyeConfiguration.OpticSet[i])))
+                if (!m_plateProtocolModel.DefaultOpticalPathList.Any(n => n != null && n.FilterSet.PreferredDye.Equals(m_plateProtocolModel.AriaMxDyeConfiguration.OpticSet[i])))
                 {
                     return m_plateProtocolModel.AriaMxDyeConfiguration.OpticSet[i];
                 }
@@ -110,8 +110,9 @@ namespace Agilent.AriaMx.Module.PlateSetup
             for (int j = 0; j < m_plateProtocolModel.DefaultOpticalPathList.Count; j++)
             {
                 isFilterSetNotFound = false;
-                // Only paths without an assigned dye are candidates for change.
-                if (!lstCorrectFilterIndex.Any(m => m == j))
+                // Only paths without an assigned dye are candidates for change; empty slots (fewer
+                // than six optic modules) are skipped here and below.
+                if (!lstCorrectFilterIndex.Any(m => m == j) && m_plateProtocolModel.DefaultOpticalPathList[j] != null)
                 {
                     opticModuleNumber = m_plateProtocolModel.DefaultOpticalPathList[j].FilterSet.ModuleNumber;
                     bool hasFilterSetInInstrument = instrumentDyeConfiguration.Any(m => m == opticModuleNumber);
@@ -130,7 +131,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                         // duplicates it and is queued for change rather than kept.
                         for (int k = 0; k < lstCorrectFilterIndex.Count; k++)
                         {
-                            if (opticModuleNumber == m_plateProtocolModel.DefaultOpticalPathList[lstCorrectFilterIndex[k]].FilterSet.ModuleNumber)
+                            if (m_plateProtocolModel.DefaultOpticalPathList[lstCorrectFilterIndex[k]] != null && opticModuleNumber == m_plateProtocolModel.DefaultOpticalPathList[lstCorrectFilterIndex[k]].FilterSet.ModuleNumber)
                             {
                                 //filter set found as it is a duplicate and used by other paths, so we will remove this one from valid indexes
                                 isFilterSetNotFound = true;
@@ -160,7 +161,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
             for (int j = 0; j < instrumentDyeConfiguration.Count; j++)
             {
                 instrumentModuleNumber = instrumentDyeConfiguration[j];
-                bool hasFilterSetInDefaultPath = m_plateProtocolModel.DefaultOpticalPathList.Any(n => n.FilterSet.ModuleNumber == instrumentModuleNumber);
+                bool hasFilterSetInDefaultPath = m_plateProtocolModel.DefaultOpticalPathList.Any(n => n != null && n.FilterSet.ModuleNumber == instrumentModuleNumber);
                 if (!hasFilterSetInDefaultPath)
                 {
                     if (pathIndexToChangeList.Count > 0)
@@ -227,7 +228,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                     if (filterSet != null)
                     {
                         DyeInfo preferredDye = filterSet.PreferredDye;
-                        if (m_plateProtocolModel.DefaultOpticalPathList.Any(n => n.DyeName == filterSet.PreferredDye.DyeName))
+                        if (m_plateProtocolModel.DefaultOpticalPathList.Any(n => n != null && n.DyeName == filterSet.PreferredDye.DyeName))
                         {
                             bool isDyeSelected = false;
                             // Every configured dye must have a filter set here, or the module
@@ -235,7 +236,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                             var dyes = m_plateProtocolModel.AriaMxDyeConfiguration.Dyes.Where(n => n.FilterSet.ModuleNumber == moduleNumber).ToList();
                             foreach (var dye in dyes)
                             {
-                                if (!m_plateProtocolModel.DefaultOpticalPathList.Any(n => n.DyeName == dye.DyeName))
+                                if (!m_plateProtocolModel.DefaultOpticalPathList.Any(n => n != null && n.DyeName == dye.DyeName))
                                 {
                                     isDyeSelected = true;
                                     preferredDye = dye;
