@@ -184,7 +184,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                             {
                                 for (int i = 0; i < importedOpticalPaths.Count; i++)
                                 {
-                                    if (importedOpticalPaths[i].FilterSet.ModuleNumber != moduleNumber) continue;
+                                    if (importedOpticalPaths[i] == null || importedOpticalPaths[i].FilterSet.ModuleNumber != moduleNumber) continue;
 
                                     bool isSwapped = false;
                                     for (int j = 0; j < currentOpticalPaths.Count; j++)
@@ -193,7 +193,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                                         // the first-fit mapping from the match loops only went by
                                         // module number, so two paths on one module could be
                                         // crossed.
-                                        if (currentOpticalPaths[j].FilterSet.ModuleNumber == moduleNumber &&
+                                        if (currentOpticalPaths[j] != null && currentOpticalPaths[j].FilterSet.ModuleNumber == moduleNumber &&
                                             importedOpticalPaths[i].DyeName == currentOpticalPaths[j].DyeName &&
                                             pathIndexMap[i] != j)
                                         {

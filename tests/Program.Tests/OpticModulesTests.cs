@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Reflection.Emit;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Math;
 using Agilent.AriaMx.ModelNew.PlateRun;
@@ -27,40 +26,6 @@ namespace Program.Tests
             return panel.DyeSettings.Select(setting => setting.Dye == null ? null : setting.Dye.DyeName);
         }
 
-        /// <summary>
-        /// Under Mono the WPF clipboard is served as the plate's Copy and Paste use it: SetData keeps the bytes of
-        /// the stream, and GetDataObject().GetData gives them back in a new stream.
-        /// </summary>
-        private static void ServeClipboard()
-        {
-            var presentationCore = (AssemblyBuilder)typeof(TestSetup).GetField("s_presentationCore", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            ModuleBuilder module = presentationCore.GetDynamicModule("PresentationCore");
-            if (module.GetType("System.Windows.Clipboard") != null)
-            {
-                return;
-            }
-
-            var dataObject = module.DefineType("System.Windows.IDataObject", TypeAttributes.Public);
-            FieldBuilder bytes = dataObject.DefineField("s_bytes", typeof(byte[]), FieldAttributes.Public | FieldAttributes.Static);
-            ILGenerator il = dataObject.DefineMethod("GetData", MethodAttributes.Public, typeof(object), new[] { typeof(string) }).GetILGenerator();
-            il.Emit(OpCodes.Ldsfld, bytes);
-            il.Emit(OpCodes.Newobj, typeof(MemoryStream).GetConstructor(new[] { typeof(byte[]) }));
-            il.Emit(OpCodes.Ret);
-            ConstructorBuilder constructor = dataObject.DefineDefaultConstructor(MethodAttributes.Public);
-            Type dataObjectType = dataObject.CreateType();
-            var clipboard = module.DefineType("System.Windows.Clipboard", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
-            il = clipboard.DefineMethod("SetData", MethodAttributes.Public | MethodAttributes.Static, typeof(void), new[] { typeof(string), typeof(object) }).GetILGenerator();
-            il.Emit(OpCodes.Ldarg_1);
-            il.Emit(OpCodes.Castclass, typeof(MemoryStream));
-            il.Emit(OpCodes.Callvirt, typeof(MemoryStream).GetMethod("ToArray"));
-            il.Emit(OpCodes.Stsfld, bytes);
-            il.Emit(OpCodes.Ret);
-            il = clipboard.DefineMethod("GetDataObject", MethodAttributes.Public | MethodAttributes.Static, dataObjectType, Type.EmptyTypes).GetILGenerator();
-            il.Emit(OpCodes.Newobj, constructor);
-            il.Emit(OpCodes.Ret);
-            clipboard.CreateType();
-        }
-
         [Fact]
         public void WellsOfAFiveModulePlateAreCopiedAndPasted()
         {
@@ -73,7 +38,6 @@ namespace Program.Tests
                     well.WellType = QpcrWellType.UNKNOWN;
                     well[0].AssignedDyeName = "FAM";
                 });
-                ServeClipboard();
                 Type copyPaste = typeof(WellTypesSettingPanelViewModel).Assembly.GetType("Agilent.AriaMx.Module.PlateSetup.Behaviours.WellCopyPaste");
 
                 // As the plate's context menu does: well A1 selected and copied, then well B2 selected and pasted on.

@@ -70,12 +70,40 @@ namespace Program.Tests
                 module.DefineType("System.Windows.DragEventArgs", TypeAttributes.Public).CreateType();
                 module.DefineType("System.Windows.Media.DoubleCollection", TypeAttributes.Public, typeof(System.Collections.Generic.List<double>)).CreateType();
                 DefineBrushes(module);
+                DefineClipboard(module);
                 return s_presentationCore = assembly;
             };
         }
 
         private static Assembly s_presentationCore;
         private static Assembly s_presentationFramework;
+
+        /// <summary>
+        /// Under Mono the WPF clipboard is served as the plate's Copy and Paste use it: SetData keeps the bytes of
+        /// the stream, and GetDataObject().GetData gives them back in a new stream.
+        /// </summary>
+        private static void DefineClipboard(ModuleBuilder module)
+        {
+            var dataObject = module.DefineType("System.Windows.IDataObject", TypeAttributes.Public);
+            FieldBuilder bytes = dataObject.DefineField("s_bytes", typeof(byte[]), FieldAttributes.Public | FieldAttributes.Static);
+            ILGenerator il = dataObject.DefineMethod("GetData", MethodAttributes.Public, typeof(object), new[] { typeof(string) }).GetILGenerator();
+            il.Emit(OpCodes.Ldsfld, bytes);
+            il.Emit(OpCodes.Newobj, typeof(MemoryStream).GetConstructor(new[] { typeof(byte[]) }));
+            il.Emit(OpCodes.Ret);
+            ConstructorBuilder constructor = dataObject.DefineDefaultConstructor(MethodAttributes.Public);
+            Type dataObjectType = dataObject.CreateType();
+            var clipboard = module.DefineType("System.Windows.Clipboard", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
+            il = clipboard.DefineMethod("SetData", MethodAttributes.Public | MethodAttributes.Static, typeof(void), new[] { typeof(string), typeof(object) }).GetILGenerator();
+            il.Emit(OpCodes.Ldarg_1);
+            il.Emit(OpCodes.Castclass, typeof(MemoryStream));
+            il.Emit(OpCodes.Callvirt, typeof(MemoryStream).GetMethod("ToArray"));
+            il.Emit(OpCodes.Stsfld, bytes);
+            il.Emit(OpCodes.Ret);
+            il = clipboard.DefineMethod("GetDataObject", MethodAttributes.Public | MethodAttributes.Static, dataObjectType, Type.EmptyTypes).GetILGenerator();
+            il.Emit(OpCodes.Newobj, constructor);
+            il.Emit(OpCodes.Ret);
+            clipboard.CreateType();
+        }
 
         /// <summary>
         /// The dye and target colours of part 014 (DyeInfo, TargetInfo) are WPF brushes: under Mono they get empty
