@@ -307,7 +307,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 this.ViewModel.UpdateDataSeriesAction = this.UpdateDataSeries;
                 this.ViewModel.UpdateAllSeriesAction = this.UpdateAllSeries;
                 this.ViewModel.ResetZoomAction = this.ResetZoom;
-                this.ViewModel.ShowErrorMessageAction = message => this.ShowMessageBox(message, LocalizationManager.GetLocalizedString("Error"), MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
+                this.ViewModel.ShowErrorMessageAction = this.ShowErrorMessageBox;
                 this.ViewModel.Refresh();
 
                 this.Initialize();

@@ -3,7 +3,6 @@ using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.ReportServices;
-using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
 using Agilent.AriaMx.ModelNew.Generic.GeneralNew;
 using Agilent.AriaMx.Module.Analysis.Events;
@@ -213,7 +212,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 vm.ResetZoomAction = ResetZoom;
                 vm.DispatcherResetZoomAction = DispatcherResetZoom;
                 vm.GetPlotsReportData = GetPlotsReportData;
-                vm.ShowErrorMessageAction = message => this.ShowMessageBox(message, LocalizationManager.GetLocalizedString("Error"), MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
+                vm.ShowErrorMessageAction = this.ShowErrorMessageBox;
                 m_ignoreDataSeriesCreation = false;
                 Initialize();
                 InitializeEventAggregator();

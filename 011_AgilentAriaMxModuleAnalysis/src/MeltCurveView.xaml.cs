@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.ReportServices;
-using Agilent.AriaMx.Localization;
 
 namespace Agilent.AriaMx.Module.Analysis
 {
@@ -22,7 +21,7 @@ namespace Agilent.AriaMx.Module.Analysis
             if (viewModel != null)
             {
                 viewModel.SendImage = hook ? (pageType, resultsModule) => SendImage(resultsModule == ResultsModule.AmpliPlex, resultsModule, pageType) : (System.Action<PageType, ResultsModule>)null;
-                viewModel.ShowErrorMessageAction = hook ? message => this.ShowMessageBox(message, LocalizationManager.GetLocalizedString("Error"), MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error) : (System.Action<string>)null;
+                viewModel.ShowErrorMessageAction = hook ? this.ShowErrorMessageBox : (System.Action<string>)null;
             }
             return viewModel;
         }

@@ -174,7 +174,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     value.ResetZoomAction = ResetZoom;
                     value.DisposeAction = CleanUp;
                     value.GetPlotsReportData = GetPlotsReportData;
-                    value.ShowErrorMessageAction = message => this.ShowMessageBox(message, LocalizationManager.GetLocalizedString("Error"), MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
+                    value.ShowErrorMessageAction = this.ShowErrorMessageBox;
                     // Re-measures the current Y-axis title for the new view model.
                     FixYAxisTitleOverflow(null);
                 }

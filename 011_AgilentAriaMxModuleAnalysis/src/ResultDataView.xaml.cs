@@ -7,7 +7,6 @@ using System.Windows.Data;
 
 using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Infrastructure;
-using Agilent.AriaMx.Localization;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
 
@@ -37,7 +36,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 // Freezing keeps the columns up to the current one in place while the rest scroll.
                 value.FreezeColumnAction = index => resultDataGrid.FrozenColumnCount = index + 1;
                 value.UnfreezeColumnAction = () => resultDataGrid.FrozenColumnCount = 0;
-                value.ShowErrorMessageAction = message => this.ShowMessageBox(message, LocalizationManager.GetLocalizedString("Error"), MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
+                value.ShowErrorMessageAction = this.ShowErrorMessageBox;
                 ServiceLocator.Current.GetInstance<IEventAggregator>().GetEvent<OpenEditManualCallDialogEvent>().Subscribe(
                     OpenEditManualCallDialog, ThreadOption.UIThread, false, k => IsVisible && k == ViewModel.Key);
             }

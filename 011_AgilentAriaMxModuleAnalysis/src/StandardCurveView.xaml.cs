@@ -313,7 +313,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 value.DisposeAction = CleanUp;
                 value.ResetZoomAction = ResetZoom;
                 value.GetPlotsReportData = GetPlotsReportData;
-                value.ShowErrorMessageAction = message => this.ShowMessageBox(message, LocalizationManager.GetLocalizedString("Error"), MessageBoxCustomButton.OK, MessageBoxCustomIcon.Error);
+                value.ShowErrorMessageAction = this.ShowErrorMessageBox;
                 value.UpdateLayoutAction = () =>
                 {
                     standardCurveChart.UpdateLayout();
