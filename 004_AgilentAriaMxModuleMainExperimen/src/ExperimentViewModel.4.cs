@@ -503,14 +503,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 m_multiPlateRunSreenSetModel.Dispose();
 
                 // The changes of the old model go with it: the loaded file starts unchanged.
-                var managers = ExperimentService.GetUndoRedoManagers(Key);
-                if (managers != null)
-                {
-                    foreach (var actionManager in managers)
-                    {
-                        actionManager.Value.Clear();
-                    }
-                }
+                ClearUndoRedoManagers();
             }
             
             m_multiPlateRunSreenSetModel = experiment as MultiPlateRunScreenSetModel;

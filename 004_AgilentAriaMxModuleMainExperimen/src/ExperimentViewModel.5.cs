@@ -51,14 +51,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 this.m_multiPlateRunSreenSetModel.Dispose();
 
                 // The changes of the old model go with it: the loaded experiment starts unchanged.
-                var managers = this.ExperimentService.GetUndoRedoManagers(this.Key);
-                if (managers != null)
-                {
-                    foreach (var actionManager in managers)
-                    {
-                        actionManager.Value.Clear();
-                    }
-                }
+                this.ClearUndoRedoManagers();
 
                 if (m_complianceExperimentInfo != null && !m_complianceExperimentInfo.IsExperimentReadonly)
                 {
@@ -584,6 +577,22 @@ namespace Agilent.AriaMx.Module.MainExperiment
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// Clears the history and change flags of this tab's undo managers, when a loaded experiment replaces the
+        /// tab's model.
+        /// </summary>
+        private void ClearUndoRedoManagers()
+        {
+            var managers = this.ExperimentService.GetUndoRedoManagers(this.Key);
+            if (managers != null)
+            {
+                foreach (var actionManager in managers)
+                {
+                    actionManager.Value.Clear();
+                }
+            }
         }
 
         /// <summary>
