@@ -175,13 +175,9 @@ namespace Program.Tests
                     Assert.True(connected.Wait(10000));
                     display = new PlateRunDisplayInfo(model[0], service.SelectedExperimentKey, null, events, service);
                     // The run screen (its constructor reaches the views): its state and plate from the display info.
-                    var screen = (PlateRunViewModel)FormatterServices.GetUninitializedObject(typeof(PlateRunViewModel));
-                    foreach (var field in new Dictionary<string, object> { { "m_key", service.SelectedExperimentKey }, { "m_eventAggregator", events },
-                        { "m_experimentService", service }, { "m_plateRunScreenSetModel", model[0] }, { "m_plateRunState", display.CurrentPlateRunState },
-                        { "m_plateRunDisplayInfo", display }, { "m_currentRunInstrumentIPAddress", Loopback } })
-                    {
-                        typeof(PlateRunViewModel).GetField(field.Key, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(screen, field.Value);
-                    }
+                    PlateRunViewModel screen = PlateRunModelTests.RunScreen(new Dictionary<string, object> { { "m_key", service.SelectedExperimentKey },
+                        { "m_eventAggregator", events }, { "m_experimentService", service }, { "m_plateRunScreenSetModel", model[0] },
+                        { "m_plateRunState", display.CurrentPlateRunState }, { "m_plateRunDisplayInfo", display }, { "m_currentRunInstrumentIPAddress", Loopback } });
                     screen.ShowMessageBox = (text, title, buttons, icon) => MessageBoxCustomResult.Yes;
                     typeof(PlateRunViewModel).GetMethod("StartStopExperiment", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, null);
                     Assert.Equal(InstrumentExplorerMode.SendConfiguration, Assert.Single(asked));

@@ -203,6 +203,19 @@ namespace Program.Tests
         }
 
         /// <summary>
+        /// The run screen of part 036, whose constructor reaches the views, made without it and given the fields named.
+        /// </summary>
+        internal static PlateRunViewModel RunScreen(IDictionary<string, object> fields)
+        {
+            var screen = (PlateRunViewModel)FormatterServices.GetUninitializedObject(typeof(PlateRunViewModel));
+            foreach (var field in fields)
+            {
+                typeof(PlateRunViewModel).GetField(field.Key, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(screen, field.Value);
+            }
+            return screen;
+        }
+
+        /// <summary>
         /// Run on the run screen of part 036 while another tab's experiment runs on the instrument. The screen (its
         /// constructor and state setter reach the views) is made without its constructor and given the fields it holds.
         /// </summary>
@@ -221,12 +234,8 @@ namespace Program.Tests
             experiments.AddNewExperiment("2", newExperiment.Invoke(null, new object[] { ProtocolType.GeneralPurpose }));
             SinglePlateRunScreenSetModel plate = ((MultiPlateRunScreenSetModel)newExperiment.Invoke(null, new object[] { ProtocolType.GeneralPurpose }))[0];
             var display = new PlateRunDisplayInfo(plate, "1", experiments, events, null);
-            var screen = (PlateRunViewModel)FormatterServices.GetUninitializedObject(typeof(PlateRunViewModel));
-            foreach (var field in new Dictionary<string, object> { { "m_key", "1" }, { "m_eventAggregator", events },
-                { "m_plateRunScreenSetModel", plate }, { "m_plateRunState", display.CurrentPlateRunState }, { "m_plateRunDisplayInfo", display } })
-            {
-                typeof(PlateRunViewModel).GetField(field.Key, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(screen, field.Value);
-            }
+            PlateRunViewModel screen = RunScreen(new Dictionary<string, object> { { "m_key", "1" }, { "m_eventAggregator", events },
+                { "m_plateRunScreenSetModel", plate }, { "m_plateRunState", display.CurrentPlateRunState }, { "m_plateRunDisplayInfo", display } });
             typeof(PlateRunViewModel).GetMethod("InitializeAggregateEvents", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, null);
             var messages = new List<string>();
             screen.ShowMessageBoxFunc = (text, title, buttons, icon) => { messages.Add(text); return MessageBoxCustomResult.OK; };
