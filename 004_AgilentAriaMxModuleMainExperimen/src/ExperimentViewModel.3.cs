@@ -435,6 +435,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                             var count = multiPlateScreenSetupModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList.Count;
                             for (int i = 0; i < count; i++)
                             {
+                                if (multiPlateScreenSetupModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i] == null) continue;
                                 var a = multiPlateScreenSetupModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeBrushString;
                                 multiPlateScreenSetupModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeBrush = new SolidColorBrush((Color)(ColorConverter.ConvertFromString(a)));
                             }
@@ -517,6 +518,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         var count = multiPlateRunSreenSetModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList.Count;
                         for (int i = 0; i < count; i++)
                         {
+                            if (multiPlateRunSreenSetModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i] == null) continue;
                             var a = multiPlateRunSreenSetModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeBrushString;
                             multiPlateRunSreenSetModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeBrush = new SolidColorBrush((Color)(ColorConverter.ConvertFromString(a)));
                         }

@@ -526,6 +526,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         int dyeCount = m_multiPlateRunSreenSetModel[i].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList.Count;
                         for (int oPathIndex = 0; oPathIndex < dyeCount; oPathIndex++)
                         {
+                            if (m_multiPlateRunSreenSetModel[i].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[oPathIndex] == null) continue;
                             string dyeBrushString = m_multiPlateRunSreenSetModel[i].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[oPathIndex].DyeBrushString;
                             m_multiPlateRunSreenSetModel[i].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[oPathIndex].DyeBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(dyeBrushString));
                         }

@@ -127,6 +127,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                              .Count;
                          i++)
                     {
+                        if (this.m_multiPlateRunSreenSetModel[j].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i] == null) continue;
                         string tempString =
                             this.m_multiPlateRunSreenSetModel[j].PlateSetupScreenModel.PlateProtocol
                                 .DefaultOpticalPathList[i].DyeBrushString;

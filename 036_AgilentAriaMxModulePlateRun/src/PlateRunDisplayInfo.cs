@@ -1212,6 +1212,7 @@ namespace Agilent.AriaMx.Module.PlateRun
             var protocolDyeList = m_plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList;
             for (int i = 0; i < protocolDyeList.Count; i++)
             {
+                if (protocolDyeList[i] == null) continue;
                 int duplicateIndex = this.FindDuplicateFilterSet(i);
                 if (duplicateIndex != -1)
                 {
@@ -1239,7 +1240,7 @@ namespace Agilent.AriaMx.Module.PlateRun
 
             for (int i = 0; i < defaultOpticalPathList.Count; i++)
             {
-                if (i != dyeIndex)
+                if (i != dyeIndex && defaultOpticalPathList[i] != null)
                 {
                     if (defaultOpticalPathList[i].FilterSet.ModuleNumber == moduleNumber)
                         return i;

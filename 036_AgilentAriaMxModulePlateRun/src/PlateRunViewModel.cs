@@ -1377,7 +1377,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                     {
                         for (int i = 0; i < dyecount; i++)
                         {
-                            if (optList[i].FilterSet == optList[dyecount].FilterSet)
+                            if (optList[i] != null && optList[dyecount] != null && optList[i].FilterSet == optList[dyecount].FilterSet)
                             {
                                 OpticalPathIncrement.Add(dyecount);
                             }
@@ -1394,7 +1394,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                         m_plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol[wellIndex].WellType = QpcrWellType.UNKNOWN;
                         for (int i = 0; i < m_plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList.Count(); i++)
                         {
-                            if (!OpticalPathIncrement.Contains(i))
+                            if (!OpticalPathIncrement.Contains(i) && m_plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i] != null)
                             {
                                 m_plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol[wellIndex].OpticalPathList[i].AssignedDyeName = m_plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeName;
                             }
