@@ -31,7 +31,7 @@ namespace Program.Tests
     {
         private const string Loopback = "127.0.0.1";
 
-        private static ushort FreePort(SocketType type, ProtocolType protocol)
+        internal static ushort FreePort(SocketType type, ProtocolType protocol)
         {
             using (var socket = new Socket(AddressFamily.InterNetwork, type, protocol))
             {

@@ -2,11 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
+using Agilent.AriaMx.CommonControls;
+using Agilent.AriaMx.Communication;
+using AriaMxConfigurationManager = Agilent.AriaMx.Configuration.AriaMxConfigurationManager;
 using Agilent.AriaMx.Infrastructure;
+using Agilent.AriaMx.InstrumentStandIn;
 using Agilent.AriaMx.Math;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.PlateSetup;
+using Agilent.AriaMx.Module.PlateRun;
 using Agilent.AriaMx.Module.PlateSetup;
 using Agilent.AriaMx.Storage;
 using Microsoft.Practices.Prism.Events;
@@ -71,19 +78,92 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>
+        /// The run screen of a five-module plate (see PlateRunModelTests.RunScreen), its aggregator delivering UI-thread
+        /// subscriptions on the publisher's thread, and the well types panel of the plate on the same aggregator.
+        /// </summary>
+        private static PlateRunViewModel FiveModuleRunScreen(MultiPlateRunScreenSetModel run, out WellTypesSettingPanelViewModel panel)
+        {
+            SynchronizationContext kept = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            var events = new EventAggregator();
+            SynchronizationContext.SetSynchronizationContext(kept);
+            var service = ServiceLocator.Current.GetInstance<IExperimentService>();
+            panel = new WellTypesSettingPanelViewModel(events, service, null);
+            panel.MultiPlateRunScreenSetModel = run;
+            var display = new PlateRunDisplayInfo(run[0], panel.Key, null, events, service);
+            return PlateRunModelTests.RunScreen(new Dictionary<string, object> { { "m_key", panel.Key }, { "m_eventAggregator", events },
+                { "m_experimentService", service }, { "m_plateRunScreenSetModel", run[0] }, { "m_plateRunState", display.CurrentPlateRunState },
+                { "m_plateRunDisplayInfo", display }, { "m_currentRunInstrumentIPAddress", "127.0.0.1" } });
+        }
+
+        /// <summary>
+        /// Run on a five-module plate with FAM on well A1, to an instrument without the ATTO425 module (5): the run's dye
+        /// validation (PlateRunViewModel.RunExperiment's SyncDyeConfiguration) passes, as ATTO425 is on no well, and the
+        /// check of the experiment's name on the instrument then syncs the plate's filter sets: that path is emptied.
+        /// </summary>
         [Fact]
-        public void ARunSyncsTheFilterSetsOfAFiveModulePlate()
+        public void ARunOfAFiveModulePlateValidatesItsDyesAndSyncsItsFilterSets()
         {
             using (new ExperimentJobsTests())
             {
                 MultiPlateRunScreenSetModel run = PlateSetupScreenTests.FiveModuleExperiment();
-                var events = new EventAggregator();
-                var panel = new WellTypesSettingPanelViewModel(events, ServiceLocator.Current.GetInstance<IExperimentService>(), null);
-                panel.MultiPlateRunScreenSetModel = run;
-
-                // As Run does, with autoSync, for an instrument without the ATTO425 module (5): that path is emptied.
-                events.GetEvent<SyncInstrumentFilterSetsEvent>().Publish(new KeyValuePair<string, Tuple<List<int>, bool>>(panel.Key, Tuple.Create(new List<int> { 1, 2, 3, 4 }, true)));
+                run[0].PlateSetupScreenModel.PlateProtocol.SetWells(new[] { 0 }, well =>
+                {
+                    well.WellType = QpcrWellType.UNKNOWN;
+                    well[0].AssignedDyeName = "FAM";
+                });
+                WellTypesSettingPanelViewModel panel;
+                PlateRunViewModel screen = FiveModuleRunScreen(run, out panel);
+                var display = (PlateRunDisplayInfo)typeof(PlateRunViewModel).GetField("m_plateRunDisplayInfo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
+                InstrumentSocket socket = InstrumentSocket.GetInstrumentSocket();
+                ushort port = InstrumentJobsTests.FreePort(SocketType.Stream, ProtocolType.Tcp);
+                using (new InstrumentStandIn(port) { Root = Path.GetTempPath(), Dyes = new byte[] { 1, 2, 3, 4 } })
+                {
+                    var connected = new ManualResetEventSlim();
+                    EventHandler<ConnectStatusEventArgs> onConnect = (sender, e) => connected.Set();
+                    socket.ConnectStatusChanged += onConnect;
+                    try
+                    {
+                        socket.ConnectToSocket("127.0.0.1", port, false);
+                        Assert.True(connected.Wait(10000));
+                        Assert.Equal(InstrumentState.Yes, display.SyncDyeConfiguration("127.0.0.1"));
+                        Assert.True((bool)typeof(PlateRunViewModel).GetMethod("CheckExperimentFileExistanceAtInstrument", BindingFlags.NonPublic | BindingFlags.Instance)
+                            .Invoke(screen, new object[] { Path.GetRandomFileName() + ".amxd" }));
+                    }
+                    finally
+                    {
+                        socket.ConnectStatusChanged -= onConnect;
+                        socket.DisconnectFromSocket("127.0.0.1", port, false, true);
+                    }
+                }
                 Assert.Equal(new[] { "FAM", "HEX", "ROX", "Cy5", string.Empty, null }, Names(panel));
+            }
+        }
+
+        /// <summary>
+        /// Run on an empty five-module plate, answered Yes to its prompt: each well takes each module's dye, the empty slot
+        /// none, and the run goes on to ask for the instrument.
+        /// </summary>
+        [Fact]
+        public void RunOnAnEmptyFiveModulePlateGivesEachModuleItsDye()
+        {
+            using (new ExperimentJobsTests())
+            {
+                MultiPlateRunScreenSetModel run = PlateSetupScreenTests.FiveModuleExperiment();
+                // The limit of part 001's App.config.
+                AriaMxConfigurationManager.Current.SetAppSetting("DataCollectionPointLimit", "1000");
+                WellTypesSettingPanelViewModel panel;
+                PlateRunViewModel screen = FiveModuleRunScreen(run, out panel);
+                var events = (EventAggregator)typeof(PlateRunViewModel).GetField("m_eventAggregator", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
+                var asked = new List<InstrumentExplorerMode>();
+                events.GetEvent<OpenInstrumentConnectionEvent>().Subscribe(asked.Add, ThreadOption.PublisherThread, true);
+                screen.ShowMessageBox = (text, title, buttons, icon) => MessageBoxCustomResult.Yes;
+
+                typeof(PlateRunViewModel).GetMethod("StartStopExperiment", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, null);
+                IPlateProtocolWell well = run[0].PlateSetupScreenModel.PlateProtocol[95];
+                Assert.Equal(new[] { "FAM", "HEX", "ROX", "Cy5", "ATTO425", null }, Enumerable.Range(0, 6).Select(path => well[path].AssignedDyeName));
+                Assert.Equal(InstrumentExplorerMode.SendConfiguration, Assert.Single(asked));
             }
         }
     }
