@@ -194,7 +194,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                             {
                                 for (int index = 0; index < protocol.DefaultOpticalPathList.Count; index++)
                                 {
-                                    if (dye.FilterSet.ModuleNumber == protocol.DefaultOpticalPathList[index].FilterSet.ModuleNumber)
+                                    if (protocol.DefaultOpticalPathList[index] != null && dye.FilterSet.ModuleNumber == protocol.DefaultOpticalPathList[index].FilterSet.ModuleNumber)
                                     {
                                         if (protocol.DefaultOpticalPathList[index].DyeName != key)
                                         {
@@ -232,7 +232,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                                         // Paths holding a dye that some well needs are never
                                         // overwritten; if all of them are needed, opticalPathIndex
                                         // stays -1 and this dye is not assigned to the well.
-                                        if (!dyesNeedImport.Contains(protocol.DefaultOpticalPathList[index].DyeName)) //added for fix RedMine 899. The dye will be set only when it doesn't exist in collection existed default dyes in instance.
+                                        if (protocol.DefaultOpticalPathList[index] != null && !dyesNeedImport.Contains(protocol.DefaultOpticalPathList[index].DyeName)) //added for fix RedMine 899. The dye will be set only when it doesn't exist in collection existed default dyes in instance.
                                         {
                                             protocol.SetDefaultOpticalPath(index, dye, false);
                                             opticalPathIndex = index;
@@ -278,7 +278,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                             {
                                 for (int ix = 0; ix < protocol.DefaultOpticalPathList.Count; ix++)
                                 {
-                                    if (protocol.DefaultOpticalPathList[ix].DyeName == nDye)
+                                    if (protocol.DefaultOpticalPathList[ix] != null && protocol.DefaultOpticalPathList[ix].DyeName == nDye)
                                     {
                                         // The entry at a path's index holds that same index; names
                                         // not found among the default paths are skipped.
