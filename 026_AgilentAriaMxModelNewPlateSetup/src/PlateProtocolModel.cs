@@ -233,7 +233,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
             {
                 if (this.HaveReferenceDye)
                 {
-                    return DefaultOpticalPathList.IndexOf(dyeConfiguration.GetDyeInfo(this.ReferenceDye));
+                    return GetDefaultDyeIndex(this.ReferenceDye);
                 }
                 else
                 {
