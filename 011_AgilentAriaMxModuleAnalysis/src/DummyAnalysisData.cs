@@ -1151,6 +1151,9 @@ namespace Agilent.AriaMx.Module.Analysis
                             }
                             
                         }
+                        // Fewer than six optic modules leave the last paths empty (null), as the plate keeps them.
+                        while (6 > defaultOpticalPathList.Count)
+                            defaultOpticalPathList.Add(null);
                         // fire data list refresh event
                         m_eventAggregator.GetEvent<UpdateDyeSettingInfoEvent>().Publish(new KeyValuePair<string, Tuple<IList<DyeInfo>, bool>>(this.m_key, Tuple.Create(defaultOpticalPathList, false)));
                     }

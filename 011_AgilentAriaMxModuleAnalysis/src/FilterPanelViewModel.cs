@@ -1158,7 +1158,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 for (int index = 0; index < this.m_multiPlateRunScreenSetModel.PlateCount; index++)
                 {
                     var opticalPathModel = this.m_multiPlateRunScreenSetModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList;
-                    var searchResult = from p in opticalPathModel where p.DyeName == info.ElementName select p;
+                    var searchResult = from p in opticalPathModel where p != null && p.DyeName == info.ElementName select p;
 
                     if (searchResult.Count() > 0)
                     {
