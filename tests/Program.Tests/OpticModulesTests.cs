@@ -7,12 +7,13 @@ using System.Reflection;
 using System.Threading;
 using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Communication;
-using AriaMxConfigurationManager = Agilent.AriaMx.Configuration.AriaMxConfigurationManager;
+using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.InstrumentStandIn;
 using Agilent.AriaMx.Math;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.PlateSetup;
+using Agilent.AriaMx.Module.Analysis;
 using Agilent.AriaMx.Module.PlateRun;
 using Agilent.AriaMx.Module.PlateSetup;
 using Agilent.AriaMx.Storage;
@@ -23,8 +24,8 @@ using Xunit;
 namespace Program.Tests
 {
     /// <summary>
-    /// Fewer than six optic modules: the plate setup's jobs on a new experiment of five modules (made as in
-    /// PlateSetupScreenTests), whose plate's optical-path list ends in an empty slot.
+    /// Fewer than six optic modules: the jobs of the plate setup, the run, the models and the analysis screen on a new
+    /// experiment of five modules (made as in PlateSetupScreenTests), whose plate's optical-path list ends in an empty slot.
     /// </summary>
     public class OpticModulesTests
     {
@@ -117,7 +118,7 @@ namespace Program.Tests
                 PlateRunViewModel screen = FiveModuleRunScreen(run, out panel);
                 var display = (PlateRunDisplayInfo)typeof(PlateRunViewModel).GetField("m_plateRunDisplayInfo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
                 InstrumentSocket socket = InstrumentSocket.GetInstrumentSocket();
-                ushort port = InstrumentJobsTests.FreePort(SocketType.Stream, ProtocolType.Tcp);
+                ushort port = InstrumentJobsTests.FreePort(SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
                 using (new InstrumentStandIn(port) { Root = Path.GetTempPath(), Dyes = new byte[] { 1, 2, 3, 4 } })
                 {
                     var connected = new ManualResetEventSlim();
@@ -164,6 +165,64 @@ namespace Program.Tests
                 IPlateProtocolWell well = run[0].PlateSetupScreenModel.PlateProtocol[95];
                 Assert.Equal(new[] { "FAM", "HEX", "ROX", "Cy5", "ATTO425", null }, Enumerable.Range(0, 6).Select(path => well[path].AssignedDyeName));
                 Assert.Equal(InstrumentExplorerMode.SendConfiguration, Assert.Single(asked));
+            }
+        }
+
+        [Fact]
+        public void AFiveModuleExperimentWhoseReferenceDyeThisComputerLacksReopens()
+        {
+            using (new ExperimentJobsTests())
+            {
+                MultiPlateRunScreenSetModel run = PlateSetupScreenTests.FiveModuleExperiment();
+                IPlateProtocolModel plate = run[0].PlateSetupScreenModel.PlateProtocol;
+                // Path 1 holds a custom dye of the computer that made the file, the plate's reference dye; this
+                // computer's dye configuration lacks it.
+                plate.SetDefaultOpticalPath(1, new DyeInfo { DyeName = "MyDye", IsCustomDye = true, FilterSet = plate.DefaultOpticalPathList[1].FilterSet }, false);
+                plate.ReferenceDye = "MyDye";
+                var experimentService = ServiceLocator.Current.GetInstance<IExperimentService>();
+                var storage = new StorageManager { Package = new PGPPackage(), EventAggregator = new EventAggregator(), m_experimentService = experimentService };
+                string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".amxd");
+                storage.Save(run, file, StorageOption.Experiment, -1, false);
+                var opened = (MultiPlateRunScreenSetModel)storage.Load(file, StorageOption.Experiment, false, false);
+                File.Delete(file);
+
+                // The plate setup takes the opened experiment; as with six modules, the reference dye that no known
+                // dye places on a path becomes None.
+                var panel = new WellTypesSettingPanelViewModel(new EventAggregator(), experimentService, null);
+                panel.MultiPlateRunScreenSetModel = opened;
+                Assert.Null(opened[0].PlateSetupScreenModel.PlateProtocol.ReferenceDye);
+            }
+        }
+
+        [Fact]
+        public void InstrumentDataImportedIntoAFiveModulePlateKeepsItsEmptySlot()
+        {
+            using (new ExperimentJobsTests())
+            {
+                MultiPlateRunScreenSetModel run = PlateSetupScreenTests.FiveModuleExperiment();
+                IPlateProtocolModel plate = run[0].PlateSetupScreenModel.PlateProtocol;
+                // The plate reads a custom dye, VIC, on its HEX module; the file was exported from a plate reading HEX there.
+                var vic = new DyeInfo { DyeName = "VIC", FilterSet = plate.DefaultOpticalPathList[1].FilterSet, IsCustomDye = true };
+                plate.AriaMxDyeConfiguration.Dyes.Add(vic);
+                plate.SetDefaultOpticalPath(1, vic, false);
+                string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".csv");
+                File.WriteAllLines(file, new[] { "Segment Number,Ramp/Plateau,Ramp/Plateau #,Well,Dye,Cycle #,Fluorescence,Temperature" }
+                    .Concat(Enumerable.Range(1, 40).SelectMany(cycle => new[] { "2,P,2,1,FAM," + cycle + ",1000,60", "2,P,2,1,HEX," + cycle + ",1000,60" })));
+
+                // The analysis screen of the open experiment, its events delivered on the publishing thread.
+                SynchronizationContext context = SynchronizationContext.Current;
+                SynchronizationContext.SetSynchronizationContext(null);
+                var events = new EventAggregator();
+                SynchronizationContext.SetSynchronizationContext(context);
+                var service = ServiceLocator.Current.GetInstance<IExperimentService>();
+                var container = new ExperimentsContainer();
+                container.AddNewExperiment(service.SelectedExperimentKey, run);
+                new MainAnalysisViewModel(events, service, container);
+
+                // Instrument > Import Instrument Data: the file's dyes come first, the modules' other dyes after them.
+                events.GetEvent<LoadImportInstrumentDataChangedEvent>().Publish(new KeyValuePair<string, string>(service.SelectedExperimentKey, file));
+                File.Delete(file);
+                Assert.Equal(new[] { "FAM", "HEX", "ROX", "Cy5", "ATTO425", null }, plate.DefaultOpticalPathList.Select(dye => dye == null ? null : dye.DyeName));
             }
         }
     }
