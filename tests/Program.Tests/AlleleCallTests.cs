@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
-using System.Threading;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.ExceptionHandling;
 using Agilent.AriaMx.Infrastructure;
@@ -216,10 +215,7 @@ namespace Program.Tests
         {
             MultiPlateRunScreenSetModel run = PlateReadOfControls();
             ScatterPlotAnalysisResult scatter = AnalysePlateRead(run);
-            SynchronizationContext context = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(null);
-            var events = new EventAggregator();
-            SynchronizationContext.SetSynchronizationContext(context);
+            var events = TestSetup.PublisherThreadEvents();
             var container = new ExperimentsContainer();
             container.AddNewExperiment("E1", run);
             var settings = new AlleleDeterminationPlotSettingsViewModel(events, (IExperimentService)new Service().GetTransparentProxy(), container);
@@ -250,11 +246,8 @@ namespace Program.Tests
                 new DyeList(run[0].PlateSetupScreenModel.PlateProtocol).GetTransparentProxy());
 
             // The table's subscriptions run on the thread of an aggregator made where no UI context is set.
-            SynchronizationContext context = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(null);
             var locator = new Locator();
-            locator.Services.Add(typeof(IEventAggregator), new EventAggregator());
-            SynchronizationContext.SetSynchronizationContext(context);
+            locator.Services.Add(typeof(IEventAggregator), TestSetup.PublisherThreadEvents());
             locator.Services.Add(typeof(IExperimentService), new Service().GetTransparentProxy());
             locator.Services.Add(typeof(IExperimentsContainer), new ExperimentsContainer());
             ServiceLocator.SetLocatorProvider(() => locator);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Threading;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Model.Analysis;
@@ -96,10 +95,7 @@ namespace Program.Tests
                 new AlleleCallTests.DyeList(run[0].PlateSetupScreenModel.PlateProtocol).GetTransparentProxy());
 
             // The table of experiment "E1" as the analysis screen has it, its events delivered on the publishing thread.
-            SynchronizationContext context = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(null);
-            var events = new EventAggregator();
-            SynchronizationContext.SetSynchronizationContext(context);
+            var events = TestSetup.PublisherThreadEvents();
             var locator = new AlleleCallTests.Locator();
             locator.Services.Add(typeof(IEventAggregator), events);
             locator.Services.Add(typeof(IExperimentService), new AlleleCallTests.Service().GetTransparentProxy());

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Model.Analysis;
@@ -63,10 +62,7 @@ namespace Program.Tests
                     .Invoke(null, new object[] { run, (Func<MultiPlateRunScreenSetModel, IPlateAnalysis>)(r => new FluorescentProbeAnalysis(r)), AnalysisResultType.ThresholdAnalysisResult });
 
                 // The page as the analysis screen has it, its events delivered on the publishing thread.
-                SynchronizationContext context = SynchronizationContext.Current;
-                SynchronizationContext.SetSynchronizationContext(null);
-                var events = new EventAggregator();
-                SynchronizationContext.SetSynchronizationContext(context);
+                var events = TestSetup.PublisherThreadEvents();
                 var locator = new AlleleCallTests.Locator();
                 locator.Services.Add(typeof(IExperimentService), ServiceLocator.Current.GetInstance<IExperimentService>());
                 locator.Services.Add(typeof(IPowerPoint), null);

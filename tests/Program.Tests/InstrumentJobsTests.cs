@@ -153,11 +153,7 @@ namespace Program.Tests
             byte[] saved = { 1, 2, 3 };
             File.WriteAllBytes(Path.Combine(path, "Run.amxd"), saved);
             service.SavedFileName[service.SelectedExperimentKey] = path + "\\Run.amxd";
-            // Made with no UI thread, the aggregator delivers UI-thread subscriptions on the publisher's thread.
-            SynchronizationContext kept = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(null);
-            var events = new EventAggregator();
-            SynchronizationContext.SetSynchronizationContext(kept);
+            var events = TestSetup.PublisherThreadEvents();
             var asked = new List<InstrumentExplorerMode>();
             events.GetEvent<OpenInstrumentConnectionEvent>().Subscribe(asked.Add, ThreadOption.PublisherThread, true);
 

@@ -1,4 +1,3 @@
-using System.Threading;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Module.MainExperiment;
 using Agilent.AriaMx.Storage;
@@ -16,11 +15,7 @@ namespace Program.Tests
         [Fact]
         public void ImportFromLimsOpensTheImportPageOfTheSelectedTabOnly()
         {
-            // Made with no UI thread, the aggregator delivers UI-thread subscriptions on the publisher's thread.
-            SynchronizationContext kept = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(null);
-            var events = new EventAggregator();
-            SynchronizationContext.SetSynchronizationContext(kept);
+            var events = TestSetup.PublisherThreadEvents();
             var service = new ExperimentService { SelectedExperimentKey = "1" };
             var other = new GettingStartedPageViewModel(events, service, null, new UserConfigurationManager());
             service.SelectedExperimentKey = "2";

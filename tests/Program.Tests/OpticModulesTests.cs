@@ -85,10 +85,7 @@ namespace Program.Tests
         /// </summary>
         private static PlateRunViewModel FiveModuleRunScreen(MultiPlateRunScreenSetModel run, out WellTypesSettingPanelViewModel panel)
         {
-            SynchronizationContext kept = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(null);
-            var events = new EventAggregator();
-            SynchronizationContext.SetSynchronizationContext(kept);
+            var events = TestSetup.PublisherThreadEvents();
             var service = ServiceLocator.Current.GetInstance<IExperimentService>();
             panel = new WellTypesSettingPanelViewModel(events, service, null);
             panel.MultiPlateRunScreenSetModel = run;
@@ -210,10 +207,7 @@ namespace Program.Tests
                     .Concat(Enumerable.Range(1, 40).SelectMany(cycle => new[] { "2,P,2,1,FAM," + cycle + ",1000,60", "2,P,2,1,HEX," + cycle + ",1000,60" })));
 
                 // The analysis screen of the open experiment, its events delivered on the publishing thread.
-                SynchronizationContext context = SynchronizationContext.Current;
-                SynchronizationContext.SetSynchronizationContext(null);
-                var events = new EventAggregator();
-                SynchronizationContext.SetSynchronizationContext(context);
+                var events = TestSetup.PublisherThreadEvents();
                 var service = ServiceLocator.Current.GetInstance<IExperimentService>();
                 var container = new ExperimentsContainer();
                 container.AddNewExperiment(service.SelectedExperimentKey, run);

@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Runtime.Serialization;
-using System.Threading;
 using System.Xml.Serialization;
 using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Configuration;
@@ -222,11 +221,7 @@ namespace Program.Tests
         [Fact]
         public void RunWhileAnotherTabRunsShowsTheRunningExperimentsMessage()
         {
-            // Made with no UI thread, the aggregator delivers UI-thread subscriptions on the publisher's thread.
-            SynchronizationContext kept = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(null);
-            var events = new EventAggregator();
-            SynchronizationContext.SetSynchronizationContext(kept);
+            var events = TestSetup.PublisherThreadEvents();
             // The run's display info reads the plate's experiment info: the plates are new experiments (see ExperimentJobsTests).
             var jobs = new ExperimentJobsTests();
             MethodInfo newExperiment = typeof(ExperimentJobsTests).GetMethod("NewExperiment", BindingFlags.NonPublic | BindingFlags.Static);

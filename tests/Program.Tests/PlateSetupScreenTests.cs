@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Xml;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
@@ -84,11 +83,7 @@ namespace Program.Tests
             using (new ExperimentJobsTests())
             {
                 MultiPlateRunScreenSetModel run = FiveModuleExperiment();
-                // Made with no UI thread, the aggregator delivers the panel's UI-thread subscriptions on the publisher's thread.
-                SynchronizationContext kept = SynchronizationContext.Current;
-                SynchronizationContext.SetSynchronizationContext(null);
-                var events = new EventAggregator();
-                SynchronizationContext.SetSynchronizationContext(kept);
+                var events = TestSetup.PublisherThreadEvents();
                 var panel = new WellTypesSettingPanelViewModel(events, ServiceLocator.Current.GetInstance<IExperimentService>(), null);
                 panel.MultiPlateRunScreenSetModel = run;
                 // A run starts and ends: the panel checks its dyes against the plate's modules.

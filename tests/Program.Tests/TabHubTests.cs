@@ -6,7 +6,6 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
-using System.Threading;
 using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
@@ -62,11 +61,7 @@ namespace Program.Tests
 
         public TabHubTests()
         {
-            // Made with no UI thread, the aggregator delivers UI-thread subscriptions on the publisher's thread.
-            SynchronizationContext kept = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(null);
-            m_events = new EventAggregator();
-            SynchronizationContext.SetSynchronizationContext(kept);
+            m_events = TestSetup.PublisherThreadEvents();
         }
 
         /// <summary>

@@ -3,8 +3,10 @@ using System.IO;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.UndoRedo;
+using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
@@ -175,6 +177,19 @@ namespace Program.Tests
             converter.CreateType();
             return assembly;
         }
+        /// <summary>
+        /// An event aggregator made with no UI thread: it delivers UI-thread subscriptions on the publisher's thread, so
+        /// a test sees their work done when Publish returns.
+        /// </summary>
+        internal static EventAggregator PublisherThreadEvents()
+        {
+            SynchronizationContext kept = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            var events = new EventAggregator();
+            SynchronizationContext.SetSynchronizationContext(kept);
+            return events;
+        }
+
         /// <summary>
         /// Sets the service locator to one that serves an experiment service whose every area has the given
         /// undo/redo manager (the other members read as null or 0), as the models reach it.

@@ -4,7 +4,6 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
-using System.Threading;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Module.MainExperiment;
@@ -67,11 +66,7 @@ namespace Program.Tests
         [Fact]
         public void TheOpenPagesSuggestTheNameThePreferencesAskFor()
         {
-            // Made with no UI thread, the aggregator delivers UI-thread subscriptions on the publisher's thread.
-            SynchronizationContext kept = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(null);
-            var events = new EventAggregator();
-            SynchronizationContext.SetSynchronizationContext(kept);
+            var events = TestSetup.PublisherThreadEvents();
             var service = new ExperimentService { SelectedExperimentKey = "1" };
             var locator = new Locator();
             locator.Services[typeof(IExperimentService)] = service;
