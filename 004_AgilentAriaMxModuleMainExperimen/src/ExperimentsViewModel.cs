@@ -564,6 +564,8 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 }
             }
             MarkCreated(experiment);
+            // The screens of a tab that already shows an experiment take the opened model (an empty tab builds its body below).
+            m_eventAggregator.GetEvent<ExperimentModelCreatedEvent>().Publish(new KeyValuePair<string, bool>(experiment.Key, false));
             experiment.HideBody = false;
         }
 

@@ -108,7 +108,7 @@ namespace Program.Tests
         /// <summary>
         /// A new experiment of the type, made as the tab makes it (ExperimentViewModel.GenerateNewExperiment).
         /// </summary>
-        private static MultiPlateRunScreenSetModel NewExperiment(ProtocolType type)
+        internal static MultiPlateRunScreenSetModel NewExperiment(ProtocolType type)
         {
             ModelGenerator generator = type == ProtocolType.UserDefined ? new UserDefinedModelGenerator(type)
                 : (ModelGenerator)Activator.CreateInstance(typeof(ModelGenerator).Assembly.GetType("Agilent.AriaMx.Module.MainExperiment.ClassicModelGenerator"),

@@ -11,9 +11,12 @@ using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.AuditTrailServices;
 using Agilent.AriaMx.Infrastructure.ReportServices;
+using Agilent.AriaMx.ModelNew.PlateRun;
+using Agilent.AriaMx.ModelNew.PlateSetup;
 using Agilent.AriaMx.Module.AuditTrail;
 using Agilent.AriaMx.Module.MainExperiment;
 using Agilent.AriaMx.Module.MainMenu;
+using Agilent.AriaMx.Module.PlateSetup;
 using Agilent.AriaMx.Storage;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
@@ -212,6 +215,36 @@ namespace Program.Tests
                 {
                     ApplicationConfigurations.InComplianceMode = false;
                 }
+            }
+        }
+
+        [Fact]
+        public void TheScreensOfATabShowTheExperimentOpenedIntoIt()
+        {
+            using (new ExperimentJobsTests())
+            {
+                ExperimentsViewModel hub = ComposeHub();
+                string key = hub.SelectedExperiment.Key;
+                var container = m_container.GetExportedValue<IExperimentsContainer>();
+                m_events.GetEvent<CreateNewExperimentEvent>().Publish(new KeyValuePair<string, NewExperimentOptions>(key,
+                    new AdvancedExperimentOptions { ExperimentType = ProtocolType.QPCRFluorescentProbe }));
+                // The plate setup's well types panel, made as MEF makes it for the tab.
+                var panel = new WellTypesSettingPanelViewModel(m_events, m_container.GetExportedValue<IExperimentService>(), container);
+
+                // File > Open of experiment B into the tab. Mono cannot run ExperimentViewModel.LoadExperiment (its dispatcher
+                // calls), so its steps stand here: the screens let go of A and B stands under the key; the hub then tells the
+                // tab's screens (ExperimentsViewModel.OpenExperiment).
+                m_events.GetEvent<UnsubscribeEventHandlersEvent>().Publish(key);
+                MultiPlateRunScreenSetModel b = ExperimentJobsTests.NewExperiment(ProtocolType.QPCRdsDNABindingDye);
+                container.RemoveExperiment(key);
+                container.AddNewExperiment(key, b);
+                m_events.GetEvent<ExperimentModelCreatedEvent>().Publish(new KeyValuePair<string, bool>(key, false));
+
+                Assert.Same(b, panel.MultiPlateRunScreenSetModel);
+                b[0].PlateSetupScreenModel.ShallowPlateSelection[0] = true;
+                panel.SelectedWellType = QpcrWellType.UNKNOWN;
+                panel.DyeSettings[0].IsUsed = true;
+                Assert.Equal("FAM", b[0].PlateSetupScreenModel.PlateProtocol[0][0].AssignedDyeName);
             }
         }
     }
