@@ -435,7 +435,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                             var count = multiPlateScreenSetupModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList.Count;
                             for (int i = 0; i < count; i++)
                             {
-                                if (multiPlateScreenSetupModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i] == null) continue;
+                                if (multiPlateScreenSetupModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i] == null || string.IsNullOrEmpty(multiPlateScreenSetupModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeBrushString)) continue;
                                 var a = multiPlateScreenSetupModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeBrushString;
                                 multiPlateScreenSetupModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeBrush = new SolidColorBrush((Color)(ColorConverter.ConvertFromString(a)));
                             }
@@ -518,7 +518,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         var count = multiPlateRunSreenSetModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList.Count;
                         for (int i = 0; i < count; i++)
                         {
-                            if (multiPlateRunSreenSetModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i] == null) continue;
+                            if (multiPlateRunSreenSetModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i] == null || string.IsNullOrEmpty(multiPlateRunSreenSetModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeBrushString)) continue;
                             var a = multiPlateRunSreenSetModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeBrushString;
                             multiPlateRunSreenSetModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeBrush = new SolidColorBrush((Color)(ColorConverter.ConvertFromString(a)));
                         }

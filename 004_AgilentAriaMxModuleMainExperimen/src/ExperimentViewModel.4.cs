@@ -516,8 +516,8 @@ namespace Agilent.AriaMx.Module.MainExperiment
             }
 
             // The brushes are created on the dispatcher thread, because WPF brushes belong to the
-            // thread that creates them. Each dye's colour string has to be parseable by
-            // ColorConverter.
+            // thread that creates them. Each dye's colour string, where it has one, has to be parseable
+            // by ColorConverter.
             Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
                     int count = m_multiPlateRunSreenSetModel.PlateCount;
@@ -526,7 +526,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         int dyeCount = m_multiPlateRunSreenSetModel[i].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList.Count;
                         for (int oPathIndex = 0; oPathIndex < dyeCount; oPathIndex++)
                         {
-                            if (m_multiPlateRunSreenSetModel[i].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[oPathIndex] == null) continue;
+                            if (m_multiPlateRunSreenSetModel[i].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[oPathIndex] == null || string.IsNullOrEmpty(m_multiPlateRunSreenSetModel[i].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[oPathIndex].DyeBrushString)) continue;
                             string dyeBrushString = m_multiPlateRunSreenSetModel[i].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[oPathIndex].DyeBrushString;
                             m_multiPlateRunSreenSetModel[i].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[oPathIndex].DyeBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(dyeBrushString));
                         }

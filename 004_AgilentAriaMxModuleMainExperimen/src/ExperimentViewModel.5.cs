@@ -127,7 +127,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                              .Count;
                          i++)
                     {
-                        if (this.m_multiPlateRunSreenSetModel[j].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i] == null) continue;
+                        if (this.m_multiPlateRunSreenSetModel[j].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i] == null || string.IsNullOrEmpty(this.m_multiPlateRunSreenSetModel[j].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeBrushString)) continue;
                         string tempString =
                             this.m_multiPlateRunSreenSetModel[j].PlateSetupScreenModel.PlateProtocol
                                 .DefaultOpticalPathList[i].DyeBrushString;

@@ -649,7 +649,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 int opticalCount = this.m_multiPlateRunSreenSetModel[i].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList.Count;
                 for (int j = 0; j < opticalCount; j++)
                 {
-                    if (this.m_multiPlateRunSreenSetModel[i].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[j] == null) continue;
+                    if (this.m_multiPlateRunSreenSetModel[i].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[j] == null || string.IsNullOrEmpty(this.m_multiPlateRunSreenSetModel[i].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[j].DyeBrushString)) continue;
                     string dyeBrushString = this.m_multiPlateRunSreenSetModel[i].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[j].DyeBrushString;
                     // ConvertFromString throws on a colour string it cannot parse, and that stops
                     // the rebuild of the remaining paths.
