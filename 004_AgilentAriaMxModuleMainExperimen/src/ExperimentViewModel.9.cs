@@ -110,10 +110,10 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 if (limsImportSetup.DOMPathDyeInfo != null && limsImportSetup.DOMPathDyeInfo.Count > 0)
                 {
                     // Only the first six entries are applied as default optical paths; further
-                    // entries are ignored.
+                    // entries are ignored, and a path that is empty on the plate (no optic module) stays empty.
                     for (int d = 0; d < limsImportSetup.DOMPathDyeInfo.Count; d++)
                     {
-                        if (d < 6)
+                        if (d < 6 && protocol.DefaultOpticalPathList.ElementAtOrDefault(d) != null)
                         {
                             DyeInfo domDye = protocol.AriaMxDyeConfiguration.GetDyeInfo(limsImportSetup.DOMPathDyeInfo[d]);
                             // An unresolved dye name still fills its path with an empty
