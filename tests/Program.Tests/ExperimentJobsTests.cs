@@ -185,9 +185,10 @@ namespace Program.Tests
         }
 
         /// <summary>
-        /// Writes a LIMS file of a fluorescence-probe experiment of three wells and the lines given, and imports it as the
-        /// wizard's page does (its file read by the wizard's worker, then Import); gives the setups the import published
-        /// (null for none) and adds the messages shown to the errors.
+        /// Writes a LIMS file of a fluorescence-probe experiment of three wells and the lines given (of its thermal profile
+        /// section, or sections of their own), and imports it as the wizard's page does (its file read by the wizard's
+        /// worker, then Import); gives the setups the import published (null for none) and adds the messages shown to the
+        /// errors.
         /// </summary>
         private List<LimsImportExperimentSetupInfo> ImportLimsFile(List<string> errors, params string[] moreLines)
         {
@@ -204,7 +205,7 @@ namespace Program.Tests
                 string.Join(",", "A1", QpcrWellType.UNKNOWN.Abbreviation, "FAM", "GAPDH"),
                 string.Join(",", "A1", QpcrWellType.UNKNOWN.Abbreviation, "HEX", "ACTB"),
                 string.Join(",", "B2", QpcrWellType.NTC.Abbreviation, "FAM", "GAPDH"),
-            }.Concat(moreLines.Length == 0 ? moreLines : new[] { section("ThermalProfileSetup") }.Concat(moreLines)));
+            }.Concat(moreLines.Length == 0 || moreLines[0].StartsWith("[") ? moreLines : new[] { section("ThermalProfileSetup") }.Concat(moreLines)));
             var events = new EventAggregator();
             var wizard = new ImportFromLimsFileWizardViewModel(events, m_experimentService);
             wizard.ShowErrorMessageAction = errors.Add;
@@ -255,6 +256,23 @@ namespace Program.Tests
             var accepted = new List<string>();
             LimsImportExperimentSetupInfo setup = Assert.Single(ImportLimsFile(accepted, header, melt + ",1,65,30,", melt + ",2,95,30," + ramp));
             Assert.Equal(new[] { false, true }, Assert.Single(setup.ThermalProfileSetupInfoCollection).PlateauSetupDataCollection.Select(p => p.HasCollectionMarker));
+        }
+
+        /// <summary>
+        /// A Default optical module section, on five optic modules: the wizard publishes six paths, empty where the section
+        /// assigns none (the sixth always). The tab's import (ExperimentViewModel.LoadExperimentFromLimsDataImporting) keeps
+        /// such a path empty where the plate has no module, and the open skips the empty colours of the others; under Mono it
+        /// stops at WPF before them (GenerateNewExperiment's CheckAndInstanceIAnalysis, the wells' analysis results).
+        /// </summary>
+        [Fact]
+        public void ALimsDefaultOpticalModuleSectionGivesSixPathsEmptyWhereItAssignsNone()
+        {
+            AriaMxConfigurationManager.Current.ComSettings = new PlateSetupScreenTests.FiveModules();
+            string[] section = { "[" + EnumToDescriptionConverter.GetDescription(typeof(ImportMappingArea), "DefaultOpticalModuleSetup") + "]", Text("DefaultOMPath") + "," + Text("DefaultOMDye") };
+            Func<string[], List<string>> paths = rows => Assert.Single(ImportLimsFile(new List<string>(), section.Concat(rows).ToArray())).DOMPathDyeInfo;
+
+            Assert.Equal(new[] { "HEX", "", "", "", "", "" }, paths(new[] { "1,HEX" }));
+            Assert.Equal(new[] { "FAM", "HEX", "ROX", "Cy5", "ATTO425", "" }, paths(new[] { "1,FAM", "2,HEX", "3,ROX", "4,Cy5", "5,ATTO425" }));
         }
 
         [Fact]

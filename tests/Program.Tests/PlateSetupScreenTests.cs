@@ -50,7 +50,7 @@ namespace Program.Tests
         /// <summary>
         /// The communication settings of the start, holding a dye configuration of five optic modules.
         /// </summary>
-        private class FiveModules : ApplicationSettingsBase
+        internal class FiveModules : ApplicationSettingsBase
         {
             private readonly XmlDocument m_dyes = new XmlDocument();
 
