@@ -30,8 +30,7 @@ namespace Program.Tests
         {
             using (new ExperimentJobsTests())
             {
-                var run = (MultiPlateRunScreenSetModel)typeof(ExperimentJobsTests).GetMethod("NewExperiment", BindingFlags.NonPublic | BindingFlags.Static)
-                    .Invoke(null, new object[] { ProtocolType.QPCRFluorescentProbe });
+                var run = ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe);
                 var plate = run[0];
                 plate.PlateSetupScreenModel.PlateProtocol.SetWells(new[] { 0, 1 }, well => { well.WellType = QpcrWellType.UNKNOWN; well[0].AssignedDyeName = "FAM"; });
                 var marker = MiniThermalProfileDataMarkerUtil.GetFirstDataMarker(plate.ThermalProfileSetupScreenModel.ThermalProfileProtocol, DataMarkerSelectionType.First, false);

@@ -148,8 +148,7 @@ namespace Program.Tests
             File.WriteAllText(path + ".config", "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><appSettings><add key=\"TimeOut\" value=\"300\" />" +
                 "<add key=\"ApplicationVersion\" value=\"AriaMx\" /><add key=\"DataCollectionPointLimit\" value=\"1000\" /></appSettings></configuration>");
             AriaMxConfigurationManager.Current = new AriaMxConfigurationManager(path + ".config") { ComSettings = new ProgramDyes() };
-            var model = (MultiPlateRunScreenSetModel)typeof(ExperimentJobsTests).GetMethod("NewExperiment", BindingFlags.NonPublic | BindingFlags.Static)
-                .Invoke(null, new object[] { Agilent.AriaMx.Configuration.ProtocolType.GeneralPurpose });
+            var model = ExperimentJobsTests.NewExperiment(Agilent.AriaMx.Configuration.ProtocolType.GeneralPurpose);
             byte[] saved = { 1, 2, 3 };
             File.WriteAllBytes(Path.Combine(path, "Run.amxd"), saved);
             service.SavedFileName[service.SelectedExperimentKey] = path + "\\Run.amxd";

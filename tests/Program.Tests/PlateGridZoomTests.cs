@@ -1,4 +1,3 @@
-using System.Reflection;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.ModelNew.PlateRun;
@@ -21,8 +20,7 @@ namespace Program.Tests
         {
             using (new ExperimentJobsTests())
             {
-                var model = (MultiPlateRunScreenSetModel)typeof(ExperimentJobsTests).GetMethod("NewExperiment", BindingFlags.NonPublic | BindingFlags.Static)
-                    .Invoke(null, new object[] { ProtocolType.QPCRFluorescentProbe });
+                var model = ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe);
                 var grid = new PlateSetupGridViewModel(new EventAggregator(), ServiceLocator.Current.GetInstance<IExperimentService>(), null, null);
                 grid.MultiPlateRunScreenSetModel = model;
 

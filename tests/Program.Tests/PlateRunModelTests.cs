@@ -224,10 +224,9 @@ namespace Program.Tests
             var events = TestSetup.PublisherThreadEvents();
             // The run's display info reads the plate's experiment info: the plates are new experiments (see ExperimentJobsTests).
             var jobs = new ExperimentJobsTests();
-            MethodInfo newExperiment = typeof(ExperimentJobsTests).GetMethod("NewExperiment", BindingFlags.NonPublic | BindingFlags.Static);
             var experiments = new ExperimentsContainer();
-            experiments.AddNewExperiment("2", newExperiment.Invoke(null, new object[] { ProtocolType.GeneralPurpose }));
-            SinglePlateRunScreenSetModel plate = ((MultiPlateRunScreenSetModel)newExperiment.Invoke(null, new object[] { ProtocolType.GeneralPurpose }))[0];
+            experiments.AddNewExperiment("2", ExperimentJobsTests.NewExperiment(ProtocolType.GeneralPurpose));
+            SinglePlateRunScreenSetModel plate = ExperimentJobsTests.NewExperiment(ProtocolType.GeneralPurpose)[0];
             var display = new PlateRunDisplayInfo(plate, "1", experiments, events, null);
             PlateRunViewModel screen = RunScreen(new Dictionary<string, object> { { "m_key", "1" }, { "m_eventAggregator", events },
                 { "m_plateRunScreenSetModel", plate }, { "m_plateRunState", display.CurrentPlateRunState }, { "m_plateRunDisplayInfo", display } });

@@ -73,8 +73,7 @@ namespace Program.Tests
         internal static MultiPlateRunScreenSetModel FiveModuleExperiment()
         {
             AriaMxConfigurationManager.Current.ComSettings = new FiveModules();
-            return (MultiPlateRunScreenSetModel)typeof(ExperimentJobsTests).GetMethod("NewExperiment", BindingFlags.NonPublic | BindingFlags.Static)
-                .Invoke(null, new object[] { ProtocolType.QPCRFluorescentProbe });
+            return ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe);
         }
 
         [Fact]
