@@ -876,16 +876,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
                 if (IsGenerateReportSelected)
                 {
-                    // The progress bar is requested first. The section-loaded event is queued at
-                    // ContextIdle, which lets the bar render before the report section starts its
-                    // work.
-                    m_eventAggregator.GetEvent<ShowProgressBarEvent>().Publish(new KeyValuePair<string, ReprtingProgressData>(Key,
-                        new ReprtingProgressData { ResultModule = ResultsModule.ReportGeneration, Text = LocalizationManager.LoadingReportMessage }));
-
-                    Application.Current.Dispatcher.BeginInvoke(new Action(() =>
-                    {
-                        m_eventAggregator.GetEvent<GenerateReportSectionLoadedEvent>().Publish(Key);
-                    }), System.Windows.Threading.DispatcherPriority.ContextIdle, null);
+                    LoadGenerateReportSection();
                 }
             }
         }
@@ -926,15 +917,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
                 if (IsExportDataSelected)
                 {
-                    m_eventAggregator.GetEvent<ShowProgressBarEvent>().Publish(new KeyValuePair<string, ReprtingProgressData>(Key,
-                        new ReprtingProgressData { ResultModule = ResultsModule.Export, Text = LocalizationManager.LoadingExportMessage }));
-
-                    // Queued at ContextIdle for the same reason as the report load: the progress
-                    // bar must paint first.
-                    Application.Current.Dispatcher.BeginInvoke(new Action(() =>
-                    {
-                        m_eventAggregator.GetEvent<ExportDataSectionLoadedEvent>().Publish(Key);
-                    }), System.Windows.Threading.DispatcherPriority.ContextIdle, null);
+                    LoadExportDataSection();
                 }
             }
 
@@ -1896,6 +1879,16 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         m_firstTimeVisibility = true;
                     }
                     IsMultipleExperimentsMode = m_experimentService.IsSelectedExperimentSupportMEA;
+                    // A results page shown while a model comes into the tab loads its sections for
+                    // that model, as its selection does.
+                    if (IsGenerateReportSelected)
+                    {
+                        LoadGenerateReportSection();
+                    }
+                    if (IsExportDataSelected)
+                    {
+                        LoadExportDataSection();
+                    }
                 },
                 ThreadOption.UIThread,
                 true,
@@ -2892,6 +2885,37 @@ namespace Agilent.AriaMx.Module.MainExperiment
             {
                 HelpProvider.SetState(Pages.Result_ExportData);
             }
+        }
+
+        /// <summary>
+        /// Shows the progress bar and loads the report section. The progress bar is requested
+        /// first. The section-loaded event is queued at ContextIdle, which lets the bar render
+        /// before the report section starts its work.
+        /// </summary>
+        private void LoadGenerateReportSection()
+        {
+            m_eventAggregator.GetEvent<ShowProgressBarEvent>().Publish(new KeyValuePair<string, ReprtingProgressData>(Key,
+                new ReprtingProgressData { ResultModule = ResultsModule.ReportGeneration, Text = LocalizationManager.LoadingReportMessage }));
+
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                m_eventAggregator.GetEvent<GenerateReportSectionLoadedEvent>().Publish(Key);
+            }), System.Windows.Threading.DispatcherPriority.ContextIdle, null);
+        }
+
+        /// <summary>
+        /// Shows the progress bar and loads the export section, queued at ContextIdle for the same
+        /// reason as the report load: the progress bar must paint first.
+        /// </summary>
+        private void LoadExportDataSection()
+        {
+            m_eventAggregator.GetEvent<ShowProgressBarEvent>().Publish(new KeyValuePair<string, ReprtingProgressData>(Key,
+                new ReprtingProgressData { ResultModule = ResultsModule.Export, Text = LocalizationManager.LoadingExportMessage }));
+
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                m_eventAggregator.GetEvent<ExportDataSectionLoadedEvent>().Publish(Key);
+            }), System.Windows.Threading.DispatcherPriority.ContextIdle, null);
         }
 
         /// <summary>

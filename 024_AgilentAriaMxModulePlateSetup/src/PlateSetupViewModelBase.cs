@@ -270,7 +270,10 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
                  },
 
-                ThreadOption.PublisherThread,
+                // On the UI thread, as the other screens take the index: a model opened into the
+                // tab reaches this screen (ExperimentModelCreatedEvent) before the plate that the
+                // project list selects for it.
+                ThreadOption.UIThread,
                 true, n => n.Key == Key
             );
 

@@ -359,6 +359,10 @@ namespace Agilent.AriaMx.Module.Reports
             {
                 m_multiPlateRunScreenSetModel.AnalysisModel.FilterModel.FilterChanged += FilterModel_FilterChanged;
             }
+
+            // The rows of a new model are rebuilt on the next load, as after a note edit.
+            m_isExperimentNotesModified = true;
+            RefreshSelectedListRow = true;
         }
 
         protected override void Cleanup(bool isCleaning)

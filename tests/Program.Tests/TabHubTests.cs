@@ -6,6 +6,7 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
+using System.Threading;
 using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
@@ -17,6 +18,8 @@ using Agilent.AriaMx.Module.AuditTrail;
 using Agilent.AriaMx.Module.MainExperiment;
 using Agilent.AriaMx.Module.MainMenu;
 using Agilent.AriaMx.Module.PlateSetup;
+using Agilent.AriaMx.Module.Reports;
+using Agilent.AriaMx.Module.Reports.Events;
 using Agilent.AriaMx.Storage;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
@@ -32,7 +35,7 @@ namespace Program.Tests
     /// </summary>
     public class TabHubTests
     {
-        private readonly IEventAggregator m_events;
+        private IEventAggregator m_events;
         private CompositionContainer m_container;
 
         private class Locator : IServiceLocator
@@ -62,6 +65,27 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>
+        /// The UI thread's dispatcher: posted handlers wait, and run in the order they were posted.
+        /// </summary>
+        private class UIThread : SynchronizationContext
+        {
+            private readonly Queue<Action> m_posted = new Queue<Action>();
+
+            public override void Post(SendOrPostCallback callback, object state)
+            {
+                m_posted.Enqueue(() => callback(state));
+            }
+
+            public void Run()
+            {
+                while (m_posted.Count > 0)
+                {
+                    m_posted.Dequeue()();
+                }
+            }
+        }
+
         public TabHubTests()
         {
             m_events = TestSetup.PublisherThreadEvents();
@@ -82,6 +106,31 @@ namespace Program.Tests
             m_container.Compose(batch);
             ServiceLocator.SetLocatorProvider(() => new Locator { Container = m_container });
             return m_container.GetExportedValue<ExperimentsViewModel>();
+        }
+
+        /// <summary>
+        /// Composes the hub and makes a fluorescent probe experiment in its first tab; returns the tab's key.
+        /// </summary>
+        private string ExperimentInTab()
+        {
+            string key = ComposeHub().SelectedExperiment.Key;
+            m_events.GetEvent<CreateNewExperimentEvent>().Publish(new KeyValuePair<string, NewExperimentOptions>(key,
+                new AdvancedExperimentOptions { ExperimentType = ProtocolType.QPCRFluorescentProbe }));
+            return key;
+        }
+
+        /// <summary>
+        /// File > Open of a model into the tab. Mono cannot run ExperimentViewModel.LoadExperiment (its dispatcher calls), so its
+        /// steps stand here: the screens let go of the tab's experiment and the opened one stands under the key; the hub then
+        /// tells the tab's screens (ExperimentsViewModel.OpenExperiment).
+        /// </summary>
+        private void OpenIntoTab(string key, MultiPlateRunScreenSetModel opened)
+        {
+            var container = m_container.GetExportedValue<IExperimentsContainer>();
+            m_events.GetEvent<UnsubscribeEventHandlersEvent>().Publish(key);
+            container.RemoveExperiment(key);
+            container.AddNewExperiment(key, opened);
+            m_events.GetEvent<ExperimentModelCreatedEvent>().Publish(new KeyValuePair<string, bool>(key, false));
         }
 
         [Fact]
@@ -223,28 +272,79 @@ namespace Program.Tests
         {
             using (new ExperimentJobsTests())
             {
-                ExperimentsViewModel hub = ComposeHub();
-                string key = hub.SelectedExperiment.Key;
-                var container = m_container.GetExportedValue<IExperimentsContainer>();
-                m_events.GetEvent<CreateNewExperimentEvent>().Publish(new KeyValuePair<string, NewExperimentOptions>(key,
-                    new AdvancedExperimentOptions { ExperimentType = ProtocolType.QPCRFluorescentProbe }));
+                string key = ExperimentInTab();
                 // The plate setup's well types panel, made as MEF makes it for the tab.
-                var panel = new WellTypesSettingPanelViewModel(m_events, m_container.GetExportedValue<IExperimentService>(), container);
+                var panel = new WellTypesSettingPanelViewModel(m_events, m_container.GetExportedValue<IExperimentService>(), m_container.GetExportedValue<IExperimentsContainer>());
 
-                // File > Open of experiment B into the tab. Mono cannot run ExperimentViewModel.LoadExperiment (its dispatcher
-                // calls), so its steps stand here: the screens let go of A and B stands under the key; the hub then tells the
-                // tab's screens (ExperimentsViewModel.OpenExperiment).
-                m_events.GetEvent<UnsubscribeEventHandlersEvent>().Publish(key);
+                // File > Open of experiment B into the tab.
                 MultiPlateRunScreenSetModel b = ExperimentJobsTests.NewExperiment(ProtocolType.QPCRdsDNABindingDye);
-                container.RemoveExperiment(key);
-                container.AddNewExperiment(key, b);
-                m_events.GetEvent<ExperimentModelCreatedEvent>().Publish(new KeyValuePair<string, bool>(key, false));
+                OpenIntoTab(key, b);
 
                 Assert.Same(b, panel.MultiPlateRunScreenSetModel);
                 b[0].PlateSetupScreenModel.ShallowPlateSelection[0] = true;
                 panel.SelectedWellType = QpcrWellType.UNKNOWN;
                 panel.DyeSettings[0].IsUsed = true;
                 Assert.Equal("FAM", b[0].PlateSetupScreenModel.PlateProtocol[0][0].AssignedDyeName);
+            }
+        }
+
+        [Fact]
+        public void AProjectOpenedIntoATabShowingAnExperimentReachesItsScreensOnThePlateTheBodySelects()
+        {
+            using (new ExperimentJobsTests())
+            {
+                var ui = new UIThread();
+                SynchronizationContext kept = SynchronizationContext.Current;
+                SynchronizationContext.SetSynchronizationContext(ui);
+                m_events = new EventAggregator();
+                SynchronizationContext.SetSynchronizationContext(kept);
+                string key = ExperimentInTab();
+                var service = m_container.GetExportedValue<IExperimentService>();
+                var container = m_container.GetExportedValue<IExperimentsContainer>();
+                ui.Run();
+                // The tab's body, and the plate setup's grid in the region that its view holds.
+                TestSetup.CacheBrush("#FFBADDE9");
+                var body = new MainBodyViewModel(m_events, service, container);
+                var grid = new PlateSetupGridViewModel(m_events, service, container, null);
+
+                // File > Open of a saved two-plate project into the tab: the load marks the tab's experiment a project, and the hub
+                // tells the service so for the selected tab.
+                var project = new MultiPlateRunScreenSetModel(new List<SinglePlateRunScreenSetModel>
+                {
+                    ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe)[0], ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe)[0]
+                });
+                m_container.GetExportedValue<ExperimentsViewModel>().SelectedExperiment.IsMultipleExperimentsType = service.IsSelectedExperimentSupportMEA = true;
+                OpenIntoTab(key, project);
+                ui.Run();
+
+                Assert.Equal(1, body.SelectedPlateIndex);
+                Assert.Same(project, grid.MultiPlateRunScreenSetModel);
+                Assert.Same(project[1], grid.PlateRunScreenSetModel);
+            }
+        }
+
+        [Fact]
+        public void TheNotesExportOfATabGivesTheNoteOfTheExperimentOpenedIntoIt()
+        {
+            using (new ExperimentJobsTests())
+            {
+                string key = ExperimentInTab();
+                var container = m_container.GetExportedValue<IExperimentsContainer>();
+                ((MultiPlateRunScreenSetModel)container.GetExperiment(key))[0].Note = "Note of A\r12/14/2026 9:00:00 AM";
+                // The notes section of the Export Data page, as the export preview makes it; the page is shown.
+                var notes = new ExperimentNotesExportViewModel(m_events, m_container.GetExportedValue<IExperimentService>(), container) { PageType = PageType.ExperimentNotes };
+                m_events.GetEvent<ExportDataSectionLoadedEvent>().Publish(key);
+
+                // B is opened into the tab; the page shown loads again (MainBodyViewModel).
+                MultiPlateRunScreenSetModel b = ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe);
+                b[0].Note = "Note of B\r12/14/2026 10:00:00 AM";
+                OpenIntoTab(key, b);
+                m_events.GetEvent<ExportDataSectionLoadedEvent>().Publish(key);
+                var answers = new List<ExportData>();
+                m_events.GetEvent<ExportDataAvailableEvent>().Subscribe(n => answers.Add(n.Value), ThreadOption.PublisherThread, true, n => n.Key == key);
+                m_events.GetEvent<ExportDataEvent>().Publish(new KeyValuePair<string, PageType>(key, PageType.ExperimentNotes));
+
+                Assert.Equal("Note of B\t", Assert.Single(Assert.Single(answers).ExperimentNotesDataRowCollection).Notes);
             }
         }
     }

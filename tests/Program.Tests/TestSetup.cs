@@ -109,8 +109,9 @@ namespace Program.Tests
 
         /// <summary>
         /// The dye and target colours of part 014 (DyeInfo, TargetInfo) are WPF brushes: under Mono they get empty
-        /// brush types (Brush, SolidColorBrush, Color, ColorConverter, Brushes.Transparent and LightBlue), so that the dye
-        /// configuration and the plates that hold it can be made; the models keep the colour text themselves.
+        /// brush types (Brush, SolidColorBrush, Color, ColorConverter, Brushes.Transparent and LightBlue, and the known
+        /// brushes of ShareResources), so that the dye configuration and the plates that hold it can be made; the
+        /// models keep the colour text themselves.
         /// </summary>
         private static void DefineBrushes(ModuleBuilder module)
         {
@@ -136,7 +137,7 @@ namespace Program.Tests
             il.Emit(OpCodes.Ret);
             converter.CreateType();
             var brushes = module.DefineType("System.Windows.Media.Brushes", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
-            foreach (string name in new[] { "get_Transparent", "get_LightBlue" })
+            foreach (string name in new[] { "get_Transparent", "get_LightBlue", "get_Orange", "get_Navy", "get_Aquamarine", "get_HotPink", "get_DarkViolet", "get_LightSlateGray", "get_DarkGoldenrod", "get_PaleGreen" })
             {
                 il = brushes.DefineMethod(name, MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.SpecialName, solidType, Type.EmptyTypes).GetILGenerator();
                 il.Emit(OpCodes.Ldloc, il.DeclareLocal(colorType));
@@ -188,6 +189,17 @@ namespace Program.Tests
             var events = new EventAggregator();
             SynchronizationContext.SetSynchronizationContext(kept);
             return events;
+        }
+
+        /// <summary>
+        /// Mono's WindowsBase does not implement Freezable.Freeze, which ShareResources.GetBrush calls on each brush it
+        /// makes: a brush of the colour is put in its cache of frozen brushes, where GetBrush finds it.
+        /// </summary>
+        internal static void CacheBrush(string colour)
+        {
+            var brushes = (System.Collections.IDictionary)typeof(ShareResources).GetField("s_frozenBrushes", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Type color = typeof(ShareResources).GetMethod("GetColor").ReturnType;
+            brushes[colour] = Activator.CreateInstance(color.Assembly.GetType("System.Windows.Media.SolidColorBrush"), Activator.CreateInstance(color));
         }
 
         /// <summary>
