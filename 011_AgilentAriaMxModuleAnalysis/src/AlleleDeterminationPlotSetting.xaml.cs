@@ -67,5 +67,14 @@ namespace Agilent.AriaMx.Module.Analysis
       }
 
       #endregion
+
+      /// <summary>
+      /// A key typed into the heterozygote name marks the name as the user's own, so a change of
+      /// the allele dyes no longer overwrites it.
+      /// </summary>
+      private void HeteroTextBox_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
+      {
+         ((AlleleDeterminationPlotSettingsViewModel)DataContext).HeteroTextBoxKeyDownCommand.Execute(null);
+      }
    }
 }

@@ -288,38 +288,87 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>
+        /// A tab showing an experiment, with its events' UI thread handlers posted to <paramref name="ui"/>, and the tab's
+        /// body as its view makes it; returns the tab's key.
+        /// </summary>
+        private string BodyInTab(UIThread ui, out MainBodyViewModel body)
+        {
+            SynchronizationContext kept = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(ui);
+            m_events = new EventAggregator();
+            SynchronizationContext.SetSynchronizationContext(kept);
+            string key = ExperimentInTab();
+            ui.Run();
+            TestSetup.CacheBrush("#FFBADDE9");
+            body = new MainBodyViewModel(m_events, m_container.GetExportedValue<IExperimentService>(), m_container.GetExportedValue<IExperimentsContainer>());
+            return key;
+        }
+
+        /// <summary>
+        /// File > Open of a saved two-plate project (plates A and B) into the tab: the load marks the tab's experiment a project,
+        /// and the hub tells the service so for the selected tab.
+        /// </summary>
+        private MultiPlateRunScreenSetModel OpenProjectIntoTab(string key, UIThread ui)
+        {
+            var project = new MultiPlateRunScreenSetModel(new List<SinglePlateRunScreenSetModel>
+            {
+                ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe)[0], ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe)[0]
+            });
+            project[0].Name = "A";
+            project[1].Name = "B";
+            m_container.GetExportedValue<ExperimentsViewModel>().SelectedExperiment.IsMultipleExperimentsType =
+                m_container.GetExportedValue<IExperimentService>().IsSelectedExperimentSupportMEA = true;
+            OpenIntoTab(key, project);
+            ui.Run();
+            return project;
+        }
+
         [Fact]
         public void AProjectOpenedIntoATabShowingAnExperimentReachesItsScreensOnThePlateTheBodySelects()
         {
             using (new ExperimentJobsTests())
             {
                 var ui = new UIThread();
-                SynchronizationContext kept = SynchronizationContext.Current;
-                SynchronizationContext.SetSynchronizationContext(ui);
-                m_events = new EventAggregator();
-                SynchronizationContext.SetSynchronizationContext(kept);
-                string key = ExperimentInTab();
-                var service = m_container.GetExportedValue<IExperimentService>();
-                var container = m_container.GetExportedValue<IExperimentsContainer>();
-                ui.Run();
-                // The tab's body, and the plate setup's grid in the region that its view holds.
-                TestSetup.CacheBrush("#FFBADDE9");
-                var body = new MainBodyViewModel(m_events, service, container);
-                var grid = new PlateSetupGridViewModel(m_events, service, container, null);
+                MainBodyViewModel body;
+                string key = BodyInTab(ui, out body);
+                // The plate setup's grid in the region that the body's view holds.
+                var grid = new PlateSetupGridViewModel(m_events, m_container.GetExportedValue<IExperimentService>(), m_container.GetExportedValue<IExperimentsContainer>(), null);
 
-                // File > Open of a saved two-plate project into the tab: the load marks the tab's experiment a project, and the hub
-                // tells the service so for the selected tab.
-                var project = new MultiPlateRunScreenSetModel(new List<SinglePlateRunScreenSetModel>
-                {
-                    ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe)[0], ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe)[0]
-                });
-                m_container.GetExportedValue<ExperimentsViewModel>().SelectedExperiment.IsMultipleExperimentsType = service.IsSelectedExperimentSupportMEA = true;
-                OpenIntoTab(key, project);
-                ui.Run();
+                MultiPlateRunScreenSetModel project = OpenProjectIntoTab(key, ui);
 
                 Assert.Equal(1, body.SelectedPlateIndex);
                 Assert.Same(project, grid.MultiPlateRunScreenSetModel);
                 Assert.Same(project[1], grid.PlateRunScreenSetModel);
+            }
+        }
+
+        [Fact]
+        public void RemoveOnAProjectItemTakesItsPlateOutOnYesButNotTheLastIncludedPlate()
+        {
+            using (new ExperimentJobsTests())
+            {
+                var ui = new UIThread();
+                MainBodyViewModel body;
+                MultiPlateRunScreenSetModel project = OpenProjectIntoTab(BodyInTab(ui, out body), ui);
+                // The messages, as MainBody.xaml.cs hands them to the body; each question is answered Yes.
+                var shown = new List<string>();
+                body.ShowErrorMessageAction = shown.Add;
+                body.ShowMessageBoxFunc = (text, caption, button, icon) => { shown.Add(text); return MessageBoxCustomResult.Yes; };
+                body.Experiments[0].IsIncluded = false;
+
+                // The remove button of B's item: B is the last plate included, so it stays.
+                body.RemoveCommand.Execute(body.Experiments[1].ExperimentFilename);
+                Assert.Equal(new[] { "MEAUnableRemoveSelectedExperiment" }, shown);
+                Assert.Equal(2, project.PlateCount);
+
+                // The excluded A is removed on Yes. (The hub's reload that it posts to the UI thread is left: its worker ends
+                // on WPF's Application.)
+                body.RemoveCommand.Execute(body.Experiments[0].ExperimentFilename);
+                Assert.Equal(new[] { "MEAUnableRemoveSelectedExperiment", "MEARemoveSelectedExperiment" }, shown);
+                Assert.Equal(1, project.PlateCount);
+                Assert.Equal("B", project[0].Name);
+                Assert.Equal("B", Assert.Single(body.Experiments).ExperimentFilename);
             }
         }
 
