@@ -503,7 +503,14 @@ namespace Agilent.AriaMx.Module.Analysis
 
                         if (plotCtrl != null)
                         {
-                            PlateIndex = plotCtrl.PlateIndex;
+                            // The area takes the plot's plate without the PlateIndex setter's
+                            // rebuild, which is for a new model: it would make and select new
+                            // children, each selection setting the index again, without end.
+                            if (PlateIndex != plotCtrl.PlateIndex)
+                            {
+                                SetSinglePlateRunScreenSetModel(plotCtrl.PlateIndex);
+                                m_plateIndex = plotCtrl.PlateIndex;
+                            }
                             AnalysisMode = SelectedChild.AnalysisMode;
                             TargetName = plotCtrl.TargetName;
                             m_eventAggregator.GetEvent<ActivePlotsChangedEvent>().Publish(new KeyValuePair<string, Tuple<Int32, Plots, AnalysisMode>>(base.Key, Tuple.Create(plotCtrl.PlateIndex, SelectedChild.PlotType, SelectedChild.AnalysisMode)));

@@ -2120,10 +2120,12 @@ namespace Agilent.AriaMx.Module.Reports
 
                                             m_streamWriter.WriteLine();
                                         }
-                                        // With several experiments the writer is closed after the
-                                        // notes, even in single-file mode. Any page that follows
-                                        // then fails to write and is listed as not exported.
-                                        m_streamWriter.Close();
+                                        // As for one experiment, the single file stays open for
+                                        // the pages that are answered after the notes (plots).
+                                        if (this.LIMSDataExportSettings.SingleFile == false)
+                                        {
+                                            m_streamWriter.Close();
+                                        }
                                     }
                                     else
                                     {

@@ -10,8 +10,11 @@ using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.ReportServices;
 using Agilent.AriaMx.Localization;
+using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.Module.Reports;
+using Agilent.AriaMx.Module.Reports.Models;
 using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.ServiceLocation;
 using Xunit;
 
 namespace Program.Tests
@@ -101,6 +104,36 @@ namespace Program.Tests
             writer.Flush();
 
             Assert.Equal(new[] { "[A1, " + LocalizationManager.TFdRThresholdValue + ":0,25]", "Cycle;dR", "1;0,5", "2;1234,25" }, Lines(Encoding.UTF8.GetString(file.ToArray())));
+        }
+
+        [Fact]
+        public void AProjectsLimsSingleFileKeepsThePlotPagesAnsweredAfterItsNotes()
+        {
+            using (new ExperimentJobsTests())
+            {
+                var project = new MultiPlateRunScreenSetModel(new List<SinglePlateRunScreenSetModel>
+                {
+                    ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe)[0], ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe)[0]
+                });
+                // The LIMS export of a project to one file, as its command sets it up.
+                var export = new ExportConfigurationViewModel(new EventAggregator(), ServiceLocator.Current.GetInstance<IExperimentService>(), null, null)
+                {
+                    IsMultipleExperimentsType = true,
+                    LIMSDataExportSettings = new LimsDataExportSetting { SingleFile = true },
+                };
+                string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+                foreach (var field in new Dictionary<string, object> { { "m_multiPlateRunScreenSetModel", project }, { "m_folderPath", folder }, { "m_limsExportSingleFileName", "project.txt" }, { "m_plateRunScreenSetModel", project[0] } })
+                {
+                    typeof(ExportConfigurationViewModel).GetField(field.Key, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.FlattenHierarchy).SetValue(export, field.Value);
+                }
+                // The notes section answers on the export's thread; the plots area's answer comes after it, from the background.
+                var notes = new ExportData { PageType = PageType.ExperimentNotes };
+                var plot = new ExportData { PageType = PageType.AmplificationPlots, ExportPlotData = new ExportPlotData { XLabel = "Cycle", YLabel = "dR", DataSeriesInfo = new ObservableCollection<PlotDataSeries>() } };
+                typeof(ExportConfigurationViewModel).GetMethod("ExportDataToLimsDataFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(export, new object[] { new List<ExportData> { notes, plot } });
+
+                Assert.Contains("[" + LocalizationManager.GetLocalizedString("AmplificationPlots") + "]", Lines(File.ReadAllText(folder + "\\project.txt")));
+                Directory.Delete(folder, true);
+            }
         }
 
         private static string[] Lines(string text)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
@@ -14,6 +15,7 @@ using Agilent.AriaMx.Infrastructure.AuditTrailServices;
 using Agilent.AriaMx.Infrastructure.ReportServices;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.PlateSetup;
+using Agilent.AriaMx.Module.Analysis;
 using Agilent.AriaMx.Module.AuditTrail;
 using Agilent.AriaMx.Module.MainExperiment;
 using Agilent.AriaMx.Module.MainMenu;
@@ -394,6 +396,29 @@ namespace Program.Tests
                 m_events.GetEvent<ExportDataEvent>().Publish(new KeyValuePair<string, PageType>(key, PageType.ExperimentNotes));
 
                 Assert.Equal("Note of B\t", Assert.Single(Assert.Single(answers).ExperimentNotesDataRowCollection).Notes);
+            }
+        }
+
+        [Fact]
+        public void TheAnalysisPlotsOfAProjectInATabShowEachPlateAndSelectTheClickedPlot()
+        {
+            using (new ExperimentJobsTests())
+            {
+                // A two-plate project is opened into the tab, with the analysis that the open gives it; the tab's plots area is made.
+                MultiPlateRunScreenSetModel project = OpenProjectIntoTab(ExperimentInTab(), new UIThread());
+                project.AnalysisModel.PlateAnalysis = PlateAnalysisGenerator.GetPlateAnalysis(ProtocolType.QPCRFluorescentProbe, project);
+                var area = new PlotsAreaViewModel(m_events, m_container.GetExportedValue<IExperimentService>(), m_container.GetExportedValue<IExperimentsContainer>(), null);
+                Assert.Equal(new[] { 0, 1 }, area.PlotCtrlList.Select(child => child.PlateIndex));
+
+                // A click on the first plate's plot (the plot's view binds IsSelectedCmd) selects it, and the screens hear its plate.
+                var active = new List<int>();
+                m_events.GetEvent<ActivePlotsChangedEvent>().Subscribe(n => active.Add(n.Value.Item1), ThreadOption.PublisherThread, true);
+                PlotsChildControlViewModel first = area.PlotCtrlList[0];
+                first.IsSelectedCmd.Execute(null);
+
+                Assert.Same(first, area.SelectedChild);
+                Assert.Same(first, Assert.Single(area.PlotCtrlList, child => child.IsSelected));
+                Assert.Equal(new[] { 0 }, active);
             }
         }
     }

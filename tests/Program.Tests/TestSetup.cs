@@ -111,7 +111,8 @@ namespace Program.Tests
         /// The dye and target colours of part 014 (DyeInfo, TargetInfo) are WPF brushes: under Mono they get empty
         /// brush types (Brush, SolidColorBrush, Color, ColorConverter, Brushes.Transparent and LightBlue, and the known
         /// brushes of ShareResources), so that the dye configuration and the plates that hold it can be made; the
-        /// models keep the colour text themselves.
+        /// models keep the colour text themselves. The analysis plots area takes its experiment Colors and the plot types'
+        /// RadialGradientBrush.
         /// </summary>
         private static void DefineBrushes(ModuleBuilder module)
         {
@@ -128,6 +129,7 @@ namespace Program.Tests
             il.Emit(OpCodes.Call, brushConstructor);
             il.Emit(OpCodes.Ret);
             Type solidType = solid.CreateType();
+            module.DefineType("System.Windows.Media.RadialGradientBrush", TypeAttributes.Public, brush).CreateType();
 
             // ColorConverter.ConvertFromString gives a boxed empty colour; Brushes.Transparent a brush of it.
             var converter = module.DefineType("System.Windows.Media.ColorConverter", TypeAttributes.Public);
@@ -145,6 +147,14 @@ namespace Program.Tests
                 il.Emit(OpCodes.Ret);
             }
             brushes.CreateType();
+            var colors = module.DefineType("System.Windows.Media.Colors", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
+            foreach (string name in new[] { "Orange", "Navy", "Aquamarine", "HotPink", "DarkViolet", "LightSlateGray", "DarkGoldenrod", "PaleGreen", "AliceBlue", "Pink", "Salmon", "Fuchsia" })
+            {
+                il = colors.DefineMethod("get_" + name, MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.SpecialName, colorType, Type.EmptyTypes).GetILGenerator();
+                il.Emit(OpCodes.Ldloc, il.DeclareLocal(colorType));
+                il.Emit(OpCodes.Ret);
+            }
+            colors.CreateType();
         }
 
         /// <summary>
