@@ -599,9 +599,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                         AuditComponent.PlateSetup,
                         string.Format(LocalizationManager.GetLocalizedString("AuditWellSelectKey"), e.Key.ToString(),well)));
                 }
-                // The clear and the single-well select are grouped into one undo action. This
-                // assumes ExperimentService is set, which the mouse path checks but this path does
-                // not.
+                // The clear and the single-well select are grouped into one undo action.
                 ViewModel.ExperimentService.GetUndoRedoManager(ViewModel.Key, "PlateSetup").StartAction();
                 ViewModel.ClearSelection();
                 ViewModel.ShallowPlateSelectionModel.Select(index, index);

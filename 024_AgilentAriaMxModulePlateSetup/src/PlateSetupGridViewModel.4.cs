@@ -442,6 +442,35 @@ namespace Agilent.AriaMx.Module.PlateSetup
                     WellCollection[wellIndex].UpdateFluorescencePoints();
                 }
             }
+            UpdateRunDataFluorescenceRange();
+        }
+
+        /// <summary>
+        /// Sets the run data fluorescence range to the smallest and largest reading the wells hold
+        /// (those of the shown segment element), and passes it to the wells and redraws them when
+        /// it changes.
+        /// </summary>
+        private void UpdateRunDataFluorescenceRange()
+        {
+            var readings = WellCollection.SelectMany(well => well.Dyes).SelectMany(dye => dye.FluorescenceValues.Data).Where(value => !double.IsNaN(value)).ToList();
+            if (readings.Count == 0)
+            {
+                return;
+            }
+            int min = (int)System.Math.Floor(readings.Min());
+            int max = (int)System.Math.Ceiling(readings.Max());
+            if (RunDataMinFluorescenceValue != min || RunDataMaxFluorescenceValue != max)
+            {
+                RunDataMinFluorescenceValue = min;
+                RunDataMaxFluorescenceValue = max;
+
+                for (int i = 0; i < WellCollection.Count; ++i)
+                {
+                    WellCollection[i].RunDataMinFluorescenceValue = RunDataMinFluorescenceValue;
+                    WellCollection[i].RunDataMaxFluorescenceValue = RunDataMaxFluorescenceValue;
+                    WellCollection[i].UpdateFluorescencePoints();
+                }
+            }
         }
 
         public void SetSelectedDataMarker(SegmentElement selectedSegmentElementType, double minX, double maxX)

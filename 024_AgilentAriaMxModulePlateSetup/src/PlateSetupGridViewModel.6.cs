@@ -251,7 +251,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                         // restores the earlier sample-name input well. No action is recorded for
                         // dummy plate setups.
                         m_experimentService.GetUndoRedoManager(base.Key, "PlateSetup").StartAction();
-                        this.NotifyUndoRedo("CurrentSimpleNameInputWellIndex", m_currentSampleNameInputWellIndex);
+                        this.NotifyUndoRedo("CurrentSampleNameInputWellIndex", m_currentSampleNameInputWellIndex);
                     }
                     CurrentSampleNameInputWellIndex = PlateProtocolModel.ActiveWellIndex;
                     if (ExperimentService != null && !IsDummyPlateSetup)
@@ -415,6 +415,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                     var segmentElementData = segmentData.SegmentElementData[instrumentDataEvent.SegmentElementIndex];
 
                     UpdateInstrumentRunData(instrumentDataEvent.SegmentElementType, segmentElementData, instrumentDataEvent.CycleIndex, instrumentDataEvent.PlateauEndPointIndex, instrumentDataEvent.RampStepIndex);
+                    UpdateRunDataFluorescenceRange();
                 }
             ), System.Windows.Threading.DispatcherPriority.Background);
             }

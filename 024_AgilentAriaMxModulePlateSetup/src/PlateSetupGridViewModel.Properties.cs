@@ -10,6 +10,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
     using Agilent.AriaMx.ModelNew.PlateSetup;
     using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
     using Microsoft.Practices.Prism.Events;
+    using Microsoft.Practices.ServiceLocation;
 
     /// <summary>
     /// The properties of the plate grid view model that its other pieces and its view use,
@@ -27,6 +28,10 @@ namespace Agilent.AriaMx.Module.PlateSetup
             : base(eventAggregator, service, container)
         {
             PowerPointService = powerPoint;
+            if (ApplicationConfigurations.InComplianceMode)
+            {
+                m_accessControlService = ServiceLocator.Current.GetInstance<IAccessControlService>();
+            }
         }
 
         #endregion
@@ -117,9 +122,19 @@ namespace Agilent.AriaMx.Module.PlateSetup
         }
 
         /// <summary>
-        /// The experiment service.
+        /// The experiment service the view model was made with.
         /// </summary>
-        public IExperimentService ExperimentService { get; set; }
+        public IExperimentService ExperimentService
+        {
+            get
+            {
+                return m_experimentService;
+            }
+            set
+            {
+                m_experimentService = value;
+            }
+        }
 
         /// <summary>
         /// The PowerPoint export service; null where none is given.

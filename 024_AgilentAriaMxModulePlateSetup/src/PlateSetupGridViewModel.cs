@@ -201,9 +201,10 @@ namespace Agilent.AriaMx.Module.PlateSetup
             {
                 if (m_currentSampleNameInputWellIndex == value) { return; }
                 if (!IsInSimpleNameBatchInputMode) { return; }
-                // This uses the protocol model's active well rather than the new value, and the
-                // stored index field is not assigned here. Changes are ignored unless batch name
-                // input mode is on.
+                // A negative value (no active well) keeps the last input well. This uses the
+                // protocol model's active well rather than the new value. Changes are ignored
+                // unless batch name input mode is on.
+                if (value >= 0) { m_currentSampleNameInputWellIndex = value; }
                 SetActiveWellOnShallowSelectionChange(PlateProtocolModel.ActiveWellIndex);
                 RaisePropertyChanged(() => CurrentSampleNameInputWellIndex);
             }

@@ -1,7 +1,10 @@
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
+using Agilent.AriaMx.Model.PlateRunData;
 using Agilent.AriaMx.ModelNew.PlateRun;
+using Agilent.AriaMx.ModelNew.PlateSetup;
 using Agilent.AriaMx.Module.PlateSetup;
+using Agilent.AriaMx.Module.ThermalProfile;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
 using Xunit;
@@ -25,6 +28,38 @@ namespace Program.Tests
                 grid.MultiPlateRunScreenSetModel = model;
 
                 Assert.True(grid.MenuZoomInCommand.CanExecute(null));
+            }
+        }
+
+        /// <summary>
+        /// The run screen's plate (036 RawDataPlotsViewModel makes the grid in run-data mode, and on a data marker sets its
+        /// x range and puts the marker's readings into the wells): the wells get the fluorescence range of the readings.
+        /// </summary>
+        [Fact]
+        public void TheRunDataWellsGetTheFluorescenceRangeOfTheirReadings()
+        {
+            using (new ExperimentJobsTests())
+            {
+                var model = ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe);
+                model[0].PlateSetupScreenModel.PlateProtocol.SetWells(new[] { 0 }, well => { well.WellType = QpcrWellType.UNKNOWN; well[0].AssignedDyeName = "FAM"; });
+                var marker = MiniThermalProfileDataMarkerUtil.GetFirstDataMarker(model[0].ThermalProfileSetupScreenModel.ThermalProfileProtocol, DataMarkerSelectionType.First, false);
+                var element = new SegmentElementData();
+                element.WellData[0] = new WellData();
+                element.WellData[0].PathData[0] = new OpticPathData();
+                element.WellData[0].PathData[0].PlateauStepData[0] = new StepData();
+                for (int cycle = 0; cycle < 40; cycle++)
+                {
+                    element.WellData[0].PathData[0].PlateauStepData[0].FluorescentStepData[cycle] = new FluorescentData { FluorescentValue = (ushort)(1000 + 50 * cycle) };
+                }
+                model[0].PlateRunInstrumentData.SegmentDataList[marker.SegmentNumber] = new Agilent.AriaMx.Model.PlateRunData.SegmentData();
+                model[0].PlateRunInstrumentData.SegmentDataList[marker.SegmentNumber].SegmentElementData[marker.SegmentElementIndex] = element;
+                var grid = new PlateSetupGridViewModel(new EventAggregator(), ServiceLocator.Current.GetInstance<IExperimentService>(), null, null);
+                grid.OriginalWellDisplayMode = WellDisplayMode.RunData;
+                grid.MultiPlateRunScreenSetModel = model;
+
+                grid.SetSelectedDataMarker(marker.SegmentElementType, 0, 40);
+                grid.UpdateRawDataPlots(marker.SegmentNumber, marker.SegmentElementIndex, marker.SegmentElementType);
+                Assert.All(grid.WellCollection, well => Assert.Equal(new[] { 1000, 2950 }, new[] { well.RunDataMinFluorescenceValue, well.RunDataMaxFluorescenceValue }));
             }
         }
     }

@@ -102,6 +102,40 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>
+        /// Batch sample-name input (the grid's context menu item) on wells A1-B3, the names typed in the well types panel:
+        /// after S1-S4 (A1-B1), Ctrl and row header C, then S5: it lands in B2, the next input well.
+        /// </summary>
+        [Fact]
+        public void ABatchSampleNameAfterACtrlRowSelectionLandsInTheNextInputWell()
+        {
+            using (new ExperimentJobsTests())
+            {
+                MultiPlateRunScreenSetModel run = ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe);
+                var events = TestSetup.PublisherThreadEvents();
+                var service = ServiceLocator.Current.GetInstance<IExperimentService>();
+                var grid = new PlateSetupGridViewModel(events, service, null, null) { MultiPlateRunScreenSetModel = run };
+                var panel = new WellTypesSettingPanelViewModel(events, service, null) { MultiPlateRunScreenSetModel = run };
+                foreach (int well in new[] { 0, 1, 2, 12, 13, 14 })
+                {
+                    run[0].PlateSetupScreenModel.ShallowPlateSelection[well] = true;
+                }
+                panel.SelectedWellType = QpcrWellType.UNKNOWN;
+                grid.IsInSimpleNameBatchInputMode = true;
+                grid.MenuInputSampleNameInBatchModeCommand.Execute(null);
+                foreach (string name in new[] { "S1", "S2", "S3", "S4" })
+                {
+                    panel.SampleName = name;
+                }
+                grid.IsCtrlKeyPress = grid.IsHeaderMouseClicked = true;
+                grid.SelectRowCommand.Execute(grid.RowHeaderButtonsInfo[2]);
+                panel.SampleName = "S5";
+
+                IPlateProtocolModel plate = run[0].PlateSetupScreenModel.PlateProtocol;
+                Assert.Equal(new[] { "S1", "S2", "S3", "S4", "S5" }, new[] { 0, 1, 2, 12, 13 }.Select(well => plate[well].CustomWellName));
+            }
+        }
+
         [Fact]
         public void TheCrosstalkCorrectionOfAFiveModulePlateKeepsItsCoefficients()
         {
