@@ -2259,6 +2259,8 @@ namespace Agilent.AriaMx.Module.Analysis
 
                 plotDataSeriesItem.Label = dataSeriesInfo.Label;
                 plotDataSeriesItem.Target = dataSeriesInfo.SeriesInfo.Target;
+                plotDataSeriesItem.TFdRValue = ((ThresholdAnalysisResult)m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[
+                    AnalysisResultType.ThresholdAnalysisResult]).ThresholdFluorescenceResults[AnalysisTerm.dR][dataSeriesInfo.PlateIndex, plotDataSeriesItem.Target];
                 plotDataSeriesItem.XValues = new DoubleCollection();
                 plotDataSeriesItem.Values = new DoubleCollection();
 

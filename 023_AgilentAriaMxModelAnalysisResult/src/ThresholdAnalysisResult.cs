@@ -192,6 +192,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                         }
                     }
                 }
+                HasData = true;
                 // The flag tells listeners whether thresholds were recalculated or kept; the
                 // well-result handler passes false when threshold updates are ignored.
                 AnalysisResultEventArgs eventArgs = new ThresholdAnalysisResultEventArgs(AnalysisResultType.ThresholdAnalysisResult){RecalculcateThreshold = recalculateThreshold};
@@ -211,6 +212,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                         }
                     }
                 }
+                HasData = false;
                 AnalysisResultEventArgs eventArgs = new ThresholdAnalysisResultEventArgs(AnalysisResultType.ThresholdAnalysisResult) { RecalculcateThreshold = recalculateThreshold };
                 OnAnalysisResultChanged(eventArgs);
             }

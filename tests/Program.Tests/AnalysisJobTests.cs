@@ -187,6 +187,21 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AnAnalysedPlateGivesTheAmplificationPlotACurveForEachAssignedDyeOfEachTypedWell()
+        {
+            // A1 holds FAM and HEX, A2 FAM.
+            var wells = new List<IPlateProtocolWell> { Well(QpcrWellType.UNKNOWN, double.NaN, FAM, HEX), Well(QpcrWellType.UNKNOWN, double.NaN, FAM) };
+            MultiPlateRunScreenSetModel run = null;
+            Analyse<ThresholdAnalysisResult>(ProtocolType.QPCRFluorescentProbe, wells, r => new FluorescentProbeAnalysis(r), AnalysisResultType.ThresholdAnalysisResult,
+                new[] { new[] { Rising(18), Rising(20) }, new[] { Rising(22) } }, r => run = r);
+
+            // The plot's data as its screen helper makes it (AmplificationPlotsScreenHelper, whose collection view is WPF).
+            var plot = new AmplificationPlotsData(run, null);
+
+            Assert.Equal(new[] { "0 FAM", "0 HEX", "1 FAM" }, plot.GraphData.Select(data => data.WellIndex + " " + data.DyeName));
+        }
+
+        [Fact]
         public void TheAlleleScatterPlotOfARealTimeAlleleExperimentHasAPointPerWell()
         {
             // Allele A on FAM, allele B on HEX, both in each well: one point per well at the last cycle's readings.
