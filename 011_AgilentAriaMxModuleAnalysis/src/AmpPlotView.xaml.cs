@@ -206,9 +206,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 // built later, when PopulateGraph or Refresh raises DataSeriesList.
                 m_ignoreDataSeriesCreation = true;
                 ViewModel = vm;
-                // The chart's modifiers do not take the view's DataContext, so the marker modifier is
-                // given the view model for its binding to the threshold markers.
-                MarkerModifier.DataContext = vm;
+                vm.PropertyChanged += ViewModel_PropertyChanged;
                 vm.DisposeAction = CleanUp;
                 vm.SendImage = SendImage;
                 vm.AddRemoveDataSeriesAction = AddRemoveDataSeries;

@@ -6,6 +6,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Markup;
 
 namespace Abt.Controls.SciChart
@@ -128,11 +129,12 @@ namespace Abt.Controls.SciChart
         }
 
         /// <summary>
-        /// Attaches the modifier to a surface.
+        /// Attaches the modifier to a surface; the modifier takes the surface's DataContext.
         /// </summary>
         internal virtual void Attach(SciChartSurface surface)
         {
             ParentSurface = surface;
+            SetBinding(DataContextProperty, new Binding("DataContext") { Source = surface });
             OnAttached();
         }
 
@@ -142,6 +144,7 @@ namespace Abt.Controls.SciChart
         internal virtual void Detach()
         {
             OnDetached();
+            BindingOperations.ClearBinding(this, DataContextProperty);
             ParentSurface = null;
         }
 
