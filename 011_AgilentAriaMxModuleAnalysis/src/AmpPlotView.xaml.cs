@@ -206,6 +206,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 // built later, when PopulateGraph or Refresh raises DataSeriesList.
                 m_ignoreDataSeriesCreation = true;
                 ViewModel = vm;
+                vm.PropertyChanged += ViewModel_PropertyChanged;
                 vm.DisposeAction = CleanUp;
                 vm.SendImage = SendImage;
                 vm.AddRemoveDataSeriesAction = AddRemoveDataSeries;
