@@ -1388,6 +1388,8 @@ namespace Agilent.AriaMx.Module.Analysis
                     series.PlateIndex = plateIndex;
                     series.PlateName = m_multiPlateRunScreenSetModel[plateIndex].Name;
                     series.Label = plotData.DyeName;
+                    series.TFdRValue = ((ThresholdAnalysisResult)m_multiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults[
+                        AnalysisResultType.ThresholdAnalysisResult]).ThresholdFluorescenceResults[AnalysisTerm.dR][plateIndex, plotData.DyeName];
                     series.XValues = new DoubleCollection();
                     series.Values = new DoubleCollection();
                     dataSeries.Add(series);

@@ -6,6 +6,7 @@ using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
+using Agilent.AriaMx.Infrastructure.ReportServices;
 using Agilent.AriaMx.Model.Analysis;
 using Agilent.AriaMx.Model.Analysis.QuickstartAnalysis;
 using Agilent.AriaMx.Model.Analysis.Results;
@@ -255,6 +256,33 @@ namespace Program.Tests
             var row = new AnalysisResultDataRowItem(run, 0, 0, 0, AnalysisMode.Experiment, term, false);
 
             Assert.Equal(threshold.ThresholdCycleResults[AnalysisTerm.dR][0, 0, 0] + 1, row.Ct, 9);
+        }
+
+        [Fact]
+        public void TheRelativeQuantityExportSeriesCarryTheDRThresholdOfTheirPlateAndDye()
+        {
+            // A calibrator and an unknown two cycles earlier, on FAM, whose dR threshold AnalysisTests sets at 100.
+            var wells = new List<IPlateProtocolWell> { Well(QpcrWellType.CALIBRATOR, double.NaN, FAM), Well(QpcrWellType.UNKNOWN, double.NaN, FAM) };
+            MultiPlateRunScreenSetModel run = null;
+            var quantities = Analyse<RelativeQuantityAnalysisResult>(ProtocolType.ComparativeQuantitation, wells, r => new ComparativeQuantitationAnalysis(r),
+                AnalysisResultType.RelativeQuantityAnalysisResult, new[] { new[] { Rising(20) }, new[] { Rising(18) } }, r => run = r);
+
+            // The plate's plot as the plots area makes it, holding the unknown's FAM point as its screen helper gives it
+            // (RelativeQuantityPlotScreenHelper, whose collection view is WPF); the export reads its data.
+            var container = new ExperimentsContainer();
+            container.AddNewExperiment("E1", run);
+            TestSetup.CacheBrush("#FF2B79FE");
+            var plot = new RelativeQuantityPlotViewModel("E1", TestSetup.PublisherThreadEvents(), (IExperimentService)new AlleleCallTests.Service().GetTransparentProxy(), container);
+            plot.QtyDataSeries.Tag = new List<RelativeQuantityPlotData>
+            {
+                new RelativeQuantityPlotData(new AnalysisWellData(run[0].PlateSetupScreenModel, 1), run[0].AnalysisScreenModel, null)
+                {
+                    DyeName = FAM, WellIndex = 1, DRValue = quantities.RelativeQuantityResults[AnalysisTerm.dR][ResultType.RQC][0, 1, 0].RQC
+                }
+            };
+
+            PlotDataSeries series = Assert.Single(plot.GetPlotsExportData(PageType.RelativeQuantityPlots).RelativePlotData.DataSeries);
+            Assert.Equal(new object[] { FAM, 100.0 }, new object[] { series.Label, series.TFdRValue });
         }
     }
 }
