@@ -300,6 +300,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 this.m_removedList.Clear();
                 this.m_hasTempRemovedPoint = false;
                 ViewModel = viewModel;
+                this.ViewModel.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(ViewModel_PropertyChanged);
                 // The view model calls CleanUp through DisposeAction when it is disposed.
                 this.ViewModel.DisposeAction = this.CleanUp;
                 this.ViewModel.SendImage = this.SendImage;
