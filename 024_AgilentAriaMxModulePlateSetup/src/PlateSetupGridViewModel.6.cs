@@ -184,6 +184,25 @@ namespace Agilent.AriaMx.Module.PlateSetup
             }
         }
         /// <summary>
+        /// Subscribe the plate run instrument data events of a run data grid
+        /// </summary>
+        private void SubscribePlateRunInstrumentDataEvents()
+        {
+            if (this.m_plateRunScreenSetModel != null && this.OriginalWellDisplayMode == WellDisplayMode.RunData)
+            {
+                // remove the plate run data events
+                this.m_plateRunScreenSetModel.PlateRunInstrumentData.InstrumentDataClearNotification -= this.PlateRunInstrumentData_InstrumentDataClearNotification;
+                this.m_plateRunScreenSetModel.PlateRunInstrumentData.InstrumentDataChanged -= this.PlateRunInstrumentData_InstrumentDataChanged;
+                this.m_plateRunScreenSetModel.PlateRunInstrumentData.InstrumentDataStructureChanged -= this.PlateRunInstrumentData_InstrumentDataStructureChanged;
+
+                //add the events for plate run instrument data
+                this.m_plateRunScreenSetModel.PlateRunInstrumentData.InstrumentDataClearNotification += this.PlateRunInstrumentData_InstrumentDataClearNotification;
+                this.m_plateRunScreenSetModel.PlateRunInstrumentData.InstrumentDataChanged += this.PlateRunInstrumentData_InstrumentDataChanged;
+                this.m_plateRunScreenSetModel.PlateRunInstrumentData.InstrumentDataStructureChanged += this.PlateRunInstrumentData_InstrumentDataStructureChanged;
+            }
+        }
+
+        /// <summary>
         /// Every branch, including property names not handled here, ends by publishing the plate
         /// setup changed event.
         /// </summary>

@@ -43,7 +43,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
         private ManualResetEvent m_waitUpdateInstrumentRunData = new ManualResetEvent(true);
 
         private MajorScreen m_majorScreen;
-        private WellDisplayMode m_originalWellDisplayMode;
+        private WellDisplayMode m_originalWellDisplayMode = WellDisplayMode.Default;
         private double m_plateButtonRowColumnFontSize;
         private string m_contextMenuAutoIncrementText;
 

@@ -82,6 +82,9 @@ namespace Agilent.AriaMx.Module.PlateSetup
             set
             {
                 m_originalWellDisplayMode = value;
+                // A grid switched to run data after it got its model (the run screen's) follows
+                // the run from then on.
+                this.SubscribePlateRunInstrumentDataEvents();
                 RaisePropertyChanged(() => OriginalWellDisplayMode);
             }
         }

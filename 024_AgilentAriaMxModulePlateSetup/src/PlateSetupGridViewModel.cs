@@ -85,17 +85,14 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
                 // A dummy plate setup never touches the undo manager. A real one records the
                 // previous selection between StartAction and EndAction, so undoing restores the
-                // old wells as one step.
+                // old wells as one step. The action ends after the selection model is rewritten,
+                // so a batch input well that follows the new selection is in the same step.
                 if (!this.m_isDummyPlateSetup)
                 {
                     m_experimentService.GetUndoRedoManager(this.Key, "PlateSetup").StartAction();
                     this.NotifyUndoRedo("SelectedWells", this.m_selectedWells);
                 }
                 this.m_selectedWells = value;
-                if (!this.m_isDummyPlateSetup)
-                {
-                    m_experimentService.GetUndoRedoManager(this.Key, "PlateSetup").EndAction();
-                }
 
                 // The flag is set while the selection model is rewritten. This lets the
                 // SelectionChanged handler tell that this change came from the property itself, so
@@ -106,6 +103,10 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 this.ShallowPlateSelectionModel.DeselectAll(this.m_includeBoundary);
                 this.ShallowPlateSelectionModel.Select(this.m_selectedWells);
                 this.m_ignoreSelectedWells = false;
+                if (!this.m_isDummyPlateSetup)
+                {
+                    m_experimentService.GetUndoRedoManager(this.Key, "PlateSetup").EndAction();
+                }
             }
         }
 
@@ -201,11 +202,11 @@ namespace Agilent.AriaMx.Module.PlateSetup
             {
                 if (m_currentSampleNameInputWellIndex == value) { return; }
                 if (!IsInSimpleNameBatchInputMode) { return; }
-                // A negative value (no active well) keeps the last input well. This uses the
-                // protocol model's active well rather than the new value. Changes are ignored
-                // unless batch name input mode is on.
+                // A negative value (no active well) keeps the last input well. The active well
+                // follows the new value, so an undo that restores an earlier input well activates
+                // it. Changes are ignored unless batch name input mode is on.
                 if (value >= 0) { m_currentSampleNameInputWellIndex = value; }
-                SetActiveWellOnShallowSelectionChange(PlateProtocolModel.ActiveWellIndex);
+                SetActiveWellOnShallowSelectionChange(value);
                 RaisePropertyChanged(() => CurrentSampleNameInputWellIndex);
             }
         }
@@ -238,9 +239,9 @@ namespace Agilent.AriaMx.Module.PlateSetup
             
             if(this.m_plateProtocolModel != null)
             {
-                // These handlers are added without first removing them, unlike in
-                // InitializeNewPlateSetupModel. If both methods run for the same model, each event
-                // is handled twice.
+                // Removed first, as in InitializeNewPlateSetupModel, so each event is handled once.
+                this.m_plateProtocolModel.ElementCollectionChanged -= this.PlateProtocolModel_ElementCollectionChanged;
+                this.m_plateProtocolModel.PropertyChanged -= this.PlateProtocolModel_PropertyChanged;
                 this.m_plateProtocolModel.ElementCollectionChanged += new EventHandler<ItemEventArgs<IPlateProtocolWell>>(this.PlateProtocolModel_ElementCollectionChanged);
                 this.m_plateProtocolModel.PropertyChanged += new PropertyChangedEventHandler(this.PlateProtocolModel_PropertyChanged);
             }
@@ -256,19 +257,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
             this.SubscribeThresholdResultChangedEvent();
             this.SubscribeFluorescenceTermChangedEvent();
-
-            if (this.m_plateRunScreenSetModel != null && this.OriginalWellDisplayMode == WellDisplayMode.RunData)
-            {
-                // remove the plate run data events
-                this.m_plateRunScreenSetModel.PlateRunInstrumentData.InstrumentDataClearNotification -= this.PlateRunInstrumentData_InstrumentDataClearNotification;
-                this.m_plateRunScreenSetModel.PlateRunInstrumentData.InstrumentDataChanged -= this.PlateRunInstrumentData_InstrumentDataChanged;
-                this.m_plateRunScreenSetModel.PlateRunInstrumentData.InstrumentDataStructureChanged -= this.PlateRunInstrumentData_InstrumentDataStructureChanged;
-
-                //add the events for plate run instrument data
-                this.m_plateRunScreenSetModel.PlateRunInstrumentData.InstrumentDataClearNotification += this.PlateRunInstrumentData_InstrumentDataClearNotification;
-                this.m_plateRunScreenSetModel.PlateRunInstrumentData.InstrumentDataChanged += this.PlateRunInstrumentData_InstrumentDataChanged;
-                this.m_plateRunScreenSetModel.PlateRunInstrumentData.InstrumentDataStructureChanged += this.PlateRunInstrumentData_InstrumentDataStructureChanged;
-            }
+            this.SubscribePlateRunInstrumentDataEvents();
 
             // set if this is a QT 
             this.IsQualificationTest = this.CurrentProtocolType != ProtocolType.GenericData;

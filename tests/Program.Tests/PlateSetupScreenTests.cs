@@ -7,8 +7,10 @@ using System.Xml;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Model.Analysis;
+using Agilent.AriaMx.Model.PlateRunData;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.PlateSetup;
+using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
 using Agilent.AriaMx.Module.PlateSetup;
 using Agilent.AriaMx.UndoRedo;
 using Microsoft.Practices.Prism.Events;
@@ -22,6 +24,7 @@ namespace Program.Tests
     /// plate's run state whether a plate setup can be imported. The plate is made by the helpers of
     /// AnalysisTests (a plate layout proxy, as the real one holds WPF brushes). The well types panel and the
     /// crosstalk correction (part 022) on a new experiment (made as in ExperimentJobsTests) of five optic modules.
+    /// The plate grid's undo steps (batch sample names, selections) and the run screen's grid on its run data.
     /// </summary>
     public class PlateSetupScreenTests
     {
@@ -103,7 +106,25 @@ namespace Program.Tests
         }
 
         /// <summary>
-        /// Batch sample-name input (the grid's context menu item) on wells A1-B3, the names typed in the well types panel:
+        /// The plate setup page's grid and well types panel on a new experiment: wells A1 to the given row and column
+        /// selected on the grid, made unknowns, and put in batch sample-name input (the grid's context menu item).
+        /// </summary>
+        private static PlateSetupGridViewModel BatchInput(int lastRow, int lastColumn, out WellTypesSettingPanelViewModel panel)
+        {
+            MultiPlateRunScreenSetModel run = ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe);
+            var events = TestSetup.PublisherThreadEvents();
+            var service = ServiceLocator.Current.GetInstance<IExperimentService>();
+            var grid = new PlateSetupGridViewModel(events, service, null, null) { MultiPlateRunScreenSetModel = run };
+            panel = new WellTypesSettingPanelViewModel(events, service, null) { MultiPlateRunScreenSetModel = run };
+            grid.ShallowPlateSelectionModel.SelectBlock(0, 0, lastRow, lastColumn);
+            panel.SelectedWellType = QpcrWellType.UNKNOWN;
+            grid.IsInSimpleNameBatchInputMode = true;
+            grid.MenuInputSampleNameInBatchModeCommand.Execute(null);
+            return grid;
+        }
+
+        /// <summary>
+        /// Batch sample-name input on wells A1-B3, the names typed in the well types panel:
         /// after S1-S4 (A1-B1), Ctrl and row header C, then S5: it lands in B2, the next input well.
         /// </summary>
         [Fact]
@@ -111,18 +132,8 @@ namespace Program.Tests
         {
             using (new ExperimentJobsTests())
             {
-                MultiPlateRunScreenSetModel run = ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe);
-                var events = TestSetup.PublisherThreadEvents();
-                var service = ServiceLocator.Current.GetInstance<IExperimentService>();
-                var grid = new PlateSetupGridViewModel(events, service, null, null) { MultiPlateRunScreenSetModel = run };
-                var panel = new WellTypesSettingPanelViewModel(events, service, null) { MultiPlateRunScreenSetModel = run };
-                foreach (int well in new[] { 0, 1, 2, 12, 13, 14 })
-                {
-                    run[0].PlateSetupScreenModel.ShallowPlateSelection[well] = true;
-                }
-                panel.SelectedWellType = QpcrWellType.UNKNOWN;
-                grid.IsInSimpleNameBatchInputMode = true;
-                grid.MenuInputSampleNameInBatchModeCommand.Execute(null);
+                WellTypesSettingPanelViewModel panel;
+                PlateSetupGridViewModel grid = BatchInput(1, 2, out panel);
                 foreach (string name in new[] { "S1", "S2", "S3", "S4" })
                 {
                     panel.SampleName = name;
@@ -131,8 +142,108 @@ namespace Program.Tests
                 grid.SelectRowCommand.Execute(grid.RowHeaderButtonsInfo[2]);
                 panel.SampleName = "S5";
 
-                IPlateProtocolModel plate = run[0].PlateSetupScreenModel.PlateProtocol;
+                IPlateProtocolModel plate = grid.PlateProtocolModel;
                 Assert.Equal(new[] { "S1", "S2", "S3", "S4", "S5" }, new[] { 0, 1, 2, 12, 13 }.Select(well => plate[well].CustomWellName));
+            }
+        }
+
+        /// <summary>
+        /// Batch sample-name input on wells A1-A3: S1 typed, Ctrl and row header B, S2 and S3 typed; then Undo (as the tab
+        /// runs the panel's Undo) until the names are gone and Redo until they are back. Each step takes back or puts back
+        /// a name, the selection of row B, or the input well with the active well; a name typed after an Undo lands in
+        /// the well whose name it took back.
+        /// </summary>
+        [Fact]
+        public void BatchSampleNamesUndoInReverseOrderAndRedoInOrder()
+        {
+            using (new ExperimentJobsTests())
+            {
+                WellTypesSettingPanelViewModel panel;
+                PlateSetupGridViewModel grid = BatchInput(0, 2, out panel);
+                IActionManager manager = ServiceLocator.Current.GetInstance<IExperimentService>().GetUndoRedoManager(grid.Key, "PlateSetup");
+                manager.Clear();
+                panel.SampleName = "S1";
+                grid.IsCtrlKeyPress = grid.IsHeaderMouseClicked = true;
+                grid.SelectRowCommand.Execute(grid.RowHeaderButtonsInfo[1]);
+                panel.SampleName = "S2";
+                panel.SampleName = "S3";
+
+                IPlateProtocolModel plate = grid.PlateProtocolModel;
+                Func<string> state = () => string.Join(",", new[] { 0, 1, 2 }.Select(well => plate[well].CustomWellName)) + " " + plate.ActiveWellIndex
+                    + (grid.ShallowPlateSelectionModel[12] ? " B" : "");
+                var undone = new List<string>();
+                while (manager.CanExecuteUndo)
+                {
+                    manager.ExecuteUndo();
+                    undone.Add(state());
+                }
+                Assert.Equal(new[] { "S1,S2,S3 2 B", "S1,S2, 2 B", "S1,S2, 1 B", "S1,, 1 B", "S1,, 1", "S1,, 0", ",, 0" }, undone);
+                var redone = new List<string>();
+                while (manager.CanExecuteRedo)
+                {
+                    manager.ExecuteRedo();
+                    redone.Add(state());
+                }
+                Assert.Equal(new[] { "S1,, 0", "S1,, 1", "S1,, 1 B", "S1,S2, 1 B", "S1,S2, 2 B", "S1,S2,S3 2 B", "S1,S2,S3 12 B" }, redone);
+                manager.ExecuteUndo();
+                manager.ExecuteUndo();
+                panel.SampleName = "S3b";
+                Assert.Equal("S3b", plate[2].CustomWellName);
+            }
+        }
+
+        /// <summary>
+        /// On the plate setup page's grid, A1 selected and then A2 with it: Undo gives back the selection of A1 alone.
+        /// </summary>
+        [Fact]
+        public void AnUndoAfterTwoPlateSetupSelectionsRestoresTheFirst()
+        {
+            using (new ExperimentJobsTests())
+            {
+                MultiPlateRunScreenSetModel run = ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe);
+                var service = ServiceLocator.Current.GetInstance<IExperimentService>();
+                var grid = new PlateSetupGridViewModel(TestSetup.PublisherThreadEvents(), service, null, null) { MultiPlateRunScreenSetModel = run };
+                grid.ShallowPlateSelectionModel.Select(0, 0);
+                grid.ShallowPlateSelectionModel.Select(1, 1);
+
+                service.GetUndoRedoManager(grid.Key, "PlateSetup").ExecuteUndo();
+                Assert.True(grid.ShallowPlateSelectionModel[0]);
+                Assert.False(grid.ShallowPlateSelectionModel[1]);
+            }
+        }
+
+        /// <summary>
+        /// The run screen's grid, made as RawDataPlotsViewModel makes it (the constructor hands it the experiment, then
+        /// it is switched to run data), on a plate whose well A1 (unknown, FAM) has three readings at the raw data
+        /// marker: a change of the run data's structure redraws A1 with them.
+        /// </summary>
+        [Fact]
+        public void TheRunScreensGridFollowsItsRunData()
+        {
+            using (new ExperimentJobsTests())
+            {
+                MultiPlateRunScreenSetModel run = ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe);
+                run[0].PlateSetupScreenModel.PlateProtocol.SetWells(new[] { 0 }, well => { well.WellType = QpcrWellType.UNKNOWN; well[0].AssignedDyeName = "FAM"; });
+                run[0].ThermalProfileSetupScreenModel.RawDataPlotsSetupModel.UpdateRawDataPlotsModel(1, 0, SegmentElement.Plateau);
+                var step = new StepData();
+                for (int cycle = 0; cycle < 3; cycle++)
+                {
+                    step.FluorescentStepData[cycle] = new FluorescentData { FluorescentValue = (ushort)(1000 + cycle) };
+                }
+                var element = new SegmentElementData();
+                element.WellData[0] = new WellData();
+                element.WellData[0].PathData[0] = new OpticPathData();
+                element.WellData[0].PathData[0].PlateauStepData[0] = step;
+                run[0].PlateRunInstrumentData.SegmentDataList[1] = new SegmentData();
+                run[0].PlateRunInstrumentData.SegmentDataList[1].SegmentElementData[0] = element;
+                var container = new ExperimentsContainer();
+                container.AddNewExperiment("1", run);
+                var grid = new PlateSetupGridViewModel(TestSetup.PublisherThreadEvents(), ServiceLocator.Current.GetInstance<IExperimentService>(), container, null);
+                grid.OriginalWellDisplayMode = WellDisplayMode.RunData;
+
+                typeof(PlateRunInstrumentData).GetMethod("OnInstrumentDataStructureChanged", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(run[0].PlateRunInstrumentData, new object[] { new InstrumentDataStructureChangedEventArgs() });
+                Assert.Equal(3, grid.WellCollection[0].Dyes[0].FluorescenceValues.ElementCount);
             }
         }
 
