@@ -1,3 +1,4 @@
+using System.Linq;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Model.PlateRunData;
@@ -32,6 +33,27 @@ namespace Program.Tests
         }
 
         /// <summary>
+        /// A new experiment whose well A1 (unknown, FAM) has the given readings at the protocol's first data marker.
+        /// </summary>
+        internal static MultiPlateRunScreenSetModel ExperimentWithA1Readings(out MiniThermalProfileDataMarker marker, params ushort[] readings)
+        {
+            var model = ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe);
+            model[0].PlateSetupScreenModel.PlateProtocol.SetWells(new[] { 0 }, well => { well.WellType = QpcrWellType.UNKNOWN; well[0].AssignedDyeName = "FAM"; });
+            marker = MiniThermalProfileDataMarkerUtil.GetFirstDataMarker(model[0].ThermalProfileSetupScreenModel.ThermalProfileProtocol, DataMarkerSelectionType.First, false);
+            var element = new SegmentElementData();
+            element.WellData[0] = new WellData();
+            element.WellData[0].PathData[0] = new OpticPathData();
+            element.WellData[0].PathData[0].PlateauStepData[0] = new StepData();
+            for (int cycle = 0; cycle < readings.Length; cycle++)
+            {
+                element.WellData[0].PathData[0].PlateauStepData[0].FluorescentStepData[cycle] = new FluorescentData { FluorescentValue = readings[cycle] };
+            }
+            model[0].PlateRunInstrumentData.SegmentDataList[marker.SegmentNumber] = new Agilent.AriaMx.Model.PlateRunData.SegmentData();
+            model[0].PlateRunInstrumentData.SegmentDataList[marker.SegmentNumber].SegmentElementData[marker.SegmentElementIndex] = element;
+            return model;
+        }
+
+        /// <summary>
         /// The run screen's plate (036 RawDataPlotsViewModel makes the grid in run-data mode, and on a data marker sets its
         /// x range and puts the marker's readings into the wells): the wells get the fluorescence range of the readings.
         /// </summary>
@@ -40,19 +62,8 @@ namespace Program.Tests
         {
             using (new ExperimentJobsTests())
             {
-                var model = ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe);
-                model[0].PlateSetupScreenModel.PlateProtocol.SetWells(new[] { 0 }, well => { well.WellType = QpcrWellType.UNKNOWN; well[0].AssignedDyeName = "FAM"; });
-                var marker = MiniThermalProfileDataMarkerUtil.GetFirstDataMarker(model[0].ThermalProfileSetupScreenModel.ThermalProfileProtocol, DataMarkerSelectionType.First, false);
-                var element = new SegmentElementData();
-                element.WellData[0] = new WellData();
-                element.WellData[0].PathData[0] = new OpticPathData();
-                element.WellData[0].PathData[0].PlateauStepData[0] = new StepData();
-                for (int cycle = 0; cycle < 40; cycle++)
-                {
-                    element.WellData[0].PathData[0].PlateauStepData[0].FluorescentStepData[cycle] = new FluorescentData { FluorescentValue = (ushort)(1000 + 50 * cycle) };
-                }
-                model[0].PlateRunInstrumentData.SegmentDataList[marker.SegmentNumber] = new Agilent.AriaMx.Model.PlateRunData.SegmentData();
-                model[0].PlateRunInstrumentData.SegmentDataList[marker.SegmentNumber].SegmentElementData[marker.SegmentElementIndex] = element;
+                MiniThermalProfileDataMarker marker;
+                var model = ExperimentWithA1Readings(out marker, Enumerable.Range(0, 40).Select(cycle => (ushort)(1000 + 50 * cycle)).ToArray());
                 var grid = new PlateSetupGridViewModel(new EventAggregator(), ServiceLocator.Current.GetInstance<IExperimentService>(), null, null);
                 grid.OriginalWellDisplayMode = WellDisplayMode.RunData;
                 grid.MultiPlateRunScreenSetModel = model;

@@ -10,8 +10,8 @@ using Agilent.AriaMx.Model.Analysis;
 using Agilent.AriaMx.Model.PlateRunData;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.PlateSetup;
-using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
 using Agilent.AriaMx.Module.PlateSetup;
+using Agilent.AriaMx.Module.ThermalProfile;
 using Agilent.AriaMx.UndoRedo;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
@@ -222,20 +222,9 @@ namespace Program.Tests
         {
             using (new ExperimentJobsTests())
             {
-                MultiPlateRunScreenSetModel run = ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe);
-                run[0].PlateSetupScreenModel.PlateProtocol.SetWells(new[] { 0 }, well => { well.WellType = QpcrWellType.UNKNOWN; well[0].AssignedDyeName = "FAM"; });
-                run[0].ThermalProfileSetupScreenModel.RawDataPlotsSetupModel.UpdateRawDataPlotsModel(1, 0, SegmentElement.Plateau);
-                var step = new StepData();
-                for (int cycle = 0; cycle < 3; cycle++)
-                {
-                    step.FluorescentStepData[cycle] = new FluorescentData { FluorescentValue = (ushort)(1000 + cycle) };
-                }
-                var element = new SegmentElementData();
-                element.WellData[0] = new WellData();
-                element.WellData[0].PathData[0] = new OpticPathData();
-                element.WellData[0].PathData[0].PlateauStepData[0] = step;
-                run[0].PlateRunInstrumentData.SegmentDataList[1] = new SegmentData();
-                run[0].PlateRunInstrumentData.SegmentDataList[1].SegmentElementData[0] = element;
+                MiniThermalProfileDataMarker marker;
+                MultiPlateRunScreenSetModel run = PlateGridZoomTests.ExperimentWithA1Readings(out marker, 1000, 1001, 1002);
+                run[0].ThermalProfileSetupScreenModel.RawDataPlotsSetupModel.UpdateRawDataPlotsModel(marker.SegmentNumber, marker.SegmentElementIndex, marker.SegmentElementType);
                 var container = new ExperimentsContainer();
                 container.AddNewExperiment("1", run);
                 var grid = new PlateSetupGridViewModel(TestSetup.PublisherThreadEvents(), ServiceLocator.Current.GetInstance<IExperimentService>(), container, null);
