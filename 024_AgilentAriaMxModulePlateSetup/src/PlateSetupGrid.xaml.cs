@@ -626,7 +626,8 @@ namespace Agilent.AriaMx.Module.PlateSetup
             if (BA_X >= BB_x) BA_X = (int)BB_x - 1;
             if (BB_X >= BB_x) BB_X = (int)BB_x - 1;
             // The old block is deselected first, so that shrinking the block removes wells that
-            // fall outside the new one.
+            // fall outside the new one. The deselect and the select are one undo action.
+            ViewModel.ExperimentService.GetUndoRedoManager(ViewModel.Key, "PlateSetup").StartAction();
             ViewModel.ShallowPlateSelectionModel.DeselectBlock(BA_Y, BA_X, BB_Y, BB_X);
             if (e.Key == Key.Up)
             {
@@ -716,6 +717,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
             // The stored block keeps the anchor side fixed, so the next Shift+arrow continues from
             // it.
             m_activeWellBlock = new Rect(BA_X, BA_Y, BB_X - BA_X, BB_Y - BA_Y);
+            ViewModel.ExperimentService.GetUndoRedoManager(ViewModel.Key, "PlateSetup").EndAction();
             e.Handled = true;
             PublishPlotImageModifiedEvent();
         }
@@ -1067,6 +1069,9 @@ namespace Agilent.AriaMx.Module.PlateSetup
             // As with the well drag, only a bare Ctrl toggles instead of replacing the selection.
             var clearExistingSelection = Keyboard.Modifiers != ModifierKeys.Control;
 
+            // The clear and the block select are one undo action, ended before the well-type check
+            // so that its undo takes back the whole drag.
+            ViewModel.ExperimentService.GetUndoRedoManager(ViewModel.Key, "PlateSetup").StartAction();
             if (m_isColumnSelected)
             {
                 if (clearExistingSelection)
@@ -1110,6 +1115,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
             
             // Re-applies the active well so that it follows the new selection.
             ViewModel.SetActiveWellOnShallowSelectionChange(ViewModel.PlateSetupScreenModel.PlateProtocol.ActiveWellIndex);
+            ViewModel.ExperimentService.GetUndoRedoManager(ViewModel.Key, "PlateSetup").EndAction();
             ViewModel.CheckSelectedWells();
         }
 

@@ -81,6 +81,12 @@ namespace Agilent.AriaMx.Module.PlateSetup
             // Header clicks are ignored while well selection is disabled or before the selection
             // model exists.
             if (WellSelectionDisabled || ShallowPlateSelectionModel == null) return;
+            // The clear and the select are grouped into one undo action, as the arrow keys group
+            // theirs. A dummy plate setup records no action, as the SelectedWells setter.
+            if (!this.m_isDummyPlateSetup)
+            {
+                m_experimentService.GetUndoRedoManager(this.Key, "PlateSetup").StartAction();
+            }
             if (isChecked)
             {
                 // Without Ctrl, the whole plate is cleared before the row is selected, so the
@@ -99,11 +105,19 @@ namespace Agilent.AriaMx.Module.PlateSetup
             }
 
             SetActiveWellOnShallowSelectionChange(PlateSetupScreenModel.PlateProtocol.ActiveWellIndex);
+            if (!this.m_isDummyPlateSetup)
+            {
+                m_experimentService.GetUndoRedoManager(this.Key, "PlateSetup").EndAction();
+            }
         }
 
         private void OnColumnHeaderButtonClicked(int buttonNumber, bool isChecked)
         {
             if (WellSelectionDisabled || ShallowPlateSelectionModel == null) return;
+            if (!this.m_isDummyPlateSetup)
+            {
+                m_experimentService.GetUndoRedoManager(this.Key, "PlateSetup").StartAction();
+            }
             if (isChecked)
             {
                 // This mirrors the row header: without Ctrl the existing selection is replaced,
@@ -122,6 +136,10 @@ namespace Agilent.AriaMx.Module.PlateSetup
             }
 
             SetActiveWellOnShallowSelectionChange(PlateSetupScreenModel.PlateProtocol.ActiveWellIndex);
+            if (!this.m_isDummyPlateSetup)
+            {
+                m_experimentService.GetUndoRedoManager(this.Key, "PlateSetup").EndAction();
+            }
         }
 
         internal void SetActiveWellOnShallowSelectionChange(int activeWellIndex)

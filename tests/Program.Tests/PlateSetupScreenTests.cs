@@ -213,6 +213,27 @@ namespace Program.Tests
         }
 
         /// <summary>
+        /// On the plate setup page's grid, B2 selected and then row header C clicked without Ctrl: one Undo gives back
+        /// the selection of B2 alone.
+        /// </summary>
+        [Fact]
+        public void AnUndoAfterARowHeaderClickRestoresTheEarlierSelection()
+        {
+            using (new ExperimentJobsTests())
+            {
+                MultiPlateRunScreenSetModel run = ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe);
+                var service = ServiceLocator.Current.GetInstance<IExperimentService>();
+                var grid = new PlateSetupGridViewModel(TestSetup.PublisherThreadEvents(), service, null, null) { MultiPlateRunScreenSetModel = run };
+                grid.ShallowPlateSelectionModel.Select(13, 13);
+                grid.IsHeaderMouseClicked = true;
+                grid.SelectRowCommand.Execute(grid.RowHeaderButtonsInfo[2]);
+
+                service.GetUndoRedoManager(grid.Key, "PlateSetup").ExecuteUndo();
+                Assert.Equal(new[] { 13 }, Enumerable.Range(0, 96).Where(well => grid.ShallowPlateSelectionModel[well]));
+            }
+        }
+
+        /// <summary>
         /// The run screen's grid, made as RawDataPlotsViewModel makes it (the constructor hands it the experiment, then
         /// it is switched to run data), on a plate whose well A1 (unknown, FAM) has three readings at the raw data
         /// marker: a change of the run data's structure redraws A1 with them.
