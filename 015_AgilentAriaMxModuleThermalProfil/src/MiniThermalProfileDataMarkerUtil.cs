@@ -49,8 +49,8 @@ namespace Agilent.AriaMx.Module.ThermalProfile
         }
 
         /// <summary>
-        /// X range of the raw data of a marker: cycles 1..requested cycles outside melt segments; in a
-        /// melt segment the temperatures a ramp runs between, or a plateau's left and right temperature.
+        /// X range of the raw data of a marker: the 0-based reading index 0..requested cycles - 1 outside melt
+        /// segments; in a melt segment the temperatures a ramp runs between, or a plateau's left and right temperature.
         /// </summary>
         public static void GetXRange(MiniThermalProfileDataMarker dataMarker, ThermalProfileSetupScreenModel screenModel,
             ref double xMin, ref double xMax)
@@ -63,8 +63,8 @@ namespace Agilent.AriaMx.Module.ThermalProfile
             IThermalProfileProtocolSegment segment = screenModel.ThermalProfileProtocol[dataMarker.SegmentNumber];
             if (segment.SegmentType != SegmentType.Melt)
             {
-                xMin = 1;
-                xMax = segment.NumberOfCyclesRequested;
+                xMin = 0;
+                xMax = segment.NumberOfCyclesRequested - 1;
                 return;
             }
             int plateauIndex = (dataMarker.SegmentElementIndex * 2) + 1;

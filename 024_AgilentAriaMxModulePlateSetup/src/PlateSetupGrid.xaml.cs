@@ -1184,5 +1184,19 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 MessageBoxCustomButton.YesNo,
                 MessageBoxCustomIcon.Question) == MessageBoxCustomResult.Yes;
         }
+
+        /// <summary>
+        /// Hands a run-data well the size of its curves' area whenever layout changes it, the width before the
+        /// height, as the well's setters expect; the height setter then redraws the curves.
+        /// </summary>
+        private void WellRunDataCurves_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            var well = ((FrameworkElement)sender).DataContext as Well;
+            if (well != null)
+            {
+                well.ActualWidthInPlate = e.NewSize.Width;
+                well.ActualHeightInPlate = e.NewSize.Height;
+            }
+        }
     }
 }

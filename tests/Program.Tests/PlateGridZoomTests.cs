@@ -73,5 +73,34 @@ namespace Program.Tests
                 Assert.All(grid.WellCollection, well => Assert.Equal(new[] { 1000, 2950 }, new[] { well.RunDataMinFluorescenceValue, well.RunDataMaxFluorescenceValue }));
             }
         }
+
+        /// <summary>
+        /// The run screen's plate with the x range 036 takes from the data marker: a reading for each cycle of the
+        /// marker's segment in A1, whose curves' area layout sizes 60 x 40 (width, then height), runs from the well's
+        /// left edge to its right edge.
+        /// </summary>
+        [Fact]
+        public void TheRunDataCurvesRunFromTheWellsLeftEdgeToItsRightEdge()
+        {
+            using (new ExperimentJobsTests())
+            {
+                MiniThermalProfileDataMarker marker;
+                var model = ExperimentWithA1Readings(out marker, Enumerable.Range(0, 40).Select(cycle => (ushort)(1000 + 50 * cycle)).ToArray());
+                Assert.Equal(40, marker.ThermalProfileProtocolSegment.NumberOfCyclesRequested);
+                var grid = new PlateSetupGridViewModel(new EventAggregator(), ServiceLocator.Current.GetInstance<IExperimentService>(), null, null);
+                grid.OriginalWellDisplayMode = WellDisplayMode.RunData;
+                grid.MultiPlateRunScreenSetModel = model;
+                double xStart = 0;
+                double xEnd = 0;
+                MiniThermalProfileDataMarkerUtil.GetXRange(marker, model[0].ThermalProfileSetupScreenModel, ref xStart, ref xEnd);
+                grid.SetSelectedDataMarker(marker.SegmentElementType, xStart, xEnd);
+                grid.UpdateRawDataPlots(marker.SegmentNumber, marker.SegmentElementIndex, marker.SegmentElementType);
+
+                grid.WellCollection[0].ActualWidthInPlate = 60;
+                grid.WellCollection[0].ActualHeightInPlate = 40;
+                var points = grid.WellCollection[0].Dyes[0].FluorescenceValuesPoints;
+                Assert.Equal(new[] { 0d, 60d }, new[] { points.First().X, points.Last().X });
+            }
+        }
     }
 }
