@@ -1377,6 +1377,8 @@ namespace Agilent.AriaMx.Module.Analysis
             var relativePlotDataList = originalDataSeries.Tag as List<RelativeQuantityPlotData>;
             if (relativePlotDataList == null) return dataSeries;
 
+            // The points are in plot order, so each point's x position is its 1-based place in the list.
+            var xValue = 0;
             foreach (var plotData in relativePlotDataList)
             {
                 var plateIndex = plotData.PlateIndex;
@@ -1394,6 +1396,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     series.Values = new DoubleCollection();
                     dataSeries.Add(series);
                 }
+                series.XValues.Add(++xValue);
                 if (ShowFoldChange)
                 {
                     series.Values.Add(Math.Log(plotData.RelativeQuantity, 2));

@@ -1359,7 +1359,7 @@ namespace Agilent.AriaMx.Module.Reports
                 string xLabel = pageToExport.RelativePlotData.XLabel;
                 string yLabel = pageToExport.RelativePlotData.YLabel;
                 // Error bar columns are added only when the low or high lists have entries, and
-                // rows then index those lists at the same position as the values.
+                // each row then takes the error bar at its point's x position.
                 bool containsLowError = (pageToExport.RelativePlotData.HiLoSeries != null && pageToExport.RelativePlotData.HiLoSeries.LowValues.Count > 0);
                 bool containsHighError = (pageToExport.RelativePlotData.HiLoSeries != null && pageToExport.RelativePlotData.HiLoSeries.HighValues.Count > 0);
 
@@ -1396,7 +1396,7 @@ namespace Agilent.AriaMx.Module.Reports
                             {
                                 sbData.Clear();
 
-                                string label = pageToExport.RelativePlotData.XLabels[i];
+                                string label = pageToExport.RelativePlotData.XLabels[(int)dataSeries.XValues[i] - 1];
 
                                 string value = GetStringToExport(dataSeries.Values[i], exportSeparator);
 
@@ -1404,14 +1404,14 @@ namespace Agilent.AriaMx.Module.Reports
 
                                 if (containsLowError)
                                 {
-                                    string errorData = GetStringToExport(pageToExport.RelativePlotData.HiLoSeries.LowValues[i], exportSeparator);
+                                    string errorData = GetErrorBarToExport(pageToExport.RelativePlotData.HiLoSeries.XValues, pageToExport.RelativePlotData.HiLoSeries.LowValues, dataSeries.XValues[i], exportSeparator);
 
                                     sbData.Append(string.Concat(SelectedLimsFileDelimiter, errorData));
                                 }
 
                                 if (containsHighError)
                                 {
-                                    string errorData = GetStringToExport(pageToExport.RelativePlotData.HiLoSeries.HighValues[i], exportSeparator);
+                                    string errorData = GetErrorBarToExport(pageToExport.RelativePlotData.HiLoSeries.XValues, pageToExport.RelativePlotData.HiLoSeries.HighValues, dataSeries.XValues[i], exportSeparator);
 
                                     sbData.Append(string.Concat(SelectedLimsFileDelimiter, errorData));
                                 }
@@ -1428,7 +1428,7 @@ namespace Agilent.AriaMx.Module.Reports
                         {
                             for (int i = 0; i < dataSeries.Values.Count && i < pageToExport.RelativePlotData.XLabels.Count; i++)
                             {
-                                string label = pageToExport.RelativePlotData.XLabels[i];
+                                string label = pageToExport.RelativePlotData.XLabels[(int)dataSeries.XValues[i] - 1];
 
                                 sbHeader.Append(string.Format("{0}_{1}_{2}", xLabel, label, yLabel));
                                 if (i < dataSeries.Values.Count - 1 || i < pageToExport.RelativePlotData.XLabels.Count - 1)
@@ -1462,7 +1462,7 @@ namespace Agilent.AriaMx.Module.Reports
 
                                         for (int i = 0; i < dataSeries.Values.Count && i < pageToExport.RelativePlotData.XLabels.Count; i++)
                                         {
-                                            string label = pageToExport.RelativePlotData.XLabels[i];
+                                            string label = pageToExport.RelativePlotData.XLabels[(int)dataSeries.XValues[i] - 1];
 
                                             sbHeader.Append(string.Format("{0}_{1}_{2}", xLabel, label, "UpperErrorBars"));
                                             if (i < dataSeries.Values.Count - 1 || i < pageToExport.RelativePlotData.XLabels.Count - 1)
@@ -1472,7 +1472,7 @@ namespace Agilent.AriaMx.Module.Reports
                                         }
                                         for (int i = 0; i < dataSeries.Values.Count && i < pageToExport.RelativePlotData.XLabels.Count; i++)
                                         {
-                                            string value = GetStringToExport(pageToExport.RelativePlotData.HiLoSeries.LowValues[i], exportSeparator);
+                                            string value = GetErrorBarToExport(pageToExport.RelativePlotData.HiLoSeries.XValues, pageToExport.RelativePlotData.HiLoSeries.LowValues, dataSeries.XValues[i], exportSeparator);
 
                                             sbData.Append(SelectedLimsFileDelimiter + value);
                                             if (i < dataSeries.Values.Count - 1 || i < pageToExport.RelativePlotData.XLabels.Count - 1)
@@ -1495,7 +1495,7 @@ namespace Agilent.AriaMx.Module.Reports
 
                                         for (int i = 0; i < dataSeries.Values.Count && i < pageToExport.RelativePlotData.XLabels.Count; i++)
                                         {
-                                            string label = pageToExport.RelativePlotData.XLabels[i];
+                                            string label = pageToExport.RelativePlotData.XLabels[(int)dataSeries.XValues[i] - 1];
 
                                             sbHeader.Append(string.Format("{0}_{1}_{2}", xLabel, label, "UpperErrorBars"));
                                             if (i < dataSeries.Values.Count - 1 || i < pageToExport.RelativePlotData.XLabels.Count - 1)
@@ -1505,7 +1505,7 @@ namespace Agilent.AriaMx.Module.Reports
                                         }
                                         for (int i = 0; i < dataSeries.Values.Count && i < pageToExport.RelativePlotData.XLabels.Count; i++)
                                         {
-                                            string value = GetStringToExport(pageToExport.RelativePlotData.HiLoSeries.HighValues[i], exportSeparator);
+                                            string value = GetErrorBarToExport(pageToExport.RelativePlotData.HiLoSeries.XValues, pageToExport.RelativePlotData.HiLoSeries.HighValues, dataSeries.XValues[i], exportSeparator);
 
                                             sbData.Append(SelectedLimsFileDelimiter + value);
                                             if (i < dataSeries.Values.Count - 1 || i < pageToExport.RelativePlotData.XLabels.Count - 1)
@@ -1624,6 +1624,16 @@ namespace Agilent.AriaMx.Module.Reports
             // defaults of NumberFormatInfo, so a value such as 1234.5 with "," becomes "1234,5"
             // with no group separator.
             return value.ToString(new NumberFormatInfo { NumberDecimalSeparator = format });
+        }
+
+        /// <summary>
+        /// Writes the error bar of the point at the x position, or an empty string when that point
+        /// has none: the error-bar values run beside the x positions of the points that have one.
+        /// </summary>
+        static string GetErrorBarToExport(IList<double> xValues, IList<double> values, double xValue, string format)
+        {
+            int index = xValues.IndexOf(xValue);
+            return index < 0 ? string.Empty : GetStringToExport(values[index], format);
         }
 
         /// <summary>

@@ -1286,7 +1286,7 @@ namespace Agilent.AriaMx.Module.Reports
                     }
                     exportString.Append(seperator);
 
-                    var strXValue = exportData.RelativePlotData.XLabels[index];
+                    var strXValue = exportData.RelativePlotData.XLabels[(int)data.XValues[index] - 1];
                     exportString.Append(strXValue);
                     if (!isCsvFormat && xLabelMaxLength > strXValue.ToString().Length)
                     {
@@ -1305,7 +1305,7 @@ namespace Agilent.AriaMx.Module.Reports
 
                     if (errorBars)
                     {
-                        var strErrValue = GetStringToExport(((HighLowSeries)exportData.RelativePlotData.HiLoSeries).LowValues[index], exportDecimalSeparator);//PB1296: Export Functional Changes
+                        var strErrValue = GetErrorBarToExport(((HighLowSeries)exportData.RelativePlotData.HiLoSeries).XValues, ((HighLowSeries)exportData.RelativePlotData.HiLoSeries).LowValues, data.XValues[index], exportDecimalSeparator);//PB1296: Export Functional Changes
                         exportString.Append(strErrValue);
                         if (!isCsvFormat && lowLabelMaxLength > strErrValue.ToString().Length)
                         {
@@ -1316,7 +1316,7 @@ namespace Agilent.AriaMx.Module.Reports
 
                     if (errorBarsHigh)
                     {
-                        var strErrValue = GetStringToExport(((HighLowSeries)exportData.RelativePlotData.HiLoSeries).HighValues[index], exportDecimalSeparator);//PB1296: Export Functional Changes
+                        var strErrValue = GetErrorBarToExport(((HighLowSeries)exportData.RelativePlotData.HiLoSeries).XValues, ((HighLowSeries)exportData.RelativePlotData.HiLoSeries).HighValues, data.XValues[index], exportDecimalSeparator);//PB1296: Export Functional Changes
                         exportString.Append(strErrValue);
                         if (!isCsvFormat && hiLabelMaxLength > strErrValue.ToString().Length)
                         {
@@ -1995,20 +1995,22 @@ namespace Agilent.AriaMx.Module.Reports
 
                 for (int index = 0; index < data.Values.Count && index < exportData.RelativePlotData.XLabels.Count; index++)
                 {
-                    exportSource[rowNumber, 1] = exportData.RelativePlotData.XLabels[index];
+                    exportSource[rowNumber, 1] = exportData.RelativePlotData.XLabels[(int)data.XValues[index] - 1];
                     exportSource[rowNumber, 2] = GetObjectToExport(data.Values[index]);
 
                     //Error Bars case
                     if (exportData.RelativePlotData.HiLoSeries != null)
                     {
-                        if (((HighLowSeries)exportData.RelativePlotData.HiLoSeries).LowValues.Count > index)
+                        // The error bars run beside the x positions of the points that have one.
+                        var errorIndex = ((HighLowSeries)exportData.RelativePlotData.HiLoSeries).XValues.IndexOf(data.XValues[index]);
+                        if (errorIndex >= 0 && ((HighLowSeries)exportData.RelativePlotData.HiLoSeries).LowValues.Count > errorIndex)
                         {
-                            exportSource[rowNumber, 3] = GetObjectToExport(((HighLowSeries)exportData.RelativePlotData.HiLoSeries).LowValues[index]);
+                            exportSource[rowNumber, 3] = GetObjectToExport(((HighLowSeries)exportData.RelativePlotData.HiLoSeries).LowValues[errorIndex]);
                         }
 
-                        if (((HighLowSeries)exportData.RelativePlotData.HiLoSeries).HighValues.Count > index)
+                        if (errorIndex >= 0 && ((HighLowSeries)exportData.RelativePlotData.HiLoSeries).HighValues.Count > errorIndex)
                         {
-                            exportSource[rowNumber, 4] = GetObjectToExport(((HighLowSeries)exportData.RelativePlotData.HiLoSeries).HighValues[index]);
+                            exportSource[rowNumber, 4] = GetObjectToExport(((HighLowSeries)exportData.RelativePlotData.HiLoSeries).HighValues[errorIndex]);
                         }
                     }
                     rowNumber++;
@@ -2180,6 +2182,20 @@ namespace Agilent.AriaMx.Module.Reports
                 return GetStringToExport(doubleValue, format, isLogScale);
             }
             return value.ToString();
+        }
+
+        /// <summary>
+        /// Gets the error bar of the point at the x position as text, or an empty string when that point has none.
+        /// </summary>
+        /// <param name="xValues">The x positions of the points that have an error bar.</param>
+        /// <param name="values">The error bar values, one for each of those x positions.</param>
+        /// <param name="xValue">The x position of the point.</param>
+        /// <param name="format">The format.</param>
+        /// <returns>System.String.</returns>
+        private static string GetErrorBarToExport(IList<double> xValues, IList<double> values, double xValue, string format)
+        {
+            int index = xValues.IndexOf(xValue);
+            return index < 0 ? string.Empty : GetStringToExport(values[index], format);
         }
 
         /// <summary>

@@ -17,6 +17,7 @@ using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
 using Agilent.AriaMx.Module.Analysis;
 using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
 using Agilent.AriaMx.Module.MainExperiment;
+using Agilent.AriaMx.Module.Reports;
 using Xunit;
 
 namespace Program.Tests
@@ -258,6 +259,35 @@ namespace Program.Tests
             Assert.Equal(threshold.ThresholdCycleResults[AnalysisTerm.dR][0, 0, 0] + 1, row.Ct, 9);
         }
 
+        /// <summary>
+        /// The plate's relative-quantity plot as the plots area makes it, holding the dR quantities of the given wells, each
+        /// well's dyes in turn (path by path), as its screen helper gives them (RelativeQuantityPlotScreenHelper, whose
+        /// collection view is WPF), and each point's label at its x position (1, 2, ...), its replicate number and dye, as
+        /// PopulateGraph labels the points of a plate that uses replicates.
+        /// </summary>
+        private static RelativeQuantityPlotViewModel RelativeQuantityPlot(MultiPlateRunScreenSetModel run, RelativeQuantityAnalysisResult quantities,
+            int[] wells, params string[] dyes)
+        {
+            var container = new ExperimentsContainer();
+            container.AddNewExperiment("E1", run);
+            TestSetup.CacheBrush("#FF2B79FE");
+            var plot = new RelativeQuantityPlotViewModel("E1", TestSetup.PublisherThreadEvents(), (IExperimentService)new AlleleCallTests.Service().GetTransparentProxy(), container);
+            var points = new List<RelativeQuantityPlotData>();
+            foreach (int well in wells)
+            {
+                for (int path = 0; path < dyes.Length; path++)
+                {
+                    points.Add(new RelativeQuantityPlotData(new AnalysisWellData(run[0].PlateSetupScreenModel, well), run[0].AnalysisScreenModel, null)
+                    {
+                        DyeName = dyes[path], WellIndex = well, DRValue = quantities.RelativeQuantityResults[AnalysisTerm.dR][ResultType.RQC][0, well, path].RQC
+                    });
+                    plot.XAxisLabel.Add(new KeyValuePair<object, double>(string.Format("{0}-{1}", points.Last().Replicate, dyes[path]), points.Count));
+                }
+            }
+            plot.QtyDataSeries.Tag = points;
+            return plot;
+        }
+
         [Fact]
         public void TheRelativeQuantityExportSeriesCarryTheDRThresholdOfTheirPlateAndDye()
         {
@@ -267,22 +297,34 @@ namespace Program.Tests
             var quantities = Analyse<RelativeQuantityAnalysisResult>(ProtocolType.ComparativeQuantitation, wells, r => new ComparativeQuantitationAnalysis(r),
                 AnalysisResultType.RelativeQuantityAnalysisResult, new[] { new[] { Rising(20) }, new[] { Rising(18) } }, r => run = r);
 
-            // The plate's plot as the plots area makes it, holding the unknown's FAM point as its screen helper gives it
-            // (RelativeQuantityPlotScreenHelper, whose collection view is WPF); the export reads its data.
-            var container = new ExperimentsContainer();
-            container.AddNewExperiment("E1", run);
-            TestSetup.CacheBrush("#FF2B79FE");
-            var plot = new RelativeQuantityPlotViewModel("E1", TestSetup.PublisherThreadEvents(), (IExperimentService)new AlleleCallTests.Service().GetTransparentProxy(), container);
-            plot.QtyDataSeries.Tag = new List<RelativeQuantityPlotData>
-            {
-                new RelativeQuantityPlotData(new AnalysisWellData(run[0].PlateSetupScreenModel, 1), run[0].AnalysisScreenModel, null)
-                {
-                    DyeName = FAM, WellIndex = 1, DRValue = quantities.RelativeQuantityResults[AnalysisTerm.dR][ResultType.RQC][0, 1, 0].RQC
-                }
-            };
+            // The plate's plot holding the unknown's FAM point; the export reads its data.
+            var plot = RelativeQuantityPlot(run, quantities, new[] { 1 }, FAM);
 
             PlotDataSeries series = Assert.Single(plot.GetPlotsExportData(PageType.RelativeQuantityPlots).RelativePlotData.DataSeries);
             Assert.Equal(new object[] { FAM, 100.0 }, new object[] { series.Label, series.TFdRValue });
+        }
+
+        [Fact]
+        public void EachRelativeQuantityCsvRowOfAPlateWithTwoDyesCarriesItsOwnPointsLabel()
+        {
+            // Replicate 1 a calibrator and replicate 2 an unknown, each with FAM and HEX: the plot's points are 1-FAM, 1-HEX,
+            // 2-FAM, 2-HEX, and the export splits them into a FAM and a HEX series.
+            var wells = new List<IPlateProtocolWell> { Well(QpcrWellType.CALIBRATOR, double.NaN, FAM, HEX), Well(QpcrWellType.UNKNOWN, double.NaN, FAM, HEX) };
+            wells[0].ReplicateIndex = 1;
+            wells[1].ReplicateIndex = 2;
+            MultiPlateRunScreenSetModel run = null;
+            var quantities = Analyse<RelativeQuantityAnalysisResult>(ProtocolType.ComparativeQuantitation, wells, r => new ComparativeQuantitationAnalysis(r),
+                AnalysisResultType.RelativeQuantityAnalysisResult, new[] { new[] { Rising(20), Rising(20) }, new[] { Rising(18), Rising(19) } }, r =>
+                {
+                    run = r;
+                    r[0].AnalysisScreenModel.AnalysisCriteria.UseReplicates = true;
+                    r[0].AnalysisScreenModel.ThresholdFluorescenceDataCollection.Add(new ThresholdFluorescenceControlData(AnalysisTerm.dR, HEX) { ThresholdValue = 100, IsLocked = true });
+                });
+            var plot = RelativeQuantityPlot(run, quantities, new[] { 0, 1 }, FAM, HEX);
+
+            string csv = new ExportManager().GetExportDataAsString(plot.GetPlotsExportData(PageType.RelativeQuantityPlots), ",", true);
+
+            Assert.Equal(new[] { "FAM,,,", ",1-FAM,1,", ",2-FAM,4,", "", "HEX,,,", ",1-HEX,1,", ",2-HEX,2,", "", "" }, csv.Split(new[] { Environment.NewLine }, StringSplitOptions.None));
         }
     }
 }
