@@ -516,11 +516,6 @@ namespace Agilent.AriaMx.Module.PlateRun
                 return;
             }
 
-            if (PlateGridViewModel != null)
-            {
-                PlateGridViewModel.PlateIndex = 0;
-            }
-
             // A fresh panel info is created on every reload. It is seeded with every dye and well
             // type from the analysis filter model, all enabled.
             PlateRunFilterPanelInfo = new FilterPanelInfo();
@@ -564,7 +559,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                 Is384WellsBlockType = this.PlateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.ElementCount == 384;
 
                 // The grid view model is created once and reused across reloads, so only its
-                // filter panel and selected marker are refreshed afterwards.
+                // filter panel, model, plate index and selected marker are refreshed afterwards.
                 if (PlateGridViewModel == null)
                 {
                     PlateGridViewModel = new PlateSetupGridViewModel(m_eventAggregator, m_experimentService, m_experimentContainer, ServiceLocator.Current.GetInstance<IPowerPoint>());
@@ -575,6 +570,11 @@ namespace Agilent.AriaMx.Module.PlateRun
                 DisplayTargetTitleLabel = LocalizationManager.GetLocalizedString("DisplayTargets") +": ";
 
                 PlateGridViewModel.PlateRunFilterPanel = this.PlateRunFilterPanelInfo;
+                // The grid takes this screen's model before its plate index, as the analysis
+                // screen's grids do: it may still hold a project that the open has let go. Its
+                // wells are made with the filter panel above.
+                PlateGridViewModel.MultiPlateRunScreenSetModel = m_multiPlateRunScreenSetModel;
+                PlateGridViewModel.PlateIndex = 0;
                 // The MEF import may be unset when this is reached, so the factory is looked up
                 // through the service locator instead.
                 if (ThermalProfileFactory == null)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.Composition.Hosting;
 using System.Configuration;
 using System.IO;
 using System.Linq;
@@ -17,6 +18,9 @@ using Agilent.AriaMx.ModelNew.PlateSetup;
 using Agilent.AriaMx.Module.ImportFromLimsFile;
 using Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels;
 using Agilent.AriaMx.Module.MainExperiment;
+using Agilent.AriaMx.Module.PlateRun;
+using Agilent.AriaMx.Module.Reports;
+using Agilent.AriaMx.Module.ThermalProfile;
 using Agilent.AriaMx.Storage;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
@@ -295,6 +299,38 @@ namespace Program.Tests
 
             Assert.Single(errors);
             Assert.False(wizard.IsReadyToImport);
+        }
+
+        /// <summary>
+        /// File > Open of experiment A into a tab that shows a two-plate project on its second plate: the tab keeps the run
+        /// screen that MEF made for it while it showed an experiment. The open names the tab closing, lets the project go
+        /// once the screens have let go of it (ExperimentViewModel.LoadExperiment) and marks the tab single before its
+        /// screens hear of A (ExperimentsViewModel.OpenExperiment).
+        /// </summary>
+        [Fact]
+        public void AnExperimentOpenedIntoATabShowingAProjectOnItsSecondPlateReachesTheRunScreenAndItsGrid()
+        {
+            var tab = new TabHubTests();
+            var ui = new TabHubTests.UIThread();
+            MainBodyViewModel body;
+            string key = tab.BodyInTab(ui, out body);
+            var screens = new CompositionContainer(new TypeCatalog(typeof(RawDataPlotsViewModel), typeof(ThermalProfileFactory), typeof(PowerPointManager)), tab.m_container);
+            ServiceLocator.SetLocatorProvider(() => new TabHubTests.Locator { Container = screens });
+            var run = screens.GetExportedValue<RawDataPlotsViewModel>();
+            MultiPlateRunScreenSetModel project = tab.OpenProjectIntoTab(key, ui);
+            Assert.Same(project[1], run.PlateGridViewModel.PlateRunScreenSetModel);
+
+            var service = screens.GetExportedValue<IExperimentService>();
+            service.ClosingExperimentKey = key;
+            screens.GetExportedValue<IEventAggregator>().GetEvent<UnsubscribeEventHandlersEvent>().Subscribe(n => project.Dispose(), ThreadOption.PublisherThread, true);
+            screens.GetExportedValue<ExperimentsViewModel>().SelectedExperiment.IsMultipleExperimentsType = service.IsSelectedExperimentSupportMEA = false;
+            MultiPlateRunScreenSetModel a = NewExperiment(ProtocolType.QPCRFluorescentProbe);
+            tab.OpenIntoTab(key, a);
+            ui.Run();
+
+            Assert.Same(a, run.MultiPlateRunScreenSetModel);
+            Assert.Same(a, run.PlateGridViewModel.MultiPlateRunScreenSetModel);
+            Assert.Same(a[0], run.PlateGridViewModel.PlateRunScreenSetModel);
         }
 
         [Fact]

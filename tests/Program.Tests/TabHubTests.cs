@@ -38,9 +38,9 @@ namespace Program.Tests
     public class TabHubTests
     {
         private IEventAggregator m_events;
-        private CompositionContainer m_container;
+        internal CompositionContainer m_container;
 
-        private class Locator : IServiceLocator
+        internal class Locator : IServiceLocator
         {
             public CompositionContainer Container;
 
@@ -70,7 +70,7 @@ namespace Program.Tests
         /// <summary>
         /// The UI thread's dispatcher: posted handlers wait, and run in the order they were posted.
         /// </summary>
-        private class UIThread : SynchronizationContext
+        internal class UIThread : SynchronizationContext
         {
             private readonly Queue<Action> m_posted = new Queue<Action>();
 
@@ -126,7 +126,7 @@ namespace Program.Tests
         /// steps stand here: the screens let go of the tab's experiment and the opened one stands under the key; the hub then
         /// tells the tab's screens (ExperimentsViewModel.OpenExperiment).
         /// </summary>
-        private void OpenIntoTab(string key, MultiPlateRunScreenSetModel opened)
+        internal void OpenIntoTab(string key, MultiPlateRunScreenSetModel opened)
         {
             var container = m_container.GetExportedValue<IExperimentsContainer>();
             m_events.GetEvent<UnsubscribeEventHandlersEvent>().Publish(key);
@@ -294,7 +294,7 @@ namespace Program.Tests
         /// A tab showing an experiment, with its events' UI thread handlers posted to <paramref name="ui"/>, and the tab's
         /// body as its view makes it; returns the tab's key.
         /// </summary>
-        private string BodyInTab(UIThread ui, out MainBodyViewModel body)
+        internal string BodyInTab(UIThread ui, out MainBodyViewModel body)
         {
             SynchronizationContext kept = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(ui);
@@ -311,7 +311,7 @@ namespace Program.Tests
         /// File > Open of a saved two-plate project (plates A and B) into the tab: the load marks the tab's experiment a project,
         /// and the hub tells the service so for the selected tab.
         /// </summary>
-        private MultiPlateRunScreenSetModel OpenProjectIntoTab(string key, UIThread ui)
+        internal MultiPlateRunScreenSetModel OpenProjectIntoTab(string key, UIThread ui)
         {
             var project = new MultiPlateRunScreenSetModel(new List<SinglePlateRunScreenSetModel>
             {

@@ -31,9 +31,10 @@ namespace Program.Tests
         /// <summary>
         /// Mono has no WPF: calls of the models to CommandManager.InvalidateRequerySuggested (through the
         /// undo/redo manager), the dye brushes, the string table's elements and the WPF types that the tab hub, its
-        /// tabs and the menu hold in fields (Visibility, DragEventArgs, MessageBoxResult) are served by empty types of
-        /// assemblies made here when PresentationCore or PresentationFramework cannot load (the exported plot series'
-        /// DoubleCollection is a list of doubles). On Windows the
+        /// tabs, the menu and the run screen hold in fields (Visibility, DragEventArgs, MessageBoxResult,
+        /// MouseWheelEventArgs) are served by empty types of assemblies made here when PresentationCore or
+        /// PresentationFramework cannot load (the exported plot series' DoubleCollection is a list of doubles, the thermal
+        /// profile's margins a Thickness of four values). On Windows the
         /// real assemblies load and this handler never runs.
         /// </summary>
         [ModuleInitializer]
@@ -70,6 +71,7 @@ namespace Program.Tests
                 type.CreateType();
                 module.DefineEnum("System.Windows.Visibility", TypeAttributes.Public, typeof(int)).CreateType();
                 module.DefineType("System.Windows.DragEventArgs", TypeAttributes.Public).CreateType();
+                module.DefineType("System.Windows.Input.MouseWheelEventArgs", TypeAttributes.Public).CreateType();
                 module.DefineType("System.Windows.Media.DoubleCollection", TypeAttributes.Public, typeof(System.Collections.Generic.List<double>)).CreateType();
                 DefineBrushes(module);
                 DefineClipboard(module);
@@ -186,6 +188,26 @@ namespace Program.Tests
                     typeof(object), new[] { typeof(object), typeof(Type), typeof(object), typeof(System.Globalization.CultureInfo) });
             }
             converter.CreateType();
+
+            // Thickness(left, top, right, bottom), equal when its four values are (ValueType.Equals).
+            var thickness = module.DefineType("System.Windows.Thickness", TypeAttributes.Public | TypeAttributes.Sealed | TypeAttributes.SequentialLayout, typeof(ValueType));
+            il = thickness.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, new[] { typeof(double), typeof(double), typeof(double), typeof(double) }).GetILGenerator();
+            string[] sides = { "Left", "Top", "Right", "Bottom" };
+            for (int side = 0; side < sides.Length; side++)
+            {
+                il.Emit(OpCodes.Ldarg_0);
+                il.Emit(OpCodes.Ldarg_S, (byte)(side + 1));
+                il.Emit(OpCodes.Stfld, thickness.DefineField("m_" + sides[side], typeof(double), FieldAttributes.Private));
+            }
+            il.Emit(OpCodes.Ret);
+            il = thickness.DefineMethod("op_Equality", MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.SpecialName, typeof(bool), new Type[] { thickness, thickness }).GetILGenerator();
+            il.Emit(OpCodes.Ldarg_0);
+            il.Emit(OpCodes.Box, thickness);
+            il.Emit(OpCodes.Ldarg_1);
+            il.Emit(OpCodes.Box, thickness);
+            il.Emit(OpCodes.Call, typeof(object).GetMethod("Equals", new[] { typeof(object), typeof(object) }));
+            il.Emit(OpCodes.Ret);
+            thickness.CreateType();
             return assembly;
         }
         /// <summary>
