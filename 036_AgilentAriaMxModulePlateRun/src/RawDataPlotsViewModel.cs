@@ -572,8 +572,12 @@ namespace Agilent.AriaMx.Module.PlateRun
                 PlateGridViewModel.PlateRunFilterPanel = this.PlateRunFilterPanelInfo;
                 // The grid takes this screen's model before its plate index, as the analysis
                 // screen's grids do: it may still hold a project that the open has let go. Its
-                // wells are made with the filter panel above.
-                PlateGridViewModel.MultiPlateRunScreenSetModel = m_multiPlateRunScreenSetModel;
+                // wells are made with the filter panel above. A grid that already holds it is not
+                // loaded again here.
+                if (PlateGridViewModel.MultiPlateRunScreenSetModel != m_multiPlateRunScreenSetModel)
+                {
+                    PlateGridViewModel.MultiPlateRunScreenSetModel = m_multiPlateRunScreenSetModel;
+                }
                 PlateGridViewModel.PlateIndex = 0;
                 // The MEF import may be unset when this is reached, so the factory is looked up
                 // through the service locator instead.
