@@ -1459,6 +1459,8 @@ namespace Agilent.AriaMx.Module.Reports
                                         // The bracketed line puts the delimiter before the
                                         // localized label.
                                         m_streamWriter.WriteLine(string.Format("[{0}, {1}]", SelectedLimsFileDelimiter, LocalizationManager.UpperErrorBars));
+                                        sbHeader.Clear();
+                                        sbData.Clear();
 
                                         for (int i = 0; i < dataSeries.Values.Count && i < pageToExport.RelativePlotData.XLabels.Count; i++)
                                         {
@@ -1474,13 +1476,14 @@ namespace Agilent.AriaMx.Module.Reports
                                         {
                                             string value = GetErrorBarToExport(pageToExport.RelativePlotData.HiLoSeries.XValues, pageToExport.RelativePlotData.HiLoSeries.LowValues, dataSeries.XValues[i], exportSeparator);
 
-                                            sbData.Append(SelectedLimsFileDelimiter + value);
+                                            sbData.Append(value);
                                             if (i < dataSeries.Values.Count - 1 || i < pageToExport.RelativePlotData.XLabels.Count - 1)
                                             {
                                                 sbData.Append(SelectedLimsFileDelimiter);
                                             }
                                         }
                                         m_streamWriter.WriteLine(sbHeader.ToString());
+                                        m_streamWriter.WriteLine(sbData.ToString());
                                     }
                                 }
                             }
@@ -1492,12 +1495,14 @@ namespace Agilent.AriaMx.Module.Reports
                                     {
                                         m_streamWriter.WriteLine();
                                         m_streamWriter.WriteLine(string.Format("[{0}, {1}]", SelectedLimsFileDelimiter, LocalizationManager.LowerErrorBars));
+                                        sbHeader.Clear();
+                                        sbData.Clear();
 
                                         for (int i = 0; i < dataSeries.Values.Count && i < pageToExport.RelativePlotData.XLabels.Count; i++)
                                         {
                                             string label = pageToExport.RelativePlotData.XLabels[(int)dataSeries.XValues[i] - 1];
 
-                                            sbHeader.Append(string.Format("{0}_{1}_{2}", xLabel, label, "UpperErrorBars"));
+                                            sbHeader.Append(string.Format("{0}_{1}_{2}", xLabel, label, "LowerErrorBars"));
                                             if (i < dataSeries.Values.Count - 1 || i < pageToExport.RelativePlotData.XLabels.Count - 1)
                                             {
                                                 sbHeader.Append(SelectedLimsFileDelimiter);
@@ -1507,13 +1512,14 @@ namespace Agilent.AriaMx.Module.Reports
                                         {
                                             string value = GetErrorBarToExport(pageToExport.RelativePlotData.HiLoSeries.XValues, pageToExport.RelativePlotData.HiLoSeries.HighValues, dataSeries.XValues[i], exportSeparator);
 
-                                            sbData.Append(SelectedLimsFileDelimiter + value);
+                                            sbData.Append(value);
                                             if (i < dataSeries.Values.Count - 1 || i < pageToExport.RelativePlotData.XLabels.Count - 1)
                                             {
                                                 sbData.Append(SelectedLimsFileDelimiter);
                                             }
                                         }
                                         m_streamWriter.WriteLine(sbHeader.ToString());
+                                        m_streamWriter.WriteLine(sbData.ToString());
                                     }
                                 }
                             }

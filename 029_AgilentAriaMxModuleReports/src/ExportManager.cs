@@ -1225,7 +1225,7 @@ namespace Agilent.AriaMx.Module.Reports
                 xLabelMaxLength = System.Math.Max(exportData.RelativePlotData.XLabels.Max(value => value.Length), exportData.RelativePlotData.XLabel.Length);
 
                 //Error Bars case
-                if (exportData.RelativePlotData.HiLoSeries != null)
+                if (exportData.RelativePlotData.HiLoSeries != null && ((HighLowSeries)exportData.RelativePlotData.HiLoSeries).LowValues.Count > 0 && ((HighLowSeries)exportData.RelativePlotData.HiLoSeries).HighValues.Count > 0)
                 {
                     lowLabelMaxLength = System.Math.Max(((HighLowSeries)exportData.RelativePlotData.HiLoSeries).LowValues.Max(value => value.ToString().Length), LocalizationManager.UpperErrorBars.Length);
                     hiLabelMaxLength = System.Math.Max(((HighLowSeries)exportData.RelativePlotData.HiLoSeries).HighValues.Max(value => value.ToString().Length), LocalizationManager.LowerErrorBars.Length);

@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
+using System.Text;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.ReportServices;
+using Agilent.AriaMx.Localization;
 using Agilent.AriaMx.Model.Analysis;
 using Agilent.AriaMx.Model.Analysis.QuickstartAnalysis;
 using Agilent.AriaMx.Model.Analysis.Results;
@@ -18,6 +21,7 @@ using Agilent.AriaMx.Module.Analysis;
 using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
 using Agilent.AriaMx.Module.MainExperiment;
 using Agilent.AriaMx.Module.Reports;
+using Microsoft.Practices.Prism.Events;
 using Xunit;
 
 namespace Program.Tests
@@ -262,8 +266,8 @@ namespace Program.Tests
         /// <summary>
         /// The plate's relative-quantity plot as the plots area makes it, holding the dR quantities of the given wells, each
         /// well's dyes in turn (path by path), as its screen helper gives them (RelativeQuantityPlotScreenHelper, whose
-        /// collection view is WPF), and each point's label at its x position (1, 2, ...), its replicate number and dye, as
-        /// PopulateGraph labels the points of a plate that uses replicates.
+        /// collection view is WPF), and each point's label at its x position (1, 2, ...), its replicate number and dye, and
+        /// its error bar, as PopulateGraph labels the points of a plate that uses replicates and adds their bars.
         /// </summary>
         private static RelativeQuantityPlotViewModel RelativeQuantityPlot(MultiPlateRunScreenSetModel run, RelativeQuantityAnalysisResult quantities,
             int[] wells, params string[] dyes)
@@ -271,7 +275,7 @@ namespace Program.Tests
             var container = new ExperimentsContainer();
             container.AddNewExperiment("E1", run);
             TestSetup.CacheBrush("#FF2B79FE");
-            var plot = new RelativeQuantityPlotViewModel("E1", TestSetup.PublisherThreadEvents(), (IExperimentService)new AlleleCallTests.Service().GetTransparentProxy(), container);
+            var plot = new RelativeQuantityPlotViewModel("E1", TestSetup.PublisherThreadEvents(), (IExperimentService)new AlleleCallTests.Service().GetTransparentProxy(), container) { MultiPlateModel = run };
             var points = new List<RelativeQuantityPlotData>();
             foreach (int well in wells)
             {
@@ -279,9 +283,10 @@ namespace Program.Tests
                 {
                     points.Add(new RelativeQuantityPlotData(new AnalysisWellData(run[0].PlateSetupScreenModel, well), run[0].AnalysisScreenModel, null)
                     {
-                        DyeName = dyes[path], WellIndex = well, DRValue = quantities.RelativeQuantityResults[AnalysisTerm.dR][ResultType.RQC][0, well, path].RQC
+                        DyeName = dyes[path], WellIndex = well, DRValue = quantities.RelativeQuantityResults[AnalysisTerm.dR][ResultType.RQC][0, well, path].RQC, ActiveFluorescenceTerm = AnalysisTerm.dR
                     });
                     plot.XAxisLabel.Add(new KeyValuePair<object, double>(string.Format("{0}-{1}", points.Last().Replicate, dyes[path]), points.Count));
+                    typeof(RelativeQuantityPlotViewModel).GetMethod("PopulateErrorBarSeries", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plot, new object[] { 0, points.Last(), plot.HiLoSeries, points.Count });
                 }
             }
             plot.QtyDataSeries.Tag = points;
@@ -325,6 +330,65 @@ namespace Program.Tests
             string csv = new ExportManager().GetExportDataAsString(plot.GetPlotsExportData(PageType.RelativeQuantityPlots), ",", true);
 
             Assert.Equal(new[] { "FAM,,,", ",1-FAM,1,", ",2-FAM,4,", "", "HEX,,,", ",1-HEX,1,", ",2-HEX,2,", "", "" }, csv.Split(new[] { Environment.NewLine }, StringSplitOptions.None));
+        }
+
+        [Fact]
+        public void TheTextExportOfAOneDyeRelativeQuantityPageWithErrorBarsTickedAndNoneComputedWritesItsRows()
+        {
+            // Replicate 1 a calibrator and replicate 2 an unknown two cycles earlier, on FAM only: the analysis computes
+            // error bars only for a plate with two dyes, so the ticked bars are left empty.
+            var wells = new List<IPlateProtocolWell> { Well(QpcrWellType.CALIBRATOR, double.NaN, FAM), Well(QpcrWellType.UNKNOWN, double.NaN, FAM) };
+            wells[0].ReplicateIndex = 1;
+            wells[1].ReplicateIndex = 2;
+            MultiPlateRunScreenSetModel run = null;
+            var quantities = Analyse<RelativeQuantityAnalysisResult>(ProtocolType.ComparativeQuantitation, wells, r => new ComparativeQuantitationAnalysis(r),
+                AnalysisResultType.RelativeQuantityAnalysisResult, new[] { new[] { Rising(20) }, new[] { Rising(18) } }, r =>
+                {
+                    run = r;
+                    r[0].AnalysisScreenModel.AnalysisCriteria.UseReplicates = true;
+                });
+            var plot = RelativeQuantityPlot(run, quantities, new[] { 0, 1 }, FAM);
+            plot.UpdateLegend(true);
+
+            // The text the Text export writes to the page's file.
+            string text = new ExportManager().GetExportDataAsString(plot.GetPlotsExportData(PageType.RelativeQuantityPlots), "\t", false);
+
+            Assert.Equal(new[] { "FAM\t     \t \t", "   \t1-FAM\t1\t", "   \t2-FAM\t4\t", "", "" }, text.Split(new[] { Environment.NewLine }, StringSplitOptions.None));
+        }
+
+        [Fact]
+        public void TheLimsHorizontalErrorBarSectionsCarryEachPointsUpperAndLowerValuesUnderTheirOwnNames()
+        {
+            // Replicate 1 a calibrator and replicate 2 two unknowns, each with FAM and HEX: replicate 2's FAM quantities 8
+            // and 2 give it the mean 5 and the bars 12.5 (upper) and 2 (lower).
+            var wells = new List<IPlateProtocolWell> { Well(QpcrWellType.CALIBRATOR, double.NaN, FAM, HEX), Well(QpcrWellType.UNKNOWN, double.NaN, FAM, HEX), Well(QpcrWellType.UNKNOWN, double.NaN, FAM, HEX) };
+            wells[0].ReplicateIndex = 1;
+            wells[1].ReplicateIndex = 2;
+            wells[2].ReplicateIndex = 2;
+            MultiPlateRunScreenSetModel run = null;
+            var quantities = Analyse<RelativeQuantityAnalysisResult>(ProtocolType.ComparativeQuantitation, wells, r => new ComparativeQuantitationAnalysis(r),
+                AnalysisResultType.RelativeQuantityAnalysisResult, new[] { new[] { Rising(20), Rising(20) }, new[] { Rising(17), Rising(19) }, new[] { Rising(19), Rising(19) } }, r =>
+                {
+                    run = r;
+                    r[0].AnalysisScreenModel.AnalysisCriteria.UseReplicates = true;
+                    r[0].AnalysisScreenModel.ThresholdFluorescenceDataCollection.Add(new ThresholdFluorescenceControlData(AnalysisTerm.dR, HEX) { ThresholdValue = 100, IsLocked = true });
+                });
+            var plot = RelativeQuantityPlot(run, quantities, new[] { 0, 1 }, FAM, HEX);
+            plot.UpdateLegend(true);
+
+            // The LIMS export, set to horizontal, opens the file's writer, then has the page written into it.
+            var export = new ExportConfigurationViewModel(new EventAggregator(), null, null, null);
+            export.LIMSDataExportSettings.PlotTabularFormatV = false;
+            var file = new MemoryStream();
+            var writer = new StreamWriter(file);
+            typeof(ExportConfigurationViewModel).GetField("m_streamWriter", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(export, writer);
+            typeof(ExportConfigurationViewModel).GetMethod("ExportRelativePlotDataAsLimsDataStrings", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(export, new object[] { plot.GetPlotsExportData(PageType.RelativeQuantityPlots), null });
+            writer.Flush();
+
+            Assert.Equal(new[] { "[FAM, " + LocalizationManager.TFdRThresholdValue + ":100]", "_1-FAM_,_2-FAM_,", "1,5,", "", "[,, " + LocalizationManager.UpperErrorBars + "]",
+                "_1-FAM_UpperErrorBars,_2-FAM_UpperErrorBars,", "1,12.5,", "", "[,, " + LocalizationManager.LowerErrorBars + "]", "_1-FAM_LowerErrorBars,_2-FAM_LowerErrorBars,", "1,2,", "" },
+                Encoding.UTF8.GetString(file.ToArray()).Split(new[] { Environment.NewLine }, StringSplitOptions.None).Take(12));
         }
     }
 }
