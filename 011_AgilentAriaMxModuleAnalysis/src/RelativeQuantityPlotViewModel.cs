@@ -598,8 +598,6 @@ namespace Agilent.AriaMx.Module.Analysis
             if (m_multiPlateRunScreenSetModel.PlateCount <= PlateIndex)
                 return;
 
-            XAxisLabel.Clear();
-
             if (MultiPlateModel == null || MultiPlateModel.AnalysisModel == null || MultiPlateModel.AnalysisModel.FilterModel == null)
                 return;
 
@@ -634,6 +632,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 QtyDataSeries.ConnectionFill = Brushes.BlueViolet;   
                 HighlightedQtyDataSeries.ConnectionFill=Brushes.DodgerBlue;                
 
+                XAxisLabel.Clear();
                 QtyDataSeries.XValues.Clear();
                 QtyDataSeries.Values.Clear();
                 HighlightedQtyDataSeries.XValues.Clear();
@@ -835,6 +834,7 @@ namespace Agilent.AriaMx.Module.Analysis
         /// </summary>        
         private void ClearChart()
         {
+            XAxisLabel.Clear();
             QtyDataSeries.XValues.Clear();
             QtyDataSeries.Values.Clear();
             HighlightedQtyDataSeries.XValues.Clear();

@@ -141,7 +141,7 @@ namespace Program.Tests
             il.Emit(OpCodes.Ret);
             converter.CreateType();
             var brushes = module.DefineType("System.Windows.Media.Brushes", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
-            foreach (string name in new[] { "get_Transparent", "get_LightBlue", "get_Orange", "get_Navy", "get_Aquamarine", "get_HotPink", "get_DarkViolet", "get_LightSlateGray", "get_DarkGoldenrod", "get_PaleGreen" })
+            foreach (string name in new[] { "get_Transparent", "get_LightBlue", "get_Orange", "get_Navy", "get_Aquamarine", "get_HotPink", "get_DarkViolet", "get_LightSlateGray", "get_DarkGoldenrod", "get_PaleGreen", "get_BlueViolet", "get_DodgerBlue" })
             {
                 il = brushes.DefineMethod(name, MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.SpecialName, solidType, Type.EmptyTypes).GetILGenerator();
                 il.Emit(OpCodes.Ldloc, il.DeclareLocal(colorType));
@@ -188,6 +188,13 @@ namespace Program.Tests
                     typeof(object), new[] { typeof(object), typeof(Type), typeof(object), typeof(System.Globalization.CultureInfo) });
             }
             converter.CreateType();
+
+            // The relative-quantity screen helper's collection view (CollectionViewSource.GetDefaultView) is none.
+            var views = module.DefineType("System.Windows.Data.CollectionViewSource", TypeAttributes.Public);
+            il = views.DefineMethod("GetDefaultView", MethodAttributes.Public | MethodAttributes.Static, typeof(System.ComponentModel.ICollectionView), new[] { typeof(object) }).GetILGenerator();
+            il.Emit(OpCodes.Ldnull);
+            il.Emit(OpCodes.Ret);
+            views.CreateType();
 
             // Thickness(left, top, right, bottom), equal when its four values are (ValueType.Equals).
             var thickness = module.DefineType("System.Windows.Thickness", TypeAttributes.Public | TypeAttributes.Sealed | TypeAttributes.SequentialLayout, typeof(ValueType));
