@@ -390,5 +390,31 @@ namespace Program.Tests
                 "_1-FAM_UpperErrorBars,_2-FAM_UpperErrorBars,", "1,12.5,", "", "[,, " + LocalizationManager.LowerErrorBars + "]", "_1-FAM_LowerErrorBars,_2-FAM_LowerErrorBars,", "1,2,", "" },
                 Encoding.UTF8.GetString(file.ToArray()).Split(new[] { Environment.NewLine }, StringSplitOptions.None).Take(12));
         }
+
+        [Fact]
+        public void ARefreshOfTheRelativeQuantityChartWithBothAxesFixedAndNoFoldChangeKeepsThePointsLabels()
+        {
+            // A calibrator and an unknown two cycles earlier, on FAM; the plate's plot holds the unknown's point.
+            var wells = new List<IPlateProtocolWell> { Well(QpcrWellType.CALIBRATOR, double.NaN, FAM), Well(QpcrWellType.UNKNOWN, double.NaN, FAM) };
+            MultiPlateRunScreenSetModel run = null;
+            var quantities = Analyse<RelativeQuantityAnalysisResult>(ProtocolType.ComparativeQuantitation, wells, r => new ComparativeQuantitationAnalysis(r),
+                AnalysisResultType.RelativeQuantityAnalysisResult, new[] { new[] { Rising(20) }, new[] { Rising(18) } }, r => run = r);
+            var plot = RelativeQuantityPlot(run, quantities, new[] { 1 }, FAM);
+
+            // The chart as its view sets it up (RelativeQuantityPlotView.InitializeCurrentScreen), both axes fixed, and the
+            // fluorescence term the threshold term, as the plot sets it when it becomes active.
+            run.AnalysisModel.TermSettings.FluorescenceTerm = AnalysisTerm.dR;
+            plot.RqScreenHelper = new RelativeQuantityPlotScreenHelper(0, run);
+            plot.VMCurrentChartSetting = run.AnalysisModel.ChartSettings[ChartSettingKey.RelativeChart, 0];
+            plot.VMCurrentChartSetting.AxisSettings[0].IsAutoLimit = false;
+            plot.VMCurrentChartSetting.AxisSettings[1].IsAutoLimit = false;
+            var labels = plot.XAxisLabel.ToList();
+
+            plot.PopulateGraph();
+
+            // The kept point keeps its label, and the export of the page writes its row.
+            string csv = new ExportManager().GetExportDataAsString(plot.GetPlotsExportData(PageType.RelativeQuantityPlots), ",", true);
+            Assert.Equal(new[] { "FAM,,,", "," + labels.Single().Key + ",4,", "", "" }, csv.Split(new[] { Environment.NewLine }, StringSplitOptions.None));
+        }
     }
 }
