@@ -82,8 +82,13 @@ namespace Agilent.AriaMx.Module.PlateSetup
             set
             {
                 m_originalWellDisplayMode = value;
-                // A grid switched to run data after it got its model (the run screen's) follows
-                // the run from then on.
+                // A grid switched to another mode after it got its model (the run and analysis
+                // screens' grids) loads it again, so its wells are made in that mode; a run data
+                // grid follows the run from then on.
+                if (m_multiPlateRunScreenSetModel != null)
+                {
+                    this.ReloadExperimentModel();
+                }
                 this.SubscribePlateRunInstrumentDataEvents();
                 RaisePropertyChanged(() => OriginalWellDisplayMode);
             }

@@ -563,6 +563,8 @@ namespace Agilent.AriaMx.Module.PlateRun
                 if (PlateGridViewModel == null)
                 {
                     PlateGridViewModel = new PlateSetupGridViewModel(m_eventAggregator, m_experimentService, m_experimentContainer, ServiceLocator.Current.GetInstance<IPowerPoint>());
+                    // The grid makes its wells again for the mode, with this filter panel.
+                    PlateGridViewModel.PlateRunFilterPanel = this.PlateRunFilterPanelInfo;
                     PlateGridViewModel.OriginalWellDisplayMode = WellDisplayMode.RunData;
                     PlateGridViewModel.MajorScreen = MajorScreen.Run;
                     PlateGridViewModel.ShowErrorMessageAction = ShowErrorMessageAction;

@@ -19,6 +19,7 @@ using Agilent.AriaMx.Module.ImportFromLimsFile;
 using Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels;
 using Agilent.AriaMx.Module.MainExperiment;
 using Agilent.AriaMx.Module.PlateRun;
+using Agilent.AriaMx.Module.PlateSetup;
 using Agilent.AriaMx.Module.Reports;
 using Agilent.AriaMx.Module.ThermalProfile;
 using Agilent.AriaMx.Storage;
@@ -331,6 +332,25 @@ namespace Program.Tests
             Assert.Same(a, run.MultiPlateRunScreenSetModel);
             Assert.Same(a, run.PlateGridViewModel.MultiPlateRunScreenSetModel);
             Assert.Same(a[0], run.PlateGridViewModel.PlateRunScreenSetModel);
+        }
+
+        /// <summary>
+        /// The run screen that MEF makes for a tab holding a new experiment: its plate shows run data wells (the selector's
+        /// run template, with the curves), which take the screen's filter panel.
+        /// </summary>
+        [Fact]
+        public void TheRunScreenOfANewExperimentShowsRunDataWellsWithItsFilterPanel()
+        {
+            var tab = new TabHubTests();
+            MainBodyViewModel body;
+            tab.BodyInTab(new TabHubTests.UIThread(), out body);
+            var screens = new CompositionContainer(new TypeCatalog(typeof(RawDataPlotsViewModel), typeof(ThermalProfileFactory), typeof(PowerPointManager)), tab.m_container);
+            ServiceLocator.SetLocatorProvider(() => new TabHubTests.Locator { Container = screens });
+            var run = screens.GetExportedValue<RawDataPlotsViewModel>();
+
+            Assert.Equal(96, run.PlateGridViewModel.WellCollection.Count);
+            Assert.All(run.PlateGridViewModel.WellCollection, well => Assert.Equal(WellDisplayMode.RunData, well.DisplayMode));
+            Assert.All(run.PlateGridViewModel.WellCollection, well => Assert.Same(run.PlateRunFilterPanelInfo, well.PlateRunFilterPanel));
         }
 
         [Fact]
