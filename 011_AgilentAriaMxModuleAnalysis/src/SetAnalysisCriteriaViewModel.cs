@@ -597,6 +597,8 @@ namespace Agilent.AriaMx.Module.Analysis
             viewModel.PlateRunScreenSetModel = m_multiPlateRunScreenSetModel[plateIndex];
             viewModel.ShowMEAOptions = ShowMEAOptions;
             viewModel.PlateIndex = plateIndex;
+            // Each grid keeps its own plate: a pick only moves the border (InitializeAggregateEvents).
+            viewModel.IgnorePlateIndexChanged = true;
             viewModel.MajorScreen = PlateRun.MajorScreen.Analysis;
             // The replicate and Cq display flags are copied from each plate's own analysis
             // criteria before UpdateDisplayWells runs, so the first render uses them.

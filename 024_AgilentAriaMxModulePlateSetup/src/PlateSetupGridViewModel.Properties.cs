@@ -155,6 +155,21 @@ namespace Agilent.AriaMx.Module.PlateSetup
         public bool IsPlateSetupPageSelected { get; set; }
 
         /// <summary>
+        /// Whether the grid keeps its plate when the plate index changes.
+        /// </summary>
+        public bool IgnorePlateIndexChanged
+        {
+            get
+            {
+                return m_ignorePlateIndexChanged;
+            }
+            set
+            {
+                m_ignorePlateIndexChanged = value;
+            }
+        }
+
+        /// <summary>
         /// The number of plate rows.
         /// </summary>
         public int Rows { get; set; }

@@ -252,8 +252,8 @@ namespace Agilent.AriaMx.Module.PlateSetup
             (
                 n =>
                  {
-                     // Set by a view model that raises the index change itself, so it does not
-                     // reload in response to its own event.
+                     // Set for a grid that keeps its own plate (one of the analysis criteria
+                     // screen's grids), so it does not reload on the picked plate.
                      if (!m_ignorePlateIndexChanged)
                      {
                          PreUpdateForNewMultiPlateRunScreenSetModel();

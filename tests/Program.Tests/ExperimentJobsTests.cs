@@ -15,6 +15,7 @@ using Agilent.AriaMx.Model.Analysis.QuickstartAnalysis;
 using Agilent.AriaMx.Model.Analysis.Results;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.PlateSetup;
+using Agilent.AriaMx.Module.Analysis;
 using Agilent.AriaMx.Module.ImportFromLimsFile;
 using Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels;
 using Agilent.AriaMx.Module.MainExperiment;
@@ -351,6 +352,40 @@ namespace Program.Tests
             Assert.Equal(96, run.PlateGridViewModel.WellCollection.Count);
             Assert.All(run.PlateGridViewModel.WellCollection, well => Assert.Equal(WellDisplayMode.RunData, well.DisplayMode));
             Assert.All(run.PlateGridViewModel.WellCollection, well => Assert.Same(run.PlateRunFilterPanelInfo, well.PlateRunFilterPanel));
+        }
+
+        /// <summary>
+        /// A plate picked in the body's project list of an analysed two-plate project: the analysis criteria screen keeps
+        /// one plate per grid and moves its highlighted grid to the picked plate's grid; the plate setup's grid and the run
+        /// screen's grid show the picked plate.
+        /// </summary>
+        [Fact]
+        public void APlatePickedInAProjectMovesTheAnalysisCriteriaHighlightWhileEachOfItsGridsKeepsItsPlate()
+        {
+            var tab = new TabHubTests();
+            var ui = new TabHubTests.UIThread();
+            MainBodyViewModel body;
+            string key = tab.BodyInTab(ui, out body);
+            var screens = new CompositionContainer(new TypeCatalog(typeof(SetAnalysisCriteriaViewModel), typeof(RawDataPlotsViewModel), typeof(ThermalProfileFactory), typeof(PowerPointManager)), tab.m_container);
+            ServiceLocator.SetLocatorProvider(() => new TabHubTests.Locator { Container = screens });
+            // The run screen and the plate setup's grid, made while the tab shows an experiment.
+            var run = screens.GetExportedValue<RawDataPlotsViewModel>();
+            var setup = new PlateSetupGridViewModel(screens.GetExportedValue<IEventAggregator>(), screens.GetExportedValue<IExperimentService>(), screens.GetExportedValue<IExperimentsContainer>(), null);
+            MultiPlateRunScreenSetModel project = tab.OpenProjectIntoTab(key, ui);
+            project.AnalysisModel.PlateAnalysis = PlateAnalysisGenerator.GetPlateAnalysis(ProtocolType.QPCRFluorescentProbe, project);
+            var criteria = screens.GetExportedValue<SetAnalysisCriteriaViewModel>();
+
+            foreach (int pick in new[] { 0, 1 })
+            {
+                body.SelectedPlateIndex = pick;
+                ui.Run();
+
+                Assert.Equal(new[] { project[0], project[1] }, criteria.PlateGridViewModels.Select(grid => grid.PlateRunScreenSetModel));
+                Assert.Equal(new[] { 0, 1 }, criteria.PlateGridViewModels.Select(grid => grid.PlateIndex));
+                Assert.Same(criteria.PlateGridViewModels[pick], criteria.PlateGridViewModel);
+                Assert.Same(project[pick], setup.PlateRunScreenSetModel);
+                Assert.Same(project[pick], run.PlateGridViewModel.PlateRunScreenSetModel);
+            }
         }
 
         [Fact]
