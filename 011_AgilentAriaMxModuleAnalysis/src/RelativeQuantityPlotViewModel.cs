@@ -37,6 +37,7 @@ namespace Agilent.AriaMx.Module.Analysis
         private double m_yMajorUnit;
         private double m_yMinorUnit;
         private bool m_showFoldChange;
+        private bool m_pointsShowFoldChange;
         private string m_chartMessage;
         private string m_xTitle;
         private string m_yTitle;
@@ -613,10 +614,12 @@ namespace Agilent.AriaMx.Module.Analysis
             }
            
             IsNewPopulatedChart = true;
-            // The series are rebuilt only when an axis is auto-limited or fold change is shown.
-            // Otherwise the existing points and limits are kept and only the major unit and
-            // message are refreshed.
-            if (VMCurrentChartSetting.AxisSettings[0].IsAutoLimit || VMCurrentChartSetting.AxisSettings[1].IsAutoLimit || ShowFoldChange)
+            // The series are rebuilt when an axis is auto-limited, when fold change is shown or was
+            // shown by the existing points, and when the chart has no points (each point has its
+            // label). Otherwise the existing points and limits are kept and only the major unit
+            // and message are refreshed.
+            if (VMCurrentChartSetting.AxisSettings[0].IsAutoLimit || VMCurrentChartSetting.AxisSettings[1].IsAutoLimit || ShowFoldChange
+                || m_pointsShowFoldChange || XAxisLabel.Count == 0)
             {
                 if (VMCurrentChartSetting.AxisSettings[1].IsLogarithmic)
                 {
@@ -632,6 +635,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 QtyDataSeries.ConnectionFill = Brushes.BlueViolet;   
                 HighlightedQtyDataSeries.ConnectionFill=Brushes.DodgerBlue;                
 
+                m_pointsShowFoldChange = ShowFoldChange;
                 XAxisLabel.Clear();
                 QtyDataSeries.XValues.Clear();
                 QtyDataSeries.Values.Clear();

@@ -356,23 +356,33 @@ namespace Program.Tests
             Assert.Equal(new[] { "FAM\t     \t \t", "   \t1-FAM\t1\t", "   \t2-FAM\t4\t", "", "" }, text.Split(new[] { Environment.NewLine }, StringSplitOptions.None));
         }
 
-        [Fact]
-        public void TheLimsHorizontalErrorBarSectionsCarryEachPointsUpperAndLowerValuesUnderTheirOwnNames()
+        /// <summary>
+        /// Replicate 1 a calibrator and replicate 2 two unknowns, each with FAM and HEX, analysed: replicate 2's FAM
+        /// quantities 8 and 2 give it the mean 5 and the bars 12.5 (upper) and 2 (lower).
+        /// </summary>
+        private static RelativeQuantityAnalysisResult TwoDyeReplicates(out MultiPlateRunScreenSetModel run)
         {
-            // Replicate 1 a calibrator and replicate 2 two unknowns, each with FAM and HEX: replicate 2's FAM quantities 8
-            // and 2 give it the mean 5 and the bars 12.5 (upper) and 2 (lower).
             var wells = new List<IPlateProtocolWell> { Well(QpcrWellType.CALIBRATOR, double.NaN, FAM, HEX), Well(QpcrWellType.UNKNOWN, double.NaN, FAM, HEX), Well(QpcrWellType.UNKNOWN, double.NaN, FAM, HEX) };
             wells[0].ReplicateIndex = 1;
             wells[1].ReplicateIndex = 2;
             wells[2].ReplicateIndex = 2;
-            MultiPlateRunScreenSetModel run = null;
+            MultiPlateRunScreenSetModel analysed = null;
             var quantities = Analyse<RelativeQuantityAnalysisResult>(ProtocolType.ComparativeQuantitation, wells, r => new ComparativeQuantitationAnalysis(r),
                 AnalysisResultType.RelativeQuantityAnalysisResult, new[] { new[] { Rising(20), Rising(20) }, new[] { Rising(17), Rising(19) }, new[] { Rising(19), Rising(19) } }, r =>
                 {
-                    run = r;
+                    analysed = r;
                     r[0].AnalysisScreenModel.AnalysisCriteria.UseReplicates = true;
                     r[0].AnalysisScreenModel.ThresholdFluorescenceDataCollection.Add(new ThresholdFluorescenceControlData(AnalysisTerm.dR, HEX) { ThresholdValue = 100, IsLocked = true });
                 });
+            run = analysed;
+            return quantities;
+        }
+
+        [Fact]
+        public void TheLimsHorizontalErrorBarSectionsCarryEachPointsUpperAndLowerValuesUnderTheirOwnNames()
+        {
+            MultiPlateRunScreenSetModel run;
+            var quantities = TwoDyeReplicates(out run);
             var plot = RelativeQuantityPlot(run, quantities, new[] { 0, 1 }, FAM, HEX);
             plot.UpdateLegend(true);
 
@@ -415,6 +425,38 @@ namespace Program.Tests
             // The kept point keeps its label, and the export of the page writes its row.
             string csv = new ExportManager().GetExportDataAsString(plot.GetPlotsExportData(PageType.RelativeQuantityPlots), ",", true);
             Assert.Equal(new[] { "FAM,,,", "," + labels.Single().Key + ",4,", "", "" }, csv.Split(new[] { Environment.NewLine }, StringSplitOptions.None));
+        }
+
+        [Fact]
+        public void ANewRelativeQuantityChartWithBothAxesFixedGetsItsPointsAndDropsTheFoldChangeOnesWhenFoldChangeIsSwitchedOff()
+        {
+            MultiPlateRunScreenSetModel run;
+            TwoDyeReplicates(out run);
+
+            // A new chart of a plate whose chart setting holds both axes fixed and its saved legend, set up as its view
+            // does it, with fold change off and error bars shown.
+            var plot = RelativeQuantityPlot(run, null, new int[0]);
+            run.AnalysisModel.TermSettings.FluorescenceTerm = AnalysisTerm.dR;
+            plot.RqScreenHelper = new RelativeQuantityPlotScreenHelper(0, run);
+            plot.VMCurrentChartSetting = run.AnalysisModel.ChartSettings[ChartSettingKey.RelativeChart, 0];
+            plot.VMCurrentChartSetting.AxisSettings[0].IsAutoLimit = false;
+            plot.VMCurrentChartSetting.AxisSettings[1].IsAutoLimit = false;
+            foreach (string target in new[] { FAM, HEX, LocalizationManager.GetLocalizedString("ErrorBar") })
+            {
+                plot.VMCurrentChartSetting.LegendList.Add(new LegendListInfo { SeriesInfo = new SeriesInfo { Target = target }, DataSeriesColor = "#FF2B79FE" });
+            }
+            plot.UpdateLegend(true);
+            plot.PopulateGraph();
+            string csv = new ExportManager().GetExportDataAsString(plot.GetPlotsExportData(PageType.RelativeQuantityPlots), ",", true);
+            Assert.Equal(new[] { "FAM,,RelativeQuantity (∆R),UpperErrorBars,LowerErrorBars,", ",1-FAM,1,1,1,", ",2-FAM,5,12.5,2,", "" },
+                csv.Split(new[] { Environment.NewLine }, StringSplitOptions.None).Take(4));
+
+            // Fold change on, then off again, each refreshing the chart as the view does.
+            plot.ShowFoldChange = true;
+            plot.PopulateGraph();
+            plot.ShowFoldChange = false;
+            plot.PopulateGraph();
+            Assert.Equal(csv, new ExportManager().GetExportDataAsString(plot.GetPlotsExportData(PageType.RelativeQuantityPlots), ",", true));
         }
     }
 }

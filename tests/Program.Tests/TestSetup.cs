@@ -141,7 +141,7 @@ namespace Program.Tests
             il.Emit(OpCodes.Ret);
             converter.CreateType();
             var brushes = module.DefineType("System.Windows.Media.Brushes", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
-            foreach (string name in new[] { "get_Transparent", "get_LightBlue", "get_Orange", "get_Navy", "get_Aquamarine", "get_HotPink", "get_DarkViolet", "get_LightSlateGray", "get_DarkGoldenrod", "get_PaleGreen", "get_BlueViolet", "get_DodgerBlue" })
+            foreach (string name in new[] { "get_Transparent", "get_LightBlue", "get_Orange", "get_Navy", "get_Aquamarine", "get_HotPink", "get_DarkViolet", "get_LightSlateGray", "get_DarkGoldenrod", "get_PaleGreen", "get_BlueViolet", "get_DodgerBlue", "get_Black" })
             {
                 il = brushes.DefineMethod(name, MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.SpecialName, solidType, Type.EmptyTypes).GetILGenerator();
                 il.Emit(OpCodes.Ldloc, il.DeclareLocal(colorType));
@@ -162,7 +162,8 @@ namespace Program.Tests
         /// <summary>
         /// The string table of part 010 (LocalizationManager) is held in WPF elements: under Mono an empty
         /// FrameworkElement and ResourceDictionary let it load, with no table, so each text is its key. The
-        /// converters of part 025 that the models call (time to text) implement an empty IValueConverter.
+        /// converters of part 025 that the models call (time to text) implement an empty IValueConverter, and
+        /// its dye colour converter an empty IMultiValueConverter.
         /// </summary>
         private static Assembly DefinePresentationFramework()
         {
@@ -188,6 +189,7 @@ namespace Program.Tests
                     typeof(object), new[] { typeof(object), typeof(Type), typeof(object), typeof(System.Globalization.CultureInfo) });
             }
             converter.CreateType();
+            module.DefineType("System.Windows.Data.IMultiValueConverter", TypeAttributes.Public | TypeAttributes.Interface | TypeAttributes.Abstract).CreateType();
 
             // The relative-quantity screen helper's collection view (CollectionViewSource.GetDefaultView) is none.
             var views = module.DefineType("System.Windows.Data.CollectionViewSource", TypeAttributes.Public);
