@@ -3,6 +3,7 @@ namespace Agilent.AriaMx
     using System;
     using System.ComponentModel;
     using System.Diagnostics;
+    using System.Globalization;
     using System.IO;
     using System.Linq;
     using System.Reflection;
@@ -106,6 +107,8 @@ namespace Agilent.AriaMx
                 // makes TryParse overwrite the initial 0.10 with 0.
                 double.TryParse(AriaMxConfigurationManager.Current.GetAppSetting("NoiseCutoffMarginPercent")
                                           ?? "0.10",
+                                          NumberStyles.Float | NumberStyles.AllowThousands,
+                                          CultureInfo.InvariantCulture,
                                           out noiseCutoffMarginPercent);
 
                 ApplicationConfigurations.NoiseCutoffMarginPercent = noiseCutoffMarginPercent;
@@ -145,6 +148,9 @@ namespace Agilent.AriaMx
 
         private AutoResetEvent m_splashScreenCreatedAutoResetEvent;
         private bool m_exitApplication;
+
+        [ThreadStatic]
+        private static bool s_inFirstChanceHandler;
 
         protected override void OnStartup(StartupEventArgs e)
         {
@@ -226,6 +232,7 @@ namespace Agilent.AriaMx
                     WindowHelper.Flash(process.MainWindowHandle, 5);
 
                     // http://stackoverflow.com/questions/11493311/how-do-i-close-a-wpf-application-correctly
+                    m_exitApplication = true;
                     Application.Current.Shutdown();
                     return false;
                 }
@@ -391,6 +398,12 @@ namespace Agilent.AriaMx
         {
             // This fires for every thrown exception, including caught ones. The catch keeps
             // logging failures from escaping the handler.
+            if (s_inFirstChanceHandler)
+            {
+                return;
+            }
+
+            s_inFirstChanceHandler = true;
             try
             {
                 Logger.LogToTemp(string.Format(
@@ -399,6 +412,10 @@ namespace Agilent.AriaMx
             catch (Exception exception)
             {
                 Logger.Log(exception.ToString());
+            }
+            finally
+            {
+                s_inFirstChanceHandler = false;
             }
         }
 
