@@ -111,14 +111,7 @@ namespace Agilent.AriaMx
 		{
 			// Check whether the selected experiment is a monitor experiment
 			bool isMonitorExperiment = false;
-			// When the selection is not a multi-plate run, only one experiment is open and file
-			// drops are off, the window closes with no prompts, and the notify icon and
-			// closing-event steps at the end are skipped.
 			MultiPlateRunScreenSetModel experiment = ExperimentContainer.GetExperiment(ExperimentService.SelectedExperimentKey) as MultiPlateRunScreenSetModel;
-			if (experiment == null && ExperimentService.Count == 1 && !AllowDrop)
-			{
-				return;
-			}
 			// The monitor check looks only at the first plate. Monitor experiments never get the
 			// unsaved-changes prompts.
 			if (experiment != null && experiment.PlateCount > 0)
