@@ -65,7 +65,7 @@ namespace Agilent.AriaMx {
     <Dye name=""HEX"" brush=""#FF008000"" CustomDye=""false"" filterset=""HEX-JOE Module"" />
     <Dye name=""JOE"" brush=""#FF007F7F"" CustomDye=""false"" filterset=""HEX-JOE Module"" />
     <Dye name=""CY3"" brush=""#FFFFA500"" CustomDye=""false"" filterset=""CY3 Module"" />
-    <Dye name=""TEXASRD"" brush=""#FFFF0000"" CustomDye=""false="" filterset=""ROX Module"" />
+    <Dye name=""TEXASRD"" brush=""#FFFF0000"" CustomDye=""false"" filterset=""ROX Module"" />
     <Dye name=""ROX"" brush=""#FFD2691E"" CustomDye=""false"" filterset=""ROX Module"" />
     <Dye name=""CY5"" brush=""#FF800080"" CustomDye=""false"" filterset=""CY5 Module"" />
     <Dye name=""VIC"" brush=""#FF007F7F"" CustomDye=""false"" filterset=""HEX-JOE Module"" />
