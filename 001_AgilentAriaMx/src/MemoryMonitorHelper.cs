@@ -22,12 +22,12 @@ namespace Agilent.AriaMx
         /// <summary>
         /// Kilobytes, the unit GetProcessMemoryUsage returns. Default 1600000 KB is about 1.5 GB.
         /// </summary>
-        private int m_maxStableMemory;
+        private int m_maxStableMemory = 1600000;
 
         /// <summary>
         /// Milliseconds between checks; the default 30000 is 30 seconds.
         /// </summary>
-        private int m_stableMemoryCheckingInterval;
+        private int m_stableMemoryCheckingInterval = 30000;
 
         private BackgroundWorker m_stableMemoryMonitorWorker;
 
@@ -35,12 +35,14 @@ namespace Agilent.AriaMx
 
         public MemoryMonitorHelper()
         {
-            // The defaults apply only when a setting is missing. An unparsable value, or no
-            // configuration at all, leaves the field at 0.
+            // The defaults apply when a setting is missing or unparsable, or when there is no
+            // configuration at all.
             if (AriaMxConfigurationManager.Current.ApplicationConfiguration != null)
             {
-                int.TryParse(AriaMxConfigurationManager.Current.GetAppSetting("MaxStableMemory") ?? "1600000", out m_maxStableMemory);
-                int.TryParse(AriaMxConfigurationManager.Current.GetAppSetting("StableMemoryCheckingInterval") ?? "30000", out m_stableMemoryCheckingInterval);
+                if (!int.TryParse(AriaMxConfigurationManager.Current.GetAppSetting("MaxStableMemory") ?? "1600000", out m_maxStableMemory))
+                    m_maxStableMemory = 1600000;
+                if (!int.TryParse(AriaMxConfigurationManager.Current.GetAppSetting("StableMemoryCheckingInterval") ?? "30000", out m_stableMemoryCheckingInterval))
+                    m_stableMemoryCheckingInterval = 30000;
             }
             
             // Initialize background working thread.
