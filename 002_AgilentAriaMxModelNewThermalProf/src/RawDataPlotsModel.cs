@@ -77,9 +77,14 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup
 
 		public void ReadXml(XmlReader reader) 
 		{
-			// Steps past the wrapper element. Each child is then read in a fixed order, so
+			int depth = reader.Depth;
+			// Steps past the wrapper element, and past the writer's own wrapper when the
+			// serializer has added an outer one. Each child is then read in a fixed order, so
 			// reordering the writer breaks loading.
 			reader.Read();
+			if( reader.MoveToContent() == XmlNodeType.Element 
+				&& reader.LocalName == "RawDataPlotsModel")
+				reader.Read();
 			// A missing or misnamed child leaves the previous value in place instead of failing.
 			if( reader.MoveToContent() == XmlNodeType.Element 
 				&& reader.LocalName == "RawDataSegmentNumber")
@@ -95,6 +100,10 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup
 				&& reader.LocalName == "RawDataSegmentElementType")
 				RawDataSegmentElementType = (SegmentElement) Enum.Parse(typeof (SegmentElement), 
 					reader["Value"].ToString());
+			while( reader.Depth > depth)
+				reader.Read();
+			if( reader.Depth == depth && reader.NodeType == XmlNodeType.EndElement)
+				reader.Read();
 
 				
 			// Loading raises the same change event as an explicit update, so views resync after a
@@ -107,7 +116,7 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup
 		public void WriteXml(XmlWriter writer) 
 		{
 			
-			// The writer emits its own wrapper element, and ReadXml's first Read skips past it.
+			// The writer emits its own wrapper element, and ReadXml skips past it.
 			writer.WriteStartElement("RawDataPlotsModel");
 			writer.WriteStartElement("RawDataSegmentNumber");
 			writer.WriteAttributeString("Value", RawDataSegmentNumber.ToString());
