@@ -142,15 +142,28 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup
         {
             var intervalIndex = GetIntervalIndexForRamp(rampIndex);
             // Throws InvalidCastException if the interval at this index is not a ramp.
-            var variableRamp = (IThermalProfileProtocolRamp)this[intervalIndex];
+            var variableRamp = (IThermalProfileProtocolRamp)GetIntervalAt(intervalIndex);
             return variableRamp;
         }
 
         public IThermalProfileProtocolPlateau GetPlateau(int plateauIndex)
         {
             var intervalIndex = GetIntervalIndexForPlateau(plateauIndex);
-            var plateau = (IThermalProfileProtocolPlateau) this[intervalIndex];
+            var plateau = (IThermalProfileProtocolPlateau) GetIntervalAt(intervalIndex);
             return plateau;
+        }
+
+        private object GetIntervalAt(int intervalIndex)
+        {
+            foreach (IThermalProfileProtocolSegment segment in this)
+            {
+                if (intervalIndex < segment.IntervalCount)
+                {
+                    return segment[intervalIndex];
+                }
+                intervalIndex -= segment.IntervalCount;
+            }
+            throw new ArgumentOutOfRangeException("intervalIndex");
         }
 
         /// <summary>
