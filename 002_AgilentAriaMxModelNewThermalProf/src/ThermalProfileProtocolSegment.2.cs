@@ -511,13 +511,13 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup
 		    reader.Read();
 		    if ( reader.MoveToContent() == XmlNodeType.Element && reader.LocalName == ThermalProfileSegmentNode) {
 				// A missing attribute gives null, and Convert turns null into 0, so an absent
-				// cycle count, resolution or soak time loads as 0 rather than the constructor
-				// defaults.
+				// cycle count loads as 0 rather than the constructor default. An absent
+				// resolution or soak time takes the defaults 0.5 and 1.
 				requestedCycleCount = System.Convert.ToInt32(reader[RequestedCycleCountNode]);                
                 // Resolution is parsed with the invariant culture to match how WriteXml formats
                 // it, so "0.5" reads back the same on machines that use a comma decimal separator.
-                resolution = System.Convert.ToDouble(reader[ResolutionNode],CultureInfo.InvariantCulture);
-                soakTime = System.Convert.ToInt32(reader[SoakTimeNode]);
+                resolution = reader[ResolutionNode] != null ? System.Convert.ToDouble(reader[ResolutionNode],CultureInfo.InvariantCulture) : 0.5;
+                soakTime = reader[SoakTimeNode] != null ? System.Convert.ToInt32(reader[SoakTimeNode]) : 1;
                 // Name goes through its property, so unlike the fields above it marks the undo
                 // manager changed and raises NotifyAction and ElementChanged when it differs.
                 Name = reader[NameNode];
