@@ -73,7 +73,12 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup
         public ThermalProfileSetupScreenModel(IThermalProfileProtocolModel thermalProfileProtocolModel)
         {
             this.ThermalProfileProtocol = thermalProfileProtocolModel;
+            this.ShallowThermalProfileSelection = ShallowThermalProfileSelectionModel.DefaultGenerateAction();
+            this.ShallowThermalProfileSelection.SetSegmentCount(this.ThermalProfileProtocol.SegmentCount);
             this.RawDataPlotsSetupModel = new RawDataPlotsModel();
+
+            // Listens for changes to the element.
+            this.ThermalProfileProtocol.ElementChanged += this.ElementChangedHandler;
         }
 
         #endregion Constructors
