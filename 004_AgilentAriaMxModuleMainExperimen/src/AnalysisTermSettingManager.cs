@@ -413,7 +413,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
         public MultiPlateRunScreenSetModel ApplyTemplateSetting(MultiPlateRunScreenSetModel multiPlateRunScreenSetModel, PreSetAnalysisTermSettings analysisTermSettingTemplate, ref bool isApply)
         {
             // These variables are declared outside the plate loop, so the cycle limit and the
-            // one-time decrement carry over from one plate to the next.
+            // decrement flag carry over from one plate to the next.
             int maxValidCycleNumber = 0;
             bool useCycleInCycling = false;
             bool findingMaxValidCycle = false;
@@ -467,17 +467,17 @@ namespace Agilent.AriaMx.Module.MainExperiment
                                     if (maxValidCycleNumber >= multiPlateRunScreenSetModel[i].ThermalProfileSetupScreenModel.ThermalProfileProtocol[j1].NumberOfCyclesRequested)
                                     {
                                         maxValidCycleNumber = multiPlateRunScreenSetModel[i].ThermalProfileSetupScreenModel.ThermalProfileProtocol[j1].NumberOfCyclesRequested;
+                                        useCycleInCycling = false;
                                     }
                                 }
                             }
 
                             if (!useCycleInCycling)
                             {
-                                // One is subtracted only after the first plate that uses a
-                                // baseline. Later plates can lower the limit further without
-                                // another subtraction. For example, if plate 0 requests 40 cycles,
-                                // the limit becomes 39. If plate 1 then requests 35, the limit
-                                // becomes 35.
+                                // One is subtracted whenever a plate seeds or lowers the limit,
+                                // so it stays one below the smallest cycle count seen so far.
+                                // For example, if plate 0 requests 40 cycles, the limit becomes
+                                // 39. If plate 1 then requests 35, the limit becomes 34.
                                 maxValidCycleNumber = maxValidCycleNumber - 1;
                                 useCycleInCycling = true;
                             }
