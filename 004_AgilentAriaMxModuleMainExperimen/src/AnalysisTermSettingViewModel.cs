@@ -690,16 +690,18 @@ namespace Agilent.AriaMx.Module.MainExperiment
             }
             set
             {
-                // The value is assigned without an equality check, and neither sync flag is set. A
-                // non-null item therefore pushes its cycles into every row in
-                // CycleDataGridSelectedItems.
+                // The value is assigned without an equality check. A non-null item's cycles are
+                // shown under the selection sync flag, so no row in CycleDataGridSelectedItems
+                // changes.
                 m_cycleDataGridSelectedItem = value;
                 RaisePropertyChanged(() => CycleDataGridSelectedItem);
                 var selection = m_cycleDataGridSelectedItem;
                 if (selection != null)
                 {
+                    m_isSelectionChanged = true;
                     BaselineCorrectionStartCycle = selection.StartCycle;
                     BaselineCorrectionEndCycle = selection.EndCycle;
+                    m_isSelectionChanged = false;
                 }
             }
         }
@@ -1062,8 +1064,8 @@ namespace Agilent.AriaMx.Module.MainExperiment
         /// <param name="e"></param>
         private void BaselineCorrectionDataPresenter_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            // Only a WellIdentifier change enables the general apply button. Changes to row cycles
-            // do not enable it.
+            // Only a WellIdentifier change enables the general apply button. A row's cycle
+            // setters raise it with every edit.
             if (!IsApplyButtonEnabled && e.PropertyName == "WellIdentifier")
             {
                 IsApplyButtonEnabled = true;
