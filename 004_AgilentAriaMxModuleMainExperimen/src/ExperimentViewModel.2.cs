@@ -523,7 +523,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     thermalProfileModel = AlleleFluorescentProbeModelGenerator.GetThermalProfileProtocolModelStatic(ProtocolType.AlleleDiscrimination);
                     break;
                 case ProtocolType.Allele:
-                    thermalProfileModel = AlleleFluorescentProbeModelGenerator.GetThermalProfileProtocolModelStatic(ProtocolType.HRM);
+                    thermalProfileModel = AlleleFluorescentProbeModelGenerator.GetThermalProfileProtocolModelStatic(ProtocolType.Allele_Fluorescent_Probe);
                     break;
                 case ProtocolType.UserDefined:
                     thermalProfileModel = ModelGenerator.GetThermalProfileProtocolModelStatic(ProtocolType.UserDefined);
