@@ -67,11 +67,14 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     continue;
                 }
 
-                // A load that returns no multi-plate model ends the whole method here, skipping
-                // the failure summary, the final progress report and the registration of the
-                // session model.
+                // A load that returns no multi-plate model is reported as a failed file and
+                // skipped.
                 if (plateDataModel == null)
-                    return;
+                {
+                    pid.IsValid = false;
+                    incompleteExperiments.Add(string.Format("{0}{1}{2}{1}", pid.ExperimentFilename, Environment.NewLine, string.Format(Agilent.AriaMx.Localization.LocalizationManager.FailedReason, Agilent.AriaMx.Localization.LocalizationManager.GetLocalizedString("FailedToLoadFile"))));
+                    continue;
+                }
 
                 // to instantiat iAnalysis for 1.5.625 file for multiplate
                 CheckAndInstanceIAnalysis(plateDataModel);
