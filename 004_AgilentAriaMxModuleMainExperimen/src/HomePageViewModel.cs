@@ -51,9 +51,9 @@ namespace Agilent.AriaMx.Module.MainExperiment
             if(!Directory.Exists(HtmlFilesPath))
             {
                 string assemblyPath = Assembly.GetExecutingAssembly().Location;
-                // Fallback path built by appending to the executing assembly's file location,
-                // including the file name itself. The result is not checked for existence.
-                HtmlFilesPath = assemblyPath + "\\Agilent AriaMx\\HTML";
+                // Fallback path built under the folder that holds the executing assembly.
+                // The result is not checked for existence.
+                HtmlFilesPath = Path.Combine(Path.GetDirectoryName(assemblyPath), "Agilent AriaMx", "HTML");
             }
         }
 
