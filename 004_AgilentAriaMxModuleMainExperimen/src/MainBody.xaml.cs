@@ -42,7 +42,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
                 // Subscribed with keepSubscriberReferenceAlive true, so the aggregator holds this
                 // view until the handler unsubscribes itself. The filter passes only the teardown
-                // event whose key matches this view's ViewModel.Key.
+                // event whose key matches this view's ViewModel.Key, or the last one it had.
                 m_unsubscribeEventAggregatorsToken = m_eventAggregator.GetEvent<UnsubscribeEventAggregatorEvents>()
                 .Subscribe(n =>
                 {
@@ -78,7 +78,11 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 },
                 ThreadOption.PublisherThread,
                 true,
-                n => n == ViewModel.Key);
+                n =>
+                {
+                    var vm = ViewModel ?? m_lastViewModel;
+                    return vm != null && n == vm.Key;
+                });
             }
         }
         /// <summary>
@@ -108,6 +112,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
         private IEventAggregator m_eventAggregator;
         private SubscriptionToken m_unsubscribeEventAggregatorsToken;
+        private MainBodyViewModel m_lastViewModel;
 
         private CultureInfo m_noteCultureInfo = new CultureInfo("en-US");
 
@@ -478,6 +483,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
             MainBodyViewModel viewModel = (sender as MainBody).DataContext as MainBodyViewModel;
             if (viewModel != null)
             {
+                m_lastViewModel = viewModel;
                 //[DE9161]: Now, data context will have updated value in case of load / re-load of experiment and code to remove value from cache or creating new cache will work as per the new mutiexp. mode.
                 var autoPopulateViewsBehavior = ServiceLocator.Current.GetInstance<AutoPopulateExportedViewsBehavior>();
 
