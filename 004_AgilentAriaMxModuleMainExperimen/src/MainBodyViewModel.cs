@@ -2408,8 +2408,8 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         }
                         var experimentTypeSubType = GetExperimentTypeSubType(m_multiPlateRunScreenSetModel[i].OriginalProtocolType,
                             m_multiPlateRunScreenSetModel[i].CurrentProtocolInfo.IsAlleleDiscriminationFluorescenceProbe);
-                        DateTime experimentRunTime = m_plateRunScreenSetModel.PlateRunInstrumentData.ExperimentRunTime;
-                        DateTime experimentStartTime = (m_plateRunScreenSetModel as SinglePlateRunScreenSetModel).ExperimentInfo.Experiment.GetStartTime();
+                        DateTime experimentRunTime = m_multiPlateRunScreenSetModel[i].PlateRunInstrumentData.ExperimentRunTime;
+                        DateTime experimentStartTime = m_multiPlateRunScreenSetModel[i].ExperimentInfo.Experiment.GetStartTime();
 
                         // The experiment start time is preferred over the run time.
                         // DateTime.MinValue means no start time was recorded.
@@ -2779,9 +2779,9 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     IsPlateSetupSelected = false;
                     IsThermalProfileSelected = false;
                     IsPlateRunSelected = false;
-                    // Raw data plots are set before run status, so run status is the last sub-page
-                    // selected and the one remembered in m_runPage.
-                    IsRunRawDataPlotsSelected = true;
+                    // Raw data plots are cleared before run status is set, so run status is the only
+                    // sub-page selected and the one remembered in m_runPage.
+                    IsRunRawDataPlotsSelected = false;
                     IsRunStatusSelected = true;
                     IsAnalysisSelected = false;
                     IsResultSelected = false;
