@@ -173,12 +173,12 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
         #region Remove
 
         /// <summary>
-        /// The argument is ignored: this always removes the last plate, whichever plate is passed
-        /// in.
+        /// Removes the plate that is passed in; returns false when it is not in the run.
         /// </summary>
         public bool Remove(SinglePlateRunScreenSetModel plateRunScreenSetModelObject)
         {
-            return RemoveAt(PlateCount - 1);
+            int index = plateRunScreenSetModelList.IndexOf(plateRunScreenSetModelObject);
+            return index >= 0 && RemoveAt(index);
         }
 
         public bool RemoveAt(int index)
