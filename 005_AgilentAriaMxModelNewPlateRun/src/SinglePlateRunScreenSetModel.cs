@@ -216,6 +216,7 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
         {
             if ((m_plateSetupScreenModel != null) && (m_plateRunInstrumentData != null))
             {
+                m_plateSetupScreenModel.PlateProtocol.ElementChanged -= PlateProtocol_ElementChanged;
                 m_plateSetupScreenModel.PlateProtocol.ElementChanged += PlateProtocol_ElementChanged;
             }
         }
@@ -307,7 +308,25 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
         public PlateSetupScreenModel PlateSetupScreenModel
         {
             get { return m_plateSetupScreenModel; }
-            set { m_plateSetupScreenModel = value; }
+            set
+            {
+                if (m_plateSetupScreenModel != null)
+                {
+                    m_plateSetupScreenModel.PlateProtocol.ElementChanged -= PlateProtocol_ElementChanged;
+                }
+
+                m_plateSetupScreenModel = value;
+
+                if (m_analysisScreenModel != null)
+                {
+                    m_analysisScreenModel.PlateSetupScreenModel = m_plateSetupScreenModel;
+                }
+
+                if ((m_plateSetupScreenModel != null) && (m_plateRunInstrumentData != null))
+                {
+                    m_plateSetupScreenModel.PlateProtocol.ElementChanged += PlateProtocol_ElementChanged;
+                }
+            }
         }
 
         /// <summary>
@@ -356,7 +375,7 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
 
                 // Allele discrimination forces smoothing off. Switching to another type later does
                 // not turn smoothing back on, so it stays off until something else sets it.
-                if (m_currentProtocol.CurrentProtocolType == ProtocolType.AlleleDiscrimination)
+                if ((m_analysisScreenModel != null) && (m_currentProtocol.CurrentProtocolType == ProtocolType.AlleleDiscrimination))
                 {
                     m_analysisScreenModel.AnalysisCriteria.UseSmoothing = false;
                 }
@@ -375,7 +394,7 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
 
                 // Same smoothing rule as CurrentProtocolType. A null ProtocolInfo is accepted here
                 // and skips the check.
-                if ((m_currentProtocol != null) && (m_currentProtocol.CurrentProtocolType == ProtocolType.AlleleDiscrimination))
+                if ((m_currentProtocol != null) && (m_analysisScreenModel != null) && (m_currentProtocol.CurrentProtocolType == ProtocolType.AlleleDiscrimination))
                 {
                     m_analysisScreenModel.AnalysisCriteria.UseSmoothing = false;
                 }
