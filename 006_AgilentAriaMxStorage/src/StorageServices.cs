@@ -325,8 +325,8 @@ namespace Agilent.AriaMx.Storage
         /// </summary>
         public FileVersion()
         {
-            // These are the values used when creating a new object and the ones kept after
-            // ReadXml. Source defaults to PC and Version to the literal file-format version.
+            // These are the values used when creating a new object and the ones kept by ReadXml
+            // when an element is missing. Source defaults to PC and Version to the literal file-format version.
             Source = StorageSource.PC;
             Version = "1.4.0";
             // This stamps the version of the running application, so a saved file records the
@@ -364,16 +364,20 @@ namespace Agilent.AriaMx.Storage
         /// <param name="reader">The reader.</param>
         public void ReadXml(XmlReader reader)
         {
-            // Steps off the node the reader starts on before scanning the children.
-            reader.Read();
-
             // Reads to the end of the reader and matches elements only by local name, so the order
             // in which WriteXml emits them does not matter for reading.
             while (reader.Read())
             {
-                // Only ApplicationVersion is read back. Source and Version keep the values the
-                // constructor set.
-                if (reader.MoveToContent() == XmlNodeType.Element && reader.LocalName == "ApplicationVersion")
+                // Source and Version are read up to their end tag, so the next Read steps past it.
+                if (reader.MoveToContent() == XmlNodeType.Element && reader.LocalName == "Source")
+                {
+                    Source = (StorageSource)Enum.Parse(typeof(StorageSource), reader.ReadString());
+                }
+                else if (reader.MoveToContent() == XmlNodeType.Element && reader.LocalName == "Version")
+                {
+                    Version = reader.ReadString();
+                }
+                else if (reader.MoveToContent() == XmlNodeType.Element && reader.LocalName == "ApplicationVersion")
                 {
                     // ReadElementString consumes the whole element, including its end tag.
                     ApplicationVersion = reader.ReadElementString("ApplicationVersion");
