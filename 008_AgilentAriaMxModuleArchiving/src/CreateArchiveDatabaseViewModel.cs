@@ -251,7 +251,7 @@ namespace Agilent.AriaMx.Module.Archiving
                 // Text typed into the editable box that matches no enumerated server becomes a new
                 // SQLServerInfo built from the text. A matching text leaves selection to the
                 // SelectedSQLServer binding.
-                var tempServer = SqlServerList.Find(var => var.ServerInstance == value);
+                var tempServer = SqlServerList == null ? null : SqlServerList.Find(var => var.ServerInstance == value);
                 if (tempServer == null)
                 {
                     SelectedSQLServer = SQLServerInfo.CreateSQLServerInfo(value);
@@ -391,6 +391,11 @@ namespace Agilent.AriaMx.Module.Archiving
         private void FetchNetworkDatabaseServers()
         {
             DataTable dataTable = null;
+            if (m_worker.IsBusy)
+            {
+                return;
+            }
+
             IsProgressBarEnabled = true;
             // Each call adds one more DoWork and RunWorkerCompleted handler to the same worker.
             // Handlers from earlier calls still run on the next run, so the completion logic runs
@@ -453,8 +458,8 @@ namespace Agilent.AriaMx.Module.Archiving
                 IsProgressBarEnabled = false;
             };
 
-            // If a scan is already running, no new run starts. The handlers just attached still
-            // fire when the current run completes.
+            // If a scan is already running, the method returns above before attaching handlers,
+            // so no new run starts.
             if (!m_worker.IsBusy)
             {
                 m_worker.RunWorkerAsync();
