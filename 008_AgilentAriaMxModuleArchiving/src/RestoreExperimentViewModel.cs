@@ -377,9 +377,11 @@ namespace Agilent.AriaMx.Module.Archiving
             catch (Exception ex)
             {
                 // Only failures wrapping a SqlException are treated as "cannot connect". The
-                // displayed collection then keeps its previous contents.
+                // displayed collection is then emptied.
                 if (ex.InnerException is SqlException)
                 {
+                    FilterdExperimentInfoCollection.Clear();
+                    SelectAll = false;
                     string message = $"{LocalizationManager.CannotConnectServer} {SelectedArchiveDatabase.ArchiveDatabase.DatabaseName}";
                     string caption = LocalizationManager.ConnectToServer;
                     ShowMessageAction(
@@ -426,9 +428,9 @@ namespace Agilent.AriaMx.Module.Archiving
         /// </summary>
         internal void OnViewLoaded()
         {
-            // This assumes Init produced a list. If hosts were null, ArchiveDatabaseList is null
-            // and this line throws.
-            if (ArchiveDatabaseList.Any())
+            // Init leaves ArchiveDatabaseList null when no hosts were returned; nothing is
+            // selected then.
+            if (ArchiveDatabaseList != null && ArchiveDatabaseList.Any())
             {
                 SelectedArchiveDatabase = ArchiveDatabaseList.First();
             }
