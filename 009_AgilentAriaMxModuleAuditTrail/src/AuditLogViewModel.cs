@@ -160,6 +160,7 @@ namespace Agilent.AriaMx.Module.AuditTrail
         void GetBaseExperiment()
         {
             string name = string.Empty;
+            m_baseExperimentSnapshot = null;
             if (SelectedTimeStamp != null && !string.IsNullOrEmpty(SelectedTimeStamp.Data.ComplianceExperimentInfo.BaseExperimentDataId))
             {
                 m_baseExperimentSnapshot = null;
@@ -507,13 +508,13 @@ namespace Agilent.AriaMx.Module.AuditTrail
         /// </summary>
         void SetSelectedExperiment()
         {
-            if (m_selectedNode.Link.Level == (int)CompliancExperimentLevel.OneLevel)
+            if (m_selectedNode != null && m_selectedNode.Link.Level == (int)CompliancExperimentLevel.OneLevel)
             {
                 SelectedExperiment = m_selectedNode.Link;                
                 ShowDateColumn = true;                
                 return;
             }
-            else if (m_selectedNode.Link.Level == (int)CompliancExperimentLevel.TwoLevel)
+            else if (m_selectedNode != null && m_selectedNode.Link.Level == (int)CompliancExperimentLevel.TwoLevel)
             {
                 {
                     var snapshot = m_selectedNode;
