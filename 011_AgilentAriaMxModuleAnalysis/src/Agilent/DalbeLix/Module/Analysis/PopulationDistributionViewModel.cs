@@ -187,10 +187,11 @@ namespace Agilent.AriaMx.Module.Analysis
             // A new screen set model must not keep the previous zoom.
             IsResetZoom = false;
 
-            // The handler is detached from the current analysis before the graph reset. It is not
-            // attached again here.
+            // The handler is detached from the current analysis before the graph reset, then
+            // attached again to the new model's analysis.
             Uninitialize();
             ResetGraph();
+            Initialize();
         }
 
         protected override void RefreshAfterConvertExperiment()
@@ -901,10 +902,10 @@ namespace Agilent.AriaMx.Module.Analysis
             foreach (DataSeriesInfo origin in originalDataSeries)
             {
                 PlotDataSeries final = new PlotDataSeries();
-                final.PlateIndex = origin.PlateIndex;
-                // Each series is named after its own plate, so origin.PlateIndex must be a valid
+                final.PlateIndex = PlateIndex;
+                // Each series is named after the shown plate, so PlateIndex must be a valid
                 // plate index.
-                final.PlateName = m_multiPlateRunScreenSetModel[origin.PlateIndex].Name;
+                final.PlateName = m_multiPlateRunScreenSetModel[PlateIndex].Name;
 
                 final.Label = origin.Label;
                 final.Target = origin.SeriesInfo.Target;
