@@ -772,6 +772,9 @@ namespace Agilent.AriaMx.Module.Analysis
                 return;
             }
 
+            // Loading stored values must not look like user edits, so audit entries are suppressed
+            // until the end of this method.
+            m_ignoreAuditTrail = true;
             PlateIndex = plateIndex;
             PlateRunScreenSetModel = m_multiPlateRunScreenSetModel[plateIndex];
 
@@ -809,6 +812,8 @@ namespace Agilent.AriaMx.Module.Analysis
                 ResetHetero = AlleleDeterminationSettingData.ResetHetero;
                 SetGenotypeCall();
             }
+
+            m_ignoreAuditTrail = false;
         }
 
         protected override void InitializeCommands()
