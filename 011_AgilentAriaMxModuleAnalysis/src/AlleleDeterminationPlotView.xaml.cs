@@ -699,7 +699,7 @@ namespace Agilent.AriaMx.Module.Analysis
         private void PublishPlotImageModifiedEvent()
         {
             this.ViewModel.IsModified_Report = true;
-            this.ViewModel.IsModified_Report = true;
+            this.ViewModel.IsModified_Export = true;
         }
 
         /// <summary>
@@ -789,11 +789,11 @@ namespace Agilent.AriaMx.Module.Analysis
 
                 // The linear Y range pads the data span by 10%. For example, 100 to 500 gives 60
                 // to 540. Equal minimum and maximum are padded by 2% of the value.
-                if (this.ViewModel.DataSeriesList.Count > 0 && this.YAxis.AxisMode != AxisMode.Logarithmic)
+                if (this.ViewModel.DataSeriesList.Any(series => series.Values.Count > 0) && this.YAxis.AxisMode != AxisMode.Logarithmic)
                 {
                     double YBuffer;
-                    double minValueY = this.ViewModel.DataSeriesList.Min(series => series.Values.Min());
-                    double maxValueY = this.ViewModel.DataSeriesList.Max(series => series.Values.Max());
+                    double minValueY = this.ViewModel.DataSeriesList.Where(series => series.Values.Count > 0).Min(series => series.Values.Min());
+                    double maxValueY = this.ViewModel.DataSeriesList.Where(series => series.Values.Count > 0).Max(series => series.Values.Max());
 
                     if (minValueY != maxValueY)
                     {
@@ -996,8 +996,8 @@ namespace Agilent.AriaMx.Module.Analysis
                     if (this.CurrentChartSetting.AxisSettings[0].IsAutoLimit)
                     {
                         double XBuffer;
-                        double minValueX = this.ViewModel.DataSeriesList.Min(series => series.XValues.Min());
-                        double maxValueX = this.ViewModel.DataSeriesList.Max(series => series.XValues.Max());
+                        double minValueX = this.ViewModel.DataSeriesList.Min(series => series.XValues.DefaultIfEmpty(1.0).Min());
+                        double maxValueX = this.ViewModel.DataSeriesList.Max(series => series.XValues.DefaultIfEmpty(1.0).Max());
 
                         if (minValueX != maxValueX)
                         {
@@ -2000,8 +2000,8 @@ namespace Agilent.AriaMx.Module.Analysis
             else if (this.CurrentChartSetting.AxisSettings[0].IsAutoLimit && this.ViewModel.DataSeriesList.Count > 0)
             {
                 double XBuffer;
-                double minValueX = this.ViewModel.DataSeriesList.Min(series => series.XValues.Min());
-                double maxValueX = this.ViewModel.DataSeriesList.Max(series => series.XValues.Max());
+                double minValueX = this.ViewModel.DataSeriesList.Min(series => series.XValues.DefaultIfEmpty(1.0).Min());
+                double maxValueX = this.ViewModel.DataSeriesList.Max(series => series.XValues.DefaultIfEmpty(1.0).Max());
 
                 if (minValueX != maxValueX)
                 {
