@@ -652,14 +652,13 @@ namespace Agilent.AriaMx.Module.Analysis
                 var lineRenderableSeries = new FastLineRenderableSeries[totalTraces];
                 var oneCycleRenderableSeries = new XyScatterRenderableSeries[totalTraces];
 
-                m_isOneCycle = false;
+                m_isOneCycle = ViewModel.DataSeriesList.Any(series => series.Values.Count == 1);
 
                 for (int i = 0; i < totalTraces; ++i)
                 {
                     // If any trace has exactly one value, m_isOneCycle is set and every trace is
-                    // drawn as a scatter. The line array is then discarded, so traces with more
-                    // points get no renderable series in that case.
-                    if (ViewModel.DataSeriesList[i].Values.Count == 1)
+                    // drawn as a scatter.
+                    if (m_isOneCycle)
                     {
                         m_isOneCycle = true;
 
@@ -747,8 +746,8 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 if (CurrentChartSetting.AxisSettings[(int)Axis.XAxis].IsAutoLimit)
                 {
-                    var min = ViewModel.DataSeriesList.Select(series => series.XValues.Min()).Min();
-                    var max = ViewModel.DataSeriesList.Select(series => series.XValues.Max()).Max();
+                    var min = ViewModel.DataSeriesList.Select(series => series.XValues.DefaultIfEmpty(1.0).Min()).Min();
+                    var max = ViewModel.DataSeriesList.Select(series => series.XValues.DefaultIfEmpty(1.0).Max()).Max();
 
                     // A single distinct X value would give a zero-width range. In that case the
                     // range is widened to [0, value+1].
@@ -883,7 +882,10 @@ namespace Agilent.AriaMx.Module.Analysis
             encoder.Frames.Add(BitmapFrame.Create(source));
             memoryStream = new System.IO.MemoryStream();
             encoder.Save(memoryStream);
-            image = System.Drawing.Image.FromStream(memoryStream);
+            using (var streamImage = System.Drawing.Image.FromStream(memoryStream))
+            {
+                image = new System.Drawing.Bitmap(streamImage);
+            }
             memoryStream.Close();
             memoryStream.Dispose();
             var imageData = new ImageData()
@@ -1542,9 +1544,8 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 foreach (var arSeries in chart.RenderableSeries)
                 {
-                    // Only line series are handled here. In one-cycle mode every series is a
-                    // scatter, so each one is logged and skipped.
-                    var renderableSeries = arSeries as FastLineRenderableSeries;
+                    // Line series and, in one-cycle mode, scatter series are handled alike.
+                    var renderableSeries = arSeries as BaseRenderableSeries;
                     if (renderableSeries == null)
                     {
                         if (string.IsNullOrEmpty(results[0]))
@@ -1616,10 +1617,15 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
                 else if (CurrentChartSetting.AxisSettings[(int)Axis.XAxis].IsAutoLimit)
                 {
-                    // Unlike the equivalent code in CreateSciChartDataSeries, nothing here widens
-                    // a range where min equals max.
-                    var min = ViewModel.DataSeriesList.Select(series => series.XValues.Min()).Min();
-                    var max = ViewModel.DataSeriesList.Select(series => series.XValues.Max()).Max();
+                    // As in CreateSciChartDataSeries, a range where min equals max is widened
+                    // to [0, value+1].
+                    var min = ViewModel.DataSeriesList.Select(series => series.XValues.DefaultIfEmpty(1.0).Min()).Min();
+                    var max = ViewModel.DataSeriesList.Select(series => series.XValues.DefaultIfEmpty(1.0).Max()).Max();
+                    if (min == max)
+                    {
+                        min = 0.0;
+                        max += 1.0;
+                    }
                     chart.XAxis.VisibleRange = new DoubleRange(min, max);
                     CurrentChartSetting.AxisSettings[(int)Axis.XAxis].Min = min;
                     CurrentChartSetting.AxisSettings[(int)Axis.XAxis].Max = max;
@@ -1785,10 +1791,8 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 foreach (var renderableSeries in chart.RenderableSeries)
                 {
-                    // This cast assumes line series. In one-cycle mode it gives null, and the next
-                    // line throws.
-                    var fastLineRenderableSeries = renderableSeries as FastLineRenderableSeries;
-                    var dataSeriesInfo = fastLineRenderableSeries.Tag as DataSeriesInfo;
+                    // The tag is read from the series type that matches the current mode.
+                    var dataSeriesInfo = (m_isOneCycle ? (renderableSeries as XyScatterRenderableSeries).Tag : (renderableSeries as FastLineRenderableSeries).Tag) as DataSeriesInfo;
 
                     foreach (var legend in CurrentChartSetting.LegendList)
                     {
@@ -1796,7 +1800,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         {
                             dataSeriesInfo.DataSeriesBrush = legend.DataSeriesBrush;
                             dataSeriesInfo.DataSeriesColor = legend.DataSeriesColor == null ? legend.DataSeriesBrush.ToString() : legend.DataSeriesColor;
-                            fastLineRenderableSeries.SeriesColor = ShareResources.GetColor(legend.DataSeriesColor);
+                            renderableSeries.SeriesColor = ShareResources.GetColor(legend.DataSeriesColor);
                         }
                     }
                 }
