@@ -847,12 +847,12 @@ namespace Agilent.AriaMx.Module.Analysis
                     );
 
             IEnumerable<ThresholdFluorescenceControlData> thresholdFluorescenceControlDataList
-                 = ThresholdSettings.ThresholdFluorescenceData.Where(p => p.Target == targetName);
+                 = ThresholdSettings.ThresholdFluorescenceData.Where(p => p.Target == targetName && p.RType == fluoTerm);
 
             if (thresholdFluorescenceControlDataList != null
                 && thresholdFluorescenceControlDataList.Count() > 0)
             {
-                // Only the first threshold entry for the target receives the recalculated value.
+                // Only the first threshold entry for the target and term receives the recalculated value.
                 ThresholdFluorescenceControlData data = thresholdFluorescenceControlDataList.ElementAt(0);
                 data.ThresholdValue = newFluo;
 
@@ -1677,7 +1677,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 // This branch handles a series already shown on the chart. Un-highlighting the
                 // current hover preview removes the preview if it was only added for preview.
-                if (DataSeriesList.Any(x => x.ID.Equals(selectedGraphData.FirstOrDefault().Item1)))
+                if (DataSeriesList.Any(x => x.ID.Equals(selectedGraphData.FirstOrDefault().Item1) && x.PlateIndex.Equals(highlightedItem.PlateIndex)))
                 {
                     highlightedItem.IsHighlighted = isHighlighted;
                     if (highlightedItem.IsHighlighted == false && highlightedItem == m_mouseOverSeriesList)
