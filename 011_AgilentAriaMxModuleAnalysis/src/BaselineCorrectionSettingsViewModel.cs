@@ -184,13 +184,15 @@ namespace Agilent.AriaMx.Module.Analysis
                 m_cycleDataGridSelectedItem = value;
                 RaisePropertyChanged(() => CycleDataGridSelectedItem);
 
-                // Picking a single row shows its cycles. Here the flags are not set, so the start
-                // and end setters copy this row's values to the whole selected list.
+                // Picking a single row shows its cycles. The selection flag is set, so the start
+                // and end setters do not copy this row's values to the whole selected list.
                 BaselineCorrectionDataPresenter item = m_cycleDataGridSelectedItem;
                 if (item != null)
                 {
+                    m_isSelectionChanged = true;
                     BaselineCorrectionStartCycle = item.StartCycle;
                     BaselineCorrectionEndCycle = item.EndCycle;
+                    m_isSelectionChanged = false;
                 }
 
             }
