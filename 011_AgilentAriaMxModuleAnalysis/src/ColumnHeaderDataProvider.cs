@@ -66,7 +66,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     }
                     else if (attr is IncludeNoneAttribute)
                     {
-                        includeNone = false;
+                        includeNone = true;
                         break;
                     }
                     else if (attr is IncludeOnlyAttribute)
