@@ -97,6 +97,7 @@ namespace Agilent.AriaMx.Module.Analysis
             if (!e.Source.Equals(this))
             {
                 m_isDown = true;
+                m_originalElement = null;
                 m_startpoint = e.GetPosition(this);
 
                 // Hit testing runs only for the filter's side effect on m_isdrag; the result
