@@ -30,10 +30,12 @@ namespace Agilent.AriaMx.Module.Analysis
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             String enumValue = parameter as String;
-            // Unchecking a button returns UnsetValue, so only the newly checked button writes the
+            // Unchecking a button returns Binding.DoNothing, so only the newly checked button writes the
             // enum back.
-            if (enumValue == null || value.Equals(false))
+            if (enumValue == null)
                 return DependencyProperty.UnsetValue;
+            if (value.Equals(false))
+                return Binding.DoNothing;
 
             return Enum.Parse(targetType, enumValue);
         }
