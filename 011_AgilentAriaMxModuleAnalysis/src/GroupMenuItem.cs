@@ -66,8 +66,8 @@ namespace Agilent.AriaMx.Module.Analysis
             MenuItem menuItem = d as MenuItem;
             if (menuItem != null)
             {
-                string newName = e.NewValue.ToString();
-                string oldName = e.OldValue.ToString();
+                string newName = e.NewValue as string;
+                string oldName = e.OldValue as string;
                 // Clearing the group name unregisters the item, so checking it no longer unchecks
                 // other items.
                 if (string.IsNullOrEmpty(newName))
