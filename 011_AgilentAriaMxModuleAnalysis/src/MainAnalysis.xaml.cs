@@ -275,7 +275,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     m_importInstrumentDataChangedToken = null;
                 }
 
-                ShowErrorMessageAction = null;
+                ShowErrorMessage = null;
                 ShowMessageBoxFunc = null;
             }
         }
