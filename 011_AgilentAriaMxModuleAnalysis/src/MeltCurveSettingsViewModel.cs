@@ -1754,8 +1754,13 @@ namespace Agilent.AriaMx.Module.Analysis
                 this.ReSetTemperatureRangeValues(maxTemp, minTemp);
             }
 
-            // Min is assigned before max; each setter clamps against the other, so this order
-            // decides which end gives way when they cross.
+            // Min is assigned before max, except that max moves first when the new range lies
+            // wholly above the current one; each setter clamps against the other.
+            if (minTemp >= this.MaxTemperatureRangeValue)
+            {
+                this.MaxTemperatureRangeValue = maxTemp;
+            }
+
             this.MinTemperatureRangeValue = minTemp;
             this.MaxTemperatureRangeValue = maxTemp;
            
@@ -1951,8 +1956,8 @@ namespace Agilent.AriaMx.Module.Analysis
         private void ChartSetting_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             // Chart-driven range changes are applied with auditing off, so only user edits of the
-            // range boxes reach the audit trail. The early return on a NaN axis limit leaves
-            // m_ignoreAuditTrail set to true until a later handler call clears it.
+            // range boxes reach the audit trail. The early return on a NaN axis limit clears
+            // m_ignoreAuditTrail first.
             m_ignoreAuditTrail = true;
 
             if (sender is ChartSetting)
@@ -1981,6 +1986,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     // skips the update entirely.
                     if (double.IsNaN(m_chartSetting.AxisSettings[0].Min) || double.IsNaN(m_chartSetting.AxisSettings[0].Max))
                     {
+                        m_ignoreAuditTrail = false;
                         return;
                     }
 
