@@ -843,6 +843,12 @@ namespace Agilent.AriaMx.Module.Analysis
                 m_populateGraphWorker.Dispose();
                 m_populateGraphWorker = null;
                 m_populateGraphQueue.Clear();
+
+                if (m_dispatcherFrame != null)
+                {
+                    m_dispatcherFrame.Continue = false;
+                    m_dispatcherFrame = null;
+                }
             }
             
             if (m_dissociationPlotsScreenHelper != null)
@@ -1118,9 +1124,9 @@ namespace Agilent.AriaMx.Module.Analysis
                     return;
                 }
 
-                // In difference mode m_differencePlotsAnalysisResult must be non-null by now. It
-                // is assigned only in InitializeEvent when the result exists.
-                if (!m_differencePlotsAnalysisResult.HasData)
+                // In difference mode m_differencePlotsAnalysisResult may be null. It is assigned
+                // only in InitializeEvent when the result exists.
+                if (m_differencePlotsAnalysisResult == null || !m_differencePlotsAnalysisResult.HasData)
                 {
                     ResetIsAnalysisResultChanged();
                     ShowChartMessage();
@@ -1593,7 +1599,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                 {
                                     this.MinProductNumber = this.MeltCurveSettingData.MinPeakHeightMinusRn;
 
-                                    this.m_meltCurveAnalysisResult.MeltingProductTemperatureThreshold = this.MeltCurveSettingData.MinPeakHeightMinusRn;
+                                    this.m_meltCurveAnalysisResult.MeltingProductTemperatureThresholdMinusRN = this.MeltCurveSettingData.MinPeakHeightMinusRn;
                                 }
 
                                 SetMinPeakHeight();
@@ -1706,9 +1712,9 @@ namespace Agilent.AriaMx.Module.Analysis
                 {
                     CheckExistance(DataSeriesList[i]);
 
-                    // CheckExistance fills m_wellIndex and m_dyeIndex for this series, but
-                    // PlateIndex is this view's plate rather than the series' own plate.
-                    DataSeriesList[i].Details = GetMeltTmProduct(PlateIndex, m_wellIndex, m_dyeIndex);
+                    // CheckExistance fills m_seriesPlateIndex, m_wellIndex and m_dyeIndex for
+                    // this series.
+                    DataSeriesList[i].Details = GetMeltTmProduct(m_seriesPlateIndex, m_wellIndex, m_dyeIndex);
                 }
             }
 
@@ -2669,7 +2675,7 @@ namespace Agilent.AriaMx.Module.Analysis
             m_isDiposing = true;
 
             UnsubscribeEvents();
-            base.UnsubscribeEventAggregatorEvents();
+            UnsubscribeEventAggregatorEvents();
 
             if (GetPlotsExportData != null)
             {
