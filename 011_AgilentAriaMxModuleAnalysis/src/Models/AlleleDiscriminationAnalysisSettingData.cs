@@ -142,9 +142,15 @@ namespace Agilent.AriaMx.Module.Analysis.Models
             }
 
             m_analysisScreenSettings.SaveSetting(ALLELEDISCSCREENTITLE, propertyName, newValue);
-            // The notification carries the settings key, so IsMoreSetting raises "MoreLessSetting"
-            // and RectangleZoneDataListCount raises "RectangleZoneData".
-            this.RaisePropertyChanged(propertyName);
+            // The notification carries the property name that belongs to the settings key.
+            this.RaisePropertyChanged(ToPropertyName(propertyName));
+        }
+
+        private static string ToPropertyName(string key)
+        {
+            if (key == MORELESS_SETTING) return "IsMoreSetting";
+            if (key == RECTANGLE_ZONE_DATA) return "RectangleZoneDataListCount";
+            return key;
         }
         public XmlSchema GetSchema()
         {
@@ -170,6 +176,10 @@ namespace Agilent.AriaMx.Module.Analysis.Models
                         case RECTANGLE_ZONE_DATA:
                             {
                                 reader.Read();
+                                if (reader.NodeType == XmlNodeType.EndElement)
+                                {
+                                    break;
+                                }
                                 do
                                 {
                                     // Stops at end of input rather than looping forever on a
