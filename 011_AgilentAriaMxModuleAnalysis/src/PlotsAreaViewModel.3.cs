@@ -265,7 +265,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 CurrentArrangeMode = n.Value;
                 m_isSetFromPlotVM = false;
 
-            }, ThreadOption.BackgroundThread, true, (n) => n.Key == Key);
+            }, ThreadOption.UIThread, true, (n) => n.Key == Key);
 
             m_totalNumberOfPlotToken = m_eventAggregator.GetEvent<TotalNumberOfPlot>().Subscribe(n =>
              {
