@@ -514,10 +514,9 @@ namespace Agilent.AriaMx.Module.Analysis
 
         public void CountNoOfPlotPerPage()
         {
-            // The arrangement mode's name carries its plot count as the fifth character, so a name
-            // such as "Four..." would fail here; int.Parse throws on a mode whose fifth character
-            // is not a digit, unlike GetTotalVisiblePlot, which returns -1 instead.
-            NoOfPlotPerPage = int.Parse(CurrentArrangeMode.ToString().Substring(4, 1));
+            // A manual arrangement mode has no plot count in its name, so it counts the visible
+            // plots, as GetTotalVisiblePlot does.
+            NoOfPlotPerPage = GetTotalVisiblePlot(CurrentArrangeMode);
         }
         
         #endregion
