@@ -186,7 +186,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
         /// <summary>
         /// Only marks the report image as modified. It does nothing when there is no view model or
-        /// parent view model, or when Content is not a PlotsControlViewModelBase.
+        /// parent view model, or when the parent view model is not a PlotsControlViewModelBase.
         /// </summary>
         private void PublishPlotImageModifiedEvent()
         {
@@ -200,7 +200,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 return;
             }
 
-            PlotsControlViewModelBase plotsControlViewModelBase = this.Content as PlotsControlViewModelBase;
+            PlotsControlViewModelBase plotsControlViewModelBase = PlotChildControlViewModel.PlotsParentControlVM as PlotsControlViewModelBase;
             if (plotsControlViewModelBase != null)
             {
                 plotsControlViewModelBase.IsModified_Report = true;
