@@ -652,14 +652,17 @@ namespace Agilent.AriaMx.Module.Analysis
                 return;
 
             // Maximizes when not maximized, or when already maximized and windowSizeChanged is
-            // true; in that case the current bounds become the restore bounds, so the bounds saved
-            // before the first maximize are replaced by the full parent size.
+            // true; in that case the bounds saved before the first maximize are kept as the
+            // restore bounds.
             if (!IsMaximized || (IsMaximized && windowSizeChanged))
             {
+                if (!IsMaximized)
+                {
                     m_oldHeight = Height;
                     m_oldWidth = Width;
                     m_oldTop = Top;
                     m_oldLeft = Left;
+                }
                 // Top and Left are set before Width and Height, so each size setter computes its
                 // translate value from the new zero position.
                 Top = 0;
