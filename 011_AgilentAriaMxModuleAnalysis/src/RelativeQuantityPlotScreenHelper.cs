@@ -111,6 +111,7 @@ namespace Agilent.AriaMx.Module.Analysis
             if (e.PropertyName == "ThresholdTerm")
             {
                 InitializePlotsData();
+                collectionView = System.Windows.Data.CollectionViewSource.GetDefaultView(plotDataSet);
                 OnPlotDataChanged();
             }
         }
@@ -154,6 +155,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // target name, and Experiment mode every entry. Any missing key leaves the list empty,
             // so no plot entries are produced.
             rqDatasetList = new List<PlateDataSet<RQData>>();
+            if (relativeQuantityAnalysisResult != null)
             switch (analysisMode)
             {
                 case AnalysisMode.Data:
