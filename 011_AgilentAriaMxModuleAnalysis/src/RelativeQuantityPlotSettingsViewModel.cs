@@ -440,9 +440,9 @@ namespace Agilent.AriaMx.Module.Analysis
             m_eventAggregator.GetEvent<SynchronizeEfficienciesEnabledEvent>().Publish(Tuple.Create(Key, EfficienciesSettingsArea.RelativeQuantity, false));
         }
 
-        // The enabled state is only re-evaluated for Livak. In Pfaffl it keeps whatever state it
-        // had before.
-        if (value == RQAnalysisMode.Livak && AnalysisMode == AnalysisMode.Experiment)
+        // Outside ΔΔCt the enabled state is re-evaluated and shared with the other settings area.
+        // In ΔΔCt the option stays disabled.
+        if (value != RQAnalysisMode.Livak && AnalysisMode == AnalysisMode.Experiment)
         {
           UpdateApplyStdCurveEfficienciesToCQResultEnabledState(false);
         }
@@ -1367,9 +1367,11 @@ namespace Agilent.AriaMx.Module.Analysis
           }
         }
 
-        // The "enabled" state and the checked state are re-read after every list change. In Livak
-        // or Pfaffl they can depend on standard-curve efficiencies that have just been applied.
-        UpdateApplyStdCurveEfficienciesToCQResultEnabledState(true);
+        // Outside ΔΔCt the "enabled" state is re-read after every list change; the checked state
+        // always is. In Livak or Pfaffl they can depend on standard-curve efficiencies that have
+        // just been applied. In ΔΔCt the option stays disabled.
+        if (RQAnalysisMode != RQAnalysisMode.Livak)
+          UpdateApplyStdCurveEfficienciesToCQResultEnabledState(true);
         // The backing field is set from the plate criteria rather than through the setter. This
         // avoids an audit entry, a write to every plate and a SynchronizeEfficienciesEvent
         // broadcast; only PropertyChanged is raised below.
@@ -1435,6 +1437,19 @@ namespace Agilent.AriaMx.Module.Analysis
           }
 
           analysisModel.PlateAnalysis.AnalysisResultChanged -= PlateAnalysis_AnalysisResultChanged;
+
+          if (analysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.ThresholdAnalysisResult))
+          {
+            var thresholdResult = analysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.ThresholdAnalysisResult] as ThresholdAnalysisResult;
+            if (thresholdResult != null)
+              thresholdResult.DyeEfficienciesChanged -= ThresholdAnalysisResult_DyeEfficienciesChanged;
+          }
+        }
+
+        foreach (SinglePlateRunScreenSetModel singleModel in MultiPlateRunScreenSetModel)
+        {
+          if (singleModel != null && singleModel.PlateSetupScreenModel != null && singleModel.PlateSetupScreenModel.PlateProtocol != null)
+            ((INotifyPropertyChanged)singleModel.PlateSetupScreenModel.PlateProtocol).PropertyChanged -= PlateProtocol_PropertyChanged;
         }
 
         if (analysisModel != null && analysisModel.TermSettings != null)
