@@ -1488,7 +1488,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             if (relativeChart != null)
             {
-                relativeChart.PropertyChanged -= RelativeQuantityPlotChartControl_PropertyChanged;
+                PropertyChanged -= RelativeQuantityPlotChartControl_PropertyChanged;
             }
 
             DataContextChanged -= RelativeQuantityPlotView_DataContextChanged;
@@ -2129,7 +2129,8 @@ namespace Agilent.AriaMx.Module.Analysis
         private void RelativeChart_MouseWheel(object sender, MouseWheelEventArgs e)
         {
             // Only single wheel notches of ±120 change the zoom. Wheel down raises both scales by
-            // 0.1 and wheel up lowers them by 0.1; other deltas are ignored.
+            // 0.1 and wheel up lowers each by 0.1 while it stays above zero; other deltas are
+            // ignored.
             if (e.Delta == -120)
             {
                 relativeChart.View.AxisX.Scale += 0.1;
@@ -2137,8 +2138,14 @@ namespace Agilent.AriaMx.Module.Analysis
             }
             else if (e.Delta == 120)
             {
-                relativeChart.View.AxisX.Scale -= 0.1;
-                relativeChart.View.AxisY.Scale -= 0.1;
+                if (relativeChart.View.AxisX.Scale > 0.1)
+                {
+                    relativeChart.View.AxisX.Scale -= 0.1;
+                }
+                if (relativeChart.View.AxisY.Scale > 0.1)
+                {
+                    relativeChart.View.AxisY.Scale -= 0.1;
+                }
             }
         }
 
