@@ -1050,7 +1050,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         plotData.IsVisibleBeforeHighlighted = plotData.Visible;
                     }
                     plotData.Visible = plotData.IsHighlighted || plotData.IsVisibleBeforeHighlighted;                    
-                    break;
+                    continue;
                 }
 
                 if (plotData.IsHighlighted)
