@@ -938,10 +938,9 @@ namespace Agilent.AriaMx.Module.Analysis
 			get
 			{
 				double result = double.NaN;
-				// A well outside any replicate group still falls through to the group lookup
-				// below, which overwrites this result with the lookup's value.
+				// A well outside any replicate group shows its own Ct.
 				if (Replicate == -1)
-					result = this.Ct;
+					return this.Ct;
 
 				ReplicateInfo indexes = r_plateProtocol.GetReplicateInfo();
 				IntegerVector rep_idxs = indexes[Replicate];
@@ -954,9 +953,8 @@ namespace Agilent.AriaMx.Module.Analysis
 					int n = 0;
 					foreach (int index in rep_idxs)
 					{
-						// The selection test uses this row's well, not the loop's replicate index,
-						// so all members are counted or none are.
-						if (r_model[r_plateIndex].PlateSetupScreenModel.ShallowPlateSelection.IsSelected(r_wellIndex))
+						// Only the selected members of the replicate group are counted.
+						if (r_model[r_plateIndex].PlateSetupScreenModel.ShallowPlateSelection.IsSelected(index))
 						{
 							if (ctResult.ThresholdCycleResults.ContainsKey(AnalysisTerm) && !double.IsNaN(ctResult.ThresholdCycleResults[AnalysisTerm][r_plateIndex, index, r_pathIndex]))
 							{
