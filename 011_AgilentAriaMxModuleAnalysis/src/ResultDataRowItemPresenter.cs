@@ -42,7 +42,6 @@ namespace Agilent.AriaMx.Module.Analysis
             // Both the plate protocol and the reference-dye checks throughout this class come from
             // the row's own plate.
             r_plateProtocol = r_resultDataRow.Model[r_resultDataRow.PlateIndex].PlateSetupScreenModel.PlateProtocol;
-            r_analysisErrors = r_resultDataRow.Model.AnalysisModel.PlateAnalysis.AnalysisErrors;
             // When set, this turns dRLast and relative-quantity cells into "Baseline Correction
             // Error" after the no-data and reference checks.
             m_isBaselineCorrectionError = isBaselineCorrectionError;
