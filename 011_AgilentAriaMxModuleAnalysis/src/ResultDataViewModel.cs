@@ -853,7 +853,10 @@ namespace Agilent.AriaMx.Module.Analysis
                 m_refreshResultDataWorker.RunWorkerCompleted -= RefreshResultDataWorker_RunWorkerCompleted;
                 m_refreshResultDataWorker.Dispose();
                 m_refreshResultDataWorker = null;
-                m_refreshResultDataQueue.Clear();
+                lock (m_refreshResultDataQueue)
+                {
+                    m_refreshResultDataQueue.Clear();
+                }
             }
             if (m_termSettings != null)
             {
@@ -1488,7 +1491,10 @@ namespace Agilent.AriaMx.Module.Analysis
                 // Requests are queued instead of run directly so that bursts of change events
                 // collapse into a few refreshes on one worker. The bool records whether the column
                 // list must also be rebuilt.
-                m_refreshResultDataQueue.Add(refreshColumnList);
+                lock (m_refreshResultDataQueue)
+                {
+                    m_refreshResultDataQueue.Add(refreshColumnList);
+                }
                 if (!m_refreshResultDataWorker.IsBusy)
                 {
                     m_refreshResultDataWorker.RunWorkerAsync();
@@ -1714,9 +1720,8 @@ namespace Agilent.AriaMx.Module.Analysis
                     continue;
                 }
 
-                // The lookup matches Item2 against the row's PlateIndex, but line 1566 stores the
-                // row ID in Item2. Which branch a repeated target takes therefore depends on those
-                // values lining up.
+                // The lookup matches Item2 against the row's PlateIndex, which is what is stored
+                // in Item2 for each target seen.
                 if (dataProvider.AnalysisMode == AnalysisMode.Target
                     && targetRowIds.Any(x => x.Item1.Equals(row.Target) && x.Item2.Equals(row.PlateIndex)))
                 {
@@ -1728,7 +1733,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         .FirstOrDefault();
                     rowId++;
                     row.ID = rowId;
-                    targetRowIds.Add(new Tuple<string, int>(row.Target, row.ID));
+                    targetRowIds.Add(new Tuple<string, int>(row.Target, row.PlateIndex));
                 }
                 else if (dataProvider.AnalysisMode != AnalysisMode.Target && index > 0 && row.PlateIndex == rows[index - 1].PlateIndex)
                 {
@@ -1741,7 +1746,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     row.ID = rowId;
                     if (dataProvider.AnalysisMode == AnalysisMode.Target)
                     {
-                        targetRowIds.Add(new Tuple<string, int>(row.Target, row.ID));
+                        targetRowIds.Add(new Tuple<string, int>(row.Target, row.PlateIndex));
                     }
                     rowId++;
                 }
@@ -2239,11 +2244,18 @@ namespace Agilent.AriaMx.Module.Analysis
             // request asks for a column refresh, the whole queue is cleared, because a full
             // refresh covers everything older. If it does not, only the non-column requests are
             // dropped, and any pending column refresh stays queued for the next pass.
-            while (m_refreshResultDataQueue.Count > 0)
+            while (true)
             {
+                bool refreshColumnList;
+                lock (m_refreshResultDataQueue)
+                {
+                    if (m_refreshResultDataQueue.Count == 0)
+                    {
+                        break;
+                    }
                 // Last() is the most recent request. For example, the queue [true, false, false]
                 // runs false first, then leaves [true], which runs on the next pass.
-                bool refreshColumnList = m_refreshResultDataQueue.Last();
+                refreshColumnList = m_refreshResultDataQueue.Last();
                 if (refreshColumnList)
                 {
                     m_refreshResultDataQueue.Clear();
@@ -2260,8 +2272,9 @@ namespace Agilent.AriaMx.Module.Analysis
                         m_refreshResultDataQueue.RemoveAt(index);
                     }
                 }
+                }
 
-                DoRefreshResultDataTable(refreshColumnList);
+                Application.Current.Dispatcher.Invoke(new Action(() => DoRefreshResultDataTable(refreshColumnList)));
             }
         }
 
