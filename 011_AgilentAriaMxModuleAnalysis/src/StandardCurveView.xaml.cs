@@ -304,7 +304,10 @@ namespace Agilent.AriaMx.Module.Analysis
                 m_standardCurveViewModel = value;
                 DataContext = value;
 
-                InitializeAggregateEvents();
+                if (m_resetGraphToken == null)
+                {
+                    InitializeAggregateEvents();
+                }
 
                 m_standardCurveViewModel.PropertyChanged += StandardCurveViewModel_PropertyChanged;
 
@@ -1395,7 +1398,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 if (dpi >= 0)
                 {
                     // find the nearest point in all series
-                    if (i == 0 || r < min)
+                    if (dataPointIndex < 0 || r < min)
                     {
                         min = r;
                         seriesIndex = i;
