@@ -359,8 +359,8 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             if (m_model != null)
             {
-                // AnalysisModel is dereferenced without a null check here, unlike in GetThreshold.
-                if (m_model.AnalysisModel.PlateAnalysis != null)
+                // AnalysisModel is null-checked here, as in GetThreshold.
+                if ((m_model.AnalysisModel != null) && (m_model.AnalysisModel.PlateAnalysis != null))
                 {
                     if (m_model.AnalysisModel.PlateAnalysis.AnalysisResults.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult))
                     {
