@@ -1133,7 +1133,8 @@ namespace Agilent.AriaMx.Module.Analysis
             }
             // Reached when the filtered target has no row, which for an enabled filter means
             // nothing to remove and for a disabled filter means the row is added back.
-            UpdateElements(e.Filter);
+            if (!e.Enabled)
+                UpdateElements(e.Filter);
             UpdateApplyStdCurveEfficienciesToCQResultState();
         }
 
