@@ -464,7 +464,7 @@ namespace Agilent.AriaMx.Module.Analysis
         /// The streaming reader expects children in a fixed order: InvisibleColumnList,
         /// SummaryChartVisible, MainReportColumnsOrder, SummaryReportColumnsOrder,
         /// ScreenSettingsName, SelectedResultDataRowItems. WriteXml emits
-        /// VisibleColumnWithOrderList between the first two, and this reader has no branch for it.
+        /// VisibleColumnWithOrderList between the first two, and this reader reads it there.
         /// </summary>
         public void ReadXml(XmlReader reader)
         {
@@ -496,6 +496,21 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                     }
                     reader.Read();
+                    if (reader.MoveToContent() == XmlNodeType.Element && reader.LocalName == "VisibleColumnWithOrderList")
+                    {
+                        if (!reader.IsEmptyElement)
+                        {
+                            var visibleColumns = new List<ColumnHeaderDataItem>();
+                            reader.Read();
+                            while (reader.MoveToContent() == XmlNodeType.Element && reader.LocalName == "VisibleColumnName")
+                            {
+                                visibleColumns.Add(new ColumnHeaderDataItem(Convert.ToInt32(reader["Index"]), reader["Name"], reader["PropertyField"], Convert.ToBoolean(reader["IsFreeze"])));
+                                reader.Read();
+                            }
+                            this.SelectedColumnHeaderWithOrder = visibleColumns.OrderBy(c => c.Index).ToList();
+                        }
+                        reader.Read();
+                    }
                     if (reader.MoveToContent() == XmlNodeType.Element && reader.LocalName == "SummaryChartVisible")
                     {
                         SummaryChartVisible = Convert.ToBoolean(reader["Visible"]);
