@@ -462,7 +462,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // row's current value.
             var data = SelectedThresholdFluorescenceDataList.Where(p => p.Target == targetName);
 
-            if (data != null && data.Count() > 0)
+            if (data != null && data.Count() > 0 && m_thresholdControlSettings != null)
             {
                 var td = data.ElementAt(0);
 
@@ -499,6 +499,9 @@ namespace Agilent.AriaMx.Module.Analysis
         {
             // Recalculation uses the plate at PlateIndex and the current dye; the result is
             // written into the grid row only when that target is listed and settings exist.
+            if (m_thresholdResult == null)
+                return;
+
             var newValue = m_thresholdResult.RecalculateThresholdFluorescence(MultiPlateRunScreenSetModel[PlateIndex], ThresholdTerm, targetName);
 
             var data = SelectedThresholdFluorescenceDataList.Where(p => p.Target == targetName);
