@@ -539,7 +539,8 @@ namespace Agilent.AriaMx.Module.Analysis.Views.ChartView
                     var zPoint = textbox.Text.IndexOf('.');
                     // zInput[1] is the text after the first point. The check applies only when the
                     // caret is right of the point, so digits can still be added before it.
-                    if (textbox.SelectionStart > zPoint && zInput[1].Length > 2)
+                    if (textbox.SelectionStart > zPoint && zInput[1].Length > 2 &&
+                        (e.Key >= Key.D0 && e.Key <= Key.D9 || e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9))
                     {
                         e.Handled = true;
                     }
