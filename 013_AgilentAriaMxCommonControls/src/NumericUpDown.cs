@@ -280,18 +280,20 @@ namespace Agilent.AriaMx.CommonControls
             }
 
             var currentValue = (decimal?) e.NewValue;
-            // Reaching a bound exactly, not only passing it, disables that direction. Returning
-            // early skips re-enabling the opposite button, which stays as it was.
+            // Reaching a bound exactly, not only passing it, disables that direction and turns
+            // the opposite button back on.
             if (currentValue >= control.MaxValue)
             {
                 control.Value = control.MaxValue;
                 control.IsIncreaseEnabled = false;
+                control.IsDecreaseEnabled = true;
                 return;
             }
             if (currentValue <= control.MinValue)
             {
                 control.Value = control.MinValue;
                 control.IsDecreaseEnabled = false;
+                control.IsIncreaseEnabled = true;
                 return;
             }
 
