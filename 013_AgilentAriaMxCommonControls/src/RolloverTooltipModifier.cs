@@ -100,8 +100,7 @@ namespace Agilent.AriaMx.CommonControls
             double uyValue = yValue;
 
             // Only FastLine and XyScatter series carry a DataSeriesInfo in Tag. For any other
-            // series it stays null, and the later member reads on seriesInfo depend on Tag holding
-            // one.
+            // series it stays null, and the later reads on seriesInfo fall back to empty strings.
             DataSeriesInfo seriesInfo = null;
 
             // Save information about the Nearest values in a TooltipInfo object, for display in the tooltip
@@ -120,7 +119,7 @@ namespace Agilent.AriaMx.CommonControls
             string holeName = string.Empty;
             // Looks up the point label and detail by exact double equality of both coordinates
             // with the hit point. The first match wins. If none match, both strings stay empty.
-            if (seriesInfo.PointLabels.Count > 0 && seriesInfo.PointDetails.Count > 0)
+            if (seriesInfo != null && seriesInfo.PointLabels.Count > 0 && seriesInfo.PointDetails.Count > 0)
             {
                 for (int i = 0; i < seriesInfo.Values.Count; i++)
                 {
@@ -134,7 +133,8 @@ namespace Agilent.AriaMx.CommonControls
             }
 
             TooltipInfo info = new TooltipInfo(renderableSeries.DataSeries.SeriesName, uxValue, uyValue, renderableSeries.SeriesColor, 
-                seriesInfo == null ? string.Empty : seriesInfo.Label, seriesInfo.FluorescenceTerm, seriesInfo.Details, holeName, sampleDetail);
+                seriesInfo == null ? string.Empty : seriesInfo.Label, seriesInfo == null ? string.Empty : seriesInfo.FluorescenceTerm,
+                seriesInfo == null ? string.Empty : seriesInfo.Details, holeName, sampleDetail);
             m_tooltipInfo.Add(info);
 
             // Tooltip Element is a custom control
