@@ -587,7 +587,7 @@ namespace Agilent.AriaMx.CommonControls
                 }
 
                 // Update value base on the binding source value
-                if (AllowNull || !string.IsNullOrEmpty(txtValue.Text) && decimal.TryParse(text, NumberStyles.Any, CultureInfo.InvariantCulture, out newValue))
+                if ((AllowNull && string.IsNullOrEmpty(txtValue.Text)) || (!string.IsNullOrEmpty(txtValue.Text) && decimal.TryParse(text, NumberStyles.Any, CultureInfo.InvariantCulture, out newValue)))
                 {
                     Nullable<decimal> previewValueToUpdate = null;
                     if (!string.IsNullOrEmpty(txtValue.Text))
