@@ -60,7 +60,7 @@ namespace Agilent.AriaMx.Configuration
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return this.TargetName == null ? 0 : this.TargetName.GetHashCode();
         }
 
         public override string ToString()
@@ -85,6 +85,8 @@ namespace Agilent.AriaMx.Configuration
                 // A missing brush attribute reads as null and replaces the transparent default.
                 this.TargetBrushString = reader["brush"];
             }
+            if (reader != null && reader.NodeType == XmlNodeType.Element)
+                reader.Skip();
         }
 
         public void WriteXml(XmlWriter writer)
