@@ -35,7 +35,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
             if (value != null)
             {
                 // A null, zero or negative ratio keeps the 0.1 default.
-                double tempLabelHeightRatio = System.Convert.ToDouble(parameter);
+                double tempLabelHeightRatio = System.Convert.ToDouble(parameter, CultureInfo.InvariantCulture);
                 if (tempLabelHeightRatio > 0)
                 {
                     labelHeight = tempLabelHeightRatio;
