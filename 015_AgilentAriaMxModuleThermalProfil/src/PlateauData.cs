@@ -36,6 +36,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                 {
                     m_thermalProfileProtocolPlateau.LeftTemperature = value;
                     RaisePropertyChanged(() => LeftTemperature);
+                    RaisePropertyChanged(() => LeftTemperatureInGraph);
                 }
             }
         }
@@ -53,6 +54,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                 {
                     m_thermalProfileProtocolPlateau.RightTemperature = value;
                     RaisePropertyChanged(() => RightTemperature);
+                    RaisePropertyChanged(() => RightTemperatureInGraph);
                 }
             }
         }
@@ -75,8 +77,8 @@ namespace Agilent.AriaMx.Module.ThermalProfile
         }
 
         /// <summary>
-        /// Graph value is 100 minus the temperature, so 95°C gives 5. It has no setter and raises
-        /// no notification of its own.
+        /// Graph value is 100 minus the temperature, so 95°C gives 5. It has no setter; the
+        /// temperature setters raise its notification.
         /// </summary>
         public double LeftTemperatureInGraph
         {
