@@ -1351,21 +1351,25 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                 RaisePropertyChanged(() => LeftTemperature);
                 RaisePropertyChanged(() => RightTemperature);
                 UpdateTemperaturePoint();
+                ValidateTouchdownSettings();
 
                 ParentSegment.UpdateAllPlateaus();
             }
             else if (e is DurationInSecondsChangedEventArgs)
             {
+                ValidateTouchdownSettings();
                 RaisePropertyChanged(() => DurationInSeconds);
             }
 
             else if (e is TimeStepChangedEventArgs)
             {
+                ValidateTouchdownSettings();
                 RaisePropertyChanged(() => TimeStep);
                 RaisePropertyChanged(() => IsTouchdownSettingsVisible);
             }
             else if (e is TemperatureStepChangedEventArgs)
             {
+                ValidateTouchdownSettings();
                 RaisePropertyChanged(() => TemperatureStep);
                 RaisePropertyChanged(() => IsTouchdownSettingsVisible);
             }
