@@ -677,6 +677,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                 }
 
                 newPlateau.DataMarkerEnableChanged += plateauViewModel_DataMarkerEnableChanged;
+                newPlateau.DataMarkerSelectionChanged += plateauViewModel_DataMarkerSelectionChanged;
             }
             else if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Remove)
             {
@@ -965,8 +966,10 @@ namespace Agilent.AriaMx.Module.ThermalProfile
 
         public void SetSegmentType(ThermalProfileProtocolSegment thermalProfileProtocolSegment)
         {
+            m_thermalProfileProtocolSegment.ElementChanged -= ThermalProfileProtocolSegment_ElementChanged;
             m_thermalProfileProtocolSegment = thermalProfileProtocolSegment;
-            // Replacing the model does not move the ElementChanged subscription, and plateaus are
+            m_thermalProfileProtocolSegment.ElementChanged += ThermalProfileProtocolSegment_ElementChanged;
+            // Replacing the model moves the ElementChanged subscription to it, and plateaus are
             // rebuilt only when it has intervals; an empty model leaves the old plateaus in place.
             if (m_thermalProfileProtocolSegment.IntervalCount > 0)
             {
