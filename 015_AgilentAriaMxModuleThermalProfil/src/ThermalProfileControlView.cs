@@ -60,7 +60,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                 },
                           ThreadOption.UIThread,
                           true,
-                          n => n == ViewModel.Key);
+                          n => ViewModel != null && n == ViewModel.Key);
             }
         }
 
