@@ -15,13 +15,13 @@ namespace Agilent.AriaMx.Module.ThermalProfile
         public object Convert(object[] values, Type targetType, object parameter,
             CultureInfo culture)
         {
-            // With fewer than two values the array itself is returned. When neither type check
-            // matches, the result is int 0.
+            // With fewer than two values the array itself is returned. When the height is not
+            // a double, the result is int 0.
             if (values.Length < 2)
             {
                 return values;
             }
-            if (values[0] is int || values[1] is double)
+            if (values[1] is double)
             {
             return TemperatureToYPositionConverter.Convert(
                     (double)values[1], System.Convert.ToDouble(values[0]));
