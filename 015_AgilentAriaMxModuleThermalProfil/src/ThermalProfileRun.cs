@@ -109,10 +109,15 @@ namespace Agilent.AriaMx.Module.ThermalProfile
         {
             // A segment count that differs from the protocol means the view models are out of step
             // with the model, so indexing Segments could go wrong; negative numbers signal "no
-            // marker" and are ignored here.
-            if (m_thermalProfileSetupScreenModel.ThermalProfileProtocol.SegmentCount != Segments.Count
-                || e.RawDataSegmentNumber < 0 || e.RawDataSegmentElementNumber < 0)
+            // marker" and only refresh the selected marker binding.
+            if (m_thermalProfileSetupScreenModel.ThermalProfileProtocol.SegmentCount != Segments.Count)
                 return;
+
+            if (e.RawDataSegmentNumber < 0 || e.RawDataSegmentElementNumber < 0)
+            {
+                UpdateSelectedDataMarker();
+                return;
+            }
 
             // Unselect the previous selected raw data marker.
             if (SelectedDataMarker[0].IsSelected)
