@@ -485,6 +485,10 @@ namespace Agilent.AriaMx.Module.ThermalProfile
 			else
 			{
 				Segment_Removed(selectedSegment);
+				if (Segments.Contains(selectedSegment))
+				{
+					return;
+				}
 			}
 
 			m_eventAggregator.GetEvent<UpdateDataCollectionEvent>().Publish(ExperimentService.SelectedExperimentKey);
