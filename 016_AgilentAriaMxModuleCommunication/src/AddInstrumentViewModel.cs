@@ -405,7 +405,11 @@ namespace Agilent.AriaMx.Module.Communication
 			}
 
 			// Disposing the timer here stops the 5000 ms period from repeating.
-			m_stateTimer.Dispose();
+			var stateTimer = m_stateTimer;
+			if (stateTimer != null)
+			{
+				stateTimer.Dispose();
+			}
 			IsEnabledAddInstrument = true;
 			IsIPAddressEditable = true;
 			// The timer thread cannot reach WPF's command requery, so it is queued on the
