@@ -167,6 +167,13 @@ namespace Agilent.AriaMx.Module.Communication
 				else
 				{
 					// No longer lazy-load. Remove children from the treeview.
+					foreach (DirectoryViewModel directory in m_subdirectories)
+					{
+						if (directory.m_data != null)
+						{
+							directory.CleanUp();
+						}
+					}
 					m_subdirectories.Clear();
 					if (m_data.GetDirectories().Count > 0)
 					{
