@@ -681,10 +681,12 @@ namespace Agilent.AriaMx.Module.Communication
 
         private bool PopulateFileExplorer(bool isSetRootSelected)
         {
-            // The out call below replaces the list object anyway. Clearing first empties the old
-            // list for anyone still holding it.
-            m_instrumentFileList.Clear();
-            if (GetFilesFromInstrument(out m_instrumentFileList))
+            // The files are fetched into a new list, which replaces the old one only once it is
+            // complete, so anyone still reading the old list is not disturbed.
+            List<FileData> fileList;
+            bool fetched = GetFilesFromInstrument(out fileList);
+            m_instrumentFileList = fileList;
+            if (fetched)
             {
                 if (m_instrumentFileList != null && m_instrumentFileList.Count > 0)
                 {
