@@ -558,8 +558,8 @@ namespace Agilent.AriaMx.Module.Communication
 
         private void RefreshInstrumentList()
         {
-            // This guard blocks overlapping refreshes. The flag is cleared only by the timer tick
-            // in Timer_CheckStatus.
+            // This guard blocks overlapping refreshes. The flag is cleared by the timer tick in
+            // Timer_CheckStatus, or at once when no discovery timer was started.
             if(InProgressRefreshing)
             {
                 return;
@@ -592,6 +592,11 @@ namespace Agilent.AriaMx.Module.Communication
                     ConnectToLastConnectedInstrument();
                 }
                 MultiDiscover();
+                if (m_stateTimer == null)
+                {
+                    InProgressRefreshing = false;
+                    UpdateProgressBar(false, LocalizationManager.GetLocalizedString("SearchingInstrument"));
+                }
             }, DispatcherPriority.ContextIdle, null);
         }
 
@@ -2103,7 +2108,14 @@ namespace Agilent.AriaMx.Module.Communication
                     UpdateInstrumentStatus(ref instrData, instrStatus);
                     if (!instrData.Name.Equals("Simulator") || instrData.CurrentInstrumentStatus != InstrumentStatus.NotFound)
                     {
-                        InstrumentList.Add(instrData);
+                        // On the UI thread and once; AddInstrumentToList above skips the simulator.
+                        Application.Current.Dispatcher.BeginInvoke((Action)delegate
+                        {
+                            if (!InstrumentList.Any(n => n.IPAddress == instrData.IPAddress))
+                            {
+                                InstrumentList.Add(instrData);
+                            }
+                        }, null);
                     }
 
                 }
