@@ -442,10 +442,8 @@ namespace Agilent.AriaMx.Module.Communication
                     {
                         ErrorMessage = LocalizationManager.GetLocalizedString("InvalidUsername");
                         // An unknown name means the instrument's users changed, so the list is
-                        // fetched again on a worker thread while the error is shown.
-                        var populateUserListWorker = new BackgroundWorker();
-                        populateUserListWorker.DoWork += populateUserListWorker_DoWork;
-                        populateUserListWorker.RunWorkerAsync();                        
+                        // fetched again while the error is shown.
+                        PopulateInstrumentUserList();
                     }
                     else if (loginState == InstrumentState.Error || loginState == InstrumentState.Uninitialized)
                     {
