@@ -66,7 +66,7 @@ namespace Agilent.AriaMx.Module.Templates
                 drawingContext.Close();
             }
 
-            RenderTargetBitmap bmp = new RenderTargetBitmap(w, h, 100, 100, PixelFormats.Pbgra32);
+            RenderTargetBitmap bmp = new RenderTargetBitmap(w, h, 96, 96, PixelFormats.Pbgra32);
             bmp.Render(drawingVisual);
             // Freezing makes the bitmap read-only.
             bmp.Freeze();
