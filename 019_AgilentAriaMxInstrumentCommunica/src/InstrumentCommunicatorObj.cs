@@ -729,7 +729,11 @@ namespace Agilent.AriaMx.InstrumentCommunicator
         /// </summary>
         private void TPCCommunicator_OnFirmwareResponse(object sender, SocketFirmwareResponseEventArgs e)
         {
-            SocketFirmwareResponse(this, e);
+            EventHandler<SocketFirmwareResponseEventArgs> handler = SocketFirmwareResponse;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
         }
 
         private void TCPCommunicator_OnDyeConfigurationStatusResponse(object sender, SocketDyeConfigStatusResponseEventArgs e)
