@@ -41,6 +41,7 @@ namespace Agilent.AriaMx.InstrumentCommunicator
     public class FileLogger : BaseLogger
     {
         private string _fileName;
+        private readonly object _writeLock = new object();
         /// <summary>
         /// Setting the source also picks the log file and empties it, so each assignment starts a
         /// fresh log.
@@ -71,14 +72,20 @@ namespace Agilent.AriaMx.InstrumentCommunicator
             // Each entry is one quoted CSV row of UTC time and message; quotes inside the message
             // are not escaped.
             var logEntry = string.Format("\"{0}\",\"{1}\"\r\n", DateTime.UtcNow, message);
-            File.AppendAllText(_fileName, logEntry);
+            lock (_writeLock)
+            {
+                File.AppendAllText(_fileName, logEntry);
+            }
         }
 
         public override void WriteWithThreadID(string message)
         {
             var threadid = Thread.CurrentThread.ManagedThreadId;
             var logEntry = string.Format("\"{0}\",\"{1}-({2})\"\r\n", DateTime.UtcNow, message, threadid);
-            File.AppendAllText(_fileName, logEntry);
+            lock (_writeLock)
+            {
+                File.AppendAllText(_fileName, logEntry);
+            }
         }
     }
 }
