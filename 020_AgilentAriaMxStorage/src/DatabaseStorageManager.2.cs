@@ -238,13 +238,14 @@ namespace Agilent.AriaMx.Storage
             }   
             catch (Exception exp)
             {
-                // Connection errors are handled and fall through to return true although nothing
-                // was saved; other errors are logged and rethrown.
+                // Connection errors are handled and reported as false; other errors are logged and
+                // rethrown.
                 if (!HandleDBConnectionException(exp, false))
                 {
                     Logger.Log(exp);
                     throw exp;
                 }
+                return false;
             }
 
             return true;
