@@ -192,13 +192,13 @@ namespace Agilent.AriaMx.Storage
                 else
                 {
                     // When the connection handler has dealt with the failure and errors are not
-                    // suppressed, execution falls through and the method still returns true
-                    // although nothing was saved.
+                    // suppressed, the method returns false because nothing was saved.
                     if (supressErrorEvent)
                     {
                         Logger.Log(exc);
                         throw new DatabaseStorageException(LocalizationManager.DatabaseConnectionFailed);
                     }
+                    return false;
                 }
             }
 
