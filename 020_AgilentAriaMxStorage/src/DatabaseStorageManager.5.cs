@@ -304,6 +304,8 @@ namespace Agilent.AriaMx.Storage
                                     // continues with the next item.
                                     restoreScope.Dispose();
                                     Logger.Log(exception);
+                                    DiscardPendingChanges(complianceEntities);
+                                    DiscardPendingChanges(archiveEntities);
 
                                     // A failed experiment is skipped and processing continues with the next experiment.
                                     failedExperimentsList.Add(new KeyValuePair<string, string>(item.ExperimentName, LocalizationManager.DatabaseOperationError));
@@ -394,5 +396,29 @@ namespace Agilent.AriaMx.Storage
                     FailedExperiments = failedExperimentsList
                 };
             }
+
+        /// <summary>
+        /// Drops the tracked changes of a rolled-back experiment so later saves do not replay them.
+        /// </summary>
+        private static void DiscardPendingChanges(ObjectContext context)
+        {
+            foreach (var entry in context.ObjectStateManager.GetObjectStateEntries(
+                EntityState.Added | EntityState.Deleted | EntityState.Modified).ToList())
+            {
+                if (entry.State == EntityState.Detached)
+                {
+                    continue;
+                }
+
+                if (entry.State == EntityState.Added)
+                {
+                    entry.ChangeState(EntityState.Detached);
+                }
+                else
+                {
+                    entry.ChangeState(EntityState.Unchanged);
+                }
+            }
+        }
         }
 }
