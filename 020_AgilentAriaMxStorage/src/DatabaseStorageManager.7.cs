@@ -258,7 +258,7 @@ namespace Agilent.AriaMx.Storage
                     }
 
                     // ModifiableData/Target/Target
-                    if (null != appModel.PlateSetupScreenModel.PlateProtocol.AriaMxDyeConfiguration.Targets)
+                    if (null != appModel.PlateSetupScreenModel && null != appModel.PlateSetupScreenModel.PlateProtocol.AriaMxDyeConfiguration.Targets)
                     {
                         XmlNode targetNode = templateDataXmlDoc.CreateNode(XmlNodeType.Element, TARGET, string.Empty);
                         root.AppendChild(targetNode);
