@@ -196,6 +196,7 @@ namespace Agilent.AriaMx.Storage
                     }
                     catch (DataException ex)
                     {
+                        result = false;
                         transactionScope.Dispose();
                         Logger.Log(ex);
                     }
