@@ -518,9 +518,11 @@ namespace Agilent.AriaMx.Storage
 					Logger.Log(ex);
 					throw;
 				}
+
+				return false;
 			}
 
-			// Returns true also when an exception was swallowed by HandleDBConnectionException.
+			// Returns true only when the user was saved.
 			return true;
 		}
 
