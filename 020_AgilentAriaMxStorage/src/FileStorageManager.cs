@@ -1047,6 +1047,14 @@ namespace Agilent.AriaMx.Storage
             }  
          }
 
+         // The suggestion is moved to the lowest free number while it still names an existing folder.
+         int suffix = 1;
+         while (directoriesFilenames.Contains(newFilename))
+         {
+            newFilename = string.Format("{0}[{1}]", filename, suffix);
+            suffix++;
+         }
+
          return newFilename;
       }
       #endregion Private Methods
