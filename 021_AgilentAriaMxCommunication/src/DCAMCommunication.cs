@@ -36,8 +36,8 @@ namespace Agilent.AriaMx.Communication
         private static DCAMCommunication dcamCommObj;
         private string logFilePath;
         /// <summary>
-        /// Outgoing messages wait here so callers never block on the pipe; this queue has no lock,
-        /// so enqueue and dequeue must not run concurrently from different threads.
+        /// Outgoing messages wait here so callers never block on the pipe; enqueue, dequeue and
+        /// clear lock on the queue itself so they can run from different threads.
         /// </summary>
         private Queue<byte[]> dataQueues;
         private NamedPipeSender namedPipeSender;
@@ -108,7 +108,8 @@ namespace Agilent.AriaMx.Communication
         {
             // Dequeue throws on an empty queue, which would happen if ClearMessageQueue runs after
             // the worker was started.
-            byte[] message = dataQueues.Dequeue();            
+            byte[] message;
+            lock (dataQueues) { message = dataQueues.Dequeue(); }
 
             SendMessage(message);
         }
@@ -222,7 +223,7 @@ namespace Agilent.AriaMx.Communication
         /// </summary>
         public void ClearMessageQueue()
         {
-            dataQueues.Clear();
+            lock (dataQueues) { dataQueues.Clear(); }
         }
 
         /// <summary>
@@ -243,7 +244,7 @@ namespace Agilent.AriaMx.Communication
                 Logger.LogToFile(logString);
             }
 
-            dataQueues.Enqueue(message);
+            lock (dataQueues) { dataQueues.Enqueue(message); }
 
             // if the worker's busy then the message will go out on the next iteration
             // otherwise, the worker is started and dequeues the message in backgroundWorker1_DoWork
