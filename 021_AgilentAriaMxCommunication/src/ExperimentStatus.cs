@@ -60,12 +60,12 @@ namespace Agilent.AriaMx.Communication {
         }
 
         /// <summary>
-        /// Uses a bit mask, unlike the checks above. It stays true when RunComplete is combined
-        /// with other flags.
+        /// Like the checks above, this needs an exact match with RunComplete, since other run
+        /// status values can contain its bits.
         /// </summary>
         public bool IsRunComplete {
             get {
-                return (m_experimentRunStatus & (ExperimentRunStatus.RunComplete)) == ExperimentRunStatus.RunComplete;
+                return (m_experimentRunStatus == ExperimentRunStatus.RunComplete);
             }
         }
     }
