@@ -73,16 +73,24 @@ namespace Agilent.AriaMx.Communication
                 byte[] buff = new byte[buffLength];
                 int contentLen;
                 FileStream fs = fileInfo.OpenRead();
+                Stream strm = null;
 
-                Stream strm = ftpRequest.GetRequestStream();
-                contentLen = fs.Read(buff, 0, buffLength);
-                while (contentLen != 0)
+                try
                 {
-                    strm.Write(buff, 0, contentLen);
+                    strm = ftpRequest.GetRequestStream();
                     contentLen = fs.Read(buff, 0, buffLength);
+                    while (contentLen != 0)
+                    {
+                        strm.Write(buff, 0, contentLen);
+                        contentLen = fs.Read(buff, 0, buffLength);
+                    }
                 }
-                fs.Close();
-                strm.Close();
+                finally
+                {
+                    fs.Close();
+                    if (strm != null)
+                        strm.Close();
+                }
                 ftpRequest = null;
                 
             }
@@ -174,12 +182,12 @@ namespace Agilent.AriaMx.Communication
                     {
                         // Numbering is only applied when the name has a dot. Without one, the
                         // existing file is overwritten by FileMode.Create below.
-                        int extIndex = fileName.IndexOf(".");
+                        int extIndex = newFileName.IndexOf(".");
 
                         if (extIndex != -1)
                         {
-                            fileName = AppendNumberToFileName(fileName, downloadFilePath);
-                            fullFilePath = String.Format("{0}{1}", downloadFilePath, fileName);
+                            newFileName = AppendNumberToFileName(newFileName, downloadFilePath);
+                            fullFilePath = String.Format("{0}{1}", downloadFilePath, newFileName);
                         }
                     }
                 }
@@ -200,25 +208,32 @@ namespace Agilent.AriaMx.Communication
                     return FTPRequestStatus.AccessPermissionDeny;
                 }
 
-                WebResponse response = ftpRequest.GetResponse();
-                Stream responseStream = response.GetResponseStream();
-                // Each read may wait at most 3 seconds; a stalled transfer ends in the general
-                // catch as Error.
-                responseStream.ReadTimeout = 3000;
-                Byte[] buffer = new Byte[2048];
-                int contentLen = responseStream.Read(buffer, 0, 2048);
-
-                while (contentLen != 0)
+                try
                 {
-                    targetStream.Write(buffer, 0, contentLen);
-                    contentLen = responseStream.Read(buffer, 0, 2048);
-                }
+                    WebResponse response = ftpRequest.GetResponse();
+                    Stream responseStream = response.GetResponseStream();
+                    // Each read may wait at most 3 seconds; a stalled transfer ends in the general
+                    // catch as Error.
+                    responseStream.ReadTimeout = 3000;
+                    Byte[] buffer = new Byte[2048];
+                    int contentLen = responseStream.Read(buffer, 0, 2048);
 
-                //close the request to clear the Zombies Thread
-                //Object got exception when gracefully closing the stream object and do an extensive log, you will found that is because the stream has been closed
-                targetStream.Close();
-                response.Close();
-                responseStream.Close();
+                    while (contentLen != 0)
+                    {
+                        targetStream.Write(buffer, 0, contentLen);
+                        contentLen = responseStream.Read(buffer, 0, 2048);
+                    }
+
+                    //close the request to clear the Zombies Thread
+                    //Object got exception when gracefully closing the stream object and do an extensive log, you will found that is because the stream has been closed
+                    targetStream.Close();
+                    response.Close();
+                    responseStream.Close();
+                }
+                finally
+                {
+                    targetStream.Close();
+                }
                 ftpRequest = null;
 
 
@@ -334,23 +349,30 @@ namespace Agilent.AriaMx.Communication
 
                 //retrieve file
                 FileStream targetStream = new FileStream(fullFilePath, FileMode.Create, FileAccess.Write);
-                WebResponse response = ftpRequest.GetResponse();
-                Stream responseStream = response.GetResponseStream();
-                responseStream.ReadTimeout = 3000;
-                Byte[] buffer = new Byte[2048];
-                int contentLen = responseStream.Read(buffer, 0, 2048);
-
-                while (contentLen != 0)
+                try
                 {
-                    targetStream.Write(buffer, 0, contentLen);
-                    contentLen = responseStream.Read(buffer, 0, 2048);
-                }
+                    WebResponse response = ftpRequest.GetResponse();
+                    Stream responseStream = response.GetResponseStream();
+                    responseStream.ReadTimeout = 3000;
+                    Byte[] buffer = new Byte[2048];
+                    int contentLen = responseStream.Read(buffer, 0, 2048);
 
-                //close the request to clear the Zombies Thread
-                //Object got exception when gracefully closing the stream object and do an extensive log, you will found that is because the stream has been closed
-                targetStream.Close();
-                response.Close();
-                responseStream.Close();
+                    while (contentLen != 0)
+                    {
+                        targetStream.Write(buffer, 0, contentLen);
+                        contentLen = responseStream.Read(buffer, 0, 2048);
+                    }
+
+                    //close the request to clear the Zombies Thread
+                    //Object got exception when gracefully closing the stream object and do an extensive log, you will found that is because the stream has been closed
+                    targetStream.Close();
+                    response.Close();
+                    responseStream.Close();
+                }
+                finally
+                {
+                    targetStream.Close();
+                }
                 ftpRequest = null;
 
 
