@@ -32,11 +32,10 @@ namespace Agilent.AriaMx.Communication {
 		}
 
 		/// <summary>
-		/// buf must be at least as long as the current matrix, or CopyTo throws. After this call
-		/// the matrix holds buf by reference, so later writes to buf show here.
+		/// buf may be of any length. After this call the matrix holds buf by reference, so later
+		/// writes to buf show here.
 		/// </summary>
 		public void InitializeMatrix(ushort[] buf, int TotalRows, int TotalCols) {
-			buf.CopyTo(matrix, 0);
 			rows = TotalRows;
 			cols = TotalCols;
 			matrix = buf;
