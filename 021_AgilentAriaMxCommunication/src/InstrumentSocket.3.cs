@@ -182,7 +182,10 @@ namespace Agilent.AriaMx.Communication
             }
             finally
             {
-                m_comLoaded = InstrumentSocketState.Initialized;
+                if (m_comLoaded != InstrumentSocketState.COMNotFound && m_comLoaded != InstrumentSocketState.COMUnRegistered)
+                {
+                    m_comLoaded = InstrumentSocketState.Initialized;
+                }
             }
         }
 
