@@ -498,13 +498,14 @@ namespace Agilent.AriaMx.Communication
             //because the instrument will close the socket from its end
             InstrumentConnection instConnection;
             // The connection is looked up before disconnecting because its port is needed to
-            // reconnect. An IP that is not tracked leaves instConnection null, and reading
-            // ServerPort then throws.
+            // reconnect. An IP that is not tracked leaves instConnection null, and no reconnect
+            // is attempted.
             m_listInstrumentConnections.TryGetValue(instrumentIPAddress, out instConnection);
             // The instrument closes its socket after logout, so the PC side is torn down and
             // reopened here to stay usable.
             DisconnectFromSocket(instrumentIPAddress);
-            ConnectToSocket(instrumentIPAddress, instConnection.ServerPort, false);
+            if (instConnection != null)
+                ConnectToSocket(instrumentIPAddress, instConnection.ServerPort, false);
         }
 
         /// <summary>
