@@ -821,6 +821,7 @@ namespace Agilent.AriaMx.Communication
             {
                 return InstrumentState.No;
             }
+            m_waitWellsTypeResponse.Reset();
             pcService.RequestWellsType(serverIPAddress);
             if (m_waitWellsTypeResponse.WaitOne(m_communicationResponseTimeOut, false))
             {
@@ -1204,7 +1205,7 @@ namespace Agilent.AriaMx.Communication
                     // Always fetches InstrumentData.xml. FTP or TCP is chosen by firmware build
                     // inside DownloadSpecificFileFromInstrument.
                     InstrumentState ins = DownloadSpecificFileFromInstrument(instrumentIPAddress,
-                        "/Hard Disk/Ftp File/", "InstrumentData.xml",
+                        userName, "InstrumentData.xml",
                         out downLoadFullPath);
                     experimentFileName = downLoadFullPath;
                     if (ins != InstrumentState.Yes)
