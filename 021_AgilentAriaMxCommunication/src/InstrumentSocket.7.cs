@@ -432,7 +432,7 @@ namespace Agilent.AriaMx.Communication
                     List<FileData> fileList = GetInstrumentFiles(instrumentIPAddress, @"/Hard Disk/Template/", fileName.Split('.').Last(), userName, "12345678", FileType.TemplateFile, instrumentFileData);
                     if (fileList != null && fileList.Count > 0)
                     {
-                        if (fileList.Where(n => n.IsFile).First().Name.Equals(fileName))
+                        if (fileList.Any(n => n.IsFile && n.Name.Equals(fileName)))
                         {
                             return InstrumentState.FileExists;
                         }
