@@ -201,7 +201,7 @@ namespace Agilent.AriaMx.Communication
                         sFileName = sExperimentFileName;
 
                         // Same name check as the FTP branch, made before anything is written
-                        // locally, because the name is used in Path.Combine with downloadFilePath.
+                        // locally, because the name is joined onto downloadFilePath.
                         if (!IsPlainFileName(sFileName))
                         {
                             Logger.Log(string.Format("{0}, Failed to transfer post run experiment file. Invalid file name : {1}", instrumentIPAddress, sFileName));
@@ -228,9 +228,10 @@ namespace Agilent.AriaMx.Communication
                         // The whole file is returned in memory and written in one call, so memory
                         // use grows with the size of the result file.
                         byte[] fileData = DownloadFromInstrument(instrumentIPAddress, TCPRequestType.DownloadExperiment, DownloadfilePath );
-                        // FileMode.Create truncates any file of the same name already in
-                        // downloadFilePath.
-                        using (FileStream f = new FileStream(Path.Combine(downloadFilePath, sFileName), FileMode.Create))
+                        // The data is written to a temporary file first, so no file already in
+                        // downloadFilePath is touched.
+                        sInstrumentFilePathDestinationTemporaryFullPath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+                        using (FileStream f = new FileStream(sInstrumentFilePathDestinationTemporaryFullPath, FileMode.Create))
                         {
                             f.Write(fileData, 0, fileData.Length);
                             f.Flush();
@@ -239,7 +240,7 @@ namespace Agilent.AriaMx.Communication
 
                         sDownloadedFilePath = string.Format("{0}\\{1}", downloadFilePath, sFileName);
 
-                        if (!File.Exists(sDownloadedFilePath))
+                        if (!File.Exists(sInstrumentFilePathDestinationTemporaryFullPath))
                         {
                             Logger.Log(string.Format("{0}, Failed to transfer post run experiment file. File not found in local drive. {1}", instrumentIPAddress, sInstrumentFilePathDestinationTemporaryFullPath));
 
@@ -255,15 +256,15 @@ namespace Agilent.AriaMx.Communication
 
                         try
                         {
-                            File.Copy(string.Format("{0}\\{1}", downloadFilePath, sFileName), sDownloadedFilePath, true);
+                            File.Copy(sInstrumentFilePathDestinationTemporaryFullPath, sDownloadedFilePath, true);
                         }
                         catch (IOException ex)
                         {
                             Logger.LogToTemp(string.Format("Transfer Post Run file failed with IOException: {0}", ex.StackTrace));
                             sDownloadedFilePath = string.Format("{0}\\{1}", downloadFilePath, AppendNumberToFileName(sFileName, downloadFilePath));
-                            File.Copy(string.Format("{0}\\{1}", downloadFilePath, sFileName), sDownloadedFilePath, true);
+                            File.Copy(sInstrumentFilePathDestinationTemporaryFullPath, sDownloadedFilePath, true);
                         }
-                        File.Delete(string.Format("{0}\\{1}", downloadFilePath, sFileName));
+                        File.Delete(sInstrumentFilePathDestinationTemporaryFullPath);
 
                         PostRunPendingFileTransferStatusEventArgs e = new PostRunPendingFileTransferStatusEventArgs(sExperimentFileName, true, sDownloadedFilePath, instrumentIPAddress, postRunFileInfo.FullFilePathAtInstrument);
                         OnPostRunPendingFileTransferStatusChanged(e);
@@ -274,6 +275,18 @@ namespace Agilent.AriaMx.Communication
                 {
                     Logger.LogToTemp(ex.ToString());
                     Logger.Log(ex);
+                }
+                finally
+                {
+                    m_isInProgressTransferringPostRunFile = false;
+                    ResumeDisconnectFromSocket(instrumentIPAddress);
+
+                    PostRunPendingFileTransferInfo pendingFileTransferInfo = null;
+                    m_postRunPendingFileTransferList.TryGetValue(instrumentIPAddress, out pendingFileTransferInfo);
+                    if (pendingFileTransferInfo != null)
+                    {
+                        pendingFileTransferInfo.TransferThread = null;
+                    }
                 }
                 #endregion
             }
@@ -687,6 +700,7 @@ namespace Agilent.AriaMx.Communication
             }
             catch (Exception ex)
             {
+                retVal = InstrumentState.Error;
                 Logger.LogToTemp(ex.ToString());
                 Logger.Log(ex.StackTrace);
                 if (m_fwVer.Build < TCP_FIRMWARE_VERSION)
