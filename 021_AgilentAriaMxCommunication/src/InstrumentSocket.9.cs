@@ -898,13 +898,7 @@ namespace Agilent.AriaMx.Communication
                     {
                         if (lstData.Where(n => n.IsFile).First().Name.Equals(fileName))
                         {
-                            //Monitor Experiment. Not structured because Monitor Experiment may throw errors
-                            //which will be handled in a different place.
-                            state = CaptureMonitorRelease(false, true, false, instrumentIPAddress);
-
-                            connection.IsIQTExperiment = true;
-                            connection.IsRunning = InstrumentState.Yes;
-                            return state;
+                            return InstrumentState.ExperimentCompleted;
                         }
                     }
 
