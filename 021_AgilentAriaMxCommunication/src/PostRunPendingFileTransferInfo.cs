@@ -33,12 +33,12 @@ namespace Agilent.AriaMx.Communication
             }
         }
         /// <summary>
-        /// The thread is aborted only when it is in the Running state; a thread that is sleeping or
-        /// waiting keeps going. The pending list is always cleared.
+        /// The thread is aborted whenever it is alive, including when it is sleeping or
+        /// waiting. The pending list is always cleared.
         /// </summary>
         public void CancelPostRunFileTransfer()
         {
-            if (TransferThread != null && TransferThread.ThreadState == System.Threading.ThreadState.Running)
+            if (TransferThread != null && TransferThread.IsAlive)
             {
                 TransferThread.Abort();
             }
