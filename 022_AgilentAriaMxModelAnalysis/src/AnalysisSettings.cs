@@ -42,7 +42,7 @@ namespace Agilent.AriaMx.Model.Analysis
             }
             set
             {
-                if (m_plateSetupScreenModel != null)
+                if (m_plateSetupScreenModel != null && m_plateSetupScreenModel.PlateProtocol != null)
                 {
                     m_plateSetupScreenModel.PlateProtocol.ElementChanged -= new EventHandler<ElementChangedEventArgs>(PlateProtocol_ElementChanged);
                 }
@@ -185,7 +185,7 @@ namespace Agilent.AriaMx.Model.Analysis
                     ChartSettings = null;
                 }
 
-                m_plateSetupScreenModel = null;
+                PlateSetupScreenModel = null;
             }
         }
 
