@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using System.Xml.Schema;
 using System.Xml;
+using System.Globalization;
 
 using Microsoft.Practices.Prism.ViewModel;
 using Agilent.AriaMx.Util;
@@ -282,12 +283,17 @@ namespace Agilent.AriaMx.Model.Analysis
                                         switch (localName)
                                         {
                                             case CROSSTALK_LIST:
-                                                // double.Parse uses the current culture, while
-                                                // WriteXml also formats with the current culture; a
-                                                // file written under one decimal separator may fail
-                                                // or misread under another. A duplicate overlapping
-                                                // name throws.
-                                                crosstalkList.Add(crosstalkCorrectionReader[FILTERSET_NAME], double.Parse(crosstalkCorrectionReader[PERCENTAGE]));
+                                                // The percentage is read with the invariant culture,
+                                                // matching WriteXml; older files written with the
+                                                // current culture are still accepted. A duplicate
+                                                // overlapping name throws.
+                                                string percentageText = crosstalkCorrectionReader[PERCENTAGE];
+                                                double percentage;
+                                                if (!double.TryParse(percentageText, NumberStyles.Float, CultureInfo.InvariantCulture, out percentage))
+                                                {
+                                                    percentage = double.Parse(percentageText);
+                                                }
+                                                crosstalkList.Add(crosstalkCorrectionReader[FILTERSET_NAME], percentage);
                                                 break;
                                             default:
                                                 ReadXmlError.LogUnexpectedNode(CROSSTALK_CORRECTION_CS, crosstalkCorrectionReader.Name);
@@ -330,7 +336,7 @@ namespace Agilent.AriaMx.Model.Analysis
                     writer.WriteStartElement(CROSSTALK_LIST);
 
                     writer.WriteAttributeString(FILTERSET_NAME, crosstalkInfo.Key);
-                    writer.WriteAttributeString(PERCENTAGE, crosstalkInfo.Value.ToString());
+                    writer.WriteAttributeString(PERCENTAGE, crosstalkInfo.Value.ToString(CultureInfo.InvariantCulture));
 
                     writer.WriteEndElement();
                 }
