@@ -113,6 +113,7 @@ namespace Agilent.AriaMx.Model.Analysis
                 }
 
                 m_temperatureOffsetInString = value;
+                TemperatureOffsetList.Clear();
                 if (!String.IsNullOrEmpty(TemperatureOffset))
                 {
                     // Values are comma separated and read in the invariant culture. An unparsable
@@ -126,8 +127,8 @@ namespace Agilent.AriaMx.Model.Analysis
                         {
                             tempValue = 0.0;
                         }
-                        // New values are appended to the list without clearing it first, so
-                        // assigning a second non-empty string adds to the values already there.
+                        // The list is cleared before parsing, so it holds only the values of the
+                        // string most recently assigned.
                         TemperatureOffsetList.Add(tempValue);
                     }
                 }
