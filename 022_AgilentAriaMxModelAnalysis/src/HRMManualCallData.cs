@@ -207,11 +207,19 @@ namespace Agilent.AriaMx.Model.Analysis
                     HeteroLabel = reader[HETERO_LABEL];
                 }
 
-                // Colours are assigned without the empty check used for labels, so a missing
-                // attribute sets the colour to null.
-                AlleleAColorString = reader[ALLELE_A_COLOR_STRING];
-                AlleleBColorString = reader[ALLELE_B_COLOR_STRING];
-                HeteroColorString = reader[HETERO_COLOR_STRING];
+                // An empty or missing colour attribute keeps the current or default colour.
+                if (!String.IsNullOrEmpty(reader[ALLELE_A_COLOR_STRING]))
+                {
+                    AlleleAColorString = reader[ALLELE_A_COLOR_STRING];
+                }
+                if (!String.IsNullOrEmpty(reader[ALLELE_B_COLOR_STRING]))
+                {
+                    AlleleBColorString = reader[ALLELE_B_COLOR_STRING];
+                }
+                if (!String.IsNullOrEmpty(reader[HETERO_COLOR_STRING]))
+                {
+                    HeteroColorString = reader[HETERO_COLOR_STRING];
+                }
             }
             else
             {
