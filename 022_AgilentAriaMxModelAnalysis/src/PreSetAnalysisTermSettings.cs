@@ -344,10 +344,18 @@ namespace Agilent.AriaMx.Model.Analysis
         {
             try
             {
-                // Reads every following node and does not stop at the closing AnalysisCriteria
-                // tag. Elements after it are handled too, and unknown ones are only logged.
+                // Reads up to the closing AnalysisCriteria tag, and past the closing tag of the
+                // surrounding element when there is one. Unknown elements are only logged.
+                bool isWrapped = reader.MoveToContent() == XmlNodeType.Element && reader.LocalName != ANALYSIS_CRITERIA;
                 while (reader.Read())
                 {
+                    reader.MoveToContent();
+                    if (IsAnalysisCriteriaEndElement(reader))
+                    {
+                        if (isWrapped && reader.MoveToContent() == XmlNodeType.EndElement)
+                            reader.ReadEndElement();
+                        break;
+                    }
                     if (reader.MoveToContent() == XmlNodeType.Element)
                     {
                         switch (reader.LocalName)
