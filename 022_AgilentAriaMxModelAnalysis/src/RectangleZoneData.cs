@@ -88,7 +88,10 @@ namespace Agilent.AriaMx.Model.Analysis
 
                     // Moves from the start tag to its content. An empty element such as <Color/>
                     // yields no text node and is logged and skipped.
-                    subtree.Read();
+                    if (!subtree.IsEmptyElement)
+                    {
+                        subtree.Read();
+                    }
                     
                     if (XmlNodeType.Text != subtree.NodeType)
                     {
