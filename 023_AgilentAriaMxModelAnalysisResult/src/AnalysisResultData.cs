@@ -386,12 +386,11 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                                                 }
                                                 else
                                                 {
-                                                    // The curve lookup uses the analysis model's
-                                                    // threshold term, not the cached m_termSettings, so
-                                                    // the two can differ after a getter switched terms.
+                                                    // The curve lookup uses the cached m_termSettings,
+                                                    // the same term as the Ct values.
                                                     quantity = standardCurveResult.GetQuantity(AnalysisMode.QuantificationWithoutDummy,
                                                                                                plateProtocolModel[wellIndex].WellType,
-                                                                                               thresholdAnalysisCriteria.TermSettings.ThresholdTerm,
+                                                                                               m_termSettings,
                                                                                                plateIndex, wellIndex,
                                                                                                plateProtocolModel[wellIndex][pathIndex].AssignedDyeName);
                                                 }
