@@ -148,13 +148,21 @@ namespace Agilent.AriaMx.Model.Analysis.Results
             }
 
             // A position is replaced here even when the earlier entry was filed under a different
-            // dye. That earlier entry stays in its old dye list.
+            // dye. That earlier entry is also taken out of its old dye list.
             if (!m_dissociationPlotsAnalysisDataByPlate.ContainsKey(plateWellPathKey))
             {
                 m_dissociationPlotsAnalysisDataByPlate.Add(plateWellPathKey, data);
             }
             else
             {
+                DissociationPlotsAnalysisData previous = m_dissociationPlotsAnalysisDataByPlate[plateWellPathKey];
+                foreach (List<DissociationPlotsAnalysisData> otherList in m_dissociationPlotsAnalysisDataByAssay.Values)
+                {
+                    if (otherList != dissociationPlotsAnalysisDataList)
+                    {
+                        otherList.Remove(previous);
+                    }
+                }
                 m_dissociationPlotsAnalysisDataByPlate[plateWellPathKey] = data;
             }
 
