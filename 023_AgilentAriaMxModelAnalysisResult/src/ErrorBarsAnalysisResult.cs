@@ -459,6 +459,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
         {
             // Any change to the relative quantities rebuilds both result maps in full.
             ComputeAnalysisResult();
+            OnAnalysisResultChanged(e);
         }
 
         #endregion
