@@ -1419,6 +1419,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
 					if (!string.IsNullOrEmpty(referenceDye))
 					{
+						fluorescencePathIndex = -1;
 
 						// The reference path is the last path whose assigned dye name equals the
 						// plate's reference dye. Without a reference dye, no Rn is produced for
@@ -2309,7 +2310,10 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
 			// Events are queued while the worker is busy and are drained by DoWork. The completion
 			// handler restarts the worker if events arrived after the drain.
-			m_instrumentDataEventQueue.Enqueue(e);
+			lock (m_instrumentDataEventQueue)
+			{
+				m_instrumentDataEventQueue.Enqueue(e);
+			}
 			if (m_computeResultWorker.IsBusy == false)
 			{
 				m_computeResultWorker.RunWorkerAsync(e);
@@ -2332,7 +2336,11 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 		{
 			while (m_instrumentDataEventQueue.Count > 0)
 			{
-				InstrumentDataEventArgs args = m_instrumentDataEventQueue.Dequeue();
+				InstrumentDataEventArgs args;
+				lock (m_instrumentDataEventQueue)
+				{
+					args = m_instrumentDataEventQueue.Dequeue();
+				}
 				// Only gradient element events lead to a recompute.
 				if (args.SegmentElementType == SegmentElement.Ramp)
 				{
