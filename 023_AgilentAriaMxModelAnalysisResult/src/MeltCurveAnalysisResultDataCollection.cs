@@ -208,12 +208,20 @@ namespace Agilent.AriaMx.Model.Analysis.Results {
             dictHRMPeakInterpolatedData = new Dictionary<int, Dictionary<int, List<double>>>();
             selectTempDataPoints = new Dictionary<int, CycleDataPoint>();
             int normalizedPos = 0;
+            var rfuByPlate = new Dictionary<int, Dictionary<int, Dictionary<int, List<Tuple<double, double>>>>>();
+            var tmByPlate = new Dictionary<int, Dictionary<int, Dictionary<int, List<Tuple<double, double>>>>>();
 
             foreach (var plateWellPathKey in m_dissociationPlotsAnalysisDataByPlate.Keys) {
                 curveAnalysisData = Get(plateWellPathKey);
                 var plateIndex = curveAnalysisData.PlateIndex;
                 var wellIndex = curveAnalysisData.WellIndex;
                 var pathIndex = curveAnalysisData.PathIndex;
+                if (!rfuByPlate.ContainsKey(plateIndex)) {
+                    rfuByPlate.Add(plateIndex, new Dictionary<int, Dictionary<int, List<Tuple<double, double>>>>());
+                    tmByPlate.Add(plateIndex, new Dictionary<int, Dictionary<int, List<Tuple<double, double>>>>());
+                }
+                dictRFUDataForHRM = rfuByPlate[plateIndex];
+                dictTmDataForHRM = tmByPlate[plateIndex];
 
                 // Equal bounds mean "no range": the whole curve is used as is, without
                 // renumbering.
@@ -250,9 +258,8 @@ namespace Agilent.AriaMx.Model.Analysis.Results {
                     if (applyPeakInterpolation) {
                         var xValues = tmArray.Data;
                         if (dictTmDataForHRM != null) {
-                            // Interpolation inputs are keyed by well and then path only, with no
-                            // plate, so with several plates a later plate's well and path
-                            // overwrite an earlier one's.
+                            // Interpolation inputs are kept per plate and keyed by well and then
+                            // path within that plate.
                             if (!dictTmDataForHRM.ContainsKey(wellIndex))
                                 dictTmDataForHRM.Add(wellIndex, new Dictionary<int, List<Tuple<double,double>>>());
                             if (!dictTmDataForHRM[wellIndex].ContainsKey(pathIndex))
@@ -295,12 +302,15 @@ namespace Agilent.AriaMx.Model.Analysis.Results {
             // well and path appear in the interpolation result; keys with no result keep the
             // arrays computed above.
             if (applyPeakInterpolation) {
+                foreach (var plate in rfuByPlate.Keys) {
                 var hrmMath = new HRMPeakInterpolation();
-                hrmMath.PerformPeakInterpolation(dictRFUDataForHRM, dictTmDataForHRM, ref dictHRMPeakInterpolatedData);
+                dictHRMPeakInterpolatedData = new Dictionary<int, Dictionary<int, List<double>>>();
+                hrmMath.PerformPeakInterpolation(rfuByPlate[plate], tmByPlate[plate], ref dictHRMPeakInterpolatedData);
                 
                 if (dictHRMPeakInterpolatedData != null && dictHRMPeakInterpolatedData.Count > 0) {
                     foreach (var plateWellPathKey in m_dissociationPlotsAnalysisDataByPlate.Keys) {
                         curveAnalysisData = Get(plateWellPathKey);
+                        if (curveAnalysisData.PlateIndex != plate) continue;
                         var wellIndex = curveAnalysisData.WellIndex;
                         var pathIndex = curveAnalysisData.PathIndex;
                         if (dictHRMPeakInterpolatedData.ContainsKey(wellIndex) &&
@@ -310,6 +320,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results {
                             SetTmProducts(plateWellPathKey, updatedTmArray);
                         }
                     }
+                }
                 }
             }
         }
