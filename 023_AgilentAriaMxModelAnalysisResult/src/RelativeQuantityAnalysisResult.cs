@@ -1723,7 +1723,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 		/// <summary>
 		/// This fills per-replicate Ct values derived from fluorescence at the cycles around Ct.
 		/// Only plates with UseReplicates and terms that have a threshold are covered. The dye is
-		/// taken from the first well of each replicate.
+		/// taken from the first selected well of each replicate.
 		/// </summary>
 		private void ComputeMPlusAndMMinusSigmaForAllReplicates()
 			{
@@ -1759,6 +1759,14 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 										if (wellOfReplicate.Length > 0)
 											{
 											int wellIndex = wellOfReplicate[0];
+											foreach (int replicateWell in wellOfReplicate.Data)
+												{
+												if (plateSetupModel.ShallowPlateSelection[replicateWell])
+													{
+													wellIndex = replicateWell;
+													break;
+													}
+												}
 											for (int pathIndex = 0; pathIndex < plateProtocolModel.OpticalPathCount; pathIndex++)
 												{
 												string dyeName =
