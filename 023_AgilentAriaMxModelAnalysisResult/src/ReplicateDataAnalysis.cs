@@ -59,9 +59,10 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                         // result is overwritten with the group average.
                         foreach (int repWellIndex in repWellIndices)
                         {
-                            // A well with no result gets an empty entry first so it can still
-                            // receive the average.
-                            if (analysisData[i, repWellIndex, optPath] == null)
+                            // A well with no result or no data gets an empty entry first so it can
+                            // still receive the average.
+                            if (analysisData[i, repWellIndex, optPath] == null
+                                || analysisData[i, repWellIndex, optPath].Data == null)
                             {
                                 string dyeName = prsScreenSet.PlateSetupScreenModel.PlateProtocol[repWellIndex][optPath].AssignedDyeName;
                                 analysisData[i, repWellIndex, optPath] = new WellAnalysisResultData(i, repWellIndex, optPath, dyeName, new DataDoubleVector());
