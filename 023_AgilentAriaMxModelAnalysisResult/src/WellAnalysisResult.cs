@@ -435,7 +435,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                 // existing adaptive baseline cycles when only smoothing usage changed; this holds
                 // only when the computation runs synchronously.
                 m_smoothingUsageChanged = true;
-                ComputeAnalysisResult();
+                ComputeAnalysisResult(false);
             }
             finally
             {
@@ -471,10 +471,9 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                 // completed computation.
                 m_ignoreThresholdUpdate = true;
                 m_replicateUsageChanged = true;
-                // The flag is reset in finally right after this returns; with the dispatcher path
-                // the computation runs later, so ComputeAdaptiveStartEndCycle may then see the
-                // flag already false.
-                ComputeAnalysisResult(true,true);
+                // The flag is reset in finally right after this returns; the computation runs
+                // synchronously here, so ComputeAdaptiveStartEndCycle sees the flag still set.
+                ComputeAnalysisResult(false,true);
             }
             finally
             {
@@ -582,7 +581,10 @@ namespace Agilent.AriaMx.Model.Analysis.Results
             }
             // Every event is queued, even while the worker is busy, so the completed handler can
             // restart the worker until the queue is empty.
-            m_instrumentDataEventQueue.Enqueue(e);
+            lock (m_instrumentDataEventQueue)
+            {
+                m_instrumentDataEventQueue.Enqueue(e);
+            }
             if (m_computeResultWorker.IsBusy)
             {
                 m_lastInstrumentDataEvent = e;
@@ -609,7 +611,11 @@ namespace Agilent.AriaMx.Model.Analysis.Results
             // burst of events to one recompute per new cycle.
             while (m_instrumentDataEventQueue.Count > 0)
             {
-                InstrumentDataEventArgs e1 = m_instrumentDataEventQueue.Dequeue();
+                InstrumentDataEventArgs e1;
+                lock (m_instrumentDataEventQueue)
+                {
+                    e1 = m_instrumentDataEventQueue.Dequeue();
+                }
                 // A NewCycle event is acted on only when its cycle is beyond the last computed
                 // one, so repeated or stale notifications for the same cycle are dropped;
                 // DataStructureChanged events are always acted on. Example: after cycle 7 is
@@ -966,10 +972,11 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
 
 
-                // The reference dye index is not reset per well; it keeps the last path whose dye
-                // matched the reference name in any earlier well.
+                // The reference dye index is reset per well; it holds the path whose dye
+                // matched the reference name in the current well.
                 foreach (int wellIndex in fluorescenceData.WellData.Keys)
                 {
+                    referenceDyeIndex = -1;
                     IDoubleVector preCrosstalkData = null;
                     foreach (int path in fluorescenceData.WellData[wellIndex].PathData.Keys)
                     {
