@@ -358,11 +358,11 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 {
                     foreach (var item in DyeSettings)
                     {
-                        // The first setting that already holds the dye stops the loop, so later
-                        // settings never receive it.
+                        // A setting that already holds the dye is skipped; later settings still
+                        // receive it.
                         if (item.Dyes.Any(d => d.DyeName == dye.DyeName))
                         {
-                            break;
+                            continue;
                         }
                         dye.IsInInstrumentFilterSet = true;
                         item.Dyes.Add(dye);
