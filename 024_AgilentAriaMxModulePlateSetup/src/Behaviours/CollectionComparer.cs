@@ -19,7 +19,7 @@ namespace Agilent.AriaMx.Module.PlateSetup.Behaviours
         {
             // The comparison ignores order and treats the contents as sets. {1,1,2} and {1,2,2}
             // count as equal because the counts match and Except drops duplicates.
-            return foo.Count() == bar.Count() && foo.Except(bar).Count() == 0;
+            return foo.Count() == bar.Count() && foo.Except(bar).Count() == 0 && bar.Except(foo).Count() == 0;
         }
     }
 }
