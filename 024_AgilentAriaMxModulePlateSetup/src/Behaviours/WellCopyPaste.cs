@@ -209,7 +209,7 @@ namespace Agilent.AriaMx.Module.PlateSetup.Behaviours
 
                         // A dye that moves to a different path is accepted only if the target
                         // plate has no path with that dye, or already has it on path i.
-                        if (copiedDyeNameList[i] != checkDyeName
+                        if ((copiedDyeNameList.Count == 0 || copiedDyeNameList[i] != checkDyeName)
                             && !ValidateTargetSelection(model.PlateSetupScreenModel, checkDyeName, i))
                         {
                             throw new Exception(string.Format(LocalizationManager.GetLocalizedString("CopyPasteDyeExistMessage"), checkDyeName));
@@ -229,8 +229,8 @@ namespace Agilent.AriaMx.Module.PlateSetup.Behaviours
                 if(protocolType == ProtocolType.Melt || protocolType == ProtocolType.StandardCurve)
                 {
                     // For Melt and StandardCurve the name is cut at the first hyphen, e.g. "S1-2"
-                    // becomes "S1". The name is assumed to be non-null here.
-                    if(copiedWell.Well.CustomWellName.Contains("-"))
+                    // becomes "S1". Wells without a name are left as they are.
+                    if(!string.IsNullOrEmpty(copiedWell.Well.CustomWellName) && copiedWell.Well.CustomWellName.Contains("-"))
                     {
                         copiedWell.Well.CustomWellName = copiedWell.Well.CustomWellName.Remove(copiedWell.Well.CustomWellName.IndexOf("-"));
                     }
