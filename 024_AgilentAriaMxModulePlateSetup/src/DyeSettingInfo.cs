@@ -126,8 +126,8 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 }
 
                 // A dye with an empty name disables both the setting and dye selection. A named
-                // dye re-enables selection only, so IsEnabled stays as it was.
-                if (string.IsNullOrEmpty(this.m_dyeInfo.DyeName))
+                // dye, or no dye, re-enables selection only, so IsEnabled stays as it was.
+                if (this.m_dyeInfo != null && string.IsNullOrEmpty(this.m_dyeInfo.DyeName))
                 {
                     this.IsEnabled = false;
                     this.IsEnableDyeSelection = false;
@@ -308,7 +308,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 var oldColor = this.TargetColor;
 
                 // update assay dye color into TargetInfo list if TargetName is in list
-                if (!string.IsNullOrEmpty(this.TargetName))
+                if (!string.IsNullOrEmpty(this.TargetName) && this.m_dyeConfiguration.Targets.Any(p => p.TargetName == this.TargetName))
                 {
                     IEnumerable<TargetInfo> selectedTarget;
                     // For a known target, the new colour is written into the shared configuration
@@ -322,11 +322,11 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 }
                 else
                 {
-                    // If there is no target name, update Dye color directly
+                    // If there is no known target name, update Dye color directly
                     var originalDyeColor = (this.TargetBrush as SolidColorBrush).Color;
-                    // With no target name, the colour is written straight into the brush that
-                    // TargetBrush currently returns.
-                    if (originalDyeColor != value)
+                    // With no known target name, the colour is written straight into the brush that
+                    // TargetBrush currently returns, unless that brush is frozen.
+                    if (originalDyeColor != value && !this.TargetBrush.IsFrozen)
                     {
                         (this.TargetBrush as SolidColorBrush).Color = value;
                     }
