@@ -395,9 +395,9 @@ namespace Agilent.AriaMx.Module.PlateSetup
 			// Handle the zoom items of the context menu
 			m_plateSetupGridContextMenuItemSelectedToken = m_eventAggregator.GetEvent<PlateSetupContextMenuItemSelectedEvent>()
 				.Subscribe((n) => {
-						if (n.Value == PlateSetupWellContextMenuItems.ZoomIn)
+						if (n.Value == PlateSetupWellContextMenuItems.ZoomIn && SliderValue < m_maxZoomValue)
 							SliderValue += 1;
-						else if (n.Value == PlateSetupWellContextMenuItems.ZoomOut)
+						else if (n.Value == PlateSetupWellContextMenuItems.ZoomOut && SliderValue > 0)
 							SliderValue -= 1;
 					}, ThreadOption.UIThread, true,
 					(n) => n.Key == Key);
