@@ -45,9 +45,8 @@ namespace Agilent.AriaMx.Module.PlateSetup
             {
                 double temp = double.NaN;
                 // Each value is parsed from its text form with the current culture. Text that
-                // cannot be parsed, and NaN, both become 0; a null element would throw on
-                // ToString.
-                if (double.TryParse(values[i].ToString(), out temp))
+                // cannot be parsed, NaN, and a null element all become 0.
+                if (values[i] != null && double.TryParse(values[i].ToString(), out temp))
                 {
                     if (double.IsNaN(temp))
                     {
