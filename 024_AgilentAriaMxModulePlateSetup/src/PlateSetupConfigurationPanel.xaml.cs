@@ -195,6 +195,10 @@ namespace Agilent.AriaMx.Module.PlateSetup
                     }
                     else
                     {
+                        if ((i == m_sizeChangedControlIndex) && (l_selectedButtonIndex == -1))
+                        {
+                            l_selectedButtonIndex = l_currentPage;
+                        }
                         m_arrayItems.Add(l_currentPage++, 1);
                         l_childrenHeightSum = 0;
                     }
@@ -286,6 +290,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 if (!l_isPageContainSelected)
                 {
                     ((RadioButton)navButtonsStackPanel.Children[m_arrayItems.Count]).IsChecked = true;
+                    return;
                 }
             }
             else
