@@ -587,10 +587,10 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 if (ApplicationConfigurations.InComplianceMode && 
                     this.ViewModel.AuditTrailService != null)
                 {    
-                    // The well name for the audit is derived with a fixed width of 12 columns. The
-                    // index itself uses ColumnCount.
-                    int r = index / 12;
-                    int c = (index %12) + 1;
+                    // The well name for the audit is derived with the same ColumnCount as the
+                    // index.
+                    int r = index / ViewModel.PlateProtocolModel.ColumnCount;
+                    int c = (index % ViewModel.PlateProtocolModel.ColumnCount) + 1;
                     string well = String.Format(
                         "{0}{1}:{0}{1}",
                         GetAlpahbet(r),c.ToString());
@@ -637,7 +637,9 @@ namespace Agilent.AriaMx.Module.PlateSetup
                     BA_Y = 0;
                     BB_Y = A_y;
                 }
-                else 
+                else if (BA_Y != BB_Y && A_y == BA_Y)
+                    BB_Y = BB_Y - 1;
+                else
                     BA_Y = BA_Y > 0 ? BA_Y - 1 : 0;
             }
             else if (e.Key == Key.Down)
@@ -677,6 +679,8 @@ namespace Agilent.AriaMx.Module.PlateSetup
                     BA_X = 0;
                     BB_X = A_x;
                 }
+                else if (BA_X != BB_X && A_x == BA_X)
+                    BB_X = BB_X - 1;
                 else
                     BA_X = BA_X > 0 ? BA_X - 1 : 0;
             }
@@ -763,12 +767,11 @@ namespace Agilent.AriaMx.Module.PlateSetup
             }
             else
             {
-                if (this.ViewModel.ExperimentService == null)
-                    this.ViewModel.ExperimentService = ServiceLocator.Current.GetInstance<IExperimentService>();
-                m_key = this.ViewModel.ExperimentService.SelectedExperimentKey;
+                m_key = ServiceLocator.Current.GetInstance<IExperimentService>().SelectedExperimentKey;
             }
             // Lets the view model tear this view down when it is disposed.
-            this.ViewModel.DisposeAction = () => this.CleanUp();
+            if (this.ViewModel != null)
+                this.ViewModel.DisposeAction = () => this.CleanUp();
             if (EventAggregator != null)
             {
                 // Resubscribes after dropping the old tokens, so each DataContext change leaves
