@@ -352,7 +352,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 // The loop stops at the first well index beyond the count of received well data.
                 if (selectedSegmentElementData.WellData.Count <= wellIndex)
                 {
-                    return ;
+                    break;
                 }
 
                 if (!string.IsNullOrEmpty(WellCollection[wellIndex].WellType))
@@ -388,8 +388,8 @@ namespace Agilent.AriaMx.Module.PlateSetup
                         
                     }
                 }
-                m_waitUpdateInstrumentRunData.Set();
             }
+            m_waitUpdateInstrumentRunData.Set();
         }
 
         public void UpdateRawDataPlots(int segmentNumber, int segmentElementNumber,SegmentElement segmentElementType)
@@ -833,9 +833,8 @@ namespace Agilent.AriaMx.Module.PlateSetup
             int rowInd;
 
             m_shallowPlateSelectionModel.Boundaries = m_boundary;
-            // Row and column indices are computed with a fixed width of 12 columns, regardless of
-            // the plate's own column count.
-            columns = 12;
+            // Row and column indices are computed with the plate's own column count.
+            columns = PlateProtocolModel.ColumnCount;
             for ( int i = 0; i < WellCollection.Count; i++)
             {
                 colInd = ElementGrid<object>.GetColumnIndex(i, columns);
