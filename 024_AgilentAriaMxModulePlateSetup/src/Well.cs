@@ -507,6 +507,10 @@ namespace Agilent.AriaMx.Module.PlateSetup
                     }
 
                 }
+                else if (!m_sameWidth && m_needRedraw && m_actualWidth > 0 && value > 0 && DisplayMode == WellDisplayMode.RunData)
+                {
+                    UpdateFluorescencePoints();
+                }
                 
             }
         }
