@@ -54,7 +54,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
                 m_isTypeSelected = false;
                 m_isNameSelected = true;
-                m_isSampleSelected = true;
+                m_isSampleSelected = false;
             }
             else
             {
@@ -506,7 +506,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
             switch (protocolType)
             {
                 case ProtocolType.AbsoluteQuantification:
-                    wellTypeList = QpcrWellType.ComparativeQuantification;
+                    wellTypeList = QpcrWellType.QuantitativePCR;
                     break;
                 case ProtocolType.AlleleDiscrimination:
                 case ProtocolType.RelativeQuantitationNone:
