@@ -284,6 +284,10 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 {
                     m_workbook.Close(false);
                 }
+                if (excelInstance != null)
+                {
+                    excelInstance.Quit();
+                }
                 ReleaseComObject(m_worksheet);
                 ReleaseComObject(m_workbook);
                 ReleaseComObject(excelInstance);
@@ -324,6 +328,10 @@ namespace Agilent.AriaMx.Module.PlateSetup
                     // that starts at column 3 and spans 4 columns gives 6.
                     int totalColumns = usedRange.Columns.Count - 1 + firstColumn;
 
+                    m_hasWellID = false;
+                    m_hasWellName = false;
+                    m_wellIdColumnCounter = 0;
+                    m_wellNameColumnCounter = 0;
                     CheckWellHeaderCell(firstColumn, totalColumns);
                     if (m_hasWellID == false || m_hasWellName == false)
                     {
