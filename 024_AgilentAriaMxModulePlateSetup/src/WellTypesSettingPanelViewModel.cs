@@ -26,6 +26,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
     {
         #region Private Fields
         public const int NUMBER_OF_INITIAL_DISPLAY_DYES = 10;
+        private int m_numberOfInitialDisplayDyes = NUMBER_OF_INITIAL_DISPLAY_DYES;
         private ObservableCollection<DyeInfo> m_recentSelectedDyeList;
 
         private ObservableCollection<string> m_normalizerDyes = new ObservableCollection<string>();
@@ -285,11 +286,11 @@ namespace Agilent.AriaMx.Module.PlateSetup
         { 
             get 
             { 
-                return NUMBER_OF_INITIAL_DISPLAY_DYES; 
+                return m_numberOfInitialDisplayDyes; 
             } 
             set 
             {
-                NumberOfInitialDisplayDyes = value;
+                m_numberOfInitialDisplayDyes = value;
                 RaisePropertyChanged(() => NumberOfInitialDisplayDyes);
             } 
         }
@@ -738,7 +739,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                         AuditComponent.WellEdit,
                         AuditPropertyType.ReferenceDye,
                         m_referenceDye.ToString(),
-                        value.ToString()));
+                        value));
                 }
 
                 m_referenceDye = value;
