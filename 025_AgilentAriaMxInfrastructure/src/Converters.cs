@@ -247,7 +247,7 @@ namespace Agilent.AriaMx.Infrastructure
             double width;
             if (Double.TryParse(parameter.ToString(), out margin) && Double.TryParse(value.ToString(), out width))
             {
-                if (width == 0) return 0;
+                if (width == 0) return 0d;
                 return width + margin;
             }
             throw new InvalidCastException();
