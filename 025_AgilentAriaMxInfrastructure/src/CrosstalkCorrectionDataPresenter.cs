@@ -112,6 +112,7 @@ namespace Agilent.AriaMx.Infrastructure
             FiltersetName = info.FiltersetName;
             Percentage = info.Percentage;
             DefaultValue = info.DefaultValue;
+            m_filtersetFullName = info.FiltersetName;
             m_isOpticalConfiguration = true;
         }
 
