@@ -129,9 +129,8 @@ namespace Agilent.AriaMx.Infrastructure
                 }
                 else
                 {
-                    // Replace swaps every occurrence of the selected text, not only the selected
-                    // range.
-                    textBox.Text = textBox.Text.Replace(textBox.SelectedText, ".");
+                    // Only the selected range is swapped for the point.
+                    textBox.Text = textBox.Text.Remove(textBox.SelectionStart, textBox.SelectionLength).Insert(textBox.SelectionStart, ".");
                     textBox.CaretIndex = textBox.Text.IndexOf('.') + 1;
                 }
             }
