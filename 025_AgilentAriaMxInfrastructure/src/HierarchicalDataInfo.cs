@@ -105,6 +105,11 @@ namespace Agilent.AriaMx.Infrastructure
             get { return m_isExpanded; }
             set
             {
+                if (m_isExpanded == value)
+                {
+                    return;
+                }
+
                 m_isExpanded = value;
                 UpdateChildrenInFlatList();
             }
@@ -126,9 +131,9 @@ namespace Agilent.AriaMx.Infrastructure
                 m_isChecked = value;
                 RaiseIsCheckedChanged();
                 UpdateIsCheckedForChildren();
-                if (Parent != null)
+                for (HierarchicalDataInfo<T> ancestor = Parent; ancestor != null; ancestor = ancestor.Parent)
                 {
-                    Parent.UpdateIsCheckedFromChildren();
+                    ancestor.UpdateIsCheckedFromChildren();
                 }
             }
         }
@@ -166,8 +171,8 @@ namespace Agilent.AriaMx.Infrastructure
             for (HierarchicalDataInfo<T> current = Parent; current != null; current = current.Parent)
             {
                 // m_isVisible is this node's own flag checked each step, so a hidden node is never
-                // in the list; ancestors' visibility is not read.
-                if (current.IsExpanded == false || m_isVisible == false)
+                // in the list; each ancestor's visibility is read too.
+                if (current.IsExpanded == false || current.IsVisible == false || m_isVisible == false)
                 {
                     retVal = false;
                     break;
@@ -335,13 +340,11 @@ namespace Agilent.AriaMx.Infrastructure
 
         private void UpdateChildrenInFlatList()
         {
-            // Only this node and its parent are checked for expansion, not higher ancestors.
-            bool visibleAtThisLevel = (Parent == null) || (Parent.IsExpanded);
+            // Every ancestor is checked for expansion and visibility.
+            bool visibleAtThisLevel = IsVisibleInFlatList();
             if (visibleAtThisLevel && IsExpanded && IsVisible)
             {
                 int startIndex = FlatList.IndexOf(Link);
-                // startIndex -1 when this row is absent, so children would be inserted from the
-                // top.
                 AddChildrenToFlatList(FlatList, this, ref startIndex);
             }
             else
@@ -461,7 +464,7 @@ namespace Agilent.AriaMx.Infrastructure
         public void AddChild(HierarchicalDataInfo<T> child)
         {
             // Re-adding an existing child is a no-op, so no duplicate entry in Children.
-            if (child.Parent == this)
+            if (child.Parent == this && Children.Contains(child))
             {
                 return;
             }
@@ -483,6 +486,7 @@ namespace Agilent.AriaMx.Infrastructure
                 return;
             }
 
+            child.FastRemoveFromFlatList();
             child.Parent = null;
             UpdateChildrenOrderInFlatList();
         }
