@@ -107,7 +107,7 @@ namespace Agilent.AriaMx.Infrastructure
 
             var stream = new System.IO.MemoryStream();
             encoder.Save(stream);
-            image = System.Drawing.Image.FromStream(stream);
+            image = System.Drawing.Image.FromStream(new System.IO.MemoryStream(stream.ToArray()));
             stream.Close();
             stream.Dispose();
 
@@ -158,7 +158,7 @@ namespace Agilent.AriaMx.Infrastructure
             encoder.Frames.Add(BitmapFrame.Create(element));
             var stream = new System.IO.MemoryStream();
             encoder.Save(stream);
-            image = System.Drawing.Image.FromStream(stream);
+            image = System.Drawing.Image.FromStream(new System.IO.MemoryStream(stream.ToArray()));
             stream.Close();
             stream.Dispose();
 
@@ -197,7 +197,7 @@ namespace Agilent.AriaMx.Infrastructure
 
             var stream = new System.IO.MemoryStream();
             encoder.Save(stream);
-            image = System.Drawing.Image.FromStream(stream);
+            image = System.Drawing.Image.FromStream(new System.IO.MemoryStream(stream.ToArray()));
             stream.Close();
             stream.Dispose();
 
