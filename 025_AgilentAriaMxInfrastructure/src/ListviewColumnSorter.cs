@@ -168,13 +168,16 @@ namespace Agilent.AriaMx.Infrastructure
                   var parent = TreeHelper.GetAncestor<ListView>(headerClicked);
                   if (parent != null)
                   {
-                      // The previous adorner lives in the adorner layer of the previously clicked
-                      // header, so it is removed through m_columnHeader before that field moves to
-                      // the new header.
+                      // The previous adorner lives in the adorner layer of the header it adorns, so it
+                      // is removed through that element before m_columnHeader moves to the new header.
                       var adorner = GetSortAdorner(parent) as ListViewSortAdorner;
                       if (adorner != null)
                       {
-                          AdornerLayer.GetAdornerLayer(m_columnHeader).Remove(adorner);
+                          var layer = AdornerLayer.GetAdornerLayer(adorner.AdornedElement);
+                          if (layer != null)
+                          {
+                              layer.Remove(adorner);
+                          }
                       }
                       // Set before the command or ApplySort runs, because ApplySort places the new
                       // adorner on m_columnHeader.
@@ -238,10 +241,6 @@ namespace Agilent.AriaMx.Infrastructure
 
       public static void ApplyDescendingSort(ListView listview, string headerName)
       {
-          // Nothing is sorted until a header has been clicked at least once.
-          if (m_columnHeader == null)
-              return;
-
           var view = listview.Items;
           var direction = ListSortDirection.Descending; 
 
@@ -255,7 +254,11 @@ namespace Agilent.AriaMx.Infrastructure
               Adorner adorner = GetSortAdorner(listview);
               if (adorner != null)
               {
-                  AdornerLayer.GetAdornerLayer(m_columnHeader).Remove(adorner);
+                  var layer = AdornerLayer.GetAdornerLayer(adorner.AdornedElement);
+                  if (layer != null)
+                  {
+                      layer.Remove(adorner);
+                  }
               }
 
               // Only headers given as GridViewColumnHeader objects are checked, and the header
