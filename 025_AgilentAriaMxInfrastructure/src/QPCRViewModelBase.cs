@@ -134,6 +134,7 @@ namespace Agilent.AriaMx.Infrastructure
                 if ((null != m_multiPlateRunScreenSetModel) && (m_multiPlateRunScreenSetModel.PlateCount > 0) &&  (null != m_multiPlateRunScreenSetModel[0]))
                 {
                     PlateRunScreenSetModel = m_multiPlateRunScreenSetModel[0];
+                    m_plateIndex = 0;
                 }
 
                 PostUpdateForNewMultiPlateRunScreenSetModel();
