@@ -73,7 +73,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
                     int replicateIndex = 5;
                     int wellIndex0 = row * plateProtocolModel.Width + 0;
                     int count = 3;
-                    string[] dyeAssignments = new string[4] { null, null, null, "FAM" };
+                    string[] dyeAssignments = new string[] { null, null, null, "FAM", null, null };
                     SetAction setAction = new WellSetter1(QpcrWellType.NTC, replicateIndex, dyeAssignments).Set;
                     plateProtocolModel.SetWells(wellIndex0, count, setAction);
                 }
@@ -94,7 +94,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
                     int wellColumn = 3;
                     int wellIndex0 = wellRow * plateProtocolModel.Width + wellColumn;
                     int count = 3;
-                    string[] dyeAssignments = new string[4] { null, null, "HEX", null };
+                    string[] dyeAssignments = new string[] { null, null, "HEX", null, null, null };
                     SetAction setAction = new WellSetter1(QpcrWellType.NTC, replicateIndex, dyeAssignments).Set;
                     plateProtocolModel.SetWells(wellIndex0, count, setAction);
                 }
@@ -115,7 +115,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
                     int wellColumn = 6;
                     int wellIndex0 = wellRow * plateProtocolModel.Width + wellColumn;
                     int count = 3;
-                    string[] dyeAssignments = new string[4] { null, "ROX", null, null };
+                    string[] dyeAssignments = new string[] { null, "ROX", null, null, null, null };
                     SetAction setAction = new WellSetter1(QpcrWellType.NTC, replicateIndex, dyeAssignments).Set;
                     plateProtocolModel.SetWells(wellIndex0, count, setAction);
                 }
@@ -136,7 +136,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
                     int wellColumn = 9;
                     int wellIndex0 = wellRow * plateProtocolModel.Width + wellColumn;
                     int count = 3;
-                    string[] dyeAssignments = new string[4] { "CY5", null, null, null };
+                    string[] dyeAssignments = new string[] { "CY5", null, null, null, null, null };
                     SetAction setAction = new WellSetter1(QpcrWellType.NTC, replicateIndex, dyeAssignments).Set;
                     plateProtocolModel.SetWells(wellIndex0, count, setAction);
                 }
@@ -157,7 +157,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
                     int wellColumn = 3;
                     int wellIndex0 = wellRow * plateProtocolModel.Width + wellColumn;
                     int count = 9;
-                    string[] dyeAssignments = new string[4] { "CY5", "ROX", "HEX", "FAM" };
+                    string[] dyeAssignments = new string[] { "CY5", "ROX", "HEX", "FAM", null, null };
                     SetAction setAction = new WellSetter1(QpcrWellType.NTC, replicateIndex, dyeAssignments).Set;
                     plateProtocolModel.SetWells(wellIndex0, count, setAction);
                 }       
@@ -1252,8 +1252,12 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
                 well.Copy(sourceWell);
             }
 
-            // This copies by index up to the source count, so this plate's default list must be at
-            // least that long.
+            // This copies by index up to the source count, so this plate's default list is first
+            // grown to at least that long.
+            if (this.defaultOpticalPathList.Count < sourcePlateProtocol.DefaultOpticalPathList.Count)
+            {
+                ResizeDefaultOpticalPathList(sourcePlateProtocol.DefaultOpticalPathList.Count);
+            }
             for (int pathIndex = 0; pathIndex < sourcePlateProtocol.DefaultOpticalPathList.Count; pathIndex++)
             {
                 if (this.defaultOpticalPathList[pathIndex] != sourcePlateProtocol.DefaultOpticalPathList[pathIndex])
