@@ -149,8 +149,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
                 {
                     return;
                 }
-                // Unlike the other setters this one raises no NotifyAction, so the change does not
-                // reach undo and redo.
+                OnNotifyAction("HRMManualCall", m_hrmManualCall);
                 m_hrmManualCall = value;
                 OnElementChanged(new HRMManulCallChangedEventArgs() { ManualCall = value, IsChecked = m_isChecked }, m_hrmManulcallChangedEventArgs);
             }
@@ -166,10 +165,8 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
             {
                 if (m_isChecked == value)
                     return;
-                // The old value is read after the assignment, so NotifyAction reports the new
-                // state rather than the previous one.
-                m_isChecked = value;
                 OnNotifyAction("IsChecked", m_isChecked);
+                m_isChecked = value;
                 OnElementChanged(new HRMManulCallChangedEventArgs() { ManualCall = m_hrmManualCall, IsChecked = value }, m_hrmManulcallChangedEventArgs);
             }
         }
