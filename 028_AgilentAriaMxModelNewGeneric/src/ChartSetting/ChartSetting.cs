@@ -75,7 +75,6 @@ namespace Agilent.AriaMx.ModelNew.Generic.ChartSetting
         public ChartSetting( ChartSettingKey chartKey )
         {
             LegendList = new ObservableCollection<LegendListInfo>();
-            LegendList.CollectionChanged += LegendList_CollectionChanged;
 
             PlotLocationSetting = new PlotLocationInfo();
 
