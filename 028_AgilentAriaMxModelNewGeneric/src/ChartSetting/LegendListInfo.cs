@@ -130,13 +130,13 @@ namespace Agilent.AriaMx.ModelNew.Generic.ChartSetting
                     case LEGEND_LIST:
                         continue;
                     case DATA_SERIES_COLOR:
-                        // Read moves onto the element's text node, and Value is that text. Each
-                        // value element is expected to hold text.
-                        xmlReader.Read();
+                        // Read moves onto the element's text node, and Value is that text. An
+                        // empty element is not read into, and its Value is empty.
+                        if (!xmlReader.IsEmptyElement) xmlReader.Read();
                         DataSeriesColor = xmlReader.Value;
                         continue;
                     case LABEL:
-                        xmlReader.Read();
+                        if (!xmlReader.IsEmptyElement) xmlReader.Read();
                         Label = xmlReader.Value;
                         continue;
                     case LegendListInfo.IS_SELECTED:
@@ -152,28 +152,28 @@ namespace Agilent.AriaMx.ModelNew.Generic.ChartSetting
                         IsSelected = isSel;
                         continue;
                     case LegendListInfo.LABEL_USEREPLICATE:
-                        xmlReader.Read();
+                        if (!xmlReader.IsEmptyElement) xmlReader.Read();
                         Label_UseReplicate = xmlReader.Value;
                         continue;
                     case LegendListInfo.LABEL_NOTUSEREPLICATE:
-                        xmlReader.Read();
+                        if (!xmlReader.IsEmptyElement) xmlReader.Read();
                         Label_NotUseReplicate = xmlReader.Value;
                         continue;
 
                     case (LegendListInfo.DEFAULT_DATA_SERIES_COLOR):
-                        xmlReader.Read();
+                        if (!xmlReader.IsEmptyElement) xmlReader.Read();
                         DefaultDataSeriesColor = xmlReader.Value;
                         continue;
                     case (LegendListInfo.DEFAULT_LABEL_USE_REPLICATE):
-                        xmlReader.Read();
+                        if (!xmlReader.IsEmptyElement) xmlReader.Read();
                         DefaultLabel_UseReplicate = xmlReader.Value;
                         continue;
                     case (LegendListInfo.DEFAULT_LABEL_NOT_USE_REPLICATE):
-                        xmlReader.Read();
+                        if (!xmlReader.IsEmptyElement) xmlReader.Read();
                         DefaultLabel_NotUseReplicate = xmlReader.Value;
                         continue;
                     case (LegendListInfo.ORIGINAL_DATA_SERIES_COLOR):
-                        xmlReader.Read();
+                        if (!xmlReader.IsEmptyElement) xmlReader.Read();
                         OriginalDataSeriesColor = xmlReader.Value;
                         continue;
 
