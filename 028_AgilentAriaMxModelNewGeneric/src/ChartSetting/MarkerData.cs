@@ -218,6 +218,11 @@ namespace Agilent.AriaMx.ModelNew.Generic.ChartSetting
                     {
                         // The element name is captured before Read moves the reader onto its text.
                         name = r.LocalName;
+                        // An empty element has no content, so the reader stays on it and it is skipped.
+                        if (r.IsEmptyElement)
+                        {
+                            continue;
+                        }
                         r.Read();
                         // Elements whose first child is not text are logged and skipped.
                         if (r.NodeType != XmlNodeType.Text)
