@@ -131,7 +131,8 @@ namespace Agilent.AriaMx.ModelNew.Generic.ChartSetting
                             case WELL:
                                 // Moves onto the element's text node so that Value holds the
                                 // content; an empty element yields no text.
-                                dictionaryReader.Read();
+                                if (!dictionaryReader.IsEmptyElement)
+                                    dictionaryReader.Read();
                                 this.Well = dictionaryReader.Value;
                                 break;
                             case TARGET:
