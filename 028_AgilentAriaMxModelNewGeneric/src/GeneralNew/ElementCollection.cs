@@ -258,6 +258,7 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
         }
 
         protected List<TElement> list;
+        private List<KeyValuePair<IElement, EventHandler<ElementChangedEventArgs>>> elementListeners = new List<KeyValuePair<IElement, EventHandler<ElementChangedEventArgs>>>();
         private bool valueIsAdjusting;
         protected GenerateAction<TElement> generateElementAction;
 
@@ -307,6 +308,7 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
                 EventHandler<ElementChangedEventArgs> eventHandler = new EventHandler<ElementChangedEventArgs>(action.ElementChanged);
 
                 item.ElementChanged += eventHandler;
+                this.elementListeners.Add(new KeyValuePair<IElement, EventHandler<ElementChangedEventArgs>>(item, eventHandler));
 
                 // sanity test to make sure the client did the right thing...
                 int numListeners = 0;
@@ -323,9 +325,16 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
             {
                 IElement item = (IElement)element;
                 ElementCollection<TElement>.ElementChangedAction action = new ElementCollection<TElement>.ElementChangedAction(this, index);
-                EventHandler<ElementChangedEventArgs> eventHandler = new EventHandler<ElementChangedEventArgs>(action.ElementChanged);
-
-                item.ElementChanged -= eventHandler;
+                for (int i = 0; i < this.elementListeners.Count; i++)
+                {
+                    KeyValuePair<IElement, EventHandler<ElementChangedEventArgs>> listener = this.elementListeners[i];
+                    if (object.ReferenceEquals(listener.Key, item) && action.Equals(listener.Value.Target))
+                    {
+                        item.ElementChanged -= listener.Value;
+                        this.elementListeners.RemoveAt(i);
+                        break;
+                    }
+                }
             }
         }
         #endregion
@@ -609,13 +618,19 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
             writer.WriteStartElement("Collection");
 
             // Append Attributes
-            writer.WriteAttributeString("Capacity", this.ElementCount.ToString());
+            int nonNullCount = 0;
+            if (this.list != null)
+            {
+                foreach (TElement counted in this.list) { if (counted != null) { nonNullCount++; } }
+            }
+            writer.WriteAttributeString("Capacity", nonNullCount.ToString());
 
             // Write out Elements
             if (this.list != null && this.list.Count != 0)
             {
                 foreach (TElement element in this.list)
                 {
+                    if (element == null) { continue; }
                     String sTypeName = element.GetType().ToString();
                     writer.WriteStartElement(sTypeName);
 
