@@ -390,9 +390,8 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
         }
 
         /// <summary>
-        /// Width is changed before height. The expected event count |new total - old total| equals
-        /// the actual number of events only when both dimensions move in the same direction; mixed
-        /// changes emit more events and the count check below fails.
+        /// Width is changed before height. The expected event count is the width change over the
+        /// old rows plus the height change over the new columns, which is what the helpers emit.
         /// </summary>
         public void SetDimensions(int newWidth, int newHeight)
         {
@@ -402,7 +401,7 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
                 return;
             int oldTotalCount = oldWidth * oldHeight;
             int newTotalCount = newWidth * newHeight;
-            int maxAccumulatedEventCardinality = System.Math.Abs(newTotalCount - oldTotalCount);
+            int maxAccumulatedEventCardinality = System.Math.Abs(newWidth - oldWidth) * oldHeight + System.Math.Abs(newHeight - oldHeight) * newWidth;
             List<ItemEventArgs<TElement>> eventArgsList = new List<ItemEventArgs<TElement>>(maxAccumulatedEventCardinality);
 
             SetWidthHelper(newWidth, eventArgsList);
@@ -424,7 +423,7 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
                 return;
             int oldTotalCount = oldWidth * oldHeight;
             int newTotalCount = newWidth * newHeight;
-            int maxAccumulatedEventCardinality = System.Math.Abs(newTotalCount - oldTotalCount);
+            int maxAccumulatedEventCardinality = System.Math.Abs(newWidth - oldWidth) * oldHeight + System.Math.Abs(newHeight - oldHeight) * newWidth;
             List<ItemEventArgs<TElement>> eventArgsList = new List<ItemEventArgs<TElement>>(maxAccumulatedEventCardinality);
 
             SetWidthHelperWithPreserveStructure(newWidth, eventArgsList);
