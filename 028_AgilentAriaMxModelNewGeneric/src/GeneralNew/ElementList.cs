@@ -270,7 +270,7 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
         // Clears the collection.
         public void Clear()
         {
-            this.list.Clear();
+            this.SetElementCount(0);
         }
 
         #endregion
