@@ -511,8 +511,8 @@ namespace Agilent.AriaMx.ModelNew.Generic.Plate
         #region IXmlSerializable interface implementation
 
         /// <summary>
-        /// Writes one Selected element per well in flat index order, and does not write the
-        /// boundary.
+        /// Writes one Selected element per well in flat index order, followed by the Boundaries
+        /// element.
         /// </summary>
         public void WriteXml(XmlWriter writer)
         {
@@ -523,6 +523,13 @@ namespace Agilent.AriaMx.ModelNew.Generic.Plate
                 writer.WriteAttributeString("value", IsSelected(i).ToString());
                 writer.WriteEndElement();
             }
+
+            writer.WriteStartElement("Boundaries");
+            writer.WriteAttributeString("StartColumnBoundIndex", Boundaries.StartColumnBoundIndex.ToString());
+            writer.WriteAttributeString("StartRowBoundIndex", Boundaries.StartRowBoundIndex.ToString());
+            writer.WriteAttributeString("EndColumnBoundIndex", Boundaries.EndColumnBoundIndex.ToString());
+            writer.WriteAttributeString("EndRowBoundIndex", Boundaries.EndRowBoundIndex.ToString());
+            writer.WriteEndElement();
         }
 
         /// <summary>
