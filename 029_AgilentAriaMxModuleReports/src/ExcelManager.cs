@@ -246,6 +246,7 @@ namespace Agilent.AriaMx.Module.Reports
 
             if (m_excelApplication != null)
             {
+                m_excelApplication.Quit();
                 Marshal.ReleaseComObject(m_excelApplication);
                 m_excelApplication = null;
             }
