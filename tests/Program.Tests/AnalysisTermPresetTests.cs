@@ -96,5 +96,28 @@ namespace Program.Tests
                 criteria.SigmaMultiplier, criteria.UseSmoothing, criteria.BaselineCorrectionData[0][2].StartCycle, criteria.BaselineCorrectionData[0][2].EndCycle });
             Assert.Equal(false, run.AnalysisModel.ScreenSettings.ScreenSettings[FileConstants.ANALYSIS_CURVE_AREA + ENG_STR.KeyDelimiter + ENG_STR.ApplySavitzkyGolaySmoothing]);
         }
+
+        [Fact]
+        public void APresetAppliedToTwoOpenedPlatesKeepsEachBaselineBelowTheSmallestCycleCount()
+        {
+            var preset = new PreSetAnalysisTermSettings { UseBaseline = true };
+            preset.BaselineCorrectionData[0][2].EndCycle = 45;
+            var run = new MultiPlateRunScreenSetModel(Plate(40));
+            Assert.True(run.Add(Plate(35)));
+
+            bool applied = false;
+            new AnalysisTermSettingManager().ApplyTemplateSetting(run, preset, ref applied);
+
+            // 40 cycles keep the baseline end at 39; the second plate's 35 cycles keep it at 34.
+            Assert.Equal(new[] { 39, 34 }, new[] { run[0].AnalysisScreenModel.AnalysisCriteria.BaselineCorrectionData[0][2].EndCycle,
+                run[1].AnalysisScreenModel.AnalysisCriteria.BaselineCorrectionData[0][2].EndCycle });
+        }
+
+        private static SinglePlateRunScreenSetModel Plate(int cycles)
+        {
+            var plate = new SinglePlateRunScreenSetModel(new PlateSetupScreenModel((IPlateProtocolModel)new Layout().GetTransparentProxy()), new ThermalProfileSetupScreenModel(), null, new AnalysisSettings(), null);
+            plate.ThermalProfileSetupScreenModel.AddSegment(0, new ThermalProfileProtocolSegment("Amplification", cycles) { SegmentType = SegmentType.Amplification });
+            return plate;
+        }
     }
 }
