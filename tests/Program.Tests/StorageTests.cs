@@ -321,5 +321,15 @@ namespace Program.Tests
             config.SaveConfig(new ExperimentFileDownloadDataConfiguration { ExperimentFileDownloadFilePath = "/data" });
             Assert.Equal("/data", config.LoadConfig<ExperimentFileDownloadDataConfiguration>().ExperimentFileDownloadFilePath);
         }
+
+        [Fact]
+        public void AVersionFileKeepsTheSourceAndFormatVersionItWasWrittenWith()
+        {
+            string version = Path.Combine(m_work, "Version.xml");
+            Serialize(version, new FileVersion { Source = Agilent.AriaMx.Storage.StorageSource.Instrument, Version = "1.0.5" });
+
+            FileVersion loaded = new StorageManager().LoadVersionObject(version);
+            Assert.Equal(new object[] { Agilent.AriaMx.Storage.StorageSource.Instrument, "1.0.5" }, new object[] { loaded.Source, loaded.Version });
+        }
     }
 }
