@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Specialized;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Xml.Serialization;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
@@ -216,6 +217,21 @@ namespace Program.Tests
             // File > Import copies the profile from this file: the melt's ramp into its last plateau keeps its collection.
             Assert.Equal(new[] { CollectionType.None, CollectionType.All, CollectionType.None }, new[] { protocol[2][3].CollectionType, protocol[2][4].CollectionType, protocol[2][5].CollectionType });
             Assert.Equal(SegmentElement.Plateau, loaded.RawDataPlotsSetupModel.RawDataSegmentElementType);
+        }
+
+        [Fact]
+        public void AProfileSavedWithoutResolutionAndSoakTimeLoadsWithTheirDefaults()
+        {
+            var screen = HoldAndAmplification();
+            screen.AddSegment(2, Melt());
+            var serializer = new XmlSerializer(typeof(ThermalProfileSetupScreenModel));
+            var text = new StringWriter();
+            serializer.Serialize(text, screen);
+            // A file of an older version holds neither attribute.
+            string xml = Regex.Replace(text.ToString(), " (Resolution|SoakTime)=\"[^\"]*\"", string.Empty);
+
+            var melt = ((ThermalProfileSetupScreenModel)serializer.Deserialize(new StringReader(xml))).ThermalProfileProtocol[2];
+            Assert.Equal(new object[] { 0.5, 1 }, new object[] { melt.Resolution, melt.SoakTime });
         }
     }
 }
