@@ -421,5 +421,28 @@ namespace Program.Tests
                 Assert.Equal(new[] { 0 }, active);
             }
         }
+
+        [Fact]
+        public void AProjectOpenedIntoATabListsEachPlateWithItsOwnRunTime()
+        {
+            using (new ExperimentJobsTests())
+            {
+                var ui = new UIThread();
+                MainBodyViewModel body;
+                string key = BodyInTab(ui, out body);
+                var project = new MultiPlateRunScreenSetModel(new List<SinglePlateRunScreenSetModel>
+                {
+                    ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe)[0], ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe)[0]
+                });
+                project[0].PlateRunInstrumentData.ExperimentRunTime = new DateTime(2026, 12, 1);
+                project[1].PlateRunInstrumentData.ExperimentRunTime = new DateTime(2026, 12, 2);
+                m_container.GetExportedValue<ExperimentsViewModel>().SelectedExperiment.IsMultipleExperimentsType =
+                    m_container.GetExportedValue<IExperimentService>().IsSelectedExperimentSupportMEA = true;
+                OpenIntoTab(key, project);
+                ui.Run();
+
+                Assert.Equal(new[] { new DateTime(2026, 12, 1), new DateTime(2026, 12, 2) }, body.Experiments.Select(item => item.Date));
+            }
+        }
     }
 }
