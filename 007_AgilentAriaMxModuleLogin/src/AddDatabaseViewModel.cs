@@ -346,6 +346,11 @@ namespace Agilent.AriaMx.Module.Login
         private void FetchNetworkDatabaseServers()
         {
             DataTable networklist = null;
+            if (m_worker.IsBusy)
+            {
+                return;
+            }
+
             SqlDataSourceEnumerator instance = SqlDataSourceEnumerator.Instance;
             ProgressBarText = LocalizationManager.FetchingDatabaseServers;
             IsProgressBarEnabled = true;
