@@ -160,5 +160,58 @@ namespace Program.Tests
                 return (TService)ExperimentService;
             }
         }
+
+        /// <summary>
+        /// The audit trail's Excel export of a snapshot made from no other gives no base experiment date, also after a
+        /// snapshot made from another (1b from 1a) was shown.
+        /// </summary>
+        [Fact]
+        public void TheAuditTrailExportOfASnapshotWithoutBaseExperimentGivesNoBaseExperimentDate()
+        {
+            m_records[1].BaseExperimentDataId = "1a";
+            var logs = new List<LogResult>
+            {
+                new LogResult { Username = "anna", Timestamp = new DateTime(2015, 3, 1), Description = "Created" },
+                new LogResult { Username = "anna", Timestamp = new DateTime(2015, 3, 5), Description = "Renamed" },
+            };
+            var storage = (IStorage)new StandIn(typeof(IStorage), name => name == "GetAllExperimentInformationFromDatabase" ? m_records
+                : name == "GetExperimentAuditLogs" ? (object)logs : null).GetTransparentProxy();
+            var service = (IAuditTrailService)Activator.CreateInstance(typeof(AuditTrailService), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { null, storage }, null);
+            var excel = new Sheets();
+            var viewModel = new AuditLogViewModel(service, new EventAggregator(), (IExperimentService)new StandIn(typeof(IExtendedExperimentService), name => null).GetTransparentProxy(),
+                (IExcel)excel.GetTransparentProxy());
+            viewModel.ExperimentInfoCollection.Single(r => r.Data.Name == "Alpha").IsExpanded = true;
+
+            viewModel.SelectedNode = viewModel.ExperimentInfoCollection.Last(r => r.Link.Level == 2);
+            viewModel.ExportToExcelCommand.Execute();
+            Assert.Equal("01 Mar 2015  00:00:00", excel.Sent[2, 1]);
+
+            viewModel.SelectedNode = viewModel.ExperimentInfoCollection.First(r => r.Link.Level == 2);
+            viewModel.ExportToExcelCommand.Execute();
+            Assert.Null(excel.Sent[2, 1]);
+        }
+
+        /// <summary>
+        /// Excel in the export's place: keeps the cells of the last worksheet sent.
+        /// </summary>
+        private class Sheets : RealProxy
+        {
+            public object[,] Sent;
+
+            public Sheets() : base(typeof(IExcel))
+            {
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                if (call.MethodName == "SendToWorkSheet")
+                {
+                    Sent = ((WorkSheetData)call.Args[0]).Data;
+                }
+                Type type = ((MethodInfo)call.MethodBase).ReturnType;
+                return new ReturnMessage(type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null, null, 0, call.LogicalCallContext, call);
+            }
+        }
     }
 }
