@@ -1,10 +1,16 @@
 using System;
+using System.ComponentModel.Composition.Hosting;
 using System.IO;
+using System.Linq;
+using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
+using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
+using Agilent.AriaMx.Module.MainExperiment;
 using Agilent.AriaMx.Module.ThermalProfile;
 using Agilent.AriaMx.UndoRedo;
+using Microsoft.Practices.ServiceLocation;
 using Xunit;
 
 namespace Program.Tests
@@ -82,6 +88,44 @@ namespace Program.Tests
 
             // 35 s up to 95.49, 16 s down to 64.09, then 63 steps of 0.5: 62 soaks of 5 s + 32 s; 3 holds of 30 s.
             Assert.Equal(35 + 16 + 310 + 32 + 90, Estimate(screen));
+        }
+
+        /// <summary>
+        /// Remove on the last plateau of the only melt segment of an HRM experiment, answered Cancel at the melt segment
+        /// warning: the segment stays, and its plateau and ramp stay in it.
+        /// </summary>
+        [Fact]
+        public void CancelledRemovalOfTheLastMeltPlateauKeepsItInItsSegment()
+        {
+            using (new ExperimentJobsTests())
+            {
+                var tab = new TabHubTests();
+                var ui = new TabHubTests.UIThread();
+                MainBodyViewModel body;
+                string key = tab.BodyInTab(ui, out body);
+                MultiPlateRunScreenSetModel hrm = ExperimentJobsTests.NewExperiment(ProtocolType.HRM);
+                tab.OpenIntoTab(key, hrm);
+                ui.Run();
+                var screens = new CompositionContainer(new TypeCatalog(typeof(ThermalProfileFactory)), tab.m_container);
+                ServiceLocator.SetLocatorProvider(() => new TabHubTests.Locator { Container = screens });
+                var setup = (ThermalProfileSetup)screens.GetExportedValue<ThermalProfileFactory>().GetThermalProfile(ThermalProfileType.Setup);
+                setup.ThermalProfileSetupScreenModel = hrm[0].ThermalProfileSetupScreenModel;
+                setup.ShowAddRemoveMeltSegmentWarningMessage = (message, caption, button, icon) => MessageBoxCustomResult.Cancel;
+                SegmentViewModel melt = setup.Segments.Single(segment => segment.SegmentType == SegmentType.Melt);
+                while (melt.Plateaus.Count > 1)
+                {
+                    melt.Plateaus.Last().IsSelected = true;
+                    setup.RemovePlateauCommand.Execute(null);
+                }
+
+                PlateauViewModel last = melt.Plateaus.Single();
+                last.IsSelected = true;
+                setup.RemovePlateauCommand.Execute(null);
+
+                Assert.Contains(melt, setup.Segments);
+                Assert.NotNull(last.ThermalProfileProtocolPlateau.ParentSegment);
+                Assert.NotNull(last.ThermalProfileProtocolPlateau.PreviousRamp.ParentSegment);
+            }
         }
     }
 }
