@@ -458,5 +458,41 @@ namespace Program.Tests
             plot.PopulateGraph();
             Assert.Equal(csv, new ExportManager().GetExportDataAsString(plot.GetPlotsExportData(PageType.RelativeQuantityPlots), ",", true));
         }
+
+        [Fact]
+        public void TheMeltSettingsShowAndKeepTheSavedTemperatureRangeOfANewExperimentModelLyingWhollyAboveTheShownOne()
+        {
+            // Two DNA dye runs with their melt ramp, whose saved melt temperature ranges are 65 to 75 and 80 to 90.
+            var runs = new List<MultiPlateRunScreenSetModel>();
+            foreach (double lower in new[] { 65.0, 80.0 })
+            {
+                var wells = new List<IPlateProtocolWell> { Well(QpcrWellType.UNKNOWN, double.NaN, FAM) };
+                Analyse<MeltCurveAnalysisResult>(ProtocolType.QPCRdsDNABindingDye, wells, r => new DsDnaBindingDyeAnalysis(r),
+                    AnalysisResultType.MeltCurveAnalysisResult, new[] { new[] { Rising(18) } }, r =>
+                    {
+                        runs.Add(r);
+                        r[0].PlateRunInstrumentData.SegmentDataList[1] = new SegmentData();
+                        r[0].PlateRunInstrumentData.SegmentDataList[1].SegmentElementData[0] = MeltRamp();
+                        r[0].AnalysisScreenModel.AnalysisCriteria.SetMeltSegmentData(1, 0, SegmentElement.Ramp);
+                        new Agilent.AriaMx.Model.Analysis.Results.Model.MeltCurveAnalysisSettingData(r.AnalysisModel.ScreenSettings) { MinTempRangeValue = lower, MaxTempRangeValue = lower + 10 };
+                    });
+            }
+
+            // The melt settings of experiment "E1" open on the first run, then take the second as their new model.
+            var locator = new AlleleCallTests.Locator();
+            locator.Services.Add(typeof(IEventAggregator), TestSetup.PublisherThreadEvents());
+            locator.Services.Add(typeof(IExperimentService), new AlleleCallTests.Service().GetTransparentProxy());
+            locator.Services.Add(typeof(IAnalysisTermSettingManager), null);
+            Microsoft.Practices.ServiceLocation.ServiceLocator.SetLocatorProvider(() => locator);
+            var container = new ExperimentsContainer();
+            container.AddNewExperiment("E1", runs[0]);
+            var settings = new MeltCurveSettingsViewModel(locator.GetInstance<IEventAggregator>(), locator.GetInstance<IExperimentService>(), container);
+            Assert.Equal(new[] { 65.0, 75.0 }, new[] { settings.MinTemperatureRangeValue, settings.MaxTemperatureRangeValue });
+
+            settings.MultiPlateRunScreenSetModel = runs[1];
+
+            Assert.Equal(new[] { 80.0, 90.0 }, new[] { settings.MinTemperatureRangeValue, settings.MaxTemperatureRangeValue });
+            Assert.Equal(80.0, new Agilent.AriaMx.Model.Analysis.Results.Model.MeltCurveAnalysisSettingData(runs[1].AnalysisModel.ScreenSettings).MinTempRangeValue);
+        }
     }
 }
