@@ -413,10 +413,10 @@ namespace Agilent.AriaMx.Storage
                 if (!HandleDBConnectionException(exc, false))
                 {
                     Logger.Log(exc);
-                    // Any failure is reported as false; only connection failures absorbed by the
-                    // handler still return true.
-                    return false;
                 }
+                // Any failure, a connection failure absorbed by the handler too, is reported as
+                // false.
+                return false;
             }
 
             return true;
