@@ -101,7 +101,7 @@ namespace Agilent.AriaMx.Communication
                     }
                     
                     /* StepLog: DownloadFileFromInstrumentTCP 3 - Get file from optics */
-                    InstrumentState retVal = DownloadSpecificFileFromInstrument(instrumentIPAddress, @"/Hard Disk/Ftp File/", downloadFileName, out downloadFilePath);
+                    InstrumentState retVal = DownloadSpecificFileFromInstrument(instrumentIPAddress, userName, downloadFileName, out downloadFilePath);
 
                     if (InstrumentState.Yes != retVal)
                     {
