@@ -877,7 +877,7 @@ namespace Agilent.AriaMx.Communication
                     lstData = GetInstrumentFiles(instrumentIPAddress, parentFolder, fileName.Split('.').Last(), userName, "FTP_PASSWORD_PLACEHOLDER", FileType.ExperimentFile, root);
                     if (lstData != null && lstData.Count > 0)
                     {
-                        if (lstData.Where(n => n.IsFile).First().Name.Equals(fileName))
+                        if (lstData.Any(n => n.IsFile && n.Name.Equals(fileName)))
                         {
                             //Monitor Experiment. Not structured because Monitor Experiment may throw errors
                             //which will be handled in a different place.
@@ -896,7 +896,7 @@ namespace Agilent.AriaMx.Communication
 
                     if (lstData != null && lstData.Count > 0)
                     {
-                        if (lstData.Where(n => n.IsFile).First().Name.Equals(fileName))
+                        if (lstData.Any(n => n.IsFile && n.Name.Equals(fileName)))
                         {
                             return InstrumentState.ExperimentCompleted;
                         }
@@ -904,7 +904,7 @@ namespace Agilent.AriaMx.Communication
 
                     if (lstData != null && lstData.Count > 0)
                     {
-                        if (lstData.Where(n => n.IsFile).First().Name.Equals(fileName))
+                        if (lstData.Any(n => n.IsFile && n.Name.Equals(fileName)))
                         {
                             return InstrumentState.ExperimentCompleted;
                         }
