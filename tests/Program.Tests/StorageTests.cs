@@ -331,5 +331,18 @@ namespace Program.Tests
             FileVersion loaded = new StorageManager().LoadVersionObject(version);
             Assert.Equal(new object[] { Agilent.AriaMx.Storage.StorageSource.Instrument, "1.0.5" }, new object[] { loaded.Source, loaded.Version });
         }
+
+        /// <summary>
+        /// An export beside the folders "Run" and "Run[2]" counts two and first offers "Run[2]"; the name it gets is
+        /// the free "Run[1]", not the existing folder it would write into.
+        /// </summary>
+        [Fact]
+        public void TheSuggestedNameIsNeverAnExistingFolder()
+        {
+            var storage = new StorageManager();
+            string[] existing = { "Run", "Run[2]" };
+
+            Assert.Equal("Run[1]", storage.GetSuggestedNewFileName(existing, existing, "Run", "Run[2]"));
+        }
     }
 }
