@@ -381,5 +381,66 @@ namespace Program.Tests
                 }
             }
         }
+
+        /// <summary>
+        /// A pending post-run file of the stand-in (firmware of the TCP transfer) whose name a file in the download folder
+        /// already has comes under a numbered name, and the file that was there stays as it was.
+        /// </summary>
+        [Fact]
+        public void APendingPostRunFileLeavesAFileOfTheSameNameAsItWas()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            string disk = Path.Combine(path, "Hard Disk");
+            Directory.CreateDirectory(Path.Combine(disk, "Program File", "analyst"));
+            Directory.CreateDirectory(Path.Combine(disk, "Ftp File"));
+            byte[] run = Enumerable.Range(0, 10000).Select(n => (byte)n).ToArray();
+            File.WriteAllBytes(Path.Combine(disk, "Program File", "analyst", "Run 1.amxd"), run);
+            File.WriteAllText(Path.Combine(disk, "Ftp File", "PendingPostRun.txt"), "analyst,User,Hard Disk\\Program File\\analyst\\Run 1.amxd\r\n");
+            string pending = Path.Combine(path, "pending");
+            Directory.CreateDirectory(pending);
+            File.WriteAllText(Path.Combine(pending, "Run 1.amxd"), "mine");
+            File.WriteAllText(path + ".config", "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><appSettings>" +
+                "<add key=\"TimeOut\" value=\"300\" /><add key=\"ApplicationVersion\" value=\"AriaMx\" /></appSettings></configuration>");
+            AriaMxConfigurationManager.Current = new AriaMxConfigurationManager(path + ".config");
+            InstrumentSocket socket = InstrumentSocket.GetInstrumentSocket();
+            ushort port = FreePort(SocketType.Stream, ProtocolType.Tcp);
+            using (var standIn = new InstrumentStandIn(port) { Root = path })
+            {
+                standIn.Users.Add("analyst", 2);
+                var connected = new ManualResetEventSlim();
+                EventHandler<ConnectStatusEventArgs> onConnect = (sender, e) => connected.Set();
+                socket.ConnectStatusChanged += onConnect;
+                try
+                {
+                    socket.ConnectToSocket(Loopback, port, false);
+                    Assert.True(connected.Wait(10000));
+                    // The login dialog reads the user list (and so the firmware, which chooses the TCP transfer), then logs in.
+                    List<UserInfo> users;
+                    Assert.Equal(InstrumentState.Yes, socket.RequestInstrumentUserList(Loopback, out users));
+                    Assert.Equal(InstrumentState.Yes, socket.RequestUserLogin(Loopback, "analyst", "secret"));
+                    Assert.Equal(InstrumentState.Yes, socket.RequestPostRunFile(Loopback));
+
+                    // The transfer runs on a thread of its own; the file it brings is waited for in the folder (the
+                    // program's own subscribers to its status event may be joined by other tests).
+                    socket.TransferPostRunPendingFile(Loopback, pending);
+                    string brought = null;
+                    for (int wait = 0; wait < 100 && brought == null; wait++)
+                    {
+                        Thread.Sleep(100);
+                        brought = Directory.GetFiles(pending).FirstOrDefault(f => Path.GetFileName(f) != "Run 1.amxd" && new FileInfo(f).Length == run.Length);
+                    }
+                    Assert.NotNull(brought);
+                    Assert.Equal(run, File.ReadAllBytes(brought));
+                    Assert.Equal("mine", File.ReadAllText(Path.Combine(pending, "Run 1.amxd")));
+                }
+                finally
+                {
+                    socket.ConnectStatusChanged -= onConnect;
+                    socket.DisconnectFromSocket(Loopback, port, false, true);
+                    Directory.Delete(path, true);
+                    File.Delete(path + ".config");
+                }
+            }
+        }
     }
 }
