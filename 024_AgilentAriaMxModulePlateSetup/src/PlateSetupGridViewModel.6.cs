@@ -387,7 +387,10 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 var segmentData = m_plateRunScreenSetModel.PlateRunInstrumentData.SegmentDataList[myEventArgs.SegmentIndex];
                 var segmentElementData = segmentData.SegmentElementData[myEventArgs.SegmentElementIndex];
 
-                m_instrumentDataEventQueue.Enqueue(myEventArgs);
+                lock (m_instrumentDataEventQueue)
+                {
+                    m_instrumentDataEventQueue.Enqueue(myEventArgs);
+                }
 
                 if (m_updateInstrumentDataChangedWorker == null)
                 {
@@ -416,7 +419,11 @@ namespace Agilent.AriaMx.Module.PlateSetup
         {
             while (m_instrumentDataEventQueue.Count > 0)
             {
-                var instrumentDataEvent = m_instrumentDataEventQueue.Dequeue();
+                InstrumentDataEventArgs instrumentDataEvent;
+                lock (m_instrumentDataEventQueue)
+                {
+                    instrumentDataEvent = m_instrumentDataEventQueue.Dequeue();
+                }
                 // The worker only moves events from the queue to the UI thread at background
                 // priority. Model access and plot updates run on the dispatcher, not on the worker
                 // thread.
