@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -220,8 +221,8 @@ namespace Agilent.AriaMx.Module.Templates
 
         /// <summary>
         /// The profile is a flat list: a 25 start point, then left and right temperatures per
-        /// plateau. Example: plateaus 95/95 and 60/60 give [25, 95, 95, 60, 60]. double.Parse is
-        /// culture-dependent.
+        /// plateau. Example: plateaus 95/95 and 60/60 give [25, 95, 95, 60, 60]. The temperatures are
+        /// read in the invariant culture, as the plateau writes them.
         /// </summary>
         private void LoadThermalProfileSettings(XDocument xDoc)
         {
@@ -230,8 +231,8 @@ namespace Agilent.AriaMx.Module.Templates
                            select
                              new
                              {
-                               LeftTemperature = double.Parse(element.Attribute("LeftTemperature").Value),
-                               RightTemperature = double.Parse(element.Attribute("RightTemperature").Value)
+                               LeftTemperature = double.Parse(element.Attribute("LeftTemperature").Value, CultureInfo.InvariantCulture),
+                               RightTemperature = double.Parse(element.Attribute("RightTemperature").Value, CultureInfo.InvariantCulture)
                              };
 
             // Start at 25 for the beginning
