@@ -354,5 +354,33 @@ namespace Program.Tests
             Assert.Null(((WellAnalysisResult)run.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.WellAnalysisResult]).RValues[0, 1, 0]);
             Assert.True(double.IsNaN(threshold.ThresholdCycleResults[AnalysisTerm.dR][0, 1, 0]));
         }
+
+        [Fact]
+        public void TheReplicateCtBoundsComeFromItsSelectedWellsWhenItsFirstWellIsDeselected()
+        {
+            // The unknowns A2 and A3 form one replicate; A2 is taken out of the analysis. With replicate averaging on,
+            // the replicate's mean plus and minus sigma Ct come from A3 alone: its own Ct (shown one higher).
+            const string REF = "REF";
+            var calibrator = Well(QpcrWellType.CALIBRATOR, double.NaN, FAM, REF);
+            var first = Well(QpcrWellType.UNKNOWN, double.NaN, FAM, REF);
+            var second = Well(QpcrWellType.UNKNOWN, double.NaN, FAM, REF);
+            foreach (IPlateProtocolWell well in new[] { calibrator, first, second })
+            {
+                well.NormalizerDyesIndexes[1] = 1;
+            }
+            first.ReplicateIndex = 1;
+            second.ReplicateIndex = 1;
+            MultiPlateRunScreenSetModel run = Run(ProtocolType.ComparativeQuantitation, new List<IPlateProtocolWell> { calibrator, first, second },
+                new[] { Rising(20), Rising(17) }, new[] { Rising(18), Rising(17) }, new[] { Rising(18), Rising(17) });
+            FixBaseline(run, 3);
+            run[0].AnalysisScreenModel.ThresholdFluorescenceDataCollection.Add(new ThresholdFluorescenceControlData(AnalysisTerm.dR, REF) { ThresholdValue = 100, IsLocked = true });
+            run[0].AnalysisScreenModel.AnalysisCriteria.UseReplicates = true;
+            run[0].PlateSetupScreenModel.ShallowPlateSelection[1] = false;
+
+            var quantities = Analyse<RelativeQuantityAnalysisResult>(run, r => new ComparativeQuantitationAnalysis(r), AnalysisResultType.RelativeQuantityAnalysisResult);
+
+            Assert.Equal(Ct(18) + 1, quantities.MeanPlusSigmaCtValues[0][AnalysisTerm.dR][FAM][1], 6);
+            Assert.Equal(Ct(18) + 1, quantities.MeanMinusSigmaCtValues[0][AnalysisTerm.dR][FAM][1], 6);
+        }
     }
 }
