@@ -382,5 +382,29 @@ namespace Program.Tests
             Assert.Equal(Ct(18) + 1, quantities.MeanPlusSigmaCtValues[0][AnalysisTerm.dR][FAM][1], 6);
             Assert.Equal(Ct(18) + 1, quantities.MeanMinusSigmaCtValues[0][AnalysisTerm.dR][FAM][1], 6);
         }
+
+        [Fact]
+        public void PeakInterpolatedTmsStayWithTheirPlateWhenTwoPlatesShareAWell()
+        {
+            // Well A1, path 0 on two plates: the melt derivative 10 - (T - Tm)^2 read every 0.5 degrees from 70, with
+            // Tm 75.3 on plate 1 and 76.3 on plate 2. Peak interpolation finds each vertex from its own plate's curve.
+            var curves = new MeltCurveAnalysisResultDataCollection();
+            var tms = new[] { 75.3, 76.3 };
+            for (int plate = 0; plate < tms.Length; plate++)
+            {
+                var points = new Dictionary<int, CycleDataPoint>();
+                for (int i = 0; i < 20; i++)
+                {
+                    double temperature = 70 + 0.5 * i;
+                    points[i] = new CycleDataPoint { Temperature = temperature, Fluorescence = 10 - (temperature - tms[plate]) * (temperature - tms[plate]) };
+                }
+                curves.Set(new DissociationPlotsAnalysisData { AssignedDyeName = FAM, PlateIndex = plate, WellIndex = 0, PathIndex = 0, CycleData = points });
+            }
+
+            curves.ComputeMeltingTemperatures(0, 0, 0, true);
+
+            Assert.Equal(75.3, curves.GetTmProducts(0, 0, 0)[0], 9);
+            Assert.Equal(76.3, curves.GetTmProducts(1, 0, 0)[0], 9);
+        }
     }
 }
