@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
+using System.Threading;
 using System.Xml.Serialization;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Model.Analysis;
@@ -188,6 +191,35 @@ namespace Program.Tests
             criteria.ReadXml(reader);
 
             Assert.Equal(new object[] { 3, 9, 10.0 }, new object[] { criteria.BackgroundThresholdStartCycle, criteria.BackgroundThresholdEndCycle, criteria.SigmaMultiplier });
+        }
+
+        [Fact]
+        public void CrosstalkPercentagesSavedUnderADecimalCommaLoadBackUnderADecimalPoint()
+        {
+            var saved = new CrosstalkCorrectionData();
+            saved.CrosstalkCorrectionInfoDictionary =
+                new Dictionary<string, Dictionary<string, double>> { { "FAM", new Dictionary<string, double> { { "HEX", 1.5 } } } };
+            var loaded = new CrosstalkCorrectionData();
+            var text = new StringWriter();
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                using (var writer = System.Xml.XmlWriter.Create(text))
+                {
+                    saved.WriteXml(writer);
+                }
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+                var reader = System.Xml.XmlReader.Create(new StringReader(text.ToString()));
+                reader.MoveToContent();
+                loaded.ReadXml(reader);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            Assert.Equal(1.5, loaded.CrosstalkCorrectionInfoDictionary["FAM"]["HEX"]);
         }
     }
 }
