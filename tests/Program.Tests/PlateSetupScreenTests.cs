@@ -1,13 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml;
+using System.Xml.Serialization;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Model.Analysis;
 using Agilent.AriaMx.Model.PlateRunData;
+using Agilent.AriaMx.ModelNew.Generic.Plate;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.PlateSetup;
 using Agilent.AriaMx.Module.PlateSetup;
@@ -270,6 +273,28 @@ namespace Program.Tests
                 Dictionary<int, Dictionary<int, double>> byPath = correction.GetCrosstalkDataByIndex(paths);
                 Assert.Equal(new[] { 0 }, byPath.Keys);
                 Assert.Equal(new Dictionary<int, double> { { 1, 5 } }, byPath[0]);
+            }
+        }
+
+        /// <summary>
+        /// A plate setup whose selectable area is the upper left 6 x 4 wells, saved and loaded as the storage does it
+        /// (PlateSetup.xml): it comes back with that area.
+        /// </summary>
+        [Fact]
+        public void ThePlateSetupsSelectableAreaIsSavedAndLoadedBack()
+        {
+            using (new ExperimentJobsTests())
+            {
+                var screen = (PlateSetupScreenModel)ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe)[0].PlateSetupScreenModel;
+                screen.ShallowPlateSelection.Boundaries = new ShallowPlateBoundary { EndColumnBoundIndex = 5, EndRowBoundIndex = 3 };
+                var serializer = new XmlSerializer(typeof(PlateSetupScreenModel));
+                var text = new StringWriter();
+                serializer.Serialize(text, screen);
+
+                var loaded = (PlateSetupScreenModel)serializer.Deserialize(new StringReader(text.ToString()));
+                ShallowPlateBoundary area = loaded.ShallowPlateSelection.Boundaries;
+                Assert.Equal(new[] { 0, 0, 5, 3 }, new[] { area.StartColumnBoundIndex, area.StartRowBoundIndex, area.EndColumnBoundIndex, area.EndRowBoundIndex });
+                Assert.Equal(96, loaded.PlateProtocol.ElementCount);
             }
         }
     }
