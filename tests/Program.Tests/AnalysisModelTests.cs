@@ -10,6 +10,7 @@ using System.Threading;
 using System.Xml.Serialization;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Model.Analysis;
+using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
 using Agilent.AriaMx.UndoRedo;
 using Agilent.AriaMx.Util;
 using Microsoft.Practices.ServiceLocation;
@@ -220,6 +221,26 @@ namespace Program.Tests
             }
 
             Assert.Equal(1.5, loaded.CrosstalkCorrectionInfoDictionary["FAM"]["HEX"]);
+        }
+
+        /// <summary>
+        /// A chart's legend entry without a label, saved and loaded back as its chart setting does it: its tick comes
+        /// back with it.
+        /// </summary>
+        [Fact]
+        public void ALegendEntryWithoutALabelKeepsItsTickWhenSavedAndLoadedBack()
+        {
+            var chart = new ChartSetting(ChartSettingKey.AmplificationPlot);
+            chart.LegendList.Add(new LegendListInfo { DataSeriesColor = "#FF2B79FE", IsSelected = true, SeriesInfo = new SeriesInfo { Well = "A1", Target = "FAM" } });
+            var text = new System.Text.StringBuilder();
+            using (System.Xml.XmlWriter writer = System.Xml.XmlWriter.Create(text, new System.Xml.XmlWriterSettings { OmitXmlDeclaration = true }))
+            {
+                chart.WriteXml(writer);
+            }
+
+            var loaded = new ChartSetting(ChartSettingKey.AmplificationPlot);
+            loaded.ReadXml(System.Xml.XmlReader.Create(new StringReader(text.ToString())));
+            Assert.True(loaded.LegendList.Single().IsSelected);
         }
     }
 }
