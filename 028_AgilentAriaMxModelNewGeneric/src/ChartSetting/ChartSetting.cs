@@ -681,7 +681,7 @@ namespace Agilent.AriaMx.ModelNew.Generic.ChartSetting
                                 break;
 
                             case BACKGROUND_COLOR:
-                                subTree.Read();
+                                if (!subTree.IsEmptyElement) subTree.Read();
                                 m_backgroundColor = subTree.Value;
                                 // An empty element falls back to the same white default that
                                 // DefaultChartSetting uses.
@@ -697,7 +697,7 @@ namespace Agilent.AriaMx.ModelNew.Generic.ChartSetting
                                 break;
 
                             case GRID_LINE_COLOR:
-                                subTree.Read();
+                                if (!subTree.IsEmptyElement) subTree.Read();
                                 m_gridLineColor = subTree.Value;
                                 // An empty element falls back to the same grey default that
                                 // DefaultChartSetting uses.
