@@ -1935,8 +1935,14 @@ namespace Agilent.AriaMx.Module.Analysis
             }
             else if (e.Delta == 120)
             {
-                standardCurveChart.View.AxisX.Scale -= 0.1;
-                standardCurveChart.View.AxisY.Scale -= 0.1;
+                if (standardCurveChart.View.AxisX.Scale > 0.1)
+                {
+                    standardCurveChart.View.AxisX.Scale -= 0.1;
+                }
+                if (standardCurveChart.View.AxisY.Scale > 0.1)
+                {
+                    standardCurveChart.View.AxisY.Scale -= 0.1;
+                }
             }
         }
 
