@@ -494,5 +494,34 @@ namespace Program.Tests
             Assert.Equal(new[] { 80.0, 90.0 }, new[] { settings.MinTemperatureRangeValue, settings.MaxTemperatureRangeValue });
             Assert.Equal(80.0, new Agilent.AriaMx.Model.Analysis.Results.Model.MeltCurveAnalysisSettingData(runs[1].AnalysisModel.ScreenSettings).MinTempRangeValue);
         }
+
+        [Fact]
+        public void HighlightingAPointOfTheRelativeQuantityChartTakesTheHighlightOffThePointHighlightedBefore()
+        {
+            // A calibrator and an unknown on FAM, the plate's chart set up as its view does it.
+            var wells = new List<IPlateProtocolWell> { Well(QpcrWellType.CALIBRATOR, double.NaN, FAM), Well(QpcrWellType.UNKNOWN, double.NaN, FAM) };
+            MultiPlateRunScreenSetModel run = null;
+            var quantities = Analyse<RelativeQuantityAnalysisResult>(ProtocolType.ComparativeQuantitation, wells, r => new ComparativeQuantitationAnalysis(r),
+                AnalysisResultType.RelativeQuantityAnalysisResult, new[] { new[] { Rising(20) }, new[] { Rising(18) } }, r => run = r);
+            var plot = RelativeQuantityPlot(run, quantities, new[] { 1 }, FAM);
+            run.AnalysisModel.TermSettings.FluorescenceTerm = AnalysisTerm.dR;
+            plot.RqScreenHelper = new RelativeQuantityPlotScreenHelper(0, run);
+            plot.VMCurrentChartSetting = run.AnalysisModel.ChartSettings[ChartSettingKey.RelativeChart, 0];
+            plot.VMCurrentChartSetting.AxisSettings[0].IsAutoLimit = false;
+            plot.VMCurrentChartSetting.AxisSettings[1].IsAutoLimit = false;
+
+            // The last point is highlighted, then the first, as a highlight from the result table reaches the chart.
+            foreach (RelativeQuantityPlotData point in plot.RqScreenHelper.PlotDataSet.AsEnumerable().Reverse().ToList())
+            {
+                plot.UpdateHighlightedGraphData(new HighlightedResultData
+                {
+                    IsHighlighted = true,
+                    CurrentPlot = Plots.RelativeQuantity,
+                    ResultData = new SelectedResultData { PlateIndex = 0, WellIndex = point.WellIndex, Well = point.WellIdentifier, Replicate = point.Replicate, Target = point.DyeName }
+                });
+            }
+
+            Assert.Equal(new[] { true, false }, plot.RqScreenHelper.PlotDataSet.Select(p => p.IsHighlighted));
+        }
     }
 }
