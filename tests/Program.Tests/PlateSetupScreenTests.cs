@@ -297,5 +297,25 @@ namespace Program.Tests
                 Assert.Equal(96, loaded.PlateProtocol.ElementCount);
             }
         }
+
+        /// <summary>
+        /// A plate whose wells show their well names, opened in the well types panel: the user then chooses to show
+        /// the sample names, and the panel switches to them.
+        /// </summary>
+        [Fact]
+        public void APlateShowingWellNamesSwitchesToSampleNames()
+        {
+            using (new ExperimentJobsTests())
+            {
+                MultiPlateRunScreenSetModel run = ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe);
+                IPlateProtocolModel plate = run[0].PlateSetupScreenModel.PlateProtocol;
+                plate.SetWells(Enumerable.Range(0, plate.WellCount).ToArray(), well => well.CurrentWellNameState = "WellNameState");
+                var panel = new WellTypesSettingPanelViewModel(TestSetup.PublisherThreadEvents(), ServiceLocator.Current.GetInstance<IExperimentService>(), null);
+                panel.MultiPlateRunScreenSetModel = run;
+
+                panel.IsSampleSelected = true;
+                Assert.True(panel.IsSampleName);
+            }
+        }
     }
 }
