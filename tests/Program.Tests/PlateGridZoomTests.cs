@@ -102,5 +102,34 @@ namespace Program.Tests
                 Assert.Equal(new[] { 0d, 60d }, new[] { points.First().X, points.Last().X });
             }
         }
+
+        /// <summary>
+        /// The run screen's plate laid out as in TheRunDataCurvesRunFromTheWellsLeftEdgeToItsRightEdge, then the window
+        /// widened: A1's curves' area becomes 90 x 42, and its curves run to its new right edge.
+        /// </summary>
+        [Fact]
+        public void TheRunDataCurvesFollowAWiderWell()
+        {
+            using (new ExperimentJobsTests())
+            {
+                MiniThermalProfileDataMarker marker;
+                var model = ExperimentWithA1Readings(out marker, Enumerable.Range(0, 40).Select(cycle => (ushort)(1000 + 50 * cycle)).ToArray());
+                var grid = new PlateSetupGridViewModel(new EventAggregator(), ServiceLocator.Current.GetInstance<IExperimentService>(), null, null);
+                grid.OriginalWellDisplayMode = WellDisplayMode.RunData;
+                grid.MultiPlateRunScreenSetModel = model;
+                double xStart = 0;
+                double xEnd = 0;
+                MiniThermalProfileDataMarkerUtil.GetXRange(marker, model[0].ThermalProfileSetupScreenModel, ref xStart, ref xEnd);
+                grid.SetSelectedDataMarker(marker.SegmentElementType, xStart, xEnd);
+                grid.UpdateRawDataPlots(marker.SegmentNumber, marker.SegmentElementIndex, marker.SegmentElementType);
+                grid.WellCollection[0].ActualWidthInPlate = 60;
+                grid.WellCollection[0].ActualHeightInPlate = 40;
+
+                grid.WellCollection[0].ActualWidthInPlate = 90;
+                grid.WellCollection[0].ActualHeightInPlate = 42;
+                var points = grid.WellCollection[0].Dyes[0].FluorescenceValuesPoints;
+                Assert.Equal(new[] { 0d, 90d }, new[] { points.First().X, points.Last().X });
+            }
+        }
     }
 }
