@@ -101,7 +101,7 @@ namespace Agilent.AriaMx.Communication
                     }
                     
                     /* StepLog: DownloadFileFromInstrumentTCP 3 - Get file from optics */
-                    InstrumentState retVal = DownloadSpecificFileFromInstrument(instrumentIPAddress, @"/Hard Disk/Ftp File/", downloadFileName, out downloadFilePath);
+                    InstrumentState retVal = DownloadSpecificFileFromInstrument(instrumentIPAddress, userName, downloadFileName, out downloadFilePath);
 
                     if (InstrumentState.Yes != retVal)
                     {
@@ -432,7 +432,7 @@ namespace Agilent.AriaMx.Communication
                     List<FileData> fileList = GetInstrumentFiles(instrumentIPAddress, @"/Hard Disk/Template/", fileName.Split('.').Last(), userName, "12345678", FileType.TemplateFile, instrumentFileData);
                     if (fileList != null && fileList.Count > 0)
                     {
-                        if (fileList.Where(n => n.IsFile).First().Name.Equals(fileName))
+                        if (fileList.Any(n => n.IsFile && n.Name.Equals(fileName)))
                         {
                             return InstrumentState.FileExists;
                         }

@@ -877,7 +877,7 @@ namespace Agilent.AriaMx.Communication
                     lstData = GetInstrumentFiles(instrumentIPAddress, parentFolder, fileName.Split('.').Last(), userName, "FTP_PASSWORD_PLACEHOLDER", FileType.ExperimentFile, root);
                     if (lstData != null && lstData.Count > 0)
                     {
-                        if (lstData.Where(n => n.IsFile).First().Name.Equals(fileName))
+                        if (lstData.Any(n => n.IsFile && n.Name.Equals(fileName)))
                         {
                             //Monitor Experiment. Not structured because Monitor Experiment may throw errors
                             //which will be handled in a different place.
@@ -896,21 +896,15 @@ namespace Agilent.AriaMx.Communication
 
                     if (lstData != null && lstData.Count > 0)
                     {
-                        if (lstData.Where(n => n.IsFile).First().Name.Equals(fileName))
+                        if (lstData.Any(n => n.IsFile && n.Name.Equals(fileName)))
                         {
-                            //Monitor Experiment. Not structured because Monitor Experiment may throw errors
-                            //which will be handled in a different place.
-                            state = CaptureMonitorRelease(false, true, false, instrumentIPAddress);
-
-                            connection.IsIQTExperiment = true;
-                            connection.IsRunning = InstrumentState.Yes;
-                            return state;
+                            return InstrumentState.ExperimentCompleted;
                         }
                     }
 
                     if (lstData != null && lstData.Count > 0)
                     {
-                        if (lstData.Where(n => n.IsFile).First().Name.Equals(fileName))
+                        if (lstData.Any(n => n.IsFile && n.Name.Equals(fileName)))
                         {
                             return InstrumentState.ExperimentCompleted;
                         }

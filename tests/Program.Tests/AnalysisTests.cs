@@ -354,5 +354,57 @@ namespace Program.Tests
             Assert.Null(((WellAnalysisResult)run.AnalysisModel.PlateAnalysis.AnalysisResults[AnalysisResultType.WellAnalysisResult]).RValues[0, 1, 0]);
             Assert.True(double.IsNaN(threshold.ThresholdCycleResults[AnalysisTerm.dR][0, 1, 0]));
         }
+
+        [Fact]
+        public void TheReplicateCtBoundsComeFromItsSelectedWellsWhenItsFirstWellIsDeselected()
+        {
+            // The unknowns A2 and A3 form one replicate; A2 is taken out of the analysis. With replicate averaging on,
+            // the replicate's mean plus and minus sigma Ct come from A3 alone: its own Ct (shown one higher).
+            const string REF = "REF";
+            var calibrator = Well(QpcrWellType.CALIBRATOR, double.NaN, FAM, REF);
+            var first = Well(QpcrWellType.UNKNOWN, double.NaN, FAM, REF);
+            var second = Well(QpcrWellType.UNKNOWN, double.NaN, FAM, REF);
+            foreach (IPlateProtocolWell well in new[] { calibrator, first, second })
+            {
+                well.NormalizerDyesIndexes[1] = 1;
+            }
+            first.ReplicateIndex = 1;
+            second.ReplicateIndex = 1;
+            MultiPlateRunScreenSetModel run = Run(ProtocolType.ComparativeQuantitation, new List<IPlateProtocolWell> { calibrator, first, second },
+                new[] { Rising(20), Rising(17) }, new[] { Rising(18), Rising(17) }, new[] { Rising(18), Rising(17) });
+            FixBaseline(run, 3);
+            run[0].AnalysisScreenModel.ThresholdFluorescenceDataCollection.Add(new ThresholdFluorescenceControlData(AnalysisTerm.dR, REF) { ThresholdValue = 100, IsLocked = true });
+            run[0].AnalysisScreenModel.AnalysisCriteria.UseReplicates = true;
+            run[0].PlateSetupScreenModel.ShallowPlateSelection[1] = false;
+
+            var quantities = Analyse<RelativeQuantityAnalysisResult>(run, r => new ComparativeQuantitationAnalysis(r), AnalysisResultType.RelativeQuantityAnalysisResult);
+
+            Assert.Equal(Ct(18) + 1, quantities.MeanPlusSigmaCtValues[0][AnalysisTerm.dR][FAM][1], 6);
+            Assert.Equal(Ct(18) + 1, quantities.MeanMinusSigmaCtValues[0][AnalysisTerm.dR][FAM][1], 6);
+        }
+
+        [Fact]
+        public void PeakInterpolatedTmsStayWithTheirPlateWhenTwoPlatesShareAWell()
+        {
+            // Well A1, path 0 on two plates: the melt derivative 10 - (T - Tm)^2 read every 0.5 degrees from 70, with
+            // Tm 75.3 on plate 1 and 76.3 on plate 2. Peak interpolation finds each vertex from its own plate's curve.
+            var curves = new MeltCurveAnalysisResultDataCollection();
+            var tms = new[] { 75.3, 76.3 };
+            for (int plate = 0; plate < tms.Length; plate++)
+            {
+                var points = new Dictionary<int, CycleDataPoint>();
+                for (int i = 0; i < 20; i++)
+                {
+                    double temperature = 70 + 0.5 * i;
+                    points[i] = new CycleDataPoint { Temperature = temperature, Fluorescence = 10 - (temperature - tms[plate]) * (temperature - tms[plate]) };
+                }
+                curves.Set(new DissociationPlotsAnalysisData { AssignedDyeName = FAM, PlateIndex = plate, WellIndex = 0, PathIndex = 0, CycleData = points });
+            }
+
+            curves.ComputeMeltingTemperatures(0, 0, 0, true);
+
+            Assert.Equal(75.3, curves.GetTmProducts(0, 0, 0)[0], 9);
+            Assert.Equal(76.3, curves.GetTmProducts(1, 0, 0)[0], 9);
+        }
     }
 }

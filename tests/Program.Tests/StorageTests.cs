@@ -321,5 +321,28 @@ namespace Program.Tests
             config.SaveConfig(new ExperimentFileDownloadDataConfiguration { ExperimentFileDownloadFilePath = "/data" });
             Assert.Equal("/data", config.LoadConfig<ExperimentFileDownloadDataConfiguration>().ExperimentFileDownloadFilePath);
         }
+
+        [Fact]
+        public void AVersionFileKeepsTheSourceAndFormatVersionItWasWrittenWith()
+        {
+            string version = Path.Combine(m_work, "Version.xml");
+            Serialize(version, new FileVersion { Source = Agilent.AriaMx.Storage.StorageSource.Instrument, Version = "1.0.5" });
+
+            FileVersion loaded = new StorageManager().LoadVersionObject(version);
+            Assert.Equal(new object[] { Agilent.AriaMx.Storage.StorageSource.Instrument, "1.0.5" }, new object[] { loaded.Source, loaded.Version });
+        }
+
+        /// <summary>
+        /// An export beside the folders "Run" and "Run[2]" counts two and first offers "Run[2]"; the name it gets is
+        /// the free "Run[1]", not the existing folder it would write into.
+        /// </summary>
+        [Fact]
+        public void TheSuggestedNameIsNeverAnExistingFolder()
+        {
+            var storage = new StorageManager();
+            string[] existing = { "Run", "Run[2]" };
+
+            Assert.Equal("Run[1]", storage.GetSuggestedNewFileName(existing, existing, "Run", "Run[2]"));
+        }
     }
 }
