@@ -401,23 +401,30 @@ namespace Program.Tests
                 Encoding.UTF8.GetString(file.ToArray()).Split(new[] { Environment.NewLine }, StringSplitOptions.None).Take(12));
         }
 
-        [Fact]
-        public void ARefreshOfTheRelativeQuantityChartWithBothAxesFixedAndNoFoldChangeKeepsThePointsLabels()
+        /// <summary>
+        /// A calibrator and an unknown two cycles earlier, on FAM: the plate's plot, holding the unknown's point, with its
+        /// chart as its view sets it up (RelativeQuantityPlotView.InitializeCurrentScreen), both axes fixed, and the
+        /// fluorescence term the threshold term, as the plot sets it when it becomes active.
+        /// </summary>
+        private static RelativeQuantityPlotViewModel FixedAxesPlotOfAnUnknownTwoCyclesEarlier()
         {
-            // A calibrator and an unknown two cycles earlier, on FAM; the plate's plot holds the unknown's point.
             var wells = new List<IPlateProtocolWell> { Well(QpcrWellType.CALIBRATOR, double.NaN, FAM), Well(QpcrWellType.UNKNOWN, double.NaN, FAM) };
             MultiPlateRunScreenSetModel run = null;
             var quantities = Analyse<RelativeQuantityAnalysisResult>(ProtocolType.ComparativeQuantitation, wells, r => new ComparativeQuantitationAnalysis(r),
                 AnalysisResultType.RelativeQuantityAnalysisResult, new[] { new[] { Rising(20) }, new[] { Rising(18) } }, r => run = r);
             var plot = RelativeQuantityPlot(run, quantities, new[] { 1 }, FAM);
-
-            // The chart as its view sets it up (RelativeQuantityPlotView.InitializeCurrentScreen), both axes fixed, and the
-            // fluorescence term the threshold term, as the plot sets it when it becomes active.
             run.AnalysisModel.TermSettings.FluorescenceTerm = AnalysisTerm.dR;
             plot.RqScreenHelper = new RelativeQuantityPlotScreenHelper(0, run);
             plot.VMCurrentChartSetting = run.AnalysisModel.ChartSettings[ChartSettingKey.RelativeChart, 0];
             plot.VMCurrentChartSetting.AxisSettings[0].IsAutoLimit = false;
             plot.VMCurrentChartSetting.AxisSettings[1].IsAutoLimit = false;
+            return plot;
+        }
+
+        [Fact]
+        public void ARefreshOfTheRelativeQuantityChartWithBothAxesFixedAndNoFoldChangeKeepsThePointsLabels()
+        {
+            var plot = FixedAxesPlotOfAnUnknownTwoCyclesEarlier();
             var labels = plot.XAxisLabel.ToList();
 
             plot.PopulateGraph();
@@ -498,17 +505,7 @@ namespace Program.Tests
         [Fact]
         public void HighlightingAPointOfTheRelativeQuantityChartTakesTheHighlightOffThePointHighlightedBefore()
         {
-            // A calibrator and an unknown on FAM, the plate's chart set up as its view does it.
-            var wells = new List<IPlateProtocolWell> { Well(QpcrWellType.CALIBRATOR, double.NaN, FAM), Well(QpcrWellType.UNKNOWN, double.NaN, FAM) };
-            MultiPlateRunScreenSetModel run = null;
-            var quantities = Analyse<RelativeQuantityAnalysisResult>(ProtocolType.ComparativeQuantitation, wells, r => new ComparativeQuantitationAnalysis(r),
-                AnalysisResultType.RelativeQuantityAnalysisResult, new[] { new[] { Rising(20) }, new[] { Rising(18) } }, r => run = r);
-            var plot = RelativeQuantityPlot(run, quantities, new[] { 1 }, FAM);
-            run.AnalysisModel.TermSettings.FluorescenceTerm = AnalysisTerm.dR;
-            plot.RqScreenHelper = new RelativeQuantityPlotScreenHelper(0, run);
-            plot.VMCurrentChartSetting = run.AnalysisModel.ChartSettings[ChartSettingKey.RelativeChart, 0];
-            plot.VMCurrentChartSetting.AxisSettings[0].IsAutoLimit = false;
-            plot.VMCurrentChartSetting.AxisSettings[1].IsAutoLimit = false;
+            var plot = FixedAxesPlotOfAnUnknownTwoCyclesEarlier();
 
             // The last point is highlighted, then the first, as a highlight from the result table reaches the chart.
             foreach (RelativeQuantityPlotData point in plot.RqScreenHelper.PlotDataSet.AsEnumerable().Reverse().ToList())
