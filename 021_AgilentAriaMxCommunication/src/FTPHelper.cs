@@ -208,32 +208,7 @@ namespace Agilent.AriaMx.Communication
                     return FTPRequestStatus.AccessPermissionDeny;
                 }
 
-                try
-                {
-                    WebResponse response = ftpRequest.GetResponse();
-                    Stream responseStream = response.GetResponseStream();
-                    // Each read may wait at most 3 seconds; a stalled transfer ends in the general
-                    // catch as Error.
-                    responseStream.ReadTimeout = 3000;
-                    Byte[] buffer = new Byte[2048];
-                    int contentLen = responseStream.Read(buffer, 0, 2048);
-
-                    while (contentLen != 0)
-                    {
-                        targetStream.Write(buffer, 0, contentLen);
-                        contentLen = responseStream.Read(buffer, 0, 2048);
-                    }
-
-                    //close the request to clear the Zombies Thread
-                    //Object got exception when gracefully closing the stream object and do an extensive log, you will found that is because the stream has been closed
-                    targetStream.Close();
-                    response.Close();
-                    responseStream.Close();
-                }
-                finally
-                {
-                    targetStream.Close();
-                }
+                ReceiveFile(ftpRequest, targetStream);
                 ftpRequest = null;
 
 
@@ -349,30 +324,7 @@ namespace Agilent.AriaMx.Communication
 
                 //retrieve file
                 FileStream targetStream = new FileStream(fullFilePath, FileMode.Create, FileAccess.Write);
-                try
-                {
-                    WebResponse response = ftpRequest.GetResponse();
-                    Stream responseStream = response.GetResponseStream();
-                    responseStream.ReadTimeout = 3000;
-                    Byte[] buffer = new Byte[2048];
-                    int contentLen = responseStream.Read(buffer, 0, 2048);
-
-                    while (contentLen != 0)
-                    {
-                        targetStream.Write(buffer, 0, contentLen);
-                        contentLen = responseStream.Read(buffer, 0, 2048);
-                    }
-
-                    //close the request to clear the Zombies Thread
-                    //Object got exception when gracefully closing the stream object and do an extensive log, you will found that is because the stream has been closed
-                    targetStream.Close();
-                    response.Close();
-                    responseStream.Close();
-                }
-                finally
-                {
-                    targetStream.Close();
-                }
+                ReceiveFile(ftpRequest, targetStream);
                 ftpRequest = null;
 
 
@@ -400,6 +352,39 @@ namespace Agilent.AriaMx.Communication
             {
                 Logger.LogToTemp(String.Format("Error Message: {0} ;\n StackTrace: {1}", ex.Message, ex.StackTrace));
                 return FTPRequestStatus.Error;
+            }
+        }
+
+        /// <summary>
+        /// Copies the server's answer to the request into the local file, and closes the file
+        /// whether or not the transfer ends well. Each read may wait at most 3 seconds; a stalled
+        /// transfer throws, and the caller's general catch reports it as Error.
+        /// </summary>
+        private static void ReceiveFile(FtpWebRequest ftpRequest, FileStream targetStream)
+        {
+            try
+            {
+                WebResponse response = ftpRequest.GetResponse();
+                Stream responseStream = response.GetResponseStream();
+                responseStream.ReadTimeout = 3000;
+                Byte[] buffer = new Byte[2048];
+                int contentLen = responseStream.Read(buffer, 0, 2048);
+
+                while (contentLen != 0)
+                {
+                    targetStream.Write(buffer, 0, contentLen);
+                    contentLen = responseStream.Read(buffer, 0, 2048);
+                }
+
+                //close the request to clear the Zombies Thread
+                //Object got exception when gracefully closing the stream object and do an extensive log, you will found that is because the stream has been closed
+                targetStream.Close();
+                response.Close();
+                responseStream.Close();
+            }
+            finally
+            {
+                targetStream.Close();
             }
         }
 
