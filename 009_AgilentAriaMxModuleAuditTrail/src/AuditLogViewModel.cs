@@ -163,7 +163,6 @@ namespace Agilent.AriaMx.Module.AuditTrail
             m_baseExperimentSnapshot = null;
             if (SelectedTimeStamp != null && !string.IsNullOrEmpty(SelectedTimeStamp.Data.ComplianceExperimentInfo.BaseExperimentDataId))
             {
-                m_baseExperimentSnapshot = null;
                 // Single throws unless exactly one child carries the base experiment data id.
                 m_baseExperimentSnapshot = SelectedExperiment.Children.Single(n => n.Data.ComplianceExperimentInfo.ExperimentDataId == SelectedTimeStamp.Data.ComplianceExperimentInfo.BaseExperimentDataId);
                 if (m_baseExperimentSnapshot != null)
