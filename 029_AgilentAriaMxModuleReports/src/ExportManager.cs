@@ -187,16 +187,17 @@ namespace Agilent.AriaMx.Module.Reports
                                 }
 
                                 csvFileName = multiPlateRunScreenSetModel[plateIndex].Name;
+                                var csvBaseFileName = csvFileName.Length > 26 ? csvFileName.Substring(0, 26) : csvFileName;
                                 //PB1179: Export Run Data To Microsoft Excel Fails When Well Plate Has Same Name [Excel File Name > 31 Characters]
-                                if (csvFileName.Length > 26)
+                                if (csvFileName.Length > 26 || csvFiles.Any(n => Path.GetFileName(n).IndexOf(csvFileName, StringComparison.OrdinalIgnoreCase) >= 0))
                                 {
                                     csvFileNameDuplicateCount = 0;
                                     do
                                     {
                                         csvFileNameDuplicateCount++;
-                                        csvFileName = string.Format("{0}~{1}", csvFileName.Substring(0, 26), csvFileNameDuplicateCount);
+                                        csvFileName = string.Format("{0}~{1}", csvBaseFileName, csvFileNameDuplicateCount);
                                     }
-                                    while (csvFiles.Any(n => n.Contains(csvFileName)));
+                                    while (csvFiles.Any(n => n.IndexOf(csvFileName, StringComparison.OrdinalIgnoreCase) >= 0));
                                 }
 
                                 csvFile = Path.Combine(Path.GetDirectoryName(fileFullPathName), string.Format("{0}{1}", csvFileName, CSV_FILE_EXTENSION));
