@@ -192,6 +192,10 @@ namespace Agilent.AriaMx.Module.Reports.MEA
     private void AddProjectNotes()
     {
       m_multiPlateRunScreenSetModel = m_experimentContainer.GetExperiment(Key) as MultiPlateRunScreenSetModel;
+      if (m_multiPlateRunScreenSetModel == null)
+      {
+        return;
+      }
 
       if (ReportPages.Count <= 0)
       {
