@@ -44,6 +44,11 @@ namespace Agilent.AriaMx.Module.Reports.MEA
         /// </summary>
         public int GetPageCount()
         {
+            if (ViewModel == null)
+            {
+                return 0;
+            }
+
             return ViewModel.ReportPages.Count;
         }
 
