@@ -113,14 +113,17 @@ namespace Agilent.AriaMx.Module.Reports.MEA
 
         /// <summary>
         /// Builds the export content for this single page in a fixed order: legend, then analysis
-        /// settings, then plot. The title is read before the view model null checks, so a null view
-        /// model throws on that line.
+        /// settings, then plot. Without a view model nothing is exported.
         /// </summary>
         public void GetImageData(ReportSaveType reportSaveType)
         {
             ReportPageData result = new ReportPageData();
 
             result.PageType = this.PageType;
+            if (ViewModel == null)
+            {
+                return;
+            }
             result.Title = ViewModel.PlotTitle;
 
             if (ViewModel != null && ViewModel.LegendImage != null)
