@@ -263,7 +263,7 @@ namespace Agilent.AriaMx.Module.Reports
 
             // Element takes all available space 
             var availableSpace = pdfReportPage.Panel.Size;
-            pdfReportPage.Panel.Style.BackgroundColor = Color.Red;
+            pdfReportPage.Panel.Style.BackgroundColor = Color.White;
 
 
 
