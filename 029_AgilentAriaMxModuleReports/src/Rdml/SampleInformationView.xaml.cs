@@ -60,7 +60,7 @@ namespace Agilent.AriaMx.Module.Reports.Rdml
         {
             // With no sample selected, validator state is left as it was and the binding is not
             // pushed.
-            if (ViewModel.SelectedSample != null)
+            if (ViewModel != null && ViewModel.SelectedSample != null)
             {
                 RNAQualityMethodValidator.IsEnabled = ViewModel.SelectedSample.TemplateRNAQuality.Result > 0;
                 rNAQualityMethodTextBox.GetBindingExpression(TextBox.TextProperty).UpdateSource();
@@ -73,7 +73,7 @@ namespace Agilent.AriaMx.Module.Reports.Rdml
         /// </summary>
         private void DNAQualityMethod_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (ViewModel.SelectedSample != null)
+            if (ViewModel != null && ViewModel.SelectedSample != null)
             {
                 DNAQualityMethodValidator.IsEnabled = ViewModel.SelectedSample.TemplateDNAQuality.Result > 0;
                 dNAQualityMethodTextBox.GetBindingExpression(TextBox.TextProperty).UpdateSource();
