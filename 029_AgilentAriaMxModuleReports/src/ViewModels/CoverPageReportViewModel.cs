@@ -529,14 +529,14 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                 CoverPageSettings.ReportTitle = m_originalExperimentName;
             
             // Run Start Date Time
-            DateTime runDateTime = (m_plateRunScreenSetModel as SinglePlateRunScreenSetModel)
-                .ExperimentInfo.Experiment.GetStartTime();
+            SinglePlateRunScreenSetModel runModel = m_plateRunScreenSetModel as SinglePlateRunScreenSetModel;
+            bool hasExperiment = runModel.ExperimentInfo != null && runModel.ExperimentInfo.Experiment != null;
+            DateTime runDateTime = hasExperiment ? runModel.ExperimentInfo.Experiment.GetStartTime() : DateTime.MinValue;
             CoverPageSettings.RunStartDateTime = runDateTime != DateTime.MinValue ?
                 runDateTime.ToString("dd MMM yyyy  HH:mm:ss", LocalizationManager.EnUSCulture)
                 : string.Empty;
             // Run End Date Time
-            DateTime endDateTime = (m_plateRunScreenSetModel as SinglePlateRunScreenSetModel)
-                .ExperimentInfo.Experiment.GetEndTime();
+            DateTime endDateTime = hasExperiment ? runModel.ExperimentInfo.Experiment.GetEndTime() : DateTime.MinValue;
             CoverPageSettings.RunEndDateTime = endDateTime != DateTime.MinValue ?
                 endDateTime.ToString("dd MMM yyyy  HH:mm:ss", LocalizationManager.EnUSCulture)
                 : string.Empty;
