@@ -355,9 +355,18 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
             #region Add New Commands
             AddNewCommand = new RelayCommand(param =>
             {
+                if (IsCurrentDocumentationModified)
+                {
+                    CancelCommand.Execute(null);
+                }
+                var number = Documentations.Count + 1;
+                while (Documentations.Any(doc => doc.Id == LocalizationManager.Documentation + number))
+                {
+                    number++;
+                }
                 m_newDocumentation = new DocumentationType
                     {
-                        Id = LocalizationManager.Documentation + (Documentations.Count + 1)
+                        Id = LocalizationManager.Documentation + number
                     };
                 Documentations.Add(m_newDocumentation);
                 SelectedDocumentation = m_newDocumentation;
@@ -405,6 +414,10 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                         if (Documentations.Count > 0)
                         {
                             SelectedDocumentation = Documentations[0];
+                        }
+                        else
+                        {
+                            SelectedDocumentation = null;
                         }
                         m_newDocumentation = null;
                     }
