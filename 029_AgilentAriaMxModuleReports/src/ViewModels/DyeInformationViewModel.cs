@@ -178,7 +178,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                     if (!IsDescriptionChecked) return;
                     // The reply is a new list, so later changes to Dyes do not change it; the
                     // DyeType items are the same objects the view edits.
-                    var experimenter = new List<DyeType>(Dyes);
+                    var experimenter = Dyes != null ? new List<DyeType>(Dyes) : new List<DyeType>();
                     m_eventAggregator.GetEvent<ModifiedDyeDetailsAvailableEvent>()
                         .Publish(new KeyValuePair<string, List<DyeType>>(Key, experimenter));
 
