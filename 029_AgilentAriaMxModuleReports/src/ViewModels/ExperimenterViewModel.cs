@@ -170,7 +170,8 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                 }
 
                 _hasErrorInEmail = value;
-                RaiseValidationStateChangedEvent(value);
+                if (IsEmailChecked)
+                    RaiseValidationStateChangedEvent(value);
             }
 
             get
