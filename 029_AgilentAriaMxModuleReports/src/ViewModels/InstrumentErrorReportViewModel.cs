@@ -101,9 +101,10 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
         {
             base.PostUpdateForNewMultiPlateRunScreenSetModel();
 
-            // A new screen set model must have its error text read again, so the loaded flag is
-            // cleared here.
+            // A new screen set model must have its error text read again, so the loaded flag and
+            // the previous text are cleared here.
             m_isInstrumentErrorLoaded = false;
+            InstrumentError = null;
         }
         protected override void Cleanup(bool isCleaning)
         {
