@@ -798,7 +798,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                                                m_generateReportSectionLoaded = true;
                                                ScrollToFirstPage();
                                            },
-                                       ThreadOption.UIThread, true, n => Key == Key);
+                                       ThreadOption.UIThread, true, n => Key == n);
 
             #endregion
 
