@@ -140,7 +140,8 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                 { return; }
 
                 m_hasErrorInRNAQuantity = value;
-                RaiseValidationStateChangedEvent(value);
+                if (IsTemplateRNAQuantityChecked)
+                { RaiseValidationStateChangedEvent(value); }
             }
         }
 
@@ -431,7 +432,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                                 // the copy.
                                 SampleType a_Sample;
 
-                                foreach (var a_AnalyteSample in Samples)
+                                foreach (var a_AnalyteSample in Samples ?? Enumerable.Empty<SampleType>())
                                 {
                                     a_Sample = new SampleType();
                                     a_Sample.Id = a_AnalyteSample.Id;
