@@ -1003,9 +1003,9 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
 
                     TabularResultPages.Add(tabularResultsPageItem);
 
-                    // if this is not the first page, add full sized range of allowable rows per page
+                    // if this is not the first block of rows, add full sized range of allowable rows per page
                     // (max rows may also be greater because there is no target info)
-                    if (TabularResultPages.Count > 1) 
+                    if (TabularResultPages.Count > pageColOptions.Count) 
                     {
                         maxRows = MAX_ROWS;
                     }
