@@ -98,10 +98,15 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                 return m_hasPrimeTagError;
             }
 
-            // Unlike the other error setters, this one has no equality guard. Setting the same
-            // value twice moves the error count twice, and no PropertyChanged is raised for it.
+            // Like the other error setters, this one ignores a repeated value. No PropertyChanged
+            // is raised for it.
             set
             {
+                if (m_hasPrimeTagError == value)
+                {
+                    return;
+                }
+
                 m_hasPrimeTagError = value;
                 RaiseValidationStateChangedEvent(value);
             }
@@ -457,10 +462,10 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                     }
 
                     List<TargetType> targets = new List<TargetType>();
-                    // Targets must be non-null here. The copy step dereferences target.Sequences
+                    // A null Targets yields an empty reply. The copy step dereferences target.Sequences
                     // and target.CommercialAssay, which relies on InitializeTargets having filled
                     // every target.
-                    foreach (TargetType target in Targets)
+                    foreach (TargetType target in Targets ?? new ObservableCollection<TargetType>())
                     {
                         TargetType newTarget = new TargetType();
                         newTarget.Id = target.Id;
