@@ -82,12 +82,19 @@ namespace Agilent.AriaMx.Model.PlateRunData
 
         /// <summary>
         /// DataContractSerializer creates instances without running the constructor. Socket
-        /// subscriptions are therefore made here. The timeout timer and the [IgnoreDataMember]
-        /// collections are left null after deserialization.
+        /// subscriptions, the packet queue and the [IgnoreDataMember] collections are therefore
+        /// set up here. The timeout timer is left null after deserialization.
         /// </summary>
         [OnDeserialized]
         public void Deserialized(StreamingContext context)
         {
+            m_bufferPacketData = new Queue<FluorescentDataPacketEventArgs>();
+            NumberOfCyclesRequested = new Dictionary<int, int>();
+            PlateausThatCollectData = new Dictionary<int, List<Int32>>();
+            RampsThatCollectData = new Dictionary<int, int>();
+            SegmentsThatCollectData = new List<Int32>();
+            RampTemperatureRange = new Dictionary<int, Tuple<double, double, double>>();
+
             InitializeInstrumentSocket();
         }
 
@@ -361,6 +368,14 @@ namespace Agilent.AriaMx.Model.PlateRunData
 
             if (!IsDataCollectionPointFound(segmentNumber, segmentElementNumber, segmentElementType, cycleIndex, rampStepIndex))
             {
+                if (isBufferedData)
+                {
+                    m_bufferPacketData.Dequeue();
+                }
+                else
+                {
+                    ReplayBufferedPackets();
+                }
                 return;
             }
 
@@ -384,6 +399,14 @@ namespace Agilent.AriaMx.Model.PlateRunData
                 
                 if (currentDataPacketStatus == CurrentDataPacketStatus.IsInvalidOrReceivedPreviously)
                 {
+                    if (isBufferedData)
+                    {
+                        m_bufferPacketData.Dequeue();
+                    }
+                    else
+                    {
+                        ReplayBufferedPackets();
+                    }
                     return;
                 }
                 else if (currentDataPacketStatus == CurrentDataPacketStatus.MissingDataDetected)
@@ -413,6 +436,10 @@ namespace Agilent.AriaMx.Model.PlateRunData
 
                     Logger.LogToTemp(string.Format(strLogMessage, m_missingCount, m_segmentNumber, m_segmentElementNumber, m_segmentElementType, m_cycleIndex, m_rampStepIndex, segmentNumber, segmentElementNumber, segmentElementType, cycleIndex, rampStepIndex, temperature));
 
+                    if (isDataRecovered)
+                    {
+                        ReplayBufferedPackets();
+                    }
                     return;
                 }
                 else if (currentDataPacketStatus == CurrentDataPacketStatus.IsNextExpected)
@@ -608,10 +635,17 @@ namespace Agilent.AriaMx.Model.PlateRunData
                 return;
             }
 
-            // Replays queued packets in arrival order. Each recursive call dequeues its own
-            // packet, so the queue shrinks. The loop stops as soon as a replayed packet opens a
-            // new gap (m_missingCount above zero); the rest stay queued until that gap is
-            // recovered.
+            ReplayBufferedPackets();
+        }
+
+        /// <summary>
+        /// Replays queued packets in arrival order, also after a recovered packet that settles the
+        /// last request is itself rejected. Each recursive call dequeues its own packet, so the
+        /// queue shrinks. The loop stops as soon as a replayed packet opens a new gap
+        /// (m_missingCount above zero); the rest stay queued until that gap is recovered.
+        /// </summary>
+        private void ReplayBufferedPackets()
+        {
             while (m_missingCount == 0 && m_bufferPacketData.Count > 0)
             {
                 FluorescentDataPacketEventArgs bufferedDataPacket = m_bufferPacketData.Peek();
