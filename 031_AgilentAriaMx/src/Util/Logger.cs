@@ -32,14 +32,21 @@ namespace Agilent.AriaMx.Util
         /// </summary>
         static Logger()
         {
-            // Creating an event source needs administrative rights; without them the static
-            // constructor throws and every Logger call fails.
-            if (!EventLog.SourceExists(ARIA_MX))
+            // Creating an event source needs administrative rights; without them the source is
+            // left unregistered and the other Logger methods still load.
+            try
             {
-                EventLog.CreateEventSource(ARIA_MX, ARIA_MX_LOGS);
-                var aEventLog = new EventLog {Source = ARIA_MX};
-                // When the log is full, old entries are overwritten, keeping at least 7 days.
-                aEventLog.ModifyOverflowPolicy(OverflowAction.OverwriteAsNeeded, 7);
+                if (!EventLog.SourceExists(ARIA_MX))
+                {
+                    EventLog.CreateEventSource(ARIA_MX, ARIA_MX_LOGS);
+                    var aEventLog = new EventLog {Source = ARIA_MX};
+                    // When the log is full, old entries are overwritten, keeping at least 7 days.
+                    aEventLog.ModifyOverflowPolicy(OverflowAction.OverwriteAsNeeded, 7);
+                }
+            }
+            catch (Exception e)
+            {
+                Trace.WriteLine(e.ToString());
             }
         }
 
