@@ -9,8 +9,7 @@ namespace Agilent.AriaMx.Util
     public class MemoryHelper
     {
         /// <summary>
-        /// Once found, an instance name is cached and reused for every later process, even a
-        /// different one.
+        /// Once found, an instance name is stored here; each reading looks the name up again.
         /// </summary>
         public string m_testProcessInstanceName;
 
@@ -29,7 +28,7 @@ namespace Agilent.AriaMx.Util
             {
                 p.CategoryName = "Process";
                 p.CounterName = "Working Set - Private";
-                p.InstanceName = m_testProcessInstanceName ?? GetProcessInstanceName(targetProcess);
+                p.InstanceName = GetProcessInstanceName(targetProcess);
                 // The raw value is in bytes, so dividing by 1024 gives KB. A first NextValue can
                 // return 0 on some counters.
                 return p.NextValue() / 1024;
