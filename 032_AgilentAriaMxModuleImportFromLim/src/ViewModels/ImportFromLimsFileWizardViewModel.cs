@@ -43,6 +43,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
         private SubscriptionToken m_loadLimsImportFileEventToken;
 
         private BackgroundWorker m_loadWorker;
+        private bool m_reloadLimsFile;
         private int m_amplificationCyclesCheck;
 
         private string m_previousHotStartSegment = LocalizationManager.HotStart;
@@ -440,6 +441,13 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
             {
                 try
                 {
+                    if (m_loadWorker != null && m_loadWorker.IsBusy)
+                    {
+                        // The running load starts again when it ends, so the file chosen last is
+                        // the one loaded.
+                        m_reloadLimsFile = true;
+                        return;
+                    }
                     m_loadWorker = new BackgroundWorker();
                     m_loadWorker.WorkerReportsProgress = true;
                     m_loadWorker.ProgressChanged += LoadWorker_ProgressChanged;
@@ -1662,12 +1670,12 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
                     {
                         var dataItems = collectionOnWellDyeTarget[wellKey][i];
 
-                        qpcrWellTypeString = dataItems[wellTypeColIdx].Trim();
+                        qpcrWellTypeString = (wellTypeColIdx >= 0) ? dataItems[wellTypeColIdx].Trim() : string.Empty;
                         dyeTemp = dataItems[dyeColIdx].Trim();
-                        targetTemp = dataItems[targetColIdx].Trim();
+                        targetTemp = (targetColIdx >= 0) ? dataItems[targetColIdx].Trim() : string.Empty;
 
                         // well type, attribute of a well, first time assign
-                        if (string.IsNullOrEmpty(wellSetupInfo.WellType))
+                        if (wellTypeColIdx >= 0 && string.IsNullOrEmpty(wellSetupInfo.WellType))
                         {
                             if (!IsValidWellType(GetExpProtocolType(ImportExpType), qpcrWellTypeString))
                             {
@@ -1680,7 +1688,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
                             // computed once, from the first row's well type.
                             bIsStandardWell = (GetQpcrWellType(GetExpProtocolType(ImportExpType), qpcrWellTypeString) == QpcrWellType.STANDARD);
                         }
-                        else if (qpcrWellTypeString != wellSetupInfo.WellType)
+                        else if (wellTypeColIdx >= 0 && qpcrWellTypeString != wellSetupInfo.WellType)
                         {
                             throw new Exception(string.Format(LocalizationManager.LIMSImportInconsistentDataError, LocalizationManager.WellType));
                         }
@@ -2161,6 +2169,13 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
         /// </summary>
         private void LoadWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (m_reloadLimsFile)
+            {
+                m_reloadLimsFile = false;
+                LoadLimsFileCommand.Execute(null);
+                return;
+            }
+
             UpdateAvailableAlleleDyeTargetNames();
 
             IsLimsFileDataPageIdle = true;
