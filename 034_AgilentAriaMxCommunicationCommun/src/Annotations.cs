@@ -42,9 +42,10 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
         {
             int dataSize = 1;
             int messageSizeSize = 2;
-            int messageStringSize = 1;
+            int messageStringSize = MessageString == null ? 0 : MessageString.Length;
+            int checkSumSize = 1;
             int endOfMessageSize = 1;
-            MessageSize = dataSize + messageSizeSize + messageStringSize + endOfMessageSize;            
+            MessageSize = dataSize + messageSizeSize + messageStringSize + checkSumSize + endOfMessageSize;            
         }
     }
     public class AriaMxMessages{
