@@ -379,7 +379,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
                 discoveryBroadcastReplyData.MinPCMinorVersion = data[55];
                 discoveryBroadcastReplyData.MinPCYearMonthRelease = CommunicationUtility.MakeDword(data[56], data[57]);
                 discoveryBroadcastReplyData.MinPCDateRevision = CommunicationUtility.MakeDword(data[58], data[59]);
-                discoveryBroadcastReplyData.ApplicationVersion = CommunicationUtility.RemoveStringTerminator(Encoding.ASCII.GetString(data, 60, 65));//remove all null character
+                discoveryBroadcastReplyData.ApplicationVersion = CommunicationUtility.RemoveStringTerminator(Encoding.ASCII.GetString(data, 60, count - 60));//remove all null character
             }
             else if (count == 49)
             {
@@ -646,7 +646,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             // For reporting purposes, this will be recovered with the last quad of the corresponding instrument IP address. So if serial number isn't received, need to get the last quad of the IP address. 
             if (string.IsNullOrEmpty(insName))
             {
-                insName = ip.Substring(ip.Length - 15, 15);
+                insName = ip.Substring(ip.LastIndexOf('.') + 1);
             }
 
             // This is to prevent an exception by trying to access buffer that doesn't have enough data.
@@ -1013,11 +1013,11 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             int dataStepsInPacket = rawData[3];
             int wellDataSize = GetDataSizePerDye(wellCount);
 
-            if (packetOffset == 0 && dataStepsInPacket == 1)
+            if (packetOffset == 0)
             {
                 m_experimentDataPacket = new SocketExperimentDataPacketEventArgs(wellCount, dyeCount);
             }
-            else if (packetOffset == (dataStepsInPacket - 1))
+            if (packetOffset == (dataStepsInPacket - 1))
             {
                 multipart = false;
             }
@@ -1207,11 +1207,11 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             int dataStepsInPacket = rawData[3];
             int wellDataSize = GetDataSizePerDye(wellCount);
 
-            if (packetOffset == 0 && dataStepsInPacket == 1)
+            if (packetOffset == 0)
             {
                 m_missingDataPacket = new SocketExperimentDataPacketEventArgs(wellCount, dyeCount);
             }
-            else if (packetOffset == dataStepsInPacket - 1)
+            if (packetOffset == dataStepsInPacket - 1)
             {
                 multipart = false;
             }
