@@ -440,7 +440,7 @@ namespace Agilent.AriaMx.Module.UserManagement
                 // be set again on the new objects.
                 UserDetailCollection = m_databaseStorageManager.GetAllUsers() as ObservableCollection<UserDetails>;
                 SetCurrentUserProperty(m_currentLoggedInUser);
-                SelectedUser = NewUser;
+                SelectedUser = (UserDetailCollection != null) ? UserDetailCollection.FirstOrDefault(u => string.Equals(u.UserName, NewUser.UserName)) : null;
             }
             else
             {
