@@ -368,7 +368,8 @@ namespace Agilent.AriaMx.Module.PlateRun
                 m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_experimentKey, WaitingMode.WaitProcessing));
                 // Pending status events are dropped and the subscription is removed first, so late
                 // progress cannot move the state back to Started or Paused after completion.
-                m_instrumentRuntimeStatusEventQueue.Clear();
+                lock (m_instrumentRuntimeStatusEventQueue)
+                    m_instrumentRuntimeStatusEventQueue.Clear();
                 UnsubcribeInstrumentSocketRuntimeStatusChangedEvent();
                 IsWarmUp = false;
                 InstrumentState status = args.Status;
@@ -514,10 +515,10 @@ namespace Agilent.AriaMx.Module.PlateRun
             {
                 Thread.Sleep(250);
                 // The queue is a plain Queue<T>, filled from the socket event thread and drained
-                // here, with no lock.
-                while (m_instrumentRuntimeStatusEventQueue.Count > 0)
+                // here, under a lock on the queue.
+                RuntimeStatusEventArgs currentRunningInstrumentRuntimeStatus;
+                while (TryDequeueRuntimeStatus(out currentRunningInstrumentRuntimeStatus))
                 {
-                    RuntimeStatusEventArgs currentRunningInstrumentRuntimeStatus = m_instrumentRuntimeStatusEventQueue.Dequeue();
                     if (m_instSocketService == null)
                         return;
                     // A status event received while still in Idle or Download, and not yet
@@ -590,9 +591,9 @@ namespace Agilent.AriaMx.Module.PlateRun
             if (m_isDisposed)
                 return;
 
-            while (m_instrumentRuntimeStatusEventQueue.Count > 0)
+            RuntimeStatusEventArgs currentRunningInstrumentRuntimeStatus;
+            while (TryDequeueRuntimeStatus(out currentRunningInstrumentRuntimeStatus))
             {
-                RuntimeStatusEventArgs currentRunningInstrumentRuntimeStatus = m_instrumentRuntimeStatusEventQueue.Dequeue();
                 if (m_instSocketService == null)
                     return;
                 if (CurrentPlateRunState == PlateRunState.Resumed)
@@ -646,6 +647,16 @@ namespace Agilent.AriaMx.Module.PlateRun
             }
         }
 
+        private bool TryDequeueRuntimeStatus(out RuntimeStatusEventArgs item)
+        {
+            lock (m_instrumentRuntimeStatusEventQueue)
+            {
+                bool hasItem = m_instrumentRuntimeStatusEventQueue.Count > 0;
+                item = hasItem ? m_instrumentRuntimeStatusEventQueue.Dequeue() : null;
+                return hasItem;
+            }
+        }
+
         /// <summary>
         /// Restarts the worker if events arrived while it was finishing. If the worker were still
         /// busy, RunWorkerAsync would throw.
@@ -677,7 +688,8 @@ namespace Agilent.AriaMx.Module.PlateRun
                 }
                 else
                     ElapsedTime = (int)this.EstimatedRunTime.TotalSeconds - e.RuntimeStatus.RemainingRunTime;
-                m_instrumentRuntimeStatusEventQueue.Enqueue(e);
+                lock (m_instrumentRuntimeStatusEventQueue)
+                    m_instrumentRuntimeStatusEventQueue.Enqueue(e);
                 if (m_runtimeStatusThread == null)
                 {
                     m_runtimeStatusThread = new Thread(WorkerThread_CheckError);
@@ -1588,7 +1600,8 @@ namespace Agilent.AriaMx.Module.PlateRun
                 m_eventAggregator.GetEvent<SaveExperimentSucccessEvent>().Unsubscribe(m_saveExperimentSuccessToken);
                 m_saveExperimentSuccessToken = null;
             }
-            m_instrumentRuntimeStatusEventQueue.Clear();
+            lock (m_instrumentRuntimeStatusEventQueue)
+                m_instrumentRuntimeStatusEventQueue.Clear();
         }
     }
 }
