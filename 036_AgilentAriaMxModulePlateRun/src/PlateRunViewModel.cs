@@ -915,7 +915,11 @@ namespace Agilent.AriaMx.Module.PlateRun
             }
             UpdateView(PlateRunMode.RunStatus);
             // Edits to the profile recompute the estimated run time.
-            m_plateRunScreenSetModel.ThermalProfileSetupScreenModel.ThermalProfileProtocol.CollectionChanged += this.ThermalProfileProtocol_CollectionChanged;
+            if (m_plateRunScreenSetModel.ThermalProfileSetupScreenModel != null
+                && m_plateRunScreenSetModel.ThermalProfileSetupScreenModel.ThermalProfileProtocol != null)
+            {
+                m_plateRunScreenSetModel.ThermalProfileSetupScreenModel.ThermalProfileProtocol.CollectionChanged += this.ThermalProfileProtocol_CollectionChanged;
+            }
 
             if (ApplicationConfigurations.InComplianceMode)
             {
