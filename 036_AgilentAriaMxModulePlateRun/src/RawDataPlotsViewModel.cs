@@ -42,6 +42,7 @@ namespace Agilent.AriaMx.Module.PlateRun
         private string m_selectedQuadrantString;
         private bool m_is384WellsBlockType;
         private BackgroundWorker m_rawDataPlotsChangedWorker;
+        private RawDataPlotsModelChangedEventArgs m_pendingRawDataPlotsChangedArgs;
 
         private PlateSetupGridViewModel m_plateGridViewModel;
         private ThermalProfileControlViewModel m_miniThermalProfileViewModel;
@@ -383,19 +384,31 @@ namespace Agilent.AriaMx.Module.PlateRun
                 m_rawDataPlotsChangedWorker = new BackgroundWorker();
                 m_rawDataPlotsChangedWorker.WorkerSupportsCancellation = true;
                 m_rawDataPlotsChangedWorker.DoWork += rawDataPlotsChangedWorker_DoWork;
+                m_rawDataPlotsChangedWorker.RunWorkerCompleted += rawDataPlotsChangedWorker_RunWorkerCompleted;
             }
 
             if (m_rawDataPlotsChangedWorker.IsBusy)
             {
+                m_pendingRawDataPlotsChangedArgs = e;
                 m_rawDataPlotsChangedWorker.CancelAsync();
             }
             else
             {
                 // The worker is created once and reused. A change that arrives while it is busy
-                // only requests cancellation and is not queued. DoWork never checks
-                // CancellationPending, so the running update still finishes, and the newer segment
-                // selection is dropped unless another change event follows.
+                // is kept as the pending change, replacing any older one. DoWork never checks
+                // CancellationPending, so the running update still finishes, and the pending
+                // segment selection is then run when the worker completes.
                 m_rawDataPlotsChangedWorker.RunWorkerAsync(e);
+            }
+        }
+
+        private void rawDataPlotsChangedWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            var pendingArgs = m_pendingRawDataPlotsChangedArgs;
+            if (pendingArgs != null && !m_rawDataPlotsChangedWorker.IsBusy)
+            {
+                m_pendingRawDataPlotsChangedArgs = null;
+                m_rawDataPlotsChangedWorker.RunWorkerAsync(pendingArgs);
             }
         }
 
@@ -551,7 +564,10 @@ namespace Agilent.AriaMx.Module.PlateRun
             else
             {
                 m_rawDataPlotsModel = PlateRunScreenSetModel.ThermalProfileSetupScreenModel.RawDataPlotsSetupModel;
-                m_rawDataPlotsModel.RawDataPlotsModelChanged += RawDataPlotsSetupModel_RawDataPlotsModelChanged;
+                if (m_rawDataPlotsModel != null)
+                {
+                    m_rawDataPlotsModel.RawDataPlotsModelChanged += RawDataPlotsSetupModel_RawDataPlotsModelChanged;
+                }
                 m_thermalProfileProtocolModel = PlateRunScreenSetModel.ThermalProfileSetupScreenModel.ThermalProfileProtocol;
                 m_thermalProfileProtocolModel.ElementChanged += ThermalProfileProtocol_ElementChanged;
                 // The block is treated as 384-well only when the plate protocol has exactly 384
@@ -956,6 +972,7 @@ namespace Agilent.AriaMx.Module.PlateRun
             {
                 m_rawDataPlotsModel.RawDataPlotsModelChanged -= RawDataPlotsSetupModel_RawDataPlotsModelChanged;
                 m_rawDataPlotsModel = null;
+                m_pendingRawDataPlotsChangedArgs = null;
             }
             if (m_thermalProfileProtocolModel != null)
             {
