@@ -1104,6 +1104,18 @@ namespace Agilent.AriaMx.Module.PlateRun
                 // branch later removes.
                 if (!isExists)
                 {
+                    for (int index = 0; index < m_mouseOverTempDataSeriesList.Count; index++)
+                    {
+                        DataSeriesList.Remove(m_mouseOverTempDataSeriesList[index]);
+
+                        if (AddRemoveDataSeriesAction != null)
+                        {
+                            AddRemoveDataSeriesAction(false, m_mouseOverTempDataSeriesList[index]);
+                        }
+                    }
+
+                    m_mouseOverTempDataSeriesList.Clear();
+
                     AddNewDataSeries(mouseOverWellIndex, ref m_mouseOverTempDataSeriesList);
 
                     for (int index = 0; index < m_mouseOverTempDataSeriesList.Count; index++)
