@@ -395,7 +395,7 @@ namespace Agilent.AriaMx.Module.PlateRun
 
             foreach (var renderableSeries in this.chart.RenderableSeries)
             {
-                if (this.m_isOneCycle)
+                if (this.m_isOneCycle && renderableSeries is XyScatterRenderableSeries)
                 {
                     var lineMarker = renderableSeries as XyScatterRenderableSeries;
 
@@ -444,7 +444,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                 dataSeries.IsSelected = true;
                 string[] indices = null;
 
-                if (this.m_isOneCycle)
+                if (this.m_isOneCycle && dataSeries is XyScatterRenderableSeries)
                 {
                     var lineMarker = dataSeries as XyScatterRenderableSeries;                            
                     lineMarker.StrokeThickness = 3;
@@ -834,12 +834,12 @@ namespace Agilent.AriaMx.Module.PlateRun
                 this.ViewModel.IsResetZoom = false;
             }
 
-            if (!this.m_isZoomed && this.CurrentChartSetting != null && this.ViewModel != null && this.ViewModel.DataSeriesList != null && this.ViewModel.DataSeriesList.Count != 0)
+            if (!this.m_isZoomed && this.CurrentChartSetting != null && this.ViewModel != null && this.ViewModel.DataSeriesList != null && this.ViewModel.DataSeriesList.Count != 0 && this.ViewModel.DataSeriesList.Any(series => series.Values.Count > 0))
             {
-                var xMin = this.ViewModel.DataSeriesList.Select(series => series.XValues.Min()).Min();
-                var xMax = this.ViewModel.DataSeriesList.Select(series => series.XValues.Max()).Max();
-                var yMin = this.ViewModel.DataSeriesList.Select(series => series.Values.Min()).Min();
-                var yMax = this.ViewModel.DataSeriesList.Select(series => series.Values.Max()).Max();
+                var xMin = this.ViewModel.DataSeriesList.Where(series => series.Values.Count > 0).Select(series => series.XValues.Min()).Min();
+                var xMax = this.ViewModel.DataSeriesList.Where(series => series.Values.Count > 0).Select(series => series.XValues.Max()).Max();
+                var yMin = this.ViewModel.DataSeriesList.Where(series => series.Values.Count > 0).Select(series => series.Values.Min()).Min();
+                var yMax = this.ViewModel.DataSeriesList.Where(series => series.Values.Count > 0).Select(series => series.Values.Max()).Max();
 
                 // A single X value would give a zero-width range. Example: all X equal to 5 gives
                 // the range 0..6.
@@ -1208,10 +1208,16 @@ namespace Agilent.AriaMx.Module.PlateRun
                     tempMinX = this.CurrentChartSetting.AxisSettings[0].Min;
                     tempMaxX = this.CurrentChartSetting.AxisSettings[0].Max;
                 }
-                else if (this.CurrentChartSetting.AxisSettings[0].IsAutoLimit && this.ViewModel.DataSeriesList != null && this.ViewModel.DataSeriesList.Count > 0)
+                else if (this.CurrentChartSetting.AxisSettings[0].IsAutoLimit && this.ViewModel.DataSeriesList != null && this.ViewModel.DataSeriesList.Count > 0 && this.ViewModel.DataSeriesList.Any(series => series.Values.Count > 0))
                 {
-                    tempMinX = this.ViewModel.DataSeriesList.Select(series => series.XValues.Min()).Min();
-                    tempMaxX = this.ViewModel.DataSeriesList.Select(series => series.XValues.Max()).Max();
+                    tempMinX = this.ViewModel.DataSeriesList.Where(series => series.Values.Count > 0).Select(series => series.XValues.Min()).Min();
+                    tempMaxX = this.ViewModel.DataSeriesList.Where(series => series.Values.Count > 0).Select(series => series.XValues.Max()).Max();
+
+                    if (tempMinX == tempMaxX)
+                    {
+                        tempMinX = 0;
+                        tempMaxX += 1;
+                    }
                 }
             }
             else
@@ -1240,10 +1246,10 @@ namespace Agilent.AriaMx.Module.PlateRun
                     tempMinY = this.CurrentChartSetting.AxisSettings[1].Min;
                     tempMaxY = this.CurrentChartSetting.AxisSettings[1].Max;
                 }
-                else if (this.CurrentChartSetting.AxisSettings[1].IsAutoLimit && this.ViewModel.DataSeriesList != null && this.ViewModel.DataSeriesList.Count > 0)
+                else if (this.CurrentChartSetting.AxisSettings[1].IsAutoLimit && this.ViewModel.DataSeriesList != null && this.ViewModel.DataSeriesList.Count > 0 && this.ViewModel.DataSeriesList.Any(series => series.Values.Count > 0))
                 {
-                    tempMinY = this.ViewModel.DataSeriesList.Select(series => series.Values.Min()).Min();
-                    tempMaxY = this.ViewModel.DataSeriesList.Select(series => series.Values.Max()).Max();
+                    tempMinY = this.ViewModel.DataSeriesList.Where(series => series.Values.Count > 0).Select(series => series.Values.Min()).Min();
+                    tempMaxY = this.ViewModel.DataSeriesList.Where(series => series.Values.Count > 0).Select(series => series.Values.Max()).Max();
 
                     var yBuffer = 0.0;
 
