@@ -271,7 +271,7 @@ namespace Agilent.AriaMx.Module.Qualification
                             TestCompleted(LocalizationManager.RequestFTPFailed);
                             return InstrumentState.Error;
                         }
-                        m_passed = true;
+                        m_passed = m_passed != false;
                         m_resultsStringBuilder.AppendLine(LocalizationManager.RequestFTPSuccessful);
                     }
 
@@ -314,7 +314,7 @@ namespace Agilent.AriaMx.Module.Qualification
                             return InstrumentState.Error;
                         }
 
-                        m_passed = true;
+                        m_passed = m_passed != false;
                         m_resultsStringBuilder.AppendLine(LocalizationManager.RequestFTPSuccessfulUpload);
                     }
                     TestCompleted(LocalizationManager.RequestFTPSuccessful);
@@ -333,7 +333,7 @@ namespace Agilent.AriaMx.Module.Qualification
                         TestCompleted(LocalizationManager.RequestTCPFailed);
                         return InstrumentState.Error;
                     }
-                    m_passed = true;
+                    m_passed = m_passed != false;
                     m_resultsStringBuilder.AppendLine(LocalizationManager.RequestTCPSuccessful);
                 }
 
@@ -376,7 +376,7 @@ namespace Agilent.AriaMx.Module.Qualification
                         return InstrumentState.Error;
                     }
 
-                    m_passed = true;
+                    m_passed = m_passed != false;
                     m_resultsStringBuilder.AppendLine(LocalizationManager.RequestTCPSuccessfulUpload);
                 }
 
@@ -387,6 +387,8 @@ namespace Agilent.AriaMx.Module.Qualification
             {
                 Logger.Log(e);
                 m_instSocketService.ActiveInstrumentConnection = "0.0.0.0";
+                m_passed = false;
+                TestCompleted(e.Message);
                 return InstrumentState.TimedOut;
             }
             finally
