@@ -1302,13 +1302,15 @@ namespace Agilent.AriaMx.Module.Qualification
         {
             if (IsIqChecked == true)
             {
-                // There is no branch for PQ, so selecting PQ leaves the IQ or OQ list that was
-                // shown before in place, and every step below runs against that list.
                 TestDetails = m_testDetailsIq;
             }
             else if (IsOqChecked == true)
             {
                 TestDetails = m_testDetailsOq;
+            }
+            else if (IsPqChecked == true)
+            {
+                TestDetails = m_testDetailsPq ?? new ObservableCollection<TestDetails>();
             }
 
             UpdateIsStartStopEnabled();
