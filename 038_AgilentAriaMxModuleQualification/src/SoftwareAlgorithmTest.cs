@@ -180,6 +180,8 @@ namespace Agilent.AriaMx.Module.Qualification
             // so the total stays the same.
             double percent = 30d / total;             
 
+            try
+            {
             foreach (var expectedResultsFile in assayResultFileList)
             {
                 // Abort is checked between every slow step. A break skips the rest of the loop,
@@ -306,6 +308,18 @@ namespace Agilent.AriaMx.Module.Qualification
                     m_model.Dispose();
                     m_model = null;      
                 }
+            }
+            }
+            catch (Exception exc)
+            {
+                m_passed = false;
+                m_resultsStringBuilder.AppendLine(string.Format("{0}: {1}", m_error, exc.Message));
+
+                ReportProgress(m_progress, exc.Message);
+
+                this.OnTestExecutionCompleted(m_resultsStringBuilder.ToString(), true);
+
+                return;
             }
 
             if (!m_abort)
