@@ -649,16 +649,11 @@ namespace Agilent.AriaMx.Module.Qualification
         /// </summary>
         private void BackgroundTestExecuter_DoWork(object sender, DoWorkEventArgs e)
         {
-            // Runs every test in key order, one at a time, and checks the abort flag before each
-            // one.
-            foreach (KeyValuePair<string, TestDetails> test in m_allSortedTests)
+            // Runs every test in key order, consecutive batch tests as one batch, and checks the
+            // abort flag before each one.
+            if (m_allSortedTests.Count > 0)
             {
-                if (IsAbortRequested)
-                {
-                    break;
-                }
-
-                ExecuteTest(test.Value);
+                ExecuteTests(m_allSortedTests.Values.ToList());
             }
         }
 
