@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
+using System.Globalization;
 
 namespace Agilent.AriaMx.HRMOffest
 {
@@ -67,7 +68,7 @@ namespace Agilent.AriaMx.HRMOffest
                         Tuple<double, double, double> datasetoffset;
                         if (offsetdata != null)
                         {
-                            datasetoffset = new Tuple<double, double, double>(t1.Item1, t1.Item2, (t1.Item1 + Convert.ToDouble(offsetdata[j])));
+                            datasetoffset = new Tuple<double, double, double>(t1.Item1, t1.Item2, (t1.Item1 + Convert.ToDouble(offsetdata[j], CultureInfo.InvariantCulture)));
                         }
                         else
                         {
