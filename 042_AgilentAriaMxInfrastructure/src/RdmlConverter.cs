@@ -684,7 +684,7 @@ namespace Agilent.AriaMx.Infrastructure
             runType.RunDate = plateRunData.PlateRunInstrumentData.ExperimentRunTime;
 
             // if available, use the experiment start time that matches what shows on the reports and Run Setup/Results exports
-            var expStart = plateRunData.ExperimentInfo.Experiment.GetStartTime();
+            var expStart = plateRunData.ExperimentInfo?.Experiment.GetStartTime() ?? DateTime.MinValue;
             // DateTime.MinValue marks a missing start time. In that case the instrument's
             // ExperimentRunTime set above stays as the run date.
             if (expStart != DateTime.MinValue)
@@ -833,11 +833,11 @@ namespace Agilent.AriaMx.Infrastructure
                             // stays unset and CqSpecified stays false.
                             if (protocolType == ProtocolType.AlleleDiscrimination)
                             {
-                                theTerm = multiPlateRunScreenSetModel.AnalysisModel.TermSettings.AllelePlateReadTerm;
+                                theTerm = multiPlateRunScreenSetModel.AnalysisModel?.TermSettings.AllelePlateReadTerm ?? default(AnalysisTerm);
                             }
                             else
                             {
-                                theTerm = multiPlateRunScreenSetModel.AnalysisModel.TermSettings.ThresholdTerm;
+                                theTerm = multiPlateRunScreenSetModel.AnalysisModel?.TermSettings.ThresholdTerm ?? default(AnalysisTerm);
                             }
 
                             double val = double.NaN;
