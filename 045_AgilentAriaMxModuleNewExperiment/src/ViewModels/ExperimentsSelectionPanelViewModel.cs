@@ -261,6 +261,7 @@ namespace Agilent.AriaMx.Module.NewExperiment.ViewModels
         private void ValidateExperiments(List<ProjectItemData> items, bool extractFile)
         {
             var duplicatedExperimentItems = new ObservableCollection<ProjectItemData>();
+            var countedLargeItems = new HashSet<ProjectItemData>();
 
             // Revalidation starts from an empty list, so the large-file count is rebuilt from
             // zero. A fresh add keeps the running count instead.
@@ -443,11 +444,12 @@ namespace Agilent.AriaMx.Module.NewExperiment.ViewModels
                         if (item.IsValid)
                         {
                             // Reset for each valid item, so after the loop it describes only the
-                            // last valid item. The duplicate handling below depends on that.
+                            // last valid item.
                             m_currentFileIsLargeSize = false;
                             if (item.IsLargeFileSize)
                             {
                                 m_largeSizeExperimentAdded++;
+                                countedLargeItems.Add(item);
                                 m_currentFileIsLargeSize = true;
 
                                 // The count is incremented before it is compared, so the third
@@ -486,10 +488,9 @@ namespace Agilent.AriaMx.Module.NewExperiment.ViewModels
                 {
                     foreach (var item in duplicatedExperimentItems)
                     {
-                        // m_currentFileIsLargeSize holds only the large-size state of the last
-                        // valid item from the main loop, not of this duplicate. Each duplicate is
-                        // still adjusted against that one shared flag.
-                        if (!item.IsValid && m_currentFileIsLargeSize)
+                        // A duplicate that was counted as large in the main loop is taken back off
+                        // the counter when it is invalid or the cap check below will invalidate it.
+                        if (countedLargeItems.Contains(item) && (!item.IsValid || Experiments.Count(x => x.IsValid) >= r_maximumAllowedExperimentsInMEA))
                         {
                             m_largeSizeExperimentAdded--;
                         }
@@ -527,13 +528,14 @@ namespace Agilent.AriaMx.Module.NewExperiment.ViewModels
                 }
                 else
                 {
-                    // This decrements once for the whole rejected batch, and only when the last
-                    // valid item processed was large. Other large duplicates in the batch are not
-                    // backed out.
-                    if (m_currentFileIsLargeSize)
+                    // Every duplicate that was counted as large in the main loop is backed out.
+                    foreach (var item in duplicatedExperimentItems)
                     {
-                        //EXVL-3026 Reduce large experiment counter when user decided not to add this experiment
-                        m_largeSizeExperimentAdded--;
+                        if (countedLargeItems.Contains(item))
+                        {
+                            //EXVL-3026 Reduce large experiment counter when user decided not to add this experiment
+                            m_largeSizeExperimentAdded--;
+                        }
                     }
                 }
             }
