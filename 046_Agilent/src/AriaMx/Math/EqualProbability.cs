@@ -15,11 +15,12 @@ namespace Agilent.AriaMx.Math
             const double a5 = 1.061405429;
 
 
-            // With a1 to a5 this is a fixed polynomial approximation in t; t is formed from x
-            // without taking its absolute value.
-            double t = 1.0 / (1.0 + 0.3275911 * x);
+            // With a1 to a5 this is a fixed polynomial approximation in t; t is formed from
+            // the absolute value of x, and negative x uses erfc(x) = 2 - erfc(-x).
+            double t = 1.0 / (1.0 + 0.3275911 * System.Math.Abs(x));
 
-            return (a1 * t + a2 * System.Math.Pow(t, 2) + a3 * System.Math.Pow(t, 3) + a4 * System.Math.Pow(t, 4) + a5 * System.Math.Pow(t, 5)) * System.Math.Exp(-System.Math.Pow(x, 2));
+            double result = (a1 * t + a2 * System.Math.Pow(t, 2) + a3 * System.Math.Pow(t, 3) + a4 * System.Math.Pow(t, 4) + a5 * System.Math.Pow(t, 5)) * System.Math.Exp(-System.Math.Pow(x, 2));
+            return x < 0 ? 2 - result : result;
         }
 
         public double ErrorFunctionABC(double equalProbability, double mean1, double sigma1)
