@@ -149,7 +149,7 @@ namespace Agilent.AriaMx.Math
 		{
 			// The length of the first input sets the row count; longer inputs are cut, and a
 			// shorter or null first input decides the shape for the rest.
-			int maxItemCount = inputs.Length == 0 ? 0 : inputs[0].Length;
+			int maxItemCount = inputs.Length == 0 || inputs[0] == null ? 0 : inputs[0].Length;
 			int numVectors = inputs.Length;
 
 			int newArraySize = numVectors;
