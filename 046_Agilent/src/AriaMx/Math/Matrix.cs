@@ -139,6 +139,7 @@ namespace Agilent.AriaMx.Math
             double[,] inverseMatrixData = (double[,])this.Data.Clone();
 
             double pivot;
+            int[] pivotRows = new int[this.Rows];
 
             // As this is "Gauss-Jordan" method the rows of the 'left' matrix will only be equal
             // to the number of columns, so we only iterate over the number of rows of the 'left'
@@ -148,6 +149,32 @@ namespace Agilent.AriaMx.Math
                 // Consider the element at the matrix position (i, i) as the pivot position and save
                 // it's value in a temporary variable. Substitute the element at position (i, i) with
                 // constant 1.
+                // A zero pivot first swaps in the row with the largest magnitude in column i (from
+                // row i down), recording the swap so the columns can be restored afterwards. A
+                // non-zero pivot is kept, so matrices that need no swap give the same result.
+                int pivotRow = i;
+                if (inverseMatrixData[i, i] == 0)
+                {
+                    for (int r = i + 1; r < this.Rows; r++)
+                    {
+                        if (System.Math.Abs(inverseMatrixData[r, i]) > System.Math.Abs(inverseMatrixData[pivotRow, i]))
+                        {
+                            pivotRow = r;
+                        }
+                    }
+                }
+
+                pivotRows[i] = pivotRow;
+                if (pivotRow != i)
+                {
+                    for (int k = 0; k < this.Columns; k++)
+                    {
+                        double temp = inverseMatrixData[i, k];
+                        inverseMatrixData[i, k] = inverseMatrixData[pivotRow, k];
+                        inverseMatrixData[pivotRow, k] = temp;
+                    }
+                }
+
                 pivot = inverseMatrixData[i, i];
                 // Storing 1 here before the division makes the pivot position receive 1/pivot,
                 // which is how this compact form builds the inverse without a separate identity
@@ -182,6 +209,20 @@ namespace Agilent.AriaMx.Math
                         {
                             inverseMatrixData[j, k] = inverseMatrixData[j, k] - pivot * inverseMatrixData[i, k];
                         }
+                    }
+                }
+            }
+
+            // Undo the row interchanges by swapping the matching columns in reverse order.
+            for (int i = this.Rows - 1; i >= 0; i--)
+            {
+                if (pivotRows[i] != i)
+                {
+                    for (int r = 0; r < this.Rows; r++)
+                    {
+                        double temp = inverseMatrixData[r, i];
+                        inverseMatrixData[r, i] = inverseMatrixData[r, pivotRows[i]];
+                        inverseMatrixData[r, pivotRows[i]] = temp;
                     }
                 }
             }
