@@ -234,10 +234,11 @@ namespace Agilent.AriaMx.Math.Qpcr
 
             int cycle = this.MaxSecondDerivativeCycle;
             double maxFirstDerivative = this.Derivatives[cycle].FirstDerivative;
+            this.MaxFirstDerivativeCycle = cycle;
             double firstDerivative = 0;
             int i;
             // Walks forward while the first derivative keeps rising; if the first step does not
-            // rise, MaxFirstDerivativeCycle keeps its earlier value.
+            // rise, MaxFirstDerivativeCycle stays at the start cycle.
             for (i = cycle + 1; i < r_values.Length; i++)
             {
                 firstDerivative = this.Derivatives[i].FirstDerivative;
@@ -251,6 +252,7 @@ namespace Agilent.AriaMx.Math.Qpcr
             }
 
             double minSecondDerivative = this.Derivatives[cycle].SecondDerivative;
+            this.MinSecondDerivativeCycle = cycle;
             double secondDerivative = 0;
             // Walks back while the second derivative keeps falling yet stays positive over a
             // positive signal, stopping before index 0.
