@@ -87,8 +87,13 @@ namespace Agilent.AriaMx.Math.Qpcr
         // This is the start of the last MOVING_AVERAGE_FIT_POINTS values, which are fitted to
         // extrapolate past the end of the data.
         int startOfLastPointsIndex = System.Math.Max(0, preSortedArrayLength - MOVING_AVERAGE_FIT_POINTS);
-        // The data is smoothed in place, so each window to the right of the current point already
-        // uses averaged values for the points on its left.
+        // The data is smoothed in place, but every window and line fit reads an unsmoothed copy,
+        // so earlier averages never feed into later ones.
+        IDoubleVector originalData = new DoubleVector(preSortedArrayLength, 0.0);
+        for (int copyIndex = 0; copyIndex < preSortedArrayLength; copyIndex++)
+        {
+          originalData[copyIndex] = rawFluorescenceData[copyIndex];
+        }
         for (int outerLoop = 0; outerLoop < preSortedArrayLength; outerLoop++)
         {
           movingAverageStartIndex = outerLoop - (int)half;
@@ -101,7 +106,7 @@ namespace Agilent.AriaMx.Math.Qpcr
               index = innerLoop;
               // A window reaching before index 0 takes its value from a straight line fitted to
               // the first MOVING_AVERAGE_FIT_POINTS values and evaluated at the negative index.
-              curveFitValue = Utility.GetPolynomialValue(rawFluorescenceData, 1, MOVING_AVERAGE_FIT_POINTS, polynomialStartindex, index);
+              curveFitValue = Utility.GetPolynomialValue(originalData, 1, MOVING_AVERAGE_FIT_POINTS, polynomialStartindex, index);
               indexValue += curveFitValue;
             }
             else if (innerLoop >= preSortedArrayLength)
@@ -109,12 +114,12 @@ namespace Agilent.AriaMx.Math.Qpcr
               // The index is made relative to the fitted block; with 40 values and 4 fit points,
               // index 41 becomes 41 - 36 = 5.
               index = innerLoop - startOfLastPointsIndex;
-              curveFitValue = Utility.GetPolynomialValue(rawFluorescenceData, 1, MOVING_AVERAGE_FIT_POINTS, startOfLastPointsIndex, index);
+              curveFitValue = Utility.GetPolynomialValue(originalData, 1, MOVING_AVERAGE_FIT_POINTS, startOfLastPointsIndex, index);
               indexValue += curveFitValue;
             }
             else
             {
-              indexValue += rawFluorescenceData[innerLoop];
+              indexValue += originalData[innerLoop];
             }
           }
           rawFluorescenceData[outerLoop] = indexValue / denominator;
