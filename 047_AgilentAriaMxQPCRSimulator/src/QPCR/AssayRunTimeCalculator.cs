@@ -52,6 +52,7 @@ namespace Agilent.AriaMx.QPCRSimulator.QPCR
             // least min(numOfSegments, 6) entries, or indexing throws.
             if (numOfSegments > 6)
                 numOfSegments = 6;
+            numberOfSegments = numOfSegments;
             for (int i = 0; i < numOfSegments; i++)
             {
                 segmentTable[i] = segments[i];
@@ -76,6 +77,7 @@ namespace Agilent.AriaMx.QPCRSimulator.QPCR
             meltStep = meltIncrement;
             if (numOfSegments > 6)
                 numOfSegments = 6;
+            numberOfSegments = numOfSegments;
             for (int i = 0; i < numOfSegments; i++)
             {
                 segmentTable[i] = segments[i];
