@@ -228,9 +228,8 @@ namespace Agilent.AriaMx.QPCRSimulator.QPCR
                         }
                     }
                 }
-            // The method returns false even after a successful load, so callers cannot rely on the
-            // return value to detect success.
-            retVal = false;
+            // Reaching the end of the file without a short line counts as a successful load.
+            retVal = true;
             }
             finally
             {
