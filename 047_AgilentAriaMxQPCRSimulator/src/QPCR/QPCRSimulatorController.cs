@@ -195,7 +195,7 @@ namespace Agilent.AriaMx.QPCRSimulator.QPCR
 
             if (m_runExperimentThread != null)
             {
-                if (m_runExperimentThread.ThreadState == ThreadState.Running)
+                if ((m_runExperimentThread.ThreadState & ~ThreadState.Background) == ThreadState.Running)
                 {
                     m_runExperimentThread.Abort();            
                 }     
@@ -222,7 +222,7 @@ namespace Agilent.AriaMx.QPCRSimulator.QPCR
 
         public string InstrumentID
         {
-            get { return "INST00001"; }
+            get { return m_instrumentID; }
         }
 
         public int MaxAllowableDye
@@ -1055,10 +1055,13 @@ namespace Agilent.AriaMx.QPCRSimulator.QPCR
             }
             finally
             {
-                // Runs on normal completion and on Thread.Abort from StopExperiment or Dispose, so
-                // the status always returns to Idle and listeners are told.
-                m_equipmentStatus.ExperimentInProgress = false;
-                m_experimentStatus.RunStatus = ExperimentRunStatus.Idle;
+                // Runs on normal completion and on Thread.Abort from StopExperiment or Dispose;
+                // the status returns to Idle unless a newer run owns it, and listeners are told.
+                if (m_runExperimentThread == Thread.CurrentThread)
+                {
+                    m_equipmentStatus.ExperimentInProgress = false;
+                    m_experimentStatus.RunStatus = ExperimentRunStatus.Idle;
+                }
                 UpdateExperimentRunStatus(m_currentRunStatus);
             }
         }
@@ -1156,9 +1159,12 @@ namespace Agilent.AriaMx.QPCRSimulator.QPCR
             {
                 ExperimentRunStatusUpdate(this, args);
             }
-            m_equipmentStatus.ExperimentInProgress = false;
-            m_experimentStatus.RunStatus = ExperimentRunStatus.Idle;
-            m_runExperimentThread = null;
+            if (m_runExperimentThread == Thread.CurrentThread)
+            {
+                m_equipmentStatus.ExperimentInProgress = false;
+                m_experimentStatus.RunStatus = ExperimentRunStatus.Idle;
+                m_runExperimentThread = null;
+            }
         }
 
         /// <summary>
