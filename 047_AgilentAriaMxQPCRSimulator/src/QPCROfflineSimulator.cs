@@ -738,6 +738,8 @@ namespace Agilent.AriaMx.QPCRSimulator
             {
                 if (disposing)
                 {
+                    // Ends the status loop on its next pass, before the manager and controller go.
+                    m_stopStatusUpdate = true;
                     m_commManager.RunCompleteUpdate -= new EventHandler<Communication.RunCompleteEventArgs>(commManager_RunCompleteUpdate);
                     m_commManager.FluorescenceDataAvailable -= new EventHandler<QPCR.FluorescentDataAvailableEventArgs>(commManager_FluorescenceDataAvailable);
                     m_commManager.Dispose();
@@ -750,7 +752,7 @@ namespace Agilent.AriaMx.QPCRSimulator
                         // Only a thread that is running at this moment is aborted. A thread asleep
                         // in its one-second wait is in WaitSleepJoin state, so it is left to exit
                         // on its own.
-                        if (m_instrumentStatusUpdateThread.ThreadState == System.Threading.ThreadState.Running)
+                        if ((m_instrumentStatusUpdateThread.ThreadState & ~System.Threading.ThreadState.Background) == System.Threading.ThreadState.Running)
                         {
                             m_instrumentStatusUpdateThread.Abort();
                         }
