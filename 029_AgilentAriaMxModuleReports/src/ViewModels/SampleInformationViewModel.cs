@@ -88,7 +88,8 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                 m_hasErrorInDNAQualityMethod = value;
                 // Only real transitions reach this point because of the equality guard above.
                 // Repeating the same value would otherwise unbalance m_errorCount.
-                RaiseValidationStateChangedEvent(value);
+                if (IsTemplateDNAQualityChecked)
+                { RaiseValidationStateChangedEvent(value); }
             }
         }
 
@@ -101,7 +102,8 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                 { return; }
 
                 m_hasErrorInRNAQualityMethod = value;
-                RaiseValidationStateChangedEvent(value);
+                if (IsTemplateRNAQualityChecked)
+                { RaiseValidationStateChangedEvent(value); }
             }
         }
 
@@ -114,7 +116,8 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                 { return; }
 
                 m_hasErrorInRNAQuality = value;
-                RaiseValidationStateChangedEvent(value);
+                if (IsTemplateRNAQualityChecked)
+                { RaiseValidationStateChangedEvent(value); }
             }
         }
 
@@ -127,7 +130,8 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                 { return; }
 
                 m_hasErrorInDNAQuality = value;
-                RaiseValidationStateChangedEvent(value);
+                if (IsTemplateDNAQualityChecked)
+                { RaiseValidationStateChangedEvent(value); }
             }
         }
 
@@ -154,7 +158,8 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                 { return; }
 
                 m_hasErrorInDNAQuantity = value;
-                RaiseValidationStateChangedEvent(value);
+                if (IsTemplateDNAQuantityChecked)
+                { RaiseValidationStateChangedEvent(value); }
             }
         }
 
