@@ -108,7 +108,10 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                 }
 
                 m_hasPrimeTagError = value;
-                RaiseValidationStateChangedEvent(value);
+                if (IsSequencesChecked)
+                {
+                    RaiseValidationStateChangedEvent(value);
+                }
             }
         }
 
@@ -127,7 +130,10 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                 }
 
                 m_hasSequenceError = value;
-                RaiseValidationStateChangedEvent(value);
+                if (IsSequencesChecked)
+                {
+                    RaiseValidationStateChangedEvent(value);
+                }
                 RaisePropertyChanged(() => HasSequenceError);
             }
         }
@@ -147,7 +153,10 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                 }
 
                 m_hasOrderNumberError = value;
-                RaiseValidationStateChangedEvent(value);
+                if (IsCommercialAssayChecked)
+                {
+                    RaiseValidationStateChangedEvent(value);
+                }
             }
         }
 
@@ -166,7 +175,10 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                 }
 
                 m_hasCompanyError = value;
-                RaiseValidationStateChangedEvent(value);
+                if (IsCommercialAssayChecked)
+                {
+                    RaiseValidationStateChangedEvent(value);
+                }
             }
         }
 
