@@ -44,8 +44,8 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
         #region Properties
 
         /// <summary>
-        /// Each change of the flag is published once as the validation state of the general-details
-        /// section; setting the same value again publishes nothing.
+        /// Each change of the flag is published once, while the section is checked, as the validation
+        /// state of the general-details section; setting the same value again publishes nothing.
         /// </summary>
         public bool HasPublisherError
         {
@@ -57,7 +57,8 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                 }
 
                 _hasPublisherError = value;
-                RaiseValidationStateChangedEvent(value);
+                if (IsChecked)
+                    RaiseValidationStateChangedEvent(value);
             }
             get
             {
@@ -75,7 +76,8 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                 }
 
                 _hasSerialNumberError = value;
-                RaiseValidationStateChangedEvent(value);
+                if (IsChecked)
+                    RaiseValidationStateChangedEvent(value);
             }
             get
             {
