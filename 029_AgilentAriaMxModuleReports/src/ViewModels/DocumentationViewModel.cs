@@ -320,7 +320,7 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                             DocumentationDetails documentationDetails = new DocumentationDetails
                                 {
                                     AttachedTo = AttachedTo,
-                                    Documentations = Documentations.ToList()
+                                    Documentations = Documentations != null ? Documentations.ToList() : new List<DocumentationType>()
                                 };
 
                             m_eventAggregator.GetEvent<Infrastructure.ReportServices.ModifiedDocumentationDetailsAvailableEvent>()
