@@ -76,5 +76,34 @@ namespace Program.Tests
             Assert.Equal("SN-1", rdml.Id.Single().SerialNumber);
             Assert.Equal("Reporter", rdml.Dye.Single().Description);
         }
+
+        [Fact]
+        public void RdmlExportAsksTickedSectionsThatHaveNoRunDataWithoutAnError()
+        {
+            var aggregator = new EventAggregator();
+            var preview = new RdmlExportPreviewViewModel(aggregator, null, null);
+            string error = null;
+            preview.ShowErrorMessageAction = message => error = message;
+            // Built without run data, the sections hold no dyes, samples or targets; the user ticks them.
+            new DyeInformationViewModel(aggregator, null, null).IsDescriptionChecked = true;
+            new SampleInformationViewModel(aggregator, null, null).IsChecked = true;
+            new TargetInformationViewModel(aggregator, null, null).IsChecked = true;
+
+            preview.ExportToRdml(new RdmlType { Dye = new List<DyeType>() }, "run.rdml");
+
+            Assert.Null(error);
+        }
+
+        [Fact]
+        public void AQuantityErrorMadeWhileUntickedAndFixedAfterTickingLeavesTheSamplesValid()
+        {
+            var samples = new SampleInformationViewModel(new EventAggregator(), null, null);
+
+            samples.HasErrorInRNAQuantity = true;
+            samples.IsTemplateRNAQuantityChecked = true;
+            samples.HasErrorInRNAQuantity = false;
+
+            Assert.True(samples.IsValid);
+        }
     }
 }
