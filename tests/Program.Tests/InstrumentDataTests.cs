@@ -1,10 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Xml;
+using Agilent.AriaMx.Communication;
 using Agilent.AriaMx.InstrumentDataConversion;
 using Agilent.AriaMx.Model.PlateRunData;
 using Xunit;
@@ -183,6 +187,51 @@ namespace Program.Tests
             Match packet = Regex.Match(xml, "(<Plateau [^>]*>)([0-9A-Fa-f]*)</Plateau>");
             string shortPacket = packet.Groups[1].Value + packet.Groups[2].Value.Substring(0, 200) + "</Plateau>";
             Assert.Throws<EndOfStreamException>(() => ReadXml(xml.Replace(packet.Value, shortPacket)));
+        }
+
+        /// <summary>
+        /// A run of four cycles of one plateau, whose packets the instrument socket hands on: cycle 1 is lost, so cycle 2
+        /// (and its repeat) waits while cycle 1 is asked for again; the first answer repeats cycle 0 and is dropped, which
+        /// leaves no request open, so cycle 2 asks again; the second answer is cycle 1. Cycles 0, 1 and 2 are filed once.
+        /// </summary>
+        [Fact]
+        public void PacketsHeldForALostCycleAreFiledOnceItIsRecovered()
+        {
+            InstrumentSocket socket = InstrumentSocket.GetInstrumentSocket();
+            MethodInfo handOn = typeof(InstrumentSocket).GetMethod("OnDataPacketChanged", BindingFlags.NonPublic | BindingFlags.Instance);
+            string running = socket.CurrentRunningExperimentKey, active = socket.ActiveInstrumentConnection;
+            var filed = new List<int>();
+            try
+            {
+                socket.CurrentRunningExperimentKey = "Gap";
+                socket.ActiveInstrumentConnection = "0.0.0.0";
+                using (var run = new PlateRunInstrumentData { ExperimentKey = "Gap" })
+                {
+                    run.ResetForMonitorRun(0);
+                    run.NumberOfCyclesRequested.Add(0, 4);
+                    run.SegmentsThatCollectData.Add(0);
+                    run.PlateausThatCollectData.Add(0, new List<int> { 1 });
+                    run.InstrumentDataChanged += (sender, e) => filed.Add(e.CycleIndex);
+                    FluorescentDataMatrix[] dyes = Enumerable.Range(0, 6).Select(d => new FluorescentDataMatrix(8, 12)).ToArray();
+                    var packets = new Thread(() =>
+                    {
+                        foreach (int[] packet in new[] { new[] { 0, 0 }, new[] { 2, 0 }, new[] { 2, 0 }, new[] { 0, 1 }, new[] { 1, 1 } })
+                        {
+                            handOn.Invoke(socket, new object[] { new FluorescentDataPacketEventArgs(0, (byte)packet[0], 60, 60, false, 1, 0, dyes, packet[1] == 1) });
+                        }
+                    });
+                    packets.IsBackground = true;
+                    packets.Start();
+                    Assert.True(packets.Join(10000));
+                }
+            }
+            finally
+            {
+                socket.CurrentRunningExperimentKey = running;
+                socket.ActiveInstrumentConnection = active;
+            }
+
+            Assert.Equal(new[] { 0, 1, 2 }, filed);
         }
     }
 }
