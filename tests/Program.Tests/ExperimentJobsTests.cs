@@ -15,6 +15,7 @@ using Agilent.AriaMx.Model.Analysis.QuickstartAnalysis;
 using Agilent.AriaMx.Model.Analysis.Results;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.PlateSetup;
+using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
 using Agilent.AriaMx.Module.Analysis;
 using Agilent.AriaMx.Module.ImportFromLimsFile;
 using Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels;
@@ -386,6 +387,37 @@ namespace Program.Tests
                 Assert.Same(project[pick], setup.PlateRunScreenSetModel);
                 Assert.Same(project[pick], run.PlateGridViewModel.PlateRunScreenSetModel);
             }
+        }
+
+        /// <summary>
+        /// Two steps of the profile picked one after the other on the run screen's mini profile, the second while the run
+        /// screen still draws the first: the screen ends on the second.
+        /// </summary>
+        [Fact]
+        public void TheRunScreenEndsOnTheLastOfTwoQuicklyPickedSteps()
+        {
+            var tab = new TabHubTests();
+            MainBodyViewModel body;
+            string key = tab.BodyInTab(new TabHubTests.UIThread(), out body);
+            // The tab's experiment gets a cycling step of two data collecting plateaus before the run screen is made.
+            var cycling = new ThermalProfileProtocolSegment("Cycling", 40);
+            cycling.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(0, 30, 95.0, CollectionType.End));
+            cycling.AddPlateauAndRamp(new ThermalProfileProtocolPlateau(0, 30, 60.0, CollectionType.End));
+            ThermalProfileSetupScreenModel profile = ((MultiPlateRunScreenSetModel)tab.m_container.GetExportedValue<IExperimentsContainer>().GetExperiment(key))[0].ThermalProfileSetupScreenModel;
+            profile.AddSegment(0, cycling);
+            var screens = new CompositionContainer(new TypeCatalog(typeof(RawDataPlotsViewModel), typeof(ThermalProfileFactory), typeof(PowerPointManager)), tab.m_container);
+            ServiceLocator.SetLocatorProvider(() => new TabHubTests.Locator { Container = screens });
+            var run = screens.GetExportedValue<RawDataPlotsViewModel>();
+
+            profile.RawDataPlotsSetupModel.UpdateRawDataPlotsModel(0, 0, SegmentElement.Plateau);
+            profile.RawDataPlotsSetupModel.UpdateRawDataPlotsModel(0, 1, SegmentElement.Plateau);
+            FieldInfo selected = typeof(RawDataPlotsViewModel).GetField("m_selectedThermalProfileDataMarker", BindingFlags.NonPublic | BindingFlags.Instance);
+            for (int wait = 0; wait < 100 && ((MiniThermalProfileDataMarker)selected.GetValue(run)).SegmentElementIndex != 1; wait++)
+            {
+                Thread.Sleep(50);
+            }
+
+            Assert.Equal(1, ((MiniThermalProfileDataMarker)selected.GetValue(run)).SegmentElementIndex);
         }
 
         [Fact]
