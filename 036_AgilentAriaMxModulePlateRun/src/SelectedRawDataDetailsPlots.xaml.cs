@@ -1146,6 +1146,12 @@ namespace Agilent.AriaMx.Module.PlateRun
                 var xMin = this.ViewModel.DataSeriesList.Select( series => series.XValues.Min() ).Min();
                 var xMax = this.ViewModel.DataSeriesList.Select( series => series.XValues.Max() ).Max();
 
+                if (xMin == xMax)
+                {
+                    xMin = 0;
+                    xMax += 1;
+                }
+
                 this.chart.XAxis.VisibleRange = new DoubleRange( xMin, xMax );
                 this.CurrentChartSetting.AxisSettings[0].Min = xMin;
                 this.CurrentChartSetting.AxisSettings[0].Max = xMax;
