@@ -103,5 +103,28 @@ namespace Program.Tests
                 File.Delete(path);
             }
         }
+
+        [Fact]
+        public void CalibrationFileOffsetIsReadWithPointDecimalsUnderACommaCulture()
+        {
+            string path = Path.Combine(Environment.CurrentDirectory, "hcpCalb.txt");
+            File.WriteAllText(path, "Offset Data=0.25\n");
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var data = Plate(Curve(100, 80, 90, 70));
+                var offsets = new List<double> { 0 };
+
+                new HRMOffset().HRMApplyFluorescenceOffset(ref offsets, ref data);
+
+                Assert.Equal(new[] { 100, 85, 87.5, 75 }, data[0][0].Select(p => Math.Round(p.Item3, 9)));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+                File.Delete(path);
+            }
+        }
     }
 }
