@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.ExceptionHandling;
 using Agilent.AriaMx.Math;
@@ -128,6 +129,16 @@ namespace Program.Tests
                 int endCycle = FluorescenceCalculator.ComputeAdaptiveEndCycle(raw, helper);
                 Assert.Equal(13, endCycle);
             });
+        }
+
+        [Fact]
+        public void MovingAverageTakesEveryWindowFromTheUnsmoothedValues()
+        {
+            // One spike of 9 at cycle index 6: a 3-point average spreads it as 3 over indexes 5 to 7 only.
+            DoubleVector data = Curve(12, c => c == 6 ? 9.0 : 0.0);
+            FluorescenceCalculator.CalculateMovingAverageWithCurveFitting(data, 3);
+
+            Assert.Equal(new[] { 0.0, 0, 0, 0, 0, 3, 3, 3, 0, 0, 0, 0 }, data.Data.Select(v => Math.Round(v, 9)));
         }
 
         [Fact]
