@@ -62,8 +62,15 @@ namespace Agilent.AriaMx.Util
                 //Write to trace
                 Trace.WriteLine(e.ToString());
 
-                //Write to events
-                EventLog.WriteEntry(ARIA_MX, e.ToString(), EventLogEntryType.Error);
+                //Write to events; an unregistered source (see the static constructor) leaves only the trace
+                try
+                {
+                    EventLog.WriteEntry(ARIA_MX, e.ToString(), EventLogEntryType.Error);
+                }
+                catch (Exception ex)
+                {
+                    Trace.WriteLine(ex.ToString());
+                }
             }
         }
 
@@ -77,7 +84,14 @@ namespace Agilent.AriaMx.Util
             Trace.WriteLine(formattedMessage);
             // Opens the log by name with the same source and closes it after each message.
             var aEventLog = new EventLog(ARIA_MX_LOGS) {Source = ARIA_MX};
-            aEventLog.WriteEntry(formattedMessage, EventLogEntryType.Information);
+            try
+            {
+                aEventLog.WriteEntry(formattedMessage, EventLogEntryType.Information);
+            }
+            catch (Exception ex)
+            {
+                Trace.WriteLine(ex.ToString());
+            }
             aEventLog.Close();
         }
 
