@@ -1042,17 +1042,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                 //if mouseOverTemp data series is not empty, remove
                 if (m_mouseOverTempDataSeriesList.Count > 0)
                 {
-                    for (int index = 0; index < m_mouseOverTempDataSeriesList.Count; index++)
-                    {
-                        DataSeriesList.Remove(m_mouseOverTempDataSeriesList[index]);
-
-                        if (AddRemoveDataSeriesAction != null)
-                        {
-                            AddRemoveDataSeriesAction(false, m_mouseOverTempDataSeriesList[index]);
-                        }
-                    }
-
-                    m_mouseOverTempDataSeriesList.Clear();
+                    RemoveMouseOverTempDataSeries();
                 }
                 else //if mouseOverTemp data series is empty, reset the rest of the data series with highlight
                 {
@@ -1104,17 +1094,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                 // branch later removes.
                 if (!isExists)
                 {
-                    for (int index = 0; index < m_mouseOverTempDataSeriesList.Count; index++)
-                    {
-                        DataSeriesList.Remove(m_mouseOverTempDataSeriesList[index]);
-
-                        if (AddRemoveDataSeriesAction != null)
-                        {
-                            AddRemoveDataSeriesAction(false, m_mouseOverTempDataSeriesList[index]);
-                        }
-                    }
-
-                    m_mouseOverTempDataSeriesList.Clear();
+                    RemoveMouseOverTempDataSeries();
 
                     AddNewDataSeries(mouseOverWellIndex, ref m_mouseOverTempDataSeriesList);
 
@@ -1130,6 +1110,24 @@ namespace Agilent.AriaMx.Module.PlateRun
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Takes the temporary series of a hovered, unplotted well off the list and the chart.
+        /// </summary>
+        private void RemoveMouseOverTempDataSeries()
+        {
+            for (int index = 0; index < m_mouseOverTempDataSeriesList.Count; index++)
+            {
+                DataSeriesList.Remove(m_mouseOverTempDataSeriesList[index]);
+
+                if (AddRemoveDataSeriesAction != null)
+                {
+                    AddRemoveDataSeriesAction(false, m_mouseOverTempDataSeriesList[index]);
+                }
+            }
+
+            m_mouseOverTempDataSeriesList.Clear();
         }
 
         private void AddNewDataSeries(int wellIndex, ref IList<DataSeriesInfo> newDataSeriesList)
