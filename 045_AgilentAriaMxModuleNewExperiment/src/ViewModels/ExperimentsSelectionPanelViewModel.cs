@@ -44,8 +44,6 @@ namespace Agilent.AriaMx.Module.NewExperiment.ViewModels
 
         private int m_largeSizeExperimentAdded;
 
-        private bool m_currentFileIsLargeSize;
-
         /// <summary>
         /// Constructor
         /// </summary>
@@ -443,14 +441,10 @@ namespace Agilent.AriaMx.Module.NewExperiment.ViewModels
                         //EXVL-3038 Check if meet the limitation for adding experiment in MEA
                         if (item.IsValid)
                         {
-                            // Reset for each valid item, so after the loop it describes only the
-                            // last valid item.
-                            m_currentFileIsLargeSize = false;
                             if (item.IsLargeFileSize)
                             {
                                 m_largeSizeExperimentAdded++;
                                 countedLargeItems.Add(item);
-                                m_currentFileIsLargeSize = true;
 
                                 // The count is incremented before it is compared, so the third
                                 // large valid file takes the count to 3 (> 2) and is rejected. The
@@ -540,7 +534,6 @@ namespace Agilent.AriaMx.Module.NewExperiment.ViewModels
                 }
             }
 
-            m_currentFileIsLargeSize = false;
             RearrangeExperiment();
 
             ShowValidMessage = CheckExperimentIsNotValid();
