@@ -84,19 +84,21 @@ namespace Program.Tests
             Assert.Equal(new[] { 100, 80, 90, 70.0 }, data[0][0].Select(p => p.Item2));
         }
 
-        [Fact]
-        public void OffsetFromTheCalibrationFileWinsOverTheGivenOffsets()
+        /// <summary>
+        /// The first curve's shifted temperatures of a made plate, with the calibration file holding the given text.
+        /// </summary>
+        private static List<double> ShiftedWithCalibrationFile(string fileText, double givenOffset)
         {
             string path = Path.Combine(Environment.CurrentDirectory, "hcpCalb.txt");
-            File.WriteAllText(path, "HCP calibration\nOffset Data=0.25\n");
+            File.WriteAllText(path, fileText);
             try
             {
                 var data = Plate(Curve(100, 80, 90, 70));
-                var offsets = new List<double> { 5 };
+                var offsets = new List<double> { givenOffset };
 
                 new HRMOffset().HRMApplyFluorescenceOffset(ref offsets, ref data);
 
-                Assert.Equal(new[] { 100, 85, 87.5, 75 }, data[0][0].Select(p => Math.Round(p.Item3, 9)));
+                return data[0][0].Select(p => Math.Round(p.Item3, 9)).ToList();
             }
             finally
             {
@@ -105,25 +107,23 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void OffsetFromTheCalibrationFileWinsOverTheGivenOffsets()
+        {
+            Assert.Equal(new[] { 100, 85, 87.5, 75 }, ShiftedWithCalibrationFile("HCP calibration\nOffset Data=0.25\n", 5));
+        }
+
+        [Fact]
         public void CalibrationFileOffsetIsReadWithPointDecimalsUnderACommaCulture()
         {
-            string path = Path.Combine(Environment.CurrentDirectory, "hcpCalb.txt");
-            File.WriteAllText(path, "Offset Data=0.25\n");
             var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
             try
             {
-                var data = Plate(Curve(100, 80, 90, 70));
-                var offsets = new List<double> { 0 };
-
-                new HRMOffset().HRMApplyFluorescenceOffset(ref offsets, ref data);
-
-                Assert.Equal(new[] { 100, 85, 87.5, 75 }, data[0][0].Select(p => Math.Round(p.Item3, 9)));
+                Assert.Equal(new[] { 100, 85, 87.5, 75 }, ShiftedWithCalibrationFile("Offset Data=0.25\n", 0));
             }
             finally
             {
                 System.Threading.Thread.CurrentThread.CurrentCulture = culture;
-                File.Delete(path);
             }
         }
     }
