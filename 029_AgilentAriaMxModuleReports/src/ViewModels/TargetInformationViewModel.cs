@@ -98,12 +98,20 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                 return m_hasPrimeTagError;
             }
 
-            // Unlike the other error setters, this one has no equality guard. Setting the same
-            // value twice moves the error count twice, and no PropertyChanged is raised for it.
+            // Like the other error setters, this one ignores a repeated value. No PropertyChanged
+            // is raised for it.
             set
             {
+                if (m_hasPrimeTagError == value)
+                {
+                    return;
+                }
+
                 m_hasPrimeTagError = value;
-                RaiseValidationStateChangedEvent(value);
+                if (IsSequencesChecked)
+                {
+                    RaiseValidationStateChangedEvent(value);
+                }
             }
         }
 
@@ -122,7 +130,10 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                 }
 
                 m_hasSequenceError = value;
-                RaiseValidationStateChangedEvent(value);
+                if (IsSequencesChecked)
+                {
+                    RaiseValidationStateChangedEvent(value);
+                }
                 RaisePropertyChanged(() => HasSequenceError);
             }
         }
@@ -142,7 +153,10 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                 }
 
                 m_hasOrderNumberError = value;
-                RaiseValidationStateChangedEvent(value);
+                if (IsCommercialAssayChecked)
+                {
+                    RaiseValidationStateChangedEvent(value);
+                }
             }
         }
 
@@ -161,7 +175,10 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                 }
 
                 m_hasCompanyError = value;
-                RaiseValidationStateChangedEvent(value);
+                if (IsCommercialAssayChecked)
+                {
+                    RaiseValidationStateChangedEvent(value);
+                }
             }
         }
 
@@ -457,10 +474,10 @@ namespace Agilent.AriaMx.Module.Reports.ViewModels
                     }
 
                     List<TargetType> targets = new List<TargetType>();
-                    // Targets must be non-null here. The copy step dereferences target.Sequences
+                    // A null Targets yields an empty reply. The copy step dereferences target.Sequences
                     // and target.CommercialAssay, which relies on InitializeTargets having filled
                     // every target.
-                    foreach (TargetType target in Targets)
+                    foreach (TargetType target in Targets ?? new ObservableCollection<TargetType>())
                     {
                         TargetType newTarget = new TargetType();
                         newTarget.Id = target.Id;

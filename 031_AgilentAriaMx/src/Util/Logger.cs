@@ -32,14 +32,21 @@ namespace Agilent.AriaMx.Util
         /// </summary>
         static Logger()
         {
-            // Creating an event source needs administrative rights; without them the static
-            // constructor throws and every Logger call fails.
-            if (!EventLog.SourceExists(ARIA_MX))
+            // Creating an event source needs administrative rights; without them the source is
+            // left unregistered and the other Logger methods still load.
+            try
             {
-                EventLog.CreateEventSource(ARIA_MX, ARIA_MX_LOGS);
-                var aEventLog = new EventLog {Source = ARIA_MX};
-                // When the log is full, old entries are overwritten, keeping at least 7 days.
-                aEventLog.ModifyOverflowPolicy(OverflowAction.OverwriteAsNeeded, 7);
+                if (!EventLog.SourceExists(ARIA_MX))
+                {
+                    EventLog.CreateEventSource(ARIA_MX, ARIA_MX_LOGS);
+                    var aEventLog = new EventLog {Source = ARIA_MX};
+                    // When the log is full, old entries are overwritten, keeping at least 7 days.
+                    aEventLog.ModifyOverflowPolicy(OverflowAction.OverwriteAsNeeded, 7);
+                }
+            }
+            catch (Exception e)
+            {
+                Trace.WriteLine(e.ToString());
             }
         }
 
@@ -55,8 +62,15 @@ namespace Agilent.AriaMx.Util
                 //Write to trace
                 Trace.WriteLine(e.ToString());
 
-                //Write to events
-                EventLog.WriteEntry(ARIA_MX, e.ToString(), EventLogEntryType.Error);
+                //Write to events; an unregistered source (see the static constructor) leaves only the trace
+                try
+                {
+                    EventLog.WriteEntry(ARIA_MX, e.ToString(), EventLogEntryType.Error);
+                }
+                catch (Exception ex)
+                {
+                    Trace.WriteLine(ex.ToString());
+                }
             }
         }
 
@@ -70,7 +84,14 @@ namespace Agilent.AriaMx.Util
             Trace.WriteLine(formattedMessage);
             // Opens the log by name with the same source and closes it after each message.
             var aEventLog = new EventLog(ARIA_MX_LOGS) {Source = ARIA_MX};
-            aEventLog.WriteEntry(formattedMessage, EventLogEntryType.Information);
+            try
+            {
+                aEventLog.WriteEntry(formattedMessage, EventLogEntryType.Information);
+            }
+            catch (Exception ex)
+            {
+                Trace.WriteLine(ex.ToString());
+            }
             aEventLog.Close();
         }
 
