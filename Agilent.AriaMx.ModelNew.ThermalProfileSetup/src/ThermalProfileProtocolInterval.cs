@@ -45,7 +45,7 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup {
 		public const int DefaultPreAmpPlateauDuration = 180; // 3 minutes
 		public const int DefaultAmpSegmentFirstDuration = 5; // seconds
 		public const int DefaultAmpSegmentSecondDuration = 10; // seconds
-		// Issue 1415 - duration for the second step of three step Amp segment: 
+		// duration for the second step of three step Amp segment: 
 		public const int DefaultAmpSegment3StepSecondDuration = 10; // seconds
 
 		public const int DefaultAmpSegmentThirdDuration = 10; // seconds
@@ -61,7 +61,7 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup {
 		public const int DefaultTemperature = 25; // celsius
 		public const int AmpSegmentFirstTemperature = 95; // celsius
 		public const int AmpSegmentSecondTemperature = 60; // celsius
-		// Issue 1415 - default temperature for the second step of three step Amp 
+		// default temperature for the second step of three step Amp 
 		// segment:
 		public const int AmpSegment3StepSecondTemperature = 60;
 
@@ -94,14 +94,13 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup {
 
 		public const int DefaultAmpCycles = 40;
 
-		// Issue 1415 The default values for the 3-step amplification:
+		// The default values for the 3-step amplification:
 		// 2
 		public const int DefaultThreeStepAmpSecondStepDuration = 10;
 		public const int DefaultThreeStepAmpSecondStepTemperature = 55;
 		// 3
 		public const int DefaultThreeStepAmpThirdStepDuration = 6;
 		public const int DefaultThreeStepAmpThirdStepTemperature = 72;
-	// END Issue 1415
 
 		public const int DefaultAlleleFluorescentProbeAmpFirstStepDuration = 5;
 		public const int DefaultAlleleFluorescentProbeAmpFirstStepTemperature = 95;
@@ -118,8 +117,8 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup {
 		/// </summary>
 		public const double DefaultHRMResolution = 0.2;
 		public const double DefaultNormalResolution = 0.5;
-		public const int DefaultHRMSoakTime = 10;//Issue 1316
-		public const int DefaultNormalSoakTime = 5;//Issue 1316
+		public const int DefaultHRMSoakTime = 10;
+		public const int DefaultNormalSoakTime = 5;
 
 	}
 
@@ -156,7 +155,7 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup {
 		public static string INTERVAL_TYPE_KEY = "Interval Type";
 		public static string COLLECTION_TYPE_KEY = "Collection Type";
 		public static string ENDPOINT_COUNT_KEY = "Endpoint Count";
-		//Issue 1291: we need step count in data table for detector calibration
+		//we need step count in data table for detector calibration
 		public static string STEP_COUNT_KEY = "Step Count";
 		#endregion data attributes
 

@@ -896,7 +896,7 @@ namespace Agilent.AriaMx.ModelNew.Generic.ChartSetting
                 // This condition check to prevent To fire event when reset would go thru.
                 if (!IsReset)
                 {
-                    // When modification issue of defect 338 was done, LegendListItemPropertyChangedHandler
+                    // At first, LegendListItemPropertyChangedHandler
                     // (referred as &#0034;Handler&#0034; in following text) was only used by ResultPlateController and
                     // TestControlWizardController to update DesignView. To fulfill requirement by new-coming DualScatterPlot
                     // and CurveView(i.e. StandardCurve), following statements explain the design decision of who would the
