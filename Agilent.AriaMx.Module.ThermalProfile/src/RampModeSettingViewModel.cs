@@ -40,7 +40,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
             {
                 // Formatted with the current culture, so the decimal separator follows the user's
                 // locale.
-                return ((double) 0.2).ToString();
+                return 0.2.ToString();
             }
         }
 
@@ -48,7 +48,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
         {
             get
             {
-                return ((double)0.5).ToString(); ;
+                return 0.5.ToString(); ;
             }
         }
 
@@ -68,7 +68,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                 if (value)
                 {
                     //set resolution
-                    Resolution = ((double)0.2);
+                    Resolution = 0.2;
                     SoakTime = (10);                    
                 }
 
@@ -91,7 +91,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                 if (value)
                 {
                     //set resolution
-                    Resolution = ((double)0.5);
+                    Resolution = 0.5;
                     SoakTime = (5);                    
                 }
 
@@ -169,7 +169,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
         public string HRMNotAvailableMessage
         {
             // The 0.2 argument fills the format slot in the localized message.
-            get { return String.Format(LocalizationManager.HRMResolutionNotAvailable1, (double)0.2);}      
+            get { return String.Format(LocalizationManager.HRMResolutionNotAvailable1, 0.2);}      
         }
     }
 }

@@ -146,7 +146,7 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
 
             if ((e is ItemChangedEventArgs<TElement>) || (e is ItemReplacedEventArgs<TElement>))
             {
-                ItemEventArgs<TElement> itemEventArgs = (ItemEventArgs<TElement>)e;
+                ItemEventArgs<TElement> itemEventArgs = e;
                 int index = itemEventArgs.Index;
                 this.RecordElementChange(index);
             }

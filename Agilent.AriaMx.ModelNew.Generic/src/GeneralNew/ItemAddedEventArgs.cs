@@ -48,8 +48,8 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
                 return false;
 
             // ItemAdded must not be null here, because Equals is called on it directly.
-            Boolean isEqual = ((Boolean)base.Equals(objCast)) &&
-                              (Boolean)itemAdded.Equals(objCast.itemAdded);
+            Boolean isEqual = base.Equals(objCast) &&
+                              itemAdded.Equals(objCast.itemAdded);
 
             return isEqual;
         }

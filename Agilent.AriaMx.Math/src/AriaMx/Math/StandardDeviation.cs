@@ -133,7 +133,7 @@ namespace Agilent.AriaMx.Math
 
             foreach (double item in doubleCollection)
             {
-                double eachdata = (double)item;
+                double eachdata = item;
                 if (eachdata < result)
                 {
                     result = eachdata;
@@ -156,7 +156,7 @@ namespace Agilent.AriaMx.Math
 
             foreach (double item in doubleCollection)
             {
-                var eachdata = (double)item;
+                var eachdata = item;
                 if (eachdata > result)
                 {
                     result = eachdata;
