@@ -73,8 +73,7 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup {
 		{
 			// There is no range check. An interval number past the segment's count lands inside
 			// the next segment. Example: offset 2 plus 3 gives 5.
-			var absoluteIntervalIndex = offsetToSegment[segmentNumber] + relativeIntervalNumber;
-			return absoluteIntervalIndex;
+			return offsetToSegment[segmentNumber] + relativeIntervalNumber;
 		}
 
 		public int GetSegmentIndex(int absoluteIntervalIndex)

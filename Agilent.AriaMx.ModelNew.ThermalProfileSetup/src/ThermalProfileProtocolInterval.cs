@@ -223,8 +223,7 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup {
 		{
 			get
 			{
-				bool e = this.collectionType != CollectionType.None;
-				return e;
+				return this.collectionType != CollectionType.None;
 			}
 		}
 
@@ -283,8 +282,7 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup {
 			if (key.Equals(INTERVAL_TYPE_KEY))
 			{
 				bool isRamp = this is IThermalProfileProtocolRamp;
-				string intervalType = isRamp ? "ramp" : "plateau";
-				return intervalType;
+				return isRamp ? "ramp" : "plateau";
 			}
 
 			if (key.Equals(COLLECTION_TYPE_KEY))

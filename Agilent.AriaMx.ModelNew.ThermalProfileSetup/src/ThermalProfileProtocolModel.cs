@@ -127,30 +127,26 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup
         {
             // Intervals alternate ramp then plateau, so ramp k sits at interval 2k; ramp 3 is
             // interval 6.
-            var intervalIndex = rampIndex * 2;
-            return intervalIndex;
+            return rampIndex * 2;
         }
 
         public int GetIntervalIndexForPlateau(int plateauIndex)
         {
             // A plateau follows its ramp, so plateau 3 is interval 7.
-            var intervalIndex = GetIntervalIndexForRamp(plateauIndex) + 1;
-            return intervalIndex;
+            return GetIntervalIndexForRamp(plateauIndex) + 1;
         }
 
         public IThermalProfileProtocolRamp GetRamp(int rampIndex)
         {
             var intervalIndex = GetIntervalIndexForRamp(rampIndex);
             // Throws InvalidCastException if the interval at this index is not a ramp.
-            var variableRamp = (IThermalProfileProtocolRamp)GetIntervalAt(intervalIndex);
-            return variableRamp;
+            return (IThermalProfileProtocolRamp)GetIntervalAt(intervalIndex);
         }
 
         public IThermalProfileProtocolPlateau GetPlateau(int plateauIndex)
         {
             var intervalIndex = GetIntervalIndexForPlateau(plateauIndex);
-            var plateau = (IThermalProfileProtocolPlateau) GetIntervalAt(intervalIndex);
-            return plateau;
+            return (IThermalProfileProtocolPlateau) GetIntervalAt(intervalIndex);
         }
 
         private object GetIntervalAt(int intervalIndex)

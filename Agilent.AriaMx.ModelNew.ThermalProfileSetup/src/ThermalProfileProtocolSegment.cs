@@ -47,8 +47,7 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup
         public static string SOAK_TIME_KEY = "Soak Time";
 
 	    public static readonly GenerateAction<IThermalProfileProtocolSegment> DefaultGenerateAction = () => {
-															var toReturn = new ThermalProfileProtocolSegment();
-															return toReturn;
+															return new ThermalProfileProtocolSegment();
 														};
 
 		/// <summary>
@@ -314,8 +313,7 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup
 			string[] keys = allPropertyKeys[depthIndex];
 			object[] objects = GetColumnarDataForPropertyKeys(keys);
 			object[] remainingItems = intervalList.GetColumnarElementData(indexes, allPropertyKeys, allCollectionKeys, depthIndex);
-				object[] toReturn = ArrayOps.Concatenate(objects, remainingItems);
-			return toReturn;
+				return ArrayOps.Concatenate(objects, remainingItems);
 		}
 
 		public object[] GetColumnarElementData(int[] indexes,

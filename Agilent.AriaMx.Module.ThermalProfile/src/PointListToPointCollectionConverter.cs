@@ -37,8 +37,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                 return DependencyProperty.UnsetValue;
             }
 
-            var pointCollection = new PointCollection(points);
-            return pointCollection;
+            return new PointCollection(points);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter,

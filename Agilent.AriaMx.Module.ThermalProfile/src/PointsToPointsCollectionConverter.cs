@@ -30,8 +30,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
             // If no value is a Point, UnsetValue is returned so the target keeps its fallback.
             if (arrayList.Count > 0)
             {
-                var pointCollection = new PointCollection(arrayList);
-                return pointCollection;
+                return new PointCollection(arrayList);
             }
             else
             {

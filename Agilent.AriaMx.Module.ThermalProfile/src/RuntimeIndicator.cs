@@ -65,9 +65,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
             TimeSpan TimeInIt = DateTime.Now - plateauStartTime;
 
             // Readings run one second ahead, so 0.2 s on a plateau reports 1.2.
-            double elapsedTime = TimeInIt.TotalSeconds + 1;
-
-            return elapsedTime;
+            return TimeInIt.TotalSeconds + 1;
         }
 
         public double GetPlateauElapsedTime(int segmentNumber, int segmentElementNumber, SegmentElement elementType, 

@@ -103,9 +103,7 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
             // Property values come first and the embedded collection's values follow, which fixes
             // the column order. For example, 3 property keys and 5 collection values give an
             // 8-value row.
-            object[] elementData = ArrayOps.Concatenate<object>(elementPropertyData, elementEmbeddedCollectionData);
-
-            return elementData;
+            return ArrayOps.Concatenate<object>(elementPropertyData, elementEmbeddedCollectionData);
         }
     }
 }

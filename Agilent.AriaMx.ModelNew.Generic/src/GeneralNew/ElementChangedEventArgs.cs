@@ -25,8 +25,7 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
                 "Agilent.AriaMx.ModelNew.Generic.Plate.", "Agilent.AriaMx.ModelNew.Generic.ThermalProfile."};
             // Only the three namespaces listed are stripped. A subclass in any other namespace
             // keeps its own.
-            string s = StringOps.RemoveAll(gotName, patternArr);
-            return s;
+            return StringOps.RemoveAll(gotName, patternArr);
         }
 
         /// <summary>

@@ -252,8 +252,7 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
                 // comparison
                 bool sameCollection = object.ReferenceEquals(this.elementCollection, item.elementCollection);
                 bool sameIndex = (this.elementIndex == item.elementIndex);
-                bool equals = (sameCollection && sameIndex);
-                return equals;
+                return (sameCollection && sameIndex);
             }
         }
 
@@ -272,8 +271,7 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
         {
             bool isPrimitive = typeof(TElement).IsPrimitive;
             bool isString = (typeof(TElement) == typeof(String));
-            bool equals = isPrimitive || isString;
-            return equals;
+            return isPrimitive || isString;
         }
 
         private bool IsImmutable()
@@ -283,8 +281,7 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
 
         private bool IsElement(TElement element)
         {
-            bool isElementType = (element is IElement);
-            return isElementType;
+            return (element is IElement);
         }
 
         private void AssertChangeObservable(TElement element)
@@ -419,13 +416,11 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
         {
             if (key.Equals(ElementCollection<TElement>.SIZE_KEY))
             {
-                int result = this.Size;
-                return result;
+                return this.Size;
             }
             else if (key.Equals(ElementCollection<TElement>.VALUE_IS_ADJUSTING_KEY))
             {
-                bool result = this.valueIsAdjusting;
-                return result;
+                return this.valueIsAdjusting;
             }
             else
             {
@@ -439,8 +434,7 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
         {
             if (key.Equals(Element.INDEX_KEY))
             {
-                Object[] result = new Object[] { index };
-                return result;
+                return new Object[] { index };
             }
             else if (key.Equals(Element.ELEMENT_KEY))
             {
@@ -448,20 +442,17 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
                 if (element is IKeyAccessibleCollection)
                 {
                     IKeyAccessibleCollection collection = (IKeyAccessibleCollection)element;
-                    Object[] result = collection.GetColumnarElementData(indexes, allPropertyKeys, allCollectionKeys, depthIndex - 1);
-                    return result;
+                    return collection.GetColumnarElementData(indexes, allPropertyKeys, allCollectionKeys, depthIndex - 1);
                 }
                 else if (element is IKeyAccessibleElement)
                 {
                     String[] keys = allPropertyKeys[depthIndex - 1];
                     IKeyAccessibleElement item = (IKeyAccessibleElement)element;
-                    Object[] result = item.GetColumnarDataForPropertyKeys(keys);
-                    return result;
+                    return item.GetColumnarDataForPropertyKeys(keys);
                 }
                 else
                 {
-                    Object[] result = new Object[] { element.ToString() };
-                    return result;
+                    return new Object[] { element.ToString() };
                 }
             }
             else
@@ -479,8 +470,7 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
                 String key = keys[i];
                 dataCollection[i] = this.GetColumnarDataForCollectionKey(index, key, indexes, allPropertyKeys, allCollectionKeys, depthIndex);
             }
-            Object[] result = ArrayOps.Concatenate(dataCollection);
-            return result;
+            return ArrayOps.Concatenate(dataCollection);
         }
         public Object[] GetColumnarElementData(int[] indexes, String[][] allPropertyKeys, String[][] allCollectionKeys, int depthIndex)
         {
@@ -488,8 +478,7 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
             String[] collectionKeys = allCollectionKeys[depthIndex - 1];
             Object[] propertyKeyData = this.GetColumnarDataForPropertyKeys(propertyKeys);
             Object[] collectionKeyData = this.GetColumnarDataForCollectionKeys(indexes, allPropertyKeys, allCollectionKeys, depthIndex);
-            Object[] result = ArrayOps.Concatenate(propertyKeyData, collectionKeyData);
-            return result;
+            return ArrayOps.Concatenate(propertyKeyData, collectionKeyData);
         }
         #endregion
 
@@ -589,8 +578,7 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
                 Type tObject = Type.GetType(typeName);
                 if (tObject != null)
                 {
-                    object oObject = Assembly.GetAssembly(tObject).CreateInstance(typeName);
-                    return oObject;
+                    return Assembly.GetAssembly(tObject).CreateInstance(typeName);
                 }
                 var sInstances = AppDomain.CurrentDomain.GetAssemblies();
                 {
@@ -604,8 +592,7 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
                             break;
                         }
                     }
-                    object oObject = assembly.CreateInstance(typeName);
-                    return oObject;
+                    return assembly.CreateInstance(typeName);
                 }
             }
             catch (Exception e) { Agilent.AriaMx.Util.Logger.Log(e.Message); }

@@ -161,8 +161,7 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
 
         public int GetIndex(int rowIndex, int columnIndex)
         {
-            int index = rowIndex * Width + columnIndex;
-            return index;
+            return rowIndex * Width + columnIndex;
         }
 
         /// <summary>
@@ -611,15 +610,13 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
             if (key.Equals(ROW_KEY))
             {
                 int rowIndex = GetRowIndex(index);
-                object[] ret = new object[] { rowIndex };
-                return ret;
+                return new object[] { rowIndex };
             }
 
             if (key.Equals(COLUMN_KEY))
             {
                 int colIndex = GetColumnIndex(index);
-                object[] ret = new object[] { colIndex };
-                return ret;
+                return new object[] { colIndex };
             }
 
             return base.GetColumnarDataForCollectionKey(index, key, 

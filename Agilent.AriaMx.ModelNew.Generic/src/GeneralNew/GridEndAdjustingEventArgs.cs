@@ -62,12 +62,11 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
 
         public override string ToString()
         {
-            String rtn = "type=" + this.GetType().Name +
+            return "type=" + this.GetType().Name +
                 ", minRowIndex=" + minRowIndex +
                 ", minColumnIndex=" + minColumnIndex +
                 ", maxRowIndex=" + maxRowIndex +
                 ", maxColumnIndex=" + maxColumnIndex;
-            return rtn;
         }
 
         #endregion

@@ -44,14 +44,13 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
 
         public override string ToString()
         {
-            String rtn = "type=" + this.GetType().Name +
+            return "type=" + this.GetType().Name +
                 ", oldWidth=" + oldWidth +
                 ", oldHeight=" + oldHeight +
                 ", newWidth=" + newWidth +
                 ", newHeight=" + newHeight +
                 ", startWidthIndex=" + startWidthIndex +
                 ", startHeightIndex=" + startHeightIndex;
-            return rtn;
         }
 
         #endregion

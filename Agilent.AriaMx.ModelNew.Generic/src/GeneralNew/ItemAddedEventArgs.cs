@@ -48,18 +48,15 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
                 return false;
 
             // ItemAdded must not be null here, because Equals is called on it directly.
-            Boolean isEqual = base.Equals(objCast) &&
+            return base.Equals(objCast) &&
                               itemAdded.Equals(objCast.itemAdded);
-
-            return isEqual;
         }
 
         public override String ToString()
         {
-            string rtn = "type=" + this.GetType().Name +
+            return "type=" + this.GetType().Name +
                 ", Index=" + Index +
                 ", ItemAdded=" + ItemAdded;
-            return rtn;
         }
 
         #endregion

@@ -91,9 +91,8 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
             if (ieArgs == null) return false;
             // The collection is compared by reference. Any ItemEventArgs subtype with the same
             // collection, index and flag compares equal, because the runtime type is not compared.
-            bool b = (collection == ieArgs.collection) && index == ieArgs.index &&
+            return (collection == ieArgs.collection) && index == ieArgs.index &&
                      valueIsAdjusting == ieArgs.valueIsAdjusting;
-            return b;
         }
     }
 
@@ -157,9 +156,8 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
             if (ieArgs == null) return false;
             // The Collection comparison is reference equality on the interface. Only another
             // ItemEventArgs<TElement> with the same element type can compare equal.
-            bool b = (Collection == ieArgs.Collection) && Index == ieArgs.Index &&
+            return (Collection == ieArgs.Collection) && Index == ieArgs.Index &&
                      ValueIsAdjusting == ieArgs.ValueIsAdjusting;
-            return b;
         }
 
     }

@@ -68,9 +68,7 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
 
             // Equal only when the base fields match and the removed items are equal; itemRemoved
             // must be non-null, since Equals is called on it.
-            bool result = (base.Equals(castObj) && this.itemRemoved.Equals(castObj.itemRemoved));
-
-            return result;
+            return (base.Equals(castObj) && this.itemRemoved.Equals(castObj.itemRemoved));
         }
 
         #endregion override object.Equals(object obj) 
@@ -83,11 +81,9 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
 
         public override string ToString()
         {
-            string result = "type=" + this.GetType().Name +
+            return "type=" + this.GetType().Name +
                             ", Index=" + Index +
                             ", ItemRemoved=" + this.ItemRemoved;
-
-            return result;
         }
 
         #endregion override object.ToString() 

@@ -50,11 +50,9 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
         /// </summary>
         public override string ToString()
         {
-            string result = "type=" + this.GetType().Name +
+            return "type=" + this.GetType().Name +
                             ", Index=" + Index +
                             ", valueIsAdjusting=" + ValueIsAdjusting;
-
-            return result;
         }
 
         #endregion override object.ToString() 

@@ -59,11 +59,9 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
 
         public override string ToString()
         {
-            string result = "type=" + this.GetType().Name +
+            return "type=" + this.GetType().Name +
                             ", minIndex=" + this.minIndex +
                             ", maxIndex=" + this.maxIndex;
-
-            return result;
         }
 
         #endregion override object.ToString() 
@@ -119,11 +117,9 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
 
         public override string ToString()
         {
-            string result = "type=" + this.GetType().Name +
+            return "type=" + this.GetType().Name +
                             ", oldSize=" + this.oldSize +
                             ", newSize=" + this.newSize;
-
-            return result;
         }
 
         #endregion override object.ToString() 

@@ -78,16 +78,14 @@ namespace Agilent.AriaMx.Math
 		public static double GetSum(IReadableDoubleVector vector)
 		{
 			int count;
-			double sum = GetSum(vector, out count);
-			return sum;
+			return GetSum(vector, out count);
 		}
 		public static double GetMean(this IReadableDoubleVector vector)
 		{
 			int count;
 			double sum = GetSum(vector, out count);
 			// Zero values give 0/0 = NaN.
-			double mean = sum / count;
-			return mean;
+			return sum / count;
 		}
 
 		public static double GetVariance(this IReadableDoubleVector vector)
@@ -187,8 +185,7 @@ namespace Agilent.AriaMx.Math
 		{
 			int count;
 			double sum = GetSum(vectors, out count);
-			double mean = sum / count;
-			return mean;
+			return sum / count;
 		}
 		/// <summary>
 		/// Uses a single shared mean across all vectors, which gives a pooled spread.
@@ -390,8 +387,7 @@ namespace Agilent.AriaMx.Math
 			// The returned vector gives the fitted line at every index, outside the fit range as
 			// well.
 			LinearProvider line = new LinearProvider(intercept, slope);
-			AnalyticalDoubleVector A = new AnalyticalDoubleVector(line.GetAt, doubleVector.Length);
-			return A;
+			return new AnalyticalDoubleVector(line.GetAt, doubleVector.Length);
 		}
 
 		public static bool Equals(IReadableDoubleVector vector1, IReadableDoubleVector vector2)

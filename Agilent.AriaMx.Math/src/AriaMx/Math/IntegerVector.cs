@@ -56,9 +56,7 @@ namespace Agilent.AriaMx.Math
                 return false;
             }
 
-			bool equal = IReadableIntegerVectorOps.Equals(this, vector);
-
-			return equal;
+			return IReadableIntegerVectorOps.Equals(this, vector);
 		}
 
         public IEnumerator GetEnumerator()

@@ -121,8 +121,7 @@ namespace Agilent.AriaMx.Math
             {
                 // Callers must pass X already in log10 form, since the fit was made against log10
                 // of the X series.
-                double y = Statistics.Intercept + (Statistics.Slope * x);
-                return y;
+                return Statistics.Intercept + (Statistics.Slope * x);
             }
             catch
             {
@@ -217,8 +216,7 @@ namespace Agilent.AriaMx.Math
                 double m = Statistics.Slope;
                 double sYx = Statistics.StandardError;
                 double tDistribVal = ComputeTDistribution(GetTwoTailProbability(confidenceLevel), dof);
-                double v = System.Math.Pow(m, 2) - System.Math.Pow(tDistribVal * sYx, 2) / (Statistics.Sxx);
-                return v;
+                return System.Math.Pow(m, 2) - System.Math.Pow(tDistribVal * sYx, 2) / (Statistics.Sxx);
             }
             catch
             {
@@ -256,8 +254,7 @@ namespace Agilent.AriaMx.Math
 
             // Corrections shrink as 1/n, so for large dof the result approaches the normal
             // quantile z.
-            double td = z + (g1 / n) + (g2 / System.Math.Pow(n, 2)) + (g3 / System.Math.Pow(n, 3)) + (g4 / System.Math.Pow(n, 4));
-            return td;
+            return z + (g1 / n) + (g2 / System.Math.Pow(n, 2)) + (g3 / System.Math.Pow(n, 3)) + (g4 / System.Math.Pow(n, 4));
         }
 
         private static double GetTwoTailProbability(double confidenceLevel)

@@ -21,8 +21,7 @@ namespace Agilent.AriaMx.Math
     {
       // This is a logistic curve that reaches half of m_yScale at index = m_xRightShift and
       // approaches m_yScale for large indexes.
-      double result = m_yScale / (1 + System.Math.Exp(m_xRightShift - index));
-      return result;
+      return m_yScale / (1 + System.Math.Exp(m_xRightShift - index));
     }
   }
 }

@@ -27,14 +27,12 @@ namespace Agilent.AriaMx.Math.Qpcr
     public static double ComputeRelativeQuantityCV(double average, double standardDeviation)
     {
       // The coefficient of variation in percent; a zero average gives Infinity or NaN.
-      double k = standardDeviation / average * 100.0;
-      return k;
+      return standardDeviation / average * 100.0;
     }
 
     public static double ComputeFoldInductionValue(double normalizerValue, double normalizerCalibratorValue)
     {
-      double result = normalizerValue / normalizerCalibratorValue;
-      return result;
+      return normalizerValue / normalizerCalibratorValue;
     }
   }
 }

@@ -110,8 +110,7 @@ namespace Agilent.AriaMx.Math.Qpcr
       int v = (endCycle - startCycle + 1); // n
       // Null curves and NaN values are still counted in the divisor, which pulls the mean toward
       // zero.
-      double mean = totalSum / (fluorescenceValues.Length * v);
-      return mean;
+      return totalSum / (fluorescenceValues.Length * v);
     }
   }
 }
