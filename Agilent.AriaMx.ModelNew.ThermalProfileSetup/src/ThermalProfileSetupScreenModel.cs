@@ -292,13 +292,13 @@ namespace Agilent.AriaMx.ModelNew.ThermalProfileSetup
                             endPlateau = (ThermalProfileProtocolPlateau)segment.IntervalList[intervalIndex + 1];
                             // This is the ramp span divided by the resolution; a fractional part
                             // is rounded up, and one more point is added for the starting end.
-                            float temp3 = (float)((endPlateau.RightTemperature - startPlateau.RightTemperature) / segment.Resolution);
+                            float resolutionSteps = (float)((endPlateau.RightTemperature - startPlateau.RightTemperature) / segment.Resolution);
 
-                            float portion = temp3 % 1;
+                            float portion = resolutionSteps % 1;
                             bool incrementIfFloat = !(portion == 0.0f);
                             // Example: a span of 1.1 at resolution 0.5 gives 2.2, which rounds up
                             // to 3, plus 1 for 4 points per cycle.
-                            totalDataCollectionStop += (Convert.ToInt32((temp3 - portion) + Convert.ToInt32(incrementIfFloat) + 1)) * segment.NumberOfCyclesRequested;
+                            totalDataCollectionStop += (Convert.ToInt32((resolutionSteps - portion) + Convert.ToInt32(incrementIfFloat) + 1)) * segment.NumberOfCyclesRequested;
                         }
                     }
                 }

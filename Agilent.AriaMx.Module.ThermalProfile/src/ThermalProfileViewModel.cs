@@ -761,9 +761,9 @@ namespace Agilent.AriaMx.Module.ThermalProfile
             bool readyToRun = ThermalProfileCtrlViewModel.IsReadyToRun;
             // Run is disabled when the current protocol type is Cycle, and for multi-experiment
             // (MEA) selections.
-            bool protocol = m_plateRunScreenSetModel != null && m_plateRunScreenSetModel.CurrentProtocolType == ProtocolType.Cycle;
+            bool isCycleProtocol = m_plateRunScreenSetModel != null && m_plateRunScreenSetModel.CurrentProtocolType == ProtocolType.Cycle;
             
-            return tpIntervalNonZero && currentPlateRunState && readyToRun && !protocol && !m_isMultiExperimentType;
+            return tpIntervalNonZero && currentPlateRunState && readyToRun && !isCycleProtocol && !m_isMultiExperimentType;
         }
 
         private void ImportThermalProfileSetup()
@@ -1025,12 +1025,12 @@ namespace Agilent.AriaMx.Module.ThermalProfile
             bool hasAnalysisData = CurrentPlateRunState == PlateRunState.PostRun && ThermalProfileCtrlViewModel.HasAnalysisData;
             bool currentPlateRunState = (CurrentPlateRunState == PlateRunState.Completed || CurrentPlateRunState == PlateRunState.PostRun || CurrentPlateRunState == PlateRunState.Idle
                 || hasAnalysisData == false) && CurrentPlateRunState != PlateRunState.Holding && !(CurrentPlateRunState == PlateRunState.Started);
-            bool protocol = m_plateRunScreenSetModel != null && m_plateRunScreenSetModel.CurrentProtocolType == ProtocolType.PostRun &&
+            bool isPostRunWithAnalysisData = m_plateRunScreenSetModel != null && m_plateRunScreenSetModel.CurrentProtocolType == ProtocolType.PostRun &&
                             ThermalProfileCtrlViewModel.HasAnalysisData;
-            bool flag1 = ThermalProfileCtrlViewModel.IsReadOnly && m_plateRunScreenSetModel != null && m_plateRunScreenSetModel.CurrentProtocolType != ProtocolType.PostRun;
+            bool isReadOnlyNonPostRun = ThermalProfileCtrlViewModel.IsReadOnly && m_plateRunScreenSetModel != null && m_plateRunScreenSetModel.CurrentProtocolType != ProtocolType.PostRun;
             bool readyToRun = ThermalProfileCtrlViewModel.IsReadyToRun;
 
-            return tpIntervalNonZero && currentPlateRunState && !protocol && !flag1 && readyToRun;
+            return tpIntervalNonZero && currentPlateRunState && !isPostRunWithAnalysisData && !isReadOnlyNonPostRun && readyToRun;
         }
 
         /// <summary>

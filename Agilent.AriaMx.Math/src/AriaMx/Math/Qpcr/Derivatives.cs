@@ -277,8 +277,8 @@ namespace Agilent.AriaMx.Math.Qpcr
         public int WeightedEndCycle()
         {
             this.Derivatives.ComputeWeightage();
-            double t = -1;
-            int t1 = -1;
+            double maxWeightage = -1;
+            int maxWeightageCycle = -1;
             int length = r_values.Length;
 
             IWeightage firstDerivativeWeightage = this.Derivatives.GetWeightage(WeightageType.FirstDerivativeWeightage);
@@ -289,17 +289,17 @@ namespace Agilent.AriaMx.Math.Qpcr
             {
                 if (firstDerivativeWeightage[j] > 0 && secondDerivativeWeightage[j] > r_secondDerivativeWeightageThreshold && slopeWeightage[j] > 0)
                 {
-                    if (secondDerivativeWeightage[j] > t)
+                    if (secondDerivativeWeightage[j] > maxWeightage)
                     {
-                        t = secondDerivativeWeightage[j];
-                        t1 = j;
+                        maxWeightage = secondDerivativeWeightage[j];
+                        maxWeightageCycle = j;
                     }
                 }
             }
 
-            if (t >= 0)
+            if (maxWeightage >= 0)
             {
-                return t1;
+                return maxWeightageCycle;
             }
 
             return length - 1;
@@ -307,11 +307,11 @@ namespace Agilent.AriaMx.Math.Qpcr
 
         public int CalculateBaselineEndCycleBySecondDerivativeThreshold(int maxCycle)
         {
-            double d1 = 0;
-            // If maxCycle is past the end, d1 stays zero and each ratio becomes infinite or NaN.
+            double maxCycleSecondDerivative = 0;
+            // If maxCycle is past the end, this stays zero and each ratio becomes infinite or NaN.
             if (maxCycle < r_values.Length)
             {
-                d1 = this.Derivatives[maxCycle].SecondDerivative;
+                maxCycleSecondDerivative = this.Derivatives[maxCycle].SecondDerivative;
             }
 
             double currentSecondDerivative = 0;
@@ -321,7 +321,7 @@ namespace Agilent.AriaMx.Math.Qpcr
             for (int j = maxCycle; j > 0; j--)
             {
                 currentSecondDerivative = this.Derivatives[j].SecondDerivative;
-                currentRatio = currentSecondDerivative / d1;
+                currentRatio = currentSecondDerivative / maxCycleSecondDerivative;
                 if (currentRatio < r_secondDerivativeThreshold)
                 {
                     return j;

@@ -23,9 +23,9 @@ namespace Agilent.AriaMx.PeakInterpolation
                     newTMProduct_.Add(wellIndex, new Dictionary<int, List<double>>());
                     foreach (int fluorescentChannelIndex in oldTMProduct_[wellIndex].Keys)
                     {
-                        List<Tuple<double, double>> et1 = oldTMProduct_[wellIndex][fluorescentChannelIndex];
+                        List<Tuple<double, double>> tmList = oldTMProduct_[wellIndex][fluorescentChannelIndex];
                         newTMProduct_[wellIndex].Add(fluorescentChannelIndex, new List<double>());
-                        foreach (Tuple<double, double> tm in et1)
+                        foreach (Tuple<double, double> tm in tmList)
                         {
                             // Item2 is the peak's index into this well and channel's raw (x, y)
                             // series.
@@ -50,11 +50,11 @@ namespace Agilent.AriaMx.PeakInterpolation
                             {
                                 if (flag == true)
                                 {
-                                    int ht = 3 - displaceValue;
-                                    dblX0 = rawData_[wellIndex][fluorescentChannelIndex][TmIndex - ht].Item1;
+                                    int halfWidth = 3 - displaceValue;
+                                    dblX0 = rawData_[wellIndex][fluorescentChannelIndex][TmIndex - halfWidth].Item1;
 
                                     LSQuariRegress.Clear();
-                                    for (int ir = TmIndex - ht; ir <= TmIndex + ht; ir++)
+                                    for (int ir = TmIndex - halfWidth; ir <= TmIndex + halfWidth; ir++)
                                     {
                                         // Shifting x to the window's first point keeps the x^4
                                         // sums small, and the vertex adds the shift back.
