@@ -76,8 +76,7 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
             RegistryKey sys = Registry.LocalMachine;
             RegistryKey ident = sys.OpenSubKey("Ident", true);
 
-            string name = ident == null ? string.Empty : ident.GetValue("Name").ToString();
-            return name;
+            return ident == null ? string.Empty : ident.GetValue("Name").ToString();
         }
         #endregion
     }

@@ -814,8 +814,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
             ReplicateInfo replicateInfo = GetReplicateInfo();
             // The result is the list held inside a freshly built ReplicateInfo, so changing it
             // does not affect the plate.
-            IntegerVector wellsInReplicateSet = replicateInfo[replicateIndex];
-            return wellsInReplicateSet;
+            return replicateInfo[replicateIndex];
         }
 
         public IntegerVector GetReplicateSetForAnalysis(string wellTypeName)
@@ -826,8 +825,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
                 Select(p => p)
                 .Where(p1 => p1.WellType !=null && p1.WellTypeAbbreviation == wellTypeName && p1.ReplicateIndex != -1)
                 .Select(p2 =>  p2.ReplicateIndex).Distinct();
-            IntegerVector result = new IntegerVector(indicesEnumerable.ToArray());
-            return result;
+            return new IntegerVector(indicesEnumerable.ToArray());
         }
 
         public IntegerVector GetNonReplicateWellIDsForAnalysis(string wellTypeName)
@@ -1025,9 +1023,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
             Predicate<IPlateProtocolOpticalPath> predicate = (opticalPath) =>
                 this.ReferenceDye.Equals(opticalPath.AssignedDyeName);
 
-            int refPathIndex = this[wellIndex].OpticalPathList.FindIndex(predicate);
-
-            return refPathIndex;
+            return this[wellIndex].OpticalPathList.FindIndex(predicate);
         }
 
         public void SetWells(IntegerVector wellIndexes, SetAction setAction)

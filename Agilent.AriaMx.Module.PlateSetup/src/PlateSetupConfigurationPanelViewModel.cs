@@ -285,9 +285,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
                 // Target is null once the action has been collected, so callers get null back
                 // rather than a dead delegate.
-                var action = m_notifyChildrenOfIsEnabledChange.Target as Action<bool>;
-
-                return action;
+                return m_notifyChildrenOfIsEnabledChange.Target as Action<bool>;
             }
             set
             {

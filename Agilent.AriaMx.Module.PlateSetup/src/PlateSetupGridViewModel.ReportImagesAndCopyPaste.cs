@@ -284,8 +284,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                     targetName,
                     this.m_plateProtocolModel.DefaultOpticalPathList[findIndex]
                     );
-                DyeInfo dyeInfoPlotSetup = new DyeInfo(targetName, targetColor, false);
-                return dyeInfoPlotSetup;
+                return new DyeInfo(targetName, targetColor, false);
 
             }
             return null;

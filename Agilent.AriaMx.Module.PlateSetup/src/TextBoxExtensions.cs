@@ -198,9 +198,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
             // padding 2 and 2 gives 106. Math.Max keeps the limit at least 0, so empty text never
             // counts as overflowing.
             double maxWidth = textBox.ActualWidth - textBox.Padding.Left - textBox.Padding.Right - 10;
-            bool result = formattedText.Width > System.Math.Max(0, maxWidth);
-
-            return result;
+            return formattedText.Width > System.Math.Max(0, maxWidth);
         }
     }
 }

@@ -697,8 +697,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
         /// </summary>
         private double GetPosition(double data, double min, double max, double maxLength)
         {
-            var pos = (data - min) / (max - min) * maxLength;
-            return pos;
+            return (data - min) / (max - min) * maxLength;
         }
         #endregion
 

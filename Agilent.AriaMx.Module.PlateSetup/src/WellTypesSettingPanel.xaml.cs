@@ -155,8 +155,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
             bool? result = openFileDialog.ShowDialog();
             if (result.HasValue && result.Value)
             {
-                var path = openFileDialog.FileName;
-                return path;
+                return openFileDialog.FileName;
             }
             return null;
         }
