@@ -394,11 +394,11 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
             // Scale factor that takes a quantity out of the old unit. Enum values above 100 are
             // taken as the same power of ten as value minus 100, and each step is a factor of
             // 1000; for example, an old value of 2 gives 10^-6. Zero or a negative value gives 1.
-            double val1 = oldMolecularDisplay > 0 ? (double)System.Math.Pow(10, -((oldMolecularDisplay > 100 ? oldMolecularDisplay - 100 : oldMolecularDisplay) * 3)) : 1;
+            double val1 = oldMolecularDisplay > 0 ? System.Math.Pow(10, -((oldMolecularDisplay > 100 ? oldMolecularDisplay - 100 : oldMolecularDisplay) * 3)) : 1;
             // Scale factor into the new unit, using the same minus-100 rule but with a positive
             // exponent; for example, a new value of 3 gives 10^9. There is no guard for zero here,
             // because 10^0 is already 1.
-            double val2 = (double)System.Math.Pow(10, ((newMolecularDisplay > 100 ? newMolecularDisplay - 100 : newMolecularDisplay) * 3));
+            double val2 = System.Math.Pow(10, ((newMolecularDisplay > 100 ? newMolecularDisplay - 100 : newMolecularDisplay) * 3));
             // Values of 100 or more also divide by the molecular weight as well as MoleFactor,
             // while values from 1 to 99 divide by MoleFactor only. Value 0 is left unchanged, so
             // it is treated as the base unit with no mole conversion.
@@ -416,7 +416,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
                 {
                     foreach (IPlateProtocolOpticalPath path in well)
                     {
-                        path.InitialQuantity = (double)(path.InitialQuantity * val3 * val4);
+                        path.InitialQuantity = path.InitialQuantity * val3 * val4;
                     }
                 }
             }

@@ -358,7 +358,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
                 // index 13 with 12 columns gives row 1, column 2, that is "B2"; zero or negative
                 // columns give an empty string.
                 int col = ((index % columns) + 1);
-                int row = (int)(index / columns) ;
+                int row = index / columns ;
 
                 return (Char.ConvertFromUtf32(row + 65).ToString() + col.ToString());
             }

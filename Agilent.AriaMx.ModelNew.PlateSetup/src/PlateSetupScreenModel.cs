@@ -42,7 +42,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
         /// Default constructor
         /// </summary>
         /// <seealso cref="DefaultGenerateAction"/>
-        public PlateSetupScreenModel() : this((IPlateProtocolModel)(PlateProtocolModel.DefaultGenerateAction())) { }
+        public PlateSetupScreenModel() : this(PlateProtocolModel.DefaultGenerateAction()) { }
 
         /// <summary>
         /// The selection starts at the protocol's width and height, with a boundary over the whole

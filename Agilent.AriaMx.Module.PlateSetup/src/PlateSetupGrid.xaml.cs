@@ -621,10 +621,10 @@ namespace Agilent.AriaMx.Module.PlateSetup
             var BB_Y = (int)this.m_activeWellBlock.Y + (int)this.m_activeWellBlock.Height;
             // Clamps the block to the last visible row and column. BB_y and BB_x are 1-based, so
             // the last 0-based index is BB_y - 1.
-            if (BA_Y >= BB_y) BA_Y = (int)BB_y - 1;
-            if (BB_Y >= BB_y) BB_Y = (int)BB_y - 1;
-            if (BA_X >= BB_x) BA_X = (int)BB_x - 1;
-            if (BB_X >= BB_x) BB_X = (int)BB_x - 1;
+            if (BA_Y >= BB_y) BA_Y = BB_y - 1;
+            if (BB_Y >= BB_y) BB_Y = BB_y - 1;
+            if (BA_X >= BB_x) BA_X = BB_x - 1;
+            if (BB_X >= BB_x) BB_X = BB_x - 1;
             // The old block is deselected first, so that shrinking the block removes wells that
             // fall outside the new one. The deselect and the select are one undo action.
             ViewModel.ExperimentService.GetUndoRedoManager(ViewModel.Key, "PlateSetup").StartAction();
@@ -661,7 +661,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
                 if (isCtrl)
                 {
-                    BB_Y = (int)BB_y - 1;
+                    BB_Y = BB_y - 1;
                     BA_Y = A_y;
                 }
                 else
@@ -703,7 +703,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 if (isCtrl)
                 {
                     BA_X = A_x;
-                    BB_X = (int)BB_x - 1;
+                    BB_X = BB_x - 1;
                 }
                 else
                 {

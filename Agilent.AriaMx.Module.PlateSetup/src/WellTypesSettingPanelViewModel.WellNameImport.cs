@@ -387,7 +387,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
             var wellNameColumn = wellNameRange.Column;
 
             Range firstCell = m_worksheet.Cells[firstColumn, wellColumn];
-            Range lastCell = (Range)m_worksheet.Cells.SpecialCells(XlCellType.xlCellTypeLastCell);
+            Range lastCell = m_worksheet.Cells.SpecialCells(XlCellType.xlCellTypeLastCell);
             var lastRow = lastCell.Row;
 
             MemoryStream stream = new MemoryStream();
