@@ -711,7 +711,7 @@ namespace Agilent.AriaMx.Module.PlateRun
             MinXValue = 0;
             MaxXValue = 0;
             MinYValue = 0;
-            MaxYValue = 70000;
+            MaxYValue = DEFAULT_MAX_Y_AXIS_VALUE;
             // Major tick spacing is the max divided into m_defaultYAxisUnitCount steps, e.g. 70000
             // / 20 gives 3500.
             YAxisUnitMajor = (int)System.Math.Abs(MaxYValue / m_defaultYAxisUnitCount);
