@@ -1537,11 +1537,11 @@ namespace Agilent.AriaMx.Module.PlateRun
 
         private void DeserializeExperimentInfo(string fullpath)
         {
-            FileStream Tempfs = new FileStream(fullpath, FileMode.Open);
-            XmlSerializer TempXS = new XmlSerializer(typeof(ExperimentInfo));
+            FileStream fileStream = new FileStream(fullpath, FileMode.Open);
+            XmlSerializer serializer = new XmlSerializer(typeof(ExperimentInfo));
             // Replaces the model's experiment info with the downloaded one. SavedBy is set to the
             // current user in compliance mode and to "Software" otherwise.
-            m_plateRunScreenSetModel.ExperimentInfo = (ExperimentInfo)(TempXS.Deserialize(Tempfs));
+            m_plateRunScreenSetModel.ExperimentInfo = (ExperimentInfo)(serializer.Deserialize(fileStream));
             IExtendedExperimentService extendedExpService = (IExtendedExperimentService)m_experimentService;
             if (ApplicationConfigurations.InComplianceMode)
             {
@@ -1549,7 +1549,7 @@ namespace Agilent.AriaMx.Module.PlateRun
             }
             else
                 m_plateRunScreenSetModel.ExperimentInfo.Experiment.SavedBy = "Software";
-            Tempfs.Close();
+            fileStream.Close();
         }
         private InstrumentState DownloadExperimentInfo(string IPAddress, string fullpath)
         {

@@ -2309,12 +2309,12 @@ namespace Agilent.AriaMx.Module.PlateRun
                                                      action,
                                                      Environment.NewLine);
 
-                    MessageBoxCustomResult re = ShowMessageBox(message,
+                    MessageBoxCustomResult answer = ShowMessageBox(message,
                                                             LocalizationManager.GetLocalizedString("RunStatus"),
                                                             MessageBoxCustomButton.YesNo,
                                                             MessageBoxCustomIcon.Error);
 
-                    if (re == MessageBoxCustomResult.Yes)
+                    if (answer == MessageBoxCustomResult.Yes)
                     {
                         loginRequired = true;
                     }

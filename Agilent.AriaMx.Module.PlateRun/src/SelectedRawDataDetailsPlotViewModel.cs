@@ -1347,10 +1347,10 @@ namespace Agilent.AriaMx.Module.PlateRun
             // counts as modified.
             if (instrumentData.HaveData == true)
             {
-                IActionManager m = this.m_experimentService.GetUndoRedoManager(this.Key, "InstrumentData");
-                if (m != null)
+                IActionManager actionManager = this.m_experimentService.GetUndoRedoManager(this.Key, "InstrumentData");
+                if (actionManager != null)
                 {
-                    m.IsChanged = true;
+                    actionManager.IsChanged = true;
                 }
             }
 

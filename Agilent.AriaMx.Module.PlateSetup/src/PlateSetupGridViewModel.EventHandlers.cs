@@ -591,19 +591,19 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
         #region INotifyAction
         /// <summary>
-        /// Handlers are stored in the "da" delegate, which NotifyUndoRedo invokes with the property
+        /// Handlers are stored in the "m_notifyAction" delegate, which NotifyUndoRedo invokes with the property
         /// name and its old value.
         /// </summary>
         public event EventHandler<NotifyActionEventArgs> NotifyAction
         {
-            add { da += value; }
-            remove { da -= value; }
+            add { m_notifyAction += value; }
+            remove { m_notifyAction -= value; }
         }
         private void NotifyUndoRedo(string propertyName, object oldValue)
         {
-            if (this.da != null)
+            if (this.m_notifyAction != null)
             {
-                this.da(this, new NotifyActionEventArgs(propertyName, oldValue));
+                this.m_notifyAction(this, new NotifyActionEventArgs(propertyName, oldValue));
             }
         }
         #endregion

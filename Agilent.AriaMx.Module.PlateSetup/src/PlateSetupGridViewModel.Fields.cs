@@ -34,7 +34,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
         private ObservableCollection<IWellType> m_displayWell;
         private ShallowPlateBoundary m_boundary;
         private IAccessControlService m_accessControlService;
-        private EventHandler<NotifyActionEventArgs> da;
+        private EventHandler<NotifyActionEventArgs> m_notifyAction;
 
         private BackgroundWorker m_updateRawDataPlotWorker;
         private BackgroundWorker m_updateInstrumentDataChangedWorker;

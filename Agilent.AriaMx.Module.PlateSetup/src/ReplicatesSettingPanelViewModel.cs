@@ -523,12 +523,12 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 return false;
             }
 
-            IntegerVector iv = PlateSetupScreenModel.ShallowPlateSelection.GetSelectedWells();
+            IntegerVector selectedWells = PlateSetupScreenModel.ShallowPlateSelection.GetSelectedWells();
 
-            for (int i = 0; i < iv.Length; i++)
+            for (int i = 0; i < selectedWells.Length; i++)
             {
                 // -1 marks a well with no replicate.
-                if (PlateSetupScreenModel.PlateProtocol[iv[i]].ReplicateIndex != -1)
+                if (PlateSetupScreenModel.PlateProtocol[selectedWells[i]].ReplicateIndex != -1)
                 {
                     return true;
                 }
@@ -650,15 +650,15 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
                 if (Orientation == Orientation.Horizontal)
                 {
-                    int t;
-                    if (int.TryParse(replicateWellsPerSet.ToString(), out t))
-                        AutoAssignReplicateNumbersHorizontally(t);
+                    int wellsPerSet;
+                    if (int.TryParse(replicateWellsPerSet.ToString(), out wellsPerSet))
+                        AutoAssignReplicateNumbersHorizontally(wellsPerSet);
                 }
                 else
                 {
-                    int t;
-                    if (int.TryParse(replicateWellsPerSet.ToString(), out t))
-                        AutoAssignReplicateNumbersVertically(t);
+                    int wellsPerSet;
+                    if (int.TryParse(replicateWellsPerSet.ToString(), out wellsPerSet))
+                        AutoAssignReplicateNumbersVertically(wellsPerSet);
                 }
             }
             finally

@@ -465,9 +465,9 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
                     }
                 }
-                // The well is written even for the none entry; AssignNormalizerDye2 then clears
+                // The well is written even for the none entry; AssignNormalizerDye then clears
                 // the normalizer with index -1.
-                AssignNormalizerDye2(dye.Target, dye.IsNormalizerDye);
+                AssignNormalizerDye(dye.Target, dye.IsNormalizerDye);
                 UpdateActiveWellSelection();
             }
         }
@@ -544,7 +544,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
         /// </summary>
         /// <param name="dyeName">dye name</param>
         /// <param name="isNormalizerDye">normalizer</param>
-        private void AssignNormalizerDye2(string dyeName, bool isNormalizerDye)
+        private void AssignNormalizerDye(string dyeName, bool isNormalizerDye)
         {
             // While the active well's info is being shown, choices are only displayed and not
             // written back, which avoids feedback loops.
@@ -561,20 +561,20 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
             index = PlateSetupScreenModel.PlateProtocol.GetDefaultDyeIndex(dyeName);
 
-            // GetPathTarget always returns null here, so d is always the dye name.
+            // GetPathTarget always returns null here, so normalizerDyeName is always the dye name.
             string targetpath = GetPathTarget(index);
             if (string.IsNullOrEmpty(targetpath) || targetpath == m_noneDye)
             {
                 targetpath = string.Empty;
             }
-            string d = string.IsNullOrEmpty(targetpath) ? dyeName : targetpath;
+            string normalizerDyeName = string.IsNullOrEmpty(targetpath) ? dyeName : targetpath;
             if (isNormalizerDye)
             {
-                SetNormalizer(d, index);
+                SetNormalizer(normalizerDyeName, index);
             }
             else
             {
-                SetNormalizer(d, -1);
+                SetNormalizer(normalizerDyeName, -1);
             }
 
             undoManager.EndAction();

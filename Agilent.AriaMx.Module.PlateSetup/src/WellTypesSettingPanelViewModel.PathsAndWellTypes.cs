@@ -129,7 +129,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 {
                     PlateSetupScreenModel.PlateProtocol.ChangeAll((well) =>
                         {
-                            SetNormalizer2(assignedDyeName, pathIndex, well);
+                            SetNormalizerForWell(assignedDyeName, pathIndex, well);
                         });
                 }
                 else
@@ -137,7 +137,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                     var wellsToSet = PlateSetupScreenModel.ShallowPlateSelection.GetSelectedWells();
                     PlateSetupScreenModel.PlateProtocol.SetWells(wellsToSet, (well) =>
                         {
-                            SetNormalizer2(assignedDyeName, pathIndex, well);
+                            SetNormalizerForWell(assignedDyeName, pathIndex, well);
                         });
                 }
                 
@@ -159,7 +159,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
         /// <param name="assignedDyeName">Name of the assigned dye.</param>
         /// <param name="pathIndex">Index of the path.</param>
         /// <param name="well">The well.</param>
-        protected virtual void SetNormalizer2(string assignedDyeName, int pathIndex, IPlateProtocolWell well)
+        protected virtual void SetNormalizerForWell(string assignedDyeName, int pathIndex, IPlateProtocolWell well)
         {
             if (well.WellType == null)
             {

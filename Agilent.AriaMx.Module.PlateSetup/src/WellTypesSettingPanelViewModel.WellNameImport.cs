@@ -73,16 +73,16 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
                         // search well id to see if this file contains wellnames for this plate type
                         // remember the well index when valid wellId's are found, skip any invalid wellIds
-                        for (int tmp = 0; tmp < PlateProtocolModel.WellCount; tmp++)
+                        for (int wellIndex = 0; wellIndex < PlateProtocolModel.WellCount; wellIndex++)
                         {
                             // Ids are upper-cased and trimmed first, so " a1" matches the plate's
                             // "A1". The identifier is built with the default plate width, and the
                             // whole plate is scanned for each line.
-                            if (wellIdString.Equals(PlateProtocolModel[tmp].GetWellIndentifier(tmp, Plate<object>.DefaultPlateWidth)))
+                            if (wellIdString.Equals(PlateProtocolModel[wellIndex].GetWellIndentifier(wellIndex, Plate<object>.DefaultPlateWidth)))
                             {
                                 // The well is stored as "index,name". This is safe to split on ','
                                 // later because values[1] can never contain a comma.
-                                importedWellNames.Add(String.Format("{0},{1}", tmp, values[1].Trim()));
+                                importedWellNames.Add(String.Format("{0},{1}", wellIndex, values[1].Trim()));
 
                                 validWellId = true;
                                 break;

@@ -9,17 +9,17 @@ namespace Agilent.AriaMx.Module.PlateSetup.Behaviours
     public static class CollectionComparer
     {
         /// <summary>
-        /// Check if ICollection of T[] foo is identical to ICollection of T[] bar
+        /// Check if ICollection of T[] first is identical to ICollection of T[] second
         /// </summary>
         /// <typeparam name="T">Type of elements in collection</typeparam>
-        /// <param name="foo">ICollection of T[] foo</param>
-        /// <param name="bar">ICollection of T[] bar</param>
+        /// <param name="first">ICollection of T[] first</param>
+        /// <param name="second">ICollection of T[] second</param>
         /// <returns>True if both collection are identical, otherwise False</returns>
-        public static bool Execute<T>(ICollection<T> foo, ICollection<T> bar)
+        public static bool Execute<T>(ICollection<T> first, ICollection<T> second)
         {
             // The comparison ignores order and treats the contents as sets. {1,1,2} and {1,2,2}
             // count as equal because the counts match and Except drops duplicates.
-            return foo.Count() == bar.Count() && foo.Except(bar).Count() == 0 && bar.Except(foo).Count() == 0;
+            return first.Count() == second.Count() && first.Except(second).Count() == 0 && second.Except(first).Count() == 0;
         }
     }
 }
