@@ -160,7 +160,7 @@ namespace Agilent.AriaMx.Module.Reports
                             return;
                         }
 
-                        {   //PB2.0
+                        {
                             if (string.IsNullOrEmpty(fileFullPathName))
                             {
                                 LogErrorMessage("fileFullPathName cannot be null", EXPORT_INSTRUMENT_DATA);
@@ -188,7 +188,7 @@ namespace Agilent.AriaMx.Module.Reports
 
                                 csvFileName = multiPlateRunScreenSetModel[plateIndex].Name;
                                 var csvBaseFileName = csvFileName.Length > 26 ? csvFileName.Substring(0, 26) : csvFileName;
-                                //PB1179: Export Run Data To Microsoft Excel Fails When Well Plate Has Same Name [Excel File Name > 31 Characters]
+                                //Export Run Data To Microsoft Excel Fails When Well Plate Has Same Name [Excel File Name > 31 Characters]
                                 if (csvFileName.Length > 26 || csvFiles.Any(n => Path.GetFileName(n).IndexOf(csvFileName, StringComparison.OrdinalIgnoreCase) >= 0))
                                 {
                                     csvFileNameDuplicateCount = 0;
@@ -418,7 +418,6 @@ namespace Agilent.AriaMx.Module.Reports
                 {
                     case ExportDataGrouping.ByPlate:
                     case ExportDataGrouping.ByColumns:
-                        //PB1296: Export Functional Changes
                         streamWriter.WriteLine(GetDefaultHeader(separator));
                         dataRowCount++;
                         foreach (var element in elements)
@@ -442,7 +441,6 @@ namespace Agilent.AriaMx.Module.Reports
                                     return;
                                 }
                             }
-                            //PB1296: Export Functional Changes
                             streamWriter.WriteLine(GetExportElementString(element, separator));
                         }
                         break;
@@ -485,7 +483,6 @@ namespace Agilent.AriaMx.Module.Reports
 
                                         if (isHeaderPrinted)
                                         {
-                                            //PB1296: Export Functional Changes
                                             sb.Clear();
                                             sb.AppendFormat("{0}{1}{2}", LocalizationManager.Segment, SPACE, item.SegmentNumber);
                                             sb.AppendFormat("{0}{1}{2}", SPACE, item.SegmentElementType, SPACE);
@@ -513,7 +510,6 @@ namespace Agilent.AriaMx.Module.Reports
                         }
                         break;
 
-                    //PB1296: Export Functional Changes
                     case ExportDataGrouping.ByWellByDye:
                     case ExportDataGrouping.ByTarget:
                         var allGroup = elements.GroupByMany(p => p.WellIndex, p => p.SegmentElementType, p => p.SegmentNumber);
@@ -684,7 +680,6 @@ namespace Agilent.AriaMx.Module.Reports
             Excel.Worksheet excelWorksheet = null;
             excelApp = new Excel.Application();
             excelApp.DisplayAlerts = false;
-            //PB1296: Export Functional Changes
             excelWorkbook = excelApp.Workbooks.Add(Type.Missing);
             string filename = fileFullPathName;
             string fileNameCorrected = string.Empty;
@@ -692,10 +687,10 @@ namespace Agilent.AriaMx.Module.Reports
             {
                 for (int index = 0; index < csvfiles.Count; index++)
                 {
-                    //PB1181: Excel Crashes When Exporting Run With 2 or More Sample Labeled As 1
+                    //Excel Crashes When Exporting Run With 2 or More Sample Labeled As 1
                     excelTempWorkbook = excelApp.Workbooks.Open(csvfiles[index], 0, false, 2, Type.Missing, Type.Missing, Type.Missing, Type.Missing,
                         Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
-                    //PB1181: Excel Crashes When Exporting Run With 2 or More Sample Labeled As 1
+                    //Excel Crashes When Exporting Run With 2 or More Sample Labeled As 1
                     try
                     {
                         excelWorksheet = (Excel.Worksheet)excelWorkbook.ActiveSheet;
@@ -739,12 +734,11 @@ namespace Agilent.AriaMx.Module.Reports
                     //For apply macro to particular cell, file name should not contain [] characters.
                     //So replacing [] with {} characters.
                     //Once save process done, replace {} with [] characters. 
-                    //Reference - PB1215
                     filename = filename.Replace("[", "{").Replace("]", "}");
                     excelWorkbook.SaveAs(filename, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Excel.XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
                 }
 
-                //PB1181: Excel Crashes When Exporting Run With 2 or More Sample Labeled As 1
+                //Excel Crashes When Exporting Run With 2 or More Sample Labeled As 1
                 foreach (string csvFile in csvfiles)
                 {
                     if (File.Exists(csvFile))
@@ -752,7 +746,7 @@ namespace Agilent.AriaMx.Module.Reports
                         File.Delete(csvFile);
                     }
                 }
-                //PB1181: Excel Crashes When Exporting Run With 2 or More Sample Labeled As 1
+                //Excel Crashes When Exporting Run With 2 or More Sample Labeled As 1
             }
             catch (Exception ex)
             {
@@ -786,7 +780,6 @@ namespace Agilent.AriaMx.Module.Reports
                     Marshal.ReleaseComObject(excelApp);
                     excelApp = null;
 
-                    //PB1296: Export Functional Changes
                     //[Start] Kill all excess un-visible Excel instances. Undocumented Excel issue open more than one instances
                     Process[] processes = Process.GetProcessesByName("Excel");
                     foreach (Process excelProcess in processes)
@@ -812,21 +805,18 @@ namespace Agilent.AriaMx.Module.Reports
                 //For apply macro to particular cell, file name should not contain [] characters.
                 //So replacing [] with {} characters.
                 //Once save process done, replace {} with [] characters. 
-                //Reference - PB1215
                 fileNameCorrected = filename.Replace("{", "[").Replace("}", "]");
                 File.Move(filename, fileNameCorrected);
 
                 excelApp = new Excel.Application();
                 excelApp.Visible = true;
-                //PB1296: Export Functional Changes
                 excelApp.UseSystemSeparators = false; // Import/Export with en-EN format causes
                 // numeric field to become text despite localized // 
                 excelApp.DecimalSeparator = ApplicationConfigurations.ExportDecimalSeparator;
                 excelWorkbook = excelApp.Workbooks.Open(fileNameCorrected, 0, true, 2);
-                //PB1296: Export Functional Changes
                 File.Delete(fileNameCorrected);
 
-                //PB1215: File Receive Error If Export to Excel When Editing Excel Macro
+                //File Receive Error If Export to Excel When Editing Excel Macro
                 object originalCellValue = ((Excel.Worksheet)excelWorkbook.ActiveSheet).get_Range("A1", "A1").Value2;
                 ((Excel.Worksheet)excelWorkbook.ActiveSheet).get_Range("A1", "A1").Value2 = "Edit";
                 ((Excel.Worksheet)excelWorkbook.ActiveSheet).get_Range("A1", "A1").Value2 = originalCellValue;
@@ -1043,7 +1033,7 @@ namespace Agilent.AriaMx.Module.Reports
         {
             var exportString = new StringBuilder();
             string columnDisplayValue = string.Empty;
-            string exportDecimalSeparator = ApplicationConfigurations.ExportDecimalSeparator; //PB1296: Export Functional Changes
+            string exportDecimalSeparator = ApplicationConfigurations.ExportDecimalSeparator;
             foreach (var columnHeaderDataItem in exportData.ColumnHeaderDataCollection)
             {
                 if (columnHeaderDataItem.IsVisible)
@@ -1054,7 +1044,7 @@ namespace Agilent.AriaMx.Module.Reports
                         if (resultDataRow.GetDisplayValue(columnHeaderDataItem.PropertyField, out columnDisplayValue)
                             && columnDisplayValue != null)
                         {
-                            columnDisplayValue = GetStringToExport(columnDisplayValue, exportDecimalSeparator); //PB1296: Export Functional Changes
+                            columnDisplayValue = GetStringToExport(columnDisplayValue, exportDecimalSeparator);
                             if (columnHeaderDataItem.ColumnWidth < columnDisplayValue.Length)
                             {
                                 columnHeaderDataItem.ColumnWidth = columnDisplayValue.Length;
@@ -1083,12 +1073,12 @@ namespace Agilent.AriaMx.Module.Reports
 
                     if (columnHeaderDataItem.PropertyField == "Replicate" && resultDataRow.Replicate < 0)
                     {
-                        columnDisplayValue = LocalizationManager.ThreeDash; //PB1295: Replicate (-1 ) Export Issue
+                        columnDisplayValue = LocalizationManager.ThreeDash; //A replicate of -1 exports as dashes
                     }
                     else
                     {
                         resultDataRow.GetDisplayValue(columnHeaderDataItem.PropertyField, out columnDisplayValue);
-                        columnDisplayValue = GetStringToExport(columnDisplayValue, exportDecimalSeparator); //PB1296: Export Functional Changes
+                        columnDisplayValue = GetStringToExport(columnDisplayValue, exportDecimalSeparator);
                     }
 
                     if (string.IsNullOrEmpty(columnDisplayValue))
@@ -1128,12 +1118,11 @@ namespace Agilent.AriaMx.Module.Reports
             int labelMaxLength = 0;
             int xValueMaxLength = 0;
             int yValueMaxLength = 0;
-            string exportDecimalSeparator = ApplicationConfigurations.ExportDecimalSeparator; //PB1296: Export Functional Changes
+            string exportDecimalSeparator = ApplicationConfigurations.ExportDecimalSeparator;
             if (!isCsvFormat && dataSeries.Count > 0)
             {
                 labelMaxLength = dataSeries.Max(data => data.Label.Length);
                 xValueMaxLength = System.Math.Max(dataSeries.Max(data => data.XValues.Max(xValue => xValue.ToString().Length)), exportData.StandardPlotData.XLabel.Length);
-                //PB1296: Export Functional Changes
                 yValueMaxLength = System.Math.Max(dataSeries.Max(data => data.Values.Max(value => value.ToString().Length)), exportData.StandardPlotData.YLabel.Length);
             }
 
@@ -1170,7 +1159,7 @@ namespace Agilent.AriaMx.Module.Reports
                     }
                     exportString.Append(seperator);
 
-                    var xString = GetStringToExport(data.XValues[index], exportDecimalSeparator);//PB1296: Export Functional Changes
+                    var xString = GetStringToExport(data.XValues[index], exportDecimalSeparator);
                     exportString.Append(xString);
                     if (!isCsvFormat && xValueMaxLength > xString.ToString().Length)
                     {
@@ -1178,7 +1167,6 @@ namespace Agilent.AriaMx.Module.Reports
                     }
                     exportString.Append(seperator);
 
-                    //PB1296: Export Functional Changes
                     var yString = GetStringToExport(data.Values[index], exportDecimalSeparator);
                     exportString.Append(yString);
                     if (!isCsvFormat && yValueMaxLength > yString.ToString().Length)
@@ -1215,7 +1203,7 @@ namespace Agilent.AriaMx.Module.Reports
             int yLabelMaxLength = 0;
             int lowLabelMaxLength = 0;
             int hiLabelMaxLength = 0;
-            string exportDecimalSeparator = ApplicationConfigurations.ExportDecimalSeparator; //PB1296: Export Functional Changes
+            string exportDecimalSeparator = ApplicationConfigurations.ExportDecimalSeparator;
             if (!isCsvFormat && exportData.RelativePlotData.DataSeries.Count > 0)
             {
                 foreach (var data in exportData.RelativePlotData.DataSeries)
@@ -1295,7 +1283,6 @@ namespace Agilent.AriaMx.Module.Reports
                     }
                     exportString.Append(seperator);
 
-                    //PB1296: Export Functional Changes
                     var strYValue = GetStringToExport(data.Values[index], exportDecimalSeparator);
                     exportString.Append(strYValue);
                     if (!isCsvFormat && yLabelMaxLength > strYValue.ToString().Length)
@@ -1306,7 +1293,7 @@ namespace Agilent.AriaMx.Module.Reports
 
                     if (errorBars)
                     {
-                        var strErrValue = GetErrorBarToExport(((HighLowSeries)exportData.RelativePlotData.HiLoSeries).XValues, ((HighLowSeries)exportData.RelativePlotData.HiLoSeries).LowValues, data.XValues[index], exportDecimalSeparator);//PB1296: Export Functional Changes
+                        var strErrValue = GetErrorBarToExport(((HighLowSeries)exportData.RelativePlotData.HiLoSeries).XValues, ((HighLowSeries)exportData.RelativePlotData.HiLoSeries).LowValues, data.XValues[index], exportDecimalSeparator);
                         exportString.Append(strErrValue);
                         if (!isCsvFormat && lowLabelMaxLength > strErrValue.ToString().Length)
                         {
@@ -1317,7 +1304,7 @@ namespace Agilent.AriaMx.Module.Reports
 
                     if (errorBarsHigh)
                     {
-                        var strErrValue = GetErrorBarToExport(((HighLowSeries)exportData.RelativePlotData.HiLoSeries).XValues, ((HighLowSeries)exportData.RelativePlotData.HiLoSeries).HighValues, data.XValues[index], exportDecimalSeparator);//PB1296: Export Functional Changes
+                        var strErrValue = GetErrorBarToExport(((HighLowSeries)exportData.RelativePlotData.HiLoSeries).XValues, ((HighLowSeries)exportData.RelativePlotData.HiLoSeries).HighValues, data.XValues[index], exportDecimalSeparator);
                         exportString.Append(strErrValue);
                         if (!isCsvFormat && hiLabelMaxLength > strErrValue.ToString().Length)
                         {
@@ -1353,7 +1340,7 @@ namespace Agilent.AriaMx.Module.Reports
             int targetLabelMaxLength = 0;
             int xLabelMaxLength = 0;
             int yLabelMaxLength = 0;
-            string exportDecimalSeparator = ApplicationConfigurations.ExportDecimalSeparator; //PB1296: Export Functional Changes
+            string exportDecimalSeparator = ApplicationConfigurations.ExportDecimalSeparator;
             if (!isCsvFormat)
             {
                 for (int index = 0; index < dataSeries.Count; index++)
@@ -1370,14 +1357,12 @@ namespace Agilent.AriaMx.Module.Reports
                     for (int valueIndex = 0; valueIndex < dataSeries[index].XValues.Count; valueIndex++)
                     {
 
-                        //PB1296: Export Functional Changes
                         var xValue = GetStringToExport(dataSeries[index].XValues[valueIndex], exportDecimalSeparator);
                         if (xValue.ToString().Length > xLabelMaxLength)
                         {
                             xLabelMaxLength = xValue.ToString().Length;
                         }
 
-                        //PB1296: Export Functional Changes
                         var yValue = GetStringToExport(dataSeries[index].Values[valueIndex], exportDecimalSeparator);
                         if (yValue.ToString().Length > yLabelMaxLength)
                         {
@@ -1423,7 +1408,7 @@ namespace Agilent.AriaMx.Module.Reports
                         }
                         exportString.Append(seperator);
 
-                        var strXValue = GetStringToExport(data.XValues[valueIndex], exportDecimalSeparator);//PB1296: Export Functional Changes
+                        var strXValue = GetStringToExport(data.XValues[valueIndex], exportDecimalSeparator);
                         exportString.Append(strXValue);
                         if (!isCsvFormat && xLabelMaxLength > strXValue.ToString().Length)
                         {
@@ -1431,7 +1416,6 @@ namespace Agilent.AriaMx.Module.Reports
                         }
                         exportString.Append(seperator);
 
-                        //PB1296: Export Functional Changes
                         var strYValue = GetStringToExport(data.Values[valueIndex], exportDecimalSeparator);
                         exportString.Append(strYValue);
                         if (!isCsvFormat && yLabelMaxLength > strYValue.ToString().Length)
@@ -1466,7 +1450,7 @@ namespace Agilent.AriaMx.Module.Reports
             int labelMaxLength = 0;
             int xLabelMaxLength = 0;
             int yLabelMaxLength = 0;
-            string exportDecimalSeparator = ApplicationConfigurations.ExportDecimalSeparator; //PB1296: Export Functional Changes
+            string exportDecimalSeparator = ApplicationConfigurations.ExportDecimalSeparator;
             var dataSeries = exportData.ExportPlotData.DataSeriesInfo;
             if (!isCsvFormat)
             {
@@ -1486,14 +1470,12 @@ namespace Agilent.AriaMx.Module.Reports
                     }
                     for (int valueIndex = 0; valueIndex < dataSeries[index].XValues.Count; valueIndex++)
                     {
-                        //PB1296: Export Functional Changes
                         var xValue = GetStringToExport(dataSeries[index].XValues[valueIndex], exportDecimalSeparator);
                         if (xValue.ToString().Length > xLabelMaxLength)
                         {
                             xLabelMaxLength = xValue.ToString().Length;
                         }
 
-                        //PB1296: Export Functional Changes
                         var yValue = GetStringToExport(dataSeries[index].Values[valueIndex], exportDecimalSeparator);
                         if (yValue.ToString().Length > yLabelMaxLength)
                         {
@@ -1536,7 +1518,6 @@ namespace Agilent.AriaMx.Module.Reports
                     }
                     exportString.Append(seperator);
 
-                    //PB1296: Export Functional Changes
                     var xString = GetStringToExport(dataSeries[index].XValues[valueIndex], exportDecimalSeparator);
                     exportString.Append(xString);
                     if (!isCsvFormat && xLabelMaxLength > xString.ToString().Length)
@@ -1545,7 +1526,6 @@ namespace Agilent.AriaMx.Module.Reports
                     }
                     exportString.Append(seperator);
 
-                    //PB1296: Export Functional Changes
                     var yString = GetStringToExport(dataSeries[index].Values[valueIndex], exportDecimalSeparator);
                     exportString.Append(yString);
                     if (!isCsvFormat && yLabelMaxLength > yString.ToString().Length)
@@ -1572,7 +1552,7 @@ namespace Agilent.AriaMx.Module.Reports
         {
             var exportString = new StringBuilder();
             string columnDisplayValue = string.Empty;
-            string exportDecimalSeparator = ApplicationConfigurations.ExportDecimalSeparator; //PB1296: Export Functional Changes
+            string exportDecimalSeparator = ApplicationConfigurations.ExportDecimalSeparator;
 
             foreach (var columnHeaderDataItem in exportData.ColumnHeaderDataCollection)
             {
@@ -1583,7 +1563,7 @@ namespace Agilent.AriaMx.Module.Reports
                     {
                         if (expNotesDataRowItem.GetDisplayValue(columnHeaderDataItem.PropertyField, ref columnDisplayValue))
                         {
-                            columnDisplayValue = GetStringToExport(columnDisplayValue, exportDecimalSeparator); //PB1296: Export Functional Changes
+                            columnDisplayValue = GetStringToExport(columnDisplayValue, exportDecimalSeparator);
                             if (columnHeaderDataItem.ColumnWidth < columnDisplayValue.Length)
                             {
                                 columnHeaderDataItem.ColumnWidth = columnDisplayValue.Length;
@@ -1607,10 +1587,10 @@ namespace Agilent.AriaMx.Module.Reports
                 {
                     if (columnHeaderDataItem.IsVisible && expNotesDataRow.GetDisplayValue(columnHeaderDataItem.PropertyField, ref columnDisplayValue))
                     {
-                        columnDisplayValue = GetStringToExport(columnDisplayValue, exportDecimalSeparator); //PB1296: Export Functional Changes
+                        columnDisplayValue = GetStringToExport(columnDisplayValue, exportDecimalSeparator);
                         if (columnDisplayValue.Length == 0)
                         {
-                            columnDisplayValue = LocalizationManager.ThreeDash; //PB1295: Replicate (-1 ) Export Issue
+                            columnDisplayValue = LocalizationManager.ThreeDash; //A replicate of -1 exports as dashes
                         }
                         exportString.Append(columnDisplayValue);
                         if (!isCsvFormat && columnDisplayValue.Length <= columnHeaderDataItem.ColumnWidth)
@@ -1637,7 +1617,7 @@ namespace Agilent.AriaMx.Module.Reports
         {
             var exportString = new StringBuilder();
             string columnDisplayValue = string.Empty;
-            string exportDecimalSeparator = ApplicationConfigurations.ExportDecimalSeparator; //PB1296: Export Functional Changes
+            string exportDecimalSeparator = ApplicationConfigurations.ExportDecimalSeparator;
 
             foreach (var columnHeaderDataItem in exportData.ColumnHeaderDataCollection)
             {
@@ -1648,7 +1628,7 @@ namespace Agilent.AriaMx.Module.Reports
                     {
                         if (thermalProfileDataRowItem.GetDisplayValue(columnHeaderDataItem.PropertyField, out columnDisplayValue))
                         {
-                            columnDisplayValue = GetStringToExport(columnDisplayValue, exportDecimalSeparator); //PB1296: Export Functional Changes
+                            columnDisplayValue = GetStringToExport(columnDisplayValue, exportDecimalSeparator);
                             if (columnHeaderDataItem.ColumnWidth < columnDisplayValue.Length)
                             {
                                 columnHeaderDataItem.ColumnWidth = columnDisplayValue.Length;
@@ -1672,7 +1652,7 @@ namespace Agilent.AriaMx.Module.Reports
                 {
                     if (columnHeaderDataItem.IsVisible && thermalProfileDataRow.GetDisplayValue(columnHeaderDataItem.PropertyField, out columnDisplayValue))
                     {
-                        columnDisplayValue = GetStringToExport(columnDisplayValue, exportDecimalSeparator); //PB1296: Export Functional Changes
+                        columnDisplayValue = GetStringToExport(columnDisplayValue, exportDecimalSeparator);
                         if (columnDisplayValue.Length == 0)
                         {
                             columnDisplayValue = LocalizationManager.ThreeDash;
@@ -1742,7 +1722,7 @@ namespace Agilent.AriaMx.Module.Reports
             }
 
             string columnDisplayValue = string.Empty;
-            string exportDecimalSeparator = ApplicationConfigurations.ExportDecimalSeparator; //PB1296: Export Functional Changes
+            string exportDecimalSeparator = ApplicationConfigurations.ExportDecimalSeparator;
             foreach (var resultDataRow in exportData.ResultDataRowCollection)
             {
                 columnNumber = 0;
@@ -1756,13 +1736,12 @@ namespace Agilent.AriaMx.Module.Reports
 
                     if (columnHeaderDataItem.PropertyField == "Replicate" && resultDataRow.Replicate < 0)
                     {
-                        columnDisplayValue = LocalizationManager.ThreeDash; //PB1295: Replicate (-1 ) Export Issue
+                        columnDisplayValue = LocalizationManager.ThreeDash; //A replicate of -1 exports as dashes
                     }
                     else
                     {
                         resultDataRow.GetDisplayValue(columnHeaderDataItem.PropertyField, out columnDisplayValue);
 
-                        //PB1296: Export Functional Changes
                         columnDisplayValue = GetStringToExport(columnDisplayValue, exportDecimalSeparator) as string;
 
                         if (string.IsNullOrEmpty(columnDisplayValue))
@@ -2068,7 +2047,6 @@ namespace Agilent.AriaMx.Module.Reports
             int columnCount = exportData.ColumnHeaderDataCollection.Where(col => col.IsVisible).Count() + 1;
             int rowCount = exportData.ThermalProfileDataRowCollection.Count + 1;
 
-            //PB1296: Export Functional Changes
             string exportDecimalSeparator = ApplicationConfigurations.ExportDecimalSeparator;
 
             object[,] data = new object[rowCount, columnCount];
@@ -2102,12 +2080,12 @@ namespace Agilent.AriaMx.Module.Reports
                         }
                         else
                         {
-                            data[rowNumber, columnNumber] = GetStringToExport(columnDisplayValue, exportDecimalSeparator); //PB1296: Export Functional Changes
+                            data[rowNumber, columnNumber] = GetStringToExport(columnDisplayValue, exportDecimalSeparator);
                         }
                     }
                     else
                     {
-                        data[rowNumber, columnNumber] = GetStringToExport(columnDisplayValue, exportDecimalSeparator); //PB1296: Export Functional Changes
+                        data[rowNumber, columnNumber] = GetStringToExport(columnDisplayValue, exportDecimalSeparator);
                     }
 
                     columnNumber++;
