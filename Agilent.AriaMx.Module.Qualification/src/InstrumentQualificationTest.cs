@@ -924,8 +924,7 @@ namespace Agilent.AriaMx.Module.Qualification
             //// wait for file save completed
             if (m_waitSaveCompleted.WaitOne(100000, false))
             {
-                InstrumentState monitoringStatus = m_instSocketService.DownloadIQTFromInstrument(ipAddress, username, fileInfo.DirectoryName + "\\", filename);
-                return monitoringStatus;
+                return m_instSocketService.DownloadIQTFromInstrument(ipAddress, username, fileInfo.DirectoryName + "\\", filename);
             }
 
             return InstrumentState.DownloadFileNotExists;

@@ -908,8 +908,7 @@ namespace Agilent.AriaMx.Module.Qualification
             // the existence check, if one is listed.
             var myFileVersionInfo = FileVersionInfo.GetVersionInfo(fileName);
 
-            string retVal = myFileVersionInfo.FileVersion;
-            return retVal;
+            return myFileVersionInfo.FileVersion;
         }
 
         #endregion /File versioning method

@@ -156,8 +156,7 @@ namespace Agilent.AriaMx.Module.Reports
                     // This is the only template whose top ignores the header offset. It sits two
                     // gaps down, at 40.
                     img1.TopOffset = m_gap * 2.0f;
-                    var imgTemplate1 = new List<ImageLayout>() { img1 };
-                    return imgTemplate1;
+                    return new List<ImageLayout>() { img1 };
 
                 case TemplateOption.TEMPLATE2:
                     ImageLayout img2 = new ImageLayout();
@@ -166,8 +165,7 @@ namespace Agilent.AriaMx.Module.Reports
                     img2.LeftOffset = m_gap;
                     // With the defaults the slot starts at 80 + 20 = 100.
                     img2.TopOffset = m_headerOffset + m_gap;
-                    var imgTemplate2 = new List<ImageLayout>() { img2 };
-                    return imgTemplate2;
+                    return new List<ImageLayout>() { img2 };
 
                 case TemplateOption.TEMPLATE3:
                     ImageLayout img3 = new ImageLayout();
@@ -183,8 +181,7 @@ namespace Agilent.AriaMx.Module.Reports
                     // The second column starts after one width and two gaps: 330 + 40 = 370.
                     img4.LeftOffset = img4.Width + 2.0f * m_gap;
                     img4.TopOffset = img3.TopOffset;
-                    var imgTemplate3 = new List<ImageLayout>() { img3, img4 };
-                    return imgTemplate3;
+                    return new List<ImageLayout>() { img3, img4 };
 
                 case TemplateOption.TEMPLATE4:
                     ImageLayout img5 = new ImageLayout();
@@ -201,8 +198,7 @@ namespace Agilent.AriaMx.Module.Reports
                     // The second row starts one height and two gaps below the header: 180 + 80 +
                     // 40 = 300.
                     img6.TopOffset = img6.Height + m_headerOffset + 2.0f * m_gap;
-                    var imgTemplate4 = new List<ImageLayout>() { img5, img6 };
-                    return imgTemplate4;
+                    return new List<ImageLayout>() { img5, img6 };
 
                 case TemplateOption.TEMPLATE5:
                     ImageLayout img7 = new ImageLayout();
@@ -227,8 +223,7 @@ namespace Agilent.AriaMx.Module.Reports
                     img9.LeftOffset = img9.Width + 2.0f * m_gap;
                     img9.TopOffset = img8.TopOffset;
 
-                    var imgTemplate5 = new List<ImageLayout>() { img7, img8, img9 };
-                    return imgTemplate5;
+                    return new List<ImageLayout>() { img7, img8, img9 };
 
                 case TemplateOption.TEMPLATE6:
                     ImageLayout img52 = new ImageLayout();
@@ -251,8 +246,7 @@ namespace Agilent.AriaMx.Module.Reports
                     img54.LeftOffset = (SLIDE_WIDTH - 2.0f * m_gap - img52.Width) / 2.0f;
                     img54.TopOffset = m_headerOffset + 2.0f * m_gap + img52.Height;
 
-                    var imgTemplate13 = new List<ImageLayout>() { img52, img53, img54 };
-                    return imgTemplate13;
+                    return new List<ImageLayout>() { img52, img53, img54 };
 
                 case TemplateOption.TEMPLATE7:
                     ImageLayout img10 = new ImageLayout();
@@ -281,8 +275,7 @@ namespace Agilent.AriaMx.Module.Reports
                     img13.LeftOffset = img11.LeftOffset;
                     img13.TopOffset = img12.TopOffset;
 
-                    var imgTemplate6 = new List<ImageLayout>() { img10, img11, img12, img13 };
-                    return imgTemplate6;
+                    return new List<ImageLayout>() { img10, img11, img12, img13 };
 
                 case TemplateOption.TEMPLATE8:
                     ImageLayout img14 = new ImageLayout();
@@ -319,8 +312,7 @@ namespace Agilent.AriaMx.Module.Reports
                     img18.LeftOffset = img16.LeftOffset;
                     img18.TopOffset = img17.TopOffset;
 
-                    var imgTemplate7 = new List<ImageLayout>() { img14, img15, img16, img17, img18 };
-                    return imgTemplate7;
+                    return new List<ImageLayout>() { img14, img15, img16, img17, img18 };
 
                 case TemplateOption.TEMPLATE9:
                     ImageLayout img19 = new ImageLayout();
@@ -355,8 +347,7 @@ namespace Agilent.AriaMx.Module.Reports
                     // reverse of TEMPLATE8's layout.
                     img23.TopOffset = m_headerOffset + 3.0f * m_gap + img20.Height * 2.0f;
 
-                    var imgTemplate8 = new List<ImageLayout>() { img19, img20, img21, img22, img23 };
-                    return imgTemplate8;
+                    return new List<ImageLayout>() { img19, img20, img21, img22, img23 };
 
                 case TemplateOption.TEMPLATE10:
                     ImageLayout img24 = new ImageLayout();
@@ -400,8 +391,7 @@ namespace Agilent.AriaMx.Module.Reports
                     img29.LeftOffset = img26.LeftOffset;
                     img29.TopOffset = img27.TopOffset;
 
-                    var imgTemplate9 = new List<ImageLayout>() { img24, img25, img26, img27, img28, img29 };
-                    return imgTemplate9;
+                    return new List<ImageLayout>() { img24, img25, img26, img27, img28, img29 };
 
                 case TemplateOption.TEMPLATE11:
                     ImageLayout img30 = new ImageLayout();
@@ -442,8 +432,7 @@ namespace Agilent.AriaMx.Module.Reports
                     img35.LeftOffset = img31.LeftOffset;
                     img35.TopOffset = img34.TopOffset;
 
-                    var imgTemplate10 = new List<ImageLayout>() { img30, img31, img32, img33, img34, img35 };
-                    return imgTemplate10;
+                    return new List<ImageLayout>() { img30, img31, img32, img33, img34, img35 };
 
                 case TemplateOption.TEMPLATE12:
                     ImageLayout img36 = new ImageLayout();
@@ -497,8 +486,7 @@ namespace Agilent.AriaMx.Module.Reports
                     img43.LeftOffset = img39.LeftOffset;
                     img43.TopOffset = img40.TopOffset;
 
-                    var imgTemplate11 = new List<ImageLayout>() { img36, img37, img38, img39, img40, img41, img42, img43 };
-                    return imgTemplate11;
+                    return new List<ImageLayout>() { img36, img37, img38, img39, img40, img41, img42, img43 };
 
                 case TemplateOption.TEMPLATE13:
                     ImageLayout img44 = new ImageLayout();
@@ -552,8 +540,7 @@ namespace Agilent.AriaMx.Module.Reports
                     img51.LeftOffset = img45.LeftOffset;
                     img51.TopOffset = img50.TopOffset;
 
-                    var imgTemplate12 = new List<ImageLayout>() { img44, img45, img46, img47, img48, img49, img50, img51 };
-                    return imgTemplate12;
+                    return new List<ImageLayout>() { img44, img45, img46, img47, img48, img49, img50, img51 };
 
                 default:
                     // Callers must handle null here. No exception is raised for an unknown option.

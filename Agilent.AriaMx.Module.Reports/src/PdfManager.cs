@@ -773,11 +773,10 @@ namespace Agilent.AriaMx.Module.Reports
 
         private TextBox CreateTxtDetail(string FieldName)
         {
-            var txt = new TextBox
+            return new TextBox
             {
                 Value = "=[" + FieldName + "]"
             };
-            return txt;
         }
 
 

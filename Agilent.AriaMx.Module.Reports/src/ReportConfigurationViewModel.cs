@@ -1132,8 +1132,7 @@ namespace Agilent.AriaMx.Module.Reports
                 (param) =>
                 {
                     // A report needs at least one checked page other than the cover page.
-                    bool result = (SelectedReportSetting != null && PageDataCollection.Any(pageSetting => pageSetting.IsChecked && pageSetting.PageType != PageType.CoverPage));
-                    return result;
+                    return (SelectedReportSetting != null && PageDataCollection.Any(pageSetting => pageSetting.IsChecked && pageSetting.PageType != PageType.CoverPage));
                 });
         }
 

@@ -109,13 +109,12 @@ namespace Agilent.AriaMx.Module.Reports.Models
         /// </summary>
         public object Clone()
         {
-            ColumnConfigInfo info = new ColumnConfigInfo()
+            return new ColumnConfigInfo()
             {
                 IsChecked = this.IsChecked,
                 ColumnIndex = this.ColumnIndex,
                 FieldType = this.FieldType
             };
-            return info;
         }
         #endregion
     }

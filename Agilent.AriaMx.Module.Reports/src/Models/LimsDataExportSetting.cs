@@ -339,7 +339,7 @@ namespace Agilent.AriaMx.Module.Reports.Models
             // resets DelimiterType to Comma after it was copied. The clone's format starts at the
             // enum's zero value, so a source with that same format never runs the setter, and
             // IsDelimiterEnabled stays true.
-            LimsDataExportSetting setting = new LimsDataExportSetting()
+            return new LimsDataExportSetting()
             {
                 SingleFile = this.SingleFile,
                 DelimiterType = this.DelimiterType,
@@ -354,7 +354,6 @@ namespace Agilent.AriaMx.Module.Reports.Models
                 FileNameCustomizedField4 = this.FileNameCustomizedField4,
                 ExportFileFormat = this.ExportFileFormat
             };
-            return setting;
         }
         #endregion
     }

@@ -102,12 +102,11 @@ namespace Agilent.AriaMx.Module.Reports.Models
         {
             // Copies the getter value, so a mandatory item's clone stores true even if the source
             // stored false.
-            var rdmlSectionItemData = new RdmlSectionItemData
+            return new RdmlSectionItemData
             {
                 IsChecked = IsChecked,
                 RdmlSectionItem = RdmlSectionItem
             };
-            return rdmlSectionItemData;
         }
 
         /// <summary>

@@ -151,7 +151,7 @@ namespace Agilent.AriaMx.Module.Reports.Report
         /// </summary>
         private static DataGridTextColumn CreateColumn(ColumnOption columnOption)
         {   
-            var dataGridColumn = 
+            return
                 new DataGridTextColumn
                 {
                     Binding = new Binding
@@ -162,7 +162,6 @@ namespace Agilent.AriaMx.Module.Reports.Report
                     Header = columnOption.WrappedHeader ?? columnOption.Name,
                     Width = new DataGridLength(columnOption.Width, DataGridLengthUnitType.Pixel)
                 };
-            return dataGridColumn;
         }
 
         /// <summary>
@@ -221,13 +220,12 @@ namespace Agilent.AriaMx.Module.Reports.Report
                 dataTable.Rows.Add(data);
             }
 
-            var tableData = new TableData()
+            return new TableData()
             {
                 Title = ViewModel.IsFirstPage ? LocalizationManager.TabularResults : "",
                 Tag = "TabularResultTable",
                 DataTable = dataTable
             };
-            return tableData;
         }
 
         private TableData GetTargetInformation()
@@ -256,13 +254,12 @@ namespace Agilent.AriaMx.Module.Reports.Report
                 data[5] = ViewModel.TargetInformation[i].Efficiency;
                 dataTable.Rows.Add(data);
             }
-            var tableData = new TableData
+            return new TableData
             {
                 Title = ViewModel.IsFirstPage ? LocalizationManager.TabularResults : "",
                 Tag = "ShowTargetInformationTable",
                 DataTable = dataTable
             };
-            return tableData;
         }
         #endregion
 
