@@ -341,7 +341,7 @@ namespace Agilent.AriaMx.Module.Reports
                                             DyeName = m_plateRunScreenSetModel.PlateProtocol[wellKey][pathKey].AssignedDyeName,
 
                                             CycleNumber = fluorescenceKey + 1,
-                                            FluroscenceValue = (int)stepData[stepKey].FluorescentStepData[fluorescenceKey].FluorescentValue,
+                                            FluroscenceValue = stepData[stepKey].FluorescentStepData[fluorescenceKey].FluorescentValue,
                                             Temperature = stepData[stepKey].FluorescentStepData[fluorescenceKey].Temperature,
                                         };
 
@@ -1742,7 +1742,7 @@ namespace Agilent.AriaMx.Module.Reports
                     {
                         resultDataRow.GetDisplayValue(columnHeaderDataItem.PropertyField, out columnDisplayValue);
 
-                        columnDisplayValue = GetStringToExport(columnDisplayValue, exportDecimalSeparator) as string;
+                        columnDisplayValue = GetStringToExport(columnDisplayValue, exportDecimalSeparator);
 
                         if (string.IsNullOrEmpty(columnDisplayValue))
                         {

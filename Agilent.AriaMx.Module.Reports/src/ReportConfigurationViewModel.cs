@@ -1289,7 +1289,7 @@ namespace Agilent.AriaMx.Module.Reports
                 if (Pdf != null)
                 {
                     var multiPlateRunModel = m_experimentContainer.GetExperiment(Key) as MultiPlateRunScreenSetModel;
-                    var ExperimentModel = multiPlateRunModel[0] as SinglePlateRunScreenSetModel;
+                    var ExperimentModel = multiPlateRunModel[0];
                     //Create a list of pages which need to be skipped.
                     List<int> ListOfPagesWithoutHeaderFooter = new List<int>();
                     // If the cover page is checked, the first page (index 0) is printed without
@@ -1434,7 +1434,7 @@ namespace Agilent.AriaMx.Module.Reports
                     bool EsignEnabled = IsESignatureEnabled();
                     
                     var multiPlateRunModel = m_experimentContainer.GetExperiment(Key) as MultiPlateRunScreenSetModel;
-                    var ExperimentModel = multiPlateRunModel[0] as SinglePlateRunScreenSetModel;
+                    var ExperimentModel = multiPlateRunModel[0];
                     //Create a list of pages which need to be skipped.
                     List<int> ListOfSlidesWithoutHeaderFooter = new List<int>();
                     if (SelectedReportSetting.PageDataCollection.Any(pageData => pageData.PageType == PageType.CoverPage && pageData.IsChecked))

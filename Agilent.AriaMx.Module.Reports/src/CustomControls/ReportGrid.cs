@@ -517,7 +517,7 @@ namespace Agilent.AriaMx.Module.Reports.CustomControls
                 case PanelMode.Four:
                     // Two columns either way; with a single page it drops to one column below.
                     m_wrapPanel.Columns = m_wrapPanel.Children.Count < 4 ? 2 : 2;
-                    m_wrapPanel.Rows = (int)System.Math.Ceiling((double)m_wrapPanel.Children.Count / 2.0);
+                    m_wrapPanel.Rows = (int)System.Math.Ceiling(m_wrapPanel.Children.Count / 2.0);
                     switch (m_wrapPanel.Children.Count)
                     {
                         case 1:
@@ -542,7 +542,7 @@ namespace Agilent.AriaMx.Module.Reports.CustomControls
                         if (i * i >= numberOfItems)
                         {
                             m_wrapPanel.Columns = i;
-                            m_wrapPanel.Rows = i - (int)System.Math.Abs(numberOfItems - i * i) / i;
+                            m_wrapPanel.Rows = i - System.Math.Abs(numberOfItems - i * i) / i;
                             break;
                         }
                     }
