@@ -36,8 +36,8 @@ namespace Agilent.AriaMx.HRMOffest
                         {
                             // Only the last line containing "Offset Data" wins; the values are the
                             // text after the first '='.
-                            string temp = line.Substring(line.IndexOf('=') + 1);
-                            offsetdata = temp.Split(',');
+                            string offsetText = line.Substring(line.IndexOf('=') + 1);
+                            offsetdata = offsetText.Split(',');
                         }
                     }
                 }
@@ -63,50 +63,50 @@ namespace Agilent.AriaMx.HRMOffest
                     List<Tuple<double, double, double>> datasetOrg = AvgData[t];
                     List<Tuple<double, double, double>> dataset = new List<Tuple<double, double, double>>();
                     List<Tuple<double, double, double>> datasetOut = new List<Tuple<double, double, double>>();
-                    foreach (Tuple<double, double, double> t1 in datasetOrg)
+                    foreach (Tuple<double, double, double> point in datasetOrg)
                     {
                         Tuple<double, double, double> datasetoffset;
                         if (offsetdata != null)
                         {
-                            datasetoffset = new Tuple<double, double, double>(t1.Item1, t1.Item2, (t1.Item1 + Convert.ToDouble(offsetdata[j], CultureInfo.InvariantCulture)));
+                            datasetoffset = new Tuple<double, double, double>(point.Item1, point.Item2, (point.Item1 + Convert.ToDouble(offsetdata[j], CultureInfo.InvariantCulture)));
                         }
                         else
                         {
-                            datasetoffset = new Tuple<double, double, double>(t1.Item1, t1.Item2, (t1.Item1 + temperatureOffsetData[j]));
+                            datasetoffset = new Tuple<double, double, double>(point.Item1, point.Item2, (point.Item1 + temperatureOffsetData[j]));
                         }
 
                         dataset.Add(datasetoffset);
                     }
 
                     int datasetLen = dataset.Count;
-                    foreach (Tuple<double, double, double> t1 in dataset)
+                    foreach (Tuple<double, double, double> point in dataset)
                     {
                         double distance = 1;
                         double distance1 = 0;
                         double distance2 = 0;
-                        double PathLength = 0;
+                        double baseFluorescence = 0;
                         double y = 0;
 
-                        y = t1.Item2;
+                        y = point.Item2;
 
                         for (int s = 1; s < datasetLen; s++)
                         {
                             // Brackets are strict, so a temperature exactly equal to a shifted
                             // temperature, or outside the shifted range, keeps its original
                             // fluorescence.
-                            if (t1.Item1 < dataset[s].Item3 && t1.Item1 > dataset[s - 1].Item3)
+                            if (point.Item1 < dataset[s].Item3 && point.Item1 > dataset[s - 1].Item3)
                             {
                                 distance = dataset[s].Item3 - dataset[s - 1].Item3;
                                 if (dataset[s - 1].Item2 > dataset[s].Item2)
                                 {
-                                    distance1 = dataset[s].Item3 - t1.Item1;
-                                    PathLength = dataset[s].Item2;
+                                    distance1 = dataset[s].Item3 - point.Item1;
+                                    baseFluorescence = dataset[s].Item2;
                                     distance2 = dataset[s - 1].Item2 - dataset[s].Item2;
                                 }
                                 else
                                 {
-                                    distance1 = t1.Item1 - dataset[s - 1].Item3;
-                                    PathLength = dataset[s - 1].Item2;
+                                    distance1 = point.Item1 - dataset[s - 1].Item3;
+                                    baseFluorescence = dataset[s - 1].Item2;
                                     distance2 = dataset[s].Item2 - dataset[s - 1].Item2;
                                 }
 
@@ -114,12 +114,12 @@ namespace Agilent.AriaMx.HRMOffest
                                 // shifted temperatures 60 and 61, fluorescence 100 then 80,
                                 // temperature 60.25: distance 1, distance1 = 61 - 60.25 = 0.75, y
                                 // = 20 * 0.75 + 80 = 95.
-                                y = (distance2 * (distance1 / distance)) + PathLength;
+                                y = (distance2 * (distance1 / distance)) + baseFluorescence;
                                 break;
                             }
                         }
-                        Tuple<double, double, double> dataset2 = new Tuple<double, double, double>(t1.Item1, t1.Item2, y);
-                        datasetOut.Add(dataset2);
+                        Tuple<double, double, double> interpolatedPoint = new Tuple<double, double, double>(point.Item1, point.Item2, y);
+                        datasetOut.Add(interpolatedPoint);
                     }
                     AvgData[t] = datasetOut;
                 }
