@@ -75,7 +75,7 @@ namespace Agilent.AriaMx.Storage
                         // For optimizing processing time, lock has been acquired outside the iterations
                         foreach (var item in selectedExperimentList)
                         {
-                            // For Bugfix appcompliance-1115, the transaction is placed inside the foreach loop so that if there is exception in processing any experiment,
+                            // The transaction is placed inside the foreach loop so that if there is exception in processing any experiment,
                             // all changes of the experiment is rollback'ed and the loop continues with the next experiment.
                             using (var restoreScope = new TransactionScope(TransactionScopeOption.RequiresNew, transactionOptions))
                             {
