@@ -221,9 +221,9 @@ namespace Agilent.AriaMx.ComplianceConfiguration
                 XDocument configXmlDom = XDocument.Load(configFilePath);
                 // Matches appSettings at any depth. The element-name comparison is exact and
                 // case-sensitive.
-                var appSettings = from e1 in configXmlDom.Descendants()
-                                  where e1.Name == APPSETTINGS
-                                  select e1;
+                var appSettings = from element in configXmlDom.Descendants()
+                                  where element.Name == APPSETTINGS
+                                  select element;
 
                 //update the connection string's if availables
                 if (!String.IsNullOrEmpty(s_databaseHostsValue))

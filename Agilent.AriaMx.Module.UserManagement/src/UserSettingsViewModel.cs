@@ -636,10 +636,10 @@ namespace Agilent.AriaMx.Module.UserManagement
                         Data = ConvertUserInfoToObjectArray()
                     };
 
-                    var objA = (object[,])dataForReport.Data;
+                    var userInfoArray = (object[,])dataForReport.Data;
                     // The array is null when there are no users, and in that case nothing is sent
                     // to the worksheet.
-                    if (objA != null)
+                    if (userInfoArray != null)
                     {
                         ExcelService.SendToWorkSheet(dataForReport, false, null);
                     }

@@ -35,7 +35,7 @@ namespace Agilent.AriaMx.Storage
             currentLockOperation = true;
             // userDetails is expected to be a UserDetails. Its UserName is read whenever a lock is
             // written.
-            var userId = userDetails as UserDetails;
+            var user = userDetails as UserDetails;
 
 
             bool result = false;
@@ -78,17 +78,17 @@ namespace Agilent.AriaMx.Storage
                     archiveEntities.Connection.EnlistTransaction(Transaction.Current);
                     try
                     {
-                        PrimaryLock lock1 = GetLockEntity(primaryEntities);
-                        if (lock1 == null)
+                        PrimaryLock primaryLockEntity = GetLockEntity(primaryEntities);
+                        if (primaryLockEntity == null)
                         {
-                            lock1 = new PrimaryLock();
-                            lock1.IsStarted = true;
-                            lock1.UserName = userId.UserName;
-                            lock1.StartTimeStamp = DateTime.Now;
-                            lock1.OperationType = archivalOperation;
+                            primaryLockEntity = new PrimaryLock();
+                            primaryLockEntity.IsStarted = true;
+                            primaryLockEntity.UserName = user.UserName;
+                            primaryLockEntity.StartTimeStamp = DateTime.Now;
+                            primaryLockEntity.OperationType = archivalOperation;
 
-                            lock1.ApproximateTimeRequired = lock1.StartTimeStamp + requiredTime;
-                                primaryEntities.PrimaryLock.AddObject(lock1);
+                            primaryLockEntity.ApproximateTimeRequired = primaryLockEntity.StartTimeStamp + requiredTime;
+                                primaryEntities.PrimaryLock.AddObject(primaryLockEntity);
                             primaryAcquired = true;
                         }
                         else
@@ -96,7 +96,7 @@ namespace Agilent.AriaMx.Storage
                             bool lockObtained = false;
                             // An existing lock counts as held until its ApproximateTimeRequired
                             // has passed. After that, it may be taken over by any user.
-                            if (lock1.ApproximateTimeRequired < DateTime.Now)
+                            if (primaryLockEntity.ApproximateTimeRequired < DateTime.Now)
                             {
                                 lockObtained = true;
                             }
@@ -106,9 +106,9 @@ namespace Agilent.AriaMx.Storage
                                 // The row is re-queried by Id, and the same row is overwritten
                                 // instead of a new one being added. Each database therefore holds
                                 // at most one lock row from this code.
-                                var primaryLock = primaryEntities.PrimaryLock.Where(loc => loc.Id == lock1.Id).First();
+                                var primaryLock = primaryEntities.PrimaryLock.Where(loc => loc.Id == primaryLockEntity.Id).First();
                                 primaryLock.IsStarted = true;
-                                primaryLock.UserName = userId.UserName;
+                                primaryLock.UserName = user.UserName;
                                 primaryLock.StartTimeStamp = DateTime.Now;
                                 primaryLock.OperationType = archivalOperation;
 
@@ -120,46 +120,46 @@ namespace Agilent.AriaMx.Storage
                                 // Tells the caller who holds the primary lock and what kind of
                                 // operation it is for. The archive database is then not touched at
                                 // all.
-                                currentLockOwner = lock1.UserName;
-                                currentLockOperation = lock1.OperationType.Value;
+                                currentLockOwner = primaryLockEntity.UserName;
+                                currentLockOperation = primaryLockEntity.OperationType.Value;
                                 primaryAcquired = false;
                             }
                         }
 
                         if (primaryAcquired)
                         {
-                            ArchiveLock lock2 = GetLockEntity(archiveEntities);
-                            if (lock2 == null)
+                            ArchiveLock archiveLockEntity = GetLockEntity(archiveEntities);
+                            if (archiveLockEntity == null)
                             {
-                                lock2 = new ArchiveLock();
-                                lock2.IsStarted = true;
-                                lock2.UserName = userId.UserName;
-                                lock2.StartTimeStamp = DateTime.Now;
-                                lock2.OperationType = archivalOperation;
+                                archiveLockEntity = new ArchiveLock();
+                                archiveLockEntity.IsStarted = true;
+                                archiveLockEntity.UserName = user.UserName;
+                                archiveLockEntity.StartTimeStamp = DateTime.Now;
+                                archiveLockEntity.OperationType = archivalOperation;
 
                                 // The archive lock's end time is based on the primary lock's start
                                 // time.
-                                lock2.ApproximateTimeRequired = lock1.StartTimeStamp + requiredTime;
+                                archiveLockEntity.ApproximateTimeRequired = primaryLockEntity.StartTimeStamp + requiredTime;
 
                                 
                                 // Records which primary database this archive lock belongs to.
-                                lock2.PrimaryDatabase = m_primaryDbName;
-                                archiveEntities.ArchiveLock.AddObject(lock2);
+                                archiveLockEntity.PrimaryDatabase = m_primaryDbName;
+                                archiveEntities.ArchiveLock.AddObject(archiveLockEntity);
                                 archiveAcquired = true;
                             }
                             else
                             {
                                 bool lockObtained = false;
-                                if (lock2.ApproximateTimeRequired < DateTime.Now)
+                                if (archiveLockEntity.ApproximateTimeRequired < DateTime.Now)
                                 {
                                     lockObtained = true;
                                 }
 
                                 if (lockObtained)
                                 {
-                                    var archiveLock = archiveEntities.ArchiveLock.Where(loc => loc.Id == lock2.Id).First();
+                                    var archiveLock = archiveEntities.ArchiveLock.Where(loc => loc.Id == archiveLockEntity.Id).First();
                                     archiveLock.IsStarted = true;
-                                    archiveLock.UserName = userId.UserName;
+                                    archiveLock.UserName = user.UserName;
                                     archiveLock.StartTimeStamp = DateTime.Now;
                                     archiveLock.OperationType = archivalOperation;
 
@@ -173,8 +173,8 @@ namespace Agilent.AriaMx.Storage
                                     archiveAcquired = false;
                                     // The primary lock may already be set in the context here.
                                     // Because result stays false, it is never saved.
-                                    currentLockOwner = lock2.UserName;
-                                    currentLockOperation = lock2.OperationType.Value;
+                                    currentLockOwner = archiveLockEntity.UserName;
+                                    currentLockOperation = archiveLockEntity.OperationType.Value;
                                 }
                             }
                         }
@@ -190,7 +190,7 @@ namespace Agilent.AriaMx.Storage
                             primaryEntities.SaveChanges(System.Data.Objects.SaveOptions.DetectChangesBeforeSave);
                             transactionScope.Complete();
                             // On success, the out values report the caller as the new holder.
-                            currentLockOwner = userId.UserName;
+                            currentLockOwner = user.UserName;
                             currentLockOperation = archivalOperation;
                         }
                     }
@@ -266,18 +266,18 @@ namespace Agilent.AriaMx.Storage
                     {
                         // Both deletes are prepared before either save. This way a failure in
                         // either database rolls back both.
-                        PrimaryLock lock1 = GetLockEntity(primaryEntities);
-                        if (lock1 != null)
+                        PrimaryLock primaryLockEntity = GetLockEntity(primaryEntities);
+                        if (primaryLockEntity != null)
                         {
                             var currentLock =
-                                primaryEntities.PrimaryLock.Where(loc => loc.Id == lock1.Id).First();
+                                primaryEntities.PrimaryLock.Where(loc => loc.Id == primaryLockEntity.Id).First();
                             primaryEntities.PrimaryLock.DeleteObject(currentLock);
                         }
 
-                        ArchiveLock lock2 = GetLockEntity(archiveEntities);
-                        if (lock2 != null)
+                        ArchiveLock archiveLockEntity = GetLockEntity(archiveEntities);
+                        if (archiveLockEntity != null)
                         {
-                            var currentLock = archiveEntities.ArchiveLock.Where(loc => loc.Id == lock2.Id).First();
+                            var currentLock = archiveEntities.ArchiveLock.Where(loc => loc.Id == archiveLockEntity.Id).First();
                             archiveEntities.ArchiveLock.DeleteObject(currentLock);
                         }
 

@@ -63,21 +63,21 @@ namespace Agilent.AriaMx.Storage
                         // The stream is rewound after writing, or decryption would start at the
                         // end and read nothing.
                         dataStream.Position = 0;
-                        using (MemoryStream mulhashDataStream = new MemoryStream())
+                        using (MemoryStream decryptedDataStream = new MemoryStream())
                         {
                             Stream fromStream = dataStream;
-                            Stream toStream = mulhashDataStream;
+                            Stream toStream = decryptedDataStream;
                             // Both streams are passed by ref, so the document below is loaded from
                             // toStream and not from the local it came from.
                             m_package.Decrypt(ref fromStream, ref toStream);
                             dataStream.Flush();
                             // An empty decrypted stream leaves xdoc null, and the method then
                             // returns None.
-                            if (mulhashDataStream.Length > 0)
+                            if (decryptedDataStream.Length > 0)
                             {
-                                mulhashDataStream.Position = 0;
+                                decryptedDataStream.Position = 0;
                                 xdoc = XDocument.Load(toStream);
-                                mulhashDataStream.Flush();
+                                decryptedDataStream.Flush();
                             }
                         }
                     }

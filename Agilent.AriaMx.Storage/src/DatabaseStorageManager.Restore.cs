@@ -197,13 +197,13 @@ namespace Agilent.AriaMx.Storage
                                             // and the new one.
                                             if (experimentWithSameNamePresent)
                                             {
-                                                AuditTrail auditTrailFirst3 = new AuditTrail();
-                                                auditTrailFirst3.ExperimentDataID = archiveLatestData.ExperimentDataID;
-                                                auditTrailFirst3.UserName = loginDetails.UserName;
-                                                auditTrailFirst3.Description =
+                                                AuditTrail renameAuditTrail = new AuditTrail();
+                                                renameAuditTrail.ExperimentDataID = archiveLatestData.ExperimentDataID;
+                                                renameAuditTrail.UserName = loginDetails.UserName;
+                                                renameAuditTrail.Description =
                                                     string.Format(LocalizationManager.AuditRestoredExpRenameMessage,
                                                         archiveExperiment.ExperimentName, experimentName) + System.Environment.NewLine;
-                                                complianceEntities.AddToAuditTrail(auditTrailFirst3);
+                                                complianceEntities.AddToAuditTrail(renameAuditTrail);
                                             }
                                         }
 

@@ -340,7 +340,7 @@ namespace Agilent.AriaMx.Storage
             {
                 // The inner join lists one entry per stored revision, so an experiment appears
                 // once for each of its revisions.
-                var temp = m_complianceEntity.ExperimentModifiedData.Join(m_complianceEntity.Experiment_Master,
+                var revisions = m_complianceEntity.ExperimentModifiedData.Join(m_complianceEntity.Experiment_Master,
                     md => md.ExperimentID,
                     m => m.ExperimentID,
                     (md, m) => new
@@ -353,7 +353,7 @@ namespace Agilent.AriaMx.Storage
                         BaseExperimentDataID = md.BaseExperimentDataID,
                     });
 
-                foreach (var results in temp)
+                foreach (var results in revisions)
                 {
                     modifedDataSetCollection.Add(new ComplianceExperimentInfo()
                     {
@@ -434,7 +434,7 @@ namespace Agilent.AriaMx.Storage
                     RetryDatabaseConnection();
                 }
 
-                var temp = m_complianceEntity.SystemLog.Select(var => new LogResult
+                var logs = m_complianceEntity.SystemLog.Select(var => new LogResult
                 {
                     Username = var.UserName,
                 Description = var.Description,
@@ -442,7 +442,7 @@ namespace Agilent.AriaMx.Storage
                     UserFullName = var.Users.FullName
                 });
 
-                modifedDataSetCollection.AddRange(temp);
+                modifedDataSetCollection.AddRange(logs);
             }
             catch (Exception exc)
             {
@@ -494,17 +494,17 @@ namespace Agilent.AriaMx.Storage
         {
             string encryptedString;
 
-            Stream stream1 = new MemoryStream(Encoding.UTF8.GetBytes(inputString));
-            Stream stream2 = new MemoryStream();
-            // Package encrypts stream1 into stream2; both are passed by reference, so the cast
-            // below assumes stream2 is still a MemoryStream afterwards.
-            Package.Encrypt(ref stream1, ref stream2);
-            encryptedString = Convert.ToBase64String(((MemoryStream)stream2).ToArray());
+            Stream inputStream = new MemoryStream(Encoding.UTF8.GetBytes(inputString));
+            Stream outputStream = new MemoryStream();
+            // Package encrypts inputStream into outputStream; both are passed by reference, so the cast
+            // below assumes outputStream is still a MemoryStream afterwards.
+            Package.Encrypt(ref inputStream, ref outputStream);
+            encryptedString = Convert.ToBase64String(((MemoryStream)outputStream).ToArray());
 
             // The streams are not in using blocks, so they are disposed only when encryption
             // succeeds.
-            stream1.Dispose();
-            stream2.Dispose();
+            inputStream.Dispose();
+            outputStream.Dispose();
 
             return encryptedString;
         }
@@ -513,13 +513,13 @@ namespace Agilent.AriaMx.Storage
         {
             // Input must be valid Base64 of data written by EncryptToBase64String;
             // FromBase64String throws on malformed text before anything is decrypted.
-            Stream stream1 = new MemoryStream(Convert.FromBase64String(inputString));
-            Stream stream2 = new MemoryStream();
-            Package.Decrypt(ref stream1, ref stream2);
-            byte[] decryptedbytes = ((MemoryStream)stream2).ToArray();
+            Stream inputStream = new MemoryStream(Convert.FromBase64String(inputString));
+            Stream outputStream = new MemoryStream();
+            Package.Decrypt(ref inputStream, ref outputStream);
+            byte[] decryptedbytes = ((MemoryStream)outputStream).ToArray();
 
-            stream1.Dispose();
-            stream2.Dispose();
+            inputStream.Dispose();
+            outputStream.Dispose();
 
             // The decrypted bytes are read back as UTF-8, matching the encoding used by
             // EncryptToBase64String.

@@ -373,7 +373,7 @@ namespace Agilent.AriaMx.Storage
         internal void UpdateExperimentStatus(string experimentId, object experimentStatus, object userDetails)
         {
             ExperimentStatus status = (ExperimentStatus)experimentStatus;
-            UserDetails userDetails1 = (UserDetails)userDetails;
+            UserDetails currentUser = (UserDetails)userDetails;
             if (IsConnectionBroken || !IsPrimaryConnectionAlive())
             {
                 RetryDatabaseConnection();
@@ -404,7 +404,7 @@ namespace Agilent.AriaMx.Storage
                                                 ExperimentID = experimentId,
                                                 WorkstationDetails = Environment.MachineName,
                                                 OpenedDateTime = DateTime.Now,
-                                                UserName = userDetails1.UserName
+                                                UserName = currentUser.UserName
                                             });
                                 experimentMasterDb.Status = (int)status;
                                 isChanged = true;

@@ -454,11 +454,11 @@ namespace Agilent.AriaMx.Storage
 				{
 					// Only a trimmed "U" maps to User. Any other code, including "u", maps to
 					// Admin. A null RoleID throws here and goes to HandleDBConnectionException.
-					Role temp = entry.RoleID.Trim().Equals("U") ? Role.User : Role.Admin;
+					Role role = entry.RoleID.Trim().Equals("U") ? Role.User : Role.Admin;
 					// A null IsEnabled is treated as disabled.
 					bool isEnabled = entry.IsEnabled.HasValue ? entry.IsEnabled.Value : false;
 					usersList.Add(new UserDetails(entry.UserName, entry.FullName, isEnabled,
-					 temp, entry.ApplicationVersion, entry.Password));
+					 role, entry.ApplicationVersion, entry.Password));
 				}
 			}
 			catch (Exception ex)
@@ -492,20 +492,20 @@ namespace Agilent.AriaMx.Storage
 					return false;
 				}
 
-				UserDetails temp = newUser as UserDetails;
+				UserDetails userDetails = newUser as UserDetails;
 				Users user = new Users();
 
-				user.UserName = temp.UserName;
-				user.FullName = temp.FullName;
+				user.UserName = userDetails.UserName;
+				user.FullName = userDetails.FullName;
 				// This is the reverse of the mapping in GetAllUsers: Admin is stored as "A", and
 				// every other role as "U".
-				user.RoleID = temp.Role == Role.Admin ? "A" : "U";
+				user.RoleID = userDetails.Role == Role.Admin ? "A" : "U";
 				// New users always start enabled, with the password set date taken from local
 				// time.
 				user.IsEnabled = true;
 				user.PasswordSetDate = DateTime.Now;
-				user.Password = this.m_passwordEncryptor.GetPasswordHashValue(temp.PasswordHash);
-				user.ApplicationVersion = temp.ApplicationVersion;
+				user.Password = this.m_passwordEncryptor.GetPasswordHashValue(userDetails.PasswordHash);
+				user.ApplicationVersion = userDetails.ApplicationVersion;
 				this.m_complianceEntity.AddToUsers(user);
 				// Change tracking entries are accepted once the save succeeds, so the added user
 				// is no longer pending.
@@ -640,17 +640,17 @@ namespace Agilent.AriaMx.Storage
 		/// </returns>
 		internal bool ValidatePassword(object userInfo, string password)
 		{
-			UserDetails temp = userInfo as UserDetails;
+			UserDetails userDetails = userInfo as UserDetails;
 			// A missing user object, an object of another type, or an empty password is rejected
 			// without hashing.
-			if (temp == null || string.IsNullOrEmpty(password))
+			if (userDetails == null || string.IsNullOrEmpty(password))
 			{
 				return false;
 			}
 
 			// The given plain password is checked against the hash held in the UserDetails object,
 			// not re-read from the database.
-			return this.m_passwordEncryptor.VerifyPasswordHashValue(password, temp.PasswordHash);
+			return this.m_passwordEncryptor.VerifyPasswordHashValue(password, userDetails.PasswordHash);
 		}
 	}
 }

@@ -266,10 +266,10 @@ namespace Agilent.AriaMx.Storage
                 string strQueryExpr = $"//{typeof(T).Name}";
                 // This searches all descendants, whereas the check above looked only at direct
                 // children of the root.
-                XmlNode qqq = xTree.SelectSingleNode(strQueryExpr);
+                XmlNode configNode = xTree.SelectSingleNode(strQueryExpr);
                 // The inner XML is the serializer's own root element, which Deserialize expects to
                 // find.
-                string strInnerXml = qqq.InnerXml;
+                string strInnerXml = configNode.InnerXml;
 
                 XmlSerializer xSerializer = new XmlSerializer(typeof(T));
 
