@@ -75,8 +75,8 @@ namespace Agilent.AriaMx.Storage
                     memInStream.Position = 0;
                     using (MemoryStream memOutStream = new MemoryStream())
                     {
-                        Stream inputstreamStream = memInStream as Stream;
-                        Stream outputStream = memOutStream as Stream;
+                        Stream inputstreamStream = memInStream;
+                        Stream outputStream = memOutStream;
                         m_package.Decrypt(ref inputstreamStream, ref outputStream);
                         memInStream.Flush();
                         // An empty decrypted output leaves outputXml as an empty XmlDocument
@@ -111,8 +111,8 @@ namespace Agilent.AriaMx.Storage
                         inputXml.Save(memInStream);
                         memInStream.Position = 0;
 
-                        Stream inputstreamStream = memInStream as Stream;
-                        Stream outputStream = memOutStream as Stream;
+                        Stream inputstreamStream = memInStream;
+                        Stream outputStream = memOutStream;
 
                         m_package.Encrypt(ref inputstreamStream, ref outputStream);
                         memInStream.Flush();
