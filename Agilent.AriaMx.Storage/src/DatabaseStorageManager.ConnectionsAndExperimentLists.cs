@@ -40,8 +40,7 @@ namespace Agilent.AriaMx.Storage
 
             esb.ProviderConnectionString = connectionString.ToString();
 
-            EntityConnection entityConnection = new EntityConnection(esb.ToString());
-            return entityConnection;
+            return new EntityConnection(esb.ToString());
         }
         private EntityConnection CreateArchiveEntityConnection(string serverName, string userName, string password, string databaseName)
         {
@@ -59,8 +58,7 @@ namespace Agilent.AriaMx.Storage
 
             esb.ProviderConnectionString = connectionString.ToString();
 
-            EntityConnection entityConnection = new EntityConnection(esb.ToString());
-            return entityConnection;
+            return new EntityConnection(esb.ToString());
         }
         private XmlDocument DecryptDataToXml(byte[] data)
         {

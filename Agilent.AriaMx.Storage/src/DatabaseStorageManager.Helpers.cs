@@ -90,8 +90,7 @@ namespace Agilent.AriaMx.Storage
                     // attribute is not a ProtocolType name. Neither is a connection error, so both
                     // are logged and rethrown below.
                     string protocolType = data.Select(element => element).First();
-                    ProtocolType protocol = (ProtocolType)Enum.Parse(typeof(ProtocolType), protocolType);
-                    return protocol;
+                    return (ProtocolType)Enum.Parse(typeof(ProtocolType), protocolType);
                 }
             }
             catch (Exception exception)
@@ -797,10 +796,8 @@ namespace Agilent.AriaMx.Storage
         /// </summary>
         private PrimaryLock GetLockEntity(ComplianceEntity objectContext)
         {
-            PrimaryLock lockEntity = null;
             ObjectResult<PrimaryLock> lockEntities = objectContext.ExecuteStoreQuery<PrimaryLock>("SELECT * FROM PrimaryLock WITH (XLOCK, TABLOCK);", null);
-            lockEntity = lockEntities.FirstOrDefault();
-            return lockEntity;
+            return lockEntities.FirstOrDefault();
         }
 
         /// <summary>
@@ -809,10 +806,8 @@ namespace Agilent.AriaMx.Storage
         /// </summary>
         private ArchiveLock GetLockEntity(ArchiveEntities objectContext)
         {
-            ArchiveLock lockEntity = null;
             ObjectResult<ArchiveLock> lockEntities = objectContext.ExecuteStoreQuery<ArchiveLock>("SELECT * FROM ArchiveLock WITH (XLOCK, TABLOCK);", null);
-            lockEntity = lockEntities.FirstOrDefault();
-            return lockEntity;
+            return lockEntities.FirstOrDefault();
         }
     }
 }

@@ -523,9 +523,7 @@ namespace Agilent.AriaMx.Storage
 
             // The decrypted bytes are read back as UTF-8, matching the encoding used by
             // EncryptToBase64String.
-            string decryptedKey = System.Text.Encoding.UTF8.GetString(decryptedbytes);
-
-            return decryptedKey;
+            return System.Text.Encoding.UTF8.GetString(decryptedbytes);
         }
 
         #endregion Internal Methods

@@ -452,8 +452,7 @@ namespace Agilent.AriaMx.Storage
          string[] fileNames = Directory.GetFiles(m_tempFolderPath, "MultiPlate.xml");
          if (fileNames != null && fileNames.Length == 1)
          {
-            MultiPlateRunScreenSetModel appModel = this.DeserializeFile(fileNames[0], typeof(MultiPlateRunScreenSetModel)) as MultiPlateRunScreenSetModel;
-            return appModel;
+            return this.DeserializeFile(fileNames[0], typeof(MultiPlateRunScreenSetModel)) as MultiPlateRunScreenSetModel;
          }
 
          return null;

@@ -22,9 +22,7 @@ namespace Agilent.AriaMx.Storage
         {
             var passwordValue = Encoding.UTF8.GetBytes(password);
             var passwordHasValue = r_hash.ComputeHash(passwordValue);
-            var hashString = Convert.ToBase64String(passwordHasValue);
-
-            return hashString;
+            return Convert.ToBase64String(passwordHasValue);
         }
 
         /// <summary>
