@@ -368,7 +368,7 @@ namespace Agilent.AriaMx.Storage
             if (xSchemaNodeList.Count > 0)
             {
                GeneralSetting generalSetting = this.DeserializeFile(fileNames[0], typeof(GeneralSetting)) as GeneralSetting;
-               if (generalSetting.ExpSchemaNumber > 8)
+               if (generalSetting.ExpSchemaNumber > StorageData.APP_SCHEMA_NUMBER)
                {
                   return false;
                }
@@ -381,7 +381,7 @@ namespace Agilent.AriaMx.Storage
             else
             {
                int schemaNumber = (int)this.DeserializeFile(fileNames[0], typeof(int));
-               if (schemaNumber > 8)
+               if (schemaNumber > StorageData.APP_SCHEMA_NUMBER)
                {
                   return false;
                }
@@ -1178,7 +1178,7 @@ namespace Agilent.AriaMx.Storage
          // The schema number written here is fixed at 8, the same ceiling that
          // VerifyFileBasedOnGeneralSettingObject accepts, so files this code writes always pass
          // its own schema check.
-         writer.WriteAttributeString("ExpSchemaNumber", 8.ToString());
+         writer.WriteAttributeString("ExpSchemaNumber", StorageData.APP_SCHEMA_NUMBER.ToString());
          writer.WriteAttributeString("StorageExtension", this.StorageExtension);
          // AppBuildNo has only a private setter and is never assigned here, so this attribute is
          // written from a null value.
