@@ -50,7 +50,7 @@ namespace Agilent.AriaMx.Storage
             // The archive lock is taken once for the whole batch, not per experiment. If it cannot
             // be taken, the result reports the current owner and operation instead of restoring
             // anything.
-            lockResult = AcquireDatabaseLock(server, sqlUsername, password, database, loginDetails, selectedExperimentList.Count(), false, out currentLockOwner, out currentLockOperation);
+            lockResult = AcquireDatabaseLock(server, sqlUsername, password, database, loginDetails, selectedExperimentList.Count(), RESTORE_OPERATION, out currentLockOwner, out currentLockOperation);
 
             try
             {
@@ -215,7 +215,7 @@ namespace Agilent.AriaMx.Storage
                                         // with the archive SaveChanges further down.
                                         transaction.ExperimentName = archiveExperiment.ExperimentName;
                                         transaction.UserName = loginDetails.UserName;
-                                        transaction.Type = false;
+                                        transaction.Type = RESTORE_OPERATION;
                                         transaction.TransactionDateTime = DateTime.Now;
                                         transaction.DatabaseName = m_primaryDbName;
                                         archiveEntities.AddToTransactions(transaction);
