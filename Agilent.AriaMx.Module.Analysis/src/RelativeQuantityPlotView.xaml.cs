@@ -1825,7 +1825,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
         private void ViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            //for issue: Popup window being owned by chart in a window that is being closed. Invoke the chart dispatcher.
+            //Popup window being owned by chart in a window that is being closed: invoke the chart dispatcher.
             //This happens when Delete ALL > Yes and a plotwindow is ontop of the main window and the main window is being closed.
             if (!relativeChart.Dispatcher.CheckAccess())
             {

@@ -21,7 +21,7 @@ namespace Agilent.AriaMx.Module.Analysis
 {
     /// <summary>
     /// Class ThresholdControlSettings.
-    /// This class is used for Threshold Software Management(QPCRD-2696)
+    /// This class is used for Threshold Software Management.
     /// </summary>
     public class ThresholdControlSettings : ICleanable
     {
