@@ -2052,7 +2052,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     {
                         foreach (double y_value in dataSeries.Values)
                         {
-                            double y = (double)y_value;
+                            double y = y_value;
                             if (y <= 0.0)
                             {
                                 continue;

@@ -2129,14 +2129,12 @@ namespace Agilent.AriaMx.Module.Analysis
                 dataSeries.Values = new DoubleCollection();
                 foreach (double p in item.XValues)
                 {
-                    double pp = (double)p;
-                    dataSeries.XValues.Add(pp);
+                    dataSeries.XValues.Add(p);
                 }
 
                 foreach (double p in item.Values)
                 {
-                    double pp = (double)p;
-                    dataSeries.Values.Add(pp);
+                    dataSeries.Values.Add(p);
                 }
                 finalDataSeries.Add(dataSeries);
 

@@ -998,16 +998,16 @@ namespace Agilent.AriaMx.Module.Analysis
                     continue;
                 }
 
-                // Both sides are cast to int so that a fractional UI value equal in whole cycles,
+                // The UI value is cast to int so that a fractional value equal in whole cycles,
                 // such as 5.4 against a stored 5, is not counted as a change.
-                if (thresholdFluoresenceSettings == ThresholdFluorescenceSettingsType.StartCycle && (int)analysisCriteria.BackgroundThresholdStartCycle != (int)ThresholdFluorescenceStartCycle)
+                if (thresholdFluoresenceSettings == ThresholdFluorescenceSettingsType.StartCycle && analysisCriteria.BackgroundThresholdStartCycle != (int)ThresholdFluorescenceStartCycle)
                 {
                     IsAnalysisCriteriaUpdated = true;
                     analysisCriteria.BackgroundThresholdStartCycle = (int)ThresholdFluorescenceStartCycle;
                     continue;
                 }
 
-                if (thresholdFluoresenceSettings == ThresholdFluorescenceSettingsType.EndCycle && (int)analysisCriteria.BackgroundThresholdEndCycle != (int)ThresholdFluorescenceEndCycle)
+                if (thresholdFluoresenceSettings == ThresholdFluorescenceSettingsType.EndCycle && analysisCriteria.BackgroundThresholdEndCycle != (int)ThresholdFluorescenceEndCycle)
                 {
                     IsAnalysisCriteriaUpdated = true;
                     analysisCriteria.BackgroundThresholdEndCycle = (int)ThresholdFluorescenceEndCycle;

@@ -2267,14 +2267,12 @@ namespace Agilent.AriaMx.Module.Analysis
 
                 foreach (double item in dataSeriesInfo.XValues)
                 {
-                    double xValue = (double)item;
-                    plotDataSeriesItem.XValues.Add(xValue);
+                    plotDataSeriesItem.XValues.Add(item);
                 }
 
                 foreach (double item in dataSeriesInfo.Values)
                 {
-                    double yValue = (double)item;
-                    plotDataSeriesItem.Values.Add(yValue);
+                    plotDataSeriesItem.Values.Add(item);
                 }
 
                 plotDataSeries.Add(plotDataSeriesItem);

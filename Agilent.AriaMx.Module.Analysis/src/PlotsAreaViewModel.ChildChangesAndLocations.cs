@@ -30,7 +30,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     PlotsControlViewModelBase plotVM = child.Content as PlotsControlViewModelBase;
 
                     if (plotVM != null)
-                        ((NotificationObject)plotVM).PropertyChanged -= PlotViewModel_PropertyChanged;
+                        plotVM.PropertyChanged -= PlotViewModel_PropertyChanged;
 
                     ICleanable cleanable = child.Content as ICleanable;
 
@@ -144,12 +144,12 @@ namespace Agilent.AriaMx.Module.Analysis
 
                         PlotsControlViewModelBase nm = excludePlotCollection[i].Content as PlotsControlViewModelBase;
                         // Should remove this handler to free DataPlotViewModel.
-                        ((NotificationObject)nm).PropertyChanged -= Child_PropertyChanged;
+                        nm.PropertyChanged -= Child_PropertyChanged;
 
                         // Should remove this handler to free DataPlotViewModel.
                         PlotsControlViewModelBase plotVM = excludePlotCollection[i].Content as PlotsControlViewModelBase;
                         if (plotVM != null)
-                            ((NotificationObject)plotVM).PropertyChanged -= PlotViewModel_PropertyChanged;
+                            plotVM.PropertyChanged -= PlotViewModel_PropertyChanged;
 
                         ICleanable cleanable = nm as ICleanable;
                         if (cleanable != null)
@@ -218,12 +218,12 @@ namespace Agilent.AriaMx.Module.Analysis
 
                         // Should remove this handler to free DataPlotViewModel.
                         PlotsControlViewModelBase nm = excludePlotCollection[i].Content as PlotsControlViewModelBase;
-                        ((NotificationObject)nm).PropertyChanged -= Child_PropertyChanged;
+                        nm.PropertyChanged -= Child_PropertyChanged;
 
                         // Should remove this handler to free DataPlotViewModel.
                         PlotsControlViewModelBase plotVM = excludePlotCollection[i].Content as PlotsControlViewModelBase;
                         if (plotVM != null)
-                            ((NotificationObject)plotVM).PropertyChanged -= PlotViewModel_PropertyChanged;
+                            plotVM.PropertyChanged -= PlotViewModel_PropertyChanged;
 
                         ICleanable cleanable = nm as ICleanable;
                         if (cleanable != null)

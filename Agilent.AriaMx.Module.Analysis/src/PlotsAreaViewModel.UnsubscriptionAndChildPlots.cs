@@ -208,9 +208,9 @@ namespace Agilent.AriaMx.Module.Analysis
                 IsWindowControlsVisible = !IsMultipleExperimentMode,
                 PlotType = plotViewModel.PlotType,
                 AnalysisMode =
-                    (plotViewModel as MultiExperimentsPlotsControlViewModel) == null
+                    !(plotViewModel is MultiExperimentsPlotsControlViewModel multiExperimentsPlotViewModel)
                         ? 0
-                        : ((MultiExperimentsPlotsControlViewModel) plotViewModel).AnalysisMode,
+                        : multiExperimentsPlotViewModel.AnalysisMode,
                 PlotsParentControlVM = this,
                 Content = plotViewModel,
                 PlateIndex = plotViewModel.PlateIndex,

@@ -915,14 +915,12 @@ namespace Agilent.AriaMx.Module.Analysis
 
                 foreach (double xV in origin.XValues)
                 {
-                    double value = (double)xV;
-                    final.XValues.Add(value);
+                    final.XValues.Add(xV);
                 }
 
                 foreach (double V in origin.Values)
                 {
-                    double value = (double)V;
-                    final.Values.Add(value);
+                    final.Values.Add(V);
                 }
 
                 dataSeries.Add(final);

@@ -33,7 +33,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 // never called for it.
                 return (m_analysisScreenSettings.HasSetting(RELATIVEQUANSCREENTITLE, MORELESS_SETTING)
                     &&
-                    (bool)m_analysisScreenSettings.LoadSetting<bool>(RELATIVEQUANSCREENTITLE, MORELESS_SETTING));
+                    m_analysisScreenSettings.LoadSetting<bool>(RELATIVEQUANSCREENTITLE, MORELESS_SETTING));
             }
 
             set
@@ -65,7 +65,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 return (m_analysisScreenSettings.HasSetting(RELATIVEQUANSCREENTITLE, APPLY_FOLD_CHANGE)
                     &&
-                    (bool)m_analysisScreenSettings.LoadSetting<bool>(RELATIVEQUANSCREENTITLE, APPLY_FOLD_CHANGE));
+                    m_analysisScreenSettings.LoadSetting<bool>(RELATIVEQUANSCREENTITLE, APPLY_FOLD_CHANGE));
             }
 
             set
@@ -93,7 +93,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 return (m_analysisScreenSettings.HasSetting(RELATIVEQUANSCREENTITLE, APPLY_ERROR_BAR)
                     &&
-                    (bool)m_analysisScreenSettings.LoadSetting<bool>(RELATIVEQUANSCREENTITLE, APPLY_ERROR_BAR));
+                    m_analysisScreenSettings.LoadSetting<bool>(RELATIVEQUANSCREENTITLE, APPLY_ERROR_BAR));
             }
 
             set

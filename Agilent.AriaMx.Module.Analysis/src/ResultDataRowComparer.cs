@@ -287,7 +287,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     if (rep1 == rep2)  // wells have the same replicate group
                     {
                         if (row_1 == row_2) // well rows are the same
-                            return (int)(column1 - column2);
+                            return column1 - column2;
                         return row_1 - row_2;
                     }
 
