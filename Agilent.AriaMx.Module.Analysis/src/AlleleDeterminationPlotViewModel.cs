@@ -1932,15 +1932,13 @@ namespace Agilent.AriaMx.Module.Analysis
         #endregion
         private SeriesInfo CreateSeriesInfo(string target)
         {
-            SeriesInfo seriesInfo = new SeriesInfo
+            return new SeriesInfo
             {
                 Target = target,
                 WellIndex = -1,
                 Replicate = -1,
                 Well = "-"
             };
-
-            return seriesInfo;
         }
 
         private void UpdateLegend(AlleleGroup target)

@@ -888,7 +888,7 @@ namespace Agilent.AriaMx.Module.Analysis
             }
             memoryStream.Close();
             memoryStream.Dispose();
-            var imageData = new ImageData()
+            return new ImageData()
             {
                 Image = image,
                 Tag = Plots.AmpPlots.ToString(),
@@ -896,8 +896,6 @@ namespace Agilent.AriaMx.Module.Analysis
                 PageType = PageType.BodyTopContent,
                 IsLegend = true
             };
-
-            return imageData;
         }
 
         private ImageData GetPlotImage(ResultsModule resultsModule)

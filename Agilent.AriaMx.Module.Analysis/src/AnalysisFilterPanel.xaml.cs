@@ -234,9 +234,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // Waits at most 3000 ms for the existence check, so a slow or unreachable path counts
             // as missing instead of blocking the UI thread; a timeout or a false result both give
             // false.
-            bool hasFile = hasFileTask.Wait(3000) && hasFileTask.Result;
-
-            return hasFile;
+            return hasFileTask.Wait(3000) && hasFileTask.Result;
         }
 
         private void UpdateMRUHCPFileMenuItems()

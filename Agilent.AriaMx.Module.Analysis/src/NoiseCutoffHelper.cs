@@ -27,8 +27,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // The margin is subtracted in log10 space, so it counts decades, not a percent of the
             // threshold.
             var logVal = logMinThreshold - ApplicationConfigurations.NoiseCutoffMarginPercent;
-            var flourMin = System.Math.Pow(10, logVal);
-            return flourMin;
+            return System.Math.Pow(10, logVal);
         }
 
 

@@ -266,7 +266,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
         private static ImageData GetImageData(int imageIndex, FrameworkElement element)
         {
-            var imageData = new ImageData
+            return new ImageData
             {
                 Title = Localization.LocalizationManager.GetLocalizedString("ConsolidatedPlots"),
                 ImageIndex = imageIndex,
@@ -274,7 +274,6 @@ namespace Agilent.AriaMx.Module.Analysis
                 AddedInConsolidatedSlide = false,
                 ConsolidatedSlideImageIndex = imageIndex - 1
             };
-            return imageData;
         }
 
         public void SendImageToReportModule(FrameworkElement element)

@@ -203,7 +203,7 @@ namespace Agilent.AriaMx.Module.Analysis
         /// </summary>
         private PlotsChildControlViewModel GetPlotControlViewModel(PlotsControlViewModelBase plotViewModel)
         {
-            PlotsChildControlViewModel plotControlViewModel = new PlotsChildControlViewModel
+            return new PlotsChildControlViewModel
             {
                 IsWindowControlsVisible = !IsMultipleExperimentMode,
                 PlotType = plotViewModel.PlotType,
@@ -217,8 +217,6 @@ namespace Agilent.AriaMx.Module.Analysis
                 TargetName = plotViewModel.TargetName,
                 Title = plotViewModel.Title
             };
-
-            return plotControlViewModel;
         }
            
         /// <summary>

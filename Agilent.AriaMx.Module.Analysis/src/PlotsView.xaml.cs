@@ -63,9 +63,7 @@ namespace Agilent.AriaMx.Module.Analysis
               new Point(-popupSize.Width + targetSize.Width - 10, -popupSize.Height - 20),
               PopupPrimaryAxis.Vertical);
 
-            CustomPopupPlacement[] ttplaces = new[] { placement1 };
-
-            return ttplaces;
+            return new[] { placement1 };
         }
         #endregion
 

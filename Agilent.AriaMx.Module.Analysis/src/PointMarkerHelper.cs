@@ -56,8 +56,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                  : string.Format("<Setter Property=\"Stroke\" Value=\"{0}\"/>", fillColor));
 
             // Each call parses new XAML, so each marker gets its own template.
-            ControlTemplate returnControl = LoadControl<ControlTemplate>(xaml);
-            return returnControl;
+            return LoadControl<ControlTemplate>(xaml);
         }
 
         /// <summary>
@@ -96,8 +95,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                string.Format("<Path.Stroke>{0}</Path.Stroke>", strokeColor) :
                                string.Format("<Path.Stroke>{0}</Path.Stroke>", fillColor));
 
-            ControlTemplate returnControl = LoadControl<ControlTemplate>(xaml);
-            return returnControl;
+            return LoadControl<ControlTemplate>(xaml);
         }
 
         /// <summary>
@@ -134,8 +132,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                string.Format("<Path.Stroke>{0}</Path.Stroke>", strokeColor) :
                                string.Format("<Path.Stroke>{0}</Path.Stroke>", fillColor));
 
-            ControlTemplate returnControl = LoadControl<ControlTemplate>(xaml);
-            return returnControl;
+            return LoadControl<ControlTemplate>(xaml);
         }
 
         /// <summary>
@@ -167,8 +164,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                string.Format("<Path.Stroke>{0}</Path.Stroke>", strokeColor) :
                                string.Format("<Path.Stroke>{0}</Path.Stroke>", fillColor));
 
-            ControlTemplate returnControl = LoadControl<ControlTemplate>(xaml);
-            return returnControl;
+            return LoadControl<ControlTemplate>(xaml);
         }
 
         /// <summary>
@@ -210,8 +206,7 @@ namespace Agilent.AriaMx.Module.Analysis
                                  string.Format("<Setter Property=\"Stroke\" Value=\"{0}\"/>", strokeColor)
                                  : string.Format("<Setter Property=\"Stroke\" Value=\"{0}\"/>", fillColor));
 
-            ControlTemplate returnControl = LoadControl<ControlTemplate>(xaml);
-            return returnControl;
+            return LoadControl<ControlTemplate>(xaml);
         }
 
         /// <summary>
@@ -232,9 +227,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 context.XmlnsDictionary.Add("x", "http://schemas.microsoft.com/winfx/2006/xaml");
 
                 // The cast throws if the root element is not a T.
-                T returnControl = (T)XamlReader.Load(xamlStream, context);
-
-                return returnControl;
+                return (T)XamlReader.Load(xamlStream, context);
             }
         }
 

@@ -600,14 +600,13 @@ namespace Agilent.AriaMx.Module.Analysis
             else if (counter > 2 && counter < 6)
                 target = "Second";
 
-            SeriesInfo info = new SeriesInfo()
+            return new SeriesInfo()
             {
                 Target = target,
                 Well = "-",
                 WellIndex = counter,
                 Replicate = -1,
             };
-            return info;
         }
 
         private void CreateNewDataSeries(double[] quatityList, ref ObservableCollection<DataSeriesInfo> newDataSeriesList)

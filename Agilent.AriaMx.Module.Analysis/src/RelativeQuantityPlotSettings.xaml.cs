@@ -36,8 +36,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 {
                     // Yes returns true; No or any other result returns false. The title here is
                     // fixed text, unlike the other prompts.
-                    bool answer = (this.ShowMessageBox(message, "Relative Quantity", MessageBoxCustomButton.YesNo, MessageBoxCustomIcon.Information) == MessageBoxCustomResult.Yes);
-                    return answer;
+                    return (this.ShowMessageBox(message, "Relative Quantity", MessageBoxCustomButton.YesNo, MessageBoxCustomIcon.Information) == MessageBoxCustomResult.Yes);
                 };
                 // Same removal prompt as the other settings panels; only Yes lets the model
                 // proceed.

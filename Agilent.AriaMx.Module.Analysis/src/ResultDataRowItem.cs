@@ -1481,8 +1481,7 @@ namespace Agilent.AriaMx.Module.Analysis
 					// Smoothing points are reported only when smoothing is applied; 0 means none.
 					if (analysisResult != null && analysisResult.ApplySmoothing)
 					{
-						var sgNumber=analysisResult.SGFilterPoints;
-						return sgNumber;
+						return analysisResult.SGFilterPoints;
 					}
 				}
 				return 0;

@@ -1701,9 +1701,7 @@ namespace Agilent.AriaMx.Module.Analysis
         /// </summary>
         private static string GetStringFormat(double value)
         {
-            string format = "{0}";
-
-            return format;
+            return "{0}";
         }
 
         private string GetStringFormat(string fieldName)

@@ -1452,15 +1452,13 @@ namespace Agilent.AriaMx.Module.Analysis
 
         private SeriesInfo CreateSeriesInfo(string target)
         {
-            var series = new SeriesInfo()
+            return new SeriesInfo()
             {
                 Target = target,
                 Replicate = -1,
                 WellIndex = -1,
                 Well = "-"
             };
-
-            return series;
         }
 
         public void UpdateLegend()

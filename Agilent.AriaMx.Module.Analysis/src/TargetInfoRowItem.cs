@@ -502,8 +502,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // Mixes plate index and target name so rows for the same target on different plates
             // hash apart; Equals is not overridden, so equality stays by reference. Target must be
             // non-null here or this throws.
-            int hashValue = 600000 * (m_plateIndex + 1) + 100 * Target.GetHashCode() ;
-            return hashValue;
+            return 600000 * (m_plateIndex + 1) + 100 * Target.GetHashCode() ;
         }
         #endregion
     }

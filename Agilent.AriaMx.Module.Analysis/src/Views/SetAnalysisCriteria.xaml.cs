@@ -68,10 +68,8 @@ namespace Agilent.AriaMx.Module.Analysis.Views
             CustomPopupPlacement myPopup = new CustomPopupPlacement(new Point(-popupSize.Width + targetSize.Width + -14, -popupSize.Height + -20), PopupPrimaryAxis.Vertical);
 
             //Make a list of the placements in the order they should try positions - only the one entry, since it will often set the top of the popup off screen 
-            CustomPopupPlacement[] ttplaces = new CustomPopupPlacement[] {
+            return new CustomPopupPlacement[] {
             myPopup};
-
-            return ttplaces;
         }
 
         #endregion Properties
