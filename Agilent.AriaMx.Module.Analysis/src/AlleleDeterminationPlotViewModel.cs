@@ -1413,44 +1413,44 @@ namespace Agilent.AriaMx.Module.Analysis
                     double maxX = seriesInfoByAlleleGroup.Select(dataSeries => dataSeries.XValues.Max()).Max();
 
                     // Zone padding is 3% of the whole plot span, not of the group's own span, so
-                    // every zone gets the same margin. Example: X from 0 to 2.0 gives temp = 0.06,
+                    // every zone gets the same margin. Example: X from 0 to 2.0 gives xPadding = 0.06,
                     // and a group whose X runs from 0.5 to 0.9 gets a zone from 0.44 to 0.96.
-                    double temp = (m_maxX - m_minX) * 0.03;
-                    double temp1 = (m_maxY - m_minY) * 0.03;
+                    double xPadding = (m_maxX - m_minX) * 0.03;
+                    double yPadding = (m_maxY - m_minY) * 0.03;
 
                     // When every X value is the same, the 3% span is zero, so the padding falls
-                    // back to 1% of the value itself. Example: all X = 5.0 gives temp = 0.05.
-                    if (temp == 0)
+                    // back to 1% of the value itself. Example: all X = 5.0 gives xPadding = 0.05.
+                    if (xPadding == 0)
                     {
-                        temp = System.Math.Abs(m_maxX * 0.01);
+                        xPadding = System.Math.Abs(m_maxX * 0.01);
                     }
 
                     // If the single X value is also zero, 1% of it is still zero, so a fixed 0.1
                     // is used instead. Without it the zone would have no width and could not be
                     // shown or dragged.
-                    if (m_minX == m_maxX && temp == 0)
+                    if (m_minX == m_maxX && xPadding == 0)
                     {
-                        temp = 0.1;
+                        xPadding = 0.1;
                     }
 
                     // The same fallbacks apply to Y: 1% of the value when the span is zero, then
                     // 0.1 when that is zero too.
-                    if (temp1 == 0)
+                    if (yPadding == 0)
                     {
-                        temp1 = System.Math.Abs(m_maxY * 0.01);
+                        yPadding = System.Math.Abs(m_maxY * 0.01);
                     }
 
-                    if (m_minY == m_maxY && temp1 == 0)
+                    if (m_minY == m_maxY && yPadding == 0)
                     {
-                        temp1 = 0.1;
+                        yPadding = 0.1;
                     }
 
                     RectangleZoneData zone = new RectangleZoneData();
                     zone.Color = GetAlleleGroupColor(alleleGroup);
-                    zone.MinX = minX - temp;
-                    zone.MaxX = maxX + temp;
-                    zone.MinY = minY - temp1;
-                    zone.MaxY = maxY + temp1;
+                    zone.MinX = minX - xPadding;
+                    zone.MaxX = maxX + xPadding;
+                    zone.MinY = minY - yPadding;
+                    zone.MaxY = maxY + yPadding;
                     zone.Name = GetAlleleGroupName(alleleGroup);
                     zone.AlleleGroup = alleleGroup;
 

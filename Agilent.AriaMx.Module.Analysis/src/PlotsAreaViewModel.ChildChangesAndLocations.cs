@@ -142,16 +142,16 @@ namespace Agilent.AriaMx.Module.Analysis
                     {
                         PlotCtrlList.Remove(excludePlotCollection[i]);
 
-                        PlotsControlViewModelBase nm = excludePlotCollection[i].Content as PlotsControlViewModelBase;
+                        PlotsControlViewModelBase excludedPlotVM = excludePlotCollection[i].Content as PlotsControlViewModelBase;
                         // Should remove this handler to free DataPlotViewModel.
-                        nm.PropertyChanged -= Child_PropertyChanged;
+                        excludedPlotVM.PropertyChanged -= Child_PropertyChanged;
 
                         // Should remove this handler to free DataPlotViewModel.
                         PlotsControlViewModelBase plotVM = excludePlotCollection[i].Content as PlotsControlViewModelBase;
                         if (plotVM != null)
                             plotVM.PropertyChanged -= PlotViewModel_PropertyChanged;
 
-                        ICleanable cleanable = nm as ICleanable;
+                        ICleanable cleanable = excludedPlotVM as ICleanable;
                         if (cleanable != null)
                             cleanable.CleanUp();
                     }
@@ -217,15 +217,15 @@ namespace Agilent.AriaMx.Module.Analysis
                         PlotCtrlList.Remove(excludePlotCollection[i]);
 
                         // Should remove this handler to free DataPlotViewModel.
-                        PlotsControlViewModelBase nm = excludePlotCollection[i].Content as PlotsControlViewModelBase;
-                        nm.PropertyChanged -= Child_PropertyChanged;
+                        PlotsControlViewModelBase excludedPlotVM = excludePlotCollection[i].Content as PlotsControlViewModelBase;
+                        excludedPlotVM.PropertyChanged -= Child_PropertyChanged;
 
                         // Should remove this handler to free DataPlotViewModel.
                         PlotsControlViewModelBase plotVM = excludePlotCollection[i].Content as PlotsControlViewModelBase;
                         if (plotVM != null)
                             plotVM.PropertyChanged -= PlotViewModel_PropertyChanged;
 
-                        ICleanable cleanable = nm as ICleanable;
+                        ICleanable cleanable = excludedPlotVM as ICleanable;
                         if (cleanable != null)
                             cleanable.CleanUp();
                     }
@@ -460,16 +460,16 @@ namespace Agilent.AriaMx.Module.Analysis
                                                 CurrentArrangeMode != PlotArrangementMode.Mode_Manual_Cascade)
                 {
                     ArrangeModePosition ArrangeModePos = new ArrangeModePosition();
-                    bool XpositionToSwap1 = false;
-                    bool XpositionToSwap2 = false;
-                    bool XYposition = true;
+                    bool isInSwapRangeY = false;
+                    bool isInSwapRangeX = false;
+                    bool noSwapTarget = true;
 
                     double TopVal;
                     double LeftVal;
                     double HeightVal;
                     double WidthVal;
-                    double Curntwidth;
-                    double Curntheight;
+                    double bottomEdge;
+                    double rightEdge;
                     int target = 0;
                     int swaptarget = 0;
                     int swapIndex = 0;
@@ -502,16 +502,14 @@ namespace Agilent.AriaMx.Module.Analysis
                                     WidthVal = item.Width;
                                 }
 
-                                Curntwidth = TopVal + HeightVal;
-                                Curntheight = LeftVal + WidthVal;
-                                Curntwidth = TopVal + HeightVal;
-                                Curntheight = LeftVal + WidthVal;
+                                bottomEdge = TopVal + HeightVal;
+                                rightEdge = LeftVal + WidthVal;
+                                bottomEdge = TopVal + HeightVal;
+                                rightEdge = LeftVal + WidthVal;
 
                                 // A point counts as inside this item only when it lies strictly
-                                // within its top/left bounds plus height/width; Curntwidth holds
-                                // the bottom edge and Curntheight the right edge despite their
-                                // names.
-                                if (TopVal < child.SwapYpositionPoint && child.SwapYpositionPoint < Curntwidth && LeftVal < child.SwapXpositionPoint && child.SwapXpositionPoint < Curntheight)
+                                // within its top/left bounds plus height/width.
+                                if (TopVal < child.SwapYpositionPoint && child.SwapYpositionPoint < bottomEdge && LeftVal < child.SwapXpositionPoint && child.SwapXpositionPoint < rightEdge)
                                 {
                                     if (child.SwapYpositionPoint >= HeightVal)
                                     {
@@ -519,26 +517,26 @@ namespace Agilent.AriaMx.Module.Analysis
                                         // point falls within the first 80% of the item's extent
                                         // along each axis; both axis checks must pass before a
                                         // target is chosen.
-                                        XpositionToSwap1 = (HeightVal - child.SwapYpositionPoint <= 0.8 * HeightVal) ? true : false;
+                                        isInSwapRangeY = (HeightVal - child.SwapYpositionPoint <= 0.8 * HeightVal) ? true : false;
                                     }
                                     else
                                     {
-                                        XpositionToSwap1 = (child.SwapYpositionPoint <= 0.8 * HeightVal) ? true : false;
+                                        isInSwapRangeY = (child.SwapYpositionPoint <= 0.8 * HeightVal) ? true : false;
                                     }
 
                                     if (child.SwapXpositionPoint >= WidthVal)
                                     {
-                                        XpositionToSwap2 = (WidthVal - child.SwapXpositionPoint <= 0.8 * WidthVal) ? true : false;
+                                        isInSwapRangeX = (WidthVal - child.SwapXpositionPoint <= 0.8 * WidthVal) ? true : false;
                                     }
                                     else
                                     {
-                                        XpositionToSwap2 = (child.SwapXpositionPoint <= 0.8 * WidthVal) ? true : false;
+                                        isInSwapRangeX = (child.SwapXpositionPoint <= 0.8 * WidthVal) ? true : false;
                                     }
-                                    if (XpositionToSwap1 == true)
+                                    if (isInSwapRangeY == true)
                                     {
-                                        if (XpositionToSwap2 == true)
+                                        if (isInSwapRangeX == true)
                                         {
-                                            XYposition = false;
+                                            noSwapTarget = false;
                                             target = swapIndex;
                                         }
                                     }
@@ -550,7 +548,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     // The dragged plot goes back to its pre-drag top and left when no other plot
                     // was hit, when the hit plot is the dragged one, or when the dragged plot is
                     // maximized; its size is left as the drag made it.
-                    if (XYposition == true || target == swaptarget || child.IsMaximized == true)
+                    if (noSwapTarget == true || target == swaptarget || child.IsMaximized == true)
                     {
                         PlotCtrlList[swaptarget].Top = this.PlotTopValueBeforeSwap;
                         PlotCtrlList[swaptarget].Left = this.PlotLeftValueBeforeSwap;

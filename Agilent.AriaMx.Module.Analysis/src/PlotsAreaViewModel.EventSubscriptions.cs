@@ -211,10 +211,10 @@ namespace Agilent.AriaMx.Module.Analysis
 
                         var plotViewModel = remPlot.Content as PlotsControlViewModelBase;
                         plotViewModel.PropertyChanged -= Child_PropertyChanged;
-                        var nObj = remPlot.Content as PlotsControlViewModelBase;
-                        if (nObj != null)
+                        var contentViewModel = remPlot.Content as PlotsControlViewModelBase;
+                        if (contentViewModel != null)
                         {
-                            nObj.PropertyChanged -= PlotViewModel_PropertyChanged;
+                            contentViewModel.PropertyChanged -= PlotViewModel_PropertyChanged;
                         }
                         (plotViewModel as ICleanable)?.CleanUp();
                     }
@@ -304,10 +304,10 @@ namespace Agilent.AriaMx.Module.Analysis
                                            }
 
                                            plotsChildControlViewModel.PropertyChanged -= Child_PropertyChanged;
-                                           var nObj = plotsChildControlViewModel.Content as PlotsControlViewModelBase;
-                                           if (nObj != null)
+                                           var contentViewModel = plotsChildControlViewModel.Content as PlotsControlViewModelBase;
+                                           if (contentViewModel != null)
                                            {
-                                               nObj.PropertyChanged -= PlotViewModel_PropertyChanged;
+                                               contentViewModel.PropertyChanged -= PlotViewModel_PropertyChanged;
                                            }
                                            PlotCtrlList.Remove(plotsChildControlViewModel);
                                        }

@@ -317,7 +317,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // Builds the list of charts offered for a protocol. Each chart needs both a protocol
             // flag and the matching analysis result.
             PlotsSelectionData selectionData;
-            List<PlotsSelectionData> listloviewItem = new List<PlotsSelectionData>();
+            List<PlotsSelectionData> selectionDataList = new List<PlotsSelectionData>();
 
             // enums are set to true in below switch statement to denote the view which are applicable for a protocol type. 
             bool amp = true;
@@ -413,7 +413,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         SelectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AmpPlots
 
                     };
-                    listloviewItem.Add(selectionData);
+                    selectionDataList.Add(selectionData);
                 }
 
             }
@@ -427,7 +427,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         IsEnabled = true,
                         SelectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.RelativeQuantity
                     };
-                    listloviewItem.Add(selectionData);
+                    selectionDataList.Add(selectionData);
                 }
             }
 
@@ -442,7 +442,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         IsEnabled = true,
                         SelectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.Melt_DerivativeCurve
                     };
-                    listloviewItem.Add(selectionData);
+                    selectionDataList.Add(selectionData);
                 }
             }
 
@@ -455,7 +455,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         IsEnabled = true,
                         SelectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.Melt_DifferencePlots
                     };
-                    listloviewItem.Add(selectionData);
+                    selectionDataList.Add(selectionData);
                 }
             }
 
@@ -471,7 +471,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         IsEnabled = true,
                         SelectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.PopulationDistribution
                     };
-                    listloviewItem.Add(selectionData);
+                    selectionDataList.Add(selectionData);
                 }
             }
             if (multiDyeQuickStart)
@@ -483,7 +483,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         IsEnabled = true,
                         SelectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.AlleleDetermination
                     };
-                    listloviewItem.Add(selectionData);
+                    selectionDataList.Add(selectionData);
                 }
             }
 
@@ -496,13 +496,13 @@ namespace Agilent.AriaMx.Module.Analysis
                         IsEnabled = true,
                         SelectedPlots = Agilent.AriaMx.ModelNew.Generic.ChartSetting.Plots.StandardCurve
                     };
-                    listloviewItem.Add(selectionData);
+                    selectionDataList.Add(selectionData);
                 }
             }
 
             // set number of plate count
             PlateCount = CalculatePlateCount();
-            PlotTypeCount = listloviewItem.Count();
+            PlotTypeCount = selectionDataList.Count();
 
             // In multi-experiment mode there is one chart per plate. Otherwise there is one chart
             // per applicable plot type.
@@ -518,7 +518,7 @@ namespace Agilent.AriaMx.Module.Analysis
             if (IsMultipleExperimentMode )
             {
                
-                foreach (var item in listloviewItem)
+                foreach (var item in selectionDataList)
                 {
                     if (m_plateRunScreenSetModel != null && AlleleDeterminationPlotViewModel.IsAlleleDiscrimination(m_plateRunScreenSetModel.CurrentProtocolType))
                     {
@@ -567,7 +567,7 @@ namespace Agilent.AriaMx.Module.Analysis
             }
             else
             {
-                foreach (var item in listloviewItem)
+                foreach (var item in selectionDataList)
                 {
                     SetPlotsVisibility(item);
                 }
@@ -577,7 +577,7 @@ namespace Agilent.AriaMx.Module.Analysis
             m_isInitializePlot = false;
 
            //set current plot to select
-            SetCurrentSelectedChild(listloviewItem);
+            SetCurrentSelectedChild(selectionDataList);
         }
 
         /// <summary>

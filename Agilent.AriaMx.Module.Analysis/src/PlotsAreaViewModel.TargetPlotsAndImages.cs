@@ -45,16 +45,16 @@ namespace Agilent.AriaMx.Module.Analysis
                 return;
             }
             var newTargetNames = new List<string>();
-            var removedExps = new List<string>();
+            var removedTargetNames = new List<string>();
             var targetNameListOfMultiRun = m_multiPlateRunScreenSetModel.GetUniqueTargets();
 
             // Dye-filtered targets are left out, so their plots count as removed and are never
             // added.
-            foreach (var te in targetNameListOfMultiRun)
+            foreach (var targetName in targetNameListOfMultiRun)
             {
-                if (IsDyeFiltered(te) == false)
+                if (IsDyeFiltered(targetName) == false)
                 {
-                    newTargetNames.Add(te);
+                    newTargetNames.Add(targetName);
                 }
             }
             List<string> currPlotTargetNames = new List<string>();
@@ -75,8 +75,8 @@ namespace Agilent.AriaMx.Module.Analysis
             }
             int count = currPlotTargetNames.Count;
             // After this loop, newTargetNames holds only targets that have no plot yet.
-            // removedExps holds plotted targets that are no longer present. Example: plots exist
-            // for A and B and the runs give B and C, so new = {C} and removed = {A}.
+            // removedTargetNames holds plotted targets that are no longer present. Example: plots
+            // exist for A and B and the runs give B and C, so new = {C} and removed = {A}.
             for (int i = 0; i < count; i++)
             {
                 if (newTargetNames.Contains(currPlotTargetNames[i]) == true)
@@ -85,10 +85,10 @@ namespace Agilent.AriaMx.Module.Analysis
                 }
                 else
                 {
-                    removedExps.Add(currPlotTargetNames[i]);
+                    removedTargetNames.Add(currPlotTargetNames[i]);
                 }
             }
-            int j1;
+            int removeIndex;
             if (newTargetNames.Count > 0)
             {
                 var newPlots = new List<PlotsControlViewModelBase>();
@@ -101,7 +101,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     CreateNewChild(newPlots[i]);
                 }
             }
-            if (removedExps.Count > 0)
+            if (removedTargetNames.Count > 0)
             {
                 List<PlotsChildControlViewModel> removePlots = new List<PlotsChildControlViewModel>();
                 for (int i = 0; i < PlotCtrlList.Count; i++)
@@ -110,7 +110,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     if (exp != null && exp.AnalysisMode == Configuration.AnalysisMode.Target)
                     {
                         var expPlot = exp as PlotsControlViewModelBase;
-                        if (expPlot != null && removedExps.Contains(expPlot.TargetName))
+                        if (expPlot != null && removedTargetNames.Contains(expPlot.TargetName))
                         {
                             // The plot is hidden before it leaves the list. Removal is deferred to
                             // a second loop so PlotCtrlList is not changed while it is being
@@ -120,28 +120,28 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                     }
                 }
-                for (j1 = 0; j1 < removePlots.Count; j1++)
+                for (removeIndex = 0; removeIndex < removePlots.Count; removeIndex++)
                 {
-                    PlotCtrlList.Remove(removePlots[j1]);
-                    var ctrlBase = removePlots[j1].Content as PlotsControlViewModelBase;
+                    PlotCtrlList.Remove(removePlots[removeIndex]);
+                    var ctrlBase = removePlots[removeIndex].Content as PlotsControlViewModelBase;
                     // Handlers are detached before Dispose so the removed view model no longer
                     // calls back into this one.
                     ctrlBase.PropertyChanged -= Child_PropertyChanged;
-                    var mulEx = removePlots[j1].Content as PlotsControlViewModelBase;
-                    if (mulEx != null)
+                    var plotViewModel = removePlots[removeIndex].Content as PlotsControlViewModelBase;
+                    if (plotViewModel != null)
                     {
-                        mulEx.PropertyChanged -= PlotViewModel_PropertyChanged;
+                        plotViewModel.PropertyChanged -= PlotViewModel_PropertyChanged;
                     }
 
-                    var mulEx1 = ctrlBase as IDisposable;
-                    if (mulEx1 != null)
+                    var disposable = ctrlBase as IDisposable;
+                    if (disposable != null)
                     {
-                        mulEx1.Dispose();
+                        disposable.Dispose();
                     }
                 }
             }
             // The layout is recomputed only when plots were actually added or removed.
-            if (newTargetNames.Count > 0 || removedExps.Count > 0)
+            if (newTargetNames.Count > 0 || removedTargetNames.Count > 0)
             {
                 SetCurrentArrangeMode();
             }
