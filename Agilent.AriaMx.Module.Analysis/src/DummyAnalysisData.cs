@@ -1101,16 +1101,13 @@ namespace Agilent.AriaMx.Module.Analysis
 
                     // Grab the unique dyes; empty slots (fewer than six optic modules) are skipped.
                     IEnumerable<string> defaultOpticalPathListDyes = defaultOpticalPathList.Where(x => x != null).Select(x => x.DyeName);
-                    // uniqueDyes counts every dye in the file, uniqueDyes1 only those also in the
+                    // uniqueDyes counts every dye in the file, uniqueDefaultListDyes only those also in the
                     // default optical path list; they are equal exactly when every file dye is
                     // already in that list.
                     IEnumerable<string> uniqueDyes = dataListFiltered.Select(x => x.Dye).Distinct();
-                    IEnumerable<string> uniqueDyes1 = dataListFiltered.Where(x => defaultOpticalPathListDyes.Contains(x.Dye)).Select(x => x.Dye).Distinct();
-                    // The names are swapped relative to their contents: this one holds the file's
-                    // dye count, and the next one the count of file dyes found in the default
-                    // list.
-                    int defaultOpticalPathListUniqueDyesCount = (uniqueDyes != null) ? uniqueDyes.Count() : 0;
-                    int fileUniqueDyesCount = (uniqueDyes1 != null) ? uniqueDyes1.Count() : 0;
+                    IEnumerable<string> uniqueDefaultListDyes = dataListFiltered.Where(x => defaultOpticalPathListDyes.Contains(x.Dye)).Select(x => x.Dye).Distinct();
+                    int fileUniqueDyesCount = (uniqueDyes != null) ? uniqueDyes.Count() : 0;
+                    int defaultOpticalPathListUniqueDyesCount = (uniqueDefaultListDyes != null) ? uniqueDefaultListDyes.Count() : 0;
                     var equalState = (defaultOpticalPathListUniqueDyesCount == fileUniqueDyesCount);
 
                     DyeConfiguration eventDyes = plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.AriaMxDyeConfiguration;
