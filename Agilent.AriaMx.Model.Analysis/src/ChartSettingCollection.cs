@@ -497,7 +497,7 @@ namespace Agilent.AriaMx.Model.Analysis
                 while (!(reader.LocalName == THRESHOLD_DATA_COLLECTION) && !(reader.LocalName == ANALYSIS_SCREEN_SETTINGS) && reader.Read());
             }
 
-            //Fix bug 2124: Upgraded experiment fails to load:
+            //Merge the old chart settings so that upgraded experiments load:
             foreach (ChartSettingKey chartSettingKey in m_tempSettingCollection.Keys)
             {
                 AddChartSetting(AnalysisMode.Experiment, string.Empty,
