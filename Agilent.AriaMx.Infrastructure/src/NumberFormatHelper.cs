@@ -442,7 +442,7 @@ namespace Agilent.AriaMx.Infrastructure
                 }
             }
 
-            outputString = (string)mantissa.ToString() + "x" + "10" + ExponentNumberToSuperscript((int)exponent, showExponentPlusSign);
+            outputString = mantissa.ToString() + "x" + "10" + ExponentNumberToSuperscript((int)exponent, showExponentPlusSign);
         }
 
         private static void GetScientificStringE(double exponent, double mantissa, out string outputString, bool skipExponent, bool showExponentPlusSign)
