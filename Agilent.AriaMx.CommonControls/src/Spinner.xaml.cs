@@ -298,9 +298,9 @@ namespace Agilent.AriaMx.CommonControls
         {
             // Going through the thread pool and back to the element's dispatcher makes the focus
             // call run after the current visibility change is handled, not during it.
-            System.Threading.ThreadPool.QueueUserWorkItem(foo =>
+            System.Threading.ThreadPool.QueueUserWorkItem(state =>
             {
-                var elem = (UIElement)foo;
+                var elem = (UIElement)state;
                 elem.Dispatcher.BeginInvoke(DispatcherPriority.Normal,
                     (MethodInvoker)(() =>
                     {
