@@ -73,8 +73,7 @@ namespace Agilent.AriaMx.CommonControls
         protected override Size ArrangeOverride(Size finalSize)
         {
             // Always takes the adorned element's render size and ignores finalSize.
-            Size size = this.AdornedElement.RenderSize;
-            return size;
+            return this.AdornedElement.RenderSize;
         }
 
         /// <summary>

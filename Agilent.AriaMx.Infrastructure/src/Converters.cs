@@ -286,8 +286,7 @@ namespace Agilent.AriaMx.Infrastructure
             }
 
             points.Add(new Point(x - 20, 100));
-            PointCollection myPointCollection = new PointCollection(points);
-            return myPointCollection;
+            return new PointCollection(points);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
@@ -367,8 +366,7 @@ namespace Agilent.AriaMx.Infrastructure
 			{
 				return null;
 			}
-			var brush = ShareResources.GetBrushByWellType(strWelltype);
-			return brush;
+			return ShareResources.GetBrushByWellType(strWelltype);
 		}
 
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -31,8 +31,7 @@ namespace Agilent.AriaMx.Infrastructure
             get
             {
                 // Throws if Link.Children is null.
-                bool retVal = Link.Children.Count > 0;
-                return retVal;
+                return Link.Children.Count > 0;
             }
         }
 

@@ -60,9 +60,7 @@ namespace Agilent.AriaMx.Infrastructure
             get
             {
                 if (m_wellIndex < 0 || m_wellIndex >= 96) return "<Unknown>"; // not supported yet, implemented for 96 well plate only 
-                string displayValue = string.Empty;
-                displayValue = string.Format("{0}{1}", (char)('A' + WellRowIndex), WellColIndex + 1);
-                return displayValue;
+                return string.Format("{0}{1}", (char)('A' + WellRowIndex), WellColIndex + 1);
             }
         }
 

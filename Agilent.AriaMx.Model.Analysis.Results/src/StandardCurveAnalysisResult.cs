@@ -593,8 +593,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
         {
             // Inverse of the efficiency formula, with efficiency given in percent. Example: 100
             // gives 1 / log10(0.5), a slope of about -3.32.
-            double slope = 1 / Math.Log10(1.0 / ((efficiency / 100) + 1));
-            return slope;
+            return 1 / Math.Log10(1.0 / ((efficiency / 100) + 1));
         }
 
         /// <summary>
@@ -606,8 +605,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
         {
             // Returns the efficiency as a fraction rather than a percent. Example: a slope of
             // -3.32 gives 10^0.301 - 1, about 1.0.
-            double efficiency = (Math.Pow(10.0, (-1 / slope)) - 1);
-            return efficiency;
+            return (Math.Pow(10.0, (-1 / slope)) - 1);
         }
 
         #endregion Helpers

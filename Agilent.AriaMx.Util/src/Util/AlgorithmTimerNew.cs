@@ -53,8 +53,7 @@ namespace Agilent.AriaMx.Util
         {
             // Whole milliseconds from the stopwatch started at construction; it is never stopped,
             // so repeated calls keep growing.
-            var value = stopwatch.ElapsedMilliseconds;
-            return value;
+            return stopwatch.ElapsedMilliseconds;
         }
 
         /// <summary>
@@ -65,8 +64,7 @@ namespace Agilent.AriaMx.Util
         public double GetExecutionTimeInSeconds()
         {
             // Seconds keep only millisecond resolution: 1234 ms gives 1.234.
-            double seconds = GetExecutionTimeInMilliseconds() / 1000.0;
-            return seconds; 
+            return GetExecutionTimeInMilliseconds() / 1000.0;
         }
 
         /// <summary>
@@ -78,8 +76,7 @@ namespace Agilent.AriaMx.Util
             double seconds = GetExecutionTimeInSeconds();
             // The label is prefixed without a separator, so a label "Fit:" gives "Fit:1.23
             // seconds".
-            string value = label + seconds.ToString("0.00") + " seconds";
-            return value;
+            return label + seconds.ToString("0.00") + " seconds";
         }
 
         /// <summary>
@@ -91,8 +88,7 @@ namespace Agilent.AriaMx.Util
             // Millisecond counts are whole numbers, so the two decimals are always ".00", as in
             // "1234.00 milliseconds".
             double milliseconds = GetExecutionTimeInMilliseconds();
-            string value = label + milliseconds.ToString("0.00") + " milliseconds";
-            return value;
+            return label + milliseconds.ToString("0.00") + " milliseconds";
         }
     }
 }

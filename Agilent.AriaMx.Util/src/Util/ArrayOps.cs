@@ -108,8 +108,7 @@ namespace Agilent.AriaMx.Util
             // can return [0..N-1]
             int randomIndex = (int)(random.NextDouble() * 0.9999 * available.Length);
             // Indexing an empty array throws, since the index is always 0.
-            T memberA = available[randomIndex];
-            return memberA;
+            return available[randomIndex];
         }
 
         /// <summary>

@@ -205,8 +205,7 @@ namespace Agilent.AriaMx.Util
                 }
             }
 
-            string result = sb.ToString();
-            return result;
+            return sb.ToString();
         }
 
         /// <summary>
@@ -279,8 +278,7 @@ namespace Agilent.AriaMx.Util
                 sb.Append(input.Substring(start, length));
             }
 
-            string rv = sb.ToString();
-            return rv;
+            return sb.ToString();
         }
 
         /// <summary>
