@@ -1266,13 +1266,13 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
 						// All named calibrator wells without replicates form one group, and both
 						// GOI and normalizer paths are averaged.
-						ComputeAverageCt2(ftype, plateIndex, caliWellList, ct, true, true);
+						ComputeAverageCtForWells(ftype, plateIndex, caliWellList, ct, true, true);
 						// Unnamed calibrator replicates are averaged per replicate index for both
 						// GOI and normalizer paths.
 						Dictionary<int, List<int>> replicateWellslist = GetCalibratorReplicateWells(plateIndex, false);
 						foreach (int replicateIndex in replicateWellslist.Keys)
 						{
-							ComputeAverageCt2(ftype, plateIndex, replicateWellslist[replicateIndex], ct, true, true);
+							ComputeAverageCtForWells(ftype, plateIndex, replicateWellslist[replicateIndex], ct, true, true);
 						}
 
 						// All calibrator replicates, named or not, are averaged again per
@@ -1280,7 +1280,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 						Dictionary<int, List<int>> replicateWellslist2 = GetCalibratorReplicateWells(plateIndex, true);
 						foreach (int replicateIndex in replicateWellslist2.Keys)
 						{
-							ComputeAverageCt2(ftype, plateIndex, replicateWellslist2[replicateIndex], ct, true, false);
+							ComputeAverageCtForWells(ftype, plateIndex, replicateWellslist2[replicateIndex], ct, true, false);
 						}
 
 						// Named calibrator wells are grouped by name and averaged for normalizer
@@ -1288,7 +1288,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 						Dictionary<string, List<int>> wellListGroupedByName = GetNamedCalibratorWells(plateIndex);
 						foreach (string wellName in wellListGroupedByName.Keys)
 						{
-							ComputeAverageCt2(ftype, plateIndex, wellListGroupedByName[wellName], ct, false, true);
+							ComputeAverageCtForWells(ftype, plateIndex, wellListGroupedByName[wellName], ct, false, true);
 						}
 						// The same ct object is assigned for every plate. If every plate is
 						// filtered, the previous table for this term stays in place.
@@ -1304,7 +1304,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 		/// normalizer dyes by path index and dye name. Each group gets one Ct computed from its
 		/// averaged fluorescence curve, and that Ct is written to every well in the group.
 		/// </summary>
-		private void ComputeAverageCt2(AnalysisTerm fluoroType, int plateIndex, List<int> wells, PlateDataSet<double> outputAvgValues, bool avgGOI, bool avgNorm)
+		private void ComputeAverageCtForWells(AnalysisTerm fluoroType, int plateIndex, List<int> wells, PlateDataSet<double> outputAvgValues, bool avgGOI, bool avgNorm)
 		{
 			PlateDataSet<double> ic = m_thresholdResult.ThresholdCycleResults[fluoroType];
 
@@ -1464,7 +1464,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 				}
 			IDoubleVectorOps.CalculateAverage(avgWellsFluorescenceValues, average);
 			var plateProtocolModel = m_multiplateModel[plateIndex].PlateSetupScreenModel.PlateProtocol;
-			// wells is never empty here, because ComputeAverageCt2 creates a list only when it
+			// wells is never empty here, because ComputeAverageCtForWells creates a list only when it
 			// adds a well to it.
 			string dyeName = plateProtocolModel[wells[0]][pathIndex].AssignedDyeName;
 			double threshold = double.NaN;
