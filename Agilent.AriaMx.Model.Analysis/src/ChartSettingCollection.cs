@@ -442,7 +442,7 @@ namespace Agilent.AriaMx.Model.Analysis
                                                         subKey,
                                                         chartSettingKey)
                                                         .ReadXml(analysisSettingsReader);
-                                                    //Need to ensure all keys are having horizontal and auto spec line lists " Fixes 3375"
+                                                    //Need to ensure all keys are having horizontal and auto spec line lists
                                                     //In xml file legend is seen in Amplification Curve and Amp Base Corrected
                                                     CopyLegendList(analysisMode, subKey, chartSettingKey);
 
