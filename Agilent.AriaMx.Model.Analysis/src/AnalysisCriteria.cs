@@ -1862,7 +1862,7 @@ namespace Agilent.AriaMx.Model.Analysis
             list.InitializeDefault(DefaultBaselineCorrectionCycleData);
             // Every well gets six optical path slots. Serialization writes and reads as many paths
             // as ElementCount reports.
-            list.SetElementCount(6);
+            list.SetElementCount(OpticalPathList<bool>.APP_DEFAULT_PLATE_OPTICAL_PATH_COUNT);
             return list;
         };
     }

@@ -546,7 +546,7 @@ namespace Agilent.AriaMx.Model.Analysis
                 baselineCorrectionDataWellList.InitializeDefault(DefaultBaselineCorrectionCycleData);
                 // Every well holds six optical paths. ReadXml and GetcopyOfBaselineCorrectionData
                 // depend on this count.
-                baselineCorrectionDataWellList.SetElementCount(6);
+                baselineCorrectionDataWellList.SetElementCount(OpticalPathList<bool>.APP_DEFAULT_PLATE_OPTICAL_PATH_COUNT);
 
                 return baselineCorrectionDataWellList;
             };
