@@ -56,16 +56,16 @@ namespace Agilent.AriaMx.Infrastructure
                         // The first record decides the owner group; a later record by the current
                         // user can move it (see below).
                         HierarchicalDataInfo<ExperimentDataInfo> owner = (experimentInfo.DatabaseUserName == currentUserName) ? ownerA : ownerB;
-                        HierarchicalDataInfo<ExperimentDataInfo> experimentLinkNode = new HierarchicalDataInfo<ExperimentDataInfo>(owner, new ExperimentDataInfo(experimentInfo.ExperimentName, null, experimentInfo), false, false) as HierarchicalDataInfo<ExperimentDataInfo>;
+                        HierarchicalDataInfo<ExperimentDataInfo> experimentLinkNode = new HierarchicalDataInfo<ExperimentDataInfo>(owner, new ExperimentDataInfo(experimentInfo.ExperimentName, null, experimentInfo), false, false);
                         // The node is created only for its side effect: the constructor's parent
                         // argument is what attaches it to the tree.
-                        HierarchicalDataInfo<ExperimentDataInfo> experimentData = new HierarchicalDataInfo<ExperimentDataInfo>(experimentLinkNode, new ExperimentDataInfo(experimentInfo.ExperimentName, experimentInfo.Date, experimentInfo), false, false) as HierarchicalDataInfo<ExperimentDataInfo>;
+                        HierarchicalDataInfo<ExperimentDataInfo> experimentData = new HierarchicalDataInfo<ExperimentDataInfo>(experimentLinkNode, new ExperimentDataInfo(experimentInfo.ExperimentName, experimentInfo.Date, experimentInfo), false, false);
                         experimentList.Add(experimentLinkNode);
                     }
                     else
                     {
                         experimentInfoNode.Data.ComplianceExperimentInfo = experimentInfo;
-                        HierarchicalDataInfo<ExperimentDataInfo> experimentData = new HierarchicalDataInfo<ExperimentDataInfo>(experimentInfoNode, new ExperimentDataInfo(experimentInfo.ExperimentName, experimentInfo.Date, experimentInfo), false, false) as HierarchicalDataInfo<ExperimentDataInfo>;
+                        HierarchicalDataInfo<ExperimentDataInfo> experimentData = new HierarchicalDataInfo<ExperimentDataInfo>(experimentInfoNode, new ExperimentDataInfo(experimentInfo.ExperimentName, experimentInfo.Date, experimentInfo), false, false);
 
                         // If any record of an experiment belongs to the current user, the
                         // experiment is also put under the current user's group.

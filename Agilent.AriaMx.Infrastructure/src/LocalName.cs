@@ -12,7 +12,7 @@ namespace Agilent.AriaMx.Infrastructure
         /// </summary>
         public static readonly DependencyProperty BaseNameProperty = 
             DependencyProperty.RegisterAttached("BaseName", typeof (string), typeof (LocalName),
-                new FrameworkPropertyMetadata((object) null, FrameworkPropertyMetadataOptions.Inherits));
+                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
 
         public static string GetBaseName(FrameworkElement obj)
         {

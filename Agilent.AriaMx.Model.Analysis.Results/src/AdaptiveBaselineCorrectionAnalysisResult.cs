@@ -405,7 +405,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                         var dyeName = m_plateProtocolModel[wellIndex][path].AssignedDyeName;
                         if (!String.IsNullOrEmpty(dyeName))
                         {
-                            testTargetData[dyeName].Add((double) endCycle);
+                            testTargetData[dyeName].Add(endCycle);
                         }
                     }
                 }

@@ -127,7 +127,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                 singlePlateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.ReplicateUsageChanged += ReplicateUsageChanged;
                 singlePlateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.AdaptiveBaselineCorrectionCycleChanged += ReplicateUsageChanged;
 
-                ((INotifyPropertyChanged)singlePlateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol).PropertyChanged +=
+                singlePlateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.PropertyChanged +=
                                        new PropertyChangedEventHandler(PlateProtocol_PropertyChanged);
 
                 if (singlePlateRunScreenSetModel.CurrentProtocolType != ProtocolType.HRM)
@@ -449,7 +449,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                     singlePlateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.ReplicateUsageChanged -= ReplicateUsageChanged;
                     singlePlateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.AdaptiveBaselineCorrectionCycleChanged -= ReplicateUsageChanged;
 
-                    ((INotifyPropertyChanged)singlePlateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol).PropertyChanged -=
+                    singlePlateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.PropertyChanged -=
                          new PropertyChangedEventHandler(PlateProtocol_PropertyChanged);
 
                     if (singlePlateRunScreenSetModel.CurrentProtocolType != ProtocolType.HRM)

@@ -215,7 +215,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 						analysisScreenModel.AnalysisCriteria.ReplicateUsageChanged += ReplicateUsageChanged;
 						plateRunScreenSetModel.PlateSetupScreenModel.ShallowPlateSelection.SelectionChanged += ShallowPlateSelection_SelectionChanged;
 						plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.PropertyChanged += PlateProtocol_PropertyChanged;
-						((IElement)plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol).ElementChanged += PlateProtocol_ElementChanged;
+						plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.ElementChanged += PlateProtocol_ElementChanged;
 					}
 				}
 
@@ -1988,7 +1988,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 							plateRunScreenSetModel.AnalysisScreenModel.AnalysisCriteria.ReplicateUsageChanged -= new EventHandler(ReplicateUsageChanged);
 							plateRunScreenSetModel.PlateSetupScreenModel.ShallowPlateSelection.SelectionChanged -= ShallowPlateSelection_SelectionChanged;
 							plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.PropertyChanged -= PlateProtocol_PropertyChanged;
-							((IElement)plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol).ElementChanged -= PlateProtocol_ElementChanged;
+							plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.ElementChanged -= PlateProtocol_ElementChanged;
 						}
 					}
 
@@ -2259,7 +2259,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 				plateRunScreenSetModel.PlateSetupScreenModel.ShallowPlateSelection.SelectionChanged -= ShallowPlateSelection_SelectionChanged;
 				plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.PropertyChanged -= PlateProtocol_PropertyChanged;
 
-				((IElement)plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol).ElementChanged -= PlateProtocol_ElementChanged;
+				plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.ElementChanged -= PlateProtocol_ElementChanged;
 			}
 		}
 
@@ -2279,7 +2279,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 				plateRunScreenSetModel.PlateSetupScreenModel.ShallowPlateSelection.SelectionChanged += ShallowPlateSelection_SelectionChanged;
 				plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.PropertyChanged += PlateProtocol_PropertyChanged;
 
-				((IElement)plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol).ElementChanged += PlateProtocol_ElementChanged;
+				plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.ElementChanged += PlateProtocol_ElementChanged;
 			}
 
 			ComputeAnalysisResult();
