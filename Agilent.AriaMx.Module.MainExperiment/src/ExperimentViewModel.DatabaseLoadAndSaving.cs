@@ -196,7 +196,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 {
                     m_analysisTermSettingManager = ServiceLocator.Current.GetInstance<IAnalysisTermSettingManager>();
                     
-                    // VXXRX-11952: If any exception occurred while discovering analysis term setting plugin assemblies then they want to show those errors to user 
+                    // Errors met while discovering analysis term setting plugin assemblies are shown to the user.
                     if (m_analysisTermSettingManager.ExceptionString != null && m_analysisTermSettingManager.ExceptionString.Count > 0)
                     {
                         Application.Current.Dispatcher.Invoke(new Action(() =>
@@ -639,7 +639,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 experimentAuditor.ComposeExperimentAuditTrail(experimentInfo);
                 this.AuditTrailService.RemoveExperimentAuditor("SaveAs");
 
-                ////Sustaining SECPR-4160:Audit record not append to existing one when saveas the experiment
+                // Keeps an auditor for the key so audit records still append to the existing one after Save As.
                 if (this.AuditTrailService.ExperimentAuditorExists(key) == false)
                 {
                     this.AuditTrailService.CreateExperimentAuditor(key);

@@ -232,7 +232,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                                         // Paths holding a dye that some well needs are never
                                         // overwritten; if all of them are needed, opticalPathIndex
                                         // stays -1 and this dye is not assigned to the well.
-                                        if (protocol.DefaultOpticalPathList[index] != null && !dyesNeedImport.Contains(protocol.DefaultOpticalPathList[index].DyeName)) //added for fix RedMine 899. The dye will be set only when it doesn't exist in collection existed default dyes in instance.
+                                        if (protocol.DefaultOpticalPathList[index] != null && !dyesNeedImport.Contains(protocol.DefaultOpticalPathList[index].DyeName)) // Only a path whose dye this import does not need takes the dye.
                                         {
                                             protocol.SetDefaultOpticalPath(index, dye, false);
                                             opticalPathIndex = index;
@@ -323,7 +323,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                                     ThresholdFluorescenceControlData targetTF = this.MultiPlateRunScreenModel[0].AnalysisScreenModel.ThresholdFluorescenceDataCollection.Where(t => t != null && string.Compare(t.Target, target) == 0 && t.RType == newTF.TermType).FirstOrDefault();
                                     if (targetTF != null)
                                     {
-                                        //RR-910 Set manually selected
+                                        // Set as manually selected
                                         targetTF.UpdateThresholdValue(newTF.Value, true);
 
                                     }
@@ -333,7 +333,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                                         ThresholdFluorescenceControlData addTF = new ThresholdFluorescenceControlData(newTF.TermType, target);
                                         addTF.ThresholdValue = newTF.Value;
                                         addTF.Enabled = true;
-                                        addTF.IsSelected = true;//For RR 516
+                                        addTF.IsSelected = true;
 
                                         // Newly added thresholds are locked and selected so the
                                         // imported value is used as given.

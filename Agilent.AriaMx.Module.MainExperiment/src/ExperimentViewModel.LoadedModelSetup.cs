@@ -186,7 +186,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         }
                     }
 
-                    // Fix for PMSTF-17798 - a conventional experiment with HRM segment should not do Melt analysis.
+                    // A conventional experiment with HRM segment should not do Melt analysis.
                     if (multiPlateRunScreenSetModel[0].OriginalProtocolType != ProtocolType.HRM 
                         && multiPlateRunScreenSetModel[0].OriginalProtocolType != ProtocolType.PostReadHighResolutionMelt
                         && multiPlateRunScreenSetModel[0].OriginalProtocolType != ProtocolType.NetworkTestRun
@@ -221,7 +221,6 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         && multiPlateRunScreenSetModel[0].PlateRunInstrumentData.HaveData 
                         && !isImportingInBackground)
                     {
-                        //PMSTF- 18626 Issue
                         //Check the both plate runs amplification cycle in list for 1st time
                         bool isAmplificationCycleChanged = false;
                         SinglePlateRunScreenSetModel firstPlateSetupScreenModel = multiPlateRunScreenSetModel[0];
@@ -261,7 +260,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
 
                             }
                             
-                            //Issue fix - PMSTF-18777. Sync BackgroundThresholdStartCycle and BackgroundThresholdEndCycle with Start and End Amplification cycle
+                            //Sync BackgroundThresholdStartCycle and BackgroundThresholdEndCycle with Start and End Amplification cycle
                             if (amplificationCycles != Int32.MaxValue)
                             {
                                 // The background start and end cycles are clamped to the shortest

@@ -56,7 +56,6 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         ViewModel.LoadRegionComponent = null;
                         ViewModel.RevertFocusToExperimentNotes = null;
                         ViewModel.UpdateTrianglePointerState = null;
-                        //UAT-157
                         ViewModel.Experiments.CollectionChanged -= Experiments_CollectionChanged;
                         ViewModel.PropertyChanged -= ViewModel_PropertyChanged;
                     }
@@ -450,27 +449,23 @@ namespace Agilent.AriaMx.Module.MainExperiment
         {
             if (e.PropertyName == "ZIndexOfAnalysisView" || e.PropertyName == "ZIndexOfExportDataView")
             {
-                //UAT-1288
                 renderGrid.InvalidateVisual();
                 // Changing ZIndex alone does not redraw the stacked region views, so a full
                 // measure and arrange pass is forced.
                 renderGrid.Measure(this.RenderSize);
                 renderGrid.Arrange(new Rect(renderGrid.DesiredSize));
             }
-            //UAT-157
             else if (e.PropertyName == "IsMultipleExperimentsMode")
             {
                 UpdateTriangleStopPositions();
             }
         }
         
-        //UAT-157
         private void Experiments_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             UpdateTriangleStopPositions();
         }
 
-        //UAT-1149
         private void RenderGrid_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             // This keeps the main grid sized to the outer render grid.
@@ -484,7 +479,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
             if (viewModel != null)
             {
                 m_lastViewModel = viewModel;
-                //[DE9161]: Now, data context will have updated value in case of load / re-load of experiment and code to remove value from cache or creating new cache will work as per the new mutiexp. mode.
+                // The data context is current on each load or reload, so the cache is removed or created for the current multi-experiment mode.
                 var autoPopulateViewsBehavior = ServiceLocator.Current.GetInstance<AutoPopulateExportedViewsBehavior>();
 
                 // Multi-experiment mode has no run status view, so the plate run region is

@@ -117,7 +117,7 @@ namespace Agilent.AriaMx.Module.MainMenu
         /// </summary>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            // EXP-4266 Apply default sort
+            // Apply default sort
             hierarchicalExperimentDataGrid.ApplyDefaultSort();
         }
 

@@ -315,8 +315,8 @@ namespace Agilent.AriaMx.Module.MainMenu
                     {
                         result = ShowMessageBoxFunc(LocalizationManager.GetLocalizedString("CannotSaveEmptyProjectMessage"), LocalizationManager.Title, MessageBoxCustomButton.YesNo, MessageBoxCustomIcon.Question);
 
-                        // INS_6863 - "To ignore changes, click Cancel, then open the experiment" message still exist when cancel button is selected.
-                        // Solution - Ignore the changes cause "ProjectModifiedMessage" issue.
+                        // Else the "To ignore changes, click Cancel, then open the experiment" message stays after Cancel,
+                        // so the changes that cause "ProjectModifiedMessage" are ignored.
                         // Since creating of any experiment required "Save" first.
                         if (result == MessageBoxCustomResult.No)
                         {                            
@@ -399,7 +399,7 @@ namespace Agilent.AriaMx.Module.MainMenu
                                 FullPath = fileName,
                                 Filename = Path.GetFileNameWithoutExtension(fileName),
                                 Date = File.GetLastWriteTime(fileName),
-                                //INS_5990 "To ignore changes, click Cancel, then open the experiment" message still exist when cancel button is selected
+                                // Else the "To ignore changes, click Cancel, then open the experiment" message stays after Cancel
                                 DontSaveCurrentExperiment = isAnalyzeOpen
                             }));
                     }

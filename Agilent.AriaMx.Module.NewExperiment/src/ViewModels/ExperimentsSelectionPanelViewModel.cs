@@ -127,7 +127,7 @@ namespace Agilent.AriaMx.Module.NewExperiment.ViewModels
                 }
                 m_experiments = value;
 
-                //EXVL-3038 To count large size experiment added by user clicking add button in MEA.
+                //To count large size experiment added by user clicking add button in MEA.
                 m_largeSizeExperimentAdded = 0;
                 foreach (var experiment in m_experiments)
                     if (experiment.IsLargeFileSize)
@@ -270,7 +270,7 @@ namespace Agilent.AriaMx.Module.NewExperiment.ViewModels
 
             foreach (var item in items)
             {
-                // EXVL-2338 To check if MEA exceed maximum allow experiments number(=8) when user add experiment file.
+                // To check if MEA exceed maximum allow experiments number(=8) when user add experiment file.
                 var isExceedMaxExperiment = false;
                 // The cap uses the valid items as they are before this item is added, so it tracks
                 // additions made earlier in the same batch.
@@ -279,7 +279,7 @@ namespace Agilent.AriaMx.Module.NewExperiment.ViewModels
                     isExceedMaxExperiment = true;
                 }
 
-                //EXVL-2527 Check if there are experiment selected from drop file or Open button before validating the experiment
+                //Check if there are experiment selected from drop file or Open button before validating the experiment
                 var experimentAlreadyExists = false;
                 if (Experiments.Count > 0)
                     experimentAlreadyExists = Experiments.Any(n => n.ExperimentFilename == item.ExperimentFilename);
@@ -438,7 +438,7 @@ namespace Agilent.AriaMx.Module.NewExperiment.ViewModels
                             continue;
                         }
 
-                        //EXVL-3038 Check if meet the limitation for adding experiment in MEA
+                        //Check if meet the limitation for adding experiment in MEA
                         if (item.IsValid)
                         {
                             if (item.IsLargeFileSize)
@@ -471,7 +471,7 @@ namespace Agilent.AriaMx.Module.NewExperiment.ViewModels
             }
 
             
-            //EXVL-2527 Check with the user if they want to duplicate some experiment(s)
+            //Check with the user if they want to duplicate some experiment(s)
             if (duplicatedExperimentItems.Count > 0)
             {
                 // AddSameExperimentFunc must be set whenever a duplicate name can occur, or this
@@ -527,7 +527,7 @@ namespace Agilent.AriaMx.Module.NewExperiment.ViewModels
                     {
                         if (countedLargeItems.Contains(item))
                         {
-                            //EXVL-3026 Reduce large experiment counter when user decided not to add this experiment
+                            //Reduce large experiment counter when user decided not to add this experiment
                             m_largeSizeExperimentAdded--;
                         }
                     }
@@ -621,7 +621,7 @@ namespace Agilent.AriaMx.Module.NewExperiment.ViewModels
         }
 
         /// <summary>
-        /// EXVL-2338 Monitor large size file experiment counter.
+        /// Monitor large size file experiment counter.
         /// </summary>
         /// <param name="selectedItem"></param>
         public void MonitorLargeFileExperimentCounter(ProjectItemData selectedItem)
