@@ -349,8 +349,8 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 // Write content of object back to a file
                 using (FileStream fstream = new FileStream(Path.Combine(directoryPath, fileName), FileMode.Create))
                 {
-                    XmlSerializer bw = new XmlSerializer(serializableObject.GetType());
-                    bw.Serialize(fstream, serializableObject);
+                    XmlSerializer serializer = new XmlSerializer(serializableObject.GetType());
+                    serializer.Serialize(fstream, serializableObject);
                 }
             }
             catch (Exception exc)

@@ -439,8 +439,8 @@ namespace Agilent.AriaMx.Module.MainExperiment
                             for (int i = 0; i < count; i++)
                             {
                                 if (multiPlateScreenSetupModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i] == null || string.IsNullOrEmpty(multiPlateScreenSetupModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeBrushString)) continue;
-                                var a = multiPlateScreenSetupModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeBrushString;
-                                multiPlateScreenSetupModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeBrush = new SolidColorBrush((Color)(ColorConverter.ConvertFromString(a)));
+                                var dyeBrushString = multiPlateScreenSetupModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeBrushString;
+                                multiPlateScreenSetupModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeBrush = new SolidColorBrush((Color)(ColorConverter.ConvertFromString(dyeBrushString)));
                             }
                         }
                         return;
@@ -522,8 +522,8 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         for (int i = 0; i < count; i++)
                         {
                             if (multiPlateRunSreenSetModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i] == null || string.IsNullOrEmpty(multiPlateRunSreenSetModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeBrushString)) continue;
-                            var a = multiPlateRunSreenSetModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeBrushString;
-                            multiPlateRunSreenSetModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeBrush = new SolidColorBrush((Color)(ColorConverter.ConvertFromString(a)));
+                            var dyeBrushString = multiPlateRunSreenSetModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeBrushString;
+                            multiPlateRunSreenSetModel[index].PlateSetupScreenModel.PlateProtocol.DefaultOpticalPathList[i].DyeBrush = new SolidColorBrush((Color)(ColorConverter.ConvertFromString(dyeBrushString)));
                         }
                     }                    
                     return;

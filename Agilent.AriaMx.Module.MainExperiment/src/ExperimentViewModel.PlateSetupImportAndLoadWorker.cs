@@ -560,8 +560,8 @@ namespace Agilent.AriaMx.Module.MainExperiment
             // MultiPlateRunScreenSetModel for Key.
             if (experimentsToLoad == null)
             {
-                MultiPlateRunScreenSetModel m_expSets = ExperimentsContainers.GetExperiment(Key) as MultiPlateRunScreenSetModel;
-                if (m_expSets.PlateCount > 0)
+                MultiPlateRunScreenSetModel expSets = ExperimentsContainers.GetExperiment(Key) as MultiPlateRunScreenSetModel;
+                if (expSets.PlateCount > 0)
                 {
                     LoadExperiments((List<ProjectItemData>)experimentsToLoad, m_addNewExperiment, e);
                     ExperimentService.GetUndoRedoManager(Key, "PlateSetup").IsChanged = true;

@@ -424,11 +424,11 @@ namespace Agilent.AriaMx.Module.MainMenu
             var result = exportExperimentDialog.ShowDialog();
             if (result == true) {
                 var experimentPath = exportExperimentDialog.FileName;
-                var perfix = Path.GetExtension(experimentPath).ToLower();
+                var extension = Path.GetExtension(experimentPath).ToLower();
                 var suffixs = new[] { StorageData.TEMPLATE_EXT, StorageData.EXPERIMENT_EXT, StorageData.PROJECT_EXT };
                 // The extension is lower-cased first, so the match works only if the storage
                 // extensions are themselves lower case.
-                if (suffixs.Contains(perfix))
+                if (suffixs.Contains(extension))
                 {
                     ShowSelectedExportFileDialog(experimentPath);
                     return experimentPath;

@@ -51,18 +51,18 @@ namespace Agilent.AriaMx.Module.NewExperiment.Service
             XDocument document = XDocument.Load(file);
             // Takes the first ProtocolInfo element; a missing element makes First throw, and an
             // unknown name makes Enum.Parse throw.
-            var temps = from element in document.Descendants("ProtocolInfo") select element.Attribute("ProtocolType").Value;
-            string protocol = temps.First();
+            var protocolTypes = from element in document.Descendants("ProtocolInfo") select element.Attribute("ProtocolType").Value;
+            string protocol = protocolTypes.First();
             return (ProtocolType)Enum.Parse(typeof(ProtocolType), protocol);
         }
 
         private bool LoadProtocolIsAlleleDiscriminationFluorescenceProbe(string file)
         {
             XDocument document = XDocument.Load(file);
-            var temps = from element in document.Descendants("ProtocolInfo") select element.Attribute("IsAlleleDiscriminationFluorescenceProbe").Value;
-            string s = temps.First();
+            var probeFlags = from element in document.Descendants("ProtocolInfo") select element.Attribute("IsAlleleDiscriminationFluorescenceProbe").Value;
+            string probeFlag = probeFlags.First();
             // Case-sensitive match, so only exactly "True" counts; "true" reads as false.
-            return (s == "True");
+            return (probeFlag == "True");
         }
 
         private void LoadPlateSetupFiltersetSettings(string file)
@@ -70,8 +70,8 @@ namespace Agilent.AriaMx.Module.NewExperiment.Service
             List<string> filtersets = new List<string>();
             XDocument document = XDocument.Load(file);
 
-            var temps = from element in document.Descendants("Filterset") select element.Attribute("name").Value;
-            foreach (string filterset in temps)
+            var filtersetNames = from element in document.Descendants("Filterset") select element.Attribute("name").Value;
+            foreach (string filterset in filtersetNames)
             {
                 filtersets.Add(filterset);
             }
@@ -84,13 +84,13 @@ namespace Agilent.AriaMx.Module.NewExperiment.Service
             List<string> Resolutions = new List<string>();
             XDocument document = XDocument.Load(file);
 
-            var temps = from element in document.Descendants("ThermalProfileSegment") select element.Attribute("SegmentType").Value;
-            SegmentTypes = temps.ToList();
+            var segmentTypeValues = from element in document.Descendants("ThermalProfileSegment") select element.Attribute("SegmentType").Value;
+            SegmentTypes = segmentTypeValues.ToList();
 
             // Segments without a Resolution attribute are skipped here, so indexes only line up
             // when every segment has one, which the count check below requires.
-            var temps2 = from element in document.Descendants("ThermalProfileSegment") where (element.Attribute("Resolution") != null) select element.Attribute("Resolution").Value;
-            Resolutions = temps2.ToList();
+            var resolutionValues = from element in document.Descendants("ThermalProfileSegment") where (element.Attribute("Resolution") != null) select element.Attribute("Resolution").Value;
+            Resolutions = resolutionValues.ToList();
 
             // a melt segment at the high resolution step is reported as HighResolutionMelt
             if (SegmentTypes.Count == Resolutions.Count)
@@ -116,19 +116,19 @@ namespace Agilent.AriaMx.Module.NewExperiment.Service
 
             XDocument document = XDocument.Load(file);
 
-            var temps = from element in document.Descendants("Plateau") select element;
-            var temps2 = from element in document.Descendants("Ramp") select element;
+            var plateaus = from element in document.Descendants("Plateau") select element;
+            var ramps = from element in document.Descendants("Ramp") select element;
 
             // Any Plateau or Ramp element counts as collected data.
-            m_newExperimentsSettingData.HasData = (temps.Count() > 0 || temps2.Count() > 0);
+            m_newExperimentsSettingData.HasData = (plateaus.Count() > 0 || ramps.Count() > 0);
 
-            var temps3 = from element in document.Descendants("ExperimentRunTime") select element;
-            if (temps3 != null && temps3.Count() > 0)
+            var runTimes = from element in document.Descendants("ExperimentRunTime") select element;
+            if (runTimes != null && runTimes.Count() > 0)
             {
                 // If parsing fails TryParse leaves DateTime.MinValue, which becomes the fallback
                 // date.
                 m_experimentRunDateInOldFile = DateTime.MinValue;
-                DateTime.TryParse(temps3.First().Value, out m_experimentRunDateInOldFile);
+                DateTime.TryParse(runTimes.First().Value, out m_experimentRunDateInOldFile);
             }
         }
 
@@ -144,25 +144,25 @@ namespace Agilent.AriaMx.Module.NewExperiment.Service
 
             XDocument document = XDocument.Load(file);
 
-            var temps = from element in document.Descendants("StartTime") select element;
-            if (temps != null && temps.Count() > 0)
+            var startTimes = from element in document.Descendants("StartTime") select element;
+            if (startTimes != null && startTimes.Count() > 0)
             {
                 m_experimentRunDate = DateTime.MinValue;
                 // Expects invariant US-style text such as "3/7/2014 2:05:09 PM"; any other layout
                 // falls back to the older date.
-                if (!DateTime.TryParseExact(temps.First().Value, "M/d/yyyy h:m:s tt", CultureInfo.InvariantCulture, DateTimeStyles.None, out m_experimentRunDate))
+                if (!DateTime.TryParseExact(startTimes.First().Value, "M/d/yyyy h:m:s tt", CultureInfo.InvariantCulture, DateTimeStyles.None, out m_experimentRunDate))
                 {
                     m_experimentRunDate = m_experimentRunDateInOldFile;
                 }
             }
 
-            var temps2 = from element in document.Descendants("Error") select element;
+            var errors = from element in document.Descendants("Error") select element;
 
-            if (temps2 != null && temps2.Count() > 0)
+            if (errors != null && errors.Count() > 0)
             {
                 // Only the first Error element is reported; a missing or non-numeric Code
                 // attribute throws here.
-                int errorCode = Convert.ToInt32(temps2.ElementAt(0).Attributes("Code").First().Value);
+                int errorCode = Convert.ToInt32(errors.ElementAt(0).Attributes("Code").First().Value);
                 string instrumentError = InstrumentErrorHelper.GetDescription((global::Agilent.AriaMx.Communication.InstrumentError)errorCode);
 
                 if (m_newExperimentsSettingData.InstrumentErrors == null)
