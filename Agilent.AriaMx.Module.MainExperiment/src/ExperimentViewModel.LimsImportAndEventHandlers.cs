@@ -578,11 +578,11 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 // Default.
                 if (complianceExperimentModified)
                 {
-                    ((IDatabaseStorage)this.StorageManager).UpdateExperimentStatus(complianceExperimentInfo.ExperimentId, ExperimentStatus.Ongoing, this.ExperimentService.CurrentUserDetails);
+                    this.StorageManager.UpdateExperimentStatus(complianceExperimentInfo.ExperimentId, ExperimentStatus.Ongoing, this.ExperimentService.CurrentUserDetails);
                 }
                 else
                 {
-                    ((IDatabaseStorage)this.StorageManager).UpdateExperimentStatus(complianceExperimentInfo.ExperimentId, ExperimentStatus.Default, this.ExperimentService.CurrentUserDetails);
+                    this.StorageManager.UpdateExperimentStatus(complianceExperimentInfo.ExperimentId, ExperimentStatus.Default, this.ExperimentService.CurrentUserDetails);
                 }
             }
         }
@@ -599,7 +599,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
             {
                 try
                 {
-                    ((IDatabaseStorage)this.StorageManager).UpdateExperimentStatus(this.m_complianceExperimentInfo.ExperimentId, ExperimentStatus.Completed, this.ExperimentService.CurrentUserDetails);
+                    this.StorageManager.UpdateExperimentStatus(this.m_complianceExperimentInfo.ExperimentId, ExperimentStatus.Completed, this.ExperimentService.CurrentUserDetails);
                 }
                 catch (DatabaseStorageException)
                 {

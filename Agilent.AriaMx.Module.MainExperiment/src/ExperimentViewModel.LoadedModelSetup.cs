@@ -599,7 +599,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
             object dbExperimentDetails = experimentDetails;
 	        // The loaded model is stored in m_tempLoadedMultiPlateModel. It stays held until
 	        // ResetTempExperimentMultiplate disposes it.
-	        m_isExperimentLoaded = ((IDatabaseStorage)StorageManager).Load(experimentDetails.ExperimentId, 
+	        m_isExperimentLoaded = StorageManager.Load(experimentDetails.ExperimentId, 
 				ref dbExperimentDetails,
  				ref m_tempLoadedMultiPlateModel, 
 				ExperimentService.CurrentUserDetails, 

@@ -418,12 +418,12 @@ namespace Agilent.AriaMx.Module.MainExperiment
             try
             {
                 MultiPlateRunScreenSetModel multiPlateScreenSetupModel = null;
-                object model = (object)multiPlateScreenSetupModel;
+                object model = multiPlateScreenSetupModel;
 
                 if (!StorageManager.IsExperimentPresent(experimentInfo.ExperimentId, true))
                     return new KeyValuePair<bool, string>(false, Agilent.AriaMx.Localization.LocalizationManager.ExperimentNotFound);
 
-                object info = (object)experimentInfo;
+                object info = experimentInfo;
                 bool loadParametersStatus = StorageManager.Load(experimentInfo.ExperimentId, ref info, ref model, user, true, true);
 
                 multiPlateScreenSetupModel = model as MultiPlateRunScreenSetModel;

@@ -563,7 +563,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 MultiPlateRunScreenSetModel expSets = ExperimentsContainers.GetExperiment(Key) as MultiPlateRunScreenSetModel;
                 if (expSets.PlateCount > 0)
                 {
-                    LoadExperiments((List<ProjectItemData>)experimentsToLoad, m_addNewExperiment, e);
+                    LoadExperiments(experimentsToLoad, m_addNewExperiment, e);
                     ExperimentService.GetUndoRedoManager(Key, "PlateSetup").IsChanged = true;
                 }
                 else
@@ -575,10 +575,10 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 // m_addNewExperiment to false.
                 if (experimentsToLoad.Count == 0)
                 {
-                    var experiment = AddEmptyExperiment();
+                    AddEmptyExperiment();
                     return;
                 }
-                LoadExperiments((List<ProjectItemData>)experimentsToLoad, m_addNewExperiment, e);
+                LoadExperiments(experimentsToLoad, m_addNewExperiment, e);
                 ExperimentService.GetUndoRedoManager(Key, "PlateSetup").IsChanged = true; 
             }
 

@@ -42,8 +42,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
         {
             get
             {
-                var viewModel = this.DataContext as ExperimentsViewModel;
-                return viewModel;
+                return this.DataContext as ExperimentsViewModel;
             }
             set
             {

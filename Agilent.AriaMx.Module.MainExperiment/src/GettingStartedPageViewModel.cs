@@ -308,10 +308,9 @@ namespace Agilent.AriaMx.Module.MainExperiment
         public ObservableCollection<ComplianceExperimentInfo> ExperimentInfoCollection
         {
             // Every read queries the database again and returns a fresh collection, so bindings
-            // should not poll this. The storage manager must implement IDatabaseStorage or the
-            // cast throws. The "as" cast yields null if the storage returns another collection
-            // type.
-            get { return ((IDatabaseStorage)m_storageManager).GetAllExperimentInformationFromDatabase() as ObservableCollection<ComplianceExperimentInfo>; }
+            // should not poll this. The "as" cast yields null if the storage returns another
+            // collection type.
+            get { return m_storageManager.GetAllExperimentInformationFromDatabase() as ObservableCollection<ComplianceExperimentInfo>; }
         }
 
         public bool IsHomePageVisible

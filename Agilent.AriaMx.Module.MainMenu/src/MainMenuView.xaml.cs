@@ -353,7 +353,7 @@ namespace Agilent.AriaMx.Module.MainMenu
             // With no storage manager or no name, the name is accepted without a duplicate check.
             if (ViewModel.StorageManager != null && fileName != null)
             {
-                bool result = ((IDatabaseStorage)ViewModel.StorageManager).IsSameNameTemplatePresent(fileName);
+                bool result = ViewModel.StorageManager.IsSameNameTemplatePresent(fileName);
                 if (result)
                 {
                     // A template of the same name already in the database makes the name invalid,

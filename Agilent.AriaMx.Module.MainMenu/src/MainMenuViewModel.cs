@@ -178,10 +178,9 @@ namespace Agilent.AriaMx.Module.MainMenu
         {
             get
             {
-                // A new query runs on every get. StorageManager must implement IDatabaseStorage,
-                // and the property is null when the returned collection is not an
-                // ObservableCollection of ComplianceExperimentInfo.
-                return ((IDatabaseStorage)StorageManager).GetAllExperimentInformationFromDatabase() as ObservableCollection<ComplianceExperimentInfo>;
+                // A new query runs on every get, and the property is null when the returned
+                // collection is not an ObservableCollection of ComplianceExperimentInfo.
+                return StorageManager.GetAllExperimentInformationFromDatabase() as ObservableCollection<ComplianceExperimentInfo>;
             }
         }
 
@@ -445,7 +444,7 @@ namespace Agilent.AriaMx.Module.MainMenu
                                 // The experiment may have been deleted from the database since it
                                 // was opened. Saving is then refused, and the user is told to use
                                 // Save as.
-                                if (!((IDatabaseStorage)StorageManager).IsExperimentPresent(experimentDataId, true))
+                                if (!StorageManager.IsExperimentPresent(experimentDataId, true))
                                 {
                                     ShowMessageBoxFunc.Invoke(LocalizationManager.GetLocalizedString("SaveAsNotExistDBExperiment"), LocalizationManager.Title, MessageBoxCustomButton.OK, MessageBoxCustomIcon.Information);
                                     m_eventAggregator.GetEvent<SavingStatusChangedEvent>().Publish(new KeyValuePair<string, WaitingMode>(m_saveExperimentKey, WaitingMode.NotWaiting));
@@ -633,7 +632,7 @@ namespace Agilent.AriaMx.Module.MainMenu
                             // so save-as never overwrites the source record.
                             if (!m_extendedExperimentService.SelectedExperimentInfo.IsExperimentReadonly)
                             {
-                                ((IDatabaseStorage)StorageManager).UpdateExperimentStatus(m_extendedExperimentService.SelectedExperimentInfo.ExperimentId, ExperimentStatus.SavedAs, m_extendedExperimentService.CurrentUserDetails);
+                                StorageManager.UpdateExperimentStatus(m_extendedExperimentService.SelectedExperimentInfo.ExperimentId, ExperimentStatus.SavedAs, m_extendedExperimentService.CurrentUserDetails);
                             }
                             newExperimentInfo = m_extendedExperimentService.SelectedExperimentInfo.Copy();
                         }

@@ -467,7 +467,7 @@ namespace Agilent.AriaMx.Module.Templates
 
         void LoadDatabaseTemplates()
         {
-            var documents = (IEnumerable<System.Xml.Linq.XDocument>)((IDatabaseStorage)m_storageManager).GetAllTemplateInformationFromDatabase();
+            var documents = (IEnumerable<System.Xml.Linq.XDocument>)m_storageManager.GetAllTemplateInformationFromDatabase();
             var templates = new List<TemplateViewModel>();
             var extendedExperimentService = (IExtendedExperimentService)m_experimentService;
             // The service cache is rebuilt from scratch. A duplicate TemplateId among the
