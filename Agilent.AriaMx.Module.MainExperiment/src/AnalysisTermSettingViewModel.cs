@@ -208,9 +208,9 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 // An unrecognised point count is corrected, logged and written back straight away.
                 // This save also clears both apply flags and replaces the manager's selected
                 // template with a copy of the corrected one.
-                if (m_analysisTermSetting.SavitzkyGolaySmoothingPoint != 9)
+                if (m_analysisTermSetting.SavitzkyGolaySmoothingPoint != CommonConstants.DefaultSavitzkyGolayFilterPoints)
                 {
-                    m_analysisTermSetting.SavitzkyGolaySmoothingPoint = 9;
+                    m_analysisTermSetting.SavitzkyGolaySmoothingPoint = CommonConstants.DefaultSavitzkyGolayFilterPoints;
                     LogErrorMessage("Invalid SavitzkyGolay Smoothing Point. SavitzkyGolay Smoothing Point is set to default value 9.", "AnalysisTermSettingViewModel()");
                     SaveAnalysisSettingToCurrentTemplate();
                 }

@@ -3138,7 +3138,7 @@ namespace Agilent.AriaMx.Module.ImportFromLimsFile.ViewModels
                 }
                 // Amplification allows up to 20 segments, matching MAX_SEGMENT_PER_PROFILE,
                 // instead of the limit of 3 used by the other kinds.
-                if (m_AmpSegmentCount > 20)
+                if (m_AmpSegmentCount > MAX_SEGMENT_PER_PROFILE)
                 {
                     throw new Exception(string.Format(LocalizationManager.LIMSImportLimitInSettingError, LocalizationManager.Amplification, LocalizationManager.ThermalProfile));
                 }
