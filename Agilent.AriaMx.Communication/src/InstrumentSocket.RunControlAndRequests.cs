@@ -272,7 +272,6 @@ namespace Agilent.AriaMx.Communication
             {
                 if (isRelease == false)
                 {
-                    //For explanation of the if logic refer redmine - 6024
                     //Case 1: for Monitor
 
                     bool isMonitorRunning = false;
