@@ -413,10 +413,10 @@ namespace Agilent.AriaMx.Communication
 
             if (extIndex != -1)
             {
-                string sub1 = experimentFileName.Substring(0, extIndex);
-                string sub2 = experimentFileName.Substring(extIndex + 1, experimentFileName.Length - extIndex - 1);
+                string nameWithoutExtension = experimentFileName.Substring(0, extIndex);
+                string extension = experimentFileName.Substring(extIndex + 1, experimentFileName.Length - extIndex - 1);
                 string newFileName = string.Format("{0}_{1:00}{2:00}{3}_{4:00}{5:00}{6:00}.{7}",
-                    sub1, DateTime.Now.Day, DateTime.Now.Month, DateTime.Now.Year, DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second, sub2);
+                    nameWithoutExtension, DateTime.Now.Day, DateTime.Now.Month, DateTime.Now.Year, DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second, extension);
                 return newFileName;
             }
 
@@ -433,9 +433,9 @@ namespace Agilent.AriaMx.Communication
 
             if (extIndex != -1)
             {
-                string sub1 = experimentFileName.Substring(0, extIndex);
-                string sub2 = experimentFileName.Substring(extIndex + 1, experimentFileName.Length - extIndex - 1);
-                string searchPattern = string.Format("{0}*.{1}", sub1, sub2);
+                string nameWithoutExtension = experimentFileName.Substring(0, extIndex);
+                string extension = experimentFileName.Substring(extIndex + 1, experimentFileName.Length - extIndex - 1);
+                string searchPattern = string.Format("{0}*.{1}", nameWithoutExtension, extension);
                 DirectoryInfo dir = new DirectoryInfo(filePath);
                 string[] experimentFiles = System.IO.Directory.GetFiles(filePath, searchPattern);
                 return AppendNumberToFileName(experimentFileName, experimentFiles);

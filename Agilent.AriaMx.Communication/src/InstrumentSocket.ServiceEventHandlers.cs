@@ -125,8 +125,8 @@ namespace Agilent.AriaMx.Communication
             // instance after it runs.
             tuple.Item1.DoWork -= new System.ComponentModel.DoWorkEventHandler(experimentAbortCompleteWorker_DoWork); 
 
-            SocketExperimentAbortCompleteNotificationEventArgs e2 = tuple.Item2;
-            string instrumentIP = e2.InstrumentIPAddress;
+            SocketExperimentAbortCompleteNotificationEventArgs abortNotification = tuple.Item2;
+            string instrumentIP = abortNotification.InstrumentIPAddress;
             e.Result = e.Argument;
 
             if (!m_listInstrumentConnections.ContainsKey(instrumentIP))
@@ -140,7 +140,7 @@ namespace Agilent.AriaMx.Communication
             // whether the PC started the abort.
             InstrumentState abortType = (InstrumentState)((m_isRunAbortedFromPC == true) ?
                InstrumentState.ExperimentAbortedFromPC : InstrumentState.ExperimentAbortedFromInstrument);
-            switch (e2.AbortType)
+            switch (abortNotification.AbortType)
             {
                 case AbortType.Completed:
                     abortType = InstrumentState.ExperimentCompleted;
@@ -180,7 +180,7 @@ namespace Agilent.AriaMx.Communication
             // second notification for the same run is ignored.
             if (instCon.IsRunning != InstrumentState.No)
             {
-               RunCompleted(instrumentIP, abortType, e2.IsDiscardData);
+               RunCompleted(instrumentIP, abortType, abortNotification.IsDiscardData);
             }
 
             // The flag is reset after each handled abort so the next run starts with the
@@ -818,17 +818,17 @@ namespace Agilent.AriaMx.Communication
                 dataLevel = InstrumentUserLevel.None;
             }
 
-            InstrumentUserType type2 = InstrumentUserType.Instrument;
-            if (!Enum.TryParse<InstrumentUserType>(e.UserType.ToString(), out type2))
+            InstrumentUserType userType = InstrumentUserType.Instrument;
+            if (!Enum.TryParse<InstrumentUserType>(e.UserType.ToString(), out userType))
             {
-                type2 = InstrumentUserType.Instrument;
+                userType = InstrumentUserType.Instrument;
             }
 
             // The primed user is overwritten from every status, so an empty user name in a status
             // clears it.
             instrumentConn.PrimedUserInfo.UserName = e.UserName;
             instrumentConn.PrimedUserInfo.UserLevel = dataLevel;
-            instrumentConn.PrimedUserInfo.IsCFRUser = (type2 == InstrumentUserType.CFR);
+            instrumentConn.PrimedUserInfo.IsCFRUser = (userType == InstrumentUserType.CFR);
             instrumentConn.PrimedUserInfo.CFRDatabaseName = e.DatabaseName;
 
             // Each status from a monitored client causes a new RequestMonitoredUser call.

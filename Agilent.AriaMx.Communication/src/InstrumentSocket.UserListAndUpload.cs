@@ -416,7 +416,7 @@ namespace Agilent.AriaMx.Communication
             }
             int index=0,startIndex=0, endIndex=0;
             string errMessage;
-            string[] delimeter1,delimeter2;
+            string[] messageFields,blockIndexTexts;
             int missingBlock;
             m_retrySuccess = false;
             //And retry to confirm integrity of the file
@@ -454,13 +454,13 @@ namespace Agilent.AriaMx.Communication
                             endIndex = errMessage.IndexOf(Enumerable.First("blocks")) - 1;
                             Int32.TryParse(errMessage.Substring(startIndex, endIndex - startIndex), out totalMissing);
                             /*Parse the missing blocks list from message*/
-                            delimeter1 = errMessage.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+                            messageFields = errMessage.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
                             // The block index list is taken as the fourth ':'-separated field of
                             // the first line, split on commas.
-                            delimeter1 = delimeter1[0].Split(':');
+                            messageFields = messageFields[0].Split(':');
 
-                            delimeter2 = delimeter1[3].Split(',');
-                            string[] missingBlockList = Array.ConvertAll(delimeter2,p =>p.Trim());
+                            blockIndexTexts = messageFields[3].Split(',');
+                            string[] missingBlockList = Array.ConvertAll(blockIndexTexts,p =>p.Trim());
 
                             // If the parsed count and the list length differ, the method throws
                             // without resending anything.

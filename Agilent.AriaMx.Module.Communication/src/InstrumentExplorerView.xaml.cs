@@ -497,8 +497,8 @@ namespace Agilent.AriaMx.Module.Communication
             // true means the dialog just appeard
             if (e.NewValue is Boolean)
             {
-                Boolean b = (Boolean)e.NewValue;
-                if (b == true)
+                Boolean isVisible = (Boolean)e.NewValue;
+                if (isVisible == true)
                 {
                     EnableCloseWindowButton(false);
                     m_visibleChangedWorker.DoWork += visibleChangedWorker_DoWork;

@@ -409,7 +409,7 @@ namespace Agilent.AriaMx.Module.Communication
 
         private string GetFilterSetName(int dyeNumber)
         {
-            int num = -1;
+            int moduleIndex = -1;
             string result = string.Empty;
             // Zero and negative dye numbers are empty slots and read as NotAvailable rather than
             // as needing an update.
@@ -427,10 +427,10 @@ namespace Agilent.AriaMx.Module.Communication
                     // filter name with a matching module number but no "module" in it does not
                     // return at once: the loop goes on, and if nothing else matches, that full
                     // name is returned.
-                    num = result.ToLower().IndexOf("module");
-                    if (num != -1)
+                    moduleIndex = result.ToLower().IndexOf("module");
+                    if (moduleIndex != -1)
                     {
-                        result = result.Substring(0, num);
+                        result = result.Substring(0, moduleIndex);
                         result = result.Trim();
                         return result;
                     }

@@ -1330,13 +1330,13 @@ namespace Agilent.AriaMx.QPCRSimulator
             //incase if user is still in completed page, FireExperimentAbortCompleteNotification will change _isExperimentFileGenerationRequired
             //to false. if user click on remove assay, delete compelte event with be hanlded and copy file will not be done.
             //also generate this event, since this event will handle all the copying task.
-            CommunicatorService.SocketDeleteCurrentExperimentFileResponse args1
+            CommunicatorService.SocketDeleteCurrentExperimentFileResponse deleteResponseArgs
                 = new CommunicatorService.SocketDeleteCurrentExperimentFileResponse();
-            args1.Success = true;
+            deleteResponseArgs.Success = true;
 
             if (this.DeleteExperimentConfirmationResponse != null)
             {
-                this.DeleteExperimentConfirmationResponse(this, args1);
+                this.DeleteExperimentConfirmationResponse(this, deleteResponseArgs);
             }
         }
 

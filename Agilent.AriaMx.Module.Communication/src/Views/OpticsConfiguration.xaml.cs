@@ -42,9 +42,9 @@ namespace Agilent.AriaMx.Module.Communication.Views
                 if (value != null)
                 {
                     value.OpenOpticModuleFileFunction = ShowOpenOpticDialog;
-                    value.ShowMessageBoxAction = ((n1, n2, n3, n4) =>
+                    value.ShowMessageBoxAction = ((message, caption, button, icon) =>
                     {
-                        this.ShowMessageBox(n1, n2, n3, n4);
+                        this.ShowMessageBox(message, caption, button, icon);
                     });
                     value.CloseDialogAction = CloseDialog;
                 }
