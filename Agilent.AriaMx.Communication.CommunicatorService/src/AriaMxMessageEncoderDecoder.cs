@@ -968,7 +968,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
 
             double intervalTemperature = (rightTemperature - leftTemperature) / 6 / 10;
 
-            double leftTemperatureBase = (double)leftTemperature / 10d;
+            double leftTemperatureBase = leftTemperature / 10d;
             double leftTemperature2 = leftTemperatureBase + intervalTemperature;
             double leftTemperature1 = leftTemperature2 + intervalTemperature;
             double rightTemperature1 = leftTemperature1 + intervalTemperature;
@@ -1047,8 +1047,8 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             m_experimentDataPacket.CycleNumber = cycle;
             m_experimentDataPacket.PacketNumber = packetNumber;
             m_experimentDataPacket.IsRamp = isRamp;
-            m_experimentDataPacket.LeftTemperature = (double)leftTemperature;
-            m_experimentDataPacket.RightTemperature = (double)rightTemperature;
+            m_experimentDataPacket.LeftTemperature = leftTemperature;
+            m_experimentDataPacket.RightTemperature = rightTemperature;
             m_experimentDataPacket.LeftTemperature1 = leftTemperature1;
             m_experimentDataPacket.RightTemperature1 = rightTemperature1;
             m_experimentDataPacket.LeftTemperature2 = leftTemperature2;
@@ -1241,8 +1241,8 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             m_missingDataPacket.CycleNumber = cycle;
             m_missingDataPacket.PacketNumber = packetNumber;
             m_missingDataPacket.IsRamp = isRamp;
-            m_missingDataPacket.LeftTemperature = (double)leftTemperature;
-            m_missingDataPacket.RightTemperature =(double) rightTemperature;
+            m_missingDataPacket.LeftTemperature = leftTemperature;
+            m_missingDataPacket.RightTemperature =rightTemperature;
             m_missingDataPacket.LeftTemperature1 = leftTemperature1;
             m_missingDataPacket.RightTemperature1 = rightTemperature1;
             m_missingDataPacket.LeftTemperature2 = leftTemperature2;
