@@ -11,8 +11,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
 
         public bool VerifyCheckSum()
         {
-            bool f = true;
-            return f;
+            return true;
         }
         public override string ToString()
         {

@@ -74,8 +74,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
 
         private byte[] GetInstrumentStatus(byte[] data, int startIndex, int length)
         {
-            byte[] status = CommunicationUtility.GetPortionOfBytesArray(data, startIndex, length);
-            return status;
+            return CommunicationUtility.GetPortionOfBytesArray(data, startIndex, length);
         }
         #endregion
 
@@ -133,8 +132,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
 
         private byte[] GetRepliedAuthenticationID(byte[] data, int startIndex, int length)
         {
-            byte[] authID = CommunicationUtility.GetPortionOfBytesArray(data, startIndex, length);
-            return authID;
+            return CommunicationUtility.GetPortionOfBytesArray(data, startIndex, length);
         }
 
         public byte[] EncodeDiscoveryBroadcastDataToByte(DiscoveryBroadcastData discoveryBroadcastData)
@@ -612,9 +610,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             string yearMonthRelease = string.Format("{0,4:D4}", CommunicationUtility.MakeWord(rawData[2], rawData[3]));
             string dateRevision = string.Format("{0,4:D4}", CommunicationUtility.MakeWord(rawData[4], rawData[5]));
 
-            SocketFirmwareResponseEventArgs ret = new SocketFirmwareResponseEventArgs(IpAddress, majorVersion, minorVersion, yearMonthRelease, dateRevision);
-
-            return ret;
+            return new SocketFirmwareResponseEventArgs(IpAddress, majorVersion, minorVersion, yearMonthRelease, dateRevision);
         }
 
         /// <summary>
@@ -776,9 +772,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             bool ftpSuccess = CommunicationUtility.IsBitSet(mode, FLAG_FTP_SUCCESS);
 
             string processID = CommunicationUtility.GetHexByteToString(CommunicationUtility.GetPortionOfBytesArray(rawData, 1, MESSAGE_USERNAME_LENGTH));
-            SocketFTPEnableResponseEventArgs ret = new SocketFTPEnableResponseEventArgs(ipAddress, transactionCode, processID, ftpSuccess);
-
-            return ret;
+            return new SocketFTPEnableResponseEventArgs(ipAddress, transactionCode, processID, ftpSuccess);
         }
 
         /// <summary>
@@ -836,9 +830,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             int userType = rawData[1];
             string userName = CommunicationUtility.GetHexByteToString(CommunicationUtility.GetPortionOfBytesArray(rawData, 2, MESSAGE_USERNAME_LENGTH));
 
-            SocketUserLoginResponseEventArgs ret = new SocketUserLoginResponseEventArgs(ipAddress, userName, userType, userLevel);
-
-            return ret;
+            return new SocketUserLoginResponseEventArgs(ipAddress, userName, userType, userLevel);
         }
 
         public SocketUserLoginResponseEventArgs DecodeCFRUserLoginResponse(AriaMxData ariaMxData, string ipAddress)
@@ -851,9 +843,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             int databaseNameLength = CommunicationUtility.MakeWord(rawData[17], rawData[18]);
             string databaseName = CommunicationUtility.GetHexByteToString(CommunicationUtility.GetPortionOfBytesArray(rawData, 19, databaseNameLength));
 
-            SocketUserLoginResponseEventArgs ret = new SocketUserLoginResponseEventArgs(true, ipAddress, userName, databaseName, userLevel, userType);
-
-            return ret;
+            return new SocketUserLoginResponseEventArgs(true, ipAddress, userName, databaseName, userLevel, userType);
         }
 
         public SocketPrimedUserResponseEventArgs DecodePrimeUserResponse(AriaMxData ariaMxData, string ipAddress)
@@ -878,9 +868,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
                 databaseNameLength = 0;
                 databaseName = string.Empty;
             }
-            SocketPrimedUserResponseEventArgs ret = new SocketPrimedUserResponseEventArgs(ipAddress, userName, userType, userLevel, databaseName);
-
-            return ret;
+            return new SocketPrimedUserResponseEventArgs(ipAddress, userName, userType, userLevel, databaseName);
         }
 
 
@@ -907,9 +895,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
                 databaseNameLength = 0;
                 databaseName = string.Empty;
             }
-            SocketMonitoredUserResponseEventArgs ret = new SocketMonitoredUserResponseEventArgs(ipAddress, userName, userType, userLevel, databaseName);
-
-            return ret;
+            return new SocketMonitoredUserResponseEventArgs(ipAddress, userName, userType, userLevel, databaseName);
         }
 
         public SocketExperimentAbortCompleteNotificationEventArgs DecodeExperimentAbortCompleteResponse(AriaMxData ariaMxData, string ipAddress)
@@ -922,9 +908,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             // 3	Stopped No Hold.	Stop Run data saved - Heated lid and block are OFF
             int stopType = rawData[0] & MASK_LAST3BIT;
             bool isHeatingBlockON = (rawData[0] & 0x80) == 0x80;
-            SocketExperimentAbortCompleteNotificationEventArgs ret = new SocketExperimentAbortCompleteNotificationEventArgs(ipAddress, (AbortType)stopType, isHeatingBlockON);
-
-            return ret;
+            return new SocketExperimentAbortCompleteNotificationEventArgs(ipAddress, (AbortType)stopType, isHeatingBlockON);
         }
 
         public SocketRuntimeStatusEventArgs DecodeRunTimeStatus(AriaMxData ariaMxData, string ipAddress)
@@ -982,9 +966,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             runtimeStatusData.RightTemperature2= rightTemperature2;
             runtimeStatusData.ServerIPAddress = ipAddress;
 
-            var ret = new SocketRuntimeStatusEventArgs(runtimeStatusData);
-
-            return ret;
+            return new SocketRuntimeStatusEventArgs(runtimeStatusData);
         }
 
 
@@ -1089,9 +1071,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             string filename = CommunicationUtility.ConvertByteArrayToString(filenameBytes);
 
             int fileType = rawData[0];
-            SocketFTPFileResponseEventArgs ret = new SocketFTPFileResponseEventArgs(ipAddress, filename, rawData[rawData.Length - 1], fileType);
-
-            return ret;
+            return new SocketFTPFileResponseEventArgs(ipAddress, filename, rawData[rawData.Length - 1], fileType);
         }
 
         public void DecodePendingFilesBroadcastReplyData(PendingFilesReplyData pendingFilesReplyData, byte[] repliedData, int length)

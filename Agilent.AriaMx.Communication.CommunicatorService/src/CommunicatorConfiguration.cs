@@ -167,8 +167,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             // whichever matching field reflection lists first: 6 can come back as
             // MSGID_EQUIPMENT_STATUS or MSGID_ALIVE_REQUEST, 159 as MSGID_ALIVE_RESPONSE or
             // MSGID_TCP_RESPONSE. A code with no matching constant gives null.
-            var value = fields.Where(c => c.IsLiteral).Where(c => c.GetValue(null) is byte && (byte)c.GetValue(null) == code).Select(c => c.Name).FirstOrDefault();
-            return value;
+            return fields.Where(c => c.IsLiteral).Where(c => c.GetValue(null) is byte && (byte)c.GetValue(null) == code).Select(c => c.Name).FirstOrDefault();
         }
 
         public static byte GetResponseID(byte requestId)

@@ -656,9 +656,7 @@ namespace Agilent.AriaMx.Communication
             }
 
             string[] delimText = new[] { "\r\n"};
-            string[] returnSplitData = returnData.Split(delimText, StringSplitOptions.RemoveEmptyEntries);
-
-            return returnSplitData;
+            return returnData.Split(delimText, StringSplitOptions.RemoveEmptyEntries);
         }
 
         /// <summary>

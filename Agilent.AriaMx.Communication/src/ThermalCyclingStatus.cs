@@ -111,8 +111,7 @@ namespace Agilent.AriaMx.Communication
         {
             get
             {
-                double temperature = rightTemperature ;
-                    return temperature;
+                return rightTemperature;
             }
         }
 
@@ -126,9 +125,7 @@ namespace Agilent.AriaMx.Communication
         {
             get
             {
-                double temperature = leftTemperature;
-
-                return temperature;
+                return leftTemperature;
             }
         }
 

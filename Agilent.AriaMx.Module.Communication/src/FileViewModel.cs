@@ -47,8 +47,7 @@ namespace Agilent.AriaMx.Module.Communication
             {
                 // Uses the fixed en-US culture, not the current one, so month names and AM/PM stay
                 // in English, and hh gives a 12-hour clock.
-                var datetime = m_data.ModifiedDate.ToString("dd MMM yyyy hh:mm tt", LocalizationManager.EnUSCulture);
-                return datetime;
+                return m_data.ModifiedDate.ToString("dd MMM yyyy hh:mm tt", LocalizationManager.EnUSCulture);
             }
         }
 

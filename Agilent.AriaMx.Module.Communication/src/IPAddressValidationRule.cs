@@ -16,12 +16,11 @@ namespace Agilent.AriaMx.Module.Communication
 
 			var errorString = string.Empty;
 
-			var enteredText2 = enteredText;
-			if (string.IsNullOrEmpty(enteredText2))
+			if (string.IsNullOrEmpty(enteredText))
 				return LocalizationManager.GetLocalizedString("PleaseEnterIPAddress");
 
 			// "1.2.3" fails here, as does "1.2.3.4.5"; an octet of 256 fails in the loop below.
-			var octets = enteredText2.Split('.');
+			var octets = enteredText.Split('.');
 			if (octets.Length != 4)
 				return LocalizationManager.GetLocalizedString("IPAddress_FourOctets");
             

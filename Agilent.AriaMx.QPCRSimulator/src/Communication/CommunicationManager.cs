@@ -153,9 +153,7 @@ namespace Agilent.AriaMx.QPCRSimulator.Communication
         {
             m_QPCRController.UpdateQPCRConnectionList(iClientNum, serverIP, macAdd, processID, isActive, isCapture, isMonitor, isConnected);
 
-            ConnectStatusMsg resultMessage = new ConnectStatusMsg(serverIP, portNum, true);
-
-            return resultMessage;
+            return new ConnectStatusMsg(serverIP, portNum, true);
         }
 
 
@@ -165,9 +163,7 @@ namespace Agilent.AriaMx.QPCRSimulator.Communication
             // always reports success.
             m_QPCRController.UpdateQPCRConnectionList(iClientNum, "", "", 0, false, false, false, false);
 
-            ConnectStatusMsg resultMessage = new ConnectStatusMsg(serverIP, portNum, true);
-
-            return resultMessage;
+            return new ConnectStatusMsg(serverIP, portNum, true);
         }
 
         /// <summary>
@@ -287,8 +283,7 @@ namespace Agilent.AriaMx.QPCRSimulator.Communication
 
         public int GetWellsType()
         {
-            int wellsType = m_QPCRController.GetWellsType();
-            return wellsType;
+            return m_QPCRController.GetWellsType();
         }
 
         public void GetFirmwareAndControlProgramVersion(out string majorVersion, out string minorVersion,
@@ -356,8 +351,7 @@ namespace Agilent.AriaMx.QPCRSimulator.Communication
 
         public Int64 GetEstimatedRunTime()
         {
-            Int64 estimateValue = this.m_QPCRController.GetEstimatedRunTime();
-            return estimateValue;
+            return this.m_QPCRController.GetEstimatedRunTime();
         }
 
         /// <summary>

@@ -591,8 +591,7 @@ namespace Agilent.AriaMx.QPCRSimulator.QPCR
         /// </summary>
         public byte[] GenerateEndOfPlateauReply()
         {
-            byte[] prefix = new byte[] {0x01,0x02, 0x41, 0x41};
-            return prefix;
+            return new byte[] {0x01,0x02, 0x41, 0x41};
         }
 
         /// <summary>
