@@ -365,9 +365,9 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
                 discoveryBroadcastReplyData.InstrumentIPAddress = CommunicationUtility.GetIPAddressFormat(data, 3, MESSAGE_IP_LENGTH);
                 discoveryBroadcastReplyData.InstrumentSubnetMask = CommunicationUtility.GetIPAddressFormat(data, 7, MESSAGE_IP_LENGTH);
                 discoveryBroadcastReplyData.InstrumentGatewayMask = CommunicationUtility.GetIPAddressFormat(data, 11, MESSAGE_IP_LENGTH);
-                discoveryBroadcastReplyData.InstrumentMACAddress = CommunicationUtility.GetPhysicalAddressFormat(data, 15, 6).ToString();
+                discoveryBroadcastReplyData.InstrumentMACAddress = CommunicationUtility.GetPhysicalAddressFormat(data, 15, MESSAGE_MACADDRESS_LENGTH).ToString();
                 discoveryBroadcastReplyData.InstrumentCommunicationPort = (ushort)BitConverter.ToInt16(data, 21);
-                discoveryBroadcastReplyData.InstrumentIdentificationString = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(data, 23, 15));
+                discoveryBroadcastReplyData.InstrumentIdentificationString = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(data, 23, MESSAGE_INSTRUMENTNAME_LENGTH));
                 discoveryBroadcastReplyData.InstrumentSerialNumber = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(data, 38, MESSAGE_SERIAL_LENGTH));
                 discoveryBroadcastReplyData.FWMajorVersion = data[48];
                 discoveryBroadcastReplyData.FWMinorVersion = data[49];
@@ -385,9 +385,9 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
                 discoveryBroadcastReplyData.InstrumentIPAddress = CommunicationUtility.GetIPAddressFormat(data, 3, MESSAGE_IP_LENGTH);
                 discoveryBroadcastReplyData.InstrumentSubnetMask = CommunicationUtility.GetIPAddressFormat(data, 7, MESSAGE_IP_LENGTH);
                 discoveryBroadcastReplyData.InstrumentGatewayMask = CommunicationUtility.GetIPAddressFormat(data, 11, MESSAGE_IP_LENGTH);
-                discoveryBroadcastReplyData.InstrumentMACAddress = CommunicationUtility.GetPhysicalAddressFormat(data, 15, 6).ToString();
+                discoveryBroadcastReplyData.InstrumentMACAddress = CommunicationUtility.GetPhysicalAddressFormat(data, 15, MESSAGE_MACADDRESS_LENGTH).ToString();
                 discoveryBroadcastReplyData.InstrumentCommunicationPort = (ushort)BitConverter.ToInt16(data, 21);
-                discoveryBroadcastReplyData.InstrumentIdentificationString = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(data, 23, 15));
+                discoveryBroadcastReplyData.InstrumentIdentificationString = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(data, 23, MESSAGE_INSTRUMENTNAME_LENGTH));
                 discoveryBroadcastReplyData.InstrumentSerialNumber = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(data, 38, MESSAGE_SERIAL_LENGTH));
             }
             else if (count == 43)
@@ -396,7 +396,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
                 discoveryBroadcastReplyData.InstrumentIPAddress = CommunicationUtility.GetIPAddressFormat(data, 3, MESSAGE_IP_LENGTH);
                 discoveryBroadcastReplyData.InstrumentSubnetMask = CommunicationUtility.GetIPAddressFormat(data, 7, MESSAGE_IP_LENGTH);
                 discoveryBroadcastReplyData.InstrumentGatewayMask = CommunicationUtility.GetIPAddressFormat(data, 11, MESSAGE_IP_LENGTH);
-                discoveryBroadcastReplyData.InstrumentMACAddress = CommunicationUtility.GetPhysicalAddressFormat(data, 15, 6).ToString();
+                discoveryBroadcastReplyData.InstrumentMACAddress = CommunicationUtility.GetPhysicalAddressFormat(data, 15, MESSAGE_MACADDRESS_LENGTH).ToString();
                 discoveryBroadcastReplyData.InstrumentCommunicationPort = (ushort)BitConverter.ToInt16(data, 21);
                 discoveryBroadcastReplyData.InstrumentIdentificationString = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(data, 23, 10));
                 discoveryBroadcastReplyData.InstrumentSerialNumber = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(data, 33, MESSAGE_SERIAL_LENGTH));
@@ -452,7 +452,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             {
                 equipmentStatusData.UserType = rawData[12];
                 equipmentStatusData.UserLevel = rawData[13];
-                equipmentStatusData.UserName = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(rawData, 14, 15));
+                equipmentStatusData.UserName = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(rawData, 14, MESSAGE_USERNAME_LENGTH));
 
                 int nameSize = CommunicationUtility.MakeWord(rawData[29], rawData[30]);
                 if (nameSize > 0 && nameSize <= rawData.Length - 31)
@@ -515,7 +515,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
            
                     if (data.MessageSize >= MESSAGE_START_LENGTH + MESSAGE_END_LENGTH && messages.Count >= data.MessageSize)
                     {
-                        data.MessageString = messages.GetRange(3, data.MessageSize - MESSAGE_START_LENGTH - MESSAGE_END_LENGTH).ToArray();
+                        data.MessageString = messages.GetRange(MESSAGE_START_LENGTH, data.MessageSize - MESSAGE_START_LENGTH - MESSAGE_END_LENGTH).ToArray();
                         messages.RemoveRange(0, data.MessageSize);
                         result.Add(data);
                     }
@@ -561,7 +561,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
 
                     if (data.MessageSize >= MESSAGE_START_LENGTH + MESSAGE_END_LENGTH && messages.Count >= data.MessageSize)
                     {
-                        data.MessageString = messages.GetRange(3, data.MessageSize - MESSAGE_START_LENGTH - MESSAGE_END_LENGTH).ToArray();
+                        data.MessageString = messages.GetRange(MESSAGE_START_LENGTH, data.MessageSize - MESSAGE_START_LENGTH - MESSAGE_END_LENGTH).ToArray();
                         messages.RemoveRange(0, data.MessageSize);
                         result.Add(data);
                         bytesDecoded += data.MessageSize;
@@ -1086,7 +1086,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
 
             pendingFilesReplyData.InstrumentAuthenticationID = authenID;
             pendingFilesReplyData.InstrumentIPAddress = CommunicationUtility.GetIPAddressFormat(repliedData, 3, MESSAGE_IP_LENGTH);
-            pendingFilesReplyData.InstrumentIdentificationString = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(repliedData, 7, 15));
+            pendingFilesReplyData.InstrumentIdentificationString = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(repliedData, 7, MESSAGE_INSTRUMENTNAME_LENGTH));
 
             pendingFilesReplyData.InstrumentPendingCFRFilesCount = CommunicationUtility.MakeDword(repliedData[22], repliedData[23]);
             pendingFilesReplyData.InstrumentPendingNonCFRFilesCount = CommunicationUtility.MakeDword(repliedData[24], repliedData[25]);
@@ -1095,7 +1095,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             {
                 pendingFilesReplyData.UserType = repliedData[26];
                 pendingFilesReplyData.UserLevel = repliedData[27];
-                pendingFilesReplyData.UserName = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(repliedData, 28, 15));
+                pendingFilesReplyData.UserName = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(repliedData, 28, MESSAGE_USERNAME_LENGTH));
 
                 int dbNameLength = CommunicationUtility.MakeDword(repliedData[43], repliedData[44]);
                 int startIndex = 45;

@@ -35,7 +35,7 @@ namespace Agilent.AriaMx.InstrumentCommunicator
         public int TimeOut
         {
             // Wait in milliseconds used by CheckForTimeout.
-            get { return 3000; }        
+            get { return CommunicatorConfiguration.DISCOVERY_TIMEOUT; }        
         }
 
         public IPAddress LocalIPAddress
