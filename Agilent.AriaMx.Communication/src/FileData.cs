@@ -103,18 +103,18 @@ namespace Agilent.AriaMx.Communication
                 return false;
             }
 
-            FileData peopleObj = obj as FileData;
+            FileData otherFileData = obj as FileData;
 
-            if (peopleObj == null)
+            if (otherFileData == null)
             {
                 return false;
             }
 
             // IsFile, ModifiedDate, children and ParentHashCode are ignored, so two nodes with
             // different contents or dates compare equal.
-            bool isEqual = (this.Name == peopleObj.Name &&
-                                this.FileType == peopleObj.FileType &&
-                                this.FullName == peopleObj.FullName);
+            bool isEqual = (this.Name == otherFileData.Name &&
+                                this.FileType == otherFileData.FileType &&
+                                this.FullName == otherFileData.FullName);
 
             return (isEqual);
         }

@@ -410,9 +410,9 @@ namespace Agilent.AriaMx.Communication
                 ICommunicatorService instCommunicatorService;
                 // Detaches the handlers listed below from every registered service, main and
                 // simulator alike, so the services stop calling into this instance.
-                foreach (CommunicatorServiceType tempType in m_instrumentCommunicatorService.Keys)
+                foreach (CommunicatorServiceType serviceType in m_instrumentCommunicatorService.Keys)
                 {
-                    instCommunicatorService = m_instrumentCommunicatorService[tempType];
+                    instCommunicatorService = m_instrumentCommunicatorService[serviceType];
                     instCommunicatorService.SocketConnectStatusChanged -= new EventHandler<SocketConnectEventArgs>(socketService_SocketConnectStatusChanged);
                     instCommunicatorService.SocketDisconnectStatusChanged -= new EventHandler<SocketDisconnectEventArgs>(socketService_SocketDisconnectStatusChanged);
                     instCommunicatorService.SocketDiscoverStatusChanged -= new EventHandler<SocketDiscoverEventArgs>(socketService_SocketDiscoverStatusChanged);
@@ -478,8 +478,8 @@ namespace Agilent.AriaMx.Communication
             instrumentConnection.PrimedUserInfo.CFRDatabaseName = e.DatabaseName;
             // The event carries the values just stored on the connection, not the raw socket
             // arguments.
-            PrimedUserResponseEventArgs temp = new PrimedUserResponseEventArgs(e.InstrumentIPAddress, instrumentConnection.PrimedUserInfo.UserName, instrumentConnection.PrimedUserInfo.UserLevel, instrumentConnection.PrimedUserInfo.CFRDatabaseName);
-            OnPrimedUserResponse(temp);
+            PrimedUserResponseEventArgs primedUserArgs = new PrimedUserResponseEventArgs(e.InstrumentIPAddress, instrumentConnection.PrimedUserInfo.UserName, instrumentConnection.PrimedUserInfo.UserLevel, instrumentConnection.PrimedUserInfo.CFRDatabaseName);
+            OnPrimedUserResponse(primedUserArgs);
         }
         #endregion
     }

@@ -536,8 +536,8 @@ namespace Agilent.AriaMx.Communication
             {
                 // Capture counts as held only for a successful request that is not a release; the
                 // 1 or 0 is cast to InstrumentState, so Yes is assumed to have the value 1.
-                int tempTest = (e.CaptureSuccess == true && e.IsRelease == false ? 1 : 0);
-                InstrumentState captureRelease = (InstrumentState)tempTest;
+                int stateNumber = (e.CaptureSuccess == true && e.IsRelease == false ? 1 : 0);
+                InstrumentState captureRelease = (InstrumentState)stateNumber;
 
                 if (InstrumentState.Yes == captureRelease)
                 {
@@ -565,8 +565,8 @@ namespace Agilent.AriaMx.Communication
 
             if (e.IsMonitor)
             {
-                int tempTest = (e.MonitorSuccess == true && e.IsRelease == false ? 1 : 0);
-                InstrumentState monitorRelease = (InstrumentState)tempTest;
+                int stateNumber = (e.MonitorSuccess == true && e.IsRelease == false ? 1 : 0);
+                InstrumentState monitorRelease = (InstrumentState)stateNumber;
 
                 if (InstrumentState.Yes == monitorRelease)
                 {
@@ -1035,8 +1035,8 @@ namespace Agilent.AriaMx.Communication
 
         void instCommunicatorService_SocketInstrumentMonitorReleaseResponse(object sender, SocketInstrumentMonitorReleaseResponseEventArgs e)
         {
-            int tempTest = (e.Success == true && e.Release == false ? 1 : 0);
-            InstrumentState monitorRelease = (InstrumentState)tempTest;
+            int stateNumber = (e.Success == true && e.Release == false ? 1 : 0);
+            InstrumentState monitorRelease = (InstrumentState)stateNumber;
 
             if (InstrumentState.Yes == monitorRelease)
             {
