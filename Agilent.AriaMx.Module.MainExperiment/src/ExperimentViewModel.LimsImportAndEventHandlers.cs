@@ -232,7 +232,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                                         // Paths holding a dye that some well needs are never
                                         // overwritten; if all of them are needed, opticalPathIndex
                                         // stays -1 and this dye is not assigned to the well.
-                                        if (protocol.DefaultOpticalPathList[index] != null && !dyesNeedImport.Contains(protocol.DefaultOpticalPathList[index].DyeName)) // Only a path whose dye this import does not need takes the dye.
+                                        if (protocol.DefaultOpticalPathList[index] != null && !dyesNeedImport.Contains(protocol.DefaultOpticalPathList[index].DyeName)) // The dye will be set only when it doesn't exist in collection existed default dyes in instance.
                                         {
                                             protocol.SetDefaultOpticalPath(index, dye, false);
                                             opticalPathIndex = index;
