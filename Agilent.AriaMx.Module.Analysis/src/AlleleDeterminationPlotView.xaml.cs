@@ -1876,7 +1876,7 @@ namespace Agilent.AriaMx.Module.Analysis
 						new KeyValuePair<string, ModifyTitleData>(ViewModel.ExperimentService.SelectedExperimentKey, new ModifyTitleData { PlateIndex = ViewModel.PlateIndex, SelectedPlot = Plots.AlleleDetermination, Title = this.CurrentChartSetting.GraphTitle }));
                     break;
                 case "FontSizes":
-						LegendListBox.FontSize = (double)CurrentChartSetting.FontSizes;
+						LegendListBox.FontSize = CurrentChartSetting.FontSizes;
                     break;
                 case "LegendPosition":
                 case "ShowLegend":

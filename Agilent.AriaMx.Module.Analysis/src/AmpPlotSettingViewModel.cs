@@ -781,7 +781,7 @@ namespace Agilent.AriaMx.Module.Analysis
             if (m_multiPlateRunScreenSetModel == null || m_multiPlateRunScreenSetModel.PlateCount == 0 || m_multiPlateRunScreenSetModel.PlateCount <= plateIndex)
                 return;
             PlateIndex = plateIndex;
-            base.PlateRunScreenSetModel = (IPlateRunScreenSetModel)m_multiPlateRunScreenSetModel[plateIndex];
+            base.PlateRunScreenSetModel = m_multiPlateRunScreenSetModel[plateIndex];
 
             if (base.PlateRunScreenSetModel.PlateSetupScreenModel != null && base.PlateRunScreenSetModel.PlateSetupScreenModel.ShallowPlateSelection != null)
                 base.PlateRunScreenSetModel.PlateSetupScreenModel.ShallowPlateSelection.SelectionChanged += new EventHandler(ShallowPlateSelection_SelectionChanged);

@@ -529,7 +529,7 @@ namespace Agilent.AriaMx.Module.Analysis
         private void InitializeGraphSettings()
         {
             m_dataSeriesSet = new DataSeriesSet<double, double>();
-            chart.DataSet = m_dataSeriesSet as IDataSeriesSet;
+            chart.DataSet = m_dataSeriesSet;
 
             // initialize xaxis and yaxis
             chart.XAxis.AutoRange = false;
@@ -1430,7 +1430,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         break;
 
                     case "FontSizes":
-                        Legend.FontSize = (double)CurrentChartSetting.FontSizes;
+                        Legend.FontSize = CurrentChartSetting.FontSizes;
                         break;
 
                     case "LegendPosition":

@@ -181,7 +181,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 if (m_experimentStorageManager != null)
                 {
-                    return ((IDatabaseStorage) m_experimentStorageManager).GetHcpTypeExperimentsFromDatabase () as ObservableCollection<ComplianceExperimentInfo>;
+                    return m_experimentStorageManager.GetHcpTypeExperimentsFromDatabase () as ObservableCollection<ComplianceExperimentInfo>;
                 }
                 return null;
             }
@@ -193,7 +193,7 @@ namespace Agilent.AriaMx.Module.Analysis
             {
                 if (m_experimentStorageManager != null)
                 {
-                    return ((IDatabaseStorage) m_experimentStorageManager).GetHcpTypeExperimentsFromDatabase () as ObservableCollection<ComplianceExperimentInfo>;
+                    return m_experimentStorageManager.GetHcpTypeExperimentsFromDatabase () as ObservableCollection<ComplianceExperimentInfo>;
                 }
                 return null;
             }
@@ -1266,13 +1266,13 @@ namespace Agilent.AriaMx.Module.Analysis
 
                                                                          if (SelectedExperimentComplianceInfo != null)
                                                                          {
-                                                                             hrmCalibrationData = ((IDatabaseStorage) m_experimentStorageManager).GetHRMCalibrationDataFromSelectedExperiment (SelectedExperimentComplianceInfo.ExperimentId ,
+                                                                             hrmCalibrationData = m_experimentStorageManager.GetHRMCalibrationDataFromSelectedExperiment (SelectedExperimentComplianceInfo.ExperimentId ,
                                                                                                                                                                           SelectedExperimentComplianceInfo.ExperimentDataId ,
                                                                                                                                                                           ((IExtendedExperimentService) m_experimentService).CurrentUserDetails)
                                                                                                  as HRMCalibrationPlateData;
                                                                          }
 
-                                                                         ObservableCollection<ComplianceExperimentInfo> col = ((IDatabaseStorage) m_experimentStorageManager).GetHcpTypeExperimentsFromDatabase () as ObservableCollection<ComplianceExperimentInfo>;
+                                                                         ObservableCollection<ComplianceExperimentInfo> col = m_experimentStorageManager.GetHcpTypeExperimentsFromDatabase () as ObservableCollection<ComplianceExperimentInfo>;
                                                                          if (hrmCalibrationData != null)
                                                                          {
                                                                              // The display name comes from the database list
@@ -1633,7 +1633,7 @@ namespace Agilent.AriaMx.Module.Analysis
             }
             else
             {
-                ObservableCollection<ComplianceExperimentInfo> col = ((IDatabaseStorage) m_experimentStorageManager).GetHcpTypeExperimentsFromDatabase () as ObservableCollection<ComplianceExperimentInfo>;
+                ObservableCollection<ComplianceExperimentInfo> col = m_experimentStorageManager.GetHcpTypeExperimentsFromDatabase () as ObservableCollection<ComplianceExperimentInfo>;
                 if (col != null)
                 {
                     if (col.Any (x => x.ExperimentId == hcpFileInfo.Path))

@@ -431,7 +431,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 foreach (SinglePlateRunScreenSetModel plateRunModel in this.m_multiPlateRunScreenSetModel)
                 {
                     plateRunModel.PlateSetupScreenModel.PlateProtocol.PropertyChanged += PlateProtocolModel_PropertyChanged;
-                    ((IElement)plateRunModel.PlateSetupScreenModel.PlateProtocol).ElementChanged += PlateProtocol_ElementChanged;
+                    plateRunModel.PlateSetupScreenModel.PlateProtocol.ElementChanged += PlateProtocol_ElementChanged;
                 }
             }
 
@@ -892,7 +892,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 foreach (SinglePlateRunScreenSetModel plateRunModel in this.m_multiPlateRunScreenSetModel)
                 {
                     plateRunModel.PlateSetupScreenModel.PlateProtocol.PropertyChanged -= this.PlateProtocolModel_PropertyChanged;
-                    ((IElement)plateRunModel.PlateSetupScreenModel.PlateProtocol).ElementChanged -= this.PlateProtocol_ElementChanged;
+                    plateRunModel.PlateSetupScreenModel.PlateProtocol.ElementChanged -= this.PlateProtocol_ElementChanged;
                 }
             }
 

@@ -709,7 +709,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 {
                     foreach (SinglePlateRunScreenSetModel plateRunScreenSetModel in m_multiPlateRunScreenSetModel)
                     {
-                        ((INotifyPropertyChanged)plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol).
+                        plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.
                             PropertyChanged += PlateProtocolModel_PropertyChanged;
                     }
                 }

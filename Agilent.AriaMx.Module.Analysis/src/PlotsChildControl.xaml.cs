@@ -200,7 +200,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 return;
             }
 
-            PlotsControlViewModelBase plotsControlViewModelBase = PlotChildControlViewModel.PlotsParentControlVM as PlotsControlViewModelBase;
+            PlotsControlViewModelBase plotsControlViewModelBase = PlotChildControlViewModel.PlotsParentControlVM;
             if (plotsControlViewModelBase != null)
             {
                 plotsControlViewModelBase.IsModified_Report = true;

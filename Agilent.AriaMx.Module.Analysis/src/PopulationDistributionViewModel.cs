@@ -387,7 +387,7 @@ namespace Agilent.AriaMx.Module.Analysis
             IEnumerable<StandardCurveData> calculatedQuantityList = StandardCurveAnalysis.StandardPlotData
                 .Where(p => p.ThresholdType == AnalysisTerm.dR
                     && p.PlateIndex == PlateIndex
-                    && ((AnalysisResultDataWithDye)p).AssignedDyeName == "SYBR"
+                    && p.AssignedDyeName == "SYBR"
                     && !Double.IsNaN(p.Value.X)
                     && !Double.IsNaN(p.Value.Y));
 

@@ -120,19 +120,19 @@ namespace Agilent.AriaMx.Module.Analysis
                 // These become the element's own resize limits.
                 rectangleControl.MaxHeight = ModifierSurface.ActualHeight;
                 rectangleControl.MaxWidth = ModifierSurface.ActualWidth;
-                plotLeft = XAxis.GetCoordinate((IComparable)rectangle.MinX);
-                plotTop = YAxis.GetCoordinate((IComparable)rectangle.MaxY);
-                plotRight = XAxis.GetCoordinate((IComparable)rectangle.MaxX);
+                plotLeft = XAxis.GetCoordinate(rectangle.MinX);
+                plotTop = YAxis.GetCoordinate(rectangle.MaxY);
+                plotRight = XAxis.GetCoordinate(rectangle.MaxX);
                 // On a logarithmic Y axis the bottom is the visible minimum, not MinY, so the zone
                 // reaches the bottom of the plot.
                 if (YAxis.AxisMode == AxisMode.Logarithmic)
                 {
                     var visibleRange = YAxis.VisibleRange as DoubleRange;
-                    plotBottom = YAxis.GetCoordinate((double)visibleRange.Min);
+                    plotBottom = YAxis.GetCoordinate(visibleRange.Min);
                 }
                 else
                 {
-                    plotBottom = YAxis.GetCoordinate((double)rectangle.MinY);
+                    plotBottom = YAxis.GetCoordinate(rectangle.MinY);
                 }
 
                 // A zone whose unflipped top-left corner lies off the surface is not drawn at all.
@@ -221,21 +221,21 @@ namespace Agilent.AriaMx.Module.Analysis
             // the right edge is written.
             if (!(ParentSurface.XAxis as NumericAxis).FlipCoordinates)
             {
-                plotRight = XAxis.GetCoordinate((IComparable)rectangleZone.MinX);
+                plotRight = XAxis.GetCoordinate(rectangleZone.MinX);
             }
             else
             {
-                plotRight = XAxis.GetCoordinate((IComparable)rectangleZone.MaxX);
+                plotRight = XAxis.GetCoordinate(rectangleZone.MaxX);
             }
 
             // The top of the screen maps to MaxY unless the Y axis is flipped.
             if (!(ParentSurface.YAxis as NumericAxis).FlipCoordinates)
             {
-                plotBottom = YAxis.GetCoordinate((IComparable)rectangleZone.MaxY);
+                plotBottom = YAxis.GetCoordinate(rectangleZone.MaxY);
             }
             else
             {
-                plotBottom = YAxis.GetCoordinate((IComparable)rectangleZone.MinY);
+                plotBottom = YAxis.GetCoordinate(rectangleZone.MinY);
             }
 
             var xCalc = XAxis.GetCurrentCoordinateCalculator();

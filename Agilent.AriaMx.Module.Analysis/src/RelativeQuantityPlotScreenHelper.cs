@@ -209,7 +209,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 if (analysisMode != AnalysisMode.Data || plateIndex == currentPlateIndex)
                 {
                     // select the ProtocolModel
-                    protocolModel = multiPlateModel[plateIndex].PlateSetupScreenModel.PlateProtocol as IPlateProtocolModel;
+                    protocolModel = multiPlateModel[plateIndex].PlateSetupScreenModel.PlateProtocol;
                     for (int wellIndex = 0; wellIndex < protocolModel.WellCount; ++wellIndex)
                     {
                         for (int dyeIndex = 0; dyeIndex < protocolModel.OpticalPathCount; ++dyeIndex)

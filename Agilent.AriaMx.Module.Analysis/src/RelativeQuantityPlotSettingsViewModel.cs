@@ -1007,7 +1007,7 @@ namespace Agilent.AriaMx.Module.Analysis
       // recording is off until the end of the method.
       m_ignoreAuditTrail = true;
       MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResultChanged += new EventHandler<PlateAnalysisEventArgs>(PlateAnalysis_AnalysisResultChanged);
-      ((INotifyPropertyChanged)MultiPlateRunScreenSetModel[PlateIndex].PlateSetupScreenModel.PlateProtocol).PropertyChanged += PlateProtocol_PropertyChanged;
+      MultiPlateRunScreenSetModel[PlateIndex].PlateSetupScreenModel.PlateProtocol.PropertyChanged += PlateProtocol_PropertyChanged;
       UpdateApplyStdCurveEfficienciesToCQResultEnabledState(true);
       // The field is assigned directly so that the setter does not audit, write to every plate or
       // broadcast while the view is loading.
@@ -1449,7 +1449,7 @@ namespace Agilent.AriaMx.Module.Analysis
         foreach (SinglePlateRunScreenSetModel singleModel in MultiPlateRunScreenSetModel)
         {
           if (singleModel != null && singleModel.PlateSetupScreenModel != null && singleModel.PlateSetupScreenModel.PlateProtocol != null)
-            ((INotifyPropertyChanged)singleModel.PlateSetupScreenModel.PlateProtocol).PropertyChanged -= PlateProtocol_PropertyChanged;
+            singleModel.PlateSetupScreenModel.PlateProtocol.PropertyChanged -= PlateProtocol_PropertyChanged;
         }
 
         if (analysisModel != null && analysisModel.TermSettings != null)

@@ -393,8 +393,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             foreach (var well in wellIndexArray.Data)
             {
-                var opticPathCollection = (m_plateSetupScreenModel.PlateProtocol[well] as
-                    IPlateProtocolWell).OpticalPathList;
+                var opticPathCollection = m_plateSetupScreenModel.PlateProtocol[well].OpticalPathList;
 
                 foreach (IPlateProtocolOpticalPath opticPathConfig in opticPathCollection)
                 {

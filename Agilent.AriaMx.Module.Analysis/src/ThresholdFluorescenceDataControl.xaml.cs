@@ -127,7 +127,7 @@ namespace Agilent.AriaMx.Module.Analysis
 		{
 			Spinner s = sender as Spinner;
 			m_selectedTarget = (string) s.Tag;
-			m_lostFocusThresholdValue = (double)(double)s.PreviewValue;
+			m_lostFocusThresholdValue = (double)s.PreviewValue;
 			// A change is recorded only when the previewed value differs from the committed one.
 			m_valueChanged = !((double)(double)s.PreviewValue == (double)(double)s.Value);
 
@@ -145,7 +145,7 @@ namespace Agilent.AriaMx.Module.Analysis
 		{
 			Spinner s = sender as Spinner;
 			m_selectedTarget = (string)s.Tag;
-			m_lostFocusThresholdValue = (double)(double)s.PreviewValue;
+			m_lostFocusThresholdValue = (double)s.PreviewValue;
 			m_valueChanged = !((double)(double)s.PreviewValue == (double)(double)s.Value);
 
 			if (ApplicationConfigurations.InComplianceMode && ViewModel.AuditTrailService != null)

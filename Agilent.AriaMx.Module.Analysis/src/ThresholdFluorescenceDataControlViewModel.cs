@@ -453,7 +453,7 @@ namespace Agilent.AriaMx.Module.Analysis
             // triggers in one pass (term change, settings swap, settings event) each queue a
             // rebuild that runs after the current work finishes, reading whatever settings and
             // term are current by then.
-            Application.Current.Dispatcher.BeginInvoke((System.Delegate)new Action(GetUpdateLockState));
+            Application.Current.Dispatcher.BeginInvoke(new Action(GetUpdateLockState));
         }
 
         public void UpdateLockUnLockThresholdData(string targetName)

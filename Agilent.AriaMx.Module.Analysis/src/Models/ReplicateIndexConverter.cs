@@ -19,7 +19,7 @@ namespace Agilent.AriaMx.Module.Analysis.Models
         /// </summary>
         public object Convert(object[] values, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            string repVal = (values == null || values.Length <= 0) ? ((int) - 1).ToString() : System.Convert.ToInt32(values[0]).ToString();
+            string repVal = (values == null || values.Length <= 0) ? (-1).ToString() : System.Convert.ToInt32(values[0]).ToString();
             var objDataProvider = parameter as ObjectDataProvider;
             if (objDataProvider == null)
             {
@@ -34,11 +34,11 @@ namespace Agilent.AriaMx.Module.Analysis.Models
                 // Other numbers pass through as they are.
                 if (data.UseReplicates)
                 {
-                    repVal = repVal == ((int)-1).ToString() ? wellValue : repVal.ToString();
+                    repVal = repVal == (-1).ToString() ? wellValue : repVal.ToString();
                 }
                 else
                 {
-                    repVal = (repVal == ((int)-1).ToString())
+                    repVal = (repVal == (-1).ToString())
                         ? LocalizationManager.ThreeDash
                         : repVal;
                 }
