@@ -587,7 +587,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             List<int> resultList = new List<int>();
             foreach (byte singleByte in ariaMxData.MessageString)
             {
-                resultList.Add((int)singleByte);
+                resultList.Add(singleByte);
             }
 
             return resultList;
@@ -1018,7 +1018,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
 
             double intervalTemperature = (rightTemp - leftTemp) / 6d / 10d;
 
-            double leftTemperature = (double)leftTemp / 10d;
+            double leftTemperature = leftTemp / 10d;
             double leftTemperature2 = leftTemperature + intervalTemperature;
             double leftTemperature1 = leftTemperature2 + intervalTemperature;
             double rightTemperature1 = leftTemperature1 + intervalTemperature;
@@ -1210,7 +1210,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
 
             double intervalTemperature =  (rightTemp - leftTemp) / 6d / 10d;
                         
-            double leftTemperature = (double) leftTemp / 10d;
+            double leftTemperature = leftTemp / 10d;
             double leftTemperature2 = leftTemperature + intervalTemperature;
             double leftTemperature1 = leftTemperature2 + intervalTemperature;
             double rightTemperature1 = leftTemperature1 + intervalTemperature;
