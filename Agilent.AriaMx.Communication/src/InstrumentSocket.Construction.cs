@@ -458,7 +458,7 @@ namespace Agilent.AriaMx.Communication
             // over from the previous response.
             instrumentConnection.PrimedUserInfo.ResetUserInfo();
             InstrumentUserLevel usrLevel = InstrumentUserLevel.None;
-            if (!Enum.TryParse<InstrumentUserLevel>(((int)e.UserLevel).ToString(), out usrLevel))
+            if (!Enum.TryParse<InstrumentUserLevel>(e.UserLevel.ToString(), out usrLevel))
             {
                 usrLevel = InstrumentUserLevel.None;
             }

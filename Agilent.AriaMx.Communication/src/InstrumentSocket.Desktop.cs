@@ -233,7 +233,7 @@ namespace Agilent.AriaMx.Communication
             // Decimal division avoids integer truncation before rounding up, e.g. fileSize 2500
             // with blockSize 1000 gives 3 blocks, the last holding 500 bytes. A fileSize of 0
             // gives 0 blocks, so only the finish request is sent and an empty array is returned.
-            int blockCount = (int)System.Math.Ceiling((decimal)fileSize / (decimal)requestBlockSize);
+            int blockCount = (int)System.Math.Ceiling((decimal)fileSize / requestBlockSize);
             if (blockCount < 0)
             {
                 throw new Exception(string.Format("Invalid blockCount. Got {0} from fileSize({1}) / blockSize({2})", blockCount, fileSize, requestBlockSize));

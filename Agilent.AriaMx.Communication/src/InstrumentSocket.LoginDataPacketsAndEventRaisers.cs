@@ -204,11 +204,11 @@ namespace Agilent.AriaMx.Communication
         {
                 if (activate)
                 {
-                    m_instrumentCommunicatorService[CommunicatorServiceType.DotNetSocket].StartListenBroadcast("255.255.255.255", (ushort)60710);
+                    m_instrumentCommunicatorService[CommunicatorServiceType.DotNetSocket].StartListenBroadcast("255.255.255.255", 60710);
                 }
                 else
                 {
-                    m_instrumentCommunicatorService[CommunicatorServiceType.DotNetSocket].StopListenBroadcast("255.255.255.255", (ushort)60710);
+                    m_instrumentCommunicatorService[CommunicatorServiceType.DotNetSocket].StopListenBroadcast("255.255.255.255", 60710);
                 }
         }
 

@@ -696,7 +696,7 @@ namespace Agilent.AriaMx.Communication
 
                 // The wait uses TimeOut rather than m_communicationResponseTimeOut. A timeout is
                 // reported as No, not TimedOut.
-                if (m_waitReqEquipmentStatus.WaitOne((int)this.TimeOut, false))
+                if (m_waitReqEquipmentStatus.WaitOne(this.TimeOut, false))
                     return InstrumentState.Yes;
                 else
                     return InstrumentState.No;

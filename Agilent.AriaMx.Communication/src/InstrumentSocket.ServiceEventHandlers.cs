@@ -138,7 +138,7 @@ namespace Agilent.AriaMx.Communication
 
             // This default is used only when AbortType matches none of the cases below; it follows
             // whether the PC started the abort.
-            InstrumentState abortType = (InstrumentState)((m_isRunAbortedFromPC == true) ?
+            InstrumentState abortType = ((m_isRunAbortedFromPC == true) ?
                InstrumentState.ExperimentAbortedFromPC : InstrumentState.ExperimentAbortedFromInstrument);
             switch (abortNotification.AbortType)
             {

@@ -206,7 +206,7 @@ namespace Agilent.AriaMx.Communication
                     if ((bool)m_thermalProfileProtocolModel.IsPreReadSetup == true)
                         CyclenNum = 0;
                     else
-                        CyclenNum = (byte)1;
+                        CyclenNum = 1;
                 }
             }
 

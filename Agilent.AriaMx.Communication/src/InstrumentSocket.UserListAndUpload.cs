@@ -207,7 +207,7 @@ namespace Agilent.AriaMx.Communication
                     // reply to an earlier try is not taken as this try's answer.
                     m_waitTCPResponse.Reset();
                     m_tcpResponse = null;
-                    communicatorService.RequestTcpTransfer(ipAddress, (ushort)52604, (ushort)requestType, parameters);
+                    communicatorService.RequestTcpTransfer(ipAddress, 52604, (ushort)requestType, parameters);
                     InstrumentState retState = WaitResponse(requestType);
                     switch (retState)
                     {
