@@ -1141,7 +1141,7 @@ namespace Agilent.AriaMx.Infrastructure
                             sample.Quantity.Unit = QuantityUnitType.Ng;
                             break;
                         case DyeQuantityUnits.micrograms:
-                            sample.Quantity.Value *= (float)1000;
+                            sample.Quantity.Value *= 1000;
                             sample.Quantity.Unit = QuantityUnitType.Ng;
                             break;
                         case DyeQuantityUnits.picograms:
