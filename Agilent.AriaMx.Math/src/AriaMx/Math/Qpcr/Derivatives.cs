@@ -425,13 +425,13 @@ namespace Agilent.AriaMx.Math.Qpcr
             sortedCollection.AddRange(m_values.Data);
             sortedCollection.Sort();
 
-            double denominator = (double)m_values.Count;
+            double denominator = m_values.Count;
             double val;
             for (int i = 0; i < m_values.Count; i++)
             {
                 // Rank over count, so the smallest second derivative scores 0 and the largest
                 // (n-1)/n; e.g. 40 cycles give 39/40 = 0.975 at the top.
-                val = ((double)i) / denominator;
+                val = i / denominator;
                 r_weightageResult.SetDataAt(sortedCollection[i].Index, val);
             }
         }
