@@ -806,7 +806,7 @@ namespace Agilent.AriaMx.Model.PlateRunData
         {
             string logMessage = string.Empty;
 
-            List<int> plateauElementNumberList = (List<int>)PlateausThatCollectData[segmentNumber];
+            List<int> plateauElementNumberList = PlateausThatCollectData[segmentNumber];
 
             if (cycleIndex < m_cycleIndex)
             {
