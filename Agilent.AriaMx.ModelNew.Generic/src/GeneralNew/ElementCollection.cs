@@ -19,10 +19,10 @@ namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
         IElementCollection<TElement>
     {
 
-        public ElementCollection() : this((GenerateAction<TElement>)null) { }
+        public ElementCollection() : this(null) { }
 
         public ElementCollection(int capacity) :
-            this(new List<TElement>(capacity), (GenerateAction<TElement>)null)
+            this(new List<TElement>(capacity), null)
         { }
 
         public ElementCollection(GenerateAction<TElement> generateElementAction) :
