@@ -84,7 +84,7 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
                 // Each plate's profile and well events feed the run-wide melt-curve and standard
                 // results; RemoveAt and Dispose must unhook the same two handlers.
                 plateRunScreenSetModelObject.ThermalProfileSetupScreenModel.ThermalProfileChanged += new Action<NotifyCollectionChangedEventArgs>(ThermalProfileSetupScreenModel_ThermalProfileChanged);
-                ((IElementCollection<IPlateProtocolWell>)plateRunScreenSetModelObject.PlateSetupScreenModel.PlateProtocol).ElementCollectionChanged += new EventHandler<ItemEventArgs<IPlateProtocolWell>>(PlateProtocol_ElementCollectionChanged);
+                plateRunScreenSetModelObject.PlateSetupScreenModel.PlateProtocol.ElementCollectionChanged += new EventHandler<ItemEventArgs<IPlateProtocolWell>>(PlateProtocol_ElementCollectionChanged);
 
                 OnPlateAdded(plateRunScreenSetModelObject);
 
@@ -155,7 +155,7 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
                 OnNotifyAction(CollectionActType.Insert, plateRunScreenSetModelObject, index);
                 plateRunScreenSetModelList.Insert(index, plateRunScreenSetModelObject);
                 plateRunScreenSetModelObject.ThermalProfileSetupScreenModel.ThermalProfileChanged += new Action<NotifyCollectionChangedEventArgs>(ThermalProfileSetupScreenModel_ThermalProfileChanged);
-                ((IElementCollection<IPlateProtocolWell>)plateRunScreenSetModelObject.PlateSetupScreenModel.PlateProtocol).ElementCollectionChanged += new EventHandler<ItemEventArgs<IPlateProtocolWell>>(PlateProtocol_ElementCollectionChanged);
+                plateRunScreenSetModelObject.PlateSetupScreenModel.PlateProtocol.ElementCollectionChanged += new EventHandler<ItemEventArgs<IPlateProtocolWell>>(PlateProtocol_ElementCollectionChanged);
 
                 // Add Dye List for a new Plate
                 analysisScreenModel.FilterModel.DyeFilter.Insert(index, new List<string>());
@@ -189,7 +189,7 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
             {
                 SinglePlateRunScreenSetModel removedPlatePlateRunScreenModel = plateRunScreenSetModelList[index];
                 removedPlatePlateRunScreenModel.ThermalProfileSetupScreenModel.ThermalProfileChanged -= new Action<NotifyCollectionChangedEventArgs>(ThermalProfileSetupScreenModel_ThermalProfileChanged);
-                ((IElementCollection<IPlateProtocolWell>)removedPlatePlateRunScreenModel.PlateSetupScreenModel.PlateProtocol).ElementCollectionChanged -= new EventHandler<ItemEventArgs<IPlateProtocolWell>>(PlateProtocol_ElementCollectionChanged);
+                removedPlatePlateRunScreenModel.PlateSetupScreenModel.PlateProtocol.ElementCollectionChanged -= new EventHandler<ItemEventArgs<IPlateProtocolWell>>(PlateProtocol_ElementCollectionChanged);
                 OnNotifyAction(CollectionActType.RemoveAt, removedPlatePlateRunScreenModel, index);
 
                 // The dye names are read before the plate leaves the list, because afterwards they
@@ -447,7 +447,7 @@ namespace Agilent.AriaMx.ModelNew.PlateRun
             foreach (SinglePlateRunScreenSetModel smdl in plateRunScreenSetModelList)
             {
                 smdl.ThermalProfileSetupScreenModel.ThermalProfileChanged -= new Action<NotifyCollectionChangedEventArgs>(ThermalProfileSetupScreenModel_ThermalProfileChanged);
-                ((IElementCollection<IPlateProtocolWell>)smdl.PlateSetupScreenModel.PlateProtocol).ElementCollectionChanged -= new EventHandler<ItemEventArgs<IPlateProtocolWell>>(PlateProtocol_ElementCollectionChanged);
+                smdl.PlateSetupScreenModel.PlateProtocol.ElementCollectionChanged -= new EventHandler<ItemEventArgs<IPlateProtocolWell>>(PlateProtocol_ElementCollectionChanged);
                 smdl.Dispose();
             }
             PlateAdded = null;
