@@ -1209,7 +1209,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
                     ArrayOps.Subarray(collectionKeys[0], 0, collectionKeys[0].Length - 2), 
                     propertyKeys[0],
                 };
-            sb.Append(StringOps.ToString((object[])ArrayOps.Concatenate(allHeaders), -1, "\t"));
+            sb.Append(StringOps.ToString(ArrayOps.Concatenate(allHeaders), -1, "\t"));
             sb.AppendLine();
 
             for (int wellIndex = 0; wellIndex < this.Size; wellIndex++)
@@ -1467,7 +1467,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
                 if (reader.MoveToContent() == XmlNodeType.Element && reader.LocalName == "WizardSetting")
                 {
                     WizardSettings = new WizardSettings();
-                    ((IXmlSerializable)this.WizardSettings).ReadXml(reader);
+                    this.WizardSettings.ReadXml(reader);
                     do
                     {
                         reader.Read();
@@ -1535,7 +1535,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
             writer.WriteStartElement("WizardSetting");
             if (WizardSettings != null)
             {
-                ((IXmlSerializable)this.WizardSettings).WriteXml(writer);
+                this.WizardSettings.WriteXml(writer);
             }
             writer.WriteFullEndElement(); // WizardSetting
 
@@ -1637,7 +1637,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
 
                 if (this.WizardSettings != null)
                 {
-                    ((IDisposable)this.WizardSettings).Dispose();
+                    this.WizardSettings.Dispose();
                 }
 
                 base.Dispose();

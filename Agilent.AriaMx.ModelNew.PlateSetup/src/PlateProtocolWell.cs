@@ -33,7 +33,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
             // the constructor, so every new well is tracked from creation.
             Register();
 
-            ((Element)opticalPathList).ElementChanged += OpticalPathList_Changed;
+            opticalPathList.ElementChanged += OpticalPathList_Changed;
 
             // Checked before the normalizer collection is created, since the invariant only covers
             // the path list.
@@ -812,7 +812,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
 
             if (opticalPathList != null)
             {
-                ((Element)opticalPathList).ElementChanged -= OpticalPathList_Changed;
+                opticalPathList.ElementChanged -= OpticalPathList_Changed;
 
                 for (int indexOpticalPath = 0; indexOpticalPath < opticalPathList.ElementCount; indexOpticalPath++)
                 {
@@ -874,7 +874,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
                     // slots created in the constructor.
                     newOPL.SetOpticalPathCount(6);
                     newPPW.opticalPathList = newOPL;
-                    ((Element)newPPW.opticalPathList).ElementChanged += newPPW.OpticalPathList_Changed;
+                    newPPW.opticalPathList.ElementChanged += newPPW.OpticalPathList_Changed;
 
                     return (newPPW);
                 };

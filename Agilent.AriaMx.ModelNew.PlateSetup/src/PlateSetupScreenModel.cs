@@ -157,7 +157,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
                     this.CurrentScreenMode = (ScreenMode)Enum.Parse(GetType().GetProperty("CurrentScreenMode").PropertyType, reader["ScreenMode"]);
                 }
 
-                ((IXmlSerializable)m_plateProtocolModel).ReadXml(reader);
+                m_plateProtocolModel.ReadXml(reader);
                 // The reads after each section step past that section's end tag and whitespace, so
                 // the next MoveToContent lands on the ShallowSelection element. The order must
                 // match WriteXml.
@@ -188,7 +188,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
             // is the order ReadXml expects.
             writer.WriteStartElement(PLATESETUP_KEY);
             writer.WriteAttributeString("ScreenMode", this.CurrentScreenMode.ToString());
-            ((IXmlSerializable)m_plateProtocolModel).WriteXml(writer);
+            m_plateProtocolModel.WriteXml(writer);
             writer.WriteEndElement();
 
             writer.WriteStartElement("ShallowSelection");
