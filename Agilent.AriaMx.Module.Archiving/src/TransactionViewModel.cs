@@ -232,7 +232,7 @@ namespace Agilent.AriaMx.Module.Archiving {
             TransactionLogs = null;
             try
             {
-                List<ArchiveTransactionLog> ArchiveTransactionLogs = ((IDatabaseStorage)m_storage).GetAllArchiveDatabaseTransactionLogs(host.Host, host.Username, host.Password, SelectedArchiveDatabase.ArchiveDatabase.DatabaseName) as List<ArchiveTransactionLog>;
+                List<ArchiveTransactionLog> ArchiveTransactionLogs = m_storage.GetAllArchiveDatabaseTransactionLogs(host.Host, host.Username, host.Password, SelectedArchiveDatabase.ArchiveDatabase.DatabaseName) as List<ArchiveTransactionLog>;
                 // Distinct on an anonymous type compares both fields by value. An id logged under
                 // two names gives two groups, and each group takes every record with that id.
                 var experimentsInfo = ArchiveTransactionLogs.Select(n => new { ExperimentId = n.ExperimentId, ExperimentName = n.ExperimentName }).Distinct();
@@ -290,7 +290,7 @@ namespace Agilent.AriaMx.Module.Archiving {
         /// not null.
         /// </summary>
         private void FetchPrimaryDatabaseTransactionLogs(DatabaseInfo databaseInfo) {
-            List<PrimaryTransactionLog> primaryTransactionLogs = ((IDatabaseStorage)m_storage).GetAllPrimaryDatabaseTransactionLogs() as List<PrimaryTransactionLog>;
+            List<PrimaryTransactionLog> primaryTransactionLogs = m_storage.GetAllPrimaryDatabaseTransactionLogs() as List<PrimaryTransactionLog>;
             m_primaryTransactionLogs = new List<TransactionLog>();
             if( primaryTransactionLogs!=null )
             {
