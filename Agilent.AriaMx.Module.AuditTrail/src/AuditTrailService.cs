@@ -152,14 +152,14 @@ namespace Agilent.AriaMx.Module.AuditTrail
         internal ObservableCollection<ComplianceExperimentInfo> GetExperimentsFromDatabase()
         {
             // The 'as' cast gives null when storage returns a collection of another type.
-            return ((IDatabaseStorage)r_storageManager).GetAllExperimentInformationFromDatabase() as ObservableCollection<ComplianceExperimentInfo>;
+            return r_storageManager.GetAllExperimentInformationFromDatabase() as ObservableCollection<ComplianceExperimentInfo>;
         }
 
         internal IList<LogResult> GetExperimentAuditLogs (HierarchicalDataInfo<ExperimentDataInfo> experimentNode)
         {
             // The direct cast throws InvalidCastException if storage returns any list type other
             // than List<LogResult>.
-            var logs = (List<LogResult>) ((IDatabaseStorage)r_storageManager).GetExperimentAuditLogs(experimentNode.Data.ComplianceExperimentInfo.ExperimentId);
+            var logs = (List<LogResult>) r_storageManager.GetExperimentAuditLogs(experimentNode.Data.ComplianceExperimentInfo.ExperimentId);
             return PopulateLogDescription(experimentNode, logs);
         }
 
