@@ -965,7 +965,7 @@ namespace Agilent.AriaMx.Module.Communication
                         instrumentData.IsMonitoring = true;
 
                         //Give more time to refresh instrument navigation bar
-                        Application.Current.Dispatcher.BeginInvoke((Action) CloseDialog);
+                        Application.Current.Dispatcher.BeginInvoke(CloseDialog);
                     }
                     instrumentData.CurrentInstrumentStatus = instrumentStatus;
                     // The snapshot is cleared once the send has ended, so later status updates
@@ -1016,7 +1016,7 @@ namespace Agilent.AriaMx.Module.Communication
                 // Dispatcher.Invoke blocks until the option is set, because this method runs on
                 // background workers. Application.Current must be non-null here, unlike in the
                 // guarded call below.
-                Application.Current.Dispatcher.Invoke((Action)(() => SetSendConfigMonitorRunVisibility(ref instrumentData)));
+                Application.Current.Dispatcher.Invoke(() => SetSendConfigMonitorRunVisibility(ref instrumentData));
                 instrumentData.IsInstrumentOptionsAccessible = true;
                 instrumentData.IsEnableInstrument = true;
             }

@@ -394,7 +394,7 @@ namespace Agilent.AriaMx.Module.Communication.ViewModels
                             continue;
 
 
-                        dyeInfo.DyeBrush = (Brush)(new SolidColorBrush((Color)ColorConverter.ConvertFromString(OpticElementList.DyeBrushString)));
+                        dyeInfo.DyeBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(OpticElementList.DyeBrushString));
                         dyeInfo.DyeBrushString = OpticElementList.DyeBrushString;
                         DyeConfiguration.AriaMxDyeConfiguration.SaveConfiguration();
                         AriaMxConfigurationManager.Current.Save(ConfigurationSaveMode.Modified);
