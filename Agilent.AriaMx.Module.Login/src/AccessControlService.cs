@@ -41,7 +41,7 @@ namespace Agilent.AriaMx.Module.Login
         public AccessControlService(DatabaseHostConfiguration databaseHostConfig, IStorage storage, IExperimentService experimentService, IEventAggregator eventAggregator)
         {
             m_databaseHostConfig = databaseHostConfig;
-            m_databaseStorage = (IDatabaseStorage)storage;
+            m_databaseStorage = storage;
             m_experimentService = experimentService as IExtendedExperimentService;
             m_eventAggregator = eventAggregator;
             m_eventAggregator.GetEvent<UserLockedEvent>().Subscribe(n => m_isLockEnabled = n, ThreadOption.PublisherThread, true);

@@ -27,7 +27,7 @@ namespace Agilent.AriaMx.Module.Login
         [ImportingConstructor]
         public LoginOperations(IStorage storage)
         {
-            m_databaseStorage = (IDatabaseStorage)storage;
+            m_databaseStorage = storage;
         }
 
         /// <summary>
