@@ -431,7 +431,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 {
                     // Dye brushes are WPF objects, so they are rebuilt from their stored colour
                     // strings on the UI thread.
-                    Application.Current.Dispatcher.Invoke((Action)delegate ()
+                    Application.Current.Dispatcher.Invoke(delegate ()
                     {
                         for (int index = 0; index < multiPlateScreenSetupModel.PlateCount; ++index)
                         {
@@ -447,7 +447,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     });
                     UpdateMultiPlateScreenSetupModel(ref multiPlateScreenSetupModel, false, null, ProtocolType.AnyProtocolType, true);
 
-                    Application.Current.Dispatcher.Invoke((Action)delegate ()
+                    Application.Current.Dispatcher.Invoke(delegate ()
                     {
                         try
                         {
@@ -514,7 +514,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 if (multiPlateRunSreenSetModel == null)
                     return new KeyValuePair<bool, string>(false, "");
 
-                Application.Current.Dispatcher.Invoke((Action)delegate ()
+                Application.Current.Dispatcher.Invoke(delegate ()
                 {
                     for (int index = 0; index < multiPlateRunSreenSetModel.PlateCount; ++index)
                     {
@@ -573,7 +573,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 }
                 else
                 {
-                    Application.Current.Dispatcher.Invoke((Action)delegate ()
+                    Application.Current.Dispatcher.Invoke(delegate ()
                     {
                         isSaved = StorageManager.Save(multiPlateRunSreenSetModel, experimentInfo, user);
                         if (!isSaved)

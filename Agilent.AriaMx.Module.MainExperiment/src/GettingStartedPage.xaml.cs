@@ -228,7 +228,7 @@ namespace Agilent.AriaMx.Module.MainExperiment
             SetFocusOnSelectedRadioButton();
             // The help state changes only when the previous state was the home page string and the
             // home page is visible.
-            if (ViewModel.IsHomePageVisible && ( string)HelpProvider.GetPreviousState() == "HomePage")
+            if (ViewModel.IsHomePageVisible && HelpProvider.GetPreviousState() == "HomePage")
             {
                 HelpProvider.SetState(Pages.GettingStarted);
             }
