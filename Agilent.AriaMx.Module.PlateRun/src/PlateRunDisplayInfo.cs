@@ -1270,7 +1270,7 @@ namespace Agilent.AriaMx.Module.PlateRun
             {
                 if (filterNumber == 0)
                     continue;
-                if (m_plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.AriaMxDyeConfiguration.Filtersets.Any(f => f.ModuleNumber == (decimal)filterNumber) == false)
+                if (m_plateRunScreenSetModel.PlateSetupScreenModel.PlateProtocol.AriaMxDyeConfiguration.Filtersets.Any(f => f.ModuleNumber == filterNumber) == false)
                     return false;
             }
             return true;

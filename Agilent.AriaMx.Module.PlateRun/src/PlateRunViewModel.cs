@@ -1494,7 +1494,7 @@ namespace Agilent.AriaMx.Module.PlateRun
 
                     if (result == MessageBoxCustomResult.Yes)
                     {
-                        m_eventAggregator.GetEvent<BodyViewSelectionChangedEvent>().Publish(new KeyValuePair<string, Tuple<MajorScreen, bool>>(this.Key, Tuple.Create((MajorScreen)MajorScreen.ThermalProfileSetup, false)));
+                        m_eventAggregator.GetEvent<BodyViewSelectionChangedEvent>().Publish(new KeyValuePair<string, Tuple<MajorScreen, bool>>(this.Key, Tuple.Create(MajorScreen.ThermalProfileSetup, false)));
                         return;
                     }
                 }
@@ -1872,7 +1872,7 @@ namespace Agilent.AriaMx.Module.PlateRun
                                     m_eventAggregator.GetEvent<BodyViewSelectionChangedEvent>().
                                                           Publish(new KeyValuePair<string, Tuple<MajorScreen, bool>>
                                                           (this.Key, Tuple.Create
-                                                          ((MajorScreen)MajorScreen.OpticalSetup, false)));
+                                                          (MajorScreen.OpticalSetup, false)));
                                 }
                             }
                             else
