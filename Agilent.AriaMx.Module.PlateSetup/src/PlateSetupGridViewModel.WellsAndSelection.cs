@@ -175,7 +175,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
         {
             // Row captions are letters offset by the boundary's start row. For example, a start
             // row of 2 makes the first caption 'C'.
-            int startRowbyteChar = (int)'A' + m_boundary.StartRowBoundIndex;
+            int startRowbyteChar = 'A' + m_boundary.StartRowBoundIndex;
             GenericPlateHeaderButtonInfo[] rowHeadInfo = new GenericPlateHeaderButtonInfo[Rows];
             for (char i = (char)startRowbyteChar; i <= startRowbyteChar + Rows - 1; i++)
             {
@@ -680,14 +680,14 @@ namespace Agilent.AriaMx.Module.PlateSetup
         {           
             // X is the 1-based column and Y is the 1-based row. With 12 columns, index 13 gives
             // (2, 2), and index 11 gives (12, 1).
-            return new Point(((index % PlateProtocolModel.ColumnCount) + 1), (int)System.Math.Ceiling((decimal)(index + 1) / (decimal)PlateProtocolModel.ColumnCount));              
+            return new Point(((index % PlateProtocolModel.ColumnCount) + 1), (int)System.Math.Ceiling((decimal)(index + 1) / PlateProtocolModel.ColumnCount));              
         }
 
         public int GetRow(int wellIndex)
         {         
             // Ceiling of (index+1)/columns minus one is the 0-based row. With 12 columns, indices
             // 0 to 11 give row 0 and index 12 gives row 1.
-            return (int)System.Math.Ceiling((double)(wellIndex + 1) / (double)PlateProtocolModel.ColumnCount) - 1;
+            return (int)System.Math.Ceiling((double)(wellIndex + 1) / PlateProtocolModel.ColumnCount) - 1;
         }
 
         public void ToggleSelection(bool clearCurrentSelection)

@@ -575,7 +575,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 // Choosing BLANK clears the selected wells and switches the selection to NULL
                 // rather than storing BLANK as a well type.
                 if (m_selectedWellType != null &&
-                    m_selectedWellType.Equals((IWellType)QpcrWellType.BLANK))
+                    m_selectedWellType.Equals(QpcrWellType.BLANK))
                 {
                     m_selectedWellType = QpcrWellType.NULL;
                     this.ClearSelectedWells();

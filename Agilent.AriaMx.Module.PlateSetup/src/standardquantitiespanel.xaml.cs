@@ -137,7 +137,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 if (e.Key == Key.Return)
                 {
                     // the same code needs to execute when clicking on another control                                      
-                    TextBox textBox = standardQuantityWatermarkTextBox as TextBox;
+                    TextBox textBox = standardQuantityWatermarkTextBox;
                     // The binding is explicit, so the view model sees the typed text only when
                     // UpdateSource is called here or on focus loss.
                     BindingExpression bindingExpression = textBox.GetBindingExpression(TextBox.TextProperty);
@@ -166,7 +166,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
         private void StandardQtyWatermarkTextBox_LostFocus(object sender, RoutedEventArgs e)
         {
-            TextBox textBox = standardQuantityWatermarkTextBox as TextBox;
+            TextBox textBox = standardQuantityWatermarkTextBox;
 
             // update the standardqty with the textbox.text
             BindingExpression bindingExpression = textBox.GetBindingExpression(TextBox.TextProperty);

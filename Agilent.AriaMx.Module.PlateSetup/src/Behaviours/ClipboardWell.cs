@@ -43,7 +43,7 @@ namespace Agilent.AriaMx.Module.PlateSetup.Behaviours
                 // A fresh default well is filled by its own ReadXml from the current reader
                 // position.
                 this.Well = PlateProtocolWell.DefaultGenerateAction.Invoke();
-                ((IXmlSerializable)this.Well).ReadXml(reader);
+                this.Well.ReadXml(reader);
             }
             // Always advances one node, whether or not an element was read.
             reader.Read();
@@ -59,7 +59,7 @@ namespace Agilent.AriaMx.Module.PlateSetup.Behaviours
             // A null Well writes attributes only, but reading back still creates a default well.
             if (this.Well != null)
             {
-                ((IXmlSerializable)this.Well).WriteXml(writer);
+                this.Well.WriteXml(writer);
             }
             
             writer.WriteEndElement();
