@@ -43,8 +43,8 @@ namespace Agilent.AriaMx.Module.Templates
                 double wellWidth = w / plate.Columns;
                 // The gap grows as the column count falls. At 12 columns and pen 1 a well is 20 -
                 // 3 = 17 px wide, stepped 19.5 px apart.
-                double canvasW = wellWidth - (3.0 * ((double)pen) * ((double)12 / (double)plate.Columns));
-                double px = wellWidth - (((double)pen / 2.0) * ((double)12 / (double)plate.Columns));
+                double canvasW = wellWidth - (3.0 * pen * (12 / (double)plate.Columns));
+                double px = wellWidth - ((pen / 2.0) * (12 / (double)plate.Columns));
                 double wellHeight = h / plate.Rows;
                 double canvasH = wellHeight - (((double)pen) * 2);
 
