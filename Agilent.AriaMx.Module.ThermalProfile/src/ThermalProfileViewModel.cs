@@ -827,7 +827,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                   
                     if (m_experimentContainer.GetExperiment(Key) != null)
                     {
-                        var plateRunScreenSetModel = (m_experimentContainer.GetExperiment(Key) as MultiPlateRunScreenSetModel)[0] as SinglePlateRunScreenSetModel;
+                        var plateRunScreenSetModel = (m_experimentContainer.GetExperiment(Key) as MultiPlateRunScreenSetModel)[0];
                         if (!string.IsNullOrEmpty(plateRunScreenSetModel.ExperimentInfo.Instrument.Name))
                         {
                             PowerPointService.InstrumentName = string.Format("{0}{1}", LocalizationManager.InstrumentNameColon, plateRunScreenSetModel.ExperimentInfo.Instrument.Name);

@@ -418,7 +418,7 @@ namespace Agilent.AriaMx.Module.ThermalProfile.DragDrop
         private bool IsDropDataTypeAllowed(object draggedItem)
         {
             bool isDropAllowed;
-            var itemsSourceCollection = this.m_targetItemsControl.ItemsSource as IEnumerable;
+            var itemsSourceCollection = this.m_targetItemsControl.ItemsSource;
 
             if (draggedItem != null)
             {
