@@ -377,7 +377,7 @@ namespace Agilent.AriaMx.Storage
                         }
                         else
                         {
-                            var clone = ((ICloneable)appModel.PlateRunInstrumentData).Clone() as IPlateRunInstrumentData;
+                            var clone = appModel.PlateRunInstrumentData.Clone() as IPlateRunInstrumentData;
                             clone.ClearSegmentDataList();
 
                             memoryStream = Agilent.AriaMx.InstrumentDataConversion.InstrumentData.WritePlateRunIntrumentData(clone as PlateRunInstrumentData) as MemoryStream;
@@ -442,7 +442,7 @@ namespace Agilent.AriaMx.Storage
         /// </summary>
         private void ReportProgress(int progress, bool showProgress)
         {
-            ProgressData progressData = new ProgressData { ShowProgress = showProgress, Value = (double)progress };
+            ProgressData progressData = new ProgressData { ShowProgress = showProgress, Value = progress };
             m_eventAggregator.GetEvent<UpdateProgressBarEvent>().Publish(progressData);
         }
 

@@ -904,10 +904,10 @@ namespace Agilent.AriaMx.Storage
                      }
                      else
                      {
-                        IPlateRunInstrumentData writeRunInstrumentData = (appModel.PlateRunInstrumentData as ICloneable).Clone() as IPlateRunInstrumentData;
+                        IPlateRunInstrumentData writeRunInstrumentData = appModel.PlateRunInstrumentData.Clone() as IPlateRunInstrumentData;
                         writeRunInstrumentData.ClearSegmentDataList();
                         dcsInstrumentData.WriteObject(fileStream, writeRunInstrumentData);
-                        ((IDisposable)writeRunInstrumentData).Dispose();
+                        writeRunInstrumentData.Dispose();
                         writeRunInstrumentData = null;
                      }
                   }
@@ -915,10 +915,10 @@ namespace Agilent.AriaMx.Storage
             }
             else
             {
-               IPlateRunInstrumentData writeRunInstrumentData = (appModel.PlateRunInstrumentData as ICloneable).Clone() as IPlateRunInstrumentData;
+               IPlateRunInstrumentData writeRunInstrumentData = appModel.PlateRunInstrumentData.Clone() as IPlateRunInstrumentData;
                writeRunInstrumentData.ClearSegmentDataList();
                InstrumentData.WritePlateRunIntrumentData(filePath, writeRunInstrumentData);
-               ((IDisposable)writeRunInstrumentData).Dispose();
+               writeRunInstrumentData.Dispose();
                writeRunInstrumentData = null;
             }       
          }

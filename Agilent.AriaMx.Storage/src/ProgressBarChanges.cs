@@ -18,7 +18,7 @@ namespace Agilent.AriaMx.Storage
              
         internal void ReportProgress(int progress)
         {
-            ProgressData data = new ProgressData { ShowProgress = m_showProgressBar, Value = (double)progress };
+            ProgressData data = new ProgressData { ShowProgress = m_showProgressBar, Value = progress };
             if (m_eventAggregrator != null)
             {
                 m_eventAggregrator.GetEvent<UpdateProgressBarEvent>().Publish(data);
@@ -27,7 +27,7 @@ namespace Agilent.AriaMx.Storage
 
         internal void ReportProgress(int progress, string displayText)
         {
-            ProgressData data = new ProgressData { ShowProgress = m_showProgressBar, Value = (double)progress };
+            ProgressData data = new ProgressData { ShowProgress = m_showProgressBar, Value = progress };
             data.Text = displayText;
             if (m_eventAggregrator != null)
             {
