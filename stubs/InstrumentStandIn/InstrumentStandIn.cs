@@ -231,7 +231,7 @@ namespace Agilent.AriaMx.InstrumentStandIn
             {
                 return;
             }
-            if (Mismatches > 0 || frame.Sum(b => (int)b) % 256 != 0)
+            if (Mismatches > 0 || frame.Sum(b => b) % 256 != 0)
             {
                 Mismatches = System.Math.Max(0, Mismatches - 1);
                 client.Send(new byte[] { CommunicatorConfiguration.MSGID_ACK_CHECKSUM_MISMATCH });
