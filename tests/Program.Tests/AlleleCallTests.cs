@@ -144,7 +144,7 @@ namespace Program.Tests
             public override IMessage Invoke(IMessage msg)
             {
                 var call = (IMethodCallMessage)msg;
-                object result = call.MethodName == "GetPathForAssignedDye" ? (object)((string)call.InArgs[0] == FAM ? 0 : 1)
+                object result = call.MethodName == "GetPathForAssignedDye" ? ((string)call.InArgs[0] == FAM ? 0 : 1)
                     : call.MethodBase.Invoke(m_layout, call.Args);
                 return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
             }

@@ -45,9 +45,9 @@ namespace Program.Tests
             {
                 m_calls.Add(name + " " + string.Join(" ", args));
                 return name == "EstablishPrimaryDatabaseConnection" ? connect()
-                    : name == "GetUser" ? (object)m_user
-                    : name == "ValidatePassword" ? (object)(args[1] as string == "pw1234")
-                    : name == "UpdatePassword" ? (object)true : null;
+                    : name == "GetUser" ? m_user
+                    : name == "ValidatePassword" ? (args[1] as string == "pw1234")
+                    : name == "UpdatePassword" ? true : null;
             });
             return new LoginOperations(m_storage);
         }

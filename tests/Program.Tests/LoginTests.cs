@@ -102,9 +102,9 @@ namespace Program.Tests
                 }
                 else
                 {
-                    result = name == "GetUser" ? (object)(call.Args[0] as string == m_user.UserName ? m_user : null)
-                        : name == "ValidatePassword" ? (object)(call.Args[0] == m_user && call.Args[1] as string == m_password)
-                        : name == "EstablishPrimaryDatabaseConnection" ? (object)true : null;
+                    result = name == "GetUser" ? (call.Args[0] as string == m_user.UserName ? m_user : null)
+                        : name == "ValidatePassword" ? (call.Args[0] == m_user && call.Args[1] as string == m_password)
+                        : name == "EstablishPrimaryDatabaseConnection" ? true : null;
                 }
                 return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
             }

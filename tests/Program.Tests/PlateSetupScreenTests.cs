@@ -285,7 +285,7 @@ namespace Program.Tests
         {
             using (new ExperimentJobsTests())
             {
-                var screen = (PlateSetupScreenModel)ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe)[0].PlateSetupScreenModel;
+                var screen = ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe)[0].PlateSetupScreenModel;
                 screen.ShallowPlateSelection.Boundaries = new ShallowPlateBoundary { EndColumnBoundIndex = 5, EndRowBoundIndex = 3 };
                 var serializer = new XmlSerializer(typeof(PlateSetupScreenModel));
                 var text = new StringWriter();
