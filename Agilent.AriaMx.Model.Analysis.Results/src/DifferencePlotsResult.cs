@@ -9,14 +9,13 @@ using Agilent.AriaMx.Util;
 
 namespace Agilent.AriaMx.Model.Analysis.Results
 {
-    //Used for Dissociation plot. See SPR-7486.
+    //Used for Dissociation plot.
     public class DifferencePlotsResult : IAnalysisResult, IDisposable
     {
         #region private data members
 
         private MeltCurveAnalysisResult m_meltCurveResultObject;
 
-        // SPR-7711.
         private MultiPlateRunScreenSetModel m_multiPlateRunScreenSetModel;
 
         /// <summary>
@@ -44,7 +43,6 @@ namespace Agilent.AriaMx.Model.Analysis.Results
         public DifferencePlotsResult(MeltCurveAnalysisResult meltCurveResult)
         {
             m_meltCurveResultObject = meltCurveResult;
-            // SPR-7711.
             m_multiPlateRunScreenSetModel = m_meltCurveResultObject.MultiplePlateRunScreenSetModel;
 
             AnalysisType = AnalysisResultType.DifferencePlotsResult;
@@ -90,7 +88,6 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                     RDash.Clear();
                     RNValues.Clear();
                     RNDash.Clear();
-                    // SPR-7711.
                     try
                     {
                         // Filtered plates are skipped, so they contribute no curves even though
@@ -348,12 +345,12 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                 // Well types come out of a HashSet, so which valid type is picked first depends on
                 // enumeration order.
                 HashSet<IWellType> uniqueWellTypes = m_meltCurveResultObject.MultiplePlateRunScreenSetModel[plateIndex].PlateSetupScreenModel.PlateProtocol.GetUniqueWellTypes();
-                // SPR-8415 : Validate for each WellType against model's XmlPlateSetupData.
+                // Validate for each WellType against model's XmlPlateSetupData.
                 var wellTypeNames = uniqueWellTypes.Select(p => p.Abbreviation).Distinct().ToList();
 
                 for (int i = 0; i < wellTypeNames.Count; i++)
                 {
-                    // SPR-7711 : Check whether it is selected for analysis within this plate.
+                    // Check whether it is selected for analysis within this plate.
                     if (!FilterWellData(plateIndex, wellTypeNames[i])) continue;
 
                     analysisCriteria.WellType = wellTypeNames[i];
@@ -369,7 +366,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
             PlateProtocolModel plateProtocol =
                 (PlateProtocolModel)m_meltCurveResultObject.MultiplePlateRunScreenSetModel[plateIndex].PlateSetupScreenModel.PlateProtocol;
 
-            //SPR-7562 : Update Well Type specific wells.
+            //Update Well Type specific wells.
             if (m_meltCurveResultObject.MultiplePlateRunScreenSetModel[plateIndex].AnalysisScreenModel.AnalysisCriteria.UseReplicates)
             {
                 // With replicates, candidates are the replicate group numbers as strings, followed
@@ -575,7 +572,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
             for (int wellIndex = 0; wellIndex < singlePlateModel.PlateSetupScreenModel.PlateProtocol.ElementCount; wellIndex++)
             {
-                if (singlePlateModel.PlateSetupScreenModel.ShallowPlateSelection[wellIndex] && // SPR-8404
+                if (singlePlateModel.PlateSetupScreenModel.ShallowPlateSelection[wellIndex] &&
                     !string.IsNullOrEmpty(singlePlateModel.PlateSetupScreenModel.PlateProtocol[wellIndex][pathIndex].AssignedDyeName) &&
                     !targetNames.Contains(singlePlateModel.PlateSetupScreenModel.PlateProtocol[wellIndex][pathIndex].AssignedDyeName))
                 {

@@ -475,7 +475,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
         private void UpdateExperimentIsEnabledState()
         {
-            //AIS-7317: temporary change for allow the edit in All ResultReview page
+            //temporary change for allow the edit in All ResultReview page
             if (ApplicationConfigurations.IsInternalMode &&
                 m_plateRunScreenSetModel != null &&
                 m_plateRunScreenSetModel.CurrentProtocolType == ProtocolType.ResultsReview)
