@@ -74,8 +74,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
 
         private byte[] GetInstrumentStatus(byte[] data, int startIndex, int length)
         {
-            byte[] status = CommunicationUtility.GetPortionOfBytesArray(data, startIndex, length);
-            return status;
+            return CommunicationUtility.GetPortionOfBytesArray(data, startIndex, length);
         }
         #endregion
 
@@ -133,8 +132,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
 
         private byte[] GetRepliedAuthenticationID(byte[] data, int startIndex, int length)
         {
-            byte[] authID = CommunicationUtility.GetPortionOfBytesArray(data, startIndex, length);
-            return authID;
+            return CommunicationUtility.GetPortionOfBytesArray(data, startIndex, length);
         }
 
         public byte[] EncodeDiscoveryBroadcastDataToByte(DiscoveryBroadcastData discoveryBroadcastData)
@@ -367,9 +365,9 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
                 discoveryBroadcastReplyData.InstrumentIPAddress = CommunicationUtility.GetIPAddressFormat(data, 3, MESSAGE_IP_LENGTH);
                 discoveryBroadcastReplyData.InstrumentSubnetMask = CommunicationUtility.GetIPAddressFormat(data, 7, MESSAGE_IP_LENGTH);
                 discoveryBroadcastReplyData.InstrumentGatewayMask = CommunicationUtility.GetIPAddressFormat(data, 11, MESSAGE_IP_LENGTH);
-                discoveryBroadcastReplyData.InstrumentMACAddress = CommunicationUtility.GetPhysicalAddressFormat(data, 15, 6).ToString();
+                discoveryBroadcastReplyData.InstrumentMACAddress = CommunicationUtility.GetPhysicalAddressFormat(data, 15, MESSAGE_MACADDRESS_LENGTH).ToString();
                 discoveryBroadcastReplyData.InstrumentCommunicationPort = (ushort)BitConverter.ToInt16(data, 21);
-                discoveryBroadcastReplyData.InstrumentIdentificationString = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(data, 23, 15));
+                discoveryBroadcastReplyData.InstrumentIdentificationString = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(data, 23, MESSAGE_INSTRUMENTNAME_LENGTH));
                 discoveryBroadcastReplyData.InstrumentSerialNumber = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(data, 38, MESSAGE_SERIAL_LENGTH));
                 discoveryBroadcastReplyData.FWMajorVersion = data[48];
                 discoveryBroadcastReplyData.FWMinorVersion = data[49];
@@ -387,9 +385,9 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
                 discoveryBroadcastReplyData.InstrumentIPAddress = CommunicationUtility.GetIPAddressFormat(data, 3, MESSAGE_IP_LENGTH);
                 discoveryBroadcastReplyData.InstrumentSubnetMask = CommunicationUtility.GetIPAddressFormat(data, 7, MESSAGE_IP_LENGTH);
                 discoveryBroadcastReplyData.InstrumentGatewayMask = CommunicationUtility.GetIPAddressFormat(data, 11, MESSAGE_IP_LENGTH);
-                discoveryBroadcastReplyData.InstrumentMACAddress = CommunicationUtility.GetPhysicalAddressFormat(data, 15, 6).ToString();
+                discoveryBroadcastReplyData.InstrumentMACAddress = CommunicationUtility.GetPhysicalAddressFormat(data, 15, MESSAGE_MACADDRESS_LENGTH).ToString();
                 discoveryBroadcastReplyData.InstrumentCommunicationPort = (ushort)BitConverter.ToInt16(data, 21);
-                discoveryBroadcastReplyData.InstrumentIdentificationString = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(data, 23, 15));
+                discoveryBroadcastReplyData.InstrumentIdentificationString = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(data, 23, MESSAGE_INSTRUMENTNAME_LENGTH));
                 discoveryBroadcastReplyData.InstrumentSerialNumber = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(data, 38, MESSAGE_SERIAL_LENGTH));
             }
             else if (count == 43)
@@ -398,7 +396,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
                 discoveryBroadcastReplyData.InstrumentIPAddress = CommunicationUtility.GetIPAddressFormat(data, 3, MESSAGE_IP_LENGTH);
                 discoveryBroadcastReplyData.InstrumentSubnetMask = CommunicationUtility.GetIPAddressFormat(data, 7, MESSAGE_IP_LENGTH);
                 discoveryBroadcastReplyData.InstrumentGatewayMask = CommunicationUtility.GetIPAddressFormat(data, 11, MESSAGE_IP_LENGTH);
-                discoveryBroadcastReplyData.InstrumentMACAddress = CommunicationUtility.GetPhysicalAddressFormat(data, 15, 6).ToString();
+                discoveryBroadcastReplyData.InstrumentMACAddress = CommunicationUtility.GetPhysicalAddressFormat(data, 15, MESSAGE_MACADDRESS_LENGTH).ToString();
                 discoveryBroadcastReplyData.InstrumentCommunicationPort = (ushort)BitConverter.ToInt16(data, 21);
                 discoveryBroadcastReplyData.InstrumentIdentificationString = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(data, 23, 10));
                 discoveryBroadcastReplyData.InstrumentSerialNumber = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(data, 33, MESSAGE_SERIAL_LENGTH));
@@ -454,7 +452,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             {
                 equipmentStatusData.UserType = rawData[12];
                 equipmentStatusData.UserLevel = rawData[13];
-                equipmentStatusData.UserName = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(rawData, 14, 15));
+                equipmentStatusData.UserName = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(rawData, 14, MESSAGE_USERNAME_LENGTH));
 
                 int nameSize = CommunicationUtility.MakeWord(rawData[29], rawData[30]);
                 if (nameSize > 0 && nameSize <= rawData.Length - 31)
@@ -517,7 +515,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
            
                     if (data.MessageSize >= MESSAGE_START_LENGTH + MESSAGE_END_LENGTH && messages.Count >= data.MessageSize)
                     {
-                        data.MessageString = messages.GetRange(3, data.MessageSize - MESSAGE_START_LENGTH - MESSAGE_END_LENGTH).ToArray();
+                        data.MessageString = messages.GetRange(MESSAGE_START_LENGTH, data.MessageSize - MESSAGE_START_LENGTH - MESSAGE_END_LENGTH).ToArray();
                         messages.RemoveRange(0, data.MessageSize);
                         result.Add(data);
                     }
@@ -563,7 +561,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
 
                     if (data.MessageSize >= MESSAGE_START_LENGTH + MESSAGE_END_LENGTH && messages.Count >= data.MessageSize)
                     {
-                        data.MessageString = messages.GetRange(3, data.MessageSize - MESSAGE_START_LENGTH - MESSAGE_END_LENGTH).ToArray();
+                        data.MessageString = messages.GetRange(MESSAGE_START_LENGTH, data.MessageSize - MESSAGE_START_LENGTH - MESSAGE_END_LENGTH).ToArray();
                         messages.RemoveRange(0, data.MessageSize);
                         result.Add(data);
                         bytesDecoded += data.MessageSize;
@@ -589,7 +587,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             List<int> resultList = new List<int>();
             foreach (byte singleByte in ariaMxData.MessageString)
             {
-                resultList.Add((int)singleByte);
+                resultList.Add(singleByte);
             }
 
             return resultList;
@@ -612,9 +610,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             string yearMonthRelease = string.Format("{0,4:D4}", CommunicationUtility.MakeWord(rawData[2], rawData[3]));
             string dateRevision = string.Format("{0,4:D4}", CommunicationUtility.MakeWord(rawData[4], rawData[5]));
 
-            SocketFirmwareResponseEventArgs ret = new SocketFirmwareResponseEventArgs(IpAddress, majorVersion, minorVersion, yearMonthRelease, dateRevision);
-
-            return ret;
+            return new SocketFirmwareResponseEventArgs(IpAddress, majorVersion, minorVersion, yearMonthRelease, dateRevision);
         }
 
         /// <summary>
@@ -776,9 +772,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             bool ftpSuccess = CommunicationUtility.IsBitSet(mode, FLAG_FTP_SUCCESS);
 
             string processID = CommunicationUtility.GetHexByteToString(CommunicationUtility.GetPortionOfBytesArray(rawData, 1, MESSAGE_USERNAME_LENGTH));
-            SocketFTPEnableResponseEventArgs ret = new SocketFTPEnableResponseEventArgs(ipAddress, transactionCode, processID, ftpSuccess);
-
-            return ret;
+            return new SocketFTPEnableResponseEventArgs(ipAddress, transactionCode, processID, ftpSuccess);
         }
 
         /// <summary>
@@ -836,9 +830,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             int userType = rawData[1];
             string userName = CommunicationUtility.GetHexByteToString(CommunicationUtility.GetPortionOfBytesArray(rawData, 2, MESSAGE_USERNAME_LENGTH));
 
-            SocketUserLoginResponseEventArgs ret = new SocketUserLoginResponseEventArgs(ipAddress, userName, userType, userLevel);
-
-            return ret;
+            return new SocketUserLoginResponseEventArgs(ipAddress, userName, userType, userLevel);
         }
 
         public SocketUserLoginResponseEventArgs DecodeCFRUserLoginResponse(AriaMxData ariaMxData, string ipAddress)
@@ -851,9 +843,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             int databaseNameLength = CommunicationUtility.MakeWord(rawData[17], rawData[18]);
             string databaseName = CommunicationUtility.GetHexByteToString(CommunicationUtility.GetPortionOfBytesArray(rawData, 19, databaseNameLength));
 
-            SocketUserLoginResponseEventArgs ret = new SocketUserLoginResponseEventArgs(true, ipAddress, userName, databaseName, userLevel, userType);
-
-            return ret;
+            return new SocketUserLoginResponseEventArgs(true, ipAddress, userName, databaseName, userLevel, userType);
         }
 
         public SocketPrimedUserResponseEventArgs DecodePrimeUserResponse(AriaMxData ariaMxData, string ipAddress)
@@ -878,9 +868,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
                 databaseNameLength = 0;
                 databaseName = string.Empty;
             }
-            SocketPrimedUserResponseEventArgs ret = new SocketPrimedUserResponseEventArgs(ipAddress, userName, userType, userLevel, databaseName);
-
-            return ret;
+            return new SocketPrimedUserResponseEventArgs(ipAddress, userName, userType, userLevel, databaseName);
         }
 
 
@@ -907,9 +895,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
                 databaseNameLength = 0;
                 databaseName = string.Empty;
             }
-            SocketMonitoredUserResponseEventArgs ret = new SocketMonitoredUserResponseEventArgs(ipAddress, userName, userType, userLevel, databaseName);
-
-            return ret;
+            return new SocketMonitoredUserResponseEventArgs(ipAddress, userName, userType, userLevel, databaseName);
         }
 
         public SocketExperimentAbortCompleteNotificationEventArgs DecodeExperimentAbortCompleteResponse(AriaMxData ariaMxData, string ipAddress)
@@ -922,9 +908,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             // 3	Stopped No Hold.	Stop Run data saved - Heated lid and block are OFF
             int stopType = rawData[0] & MASK_LAST3BIT;
             bool isHeatingBlockON = (rawData[0] & 0x80) == 0x80;
-            SocketExperimentAbortCompleteNotificationEventArgs ret = new SocketExperimentAbortCompleteNotificationEventArgs(ipAddress, (AbortType)stopType, isHeatingBlockON);
-
-            return ret;
+            return new SocketExperimentAbortCompleteNotificationEventArgs(ipAddress, (AbortType)stopType, isHeatingBlockON);
         }
 
         public SocketRuntimeStatusEventArgs DecodeRunTimeStatus(AriaMxData ariaMxData, string ipAddress)
@@ -968,7 +952,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
 
             double intervalTemperature = (rightTemperature - leftTemperature) / 6 / 10;
 
-            double leftTemperatureBase = (double)leftTemperature / 10d;
+            double leftTemperatureBase = leftTemperature / 10d;
             double leftTemperature2 = leftTemperatureBase + intervalTemperature;
             double leftTemperature1 = leftTemperature2 + intervalTemperature;
             double rightTemperature1 = leftTemperature1 + intervalTemperature;
@@ -982,9 +966,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             runtimeStatusData.RightTemperature2= rightTemperature2;
             runtimeStatusData.ServerIPAddress = ipAddress;
 
-            var ret = new SocketRuntimeStatusEventArgs(runtimeStatusData);
-
-            return ret;
+            return new SocketRuntimeStatusEventArgs(runtimeStatusData);
         }
 
 
@@ -1036,7 +1018,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
 
             double intervalTemperature = (rightTemp - leftTemp) / 6d / 10d;
 
-            double leftTemperature = (double)leftTemp / 10d;
+            double leftTemperature = leftTemp / 10d;
             double leftTemperature2 = leftTemperature + intervalTemperature;
             double leftTemperature1 = leftTemperature2 + intervalTemperature;
             double rightTemperature1 = leftTemperature1 + intervalTemperature;
@@ -1047,8 +1029,8 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             m_experimentDataPacket.CycleNumber = cycle;
             m_experimentDataPacket.PacketNumber = packetNumber;
             m_experimentDataPacket.IsRamp = isRamp;
-            m_experimentDataPacket.LeftTemperature = (double)leftTemperature;
-            m_experimentDataPacket.RightTemperature = (double)rightTemperature;
+            m_experimentDataPacket.LeftTemperature = leftTemperature;
+            m_experimentDataPacket.RightTemperature = rightTemperature;
             m_experimentDataPacket.LeftTemperature1 = leftTemperature1;
             m_experimentDataPacket.RightTemperature1 = rightTemperature1;
             m_experimentDataPacket.LeftTemperature2 = leftTemperature2;
@@ -1089,9 +1071,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             string filename = CommunicationUtility.ConvertByteArrayToString(filenameBytes);
 
             int fileType = rawData[0];
-            SocketFTPFileResponseEventArgs ret = new SocketFTPFileResponseEventArgs(ipAddress, filename, rawData[rawData.Length - 1], fileType);
-
-            return ret;
+            return new SocketFTPFileResponseEventArgs(ipAddress, filename, rawData[rawData.Length - 1], fileType);
         }
 
         public void DecodePendingFilesBroadcastReplyData(PendingFilesReplyData pendingFilesReplyData, byte[] repliedData, int length)
@@ -1106,7 +1086,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
 
             pendingFilesReplyData.InstrumentAuthenticationID = authenID;
             pendingFilesReplyData.InstrumentIPAddress = CommunicationUtility.GetIPAddressFormat(repliedData, 3, MESSAGE_IP_LENGTH);
-            pendingFilesReplyData.InstrumentIdentificationString = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(repliedData, 7, 15));
+            pendingFilesReplyData.InstrumentIdentificationString = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(repliedData, 7, MESSAGE_INSTRUMENTNAME_LENGTH));
 
             pendingFilesReplyData.InstrumentPendingCFRFilesCount = CommunicationUtility.MakeDword(repliedData[22], repliedData[23]);
             pendingFilesReplyData.InstrumentPendingNonCFRFilesCount = CommunicationUtility.MakeDword(repliedData[24], repliedData[25]);
@@ -1115,7 +1095,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             {
                 pendingFilesReplyData.UserType = repliedData[26];
                 pendingFilesReplyData.UserLevel = repliedData[27];
-                pendingFilesReplyData.UserName = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(repliedData, 28, 15));
+                pendingFilesReplyData.UserName = CommunicationUtility.RemoveStringTerminator(Encoding.UTF8.GetString(repliedData, 28, MESSAGE_USERNAME_LENGTH));
 
                 int dbNameLength = CommunicationUtility.MakeDword(repliedData[43], repliedData[44]);
                 int startIndex = 45;
@@ -1230,7 +1210,7 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
 
             double intervalTemperature =  (rightTemp - leftTemp) / 6d / 10d;
                         
-            double leftTemperature = (double) leftTemp / 10d;
+            double leftTemperature = leftTemp / 10d;
             double leftTemperature2 = leftTemperature + intervalTemperature;
             double leftTemperature1 = leftTemperature2 + intervalTemperature;
             double rightTemperature1 = leftTemperature1 + intervalTemperature;
@@ -1241,8 +1221,8 @@ namespace Agilent.AriaMx.Communication.CommunicatorService
             m_missingDataPacket.CycleNumber = cycle;
             m_missingDataPacket.PacketNumber = packetNumber;
             m_missingDataPacket.IsRamp = isRamp;
-            m_missingDataPacket.LeftTemperature = (double)leftTemperature;
-            m_missingDataPacket.RightTemperature =(double) rightTemperature;
+            m_missingDataPacket.LeftTemperature = leftTemperature;
+            m_missingDataPacket.RightTemperature =rightTemperature;
             m_missingDataPacket.LeftTemperature1 = leftTemperature1;
             m_missingDataPacket.RightTemperature1 = rightTemperature1;
             m_missingDataPacket.LeftTemperature2 = leftTemperature2;

@@ -442,7 +442,7 @@ namespace Agilent.AriaMx.Model.Analysis
                                                         subKey,
                                                         chartSettingKey)
                                                         .ReadXml(analysisSettingsReader);
-                                                    //Need to ensure all keys are having horizontal and auto spec line lists " Fixes 3375"
+                                                    //Need to ensure all keys are having horizontal and auto spec line lists
                                                     //In xml file legend is seen in Amplification Curve and Amp Base Corrected
                                                     CopyLegendList(analysisMode, subKey, chartSettingKey);
 
@@ -497,7 +497,7 @@ namespace Agilent.AriaMx.Model.Analysis
                 while (!(reader.LocalName == THRESHOLD_DATA_COLLECTION) && !(reader.LocalName == ANALYSIS_SCREEN_SETTINGS) && reader.Read());
             }
 
-            //Fix bug 2124: Upgraded experiment fails to load:
+            //Merge the old chart settings so that upgraded experiments load:
             foreach (ChartSettingKey chartSettingKey in m_tempSettingCollection.Keys)
             {
                 AddChartSetting(AnalysisMode.Experiment, string.Empty,

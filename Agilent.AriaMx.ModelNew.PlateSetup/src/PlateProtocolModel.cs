@@ -394,11 +394,11 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
             // Scale factor that takes a quantity out of the old unit. Enum values above 100 are
             // taken as the same power of ten as value minus 100, and each step is a factor of
             // 1000; for example, an old value of 2 gives 10^-6. Zero or a negative value gives 1.
-            double val1 = oldMolecularDisplay > 0 ? (double)System.Math.Pow(10, -((oldMolecularDisplay > 100 ? oldMolecularDisplay - 100 : oldMolecularDisplay) * 3)) : 1;
+            double val1 = oldMolecularDisplay > 0 ? System.Math.Pow(10, -((oldMolecularDisplay > 100 ? oldMolecularDisplay - 100 : oldMolecularDisplay) * 3)) : 1;
             // Scale factor into the new unit, using the same minus-100 rule but with a positive
             // exponent; for example, a new value of 3 gives 10^9. There is no guard for zero here,
             // because 10^0 is already 1.
-            double val2 = (double)System.Math.Pow(10, ((newMolecularDisplay > 100 ? newMolecularDisplay - 100 : newMolecularDisplay) * 3));
+            double val2 = System.Math.Pow(10, ((newMolecularDisplay > 100 ? newMolecularDisplay - 100 : newMolecularDisplay) * 3));
             // Values of 100 or more also divide by the molecular weight as well as MoleFactor,
             // while values from 1 to 99 divide by MoleFactor only. Value 0 is left unchanged, so
             // it is treated as the base unit with no mole conversion.
@@ -416,7 +416,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
                 {
                     foreach (IPlateProtocolOpticalPath path in well)
                     {
-                        path.InitialQuantity = (double)(path.InitialQuantity * val3 * val4);
+                        path.InitialQuantity = path.InitialQuantity * val3 * val4;
                     }
                 }
             }
@@ -814,8 +814,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
             ReplicateInfo replicateInfo = GetReplicateInfo();
             // The result is the list held inside a freshly built ReplicateInfo, so changing it
             // does not affect the plate.
-            IntegerVector wellsInReplicateSet = replicateInfo[replicateIndex];
-            return wellsInReplicateSet;
+            return replicateInfo[replicateIndex];
         }
 
         public IntegerVector GetReplicateSetForAnalysis(string wellTypeName)
@@ -826,8 +825,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
                 Select(p => p)
                 .Where(p1 => p1.WellType !=null && p1.WellTypeAbbreviation == wellTypeName && p1.ReplicateIndex != -1)
                 .Select(p2 =>  p2.ReplicateIndex).Distinct();
-            IntegerVector result = new IntegerVector(indicesEnumerable.ToArray());
-            return result;
+            return new IntegerVector(indicesEnumerable.ToArray());
         }
 
         public IntegerVector GetNonReplicateWellIDsForAnalysis(string wellTypeName)
@@ -1025,9 +1023,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
             Predicate<IPlateProtocolOpticalPath> predicate = (opticalPath) =>
                 this.ReferenceDye.Equals(opticalPath.AssignedDyeName);
 
-            int refPathIndex = this[wellIndex].OpticalPathList.FindIndex(predicate);
-
-            return refPathIndex;
+            return this[wellIndex].OpticalPathList.FindIndex(predicate);
         }
 
         public void SetWells(IntegerVector wellIndexes, SetAction setAction)
@@ -1213,7 +1209,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
                     ArrayOps.Subarray(collectionKeys[0], 0, collectionKeys[0].Length - 2), 
                     propertyKeys[0],
                 };
-            sb.Append(StringOps.ToString((object[])ArrayOps.Concatenate(allHeaders), -1, "\t"));
+            sb.Append(StringOps.ToString(ArrayOps.Concatenate(allHeaders), -1, "\t"));
             sb.AppendLine();
 
             for (int wellIndex = 0; wellIndex < this.Size; wellIndex++)
@@ -1471,7 +1467,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
                 if (reader.MoveToContent() == XmlNodeType.Element && reader.LocalName == "WizardSetting")
                 {
                     WizardSettings = new WizardSettings();
-                    ((IXmlSerializable)this.WizardSettings).ReadXml(reader);
+                    this.WizardSettings.ReadXml(reader);
                     do
                     {
                         reader.Read();
@@ -1539,7 +1535,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
             writer.WriteStartElement("WizardSetting");
             if (WizardSettings != null)
             {
-                ((IXmlSerializable)this.WizardSettings).WriteXml(writer);
+                this.WizardSettings.WriteXml(writer);
             }
             writer.WriteFullEndElement(); // WizardSetting
 
@@ -1641,7 +1637,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
 
                 if (this.WizardSettings != null)
                 {
-                    ((IDisposable)this.WizardSettings).Dispose();
+                    this.WizardSettings.Dispose();
                 }
 
                 base.Dispose();

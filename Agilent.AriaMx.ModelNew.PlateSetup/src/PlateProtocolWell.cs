@@ -33,7 +33,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
             // the constructor, so every new well is tracked from creation.
             Register();
 
-            ((Element)opticalPathList).ElementChanged += OpticalPathList_Changed;
+            opticalPathList.ElementChanged += OpticalPathList_Changed;
 
             // Checked before the normalizer collection is created, since the invariant only covers
             // the path list.
@@ -358,7 +358,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
                 // index 13 with 12 columns gives row 1, column 2, that is "B2"; zero or negative
                 // columns give an empty string.
                 int col = ((index % columns) + 1);
-                int row = (int)(index / columns) ;
+                int row = index / columns ;
 
                 return (Char.ConvertFromUtf32(row + 65).ToString() + col.ToString());
             }
@@ -812,7 +812,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
 
             if (opticalPathList != null)
             {
-                ((Element)opticalPathList).ElementChanged -= OpticalPathList_Changed;
+                opticalPathList.ElementChanged -= OpticalPathList_Changed;
 
                 for (int indexOpticalPath = 0; indexOpticalPath < opticalPathList.ElementCount; indexOpticalPath++)
                 {
@@ -874,7 +874,7 @@ namespace Agilent.AriaMx.ModelNew.PlateSetup
                     // slots created in the constructor.
                     newOPL.SetOpticalPathCount(6);
                     newPPW.opticalPathList = newOPL;
-                    ((Element)newPPW.opticalPathList).ElementChanged += newPPW.OpticalPathList_Changed;
+                    newPPW.opticalPathList.ElementChanged += newPPW.OpticalPathList_Changed;
 
                     return (newPPW);
                 };

@@ -529,7 +529,7 @@ namespace Agilent.AriaMx.Module.Analysis
         private void InitializeGraphSettings()
         {
             m_dataSeriesSet = new DataSeriesSet<double, double>();
-            chart.DataSet = m_dataSeriesSet as IDataSeriesSet;
+            chart.DataSet = m_dataSeriesSet;
 
             // initialize xaxis and yaxis
             chart.XAxis.AutoRange = false;
@@ -888,7 +888,7 @@ namespace Agilent.AriaMx.Module.Analysis
             }
             memoryStream.Close();
             memoryStream.Dispose();
-            var imageData = new ImageData()
+            return new ImageData()
             {
                 Image = image,
                 Tag = Plots.AmpPlots.ToString(),
@@ -896,8 +896,6 @@ namespace Agilent.AriaMx.Module.Analysis
                 PageType = PageType.BodyTopContent,
                 IsLegend = true
             };
-
-            return imageData;
         }
 
         private ImageData GetPlotImage(ResultsModule resultsModule)
@@ -1432,7 +1430,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         break;
 
                     case "FontSizes":
-                        Legend.FontSize = (double)CurrentChartSetting.FontSizes;
+                        Legend.FontSize = CurrentChartSetting.FontSizes;
                         break;
 
                     case "LegendPosition":

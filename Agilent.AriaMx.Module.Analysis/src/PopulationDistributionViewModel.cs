@@ -387,7 +387,7 @@ namespace Agilent.AriaMx.Module.Analysis
             IEnumerable<StandardCurveData> calculatedQuantityList = StandardCurveAnalysis.StandardPlotData
                 .Where(p => p.ThresholdType == AnalysisTerm.dR
                     && p.PlateIndex == PlateIndex
-                    && ((AnalysisResultDataWithDye)p).AssignedDyeName == "SYBR"
+                    && p.AssignedDyeName == "SYBR"
                     && !Double.IsNaN(p.Value.X)
                     && !Double.IsNaN(p.Value.Y));
 
@@ -600,14 +600,13 @@ namespace Agilent.AriaMx.Module.Analysis
             else if (counter > 2 && counter < 6)
                 target = "Second";
 
-            SeriesInfo info = new SeriesInfo()
+            return new SeriesInfo()
             {
                 Target = target,
                 Well = "-",
                 WellIndex = counter,
                 Replicate = -1,
             };
-            return info;
         }
 
         private void CreateNewDataSeries(double[] quatityList, ref ObservableCollection<DataSeriesInfo> newDataSeriesList)
@@ -915,14 +914,12 @@ namespace Agilent.AriaMx.Module.Analysis
 
                 foreach (double xV in origin.XValues)
                 {
-                    double value = (double)xV;
-                    final.XValues.Add(value);
+                    final.XValues.Add(xV);
                 }
 
                 foreach (double V in origin.Values)
                 {
-                    double value = (double)V;
-                    final.Values.Add(value);
+                    final.Values.Add(V);
                 }
 
                 dataSeries.Add(final);

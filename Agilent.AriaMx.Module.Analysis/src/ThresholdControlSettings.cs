@@ -21,7 +21,7 @@ namespace Agilent.AriaMx.Module.Analysis
 {
     /// <summary>
     /// Class ThresholdControlSettings.
-    /// This class is used for Threshold Software Management(QPCRD-2696)
+    /// This class is used for Threshold Software Management.
     /// </summary>
     public class ThresholdControlSettings : ICleanable
     {
@@ -393,8 +393,7 @@ namespace Agilent.AriaMx.Module.Analysis
 
             foreach (var well in wellIndexArray.Data)
             {
-                var opticPathCollection = (m_plateSetupScreenModel.PlateProtocol[well] as
-                    IPlateProtocolWell).OpticalPathList;
+                var opticPathCollection = m_plateSetupScreenModel.PlateProtocol[well].OpticalPathList;
 
                 foreach (IPlateProtocolOpticalPath opticPathConfig in opticPathCollection)
                 {

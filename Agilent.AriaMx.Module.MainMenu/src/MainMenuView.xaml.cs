@@ -353,7 +353,7 @@ namespace Agilent.AriaMx.Module.MainMenu
             // With no storage manager or no name, the name is accepted without a duplicate check.
             if (ViewModel.StorageManager != null && fileName != null)
             {
-                bool result = ((IDatabaseStorage)ViewModel.StorageManager).IsSameNameTemplatePresent(fileName);
+                bool result = ViewModel.StorageManager.IsSameNameTemplatePresent(fileName);
                 if (result)
                 {
                     // A template of the same name already in the database makes the name invalid,
@@ -424,11 +424,11 @@ namespace Agilent.AriaMx.Module.MainMenu
             var result = exportExperimentDialog.ShowDialog();
             if (result == true) {
                 var experimentPath = exportExperimentDialog.FileName;
-                var perfix = Path.GetExtension(experimentPath).ToLower();
+                var extension = Path.GetExtension(experimentPath).ToLower();
                 var suffixs = new[] { StorageData.TEMPLATE_EXT, StorageData.EXPERIMENT_EXT, StorageData.PROJECT_EXT };
                 // The extension is lower-cased first, so the match works only if the storage
                 // extensions are themselves lower case.
-                if (suffixs.Contains(perfix))
+                if (suffixs.Contains(extension))
                 {
                     ShowSelectedExportFileDialog(experimentPath);
                     return experimentPath;

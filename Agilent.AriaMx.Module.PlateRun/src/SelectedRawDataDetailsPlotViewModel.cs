@@ -711,7 +711,7 @@ namespace Agilent.AriaMx.Module.PlateRun
             MinXValue = 0;
             MaxXValue = 0;
             MinYValue = 0;
-            MaxYValue = 70000;
+            MaxYValue = DEFAULT_MAX_Y_AXIS_VALUE;
             // Major tick spacing is the max divided into m_defaultYAxisUnitCount steps, e.g. 70000
             // / 20 gives 3500.
             YAxisUnitMajor = (int)System.Math.Abs(MaxYValue / m_defaultYAxisUnitCount);
@@ -1347,10 +1347,10 @@ namespace Agilent.AriaMx.Module.PlateRun
             // counts as modified.
             if (instrumentData.HaveData == true)
             {
-                IActionManager m = this.m_experimentService.GetUndoRedoManager(this.Key, "InstrumentData");
-                if (m != null)
+                IActionManager actionManager = this.m_experimentService.GetUndoRedoManager(this.Key, "InstrumentData");
+                if (actionManager != null)
                 {
-                    m.IsChanged = true;
+                    actionManager.IsChanged = true;
                 }
             }
 

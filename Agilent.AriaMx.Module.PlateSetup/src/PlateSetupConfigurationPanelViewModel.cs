@@ -285,9 +285,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
                 // Target is null once the action has been collected, so callers get null back
                 // rather than a dead delegate.
-                var action = m_notifyChildrenOfIsEnabledChange.Target as Action<bool>;
-
-                return action;
+                return m_notifyChildrenOfIsEnabledChange.Target as Action<bool>;
             }
             set
             {
@@ -477,7 +475,7 @@ namespace Agilent.AriaMx.Module.PlateSetup
 
         private void UpdateExperimentIsEnabledState()
         {
-            //AIS-7317: temporary change for allow the edit in All ResultReview page
+            //temporary change for allow the edit in All ResultReview page
             if (ApplicationConfigurations.IsInternalMode &&
                 m_plateRunScreenSetModel != null &&
                 m_plateRunScreenSetModel.CurrentProtocolType == ProtocolType.ResultsReview)
