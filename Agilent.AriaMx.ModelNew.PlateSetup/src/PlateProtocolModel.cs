@@ -16,7 +16,6 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 using System.Xml.Schema;
-using System.Xml.Serialization;
 using Agilent.AriaMx.Infrastructure;
 
 namespace Agilent.AriaMx.ModelNew.PlateSetup

@@ -5,7 +5,6 @@ namespace Agilent.AriaMx.Module.Analysis
     using Agilent.AriaMx.Model.Analysis;
     using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
     using Agilent.AriaMx.Module.Analysis.Models;
-    using Microsoft.Practices.Prism.ViewModel;
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -1,4 +1,3 @@
-using System;
 
 namespace Agilent.AriaMx.ModelNew.Generic.GeneralNew
 {
