@@ -138,8 +138,32 @@ namespace Agilent.AriaMx.Storage
         /// </summary>
         /// <param name="packageName">Name of the package with path.</param>
         /// <param name="outputDirectory">Directory where the files to be unpacked to.</param>
+        /// <param name="verifySign">True to refuse, before anything is unpacked, a package whose files are not each signed with a valid signature.</param>
         public void Unpack(String packageName, String outputDirectory, Boolean verifySign)
         {
+            if (verifySign)
+            {
+                int fileCount = 0;
+                int signatureCount = 0;
+                bool signaturesValid = true;
+                TElPGPReader rdr = new TElPGPReader();
+                rdr.VerifyingKeys = s_keyring;
+                rdr.OnCreateOutputStream += delegate { fileCount++; };
+                rdr.OnSignatures += delegate(object sender, TElPGPSignature[] signatures, TSBPGPSignatureValidity[] validities)
+                {
+                    signatureCount += validities.Length;
+                    signaturesValid &= validities.All(v => v == TSBPGPSignatureValidity.svValid);
+                };
+                using (FileStream inStr = new FileStream(packageName, FileMode.Open, FileAccess.Read))
+                {
+                    rdr.DecryptAndVerify(inStr, 0);
+                }
+                rdr.Dispose();
+                if (!signaturesValid || signatureCount < fileCount)
+                {
+                    throw new FileLoadException(LocalizationManager.GetLocalizedString("SignatureVerificationError"));
+                }
+            }
             Unpack(packageName, outputDirectory);
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -6,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
+using System.Text;
 using System.Xml.Serialization;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
@@ -17,6 +19,10 @@ using Agilent.AriaMx.Storage;
 using Agilent.AriaMx.UndoRedo;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
+using Org.BouncyCastle.Bcpg.OpenPgp;
+using SBPGP;
+using SBPGPKeys;
+using SBStringList;
 using Xunit;
 
 namespace Program.Tests
@@ -236,6 +242,60 @@ namespace Program.Tests
             string foreign = Path.Combine(m_work, "Foreign.amxd");
             File.WriteAllText(foreign, "not a package");
             Assert.ThrowsAny<Exception>(() => package.Unpack(foreign, m_work));
+        }
+
+        /// <summary>
+        /// The key pair the program's packages are signed with.
+        /// </summary>
+        private abstract class PackageKeys : PGPInitBase
+        {
+            public static TElPGPKeyring Keyring
+            {
+                get { return s_keyring; }
+            }
+        }
+
+        [Fact]
+        public void UnpackWithVerificationExtractsASignedPackageAndRefusesAnUnsignedOrChangedOne()
+        {
+            string content = Path.Combine(m_work, "content");
+            Directory.CreateDirectory(content);
+            string version = Path.Combine(content, "Version.xml");
+            File.WriteAllText(version, "<FileVersion Version=\"1.4.0\" />");
+            var package = new PGPPackage();
+            string signed = Path.Combine(m_work, "Signed.amxd");
+            package.Pack(content, signed);
+            string opened = Path.Combine(m_work, "Signed");
+            Directory.CreateDirectory(opened);
+            package.Unpack(signed, opened, true);
+            Assert.Equal(File.ReadAllText(version), File.ReadAllText(Path.Combine(opened, "Version.xml")));
+
+            byte[] data = File.ReadAllBytes(version);
+            string unsigned = Path.Combine(m_work, "Unsigned.amxd");
+            using (Stream output = File.Create(unsigned))
+            using (Stream literal = new PgpLiteralDataGenerator().Open(output, PgpLiteralData.Binary, "Version.xml", data.Length, DateTime.UtcNow))
+            {
+                literal.Write(data, 0, data.Length);
+            }
+            string changed = Path.Combine(m_work, "Changed.amxd");
+            var names = new TElStringList();
+            names.Add(version);
+            using (Stream output = File.Create(changed))
+            using (Stream input = File.OpenRead(version))
+            {
+                new TElPGPWriter { SigningKeys = PackageKeys.Keyring }.SignFiles(names, new ArrayList { input }, changed, output);
+            }
+            byte[] bytes = File.ReadAllBytes(changed);
+            bytes[Encoding.GetEncoding(28591).GetString(bytes).IndexOf("1.4.0")] = (byte)'2';
+            File.WriteAllBytes(changed, bytes);
+
+            foreach (string refused in new[] { unsigned, changed })
+            {
+                string folder = Path.Combine(m_work, Path.GetFileNameWithoutExtension(refused));
+                Directory.CreateDirectory(folder);
+                Assert.Throws<FileLoadException>(() => package.Unpack(refused, folder, true));
+                Assert.Empty(Directory.GetFiles(folder));
+            }
         }
 
         [UserFolderFact]
