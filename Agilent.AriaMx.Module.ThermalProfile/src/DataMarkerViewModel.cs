@@ -239,11 +239,14 @@ namespace Agilent.AriaMx.Module.ThermalProfile
                 }
 
                 m_isEnabled = value;
-                // Enabling always sets End, which replaces any other non-None collection type
-                // the interval had.
+                // Enabling sets End only where the interval collects nothing yet; a collection type
+                // it already has (All on a melt ramp, for one) stays.
                 if (value)
                 {
-                    ThermalProfileProtocolInterval.CollectionType = CollectionType.End;
+                    if (ThermalProfileProtocolInterval.CollectionType == CollectionType.None)
+                    {
+                        ThermalProfileProtocolInterval.CollectionType = CollectionType.End;
+                    }
                 }
                 else
                 {

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
@@ -10,6 +11,7 @@ using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
 using Agilent.AriaMx.Module.MainExperiment;
 using Agilent.AriaMx.Module.ThermalProfile;
 using Agilent.AriaMx.UndoRedo;
+using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
 using Xunit;
 
@@ -88,6 +90,28 @@ namespace Program.Tests
 
             // 35 s up to 95.49, 16 s down to 64.09, then 63 steps of 0.5: 62 soaks of 5 s + 32 s; 3 holds of 30 s.
             Assert.Equal(35 + 16 + 310 + 32 + 90, Estimate(screen));
+        }
+
+        /// <summary>
+        /// The data marker of a melt ramp that reads all the way: building it leaves the ramp's collection as it is;
+        /// switching the marker off and on again reads at the end.
+        /// </summary>
+        [Fact]
+        public void DataMarkerKeepsTheCollectionOfItsInterval()
+        {
+            var container = new CompositionContainer();
+            container.ComposeExportedValue(ServiceLocator.Current.GetInstance<IExperimentService>());
+            container.ComposeExportedValue<IEventAggregator>(new EventAggregator());
+            ServiceLocator.SetLocatorProvider(() => new TabHubTests.Locator { Container = container });
+            var ramp = new ThermalProfileProtocolRamp(CollectionType.All);
+
+            var marker = new DataMarkerViewModel(ramp);
+            Assert.True(marker.IsEnabled);
+            Assert.Equal(CollectionType.All, ramp.CollectionType);
+
+            marker.IsEnabled = false;
+            marker.IsEnabled = true;
+            Assert.Equal(CollectionType.End, ramp.CollectionType);
         }
 
         /// <summary>
