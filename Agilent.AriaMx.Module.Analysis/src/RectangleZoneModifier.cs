@@ -294,9 +294,8 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         else
                         {
-                            // On a flipped Y axis, MaxY sits at the bottom, so a top drag writes
-                            // MaxY from top plus height.
-                            rectangleZone.MaxY = (double)yCalc.GetDataValue(plotTop + e.NewSize.Height);
+                            // On a flipped Y axis, MinY sits at the top, so a top drag writes MinY.
+                            rectangleZone.MinY = (double)yCalc.GetDataValue(plotTop);
                         }
                     }
                     else
@@ -307,7 +306,7 @@ namespace Agilent.AriaMx.Module.Analysis
                         }
                         else
                         {
-                            rectangleZone.MinY = (double)yCalc.GetDataValue(plotTop);
+                            rectangleZone.MaxY = (double)yCalc.GetDataValue(plotTop + e.NewSize.Height);
                         }
                     }
                 }
@@ -319,7 +318,7 @@ namespace Agilent.AriaMx.Module.Analysis
                     }
                     else
                     {
-                        rectangleZone.MinY = (double)yCalc.GetDataValue(plotTop);
+                        rectangleZone.MaxY = (double)yCalc.GetDataValue(plotTop + e.NewSize.Height);
                     }
                 }
             }
