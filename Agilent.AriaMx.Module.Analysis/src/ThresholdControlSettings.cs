@@ -309,15 +309,15 @@ namespace Agilent.AriaMx.Module.Analysis
 
         BackgroundWorker m_targetsChangedUpdateWorker;
         /// <summary>
-        /// Only one background rebuild runs at a time; a change that arrives while one is running
-        /// starts no new one.
+        /// The worker has no DoWork, so it only defers the rebuild to RunWorkerCompleted, which runs
+        /// on the UI thread. A change that arrives while it is busy starts no new one.
         /// </summary>
         private void UpdateTargetsChanged()
         {
             if (m_targetsChangedUpdateWorker == null)
             {
                 m_targetsChangedUpdateWorker = new BackgroundWorker();
-                m_targetsChangedUpdateWorker.DoWork += TargetsChangedUpdateWorker_DoWork;
+                m_targetsChangedUpdateWorker.RunWorkerCompleted += TargetsChangedUpdateWorker_RunWorkerCompleted;
             }
 
             if (!m_targetsChangedUpdateWorker.IsBusy)
@@ -328,8 +328,7 @@ namespace Agilent.AriaMx.Module.Analysis
         }
 
         /// <summary>
-        /// Clears and rebuilds the shared collection; when called from the background worker this
-        /// happens off the UI thread.
+        /// Clears and rebuilds the shared collection.
         /// </summary>
         private void ReinitializeThresholdFluorescenceData()
         {
@@ -1069,7 +1068,7 @@ namespace Agilent.AriaMx.Module.Analysis
         }
 
         // To update Dye based Targets
-        void TargetsChangedUpdateWorker_DoWork(object sender, DoWorkEventArgs e)
+        void TargetsChangedUpdateWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             ReinitializeThresholdFluorescenceData();
         }

@@ -2,11 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Model.Analysis;
 using Agilent.AriaMx.Model.Analysis.QuickstartAnalysis;
 using Agilent.AriaMx.Model.Analysis.Results;
+using Agilent.AriaMx.ModelNew.Generic.GeneralNew;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.PlateSetup;
 using Agilent.AriaMx.Module.Analysis;
@@ -114,6 +116,43 @@ namespace Program.Tests
             events.GetEvent<SendToExcelEvent>().Publish(Tuple.Create("E1", true, false, Path.Combine(Path.GetTempPath(), "E1.csv"), true));
 
             Assert.Equal(new[] { "NoExcelError" }, errors);
+        }
+
+        [Fact]
+        public void AGridSizeChangeRebuildsTheThresholdListOnTheUIThread()
+        {
+            MultiPlateRunScreenSetModel run = AnalysedRun(QpcrWellType.UNKNOWN);
+            var locator = new AlleleCallTests.Locator();
+            locator.Services.Add(typeof(IEventAggregator), TestSetup.PublisherThreadEvents());
+            locator.Services.Add(typeof(IExperimentService), new AlleleCallTests.Service().GetTransparentProxy());
+            ServiceLocator.SetLocatorProvider(() => locator);
+            var ui = new TabHubTests.UIThread();
+            SynchronizationContext kept = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(ui);
+            try
+            {
+                var settings = new ThresholdControlSettings(run);
+                var changedOn = new List<int>();
+                var rebuilt = new ManualResetEvent(false);
+                settings.ThresholdFluorescenceData.CollectionChanged += (s, e) => changedOn.Add(Thread.CurrentThread.ManagedThreadId);
+                settings.ThresholdFluorescenceSelectionChanged += (s, e) => rebuilt.Set();
+
+                // The plate protocol raises this when the plate's grid size changes.
+                typeof(ThresholdControlSettings).GetMethod("PlateProtocol_ElementChanged", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(settings, new object[] { null, new GridSizeChangedEventArgs(12, 8, 12, 8, 0, 0) });
+                for (int wait = 0; wait < 500 && !rebuilt.WaitOne(10); wait++)
+                {
+                    ui.Run();
+                }
+
+                Assert.True(rebuilt.WaitOne(0));
+                Assert.NotEmpty(changedOn);
+                Assert.All(changedOn, id => Assert.Equal(Thread.CurrentThread.ManagedThreadId, id));
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(kept);
+            }
         }
     }
 }
