@@ -382,8 +382,8 @@ namespace Agilent.AriaMx.Model.Analysis
 
                         /// For AM3, AM4
                         case CHART_SETTINGS:
-                            // Each ChartSetting read here is discarded, so this dictionary stays
-                            // empty and the merge at the end adds nothing from this element.
+                            // Each ChartSetting read here is kept under its key, and the merge at
+                            // the end adds it to the Experiment view.
                             m_tempSettingCollection = new Dictionary<ChartSettingKey, ChartSetting>();
                             // A subtree reader keeps the inner loop from reading past this
                             // element. Closing it moves the outer reader to the end of the
@@ -400,6 +400,7 @@ namespace Agilent.AriaMx.Model.Analysis
                                         case CHART_SETTING:
                                             ChartSetting chartSetting = new ChartSetting(ChartSettingKey.None);
                                             chartSetting.ReadXml(settingsReader);
+                                            m_tempSettingCollection[chartSetting.ChartKey] = chartSetting;
                                             break;
                                     }
                                 }

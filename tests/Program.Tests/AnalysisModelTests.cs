@@ -8,11 +8,15 @@ using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Threading;
 using System.Xml.Serialization;
+using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Model.Analysis;
 using Agilent.AriaMx.ModelNew.Generic.ChartSetting;
+using Agilent.AriaMx.ModelNew.PlateRun;
+using Agilent.AriaMx.Storage;
 using Agilent.AriaMx.UndoRedo;
 using Agilent.AriaMx.Util;
+using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
 using Xunit;
 
@@ -241,6 +245,46 @@ namespace Program.Tests
             var loaded = new ChartSetting(ChartSettingKey.AmplificationPlot);
             loaded.ReadXml(System.Xml.XmlReader.Create(new StringReader(text.ToString())));
             Assert.True(loaded.LegendList.Single().IsSelected);
+        }
+
+        /// <summary>
+        /// An experiment file of the older layout, whose plate keeps its charts in the flat ChartSettings list of its
+        /// analysis (a file the program saves, with a chart put in that list), opens with that chart's settings.
+        /// </summary>
+        [Fact]
+        public void AnOlderExperimentFileOpensWithTheChartsOfItsFlatList()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "AnalysisModelTests-" + Path.GetRandomFileName());
+            using (new ExperimentJobsTests())
+            {
+                try
+                {
+                    var storage = new StorageManager { Package = new PGPPackage(), EventAggregator = new EventAggregator(),
+                        m_experimentService = ServiceLocator.Current.GetInstance<IExperimentService>() };
+                    string file = Path.Combine(folder, "Run.amxd");
+                    string files = Path.Combine(folder, "files");
+                    Directory.CreateDirectory(files);
+                    storage.Save(ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe), file, StorageOption.Experiment, -1, false);
+                    new PGPPackage().Unpack(file, files);
+
+                    var chart = new System.Text.StringBuilder();
+                    using (System.Xml.XmlWriter writer = System.Xml.XmlWriter.Create(chart, new System.Xml.XmlWriterSettings { OmitXmlDeclaration = true }))
+                    {
+                        new ChartSetting(ChartSettingKey.AmplificationPlot) { GraphTitle = "Old run" }.WriteXml(writer);
+                    }
+                    string analysis = Path.Combine(files, "00Run", AnalysisSettings.ANALYSIS_FILENAME);
+                    File.WriteAllText(analysis, File.ReadAllText(analysis).Replace("<ChartSettings>", "<ChartSettings>" + chart));
+                    new PGPPackage().Pack(Path.Combine(files, "00Run"), Path.Combine(files, "00Run.SPM"));
+                    new PGPPackage().Pack(files, file);
+
+                    var opened = (MultiPlateRunScreenSetModel)storage.Load(file, StorageOption.Experiment, false, false);
+                    Assert.Equal("Old run", opened.AnalysisModel.ChartSettings[ChartSettingKey.AmplificationPlot].GraphTitle);
+                }
+                finally
+                {
+                    Directory.Delete(folder, true);
+                }
+            }
         }
     }
 }
