@@ -234,13 +234,14 @@ namespace Agilent.AriaMx.Model.Analysis
 
             // Enabled is copied before IsSelected because setting Enabled overwrites IsSelected.
             this.Enabled = sourceThresholdFluorescenceData.Enabled;
-            this.IsLocked = sourceThresholdFluorescenceData.IsLocked;
+            this.IsLocked = false;
             this.IsSelected = sourceThresholdFluorescenceData.IsSelected;
             this.RType = sourceThresholdFluorescenceData.RType;
             this.Target = sourceThresholdFluorescenceData.Target;
-            // ThresholdValue is copied last, after IsLocked, so a locked source also blocks the
-            // copy of its own value.
+            // ThresholdValue is copied while unlocked, so neither lock blocks it, and the lock
+            // is copied after it.
             this.ThresholdValue = sourceThresholdFluorescenceData.ThresholdValue;
+            this.IsLocked = sourceThresholdFluorescenceData.IsLocked;
         }
 
         #region IXmlSerializable Members

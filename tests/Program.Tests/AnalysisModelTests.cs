@@ -139,6 +139,19 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ACopyTakesTheThresholdOfALockedSource()
+        {
+            var source = new ThresholdFluorescenceControlData(AnalysisTerm.dR, "T1") { ThresholdValue = 0.3, IsLocked = true };
+            var copy = new ThresholdFluorescenceControlData(AnalysisTerm.dR, "T1");
+            copy.CopyFrom(source);
+            Assert.Equal(new object[] { 0.3, true }, new object[] { copy.ThresholdValue, copy.IsLocked });
+
+            source = new ThresholdFluorescenceControlData(AnalysisTerm.dR, "T1") { ThresholdValue = 0.7, IsLocked = true };
+            copy.CopyFrom(source);
+            Assert.Equal(new object[] { 0.7, true }, new object[] { copy.ThresholdValue, copy.IsLocked });
+        }
+
+        [Fact]
         public void BaselineRangeFollowsTheAdaptiveRangeUntilTheUserChangesIt()
         {
             IAnalysisCriteriaBaselineCorrectionData path = new AnalysisCriteria().BaselineCorrectionData[0][0];
