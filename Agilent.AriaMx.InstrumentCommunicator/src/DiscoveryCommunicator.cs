@@ -103,15 +103,16 @@ namespace Agilent.AriaMx.InstrumentCommunicator
 
         public int BroadcastDiscoveryMessage(ushort discoveryPort)
         {
-            // Returns 1 when the port is offline, after starting a listener instead of sending,
-            // and otherwise the bytes sent.
+            // Returns 1 when the port is offline, after starting a listener instead of sending
+            // where the port has a socket, and otherwise the bytes sent.
             int length = 1;
             if (IsOnline(discoveryPort))
             {
                 length = SendDiscoveryMessage(discoveryPort);
                 return length;
             }
-            ListenToInstrument(discoveryPort, null);
+            if (GetDiscoveryThreadData(discoveryPort).DiscoverySocket != null)
+                ListenToInstrument(discoveryPort, null);
             return length;
         }
 

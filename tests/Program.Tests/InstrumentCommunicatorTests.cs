@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -83,6 +84,38 @@ namespace Program.Tests
                 Assert.Equal(standIn.TcpPort, reply.InstrumentCommunicationPort);
                 Assert.Equal(InstrumentStandIn.Name, reply.InstrumentIdentificationString);
                 Assert.Equal(InstrumentStandIn.SerialNumber, reply.InstrumentSerialNumber);
+            }
+        }
+
+        /// <summary>
+        /// Discovery on a port that another socket holds cannot set the port up: the broadcast sends nothing and starts
+        /// no listener on the socket the port does not have, whose failure would end the program. The discovery runs
+        /// through the instrument socket in tests/InstrumentJobs, a program of its own (the test host keeps running
+        /// whatever a thread of its throws).
+        /// </summary>
+        [Fact]
+        public void DiscoveryOnAPortHeldElsewhereLeavesTheProgramRunning()
+        {
+            using (var other = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+            {
+                other.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+                string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "InstrumentJobs.exe");
+                string arguments = string.Format("/internal discover {0} {1}", ((IPEndPoint)other.LocalEndPoint).Port, FreeTcpPort());
+                bool mono = Type.GetType("Mono.Runtime") != null;
+                var start = new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\" " + arguments : arguments)
+                {
+                    UseShellExecute = false,
+                    RedirectStandardOutput = true,
+                    WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory
+                };
+                start.EnvironmentVariables["MONO_IOMAP"] = "all";
+                using (Process process = Process.Start(start))
+                {
+                    string output = process.StandardOutput.ReadToEnd();
+                    Assert.True(process.WaitForExit(60000));
+                    Assert.Equal(0, process.ExitCode);
+                    Assert.Contains("Simulator True", output);
+                }
             }
         }
 
