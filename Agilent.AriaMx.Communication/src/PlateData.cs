@@ -14,8 +14,8 @@ namespace Agilent.AriaMx.Communication
 {
 	/// <summary>
 	/// Splits one raw fluorescence buffer into a well matrix for each of the four dyes. Each dye's
-	/// packet is 193 bytes: a command byte, then one little-endian ushort per well. Example: dye 2,
-	/// well 5 is read at offset 1 + 10 + 386 = 397.
+	/// packet is a command byte, then one little-endian ushort per well (193 bytes for 96 wells).
+	/// Example: on 96 wells, dye 2, well 5 is read at offset 1 + 10 + 386 = 397.
 	/// </summary>
 	public class PlateData : IPlateData
 	{
@@ -55,18 +55,16 @@ namespace Agilent.AriaMx.Communication
 
 			for (int dyeIndex = 0; dyeIndex < NumDyes; dyeIndex++)
 			{
-			    var matrix = new FluorescentDataMatrix(numCols, numRows);
+			    var matrix = new FluorescentDataMatrix(numRows, numCols);
 
 				//set dye packet sample 
-				wellPacket[dyeIndex] = new FluorescentDataMatrix(numCols, numRows);
+				wellPacket[dyeIndex] = new FluorescentDataMatrix(numRows, numCols);
 
-				// For counts above 96 the reads run past each dye's 193-byte packet into the next
-				// one.
 				for (int well = 0; well < CurrNumWells; well++)
 				{
 
 					//Start Index is offset below by 1 to account for the Command Bit that precedes every packet
-					ushort wellValue = BitConverter.ToUInt16(buffer, 1 + (well * 2) + (rawDataPacketSize * dyeIndex));
+					ushort wellValue = BitConverter.ToUInt16(buffer, 1 + (well * 2) + ((1 + CurrNumWells * 2) * dyeIndex));
 
 					wellPacket[dyeIndex].SetFlourescentValue(well, wellValue);
 				}

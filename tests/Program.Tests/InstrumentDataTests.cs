@@ -233,5 +233,36 @@ namespace Program.Tests
 
             Assert.Equal(new[] { 0, 1, 2 }, filed);
         }
+
+        /// <summary>
+        /// A raw reading of four dyes, each a packet of a command byte and one ushort per well (well w of dye d reads
+        /// d * 1000 + w), is split per dye into the wells of the plate, read by well and by row and column.
+        /// </summary>
+        [Theory]
+        [InlineData(96, 8, 12)]
+        [InlineData(384, 16, 24)]
+        public void RawReadingIsSplitIntoEachDyesWellsOfThePlate(int wells, int rows, int columns)
+        {
+            var buffer = new List<byte>();
+            for (int dye = 0; dye < 4; dye++)
+            {
+                buffer.Add(0);
+                for (int well = 0; well < wells; well++)
+                {
+                    buffer.AddRange(BitConverter.GetBytes((ushort)(dye * 1000 + well)));
+                }
+            }
+            byte[] raw = buffer.ToArray();
+
+            var plate = new PlateData(ref raw, wells);
+
+            for (int dye = 0; dye < 4; dye++)
+            {
+                IFluorescentDataMatrix matrix = plate.GetFluorescentDataPacket(dye);
+                Assert.Equal(Enumerable.Range(dye * 1000, wells).Select(v => (ushort)v), matrix.FluorescentValues);
+                Assert.Equal(dye * 1000 + columns + 2, matrix.GetAt(1, 2));
+                Assert.Equal(dye * 1000 + wells - 1, matrix.GetAt(rows - 1, columns - 1));
+            }
+        }
     }
 }
