@@ -144,9 +144,8 @@ namespace Agilent.AriaMx.Communication
         /// <returns>Status of request</returns>
         public InstrumentState WaitResponse(TCPRequestType requestType)
         {
-            // Resetting here discards any signal set before this call. A response that arrives
-            // before WaitOne starts is therefore lost, and the wait times out.
-            m_waitTCPResponse.Reset();
+            // The signal is reset before the request is sent (SendAndWait), so a response that
+            // arrives before WaitOne starts is kept.
             if (!m_waitTCPResponse.WaitOne(m_communicationTimeout))
             {
                 // The timeout text is logged, and then m_errorMessage is cleared, so callers

@@ -4,6 +4,9 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Threading;
 using Agilent.AriaMx.Communication;
 using Agilent.AriaMx.Communication.CommunicatorService;
@@ -163,6 +166,43 @@ namespace Program.Tests
             Assert.False(status.Connected);
             Assert.Equal(0, status.Error);
             Assert.Equal(InstrumentState.No, socket.IsConnected(Loopback));
+        }
+
+        /// <summary>
+        /// An instrument whose answer to a transfer request is in before the request call returns.
+        /// </summary>
+        private class PromptInstrument : RealProxy
+        {
+            private readonly InstrumentSocket m_socket;
+            public int Requests;
+
+            public PromptInstrument(InstrumentSocket socket) : base(typeof(ICommunicatorService))
+            {
+                m_socket = socket;
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                if (call.MethodName == "RequestTcpTransfer")
+                {
+                    Requests++;
+                    typeof(InstrumentSocket).GetMethod("instCommunicatorService_SocketTCPResponse", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(m_socket, new object[] { this, new SocketTCPResponseEventArgs(Loopback, 0, true, new List<byte[]> { new byte[] { 1 } }) });
+                }
+                return new ReturnMessage(1, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        [Fact]
+        public void TransferAnswerInBeforeTheWaitIsTakenAtTheFirstTry()
+        {
+            InstrumentSocket socket = Socket();
+            var instrument = new PromptInstrument(socket);
+
+            socket.SendAndWait((ICommunicatorService)instrument.GetTransparentProxy(), Loopback, TCPRequestType.UserList, new byte[0]);
+
+            Assert.Equal(1, instrument.Requests);
         }
     }
 }
