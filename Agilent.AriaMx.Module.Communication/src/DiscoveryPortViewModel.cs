@@ -88,9 +88,9 @@ namespace Agilent.AriaMx.Module.Communication
 			InstrumentSocket instrumentService = InstrumentSocket.GetInstrumentSocket();
 			if (instrumentService.Connected == InstrumentState.Yes)
 			{
-				// This loop runs over the same collection as List, so each used port is compared
-				// with its own entry.
-				foreach (InstrumentPortPreference item in m_discoveryPortConfiguration.DiscoveryPortList)
+				// Each port of the saved configuration that is in use is looked for among the
+				// edited ports in List.
+				foreach (InstrumentPortPreference item in InstrumentPorts.GetInstrumentPorts())
 				{
 					// Convert.ToInt32 throws on port text that is not numeric.
 					int currNum = Convert.ToInt32(item.DiscoveryPort);

@@ -8,9 +8,14 @@ using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Threading;
+using System.Xml.Serialization;
+using Agilent.AriaMx.CommonControls;
 using Agilent.AriaMx.Communication;
 using Agilent.AriaMx.Communication.CommunicatorService;
 using Agilent.AriaMx.Configuration;
+using Agilent.AriaMx.Module.Communication;
+using Agilent.AriaMx.Storage;
+using Microsoft.Practices.ServiceLocation;
 using Xunit;
 
 namespace Program.Tests
@@ -166,6 +171,70 @@ namespace Program.Tests
             Assert.False(status.Connected);
             Assert.Equal(0, status.Error);
             Assert.Equal(InstrumentState.No, socket.IsConnected(Loopback));
+        }
+
+        /// <summary>
+        /// Keeps saved settings as the program's store does: each load reads a new copy of what was saved.
+        /// </summary>
+        private class SettingsStore : IUserConfigStorage, IServiceLocator
+        {
+            private readonly Dictionary<Type, string> m_saved = new Dictionary<Type, string>();
+
+            public void SaveConfig<T>(T config)
+            {
+                var text = new StringWriter();
+                new XmlSerializer(typeof(T)).Serialize(text, config);
+                m_saved[typeof(T)] = text.ToString();
+            }
+
+            public T LoadConfig<T>()
+            {
+                string text;
+                return m_saved.TryGetValue(typeof(T), out text) ? (T)new XmlSerializer(typeof(T)).Deserialize(new StringReader(text)) : default(T);
+            }
+
+            public TService GetInstance<TService>()
+            {
+                return (TService)(object)this;
+            }
+        }
+
+        /// <summary>
+        /// While an instrument is connected, port settings that drop the saved discovery port are saved only after a
+        /// warning; answering No keeps the saved port.
+        /// </summary>
+        [Fact]
+        public void DroppingTheSavedDiscoveryPortWhileConnectedWarnsAndNoKeepsIt()
+        {
+            InstrumentSocket socket = Socket();
+            var store = new SettingsStore();
+            ServiceLocator.SetLocatorProvider(() => store);
+            new DiscoveryPortViewModel().SavePortNumbers();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var warnings = new List<string>();
+            try
+            {
+                Thread instrument = Instrument(listener, 0x41, 0);
+                ushort port = (ushort)((IPEndPoint)listener.LocalEndpoint).Port;
+                Assert.True(Connect(socket, port).Connected);
+                Assert.Equal(InstrumentState.Yes, socket.CaptureMonitorRelease(true, false, false, Loopback));
+
+                var ports = new DiscoveryPortViewModel();
+                ports.ShowMessageBoxFunc = (text, title, buttons, icon) => { warnings.Add(text); return MessageBoxCustomResult.No; };
+                ports.List[0].DiscoveryPort = "60711";
+                ports.SavePortNumbers();
+
+                socket.DisconnectFromSocket(Loopback, port, false, true);
+                Assert.True(instrument.Join(10000));
+            }
+            finally
+            {
+                listener.Stop();
+            }
+
+            Assert.Equal(new[] { "UsedPortWarning" }, warnings);
+            Assert.Equal("60710", store.LoadConfig<DiscoveryPortConfiguration>().DiscoveryPortList.Single().DiscoveryPort);
         }
 
         /// <summary>
