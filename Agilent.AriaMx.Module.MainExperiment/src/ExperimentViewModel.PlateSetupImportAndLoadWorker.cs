@@ -69,6 +69,9 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     }
                 }
 
+                // The plate's allele dyes, put back when the filter sets refuse the import below.
+                string alleleADye = m_multiPlateRunSreenSetModel[m_selectedPlateIndex].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleADye;
+                string alleleBDye = m_multiPlateRunSreenSetModel[m_selectedPlateIndex].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleBDye;
                 // plateModel stays null if PlateSetup.xml is missing; dereferencing it here throws
                 // into the catch below.
                 m_multiPlateRunSreenSetModel[m_selectedPlateIndex].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleADye = plateModel.PlateProtocol.AlleleA;
@@ -172,6 +175,8 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         // differ, and this is treated the same as a failed match.
                         if (matchResults.Contains(false) || matchResults.Count == 0)
                         {
+                            m_multiPlateRunSreenSetModel[m_selectedPlateIndex].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleADye = alleleADye;
+                            m_multiPlateRunSreenSetModel[m_selectedPlateIndex].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleBDye = alleleBDye;
                             ShowErrorMessageAction(LocalizationManager.InvalidFilterSetMatch);
                             return;
                         }
@@ -223,6 +228,8 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     }
                     else
                     {
+                        m_multiPlateRunSreenSetModel[m_selectedPlateIndex].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleADye = alleleADye;
+                        m_multiPlateRunSreenSetModel[m_selectedPlateIndex].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleBDye = alleleBDye;
                         ShowErrorMessageAction(LocalizationManager.DifferentFilterSet);
                         return;
                     }

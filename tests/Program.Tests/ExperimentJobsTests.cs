@@ -58,9 +58,9 @@ namespace Program.Tests
         {
             private readonly XmlDocument m_dyes = new XmlDocument();
 
-            public DyeSettings()
+            public DyeSettings(string dyes = Dyes)
             {
-                m_dyes.LoadXml(Dyes);
+                m_dyes.LoadXml(dyes);
             }
 
             public override object this[string propertyName]
@@ -418,6 +418,47 @@ namespace Program.Tests
             }
 
             Assert.Equal(1, ((MiniThermalProfileDataMarker)selected.GetValue(run)).SegmentElementIndex);
+        }
+
+        /// <summary>
+        /// Import Plate Setup of an experiment file on the two modules onto a tab's plate that holds run data, on five modules
+        /// or on two whose first is another module: the import is refused for its filter sets and the plate keeps its allele
+        /// dyes.
+        /// </summary>
+        [Fact]
+        public void APlateSetupImportRefusedForItsFilterSetsLeavesThePlatesAlleleDyes()
+        {
+            MultiPlateRunScreenSetModel saved = NewExperiment(ProtocolType.QPCRFluorescentProbe);
+            saved[0].PlateSetupScreenModel.PlateProtocol.AlleleA = "HEX";
+            string file = Path.Combine(m_work, "Setup.amxd");
+            new StorageManager { Package = new PGPPackage(), EventAggregator = new EventAggregator(), m_experimentService = m_experimentService }
+                .Save(saved, file, StorageOption.Experiment, -1, false);
+            var refusals = new Dictionary<ApplicationSettingsBase, string>
+            {
+                { new PlateSetupScreenTests.FiveModules(), Agilent.AriaMx.Localization.LocalizationManager.DifferentFilterSet },
+                { new DyeSettings(Dyes.Replace("FAM Module", "FAM 2 Module").Replace("95", "96")),
+                    Agilent.AriaMx.Localization.LocalizationManager.InvalidFilterSetMatch },
+            };
+            foreach (KeyValuePair<ApplicationSettingsBase, string> refusal in refusals)
+            {
+                AriaMxConfigurationManager.Current.ComSettings = refusal.Key;
+                var tab = new TabHubTests();
+                MainBodyViewModel body;
+                string key = tab.BodyInTab(new TabHubTests.UIThread(), out body);
+                SinglePlateRunScreenSetModel plate = ((MultiPlateRunScreenSetModel)tab.m_container.GetExportedValue<IExperimentsContainer>().GetExperiment(key))[0];
+                // The import takes a file of the plate's original type, which the type's generator sets (ClassicModelGenerator).
+                plate.OriginalProtocolType = ProtocolType.QPCRFluorescentProbe;
+                plate.AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleADye = "FAM";
+                plate.PlateRunInstrumentData.SegmentDataList[1] = new Agilent.AriaMx.Model.PlateRunData.SegmentData();
+                ExperimentViewModel experiment = tab.m_container.GetExportedValue<ExperimentsViewModel>().SelectedExperiment;
+                var errors = new List<string>();
+                experiment.ShowErrorMessageAction = errors.Add;
+
+                experiment.ImportPlateSetup(file);
+
+                Assert.Equal(new[] { refusal.Value }, errors);
+                Assert.Equal("FAM", plate.AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleADye);
+            }
         }
 
         [Fact]
