@@ -936,8 +936,8 @@ namespace Agilent.AriaMx.Module.Qualification
                 FileStream fileStream;
                 StreamReader reader;
 
-                // The RSA key is read from an embedded resource named after the assembly. The same
-                // resource is used to sign and to verify, so both must run from this assembly.
+                // The RSA key is read from an embedded resource named after the assembly. The key
+                // shipped holds only the public half, so it verifies but cannot sign.
                 using (var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(assemblyName + "." + keyName))
                 {
                     using (reader = new StreamReader(stream, System.Text.Encoding.Unicode))
