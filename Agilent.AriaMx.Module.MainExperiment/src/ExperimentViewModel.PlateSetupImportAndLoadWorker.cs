@@ -70,8 +70,9 @@ namespace Agilent.AriaMx.Module.MainExperiment
                 }
 
                 // The plate's allele dyes, put back when the filter sets refuse the import below.
-                string alleleADye = m_multiPlateRunSreenSetModel[m_selectedPlateIndex].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleADye;
-                string alleleBDye = m_multiPlateRunSreenSetModel[m_selectedPlateIndex].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleBDye;
+                var alleleSettings = m_multiPlateRunSreenSetModel[m_selectedPlateIndex].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings;
+                string alleleADye = alleleSettings.AlleleADye;
+                string alleleBDye = alleleSettings.AlleleBDye;
                 // plateModel stays null if PlateSetup.xml is missing; dereferencing it here throws
                 // into the catch below.
                 m_multiPlateRunSreenSetModel[m_selectedPlateIndex].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleADye = plateModel.PlateProtocol.AlleleA;
@@ -175,8 +176,8 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         // differ, and this is treated the same as a failed match.
                         if (matchResults.Contains(false) || matchResults.Count == 0)
                         {
-                            m_multiPlateRunSreenSetModel[m_selectedPlateIndex].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleADye = alleleADye;
-                            m_multiPlateRunSreenSetModel[m_selectedPlateIndex].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleBDye = alleleBDye;
+                            alleleSettings.AlleleADye = alleleADye;
+                            alleleSettings.AlleleBDye = alleleBDye;
                             ShowErrorMessageAction(LocalizationManager.InvalidFilterSetMatch);
                             return;
                         }
@@ -228,8 +229,8 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     }
                     else
                     {
-                        m_multiPlateRunSreenSetModel[m_selectedPlateIndex].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleADye = alleleADye;
-                        m_multiPlateRunSreenSetModel[m_selectedPlateIndex].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleBDye = alleleBDye;
+                        alleleSettings.AlleleADye = alleleADye;
+                        alleleSettings.AlleleBDye = alleleBDye;
                         ShowErrorMessageAction(LocalizationManager.DifferentFilterSet);
                         return;
                     }
