@@ -513,9 +513,12 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                         m_analysisLastCycleNumber = GetLastCycleNumber(plateIndex);
                     m_maxPointValue = m_analysisLastCycleNumber;
                     // The allele dyes are taken per plate before validation, which reads them.
-                    // After the loop they hold the last visible plate's dyes.
-                    this.AlleleA = m_multiPlateRunScreenSetModel[plateIndex].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleADye;
-                    this.AlleleB = m_multiPlateRunScreenSetModel[plateIndex].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleBDye;
+                    // After the loop they hold the last visible plate's dyes. A plate with no allele
+                    // settings has no dyes, so validation skips it.
+                    Agilent.AriaMx.ModelNew.Analysis.AlleleDiscriminationAnalysis alleleSettings =
+                        m_multiPlateRunScreenSetModel[plateIndex].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings;
+                    this.AlleleA = alleleSettings != null ? alleleSettings.AlleleADye : string.Empty;
+                    this.AlleleB = alleleSettings != null ? alleleSettings.AlleleBDye : string.Empty;
 
                     // Reset for each plate so one plate's setup errors do not block the others.
                     m_hasErrors = false;
