@@ -1101,6 +1101,12 @@ namespace Agilent.AriaMx.Model.Analysis.Results
             {
                 case ProtocolType.RealTimePCR:
                 case ProtocolType.RealTimeMelt:
+                    // With no threshold result no well has a threshold cycle, so none is called.
+                    if (m_thresholdResult == null)
+                    {
+                        break;
+                    }
+
                     switch (analysisTermType)
                     {
                         case AnalysisTerm.dR:
@@ -1538,7 +1544,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                     switch (term)
                     {
                         case AnalysisTerm.dR:
-                            if (m_thresholdResult.ThresholdCycleResults[AnalysisTerm.dR] != null &&
+                            if (m_thresholdResult != null && m_thresholdResult.ThresholdCycleResults[AnalysisTerm.dR] != null &&
                                 m_thresholdResult.ThresholdCycleResults[AnalysisTerm.dR].HasValue(plateIndex, wellNo, pathNo))
                             {
                                 result = m_thresholdResult.ThresholdCycleResults[AnalysisTerm.dR][plateIndex, wellNo, pathNo];
@@ -1551,7 +1557,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                             break;
 
                         case AnalysisTerm.dRn:
-                            if (m_thresholdResult.ThresholdCycleResults[AnalysisTerm.dRn] != null &&
+                            if (m_thresholdResult != null && m_thresholdResult.ThresholdCycleResults[AnalysisTerm.dRn] != null &&
                                 m_thresholdResult.ThresholdCycleResults[AnalysisTerm.dRn].HasValue(plateIndex, wellNo, pathNo))
                             {
                                 result = m_thresholdResult.ThresholdCycleResults[AnalysisTerm.dRn][plateIndex, wellNo, pathNo];
