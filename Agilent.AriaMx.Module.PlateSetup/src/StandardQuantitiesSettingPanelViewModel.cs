@@ -998,10 +998,13 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 }
                 // The standard curve is recomputed inside the undo action so it reflects the new
                 // quantities.
-                var results = MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults;
-                if (results.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult))
+                if (MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis != null)
                 {
-                    results[AnalysisResultType.StandardCurveAnalysisResult].ComputeAnalysisResult();
+                    var results = MultiPlateRunScreenSetModel.AnalysisModel.PlateAnalysis.AnalysisResults;
+                    if (results.ContainsKey(AnalysisResultType.StandardCurveAnalysisResult))
+                    {
+                        results[AnalysisResultType.StandardCurveAnalysisResult].ComputeAnalysisResult();
+                    }
                 }
             }
             finally

@@ -109,6 +109,30 @@ namespace Program.Tests
         }
 
         /// <summary>
+        /// An experiment whose type has no analysis (as a file of such a type is loaded: PlateAnalysisGenerator gives none),
+        /// well A1 made a standard with FAM: a quantity typed in the standard quantities panel lands in the well.
+        /// </summary>
+        [Fact]
+        public void AStandardQuantityIsTakenOnAnExperimentWithNoAnalysis()
+        {
+            using (new ExperimentJobsTests())
+            {
+                MultiPlateRunScreenSetModel run = ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe);
+                run.AnalysisModel.PlateAnalysis = PlateAnalysisGenerator.GetPlateAnalysis(ProtocolType.NoAmplificationData, run);
+                var events = TestSetup.PublisherThreadEvents();
+                var service = ServiceLocator.Current.GetInstance<IExperimentService>();
+                var panel = new WellTypesSettingPanelViewModel(events, service, null) { MultiPlateRunScreenSetModel = run };
+                run[0].PlateSetupScreenModel.ShallowPlateSelection[0] = true;
+                panel.SelectedWellType = QpcrWellType.STANDARD;
+                panel.DyeSettings[0].IsUsed = true;
+                var quantities = new StandardQuantitiesSettingPanelViewModel(events, service, null) { MultiPlateRunScreenSetModel = run };
+
+                quantities.StandardQtyText = "100";
+                Assert.Equal(100, run[0].PlateSetupScreenModel.PlateProtocol[0][0].InitialQuantity);
+            }
+        }
+
+        /// <summary>
         /// The plate setup page's grid and well types panel on a new experiment: wells A1 to the given row and column
         /// selected on the grid, made unknowns, and put in batch sample-name input (the grid's context menu item).
         /// </summary>
