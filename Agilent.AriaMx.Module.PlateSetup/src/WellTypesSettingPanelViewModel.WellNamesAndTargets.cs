@@ -198,8 +198,9 @@ namespace Agilent.AriaMx.Module.PlateSetup
                 return true;
             }
 
-            // The first selected well's type is only a default. The loop below reassigns it for
-            // each considered well.
+            // The first selected well's type is only a default. The loop below replaces it with
+            // the first considered well of a type other than blank; in batch input mode, with the
+            // active well's type.
             IWellType selectedWellType = PlateSetupScreenModel.PlateProtocol[selectedWells[0]].WellType;
 
             foreach (int index in selectedWells)
@@ -209,17 +210,18 @@ namespace Agilent.AriaMx.Module.PlateSetup
                     continue;
                 }
 
-                // selectedWellType ends up as the type of the last considered well. The
-                // duplicate-name scan below then compares other wells against that type.
-                selectedWellType = PlateSetupScreenModel.PlateProtocol[index].WellType;
+                // The duplicate-name scan below compares other wells against selectedWellType.
+                if (selectedWellType == null || selectedWellType == QpcrWellType.BLANK || IsInSampleNameBatchInputMode)
+                {
+                    selectedWellType = PlateSetupScreenModel.PlateProtocol[index].WellType;
+                }
                 var protocolWellType = PlateSetupScreenModel.PlateProtocol[index].WellType;
                 if (protocolWellType == null)
                 {
                     continue;
                 }
 
-                // This check runs against selectedWellType just taken from the same well, so only
-                // the BLANK comparison and the null skip affect it.
+                // Every other selected well of a type other than blank must have that same type.
                 if (protocolWellType != QpcrWellType.BLANK && protocolWellType != selectedWellType)
                 {
                     if (ShowErrorMessageAction != null)

@@ -323,6 +323,35 @@ namespace Program.Tests
         }
 
         /// <summary>
+        /// Well A1 an unknown, A2 a standard, A3 empty, named in the well types panel: A1 and A3 selected take the name;
+        /// A1 and A2 selected (two sample types) are refused with a message and keep their names.
+        /// </summary>
+        [Fact]
+        public void ASampleNameIsRefusedOnASelectionOfTwoWellTypes()
+        {
+            using (new ExperimentJobsTests())
+            {
+                MultiPlateRunScreenSetModel run = ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe);
+                IPlateProtocolModel plate = run[0].PlateSetupScreenModel.PlateProtocol;
+                plate.SetWells(new[] { 0 }, well => well.WellType = QpcrWellType.UNKNOWN);
+                plate.SetWells(new[] { 1 }, well => well.WellType = QpcrWellType.STANDARD);
+                var panel = new WellTypesSettingPanelViewModel(TestSetup.PublisherThreadEvents(), ServiceLocator.Current.GetInstance<IExperimentService>(), null);
+                panel.MultiPlateRunScreenSetModel = run;
+                var errors = new List<string>();
+                panel.ShowErrorMessageAction = errors.Add;
+                ShallowPlateSelectionModel selection = run[0].PlateSetupScreenModel.ShallowPlateSelection;
+
+                selection[0] = selection[2] = true;
+                panel.SampleName = "S1";
+                selection[2] = false;
+                selection[1] = true;
+                panel.SampleName = "S2";
+                Assert.Equal(new[] { "S1", null, "S1" }, new[] { 0, 1, 2 }.Select(well => plate[well].CustomWellName));
+                Assert.Equal(1, errors.Count);
+            }
+        }
+
+        /// <summary>
         /// A plate whose wells show their well names, opened in the well types panel: the user then chooses to show
         /// the sample names, and the panel switches to them.
         /// </summary>
