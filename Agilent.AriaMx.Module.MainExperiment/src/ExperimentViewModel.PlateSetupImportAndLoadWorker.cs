@@ -269,9 +269,9 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     var prevProtocolType = ProtocolType.QUANTIFICATION_7;
                     if (GetNewProtocolType(m_multiPlateRunSreenSetModel, out prevProtocolType))
                     {
-                        m_multiPlateRunSreenSetModel[0].CurrentProtocolType = prevProtocolType;
-                        m_multiPlateRunSreenSetModel[0].CurrentProtocolInfo.CurrentProtocolType = prevProtocolType;
-                        m_multiPlateRunSreenSetModel[0].CurrentProtocolInfo.IsAlleleDiscriminationFluorescenceProbe = prevProtocolType == ProtocolType.ALLELE_DISCRIMINATION_FLUORESCENCE_PROBE_10;
+                        m_multiPlateRunSreenSetModel[m_selectedPlateIndex].CurrentProtocolType = prevProtocolType;
+                        m_multiPlateRunSreenSetModel[m_selectedPlateIndex].CurrentProtocolInfo.CurrentProtocolType = prevProtocolType;
+                        m_multiPlateRunSreenSetModel[m_selectedPlateIndex].CurrentProtocolInfo.IsAlleleDiscriminationFluorescenceProbe = prevProtocolType == ProtocolType.ALLELE_DISCRIMINATION_FLUORESCENCE_PROBE_10;
                         ConvertAnalysisObjects(m_multiPlateRunSreenSetModel[m_selectedPlateIndex].CurrentProtocolType, true);
                     }
                 }

@@ -461,6 +461,38 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>
+        /// Import Plate Setup of an experiment file onto plate B, the selected plate of a two-plate project, when B holds the
+        /// standard quantitation type that asks for a new type on import: B takes the new type and the project an analysis
+        /// of it; plate A keeps its type.
+        /// </summary>
+        [Fact]
+        public void APlateSetupImportOntoAProjectsSecondPlateGivesThatPlateItsNewType()
+        {
+            string file = Path.Combine(m_work, "Setup.amxd");
+            new StorageManager { Package = new PGPPackage(), EventAggregator = new EventAggregator(), m_experimentService = m_experimentService }
+                .Save(NewExperiment(ProtocolType.QPCRFluorescentProbe), file, StorageOption.Experiment, -1, false);
+            var tab = new TabHubTests();
+            var ui = new TabHubTests.UIThread();
+            MainBodyViewModel body;
+            MultiPlateRunScreenSetModel project = tab.OpenProjectIntoTab(tab.BodyInTab(ui, out body), ui);
+            project[1].OriginalProtocolType = ProtocolType.QPCRFluorescentProbe;
+            project[1].CurrentProtocolType = ProtocolType.QUANTITATION_STANDARD_0;
+            ExperimentViewModel experiment = tab.m_container.GetExportedValue<ExperimentsViewModel>().SelectedExperiment;
+            // The tab holds the opened project, as its load sets it.
+            experiment.MultiPlateRunScreenModel = project;
+            var errors = new List<string>();
+            experiment.ShowErrorMessageAction = errors.Add;
+            experiment.ShowMessageBoxFunc = (text, caption, button, icon) => Agilent.AriaMx.CommonControls.MessageBoxCustomResult.OK;
+
+            experiment.ImportPlateSetup(file);
+
+            Assert.Empty(errors);
+            Assert.Equal(ProtocolType.QPCRFluorescentProbe, project[0].CurrentProtocolType);
+            Assert.Equal(ProtocolType.MeltCurve, project[1].CurrentProtocolType);
+            Assert.IsType<DsDnaBindingDyeAnalysis>(project.AnalysisModel.PlateAnalysis);
+        }
+
         [Fact]
         public void AConvertedExperimentGetsTheAnalysisOfItsNewType()
         {
