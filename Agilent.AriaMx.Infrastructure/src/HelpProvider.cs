@@ -261,9 +261,9 @@ namespace Agilent.AriaMx.Infrastructure
                 }
                 else
                 {
-                    // Any miss, or an empty MapID, falls back to the key "GettingStarted". That
-                    // string goes to ShowHelp as a topic value, not as a mapping lookup.
-                    HelpProvider.ShowHelp(senderElement, "GettingStarted");
+                    // Any miss, or an empty MapID, falls back to the topic mapped to the key
+                    // "GettingStarted".
+                    HelpProvider.ShowHelp(senderElement, ContextPaths["GettingStarted"]);
                 }
             }
         }
@@ -1015,7 +1015,7 @@ namespace Agilent.AriaMx.Infrastructure
             // loaded.
             xdoc.XmlResolver = null;
             // A missing mapping file leaves the dictionary empty but not null, so every lookup
-            // misses and help falls back to the "GettingStarted" topic.
+            // misses and help opens the help file without choosing a page.
             if (File.Exists(MappingFilePath))
             {// check to avoid crash of the application.
                 xdoc.Load(MappingFilePath);
