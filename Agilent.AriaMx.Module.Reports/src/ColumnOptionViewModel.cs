@@ -236,14 +236,14 @@ namespace Agilent.AriaMx.Module.Reports
         }
         public IPlateRunScreenSetModel PlateRunScreenSetModel { get; set; }
         /// <summary>
-        /// Hides the base Key; the setter ignores assignments while the current Key is null.
+        /// Hides the base Key so that it can be assigned; the same key again is ignored.
         /// </summary>
         public new string Key
         {
             get { return base.Key; }
             set
             {
-                if (Key == null)
+                if (Key == value)
                     return;
                 base.Key = value;
             }

@@ -5,6 +5,7 @@ using System.Linq;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Infrastructure.ReportServices;
 using Agilent.AriaMx.Module.Reports;
+using Agilent.AriaMx.Module.Reports.Enum;
 using Agilent.AriaMx.Module.Reports.Events;
 using Agilent.AriaMx.Module.Reports.ViewModels;
 using Microsoft.Practices.Prism.Events;
@@ -104,6 +105,17 @@ namespace Program.Tests
             samples.HasErrorInRNAQuantity = false;
 
             Assert.True(samples.IsValid);
+        }
+
+        [Fact]
+        public void AColumnDialogMadeWithoutAKeyTakesTheExportTypeOfThePageKeyItIsGiven()
+        {
+            var aggregator = TestSetup.PublisherThreadEvents();
+            var dialog = new ColumnOptionViewModel(aggregator, null, null) { Key = "Run 1" };
+
+            aggregator.GetEvent<ExportSaveTypeChangedEvent>().Publish(new KeyValuePair<string, ExportSaveType>("Run 1", ExportSaveType.LIMS));
+
+            Assert.Equal(ExportSaveType.LIMS, dialog.SelectedExportOutputType);
         }
     }
 }
