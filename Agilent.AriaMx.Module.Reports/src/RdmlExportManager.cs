@@ -50,13 +50,6 @@ namespace Agilent.AriaMx.Module.Reports
             {
                 string partName = ".\\" + System.IO.Path.GetFileName(RDML_FILE_NAME);
                 Uri partUri = PackUriHelper.CreatePartUri(new System.Uri(partName, System.UriKind.Relative));
-                // CreatePart throws if the part already exists, so an earlier data part is deleted
-                // before it is recreated.
-                if (rdmlPackge.PartExists(partUri))
-                {
-                    rdmlPackge.DeletePart(partUri);
-                }
-                PackagePart part = rdmlPackge.CreatePart(partUri, System.Net.Mime.MediaTypeNames.Text.Xml, CompressionOption.Normal);
 
                 using (Stream memoryStream = new MemoryStream())
                 {
@@ -84,6 +77,13 @@ namespace Agilent.AriaMx.Module.Reports
                             throw new RdmlValidationFailedExeption(errorEvent.Message);
                         }
                     }
+                    // CreatePart throws if the part already exists, so an earlier data part is
+                    // deleted before it is recreated, only once the new document is valid.
+                    if (rdmlPackge.PartExists(partUri))
+                    {
+                        rdmlPackge.DeletePart(partUri);
+                    }
+                    PackagePart part = rdmlPackge.CreatePart(partUri, System.Net.Mime.MediaTypeNames.Text.Xml, CompressionOption.Normal);
                     using (Stream partStream = part.GetStream())
                     {
                         RdmlExportManager.CopyStream(memoryStream, partStream);
