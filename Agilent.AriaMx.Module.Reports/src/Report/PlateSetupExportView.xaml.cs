@@ -201,9 +201,9 @@ namespace Agilent.AriaMx.Module.Reports.Report
                     // Columns appear in ColumnHeaderDataItems order. Skipped entries leave no gap.
                     for (int index = 0; index < totalRows; index++)
                     {
-                        //Only display non-lims fields if it's a lims export instance
+                        //Do not display system fields if it's a lims export instance
                         if (ViewModel.SelectedExportOutputType == ExportSaveType.LIMS 
-                            && ViewModel.ColumnHeaderDataItems[index].TypeOfField == ColumnFieldType.LimsOut)
+                            && ViewModel.ColumnHeaderDataItems[index].TypeOfField == ColumnFieldType.system)
                         {
                             continue;
                         }
