@@ -201,6 +201,10 @@ namespace Program.Tests
             // Means 3 and 5, pooled variance 2.5: t = -2 with 8 degrees of freedom, p = 0.080516.
             double p = ProbabilityCalculator.GetProbability(Curve(5, i => i + 1), Curve(5, i => i + 3));
             Assert.Equal(0.080516, p, 5);
+
+            // 150 values each, means 75.5 and 85.5: t = -1.9934 with 298 degrees of freedom.
+            p = ProbabilityCalculator.GetProbability(Curve(150, i => i + 1), Curve(150, i => i + 11));
+            Assert.Equal(0.047133, p, 5);
         }
     }
 }

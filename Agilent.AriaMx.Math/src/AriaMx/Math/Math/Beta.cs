@@ -15,8 +15,7 @@ namespace Agilent.AriaMx.Math.Math
         private static double LnBeta(double m, double n)
         {
 
-            // Beta(m, n) = Gamma(m) * Gamma(n) / Gamma(m + n), taken in logs; GetGamma still forms
-            // each full value first, so large arguments can overflow before the log is taken.
+            // Beta(m, n) = Gamma(m) * Gamma(n) / Gamma(m + n), taken in logs.
             return Gamma.LogGamma(m)
                 + Gamma.LogGamma(n) - Gamma.LogGamma(m + n);
         }

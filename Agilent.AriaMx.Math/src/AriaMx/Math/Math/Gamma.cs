@@ -89,6 +89,13 @@ namespace Agilent.AriaMx.Math.Math
         /// <returns></returns>
         public static double LogGamma(double z)
         {
+            // Past the table the Lanczos form is taken in logs, as the full value overflows from z
+            // of about 143 on.
+            if (z > NUM_PRECOMPUTED_FACTORIALS)
+            {
+                return System.Math.Log(System.Math.Sqrt(2 * System.Math.PI)) + (z - 0.5) * System.Math.Log(z + G - 0.5) - (z + G - 0.5) + System.Math.Log(GetGammaSeries(z));
+            }
+
             return System.Math.Log(GetGamma(z));
         }
 
