@@ -206,5 +206,13 @@ namespace Program.Tests
             p = ProbabilityCalculator.GetProbability(Curve(150, i => i + 1), Curve(150, i => i + 11));
             Assert.Equal(0.047133, p, 5);
         }
+
+        [Fact]
+        public void StandardDeviationKeepsFractionsOfTheReadings()
+        {
+            var standardDeviation = new StandardDeviation();
+            Assert.Equal(0.4, standardDeviation.Average(new[] { 0.4, 0.4, 0.4 }), 10);
+            Assert.Equal(Math.Sqrt(0.5), standardDeviation.Sigma(new[] { 1.0, 2.0 }), 10);
+        }
     }
 }

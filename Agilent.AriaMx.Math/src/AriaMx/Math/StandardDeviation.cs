@@ -23,17 +23,11 @@ namespace Agilent.AriaMx.Math
             }
 
             var sigma = 0.0;
-            // The mean is itself rounded per step in Average, so with integer-scale readings it is
-            // a whole-number sum over n.
             var average = Average(data);
 
             for (var i = 0; i < n; i++)
             {
                 sigma += System.Math.Pow((data[i] - average), 2);
-                // The running sum of squares is rounded to a whole number after every term, so
-                // deviations below about 0.5 add nothing; for {1, 2} the mean 1.5 gives 0.25 +
-                // 0.25, each rounded away, and sigma is 0.
-                sigma = System.Math.Round(sigma, 0);
             }
 
             // Sample form with n - 1; a single reading divides by zero, which SafeDivide turns
@@ -54,9 +48,6 @@ namespace Agilent.AriaMx.Math
             for (int i = 0; i < length; i++)
             {
                 sum += data[i];
-                // Each partial sum is rounded to an integer, so {0.4, 0.4, 0.4} averages to 0, not
-                // 0.4.
-                sum = System.Math.Round(sum, 0);
             }
 
             return SafeDivide(sum, length);
