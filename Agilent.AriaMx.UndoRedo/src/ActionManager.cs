@@ -209,7 +209,10 @@ namespace Agilent.AriaMx.UndoRedo
             // The reaction built during replay replaces the replayed action, so the undo list now
             // holds the values needed to reverse the redo.
             r_redoActionList.Remove(m_currentAction);
-            r_undoActionList.Add(reaction);
+            if (reaction != null)
+            {
+                r_undoActionList.Add(reaction);
+            }
             OnUndoRedoCompleted(reaction, false);
             NotifyCommandManagerOfCanExecuteChange();
         }
@@ -241,8 +244,8 @@ namespace Agilent.AriaMx.UndoRedo
             catch (Exception e)
             {
                 Logger.Log(e);
-                // On failure the exception is logged and null is returned; callers still move the
-                // entry between lists.
+                // On failure the exception is logged and null is returned; callers then drop the
+                // entry instead of moving it to the other list.
                 return null; 
             }
             finally
@@ -377,7 +380,10 @@ namespace Agilent.AriaMx.UndoRedo
             var reaction = ExecuteUndoRedo();
 
             r_undoActionList.Remove(m_currentAction);
-            r_redoActionList.Add(reaction);
+            if (reaction != null)
+            {
+                r_redoActionList.Add(reaction);
+            }
             this.OnUndoRedoCompleted(reaction, true);
             NotifyCommandManagerOfCanExecuteChange();
         }

@@ -183,6 +183,23 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void FailedUndoLeavesNoEmptyEntryInTheHistory()
+        {
+            IActionManager manager = new ActionManager<INotifyActionModel>();
+            var model = new UndoTestModel();
+            manager.Register(model);
+
+            manager.StartAction();
+            model.Insert(0, "a");
+            manager.EndAction();
+            model.Items.Clear();
+            manager.ExecuteUndo();
+
+            Assert.False(manager.CanExecuteRedo);
+            manager.Unregister(model);
+        }
+
+        [Fact]
         public void UndoHistoryKeepsOnlyTheConfiguredNumberOfActions()
         {
             string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".config");
