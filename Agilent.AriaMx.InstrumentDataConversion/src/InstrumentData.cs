@@ -164,14 +164,14 @@ namespace Agilent.AriaMx.InstrumentDataConversion
                     fs.Read(memoryStream.GetBuffer(), 0, (int)fs.Length);
                 }
 
-                // FileMode.Create truncates the source file before conversion runs, so if
-                // ConvertTo throws, the original content is lost from disk.
-                using (FileStream fs = new FileStream(filename, FileMode.Create))
+                // The conversion runs before FileMode.Create truncates the source file, so if
+                // ConvertTo throws, the original content stays on disk.
+                // A format other than PC or Instrument returns null here, and the using block
+                // then throws on convertedData.Length after the file has already been
+                // truncated.
+                using (MemoryStream convertedData = ConvertTo(format, memoryStream))
                 {
-                    // A format other than PC or Instrument returns null here, and the using block
-                    // then throws on convertedData.Length after the file has already been
-                    // truncated.
-                    using (MemoryStream convertedData = ConvertTo(format, memoryStream))
+                    using (FileStream fs = new FileStream(filename, FileMode.Create))
                     {
                         // GetBuffer may be longer than the data, so only Length bytes are written.
                         fs.Write(convertedData.GetBuffer(), 0, (int)convertedData.Length);

@@ -160,6 +160,24 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void BrokenFileThatFailsToConvertIsLeftAsItWas()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "InstrumentDataTests-" + Guid.NewGuid().ToString("N") + ".xml");
+            try
+            {
+                string xml = WriteXml(1000);
+                File.WriteAllText(file, xml.Substring(0, xml.Length / 2));
+
+                Assert.Throws<InvalidOperationException>(() => InstrumentData.ConvertTo(InstrumentDataFormat.PC, file));
+                Assert.Equal(xml.Substring(0, xml.Length / 2), File.ReadAllText(file));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void ReaderSkipsPacketsWithoutAddressAndKeepsTheFirstReadingOfACycle()
         {
             string xml = WriteXml(1000);
