@@ -58,8 +58,8 @@ namespace Agilent.AriaMx.InstrumentCommunicator
         }
 
         /// <summary>
-        /// Always replaces the current thread data, even when the port is already registered, so
-        /// StopDiscovery acts on the last port passed here.
+        /// Makes the port's thread data the current one, the registered one when the port is
+        /// already registered, so StopDiscovery acts on the last port passed here.
         /// </summary>
         public void InsertIntoDiscoveryDictionary(ushort discoveryPort)
         {
@@ -67,7 +67,10 @@ namespace Agilent.AriaMx.InstrumentCommunicator
             m_discoveryThreadData.DiscoveryPort = discoveryPort;
 
             if (m_discoveryDictionary.ContainsKey(discoveryPort))
+            {
+                m_discoveryThreadData = m_discoveryDictionary[discoveryPort];
                 return;
+            }
 
             m_discoveryDictionary.Add(discoveryPort, m_discoveryThreadData);
         }

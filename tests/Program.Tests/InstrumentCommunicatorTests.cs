@@ -88,6 +88,26 @@ namespace Program.Tests
         }
 
         /// <summary>
+        /// A second discovery on the same port keeps the port's socket, so stopping the broadcast listening closes it
+        /// and the port is free again.
+        /// </summary>
+        [Fact]
+        public void StoppingDiscoveryAfterASecondDiscoveryClosesThePortsSocket()
+        {
+            ushort discoveryPort = FreePort(SocketType.Dgram, ProtocolType.Udp);
+            using (var communicator = new InstrumentCommunicatorObj(96))
+            {
+                communicator.Discover(discoveryPort);
+                communicator.Discover(discoveryPort);
+                communicator.StopListenBroadcast("255.255.255.255", discoveryPort);
+            }
+            using (var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+            {
+                socket.Bind(new IPEndPoint(IPAddress.Any, discoveryPort));
+            }
+        }
+
+        /// <summary>
         /// Discovery on a port that another socket holds cannot set the port up: the broadcast sends nothing and starts
         /// no listener on the socket the port does not have, whose failure would end the program. The discovery runs
         /// through the instrument socket in tests/InstrumentJobs, a program of its own (the test host keeps running
