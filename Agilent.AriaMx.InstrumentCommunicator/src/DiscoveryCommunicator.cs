@@ -164,7 +164,8 @@ namespace Agilent.AriaMx.InstrumentCommunicator
         /// </summary>
         public void StopDiscovery()
         {
-            m_discoveryThreadData.DiscoverySocket.Close();
+            if (m_discoveryThreadData.DiscoverySocket != null)
+                m_discoveryThreadData.DiscoverySocket.Close();
             m_activePorts.Remove(m_discoveryThreadData.DiscoveryPort);
         }
 

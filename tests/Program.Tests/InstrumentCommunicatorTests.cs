@@ -89,10 +89,10 @@ namespace Program.Tests
 
         /// <summary>
         /// A second discovery on the same port keeps the port's socket, so stopping the broadcast listening closes it
-        /// and the port is free again.
+        /// and the port is free again; on a port that another socket holds there is no socket to close.
         /// </summary>
         [Fact]
-        public void StoppingDiscoveryAfterASecondDiscoveryClosesThePortsSocket()
+        public void StoppingDiscoveryClosesThePortsSocketAfterASecondDiscoveryAndPassesOverAHeldPort()
         {
             ushort discoveryPort = FreePort(SocketType.Dgram, ProtocolType.Udp);
             using (var communicator = new InstrumentCommunicatorObj(96))
@@ -102,8 +102,11 @@ namespace Program.Tests
                 communicator.StopListenBroadcast("255.255.255.255", discoveryPort);
             }
             using (var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+            using (var communicator = new InstrumentCommunicatorObj(96))
             {
                 socket.Bind(new IPEndPoint(IPAddress.Any, discoveryPort));
+                communicator.Discover(discoveryPort);
+                communicator.StopListenBroadcast("255.255.255.255", discoveryPort);
             }
         }
 
