@@ -330,14 +330,14 @@ namespace Agilent.AriaMx.Module.ThermalProfile
 
             set
             {
-                if (m_thermalProfileControlViewModel != null)
-                {
-                    m_thermalProfileControlViewModel.SendToPowerPoint -= SendToPowerPoint;
-                }
-
                 if (value == m_thermalProfileControlViewModel)
                 {
                     return;
+                }
+
+                if (m_thermalProfileControlViewModel != null)
+                {
+                    m_thermalProfileControlViewModel.SendToPowerPoint -= SendToPowerPoint;
                 }
 
                 // A new control view model is forced editable and full size. Then it is wired for

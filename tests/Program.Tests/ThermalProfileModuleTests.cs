@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
@@ -9,6 +10,7 @@ using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.ModelNew.PlateRun;
 using Agilent.AriaMx.ModelNew.ThermalProfileSetup;
 using Agilent.AriaMx.Module.MainExperiment;
+using Agilent.AriaMx.Module.Reports;
 using Agilent.AriaMx.Module.ThermalProfile;
 using Agilent.AriaMx.UndoRedo;
 using Microsoft.Practices.Prism.Events;
@@ -149,6 +151,36 @@ namespace Program.Tests
                 Assert.Contains(melt, setup.Segments);
                 Assert.NotNull(last.ThermalProfileProtocolPlateau.ParentSegment);
                 Assert.NotNull(last.ThermalProfileProtocolPlateau.PreviousRamp.ParentSegment);
+            }
+        }
+
+        /// <summary>
+        /// The thermal profile screen given its control view model a second time (a rebinding): Send to PowerPoint on the
+        /// control still reaches the screen's export, which here, with no PowerPoint, tells the user.
+        /// </summary>
+        [Fact]
+        public void SendToPowerPointFromTheControlStillExportsAfterTheSameControlIsSetAgain()
+        {
+            using (new ExperimentJobsTests())
+            {
+                var tab = new TabHubTests();
+                var ui = new TabHubTests.UIThread();
+                MainBodyViewModel body;
+                string key = tab.BodyInTab(ui, out body);
+                tab.OpenIntoTab(key, ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe));
+                ui.Run();
+                var screens = new CompositionContainer(new TypeCatalog(typeof(ThermalProfileFactory), typeof(ThermalProfileViewModel), typeof(PowerPointManager)), tab.m_container);
+                ServiceLocator.SetLocatorProvider(() => new TabHubTests.Locator { Container = screens });
+                var screen = screens.GetExportedValue<ThermalProfileViewModel>();
+                var errors = new List<string>();
+                screen.ShowErrorMessageAction = errors.Add;
+                ThermalProfileControlViewModel control = screens.GetExportedValue<ThermalProfileFactory>().GetThermalProfile(ThermalProfileType.Setup);
+
+                screen.ThermalProfileCtrlViewModel = control;
+                screen.ThermalProfileCtrlViewModel = control;
+                control.OnSendToPowerPoint();
+
+                Assert.Single(errors);
             }
         }
     }
