@@ -513,9 +513,12 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                         m_analysisLastCycleNumber = GetLastCycleNumber(plateIndex);
                     m_maxPointValue = m_analysisLastCycleNumber;
                     // The allele dyes are taken per plate before validation, which reads them.
-                    // After the loop they hold the last visible plate's dyes.
-                    this.AlleleA = m_multiPlateRunScreenSetModel[plateIndex].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleADye;
-                    this.AlleleB = m_multiPlateRunScreenSetModel[plateIndex].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings.AlleleBDye;
+                    // After the loop they hold the last visible plate's dyes. A plate with no allele
+                    // settings has no dyes, so validation skips it.
+                    Agilent.AriaMx.ModelNew.Analysis.AlleleDiscriminationAnalysis alleleSettings =
+                        m_multiPlateRunScreenSetModel[plateIndex].AnalysisScreenModel.AnalysisCriteria.AlleleDiscriminationAnalysisSettings;
+                    this.AlleleA = alleleSettings != null ? alleleSettings.AlleleADye : string.Empty;
+                    this.AlleleB = alleleSettings != null ? alleleSettings.AlleleBDye : string.Empty;
 
                     // Reset for each plate so one plate's setup errors do not block the others.
                     m_hasErrors = false;
@@ -1098,6 +1101,12 @@ namespace Agilent.AriaMx.Model.Analysis.Results
             {
                 case ProtocolType.RealTimePCR:
                 case ProtocolType.RealTimeMelt:
+                    // With no threshold result no well has a threshold cycle, so none is called.
+                    if (m_thresholdResult == null)
+                    {
+                        break;
+                    }
+
                     switch (analysisTermType)
                     {
                         case AnalysisTerm.dR:
@@ -1535,7 +1544,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                     switch (term)
                     {
                         case AnalysisTerm.dR:
-                            if (m_thresholdResult.ThresholdCycleResults[AnalysisTerm.dR] != null &&
+                            if (m_thresholdResult != null && m_thresholdResult.ThresholdCycleResults[AnalysisTerm.dR] != null &&
                                 m_thresholdResult.ThresholdCycleResults[AnalysisTerm.dR].HasValue(plateIndex, wellNo, pathNo))
                             {
                                 result = m_thresholdResult.ThresholdCycleResults[AnalysisTerm.dR][plateIndex, wellNo, pathNo];
@@ -1548,7 +1557,7 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                             break;
 
                         case AnalysisTerm.dRn:
-                            if (m_thresholdResult.ThresholdCycleResults[AnalysisTerm.dRn] != null &&
+                            if (m_thresholdResult != null && m_thresholdResult.ThresholdCycleResults[AnalysisTerm.dRn] != null &&
                                 m_thresholdResult.ThresholdCycleResults[AnalysisTerm.dRn].HasValue(plateIndex, wellNo, pathNo))
                             {
                                 result = m_thresholdResult.ThresholdCycleResults[AnalysisTerm.dRn][plateIndex, wellNo, pathNo];

@@ -109,6 +109,30 @@ namespace Program.Tests
         }
 
         /// <summary>
+        /// An experiment whose type has no analysis (as a file of such a type is loaded: PlateAnalysisGenerator gives none),
+        /// well A1 made a standard with FAM: a quantity typed in the standard quantities panel lands in the well.
+        /// </summary>
+        [Fact]
+        public void AStandardQuantityIsTakenOnAnExperimentWithNoAnalysis()
+        {
+            using (new ExperimentJobsTests())
+            {
+                MultiPlateRunScreenSetModel run = ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe);
+                run.AnalysisModel.PlateAnalysis = PlateAnalysisGenerator.GetPlateAnalysis(ProtocolType.NoAmplificationData, run);
+                var events = TestSetup.PublisherThreadEvents();
+                var service = ServiceLocator.Current.GetInstance<IExperimentService>();
+                var panel = new WellTypesSettingPanelViewModel(events, service, null) { MultiPlateRunScreenSetModel = run };
+                run[0].PlateSetupScreenModel.ShallowPlateSelection[0] = true;
+                panel.SelectedWellType = QpcrWellType.STANDARD;
+                panel.DyeSettings[0].IsUsed = true;
+                var quantities = new StandardQuantitiesSettingPanelViewModel(events, service, null) { MultiPlateRunScreenSetModel = run };
+
+                quantities.StandardQtyText = "100";
+                Assert.Equal(100, run[0].PlateSetupScreenModel.PlateProtocol[0][0].InitialQuantity);
+            }
+        }
+
+        /// <summary>
         /// The plate setup page's grid and well types panel on a new experiment: wells A1 to the given row and column
         /// selected on the grid, made unknowns, and put in batch sample-name input (the grid's context menu item).
         /// </summary>
@@ -295,6 +319,35 @@ namespace Program.Tests
                 ShallowPlateBoundary area = loaded.ShallowPlateSelection.Boundaries;
                 Assert.Equal(new[] { 0, 0, 5, 3 }, new[] { area.StartColumnBoundIndex, area.StartRowBoundIndex, area.EndColumnBoundIndex, area.EndRowBoundIndex });
                 Assert.Equal(96, loaded.PlateProtocol.ElementCount);
+            }
+        }
+
+        /// <summary>
+        /// Well A1 an unknown, A2 a standard, A3 empty, named in the well types panel: A1 and A3 selected take the name;
+        /// A1 and A2 selected (two sample types) are refused with a message and keep their names.
+        /// </summary>
+        [Fact]
+        public void ASampleNameIsRefusedOnASelectionOfTwoWellTypes()
+        {
+            using (new ExperimentJobsTests())
+            {
+                MultiPlateRunScreenSetModel run = ExperimentJobsTests.NewExperiment(ProtocolType.QPCRFluorescentProbe);
+                IPlateProtocolModel plate = run[0].PlateSetupScreenModel.PlateProtocol;
+                plate.SetWells(new[] { 0 }, well => well.WellType = QpcrWellType.UNKNOWN);
+                plate.SetWells(new[] { 1 }, well => well.WellType = QpcrWellType.STANDARD);
+                var panel = new WellTypesSettingPanelViewModel(TestSetup.PublisherThreadEvents(), ServiceLocator.Current.GetInstance<IExperimentService>(), null);
+                panel.MultiPlateRunScreenSetModel = run;
+                var errors = new List<string>();
+                panel.ShowErrorMessageAction = errors.Add;
+                ShallowPlateSelectionModel selection = run[0].PlateSetupScreenModel.ShallowPlateSelection;
+
+                selection[0] = selection[2] = true;
+                panel.SampleName = "S1";
+                selection[2] = false;
+                selection[1] = true;
+                panel.SampleName = "S2";
+                Assert.Equal(new[] { "S1", null, "S1" }, new[] { 0, 1, 2 }.Select(well => plate[well].CustomWellName));
+                Assert.Equal(1, errors.Count);
             }
         }
 
