@@ -333,7 +333,11 @@ namespace Agilent.AriaMx.Module.Analysis
                         this.m_filterModel.UpdateManuallyFilteredRefDyesList(FilterElementData.ElementName);
                     }
 
-                    this.m_filterModel.ToggleFilter(this.SelectedPlateIndex, this.IsMultipleExperimentsType && !this.ShowSelectedExperimentDataOnly, FilterElementData.ElementName, this.m_filterType);
+                    // The experiment list shows shortened names, one element per plate in plate
+                    // order, while the experiment filter is keyed by the full name.
+                    string filterName = this.m_filterType == FilterType.Experiment ?
+                        this.m_multiPlateRunScreenSetModel[this.FilterElements.IndexOf(FilterElementData)].Name : FilterElementData.ElementName;
+                    this.m_filterModel.ToggleFilter(this.SelectedPlateIndex, this.IsMultipleExperimentsType && !this.ShowSelectedExperimentDataOnly, filterName, this.m_filterType);
                 }
 
                 this.SetElementStatus();

@@ -119,6 +119,24 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TickingOffAnExperimentWithALongNameInTheExperimentFilterPanelFiltersThatExperiment()
+        {
+            MultiPlateRunScreenSetModel run = AnalysedRun(QpcrWellType.UNKNOWN);
+            run[0].Name = "Experiment 12";
+            TestSetup.CacheBrush("#FF000000");
+            var panel = new FilterPanelViewModel(TestSetup.PublisherThreadEvents(), (IExperimentService)new AlleleCallTests.Service().GetTransparentProxy(), null)
+            {
+                FilterType = FilterType.Experiment,
+                MultiPlateRunScreenSetModel = run
+            };
+
+            // The checkbox passes its text, the name as the list shows it.
+            panel.OnFilterElementSelectionChanged(panel.FilterElements[0].ElementName);
+
+            Assert.Equal(new[] { "Experiment 12" }, run.AnalysisModel.FilterModel.ExperimentFilter);
+        }
+
+        [Fact]
         public void AGridSizeChangeRebuildsTheThresholdListOnTheUIThread()
         {
             MultiPlateRunScreenSetModel run = AnalysedRun(QpcrWellType.UNKNOWN);
