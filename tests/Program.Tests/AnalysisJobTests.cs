@@ -246,6 +246,22 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TheResultTableWithATargetInfoColumnOrderIsTheTableOfTheAskedPlot()
+        {
+            var wells = new List<IPlateProtocolWell> { Well(QpcrWellType.STANDARD, 8000, FAM), Well(QpcrWellType.STANDARD, 125, FAM), Well(QpcrWellType.UNKNOWN, double.NaN, FAM) };
+            MultiPlateRunScreenSetModel run = null;
+            Analyse<StandardCurveAnalysisResult>(ProtocolType.QPCRFluorescentProbe, wells, r => new FluorescentProbeAnalysis(r), AnalysisResultType.StandardCurveAnalysisResult,
+                new[] { new[] { Rising(16) }, new[] { Rising(22) }, new[] { Rising(19) } }, r => run = r);
+            typeof(PlateSetupScreenModel).GetField("m_plateProtocolModel", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(run[0].PlateSetupScreenModel,
+                new AlleleCallTests.DyeList(run[0].PlateSetupScreenModel.PlateProtocol).GetTransparentProxy());
+            var helper = new Agilent.AriaMx.Module.Analysis.Services.AnalysisResultsHelper(run, 0, AnalysisMode.Experiment);
+
+            object[,] table = helper.GetResultTableData(true, ResultDataDisplayMode.AnaysisResult, Plots.Melt_DerivativeCurve, new List<string> { "Target", "Slope" }, 0);
+
+            Assert.Equal(helper.GetResultTableData(true, ResultDataDisplayMode.AnaysisResult, Plots.Melt_DerivativeCurve, 0), table);
+        }
+
+        [Fact]
         public void TheResultTableOfTheAmplificationPlotShowsTheCqOfANewExperimentsDefaultTerms()
         {
             // A new experiment views R on the amplification plot (the plot the analysis screen opens on) and keeps its

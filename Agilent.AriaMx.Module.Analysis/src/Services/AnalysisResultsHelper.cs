@@ -527,9 +527,7 @@ namespace Agilent.AriaMx.Module.Analysis.Services
             List<string> targetInfoColumnOrder, int plateIndex, List<IResultDataRowItem> itemsToExport = null)
         {
             m_targetInfoColumnOrder = targetInfoColumnOrder;
-            // The display mode and plot arguments are ignored here, and the fluorescence analysis
-            // result view is always used.
-            return GetResultTableData(allColumns, ResultDataDisplayMode.AnaysisResult, Plots.AmpPlots, plateIndex, itemsToExport);
+            return GetResultTableData(allColumns, displayMode, currentActivePlots, plateIndex, itemsToExport);
         }
 
         private StandardCurveTableColumn[] ConvertToStandardEnum()
