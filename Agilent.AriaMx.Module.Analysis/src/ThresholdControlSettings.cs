@@ -368,11 +368,10 @@ namespace Agilent.AriaMx.Module.Analysis
 
         /// <summary>
         /// IsIgnoreAuditTrail stays true while visibility is set, so the SettingsChanged raised
-        /// here can be told apart from a user edit. The early returns below leave it set to true.
+        /// here can be told apart from a user edit. The early returns below leave it unchanged.
         /// </summary>
         private void SetThresholdVisibility(ThresholdFluorescenceControlData thresholdData)
         {
-            IsIgnoreAuditTrail = true;
             if (thresholdData.IsLocked)
             {
                 return;
@@ -384,6 +383,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 return;
             }
 
+            IsIgnoreAuditTrail = true;
             bool isInPlate = false;
 
             // Only the wells selected now count: a target shows only if some selected well has an

@@ -137,6 +137,24 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AWellSelectionOverALockedThresholdLeavesTheNextThresholdEditToTheAuditTrail()
+        {
+            MultiPlateRunScreenSetModel run = AnalysedRun(QpcrWellType.UNKNOWN);
+            run[0].AnalysisScreenModel.ThresholdFluorescenceDataCollection.Clear();
+            run[0].AnalysisScreenModel.ThresholdFluorescenceDataCollection.Add(new ThresholdFluorescenceControlData(AnalysisTerm.dR, FAM) { ThresholdValue = 200, IsLocked = true });
+            var locator = new AlleleCallTests.Locator();
+            locator.Services.Add(typeof(IEventAggregator), TestSetup.PublisherThreadEvents());
+            locator.Services.Add(typeof(IExperimentService), new AlleleCallTests.Service().GetTransparentProxy());
+            ServiceLocator.SetLocatorProvider(() => locator);
+            var settings = new ThresholdControlSettings(run);
+
+            // A change of the plate's well selection runs this visibility pass.
+            settings.UpdateThresholdDataVisibility();
+
+            Assert.False(settings.IsIgnoreAuditTrail);
+        }
+
+        [Fact]
         public void AGridSizeChangeRebuildsTheThresholdListOnTheUIThread()
         {
             MultiPlateRunScreenSetModel run = AnalysedRun(QpcrWellType.UNKNOWN);
