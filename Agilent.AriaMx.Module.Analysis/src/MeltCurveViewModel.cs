@@ -842,7 +842,10 @@ namespace Agilent.AriaMx.Module.Analysis
                 m_populateGraphWorker.RunWorkerCompleted -= PopulateGraphWorker_RunWorkerCompleted;
                 m_populateGraphWorker.Dispose();
                 m_populateGraphWorker = null;
-                m_populateGraphQueue.Clear();
+                lock (m_populateGraphQueue)
+                {
+                    m_populateGraphQueue.Clear();
+                }
 
                 if (m_dispatcherFrame != null)
                 {
@@ -1155,8 +1158,12 @@ namespace Agilent.AriaMx.Module.Analysis
                 // Each request adds one token to the queue. The worker's loop drains the whole
                 // queue, so several requests that arrive while a pass is running collapse into one
                 // more rebuild rather than one rebuild each. Only the queue's count matters; the
-                // enqueued numbers themselves are never read.
-                m_populateGraphQueue.Enqueue(m_populateGraphQueue.Count + 1);
+                // enqueued numbers themselves are never read. The worker dequeues on its own
+                // thread, so both sides take the queue's lock.
+                lock (m_populateGraphQueue)
+                {
+                    m_populateGraphQueue.Enqueue(m_populateGraphQueue.Count + 1);
+                }
                 // A new run starts only when the worker is idle. A busy worker picks up the new
                 // token in its own loop, or in the restart in
                 // PopulateGraphWorker_RunWorkerCompleted.
@@ -3075,7 +3082,10 @@ namespace Agilent.AriaMx.Module.Analysis
             // causes one more full rebuild, and the previous pass's list is discarded.
             while (m_populateGraphQueue.Count > 0)
             {
-                m_populateGraphQueue.Dequeue();
+                lock (m_populateGraphQueue)
+                {
+                    m_populateGraphQueue.Dequeue();
+                }
 
                 if (m_fullDataSeriesList == null)
                 {
