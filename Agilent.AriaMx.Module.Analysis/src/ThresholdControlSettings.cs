@@ -328,12 +328,18 @@ namespace Agilent.AriaMx.Module.Analysis
         }
 
         /// <summary>
-        /// Clears and rebuilds the shared collection.
+        /// Clears and rebuilds the shared collection. The rebuilt entries start unlocked, so the
+        /// locks the user set are put back on the entries of the same term and target.
         /// </summary>
         private void ReinitializeThresholdFluorescenceData()
         {
+            var lockedData = m_plateAnalysisSettings.ThresholdFluorescenceDataCollection.Where(p => p != null && p.IsLocked).ToList();
             m_plateAnalysisSettings.ThresholdFluorescenceDataCollection.Clear();
             InitializeThresholdFluorescenceData(m_plateIndex);
+            foreach (var data in m_plateAnalysisSettings.ThresholdFluorescenceDataCollection.Where(p => lockedData.Any(l => l.RType == p.RType && l.Target == p.Target)))
+            {
+                data.IsLocked = true;
+            }
 
             if (ThresholdFluorescenceSelectionChanged != null)
             {

@@ -155,7 +155,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void AGridSizeChangeRebuildsTheThresholdListOnTheUIThread()
+        public void AGridSizeChangeRebuildsTheThresholdListOnTheUIThreadKeepingItsLocks()
         {
             MultiPlateRunScreenSetModel run = AnalysedRun(QpcrWellType.UNKNOWN);
             var locator = new AlleleCallTests.Locator();
@@ -168,6 +168,8 @@ namespace Program.Tests
             try
             {
                 var settings = new ThresholdControlSettings(run);
+                // The user locks FAM's dR threshold (the lock button of the threshold list).
+                settings.SetLockSate(AnalysisTerm.dR, FAM, true);
                 var changedOn = new List<int>();
                 var rebuilt = new ManualResetEvent(false);
                 settings.ThresholdFluorescenceData.CollectionChanged += (s, e) => changedOn.Add(Thread.CurrentThread.ManagedThreadId);
@@ -184,6 +186,7 @@ namespace Program.Tests
                 Assert.True(rebuilt.WaitOne(0));
                 Assert.NotEmpty(changedOn);
                 Assert.All(changedOn, id => Assert.Equal(Thread.CurrentThread.ManagedThreadId, id));
+                Assert.Contains(settings.ThresholdFluorescenceData, d => d.RType == AnalysisTerm.dR && d.Target == FAM && d.IsLocked);
             }
             finally
             {
