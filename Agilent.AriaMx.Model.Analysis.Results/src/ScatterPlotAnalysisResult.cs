@@ -241,7 +241,9 @@ namespace Agilent.AriaMx.Model.Analysis.Results
             // recompute below runs once instead of twice.
             if (e.PropertyName == "AlleleRealTimeTerm" || e.PropertyName == "AllelePlateReadTerm" || e.PropertyName == "ThresholdTerm")
             {
-                if (e.PropertyName == "AlleleRealTimeTerm")
+                // An end-point scatter plots only the plate-read terms, so the real-time and
+                // threshold terms do not change it.
+                if (e.PropertyName == "AlleleRealTimeTerm" && m_protocolType != ProtocolType.EndPoint)
                 {
                     if (m_scatterPointType != m_termSettings.AlleleRealTimeTerm)
                     {
@@ -257,9 +259,9 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                     }
                 }
 
-                // A ThresholdTerm change also becomes the scatter point type, whatever the
-                // protocol.
-                if (e.PropertyName == "ThresholdTerm")
+                // A ThresholdTerm change also becomes the scatter point type of a real-time
+                // scatter.
+                if (e.PropertyName == "ThresholdTerm" && m_protocolType != ProtocolType.EndPoint)
                 {
                     if (m_scatterPointType != m_termSettings.ThresholdTerm)
                     {

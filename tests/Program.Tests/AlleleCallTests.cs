@@ -127,6 +127,11 @@ namespace Program.Tests
             Assert.Equal(5000, scatter.ScatterPlotResults[0][0].XValue);
             Assert.Equal(1200, scatter.ScatterPlotResults[0][0].YValue);
             Assert.Equal(4000, scatter.ScatterPlotResults[0][1].YValue);
+
+            // A threshold term chosen elsewhere (which also moves the real-time allele term) leaves the plate-read scatter as it is.
+            run.AnalysisModel.TermSettings.ThresholdTerm = AnalysisTerm.dRn;
+            Assert.Equal(AnalysisTerm.RPost, scatter.ScatterPointType);
+            Assert.Equal(2, scatter.ScatterPlotResults[0].Count);
         }
 
         /// <summary>
