@@ -119,8 +119,8 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                 // Runs while AlleleA and AlleleB are still empty, so m_hasErrors ends true here.
                 // ComputeAnalysisResult resets the flag per plate before any plotting.
                 this.ValidateAnalysisSetup(index);
-                // Each plate index gets an entry up front. GetAnalysisLastCycleNumber throws on an
-                // index with no entry.
+                // Each plate index gets an entry up front. GetAnalysisLastCycleNumber looks up an
+                // index with no entry afresh.
                 m_plateLastCycles.Add(index, GetLastCycleNumber(index));
             }
 
@@ -441,9 +441,12 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
         public int GetAnalysisLastCycleNumber(int plateIndex)
         {
-            // Throws KeyNotFoundException for a plate that has no entry, for example a plate that
-            // was hidden when the map was rebuilt.
-            return m_plateLastCycles[plateIndex];
+            // A plate with no entry, for example a plate that was hidden when the map was rebuilt,
+            // falls back to a fresh lookup, as in ComputeAnalysisResult.
+            int lastCycleNumber;
+            if (!m_plateLastCycles.TryGetValue(plateIndex, out lastCycleNumber))
+                lastCycleNumber = GetLastCycleNumber(plateIndex);
+            return lastCycleNumber;
         }
 
         public int GetLastCycleNumber(int plateIndex)
