@@ -452,7 +452,7 @@ namespace Agilent.AriaMx.Module.Reports
         }
         /// <summary>
         /// Restores each option's check to its header item's ShowByDefault, matched by Name;
-        /// options with no matching name stay unchanged.
+        /// options with no matching name, and options locked by the export type, stay unchanged.
         /// </summary>
         private void Reset()
         {
@@ -462,7 +462,7 @@ namespace Agilent.AriaMx.Module.Reports
                 {
                     // Name.Equals throws if a header item has a null Name.
                     var selected = ColumnHeaderDataItems.Where(c => c.Name.Equals(item.Name)).FirstOrDefault();
-                    if (selected != null)
+                    if (selected != null && item.IsEditable)
                         item.IsChecked = selected.ShowByDefault;
                 }
             }

@@ -117,5 +117,20 @@ namespace Program.Tests
 
             Assert.Equal(ExportSaveType.LIMS, dialog.SelectedExportOutputType);
         }
+
+        [Fact]
+        public void ResetInTheLimsColumnDialogKeepsTheParameterNameColumnOff()
+        {
+            var aggregator = TestSetup.PublisherThreadEvents();
+            var dialog = new ColumnOptionViewModel(aggregator, null, null) { Key = "Run 1" };
+            aggregator.GetEvent<ExportSaveTypeChangedEvent>().Publish(new KeyValuePair<string, ExportSaveType>("Run 1", ExportSaveType.LIMS));
+            var parameterName = new ColumnOption { Name = "Parameter", PropertyField = "Parameter", TypeOfField = ColumnFieldType.ParameterName, ShowByDefault = true, IsVisible = true };
+            dialog.ColumnHeaderDataItems = new ObservableCollection<IColumnHeaderDataItem> { parameterName, new ColumnOption { Name = "Well", PropertyField = "Well", ShowByDefault = true } };
+
+            dialog.ResetCmd.Execute(null);
+            dialog.ApplyCmd.Execute(null);
+
+            Assert.False(parameterName.IsVisible);
+        }
     }
 }
