@@ -293,10 +293,14 @@ namespace Agilent.AriaMx.Module.Login
                     }
 
                     // The first database is chosen by default, and this also enables
-                    // AddDatabaseCommand.
+                    // AddDatabaseCommand; with no database of this type nothing stays chosen.
                     if (DatabaseList != null && DatabaseList.Any())
                     {
                         SelectedDatabase = DatabaseList[0];
+                    }
+                    else
+                    {
+                        SelectedDatabase = string.Empty;
                     }
                     RaisePropertyChanged(() => DatabaseType);
                 }

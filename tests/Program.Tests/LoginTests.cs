@@ -5,6 +5,7 @@ using System.Runtime.Remoting;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Agilent.AriaMx.Infrastructure;
 using Agilent.AriaMx.Module.Login;
 using Agilent.AriaMx.Storage;
@@ -16,7 +17,7 @@ namespace Program.Tests
     /// <summary>
     /// Log in and database connections (part 007). The login and change password screens and the lock need WPF and
     /// compliance mode needs SQL Server, so the password rule, the host list of the access control and the
-    /// login on a stand-in primary database run here.
+    /// login on a stand-in primary database and the add-database dialog on a stand-in server run here.
     /// </summary>
     public class LoginTests
     {
@@ -64,6 +65,19 @@ namespace Program.Tests
             Assert.True(access.EnableAdminFeatures);
         }
 
+        [Fact]
+        public void SwitchingTheNewDatabaseToArchiveOnAServerWithNoArchiveLeavesNothingToAdd()
+        {
+            var storage = (IStorage)new StandIn(null, null).GetTransparentProxy();
+            var viewModel = new AddDatabaseViewModel(new DatabaseHostConfiguration(new PGPPackage()), storage, null) { SelectedSQLServerText = "10.0.0.5\\SQLEXPRESS", Password = "secret" };
+            viewModel.ConnectDatabaseCommand.Execute();
+            Assert.True(SpinWait.SpinUntil(() => viewModel.SelectedDatabase == "AriaDb", 10000));
+
+            viewModel.DatabaseType = DatabaseType.Archive;
+
+            Assert.False(viewModel.AddDatabaseCommand.CanExecute());
+        }
+
         /// <summary>
         /// The primary database and the experiment service as the login reaches them: every connection opens, one
         /// user with one password; properties keep what is set.
@@ -91,8 +105,15 @@ namespace Program.Tests
             {
                 var call = (IMethodCallMessage)msg;
                 string name = call.MethodName;
+                object[] args = call.Args;
                 object result = null;
-                if (name.StartsWith("set_"))
+                if (name == "GetSQLServerDatabases")
+                {
+                    // The server holds one primary database and no archive.
+                    args[4] = (DatabaseType)args[0] == DatabaseType.Primary ? new List<string> { "AriaDb" } : new List<string>();
+                    result = true;
+                }
+                else if (name.StartsWith("set_"))
                 {
                     m_values[name.Substring(4)] = call.Args[0];
                 }
@@ -106,7 +127,7 @@ namespace Program.Tests
                         : name == "ValidatePassword" ? (call.Args[0] == m_user && call.Args[1] as string == m_password)
                         : name == "EstablishPrimaryDatabaseConnection" ? true : null;
                 }
-                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+                return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
             }
         }
     }
