@@ -41,7 +41,7 @@ namespace Agilent.AriaMx.Communication
         }
          
         /// <summary>
-        /// Uploads a file over the FTP connection. Errors are logged.
+        /// Uploads a file over the FTP connection. Errors are logged and thrown to the caller.
         /// </summary>
         /// <param name="FTPServerUri">FTP Server URI</param>
         /// <param name="searchPath">Path to search. Application must hvae read writes to this directory.</param>
@@ -96,9 +96,10 @@ namespace Agilent.AriaMx.Communication
             }
             catch (Exception ex)
             {
-                // Failures are only logged. The caller gets no result and cannot tell a failed
-                // upload from a successful one.
+                // Failures are logged and passed on, so the caller can tell a failed upload from a
+                // successful one.
                 Logger.LogToTemp(String.Format("Error Message: {0} ;\n StackTrace: {1}", ex.Message, ex.StackTrace));
+                throw;
             }
         }
 

@@ -276,28 +276,78 @@ namespace Program.Tests
         [Fact]
         public void TheFileExplorerListsAndCopiesTheInstrumentsFilesOverFtp()
         {
-            ListAndCopyInstrumentFiles(1611, path =>
+            ListAndCopyInstrumentFiles(1611, ServeDiskOverFtp);
+        }
+
+        /// <summary>
+        /// Serves the folder as the instrument's disk over FTP (stopped by the caller).
+        /// </summary>
+        private static Process ServeDiskOverFtp(string path)
+        {
+            // The FTP server logs its start once it listens; its log is read to the end so that it never blocks.
+            var start = new ProcessStartInfo("/usr/bin/python3", string.Format("\"{0}\" \"{1}\" Guest1 analyst",
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "instrument_ftp.py"), path))
             {
-                // The FTP server logs its start once it listens; its log is read to the end so that it never blocks.
-                var start = new ProcessStartInfo("/usr/bin/python3", string.Format("\"{0}\" \"{1}\" Guest1 analyst",
-                    Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "instrument_ftp.py"), path))
+                UseShellExecute = false,
+                RedirectStandardError = true
+            };
+            var listening = new ManualResetEventSlim();
+            Process ftp = Process.Start(start);
+            ftp.ErrorDataReceived += (sender, e) =>
+            {
+                if (e.Data != null && e.Data.Contains("starting FTP server"))
                 {
-                    UseShellExecute = false,
-                    RedirectStandardError = true
-                };
-                var listening = new ManualResetEventSlim();
-                Process ftp = Process.Start(start);
-                ftp.ErrorDataReceived += (sender, e) =>
+                    listening.Set();
+                }
+            };
+            ftp.BeginErrorReadLine();
+            Assert.True(listening.Wait(10000));
+            return ftp;
+        }
+
+        /// <summary>
+        /// The file explorer's template upload to an instrument of a firmware release below 1703 (over FTP) whose disk
+        /// has no template folder: the file is not stored, and the upload is not reported as done.
+        /// </summary>
+        [Fact]
+        public void ATemplateUploadOverFtpThatFailsIsNotReportedAsDone()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(Path.Combine(path, "Hard Disk"));
+            string template = Path.Combine(path, "Plate.amxt");
+            File.WriteAllText(template, "template");
+            File.WriteAllText(path + ".config", "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><appSettings>" +
+                "<add key=\"TimeOut\" value=\"300\" /><add key=\"ApplicationVersion\" value=\"AriaMx\" /></appSettings></configuration>");
+            AriaMxConfigurationManager.Current = new AriaMxConfigurationManager(path + ".config");
+            InstrumentSocket socket = InstrumentSocket.GetInstrumentSocket();
+            ushort port = FreePort(SocketType.Stream, ProtocolType.Tcp);
+            using (var standIn = new InstrumentStandIn(port) { Root = path, FirmwareRelease = 1611 })
+            using (Process server = ServeDiskOverFtp(path))
+            {
+                standIn.Users.Add("analyst", 2);
+                var connected = new ManualResetEventSlim();
+                EventHandler<ConnectStatusEventArgs> onConnect = (sender, e) => connected.Set();
+                socket.ConnectStatusChanged += onConnect;
+                try
                 {
-                    if (e.Data != null && e.Data.Contains("starting FTP server"))
-                    {
-                        listening.Set();
-                    }
-                };
-                ftp.BeginErrorReadLine();
-                Assert.True(listening.Wait(10000));
-                return ftp;
-            });
+                    socket.ConnectToSocket(Loopback, port, false);
+                    Assert.True(connected.Wait(10000));
+                    List<UserInfo> users;
+                    Assert.Equal(InstrumentState.Yes, socket.RequestInstrumentUserList(Loopback, out users));
+                    Assert.Equal(InstrumentState.Yes, socket.RequestUserLogin(Loopback, "analyst", "secret"));
+
+                    Assert.Equal(InstrumentState.FTPFileError, socket.UploadTemplateFileToInstrument(Loopback, template, "Plate.amxt"));
+                }
+                finally
+                {
+                    socket.ConnectStatusChanged -= onConnect;
+                    socket.DisconnectFromSocket(Loopback, port, false, true);
+                    server.Kill();
+                    server.WaitForExit();
+                    Directory.Delete(path, true);
+                    File.Delete(path + ".config");
+                }
+            }
         }
 
         /// <summary>
