@@ -121,7 +121,7 @@ namespace Agilent.AriaMx.InstrumentCommunicator
 
         /// <summary>
         /// Returns bytes sent when online, 1 when offline, and 0 after a failure that also closes
-        /// the socket.
+        /// the socket and takes the port offline.
         /// </summary>
         public int BroadcastPendingFilesMessage(ushort discoveryPort)
         {
@@ -142,6 +142,7 @@ namespace Agilent.AriaMx.InstrumentCommunicator
                 if (socket != null)
                 {
                     socket.Close();
+                    m_activePorts.Remove(discoveryPort);
                 }
                 Logger.Log(ex);
                 length = 0;
@@ -170,7 +171,8 @@ namespace Agilent.AriaMx.InstrumentCommunicator
         }
 
         /// <summary>
-        /// Closes every socket but leaves the ports marked as online.
+        /// Closes every socket but leaves the ports marked as online, except where a listener
+        /// ends on its closed socket.
         /// </summary>
         public void StopListenBroadcastNotification()
         {
@@ -262,7 +264,8 @@ namespace Agilent.AriaMx.InstrumentCommunicator
             }
             catch (Exception ex)
             {
-                // Any other failure marks the communicator closable and closes this port's socket.
+                // Any other failure marks the communicator closable, closes this port's socket and
+                // takes the port offline.
                 isException = true;
                 CanClose = true;
                 Tracer.WriteLine(ex.Message, new StackFrame().GetMethod().Name);
@@ -273,6 +276,7 @@ namespace Agilent.AriaMx.InstrumentCommunicator
                 DiscoveryThreadData threadData = GetDiscoveryThreadData(discoveryPort);
                 threadData.IsRunning = false;
                 threadData.DiscoverySocket.Close();
+                m_activePorts.Remove(discoveryPort);
             }
         }
 
@@ -366,9 +370,10 @@ namespace Agilent.AriaMx.InstrumentCommunicator
             catch (SocketException ex)
             {
                 Tracer.WriteLine(ex.Message, new StackFrame().GetMethod().Name);
-                // Closing the socket ends listening on this port.
+                // Closing the socket ends listening on this port and takes it offline.
                 threadData.IsRunning = false;
                 threadData.DiscoverySocket.Close();
+                m_activePorts.Remove(discoveryPort);
             }
             catch (ObjectDisposedException)
             {
