@@ -104,7 +104,7 @@ namespace Agilent.AriaMx.Storage
         }
 
         /// <summary>
-        /// Verifies and unpacks a project package into its temporary folder, then unpacks the contained experiments
+        /// Verifies, when asked, and unpacks a project package into its temporary folder, then unpacks the contained experiments
         /// </summary>
         /// <param name="packageFilePath">Path of the project package</param>
         /// <param name="verifyXmlSign">whether to verify the sign of package</param>
@@ -186,7 +186,8 @@ namespace Agilent.AriaMx.Storage
             }
             /****************************************************/
 
-            VerifyPackage(projectPackage); // verify signature of project file package
+            if (verifyXmlSign)
+                VerifyPackage(projectPackage); // verify signature of project file package
 
             /****************************************************
             Unpack Files
