@@ -891,11 +891,11 @@ namespace Agilent.AriaMx.Module.MainExperiment
                     newFile.FilePath = fullPath;
                     AnalysisTermSettingTemplateCollectionList newTermListSetting = m_analysisTermSettingManager.AnalysisCollectionList;
 
+                    newTermListSetting.ListTemplate.Add(newFile);
                     try
                     {
-                        // The list file is written before the new entry is added to the list, so
-                        // the saved list does not yet contain this template; only the in-memory
-                        // list and the name list gain it.
+                        // The new entry is added before the list file is written, so the saved
+                        // list contains this template.
                         m_analysisTermSettingManager.SerializeFile(m_analysisTermSettingManager.UserConfigFileFullPath, newTermListSetting.TemplateListFileName, newTermListSetting);
                     }
                     catch (Exception ex)
@@ -905,7 +905,6 @@ namespace Agilent.AriaMx.Module.MainExperiment
                         throw ex;
                     }
 
-                    newTermListSetting.ListTemplate.Add(newFile);
                     m_analysisTermSettingManager.AnalysisCollectionList = newTermListSetting;
 
                     FileNameForTemplate.Add(fileName);

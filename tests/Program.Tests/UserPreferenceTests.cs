@@ -6,6 +6,7 @@ using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using Agilent.AriaMx.Configuration;
 using Agilent.AriaMx.Infrastructure;
+using Agilent.AriaMx.Model.Analysis;
 using Agilent.AriaMx.Module.MainExperiment;
 using Agilent.AriaMx.Module.NewExperiment;
 using Agilent.AriaMx.Module.NewExperiment.ViewModels;
@@ -87,6 +88,44 @@ namespace Program.Tests
             Assert.Equal(types.SelectedExperiment.Name + " " + date + " 1", types.ExperimentName);
             Assert.Equal("Experiment " + date + " 1", templates.ExperimentName);
             Assert.Equal("Project " + date + " 1", project.ExperimentName);
+        }
+
+        /// <summary>
+        /// An analysis preset added in the dialog (its Add button saves it as SaveAnalysisTermTemplate does; the
+        /// confirmation is WPF): the saved template list names it, so it is listed again after a restart. The manager
+        /// is pointed at a folder of the test, as in AnalysisTermPresetTests.
+        /// </summary>
+        [Fact]
+        public void AnAddedPresetIsInTheSavedTemplateList()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "UserPreferenceTests-" + Path.GetRandomFileName());
+            string userList = Path.Combine(string.Format("{0}\\{1}", Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), FileConstants.APP_DATA_FOLDER_PATH), "TemplateList.xml");
+            byte[] keptUserList = File.Exists(userList) ? File.ReadAllBytes(userList) : null;
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var manager = new AnalysisTermSettingManager { AnalysisTermSettingFullPath = folder, UserConfigFileFullPath = folder };
+                var locator = new Locator();
+                locator.Services[typeof(IExperimentService)] = new ExperimentService();
+                locator.Services[typeof(IEventAggregator)] = TestSetup.PublisherThreadEvents();
+                locator.Services[typeof(IAnalysisTermSettingManager)] = manager;
+                locator.Services[typeof(IUserConfigStorage)] = new UserConfigurationManager();
+                ServiceLocator.SetLocatorProvider(() => locator);
+
+                new UserPreferenceViewModel("QuantitativePCR").SaveAnalysisTermTemplate("Mine", true);
+
+                var saved = (AnalysisTermSettingTemplateCollectionList)manager.DeserializeFile(Path.Combine(folder, "TemplateList.xml"), typeof(AnalysisTermSettingTemplateCollectionList));
+                Assert.Equal(new[] { "Mine" }, saved.ListTemplate.ConvertAll(template => template.FileName));
+            }
+            finally
+            {
+                File.Delete(userList);
+                if (keptUserList != null)
+                {
+                    File.WriteAllBytes(userList, keptUserList);
+                }
+                Directory.Delete(folder, true);
+            }
         }
     }
 }
