@@ -119,8 +119,8 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                 // Runs while AlleleA and AlleleB are still empty, so m_hasErrors ends true here.
                 // ComputeAnalysisResult resets the flag per plate before any plotting.
                 this.ValidateAnalysisSetup(index);
-                // Each plate index gets an entry up front. GetAnalysisLastCycleNumber throws on an
-                // index with no entry.
+                // Each plate index gets an entry up front. GetAnalysisLastCycleNumber looks up an
+                // index with no entry afresh.
                 m_plateLastCycles.Add(index, GetLastCycleNumber(index));
             }
 
@@ -241,7 +241,9 @@ namespace Agilent.AriaMx.Model.Analysis.Results
             // recompute below runs once instead of twice.
             if (e.PropertyName == "AlleleRealTimeTerm" || e.PropertyName == "AllelePlateReadTerm" || e.PropertyName == "ThresholdTerm")
             {
-                if (e.PropertyName == "AlleleRealTimeTerm")
+                // An end-point scatter plots only the plate-read terms, so the real-time and
+                // threshold terms do not change it.
+                if (e.PropertyName == "AlleleRealTimeTerm" && m_protocolType != ProtocolType.EndPoint)
                 {
                     if (m_scatterPointType != m_termSettings.AlleleRealTimeTerm)
                     {
@@ -257,9 +259,9 @@ namespace Agilent.AriaMx.Model.Analysis.Results
                     }
                 }
 
-                // A ThresholdTerm change also becomes the scatter point type, whatever the
-                // protocol.
-                if (e.PropertyName == "ThresholdTerm")
+                // A ThresholdTerm change also becomes the scatter point type of a real-time
+                // scatter.
+                if (e.PropertyName == "ThresholdTerm" && m_protocolType != ProtocolType.EndPoint)
                 {
                     if (m_scatterPointType != m_termSettings.ThresholdTerm)
                     {
@@ -439,9 +441,12 @@ namespace Agilent.AriaMx.Model.Analysis.Results
 
         public int GetAnalysisLastCycleNumber(int plateIndex)
         {
-            // Throws KeyNotFoundException for a plate that has no entry, for example a plate that
-            // was hidden when the map was rebuilt.
-            return m_plateLastCycles[plateIndex];
+            // A plate with no entry, for example a plate that was hidden when the map was rebuilt,
+            // falls back to a fresh lookup, as in ComputeAnalysisResult.
+            int lastCycleNumber;
+            if (!m_plateLastCycles.TryGetValue(plateIndex, out lastCycleNumber))
+                lastCycleNumber = GetLastCycleNumber(plateIndex);
+            return lastCycleNumber;
         }
 
         public int GetLastCycleNumber(int plateIndex)

@@ -328,12 +328,18 @@ namespace Agilent.AriaMx.Module.Analysis
         }
 
         /// <summary>
-        /// Clears and rebuilds the shared collection.
+        /// Clears and rebuilds the shared collection. The rebuilt entries start unlocked, so the
+        /// locks the user set are put back on the entries of the same term and target.
         /// </summary>
         private void ReinitializeThresholdFluorescenceData()
         {
+            var lockedData = m_plateAnalysisSettings.ThresholdFluorescenceDataCollection.Where(p => p != null && p.IsLocked).ToList();
             m_plateAnalysisSettings.ThresholdFluorescenceDataCollection.Clear();
             InitializeThresholdFluorescenceData(m_plateIndex);
+            foreach (var data in m_plateAnalysisSettings.ThresholdFluorescenceDataCollection.Where(p => lockedData.Any(l => l.RType == p.RType && l.Target == p.Target)))
+            {
+                data.IsLocked = true;
+            }
 
             if (ThresholdFluorescenceSelectionChanged != null)
             {
@@ -368,11 +374,10 @@ namespace Agilent.AriaMx.Module.Analysis
 
         /// <summary>
         /// IsIgnoreAuditTrail stays true while visibility is set, so the SettingsChanged raised
-        /// here can be told apart from a user edit. The early returns below leave it set to true.
+        /// here can be told apart from a user edit. The early returns below leave it unchanged.
         /// </summary>
         private void SetThresholdVisibility(ThresholdFluorescenceControlData thresholdData)
         {
-            IsIgnoreAuditTrail = true;
             if (thresholdData.IsLocked)
             {
                 return;
@@ -384,6 +389,7 @@ namespace Agilent.AriaMx.Module.Analysis
                 return;
             }
 
+            IsIgnoreAuditTrail = true;
             bool isInPlate = false;
 
             // Only the wells selected now count: a target shows only if some selected well has an

@@ -119,7 +119,43 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void AGridSizeChangeRebuildsTheThresholdListOnTheUIThread()
+        public void TickingOffAnExperimentWithALongNameInTheExperimentFilterPanelFiltersThatExperiment()
+        {
+            MultiPlateRunScreenSetModel run = AnalysedRun(QpcrWellType.UNKNOWN);
+            run[0].Name = "Experiment 12";
+            TestSetup.CacheBrush("#FF000000");
+            var panel = new FilterPanelViewModel(TestSetup.PublisherThreadEvents(), (IExperimentService)new AlleleCallTests.Service().GetTransparentProxy(), null)
+            {
+                FilterType = FilterType.Experiment,
+                MultiPlateRunScreenSetModel = run
+            };
+
+            // The checkbox passes its text, the name as the list shows it.
+            panel.OnFilterElementSelectionChanged(panel.FilterElements[0].ElementName);
+
+            Assert.Equal(new[] { "Experiment 12" }, run.AnalysisModel.FilterModel.ExperimentFilter);
+        }
+
+        [Fact]
+        public void AWellSelectionOverALockedThresholdLeavesTheNextThresholdEditToTheAuditTrail()
+        {
+            MultiPlateRunScreenSetModel run = AnalysedRun(QpcrWellType.UNKNOWN);
+            run[0].AnalysisScreenModel.ThresholdFluorescenceDataCollection.Clear();
+            run[0].AnalysisScreenModel.ThresholdFluorescenceDataCollection.Add(new ThresholdFluorescenceControlData(AnalysisTerm.dR, FAM) { ThresholdValue = 200, IsLocked = true });
+            var locator = new AlleleCallTests.Locator();
+            locator.Services.Add(typeof(IEventAggregator), TestSetup.PublisherThreadEvents());
+            locator.Services.Add(typeof(IExperimentService), new AlleleCallTests.Service().GetTransparentProxy());
+            ServiceLocator.SetLocatorProvider(() => locator);
+            var settings = new ThresholdControlSettings(run);
+
+            // A change of the plate's well selection runs this visibility pass.
+            settings.UpdateThresholdDataVisibility();
+
+            Assert.False(settings.IsIgnoreAuditTrail);
+        }
+
+        [Fact]
+        public void AGridSizeChangeRebuildsTheThresholdListOnTheUIThreadKeepingItsLocks()
         {
             MultiPlateRunScreenSetModel run = AnalysedRun(QpcrWellType.UNKNOWN);
             var locator = new AlleleCallTests.Locator();
@@ -132,6 +168,8 @@ namespace Program.Tests
             try
             {
                 var settings = new ThresholdControlSettings(run);
+                // The user locks FAM's dR threshold (the lock button of the threshold list).
+                settings.SetLockSate(AnalysisTerm.dR, FAM, true);
                 var changedOn = new List<int>();
                 var rebuilt = new ManualResetEvent(false);
                 settings.ThresholdFluorescenceData.CollectionChanged += (s, e) => changedOn.Add(Thread.CurrentThread.ManagedThreadId);
@@ -148,6 +186,7 @@ namespace Program.Tests
                 Assert.True(rebuilt.WaitOne(0));
                 Assert.NotEmpty(changedOn);
                 Assert.All(changedOn, id => Assert.Equal(Thread.CurrentThread.ManagedThreadId, id));
+                Assert.Contains(settings.ThresholdFluorescenceData, d => d.RType == AnalysisTerm.dR && d.Target == FAM && d.IsLocked);
             }
             finally
             {
